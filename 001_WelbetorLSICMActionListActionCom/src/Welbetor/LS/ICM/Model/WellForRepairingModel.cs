@@ -1,0 +1,3 @@
+namespace Welbetor.LS.ICM.Model
+{
+}

@@ -1,0 +1,7 @@
+namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
+{
+  public class ChangeOfBinFactor
+  {
+    public bool Value { get; set; }
+  }
+}

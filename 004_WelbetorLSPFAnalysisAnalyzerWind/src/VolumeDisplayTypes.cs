@@ -1,0 +1,15 @@
+namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
+{
+    /// <summary>
+    /// Invalid is the first value and so the default.
+    /// </summary>
+    public enum VolumeDisplayTypes
+    {
+        Invalid,
+        MIP,
+        Lebelled,
+        MIXED,
+        All
+
+    }
+}

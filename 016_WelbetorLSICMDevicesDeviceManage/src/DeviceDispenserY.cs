@@ -1,0 +1,330 @@
+using System.Collections.Generic;
+
+using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.Devices.DeviceInterface;
+using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
+
+namespace Welbetor.LS.ICM.Devices.DeviceManager
+{
+    /// <summary>
+    /// Dispenser-Y個別デバイスドライバ
+    /// </summary>
+    public class DeviceDispenserY : MotorDeviceBase, IDispenserY
+    {
+        /// <summary>ボードID取得</summary>
+        protected override int BoardID { get { return 8; } }
+
+        /// <summary>軸数取得</summary>
+        protected override int AxisCh { get { return 2; } }
+
+        /// <summary>コンストラクタ</summary>
+        public DeviceDispenserY(RemoteDeviceSerial remote) : base(remote) { }
+
+        #region IDispenserY メンバー
+
+        /// <summary>
+        /// ポジション設定(番号)
+        /// </summary>
+        public void SetPosition(int posNumber)
+        {
+            // The cast does not check that posNumber is a defined DispenserYPosition. Any int is
+            // passed to the board unchanged.
+            DispenserYPosition posEnum = (DispenserYPosition)posNumber;
+            SetPosition(posEnum);
+        }
+
+        /// <summary>
+        /// ポジション設定(Enumで)
+        /// </summary>
+        public void SetPosition(DispenserYPosition posEnum)
+        {
+            // The enum is sent as its integer value, so renumbering DispenserYPosition changes the
+            // command. This class uses board 8, axis 2; DeviceDispenserZ uses the same board on
+            // axis 1.
+            string command = CombineSetCommandStr("POS", (int)posEnum);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// ポジション取得
+        /// </summary>
+        /// <returns>DispenserYPosition型戻り値</returns>
+        public DispenserYPosition GetPosition()
+        {
+            string command = CombineGetCommandStr("POS");
+            // A reply that is no member of DispenserYPosition still casts without error and gives
+            // an undefined value.
+            return (DispenserYPosition)GetParameter(command);
+        }
+
+        /// <summary>
+        /// モータ回転速度設定
+        /// </summary>
+        /// <param name="speed">Motor Speed</param>
+        public void SetSpeed(MotorSpeed speed)
+        {
+            string command = CombineSetCommandStr("SPEED", (int)speed);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// モータ回転速度取得
+        /// </summary>
+        /// <returns>MotorSpeed型戻り値</returns>
+        public MotorSpeed GetSpeed()
+        {
+            string command = CombineGetCommandStr("SPEED");
+            // The raw reply is cast to MotorSpeed unchecked, so an unknown code yields an
+            // undefined member.
+            return (MotorSpeed)GetParameter(command);
+        }
+
+        /// <summary>
+        /// 指定絶対座標にモータ移動
+        /// </summary>
+        /// <param name="absPulse">絶対座標パルス</param>
+        public void SetMove(int absPulse)
+        {
+            // "MOVE" is an absolute pulse target. The relative move is the separate "MOVE+" key in
+            // SetMovePlus.
+            string command = CombineSetCommandStr("MOVE", absPulse);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// MOVE+での移動
+        /// </summary>
+        /// <param name="relativePulse">移動量</param>
+        public void SetMovePlus(int relativePulse)
+        {
+            string command = CombineSetCommandStr("MOVE+", relativePulse);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// 目標到達パルス数を取得
+        /// </summary>
+        /// <returns>パルス数</returns>
+        public int GetMove()
+        {
+            // This reads the "MOVE" key written by SetMove. The pulse count from the origin comes
+            // from "ORGCOR" instead.
+            string command = CombineGetCommandStr("MOVE");
+            return GetParameter(command);
+        }
+
+        /// <summary>
+        /// モータのコイルの励磁制御
+        /// </summary>
+        public void SetCoff(MotorCoff coff)
+        {
+            string command = CombineSetCommandStr("COFF", (int)coff);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// モータのコイルの励磁状態取得
+        /// </summary>
+        /// <returns>MotorCoff型戻り値</returns>
+        public MotorCoff GetCoff()
+        {
+            string command = CombineGetCommandStr("COFF");
+            // The coil state is cast from the reply without checking it against MotorCoff.
+            return (MotorCoff)GetParameter(command);
+        }
+
+        /// <summary>
+        /// ティーチングポジション設定(Enumで)
+        /// </summary>
+        public void SetTeachPos(DispenserYPosition posEnum)
+        {
+            // The teach command carries only the position number. No pulse is sent, unlike
+            // SetPositionPulse.
+            string command = CombineSetCommandStr("TEACHPOS", (int)posEnum);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// ティーチングポジション設定(番号)
+        /// </summary>
+        public void SetTeachPos(int position)
+        {
+            DispenserYPosition posEnum = (DispenserYPosition)position;
+            SetTeachPos(posEnum);
+        }
+
+        /// <summary>
+        /// ティーチングポジション値取得
+        /// </summary>
+        /// <param name="posEnum">ポジション</param>
+        /// <returns>ティーチングポジション値</returns>
+        public int GetTeachPos(DispenserYPosition posEnum)
+        {
+            // The position number goes with the read, so each taught position needs its own
+            // request.
+            string command = CombineGetCommandStr("TEACHPOS", (int)posEnum);
+            return GetParameter(command);
+        }
+
+        /// <summary>
+        /// Sensor情報読み出し
+        /// </summary>
+        /// <returns>Sensorのイベント状態をリスト型で返す</returns>
+        public List<string> GetSensor()
+        {
+            string command = CombineGetCommandStr("SENSOR");
+            return GetParameterStringList(command);
+        }
+
+        /// <summary>
+        /// ﾊﾞｰｼﾞｮﾝ記録読み出し
+        /// </summary>
+        /// <returns>
+        /// V1.00以降アルファベットも含む複数文字
+        /// </returns>
+        public string GetVersion()
+        {
+            // This uses CombineGetVerCommandStr and a string read, not the numeric GetParameter
+            // path of the other reads.
+            string command = CombineGetVerCommandStr("VER");
+            return GetParameterString(command);
+        }
+
+        #endregion
+
+        #region IDispenserYAsync メンバー
+
+        /// <summary>
+        /// 非同期モードでポジション設定(Enumで)
+        /// </summary>
+        public void SetPositionAsync(DispenserYPosition posEnum)
+        {
+            // SendAsync only sends. Nothing is returned, and no reply is read in this method.
+            string command = CombineAsyncSetCommandStr("POS", (int)posEnum);
+            SendAsync(command);
+        }
+
+        /// <summary>
+        /// 非同期モードでポジション取得
+        /// </summary>
+        public void GetPositionAsync()
+        {
+            // The name says Get but the method returns void. The position does not come back
+            // through this call.
+            string command = CombineAsyncGetCommandStr("POS");
+            SendAsync(command);
+        }
+
+        /// <summary>
+        /// 非同期モードで指定絶対座標にモータ移動
+        /// </summary>
+        public void SetMoveAsync(int absPulse)
+        {
+            string command = CombineAsyncSetCommandStr("MOVE", absPulse);
+            SendAsync(command);
+        }
+
+        /// <summary>
+        /// 非同期モードでMOVE+での移動
+        /// </summary>
+        public void SetMovePlusAsync(int relativePulse)
+        {
+            string command = CombineAsyncSetCommandStr("MOVE+", relativePulse);
+            SendAsync(command);
+        }
+
+        /// <summary>
+        /// 非同期モードで目標パルス数取得
+        /// </summary>
+        public void GetMoveAsync()
+        {
+            string command = CombineAsyncGetCommandStr("MOVE");
+            SendAsync(command);
+        }
+
+        #endregion
+
+        #region ICommand メンバー
+
+        /// <summary>
+        /// 原点からパルス数を取得
+        /// </summary>
+        /// <returns>パルス数</returns>
+        public int GetPulseFromOrigin()
+        {
+            string command = CombineGetCommandStr("ORGCOR");
+            return GetParameter(command);
+        }
+
+        /// <summary>
+        /// プローブ下降スピード指令(出力Duty比)を設定
+        /// </summary>
+        /// <param name="intensity">指令(出力Duty比)</param>
+        public void SetCPowerDS(int intensity)
+        {
+            // The intensity is forwarded as is. No range is enforced here.
+            string command = CombineSetCommandStr("CPOWERDS", intensity);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// プローブ下降スピード指令(出力Duty比)を取得
+        /// </summary>
+        /// <returns>出力Duty比</returns>
+        public int GetCPowerDS()
+        {
+            string command = CombineGetCommandStr("CPOWERDS");
+            return GetParameter(command);
+        }
+
+        /// <summary>
+        /// プローブ下降中の電流指令を設定
+        /// </summary>
+        /// <param name="intensity">指令</param>
+        public void SetCPowerDM(int intensity)
+        {
+            string command = CombineSetCommandStr("CPOWERDM", intensity);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// プローブ下降中の電流指令を取得
+        /// </summary>
+        /// <returns>intensity</returns>
+        public int GetCPowerDM()
+        {
+            string command = CombineGetCommandStr("CPOWERDM");
+            return GetParameter(command);
+        }
+
+        /// <summary>
+        /// 任意のポジション値の設定
+        /// </summary>
+        /// <param name="position">ポジション</param>
+        /// <param name="pulse">パルス数</param>
+        public void SetPositionPulse(DispenserYPosition position,
+                                     int pulse)
+        {
+            // The position number precedes the pulse. For example, position value 2 with pulse 800
+            // passes 2, then 800.
+            string command = CombineSetCommandStr("POSPLS",
+                                                  (int)position,
+                                                  pulse);
+            SetParameter(command);
+        }
+
+        /// <summary>
+        /// 任意のポジション値の取得
+        /// </summary>
+        /// <param name="position">ポジション</param>
+        /// <returns>パルス数</returns>
+        public int GetPositionPulse(DispenserYPosition position)
+        {
+            string command = CombineGetCommandStr("POSPLS",
+                                                  (int)position);
+            return GetParameter(command);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,188 @@
+using System.Collections.Generic;
+
+using Welbetor.LS.ICM.Devices.DeviceInterface;
+using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
+using Welbetor.LS.ICM.Devices.DevicesCommunication;
+
+namespace Welbetor.LS.ICM.Devices.DeviceManager
+{
+    /// <summary>
+    /// ProgressiveとBF切り替え用レンズチェンジャーの個別制御
+    /// </summary>
+    public class DeviceLensChanger : MiscDeviceBase, ILensChenger
+    {
+        public DeviceLensChanger(RemoteDeviceSerial remote)
+            : base(remote)
+        {
+
+        }
+        protected override string DeviceID
+        {
+            // Prefix for the lens changer that switches between Progressive and BF.
+            get { return "LC_"; }
+        }
+
+
+        #region ILensChenger メンバ
+        /// <summary>
+        /// 現在の位置情報を取得する
+        /// </summary>
+        /// <returns></returns>
+        public LensChangerPosition GetPosition()
+        {
+            // 制御コマンド
+            string commandStr = CombineGetCommandStr("POS", this.ch);
+
+            // Cast to LensChangerPosition without a range check.
+            return (LensChangerPosition)GetParameter(commandStr);
+        }
+        /// <summary>
+        /// ポジションへ移動させる
+        /// </summary>
+        /// <param name="position"></param>
+        public void SetPosition(LensChangerPosition position)
+        {
+            // 制御コマンド
+            string commandStr = CombineSetCommandStr("POS", this.ch, (int)position);
+
+            SetParameter(commandStr);
+        }
+
+        public void SetPosition(int position)
+        {
+            // Any int is passed on as the enum with no check.
+            SetPosition((LensChangerPosition)position);
+        }
+
+        /// <summary>
+        /// Teachingされている情報を取得する
+        /// </summary>
+        /// <param name="position"></param>
+        /// <returns></returns>
+        public int GetTeachPos(LensChangerPosition position)
+        {
+            // 制御コマンド
+            string commandStr = CombineGetCommandStr("TEACHPOS", this.ch, (int)position);
+
+            // One value, because the changer moves on one axis.
+            return this.GetParameter(commandStr);
+        }
+
+        public void SetTeachPos(LensChangerPosition position)
+        {
+            // 制御コマンド
+            string commandStr = CombineSetCommandStr("TEACHPOS", this.ch, (int)position);
+
+            // Teaches the changer's current place as this position, so move it there first.
+            this.SetParameter(commandStr);
+        }
+        public void SetTeachPos(int position)
+        {
+            this.SetTeachPos((LensChangerPosition)position);
+        }
+        /// <summary>
+        /// ステージを絶対座標へ移動させる
+        /// </summary>
+        /// <param name="absPulse"></param>
+        public void SetMove(int absPulse)
+        {
+            // 制御コマンド
+            string commandStr = CombineSetCommandStr("MOVE", this.ch, absPulse);
+
+            this.SetParameter(commandStr);
+        }
+
+        #endregion
+
+        #region IMotorDriver メンバ
+
+        /// <summary>
+        /// ステージを相対座標へ移動させる
+        /// </summary>
+        /// <param name="relativePulse"></param>
+        public void SetMovePlus(int relativePulse)
+        {
+            // 制御コマンド
+            string commandStr = CombineSetCommandStr("MOVE+", this.ch, relativePulse);
+
+            this.SetParameter(commandStr);
+        }
+
+        /// <summary>
+        /// 現在位置を取得する
+        /// </summary>
+        /// <returns></returns>
+        public int GetMove()
+        {
+            // 制御コマンド
+            string commandStr = CombineGetCommandStr("MOVE", this.ch);
+
+            return this.GetParameter(commandStr);
+        }
+
+        /// <summary>
+        /// ステージの速度を設定する
+        /// </summary>
+        /// <param name="speed"></param>
+        public void SetSpeed(MotorSpeed speed)
+        {
+            // 制御コマンド
+            string commandStr = CombineSetCommandStr("SPEED", this.ch, (int)speed);
+
+            this.SetParameter(commandStr);
+        }
+
+        /// <summary>
+        /// ステージの速度情報を取得する
+        /// </summary>
+        /// <returns></returns>
+        public MotorSpeed GetSpeed()
+        {
+            // 制御コマンド
+            string commandStr = CombineGetCommandStr("SPEED", this.ch);
+
+            return (MotorSpeed)GetParameter(commandStr);
+        }
+
+        /// <summary>
+        /// センサーの状態を取得する
+        /// </summary>
+        /// <returns></returns>
+        public List<string> GetSensor()
+        {
+            // 制御コマンド
+            string commandStr = CombineGetCommandStr("SENSOR", this.ch);
+
+            return this.GetParameterStringList(commandStr);
+        }
+
+
+        public void SetCoff(MotorCoff coff)
+        {
+            // 制御コマンド
+            string commandStr = CombineSetCommandStr("COFF", this.ch, (int)coff);
+
+            this.SetParameter(commandStr);
+        }
+
+        public MotorCoff GetCoff()
+        {
+            // 制御コマンド
+            string commandStr = CombineGetCommandStr("COFF", this.ch);
+
+            return (MotorCoff)GetParameter(commandStr);
+        }
+        #endregion
+        /// <summary>
+        /// モーターのバージョン情報を取得する
+        /// </summary>
+        /// <returns></returns>
+        public string GetVersion()
+        {
+            // 制御コマンド
+            string commandStr = CombineGetCommandStr("VER", this.ch);
+
+            return this.GetParameterString(commandStr);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welbetor.LS.ICM.EngineeringTool.View
+{
+    public enum MotorResult
+    {
+        OK = 0,
+        NG = 1,
+    }
+}

@@ -1,0 +1,5 @@
+using GalaSoft.MvvmLight;
+using System.Windows;
+namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
+{
+}

@@ -1,0 +1,18 @@
+namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
+{
+    /// <summary>
+    /// 撮像デバイスです。
+    /// カメラの素子の種類を表します。
+    /// </summary>
+    public enum EImagingDevice
+    {
+        EMCCD,
+        Cooled_CCD,
+        /// <summary>
+        /// Placeholder device type for running without camera hardware.
+        /// </summary>
+        DUMMY,
+        sCMOS
+    }
+    
+}

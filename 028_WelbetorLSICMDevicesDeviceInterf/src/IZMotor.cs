@@ -1,0 +1,52 @@
+namespace Welbetor.LS.ICM.Devices.DeviceInterface
+{
+    /// <summary>
+    /// UNDEFINED is -1, outside the 0-based range of the named positions.
+    /// </summary>
+    public enum IZMotor_Pos
+    {
+        ORIGIN,
+        ESCAPE_FOR_REVOLVER,
+        ESCAPE_FOR_SHUTDOWN,
+        REVOLVER_TEACHING_POS,
+        ESCAPE_FOR_STMOVE,
+        FIRST,
+        INCUBATOR_WARMING,
+        /// <summary>
+        /// Explicit value keeps UNDEFINED apart from every declared position.
+        /// </summary>
+        UNDEFINED = -1
+    }
+
+    public interface IZMotor
+    {
+        IZMotor_Pos GetPos();
+        void SetPos(IZMotor_Pos pos);
+
+        int GetMove();
+        void SetMove(int move);
+        void SetMovePlus(int movePlus);
+
+        int GetSpeed();
+        void SetSpeed(int speed);
+
+        int GetSpeedMin();
+        void SetSpeedMin(int speedMin);
+
+        int GetSpeedMax();
+        void SetSpeedMax(int speedMax);
+
+        int GetAcceleration();
+        void SetAcceleration(int acceleration);
+
+        int GetDeceleration();
+        void SetDeceleration(int deceleration);
+
+        int GetTeachPos(IZMotor_Pos param);
+        /// <summary>
+        /// Takes only the position, unlike GetTeachPos, which returns its pulse value.
+        /// </summary>
+        void SetTeachPos(IZMotor_Pos param);
+
+    }
+}

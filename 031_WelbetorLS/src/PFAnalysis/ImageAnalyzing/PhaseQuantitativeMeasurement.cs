@@ -1,0 +1,13 @@
+namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
+{
+    /// <summary>
+    /// Has only an empty constructor.
+    /// </summary>
+    public class PhaseQuantitativeMeasurement
+    {
+        public PhaseQuantitativeMeasurement()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Welbetor.LS.PFAnalysis.Model;
+
+namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
+{
+	/// <summary>
+	/// Class to manage pseudocell information.
+	/// </summary>
+	/// <seealso cref="Welbetor.LS.PFAnalysis.ImageAnalyzing.ClassifierInformation" />
+	public class PseudoCellInformation : ClassifierInformation
+	{
+		private AnalysisMethodName methodName = AnalysisMethodName.PseudoCell;
+
+		/// <summary>
+		/// PseudoCell classifier
+		/// </summary>
+		public override AnalysisMethodName MethodName { get { return this.methodName; } }
+
+		/// <summary>
+		/// Gets the minimum necessary count of reference.
+		/// </summary>
+		/// <value>
+		/// The minimum reference count.
+		/// </value>
+		public override int MinimumReferenceCount { get { return 1; } }
+
+		/// <summary>
+		/// Gets the default basic algorithm.
+		/// </summary>
+		/// <param name="objName">Name of the object.</param>
+		/// <param name="zTarget">The z target.</param>
+		/// <param name="referenceRegion1">The reference region1.</param>
+		/// <param name="referenceRegion2">The reference region2.</param>
+		/// <returns>The instance of ImagingAlgorithm</returns>
+		/// <exception cref="ArgumentException">
+		/// PseudoCell can't get any parameter(region).
+		/// Please select other classifiers except for pseudo classifier.
+		/// </exception>
+		public override ImagingAlgorithm GetDefaultBasicAlgorithm(string objName, ZTargetEnum zTarget, string referenceRegion1, string referenceRegion2)
+		{
+			if (referenceRegion1 == null)
+			{
+				throw new System.ArgumentException("PseudoCell can't get any parameter(region). " + System.Environment.NewLine + "Please select other classifiers except for pseudo classifier.");
+			}
+
+			var alg = new ImagingAlgorithm()
+			{
+				Mode = AlgorithmType.Basic,
+				ClassifierName = ClassifierType.PseudoCell,
+			};
+
+			alg.Add(new ImagingMethod()
+			{
+				MethodName = AnalysisMethodName.PseudoCell,
+				MethodType = AnalysisMethodType.Multi,
+				OutputObjectName = objName + "[1]" + AnalysisMethodName.PseudoCell.ToString(),
+				ParameterList = new List<IValueData>() {
+						new ValueData<string>(){ Name = "referenceRegion", Value = referenceRegion1 },
+						new ValueData<double>() { Name = "expandDistance", Value = 3 }
+				}
+			});
+
+			return alg;
+		}
+
+		/// <summary>
+		/// Gets the default advance algorithm.
+		/// </summary>
+		/// <param name="objName">Name of the object.</param>
+		/// <param name="ch">Channel number.</param>
+		/// <param name="zTarget">The z target.</param>
+		/// <param name="referenceRegion1">The reference region 1.</param>
+		/// <param name="referenceRegion2">The reference region 2.</param>
+		public override ImagingAlgorithm GetDefaultAdvanceAlgorithm(string objName, int ch, ZTargetEnum zTarget, string referenceRegion1, string referenceRegion2)
+		{
+			var basicAlgorithm = GetDefaultBasicAlgorithm(objName, zTarget, referenceRegion1, referenceRegion2);
+
+			var alg = new ImagingAlgorithm()
+			{
+				Mode = AlgorithmType.Advance,
+				ClassifierName = basicAlgorithm.ClassifierName,
+			};
+
+			foreach (var method in basicAlgorithm)
+			{
+				alg.AddRange(ConvertAdvanceMethod(objName, method, alg.Count + 1, null));
+			}
+			return alg;
+		}
+
+		/// <summary>
+		/// Converts the advance algorithm.
+		/// </summary>
+		/// <param name="objName">Name of the object.</param>
+		/// <param name="ch">Channel number.</param>
+		/// <param name="basicAlgorithm">The basic algorithm.</param>
+		/// <param name="convertDic">The convert dic.</param>
+		/// <returns>The instance of ImagingAlgorithm</returns>
+		public override ImagingAlgorithm ConvertAdvanceAlgorithm(string objName, int ch, ImagingAlgorithm basicAlgorithm, Dictionary<string, string> convertDic)
+		{
+			var alg = new ImagingAlgorithm()
+			{
+				Mode = AlgorithmType.Advance,
+				ClassifierName = basicAlgorithm.ClassifierName,
+			};
+
+			foreach (var method in basicAlgorithm)
+			{
+				alg.AddRange(ConvertAdvanceMethod(objName, method, alg.Count + 1, convertDic));
+			}
+			return alg;
+		}
+
+		/// <summary>
+		/// Converts the advance algorithm.
+		/// </summary>
+		/// <param name="objName">Name of the object.</param>
+		/// <param name="listObjectDetectSetting">The list object detect setting.</param>
+		/// <param name="convertDic">The convert dic.</param>
+		/// <param name="index">The index.</param>
+		public override void ConvertAdvanceAlgorithm(string objName, ObjectDetectSettingList listObjectDetectSetting, out Dictionary<string, string> convertDic, int index)
+		{
+			convertDic = new Dictionary<string, string>();
+			if (listObjectDetectSetting == null)
+				return;
+
+			var basicAlgorithm = listObjectDetectSetting[index].ImagingAlgorithm;
+			var alg = new ImagingAlgorithm()
+			{
+				Mode = AlgorithmType.Advance,
+				ClassifierName = basicAlgorithm.ClassifierName,
+			};
+
+			foreach (var method in basicAlgorithm)
+			{
+				alg.AddRange(ConvertAdvanceMethod(objName, method, alg.Count + 1, convertDic));
+			}
+
+			listObjectDetectSetting[index].ImagingAlgorithm = alg;
+			ConvertOutputObjectName(listObjectDetectSetting, convertDic);
+		}
+
+		/// <summary>
+		/// converts the method.
+		/// </summary>
+		/// <param name="objName">Name of the object.</param>
+		/// <param name="method">The method.</param>
+		/// <param name="number">The number.</param>
+		/// <param name="convertDic">The convert dic.</param>
+		/// <returns>The list containing the method</returns>
+		private List<ImagingMethod> ConvertAdvanceMethod(string objName, ImagingMethod method, int number, Dictionary<string, string> convertDic)
+		{
+			if (method.MethodName != MethodName) return ReturnOriginalMethod(objName, method, number, convertDic);
+
+			string oriName = method.OutputObjectName; //Name before conversion
+			List<ImagingMethod> convertedMethods = new List<ImagingMethod>();
+			string referenceRegion = ImageAnalyzingInformation.REFERENCENONE;
+			double expandDistance = 3;
+
+			foreach (var param in method.ParameterList)
+			{
+				var table = new Dictionary<string, Action<IValueData>>()
+				{
+					{ "referenceRegion", (item) =>{ referenceRegion = (string)item.ValueObj; }},
+					{ "expandDistance", (item) =>{ expandDistance = (double)item.ValueObj; }}
+				};
+				table[param.Name](param);
+			}
+
+			if (referenceRegion == null || referenceRegion == ImageAnalyzingInformation.REFERENCENONE)
+			{
+				method.OutputObjectName = objName + "[" + number + "]" + method.MethodName.ToString();
+				if (oriName != method.OutputObjectName && convertDic != null)
+				{
+					convertDic.Add(oriName, method.OutputObjectName);
+				}
+				return new List<ImagingMethod>() { method };
+			}
+
+			convertedMethods.Add(new ImagingMethod()
+			{
+				MethodName = AnalysisMethodName.CreateMask,
+				MethodType = AnalysisMethodType.HighFunc,
+				OutputObjectName = objName + "[" + (number + convertedMethods.Count) + "]" + AnalysisMethodName.CreateMask.ToString(),
+				ParameterList = new List<IValueData>() {
+						new ValueData<string>(){ Name = "src", Value = referenceRegion},
+				}
+			});
+
+			convertedMethods.Add(new ImagingMethod()
+			{
+				MethodName = AnalysisMethodName.Dilation,
+				MethodType = AnalysisMethodType.Morphology,
+				OutputObjectName = objName + "[" + (number + convertedMethods.Count) + "]" + AnalysisMethodName.Dilation.ToString(),
+				ParameterList = new List<IValueData>() {
+						new ValueData<string>(){ Name = "src", Value = ImageAnalyzingInformation.PREVIOUSOUTPUT},
+						new ValueData<double>() { Name = "size", Value = expandDistance * 2 },
+				}
+			});
+
+			convertedMethods.Add(new ImagingMethod()
+			{
+				MethodName = AnalysisMethodName.Filling,
+				MethodType = AnalysisMethodType.Filter,
+				OutputObjectName = objName + "[" + (number + convertedMethods.Count) + "]" + AnalysisMethodName.Filling.ToString(),
+				ParameterList = new List<IValueData>() {
+						new ValueData<string>(){ Name = "src", Value = ImageAnalyzingInformation.PREVIOUSOUTPUT},
+				}
+			});
+
+			convertedMethods.Add(new ImagingMethod()
+			{
+				MethodName = AnalysisMethodName.AddArea,
+				MethodType = AnalysisMethodType.Mask,
+				OutputObjectName = objName + "[" + (number + convertedMethods.Count) + "]" + AnalysisMethodName.AddArea.ToString(),
+				ParameterList = new List<IValueData>() {
+						new ValueData<string>(){ Name = "src", Value = referenceRegion},
+						new ValueData<string>() { Name = "expandArea", Value = ImageAnalyzingInformation.PREVIOUSOUTPUT},
+						new ValueData<bool>(){ Name = "mode", Value = true }
+				}
+			});
+			string lastName = convertedMethods[convertedMethods.Count - 1].OutputObjectName;
+			if (oriName != lastName && convertDic != null)
+			{
+				convertDic.Add(oriName, lastName);
+			}
+			return convertedMethods;
+		}
+	}
+}

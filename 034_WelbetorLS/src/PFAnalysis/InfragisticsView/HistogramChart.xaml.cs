@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace Welbetor.LS.PFAnalysis.InfragisticsView
+{
+    public partial class HistogramChart : UserControl
+    {
+
+    }
+}

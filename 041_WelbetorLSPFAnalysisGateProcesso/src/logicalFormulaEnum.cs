@@ -1,0 +1,14 @@
+using ImageProcessor.Logic;
+
+namespace Welbetor.LS.PFAnalysis.GateProcessor
+{
+    /// <summary>
+    /// Operations a gating step uses to merge binary image masks.
+    /// </summary>
+    public enum logicalFormulaEnum
+    {
+        And,
+        Or,
+        Sub
+    };
+}

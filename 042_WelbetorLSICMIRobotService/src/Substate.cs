@@ -1,0 +1,16 @@
+using System.ServiceModel;
+
+namespace Welbetor.LS.ICM.IRobotService
+{
+    /// <summary>
+    /// Refines the main device state; no member means "none", so default is AsynchPaused.
+    /// </summary>
+    public enum Substate
+    {
+        AsynchPaused,
+        PauseRequested,
+        Processing,
+        ResponseWaiting,
+        DataWaiting,
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Xml.Linq;
+using Welbetor.LS.ICM.Util;
+
+namespace Welbetor.LS.ICM.Models.ModelData.Schema
+{
+    /// <summary>
+    /// General system options. Each is stored as its own child element rather than as an attribute.
+    /// </summary>
+    [Serializable]
+    public class OtherSystemParameters
+    {
+        #region "XML Element Name" 
+        public const string Element_Name = "OtherSystemParameters";
+        #endregion
+
+        #region "Fields"
+        private int systemLogFileSavingCount;
+        private bool suppressesTraceLog;
+        private int imageFileMaxByFolder;
+        private bool cancelObjectiveLensRestriction;
+        private double enabledWellOccupancyRatioOfSameArea;
+        private double enabledWellOccupancyRatioOfEachArea;
+        private int delayAfterExciterPowerOff;
+        #endregion
+
+        #region "Properties"
+        public int SystemLogFileSavingCount
+        {
+            get { return this.systemLogFileSavingCount; }
+            set { systemLogFileSavingCount = value; }
+        }
+
+        public bool SuppressesTraceLog
+        {
+            get { return suppressesTraceLog; }
+            set { suppressesTraceLog = value; }
+        }
+
+        public int ImageFileMaxByFolder
+        {
+            get { return imageFileMaxByFolder; }
+            set { imageFileMaxByFolder = value; }
+        }
+
+        public bool CancelObjectiveLensRestriction
+        {
+            get { return cancelObjectiveLensRestriction; }
+            set { cancelObjectiveLensRestriction = value; }
+        }
+
+        public double EnabledWellOccupancyRatioOfSameArea
+        {
+            get { return enabledWellOccupancyRatioOfSameArea; }
+            set { enabledWellOccupancyRatioOfSameArea = value; }
+        }
+
+        public double EnabledWellOccupancyRatioOfEachArea
+        {
+            get { return enabledWellOccupancyRatioOfEachArea; }
+            set { enabledWellOccupancyRatioOfEachArea = value; }
+        }
+
+        public int DelayAfterExciterPowerOff
+        {
+            get { return delayAfterExciterPowerOff; }
+            set { delayAfterExciterPowerOff = value; }
+        }
+
+        #endregion
+
+        #region "Get XML Element From Instance"
+        /// <summary>
+        /// This record is not seeded from GenDefault. All seven child elements are required,
+        /// because casting a missing XElement to int, bool or double throws ArgumentNullException.
+        /// A file missing any one of them cannot be read.
+        /// </summary>
+        public static OtherSystemParameters GetInstance( XElement element )
+        {
+            OtherSystemParameters instance = new OtherSystemParameters( );
+            instance.SetValuesFromXElement( element, ICMSchemaUtil.NS );
+            return instance;
+        }
+
+        public XElement GetElement( )
+        {
+            XNamespace ns = ICMSchemaUtil.NS;
+            XElement element = new XElement( ns + Element_Name );
+            // Element names equal the property names and must match SetValuesFromXElement.
+            // Renaming either side breaks reading of existing files.
+            element.Add( new XElement( ns + "SystemLogFileSavingCount", SystemLogFileSavingCount ) );
+            element.Add( new XElement( ns + "SuppressesTraceLog", SuppressesTraceLog ) );
+            element.Add( new XElement( ns + "ImageFileMaxByFolder", ImageFileMaxByFolder ) );
+            element.Add( new XElement( ns + "CancelObjectiveLensRestriction", CancelObjectiveLensRestriction ) );
+            // XElement writes doubles in invariant culture form, so these ratios read back the
+            // same on any locale.
+            element.Add( new XElement( ns + "EnabledWellOccupancyRatioOfSameArea", EnabledWellOccupancyRatioOfSameArea ) );
+            element.Add( new XElement( ns + "EnabledWellOccupancyRatioOfEachArea", EnabledWellOccupancyRatioOfEachArea ) );
+            element.Add( new XElement( ns + "DelayAfterExciterPowerOff", DelayAfterExciterPowerOff ) );
+
+            return element;
+        }
+        #endregion
+
+        #region "Create Instance From XML Element"
+        private void SetValuesFromXElement( XElement element, XNamespace ns )
+        {
+            SystemLogFileSavingCount = (int)element.Element( ns + "SystemLogFileSavingCount");
+            SuppressesTraceLog = (bool)element.Element( ns + "SuppressesTraceLog");
+            ImageFileMaxByFolder = (int)element.Element( ns + "ImageFileMaxByFolder");
+            CancelObjectiveLensRestriction = (bool)element.Element( ns + "CancelObjectiveLensRestriction");
+            EnabledWellOccupancyRatioOfSameArea = (double)element.Element( ns + "EnabledWellOccupancyRatioOfSameArea");
+            EnabledWellOccupancyRatioOfEachArea = (double)element.Element( ns + "EnabledWellOccupancyRatioOfEachArea");
+            DelayAfterExciterPowerOff = (int)element.Element( ns + "DelayAfterExciterPowerOff");
+        }
+        #endregion
+
+        #region "Default values method"
+        /// <summary>
+        /// Factory defaults used when no stored options exist.
+        /// </summary>
+        public static OtherSystemParameters GenDefault()
+        {
+            OtherSystemParameters instance = new OtherSystemParameters
+            {
+                SystemLogFileSavingCount = 365,
+                SuppressesTraceLog = false,
+                ImageFileMaxByFolder = 1000,
+                CancelObjectiveLensRestriction = false,
+                EnabledWellOccupancyRatioOfSameArea = 0.8,
+                EnabledWellOccupancyRatioOfEachArea = 0.6,
+                DelayAfterExciterPowerOff = 0,
+            };
+            return instance;
+        }
+        #endregion
+    }
+}

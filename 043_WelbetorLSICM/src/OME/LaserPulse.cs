@@ -1,0 +1,28 @@
+namespace OME {
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/OME/2013-06")]
+    public enum LaserPulse {
+        
+        /// <remarks/>
+        CW,
+        
+        /// <remarks/>
+        Single,
+        
+        /// <remarks/>
+        QSwitched,
+        
+        /// <remarks/>
+        Repetitive,
+        
+        /// <remarks/>
+        ModeLocked,
+        
+        /// <remarks/>
+        Other,
+    }
+}

@@ -1,0 +1,34 @@
+namespace OME {
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/OME/2013-06")]
+    public enum LaserType {
+        
+        /// <remarks/>
+        Excimer,
+        
+        /// <remarks/>
+        Gas,
+        
+        /// <remarks/>
+        MetalVapor,
+        
+        /// <remarks/>
+        SolidState,
+        
+        /// <remarks/>
+        Dye,
+        
+        /// <remarks/>
+        Semiconductor,
+        
+        /// <remarks/>
+        FreeElectron,
+        
+        /// <remarks/>
+        Other,
+    }
+}

@@ -1,0 +1,25 @@
+namespace OME {
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/OME/2013-06")]
+    public enum MicroscopeType {
+        
+        /// <remarks/>
+        Upright,
+        
+        /// <remarks/>
+        Inverted,
+        
+        /// <remarks/>
+        Dissection,
+        
+        /// <remarks/>
+        Electrophysiology,
+        
+        /// <remarks/>
+        Other,
+    }
+}

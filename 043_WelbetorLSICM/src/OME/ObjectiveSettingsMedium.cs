@@ -1,0 +1,25 @@
+namespace OME {
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/OME/2013-06")]
+    public enum ObjectiveSettingsMedium {
+        
+        /// <remarks/>
+        Air,
+        
+        /// <remarks/>
+        Oil,
+        
+        /// <remarks/>
+        Water,
+        
+        /// <remarks/>
+        Glycerol,
+        
+        /// <remarks/>
+        Other,
+    }
+}

@@ -1,0 +1,22 @@
+namespace OME {
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/ROI/2013-06")]
+    public enum ShapeFontStyle {
+        
+        /// <remarks/>
+        Bold,
+        
+        /// <remarks/>
+        BoldItalic,
+        
+        /// <remarks/>
+        Italic,
+        
+        /// <remarks/>
+        Normal,
+    }
+}

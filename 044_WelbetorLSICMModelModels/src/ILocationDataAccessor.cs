@@ -1,0 +1,22 @@
+using Welbetor.LS.ICM.Models.ModelData.Primitive;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.MeasurementIPCModel;
+using System.Windows;
+using System.Windows.Controls;
+using PFAModel;
+
+namespace Welbetor.LS.ICM.Model.Models
+{
+    /// <summary>
+    /// Reads well data from an opened location; calls that read data are meant to follow OpenData
+    /// and precede CloseData.
+    /// </summary>
+    internal interface ILocationDataAccessor
+    {
+        void OpenData(string path);
+        void CloseData();
+        AbstractWellData GetWellData(int wellRow, int wellColumn, bool IsLargeObjects);
+        void GetWellRowColumn(out MinMax<int> row, out MinMax<int> column);
+        void CheckData(AnalyzedAreaParameter analyzedAreaParameter);
+    }
+}

@@ -1,0 +1,27 @@
+namespace Welbetor.LS.ICM.FrameWorkService
+{
+    /// <summary>
+    /// アラーム種別
+    /// </summary>
+    public enum EAlarmKind
+    {
+        /// <summary>
+        /// 通常の警報レベル
+        /// </summary>
+        Alarm,
+
+        /// <summary>
+        /// 注意喚起用のレベル
+        /// </summary>
+        Caution,
+
+        /// <summary>
+        /// 故障・障害レベル
+        /// </summary>
+        Error,
+        /// <summary>
+        /// 設備メンテナンス
+        /// </summary>
+        MaintenanceInfo,
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+namespace OME
+{
+  [GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+  [SerializableAttribute]
+  [XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/OME/2013-06")]
+  public enum FilterType
+  {
+    
+    /// <remarks/>
+    Dichroic,
+    
+    /// <remarks/>
+    LongPass,
+    
+    /// <remarks/>
+    ShortPass,
+    
+    /// <remarks/>
+    BandPass,
+    
+    /// <remarks/>
+    MultiPass,
+    
+    /// <remarks/>
+    NeutralDensity,
+    
+    /// <remarks/>
+    Tuneable,
+    
+    /// <remarks/>
+    Other,
+  }
+}

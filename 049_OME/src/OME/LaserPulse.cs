@@ -1,0 +1,32 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+namespace OME
+{
+  /// <remarks/>
+  [GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+  [SerializableAttribute]
+  [XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/OME/2013-06")]
+  public enum LaserPulse
+  {
+    
+    /// <remarks/>
+    CW,
+    
+    /// <remarks/>
+    Single,
+    
+    /// <remarks/>
+    QSwitched,
+    
+    /// <remarks/>
+    Repetitive,
+    
+    /// <remarks/>
+    ModeLocked,
+    
+    /// <remarks/>
+    Other,
+  }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+namespace OME
+{
+  [GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
+  [SerializableAttribute]
+  [XmlTypeAttribute(AnonymousType=true, Namespace="http://www.openmicroscopy.org/Schemas/OME/2013-06")]
+  public enum ObjectiveCorrection
+  {
+    
+    /// <remarks/>
+    UV,
+    
+    /// <remarks/>
+    PlanApo,
+    
+    /// <remarks/>
+    PlanFluor,
+    
+    /// <remarks/>
+    SuperFluor,
+    
+    /// <remarks/>
+    VioletCorrected,
+    
+    /// <remarks/>
+    Achro,
+    
+    /// <remarks/>
+    Achromat,
+    
+    /// <remarks/>
+    Fluor,
+    
+    /// <remarks/>
+    Fl,
+    
+    /// <remarks/>
+    Fluar,
+    
+    /// <remarks/>
+    Neofluar,
+    
+    /// <remarks/>
+    Fluotar,
+    
+    /// <remarks/>
+    Apo,
+    
+    /// <remarks/>
+    PlanNeofluar,
+    
+    /// <remarks/>
+    Other,
+  }
+}

@@ -1,0 +1,13 @@
+using Welbetor.LS.ICM.Util;
+
+namespace Welbetor.LS.ICM.ImageLib.Images {
+    /// <summary>
+    /// Holds no state or behaviour. Only the default constructor exists.
+    /// </summary>
+    public class RegionBinaryWriter {
+
+
+        public RegionBinaryWriter() {
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace Welbetor.LS.PFAnalysis.Model
+{
+    public enum AlgorithmType
+    {
+        Basic,
+        Advance
+    }
+    /// <summary>
+    /// The numbers are not contiguous. Keep each existing value when adding members, because stored
+    /// data may hold the integers.
+    /// </summary>
+    public enum BasicBaseMethod
+    {
+        T1 = 0,
+        T2 = 1,
+        T3 = 2,
+        B1 = 5,
+        B2 = 6,
+        E1 = 8,
+        D1 = 10,
+        D2 = 11,
+        D3 = 12,
+        G1 = 13,
+        G2 = 14
+    }
+}

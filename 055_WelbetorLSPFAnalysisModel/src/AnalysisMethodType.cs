@@ -1,0 +1,65 @@
+namespace Welbetor.LS.PFAnalysis.Model
+{
+    /// <summary>
+    /// 解析メソッドの分類
+    /// </summary>
+    public enum AnalysisMethodType
+    {
+        /// <summary>
+        /// 不明
+        /// </summary>
+        Unknown,
+        /// <summary>
+        /// 基本演算
+        /// </summary>
+        BasicOperation,
+        /// <summary>
+        /// 画像演算
+        /// </summary>
+        ImageOperation,
+        /// <summary>
+        /// 画像フィルタ
+        /// </summary>
+        ImageFilter,
+        /// <summary>
+        /// 二値化
+        /// </summary>
+        Binarization,
+        /// <summary>
+        /// 二値化変換
+        /// </summary>
+        BinarizeTransform,
+        /// <summary>
+        /// ラベル付け
+        /// </summary>
+        Labeling,
+        /// <summary>
+        /// ラベル変換
+        /// </summary>
+        LabelTransform,
+        /// <summary>
+        /// 特徴量フィルタ
+        /// </summary>
+        FeatureFilter,
+        /// <summary>
+        /// 追跡
+        /// </summary>
+        Link,
+        /// <summary>
+        /// 二値演算
+        /// </summary>
+        BinaryOperation,
+        /// <summary>
+        /// ファインダー
+        /// </summary>
+        Finder,
+        /// <summary>
+        /// 機械学習
+        /// </summary>
+        MachineLearning,
+        /// <summary>
+        /// 手動リージョン作成
+        /// </summary>
+        CreateRegionManually,
+    }
+}

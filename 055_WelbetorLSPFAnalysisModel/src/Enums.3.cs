@@ -1,0 +1,18 @@
+namespace Welbetor.LS.PFAnalysis.Model
+{
+    /// <summary>
+    /// Positional: U8 is 0 and Color is 3, so append new types.
+    /// </summary>
+    public enum TrainImageSourceType
+    {
+        U8,
+        U16,
+        F32,
+        Color,
+    }
+
+    public enum PostProcessType
+    {
+        OutputFeature,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Welbetor.LS.PFAnalysis.Model
+{
+    /// <summary>
+    /// Started is 0, so a default ResultType reads as Started, not Completed.
+    /// </summary>
+    public enum ResultType
+    {
+        Started,
+        Completed,
+        Stopped,
+        Aborted,
+        UnexpectedAbort,
+    }
+}

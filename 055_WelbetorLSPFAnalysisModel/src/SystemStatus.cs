@@ -1,0 +1,143 @@
+namespace Welbetor.LS.PFAnalysis.Model
+{
+    using System.ComponentModel;
+
+    /// <summary>
+    /// System status code(Define in IF-Spec:010-02-01-0020-2011).
+    /// </summary>
+    public enum SoftwareStatus
+    {
+
+        /// <summary>
+        /// Software status : Initialzed
+        /// </summary>
+        [Description("Initialzed")]
+        Initialzed = 0,
+
+        /// <summary>
+        /// Software status : Idle
+        /// </summary>
+        [Description("Idle")]
+        Idle = 1,
+
+
+        /// <summary>
+        /// Software status : MeasurementOpend
+        /// </summary>
+        [Description("MeasurementOpend")]
+        MeasurementOpened = 3,
+
+        /// <summary>
+        /// Software status : ProtocolSetted
+        /// </summary>
+        [Description("ProtocolSetted")]
+        ProtocolSetted = 7,
+
+        /// <summary>
+        /// Software status : Analyzed
+        /// </summary>
+        [Description("Analyzed")]
+        Analyzed = 15,
+
+        /// <summary>
+        /// Software status : Busy
+        /// </summary>
+        [Description("Busy")]
+        Busy = 0x100,
+
+        /// <summary>
+        /// Software status : Analyzing
+        /// </summary>
+        [Description("Analyzing")]
+        Analyzing = 0x101,
+
+        /// <summary>
+        /// Software status : Preview
+        /// </summary>
+        [Description("Preview")]
+        Preview = 0x102,
+
+        /// <summary>
+        /// Software status : Initializing
+        /// </summary>
+        [Description("Initializing")]
+        Initializing = 0x150,
+
+        /// <summary>
+        /// Software status : Reporting
+        /// </summary>
+        [Description("Reporting")]
+        Reporting = 0x151,
+
+        /// <summary>
+        /// Software status : Deleting
+        /// </summary>
+        [Description("Deleting")]
+        Deleting = 0x152,
+
+        /// <summary>
+        /// Software status : Exporting
+        /// </summary>
+        [Description("Exporting")]
+        Exporting = 0x153,
+
+        /// <summary>
+        /// Software status : Operating
+        /// </summary>
+        [Description("Operating")]
+        Operating = 0x200,
+
+        /// <summary>
+        /// Software status : EditingProtocol
+        /// </summary>
+        [Description("EditingProtocol")]
+        EditingProtocol = 0x201,
+
+        /// <summary>
+        /// Software status : AutoPlaying
+        /// </summary>
+        [Description("AutoPlaying")]
+        AutoPlaying = 0x202,
+    }
+
+    /// <summary>
+    /// Unlike SoftwareStatus above, with its explicit values, these are positional from 0 to 7:
+    /// Waiting is the default, and Initializing, listed last, is 7. Inserting a member renumbers
+    /// every later one, so add new states at the end.
+    /// </summary>
+    public enum StatusMember
+    {
+        /// <summary>
+        /// ステータス：分析待ち状態
+        /// </summary>
+        Waiting,
+        /// <summary>
+        /// ステータス：データ待ち状態
+        /// </summary>
+        Data_Waiting,
+        /// <summary>
+        /// ステータス：分析中
+        /// </summary>
+        Analyzing,
+        /// <summary>
+        /// ステータス：完了
+        /// </summary>
+        Completed,
+        /// <summary>
+        /// ステータス：エラー終了
+        /// </summary>
+        Error,
+        /// <summary>
+        /// ステータス：中断終了
+        /// </summary>
+        Aborted,
+        /// <summary>
+        /// ステータス：実施しない
+        /// </summary>
+        Skipped,
+        /// <summary>
+        /// ステータス：初期化中
+        /// </summary>
+        Initializing
+    }
+}
