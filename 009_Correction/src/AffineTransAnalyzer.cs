@@ -101,7 +101,7 @@ namespace Correction
         // Area outliers are removed using statistics pooled over all sets, and this happens before
         // pairing. Pairs therefore only form between blobs of typical size.
         this.RemoveOutOfRangeAreaItem(ref affineParameterReport, param.AreaThresholdMaxLoop, param.AreaThresholdEndRatio, param.SelectAreaSigma);
-        if (affineParameterReport.Parameter.Algorithm == AnalizeAlgorithm.v1)
+        if (affineParameterReport.Parameter.Algorithm == AffineAlgorithm.v1)
         {
           this.CreatePairV1(ref affineParameterReport, param.PairDistancePixel);
           this.CalculateAffineParameter(affineParameterReport, new Func<List<PairInfo>, double[,]>(this.CalcAffineParameterCenter));

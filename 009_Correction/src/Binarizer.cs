@@ -405,6 +405,44 @@ namespace Correction
             return resultRegion;
         }
 
+        /// <summary>
+        /// Opening: erosion then dilation by pixel steps; removes specks smaller than pixel.
+        /// </summary>
+        public static bool[,] Opening(bool[,] region, int pixel, MorphologyModeEnum mode)
+        {
+            return Morphology(Morphology(region, pixel, mode, true), pixel, mode, false);
+        }
+
+        /// <summary>
+        /// Closing: dilation then erosion by pixel steps; fills holes smaller than pixel.
+        /// </summary>
+        public static bool[,] Closing(bool[,] region, int pixel, MorphologyModeEnum mode)
+        {
+            return Morphology(Morphology(region, pixel, mode, false), pixel, mode, true);
+        }
+
+        private unsafe static bool[,] Morphology(bool[,] region, int pixel, MorphologyModeEnum mode, bool erosion)
+        {
+            int width = region.GetLength(1);
+            int height = region.GetLength(0);
+            int tempImageWidth, tempImageHeight, xyStartOffset;
+            IntPtr tempImage;
+            fixed (bool* regionPointer = region)
+            {
+                tempImage = erosion
+                    ? Erosion_Base(regionPointer, width, height, pixel, mode, out tempImageWidth, out tempImageHeight, out xyStartOffset)
+                    : Dilation_Base(regionPointer, width, height, pixel, mode, out tempImageWidth, out tempImageHeight, out xyStartOffset);
+            }
+            try
+            {
+                return GetArrayFromPointerRegion(tempImage, width, height, xyStartOffset, tempImageWidth, tempImageHeight);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(tempImage);
+            }
+        }
+
         public static double GetThreshold(double[,] image, double maximumLimit, double minimumLimit, ThresholdMode mode)
         {
             return GetThreshold_Base(image, maximumLimit, minimumLimit, mode);

@@ -237,6 +237,40 @@ namespace Correction
             this.Convert(pointer, width, height, matrix, outRangeValue, outPointer);
         }
 
+        /// <summary>
+        /// Pointer counterpart of the int warp, with the same inverse mapping; the buffers are
+        /// row-major, width*height values each.
+        /// </summary>
+        public unsafe void Convert(int* pointer, int width, int height, double[,] matrix, int outRangeValue, int* outPointer)
+        {
+            GaussJordan gaussJordan = new GaussJordan();
+            double[,] inverseMatrix = gaussJordan.InverseMatrix(matrix);
+
+            PixelInterpolationFunc_IntPointerDelegate func;
+            if (this.interpolation == PixelInterpolationEnum.Bilinear)
+            {
+                func = PixelInterpolation.Bilinear;
+            }
+            else
+            {
+                func = PixelInterpolation.NearestNeighbor;
+            }
+
+            for (int y = 0; y < height; y++)
+            {
+                double mat2 = inverseMatrix[0, 1] * y + inverseMatrix[0, 2];
+                double mat5 = inverseMatrix[1, 1] * y + inverseMatrix[1, 2];
+
+                for (int x = 0; x < width; x++)
+                {
+                    double moveX = inverseMatrix[0, 0] * x + mat2;
+                    double moveY = inverseMatrix[1, 0] * x + mat5;
+
+                    outPointer[width * y + x] = func(pointer, width, height, moveX, moveY, outRangeValue);
+                }
+            }
+        }
+
         public unsafe void Convert(ushort* pointer, int width, int height, List<double[,]> matrixList, ushort outRangeValue, ushort* outPointer, PixelInterpolationEnum interpolation)
         {
             if (matrixList.Count < 1)
