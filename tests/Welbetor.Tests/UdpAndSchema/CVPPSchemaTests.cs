@@ -7,6 +7,9 @@ using Logger = Welbetor.LS.CVPP.CVPPUtil.Logger;
 
 namespace Welbetor.Tests
 {
+    // The schema classes that raise PropertyChanged through the WPF dispatcher (PostProcess,
+    // CorrectSetting and the actions) need PresentationFramework, which Mono lacks; these tests
+    // go through the classes beneath them.
     public class CVPPSchemaTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "cvpp-" + Guid.NewGuid().ToString("N"));
@@ -16,91 +19,69 @@ namespace Welbetor.Tests
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
 
-        static PostProcessParameter ValidParameter()
+        [Fact]
+        public void ApplicationSettingSavesToXmlAndLoadsBack()
         {
-            var parameter = PostProcessParameter.GetDefaultValue();
-            parameter.Name = "profile";
-            parameter.MoveSetting.DestFolder = "dest";
-            parameter.MoveSetting.FileFilter = "*.tif";
-            parameter.AnalysisSoftActionSetting.ActionType = AnalysisActionTypeEnum.Analysis;
-            parameter.AnalysisSoftActionSetting.ProtocolList.Add(new AnalysisProtocol { Name = "p1" });
-            parameter.DataRegistrationActionSetting = new DataRegistrationActionSetting { ServerHostName = "  host ", LogonUserName = "user" };
-            return parameter;
+            string file = Path.Combine(dir, ApplicationSetting.File_Name);
+            var setting = ApplicationSetting.GetDefaultValueApplicationSetting();
+            setting.VerifyFiles = true;
+            setting.JobControllerParameter.DefaultPostProcessPath = "default.ppp";
+            setting.JobControllerParameter.SuspendMode = SuspendModeEnum.Auto;
+            setting.ConditionParameter.DiskMarginMB = 100;
+            setting.Save(file);
+
+            var loaded = ApplicationSetting.Load(file);
+            Assert.True(loaded.VerifyFiles);
+            Assert.Equal("default.ppp", loaded.JobControllerParameter.DefaultPostProcessPath);
+            Assert.Equal(SuspendModeEnum.Auto, loaded.JobControllerParameter.SuspendMode);
+            Assert.Equal(100, loaded.ConditionParameter.DiskMarginMB);
+            Assert.Equal(183, loaded.SoftwareLogParameter.MaxFileCount);
+            Assert.Equal(setting.FolderInfoList.FolderInfoDic[FolderInfo.PostProcessFolderKey].ProvisionalFolder,
+                loaded.FolderInfoList.FolderInfoDic[FolderInfo.PostProcessFolderKey].ProvisionalFolder);
+
+            // A deep copy shares no parameter group with its source.
+            var copy = loaded.DeepCopy();
+            copy.JobControllerParameter.DefaultPostProcessPath = "other";
+            Assert.Equal("default.ppp", loaded.JobControllerParameter.DefaultPostProcessPath);
         }
 
         [Fact]
-        public void PostProcessParameterSavesToXmlAndLoadsBack()
+        public void LoadRaisesOlderVersionsReadsMissingVerifyFilesAsFalseAndNeedsTheFile()
         {
-            string file = Path.Combine(dir, "a" + PostProcessParameter.File_Extension);
-            ValidParameter().Save(file);
-
-            var loaded = PostProcessParameter.Load(file);
-            Assert.Equal("profile", loaded.Name);
-            Assert.Equal("dest", loaded.MoveSetting.DestFolder);
-            Assert.Equal("*.tif", loaded.MoveSetting.FileFilter);
-            Assert.Equal(GeometricCorrectionModeEnum.NearestNeighbor, loaded.CorrectSetting.GeometricCorrectionMode);
-            Assert.Equal(AnalysisActionTypeEnum.Analysis, loaded.AnalysisSoftActionSetting.ActionType);
-            Assert.Equal("p1", Assert.Single(loaded.AnalysisSoftActionSetting.ProtocolList).Name);
-            Assert.Equal("host", loaded.DataRegistrationActionSetting.ServerHostName);
-            loaded.Validate();
-        }
-
-        [Fact]
-        public void ParameterLoadRaisesOldVersionsAndLeavesAbsentRegistrationNull()
-        {
-            string file = Path.Combine(dir, "b.ppp");
-            var parameter = ValidParameter();
-            parameter.DataRegistrationActionSetting = null;
-            parameter.Save(file);
+            string file = Path.Combine(dir, ApplicationSetting.File_Name);
+            var setting = ApplicationSetting.GetDefaultValueApplicationSetting();
+            setting.VerifyFiles = true;
+            setting.Save(file);
             var doc = XDocument.Load(file);
-            doc.Root.Attribute(XName.Get("SettingVersion", CVPPSchemaBase.Default_Namespace)).Value = "1.0";
+            XNamespace ns = CVPPSchemaBase.Default_Namespace;
+            doc.Root.Attribute(ns + "SettingVersion").Value = "1.0";
+            doc.Root.Attribute(ns + "VerifyFiles").Remove();
             doc.Save(file);
 
-            var loaded = PostProcessParameter.Load(file);
-            Assert.Equal(PostProcessParameter.Setting_Version, loaded.SettingVersion);
-            Assert.Null(loaded.DataRegistrationActionSetting);
-            Assert.Throws<FileNotFoundException>(() => PostProcessParameter.Load(Path.Combine(dir, "missing.ppp")));
+            var loaded = ApplicationSetting.Load(file);
+            Assert.Equal(ApplicationSetting.Setting_Version, loaded.SettingVersion);
+            Assert.False(loaded.VerifyFiles);
+            Assert.Throws<FileNotFoundException>(() => ApplicationSetting.Load(Path.Combine(dir, "missing.xml")));
         }
 
         [Fact]
         public void ValidateRejectsMissingFolderProtocolAndServer()
         {
-            var parameter = ValidParameter();
-            parameter.MoveSetting.DestFolder = "";
-            Assert.Equal("Folder name is not specified.", Assert.Throws<Exception>(() => parameter.Validate()).Message);
-            // A step that is switched off is not checked.
-            parameter.DoMoveMeasurementData = false;
-            parameter.Validate();
+            var move = MoveSetting.GetDefaultValue();
+            Assert.Equal("Folder name is not specified.", Assert.Throws<Exception>(() => move.Validate()).Message);
 
-            parameter.AnalysisSoftActionSetting.ProtocolList[0].Name = "";
-            Assert.Equal("Protocol name is not specified.", Assert.Throws<Exception>(() => parameter.Validate()).Message);
-            parameter.AnalysisSoftActionSetting.ActionType = AnalysisActionTypeEnum.Notify;
-            parameter.Validate();
+            var analysis = AnalysisSoftActionSetting.GetDefaultValue();
+            analysis.ProtocolList.Add(new AnalysisProtocol { Name = "" });
+            // Protocol names are checked only in Analysis mode.
+            analysis.Validate();
+            analysis.ActionType = AnalysisActionTypeEnum.Analysis;
+            Assert.Equal("Protocol name is not specified.", Assert.Throws<Exception>(() => analysis.Validate()).Message);
 
-            parameter.DataRegistrationActionSetting.ServerHostName = "   ";
-            Assert.Throws<Exception>(() => parameter.Validate());
-        }
-
-        [Fact]
-        public void PostProcessJobSavesWithItsActionsAndLogsAndLoadsBack()
-        {
-            string file = Path.Combine(dir, PostProcess.File_Name);
-            var job = PostProcess.GetDefaultValue();
-            job.Key = 7;
-            job.PostProcessActionList.MoveAction = new CorrectMoveAction { SourcePath = "src", DestPath = "dst", RemoveSource = true, CorrectSetting = CorrectSetting.GetDefaultValue() };
-            job.PostProcessActionList.SendAnalysisActionList.Add(new SendAnalysisAction { ActionType = AnalysisActionTypeEnum.Analysis, ProtocolName = "p", AnalysisDeviceName = "d", LogonUserName = "u" });
-            job.AddLog(LogLevelEnum.Error, "Copy", "Disk full  ");
-            job.Save(file);
-
-            var loaded = PostProcess.Load(file);
-            Assert.Equal(job, loaded);
-            var move = Assert.IsType<CorrectMoveAction>(loaded.PostProcessActionList.MoveAction);
-            Assert.Equal("dst", move.DestPath);
-            Assert.Equal("p", Assert.Single(loaded.PostProcessActionList.SendAnalysisActionList).ProtocolName);
-            Assert.Equal("Disk full", Assert.Single(loaded.PostProcessLogList.LogList).Message);
-            Assert.Equal("Copy,Disk full  ", loaded.LastErrorMessage);
-            Assert.Equal("Move and Correct and Auto Analysis", loaded.PostProcessActionList.GetActionText());
-            Assert.Empty(PostProcess.Load(file, false).PostProcessLogList.LogList);
+            var registration = new DataRegistrationActionSetting { ServerHostName = "  host ", LogonUserName = "user" };
+            Assert.Equal("host", registration.ServerHostName);
+            registration.Validate();
+            registration.ServerHostName = "   ";
+            Assert.Throws<Exception>(() => registration.Validate());
         }
 
         [Fact]
@@ -116,7 +97,9 @@ namespace Welbetor.Tests
             list.Save(file);
             var loaded = PostProcessWorkList.Load(file);
             Assert.Equal(0, loaded.LastUsingKey);
-            Assert.Equal("folder", Assert.Single(loaded.TargetFolderList).Path);
+            var target = Assert.Single(loaded.TargetFolderList);
+            Assert.Equal("folder", target.Path);
+            Assert.Equal(list.TargetFolderList[0], target);
         }
 
         [Fact]

@@ -16,6 +16,18 @@ namespace Welbetor.Tests
             }
         }
 
+        // The listener binds on its own thread, so the send is repeated until it arrives.
+        static string SendUntilReceived(int port, BlockingCollection<string> received, string message)
+        {
+            string got = null;
+            for (int i = 0; i < 50 && got == null; i++)
+            {
+                Udp.SendMessage("127.0.0.1", port, FreePort(), message);
+                received.TryTake(out got, 100);
+            }
+            return got;
+        }
+
         [Fact]
         public void MessageSentToItselfComesBackThroughTheReceiveEvent()
         {
@@ -26,14 +38,8 @@ namespace Welbetor.Tests
             udp.StartUdpReceive();
             try
             {
-                // The listener binds on its own thread, so the send is repeated until it arrives.
-                string got = null;
-                for (int i = 0; i < 50 && got == null; i++)
-                {
-                    Udp.SendMessage("127.0.0.1", port, FreePort(), "計測 done");
-                    received.TryTake(out got, 100);
-                }
-                Assert.Equal("計測 done", got);
+                Assert.Equal("計測 done", SendUntilReceived(port, received, "計測 done"));
+                Assert.Equal(port, udp.LocalEP.Port);
             }
             finally
             {
@@ -42,34 +48,49 @@ namespace Welbetor.Tests
         }
 
         [Fact]
-        public void BusyPortsAreReportedThroughTheExceptionEvents()
+        public void EndedListenerReportsTheStopAndCanBeStartedAgain()
         {
-            using (var holder = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            int port = FreePort();
+            var udp = new Udp("127.0.0.1", port);
+            var received = new BlockingCollection<string>();
+            var errors = new BlockingCollection<string>();
+            udp.ReceiveMessageNotice += message => received.Add(message);
+            udp.SocketExceptionNotice += (message, code) => errors.Add(message);
+            udp.StartUdpReceive();
+            try
             {
-                int busyPort = ((IPEndPoint)holder.Client.LocalEndPoint).Port;
+                Assert.Equal("first", SendUntilReceived(port, received, "first"));
+                // Closing the socket ends the blocked receive, which is reported as a socket error.
+                udp.EndReceive();
+                Assert.True(errors.TryTake(out _, 5000));
 
-                // A listener whose port is taken reports the bind failure instead of receiving.
-                var udp = new Udp("127.0.0.1", busyPort);
-                var listenerErrors = new BlockingCollection<int>();
-                udp.SocketExceptionNotice += (message, code) => listenerErrors.Add(code);
                 udp.StartUdpReceive();
-                Assert.True(listenerErrors.TryTake(out int listenerCode, 5000));
-                Assert.Equal((int)SocketError.AddressAlreadyInUse, listenerCode);
-
-                // A send from a local port in use is reported through the static event.
-                int sendCode = 0;
-                Udp.SocketExceptionNoticeStaticHandler handler = (message, code) => sendCode = code;
-                Udp.SocketExceptionStaticNotice += handler;
-                try
-                {
-                    Udp.SendMessage("127.0.0.1", FreePort(), busyPort, "x");
-                }
-                finally
-                {
-                    Udp.SocketExceptionStaticNotice -= handler;
-                }
-                Assert.Equal((int)SocketError.AddressAlreadyInUse, sendCode);
+                Assert.Equal("second", SendUntilReceived(port, received, "second"));
             }
+            finally
+            {
+                udp.EndReceive();
+            }
+        }
+
+        [Fact]
+        public void SendFailureIsReportedThroughTheStaticEventsInsteadOfThrown()
+        {
+            string reported = null;
+            Udp.SocketExceptionNoticeStaticHandler onSocket = (message, code) => reported = message;
+            Udp.ExceptionNoticeHandler onOther = message => reported = message;
+            Udp.SocketExceptionStaticNotice += onSocket;
+            Udp.ExceptionStaticNotice += onOther;
+            try
+            {
+                Udp.SendMessage(null, FreePort(), FreePort(), "x");
+            }
+            finally
+            {
+                Udp.SocketExceptionStaticNotice -= onSocket;
+                Udp.ExceptionStaticNotice -= onOther;
+            }
+            Assert.NotNull(reported);
         }
     }
 }

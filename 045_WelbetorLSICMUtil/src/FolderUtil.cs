@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+namespace Welbetor.LS.ICM.Util
+{
+  /// <summary>
+  /// システムのフォルダ位置を返します。
+  /// Written for the build (no part holds it): only the members that Util and FrameWorkService
+  /// call.
+  /// </summary>
+  public class FolderUtil
+  {
+    public static readonly char DSC = Path.DirectorySeparatorChar;
+    public static string Company = "Welbetor";
+    public static string Software_Name = "ICM";
+    public static string System_Log = "SystemLog";
+    public static string System_Temporary = "Temp";
+
+    /// <summary>
+    /// システムのルートドライブ (例 C:\) を返す
+    /// </summary>
+    public static string GetSystemRootFolder()
+    {
+      return Environment.GetEnvironmentVariable("SystemDrive") + DSC.ToString();
+    }
+
+    /// <summary>
+    /// 実行ファイルが格納されたフォルダを返す。
+    /// </summary>
+    public static string GetAppStartupFolder()
+    {
+      Assembly asm = Assembly.GetEntryAssembly();
+      if (asm == null)
+      {
+        return string.Empty;
+      }
+      return Path.GetDirectoryName(asm.Location);
+    }
+
+    /// <summary>
+    /// システムログの出力先フォルダを返す (作成はログ側で行う)
+    /// </summary>
+    public static string GetSystemLog()
+    {
+      return Path.Combine(GetSystemFolder(), System_Log);
+    }
+
+    /// <summary>
+    /// テンポラリフォルダを返す。無ければ作成する。
+    /// </summary>
+    public static string GetTemporaryFolder()
+    {
+      string path = Path.Combine(GetSystemFolder(), System_Temporary);
+      if (!Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+      }
+      return path;
+    }
+
+    private static string GetSystemFolder()
+    {
+      return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Company, Software_Name);
+    }
+  }
+}
