@@ -1,0 +1,22 @@
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace Welbetor.LS.CVPP.CVPPUtil
+{
+    /// <summary>
+    /// Written for the build: deep copy of a [Serializable] object through binary serialization.
+    /// </summary>
+    public static class Clone
+    {
+        public static T DeepCopy<T>(T target)
+        {
+            using (var stream = new MemoryStream())
+            {
+                var formatter = new BinaryFormatter();
+                formatter.Serialize(stream, target);
+                stream.Position = 0;
+                return (T)formatter.Deserialize(stream);
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Welbetor.LS.CVPP.CVPPUtil
+{
+    /// <summary>
+    /// Written for the build: the software log's levels, which PostProcessLog maps its log
+    /// levels to and from.
+    /// </summary>
+    public class Logger
+    {
+        public enum Level
+        {
+            Log,
+            TestLog,
+            Warning,
+            Exception,
+        }
+    }
+}
