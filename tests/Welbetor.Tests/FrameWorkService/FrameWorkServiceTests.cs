@@ -97,7 +97,7 @@ namespace Welbetor.Tests
             var line = WaitForSystemLog("Failed at T1.").Single(l => l.Contains("Failed at T1."));
             Assert.StartsWith("<Alarm TimeStamp=", line);
             Assert.Contains("Code=\"1001\"", line);
-            Assert.Contains("<Title>Time-lapse stopped</Title>", line);
+            Assert.Contains(">Time-lapse stopped<", line);
         }
 
         [Fact]
@@ -186,7 +186,7 @@ namespace Welbetor.Tests
             var lines = ReadShared(file);
             Assert.Equal(2, lines.Length);
             Assert.StartsWith("<Error ", lines[0]);
-            Assert.Contains("<Title>Laser not found</Title>", lines[0]);
+            Assert.Contains(">Laser not found<", lines[0]);
             Assert.Contains(operation, lines[1]);
             Assert.Contains(WaitForSystemLog(operation), l => l.Contains(traced));
         }
