@@ -1,4 +1,3 @@
-using Welbetor.LS.PFAnalysis.CommonObject;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -546,7 +546,7 @@ namespace Welbetor.LS.PFAnalysis.Region
                 listL1.Add(Location.CZIndex.ToColumnValue(zIndex.Value));
             }
 
-            whereCondition.Add(new Tuple<List<IColumnValue>, BasicSQLite.ColumnConnectionEnum>(listL1, BasicSQLite.ColumnConnectionEnum.And));
+            whereCondition.Add(new Tuple<List<IColumnValue>, BasicSQLite.ColumnConnectionEnum>(listL1, BasicSQLite.ColumnConnectionEnum.AND));
 
             // Rows with a null timepoint match any requested timepoint, and so do rows equal to
             // it. These are joined by OR and ANDed with the column, row and field conditions.
@@ -554,10 +554,10 @@ namespace Welbetor.LS.PFAnalysis.Region
             listL2.Add(Location.CTimePoint.ToColumnValue(null));
             listL2.Add(Location.CTimePoint.ToColumnValue(timepoint));
 
-            whereCondition.Add(new Tuple<List<IColumnValue>, BasicSQLite.ColumnConnectionEnum>(listL2, BasicSQLite.ColumnConnectionEnum.Or));
+            whereCondition.Add(new Tuple<List<IColumnValue>, BasicSQLite.ColumnConnectionEnum>(listL2, BasicSQLite.ColumnConnectionEnum.OR));
 
             System.Data.DataTable dt = null;
-            var rs = this.accessor.Select("Location", out dt, columnList, this.accessor.CreateSelectWhere(whereCondition));
+            var rs = this.accessor.Select("Location", out dt, columnList, this.accessor.CreateSelectWhere(whereCondition, BasicSQLite.ColumnConnectionEnum.AND), null);
             if (!rs)
             {
                 throw new Exception("Location table select error.");
@@ -623,7 +623,7 @@ namespace Welbetor.LS.PFAnalysis.Region
 
                 // Only column and row are read, and the same list is passed again as the last
                 // argument. The wells are then built from these two fields.
-                var rs = this.accessor.Select("Location", ref dt, colList, null, null, colList);
+                var rs = this.accessor.Select("Location", out dt, colList, null, null, colList);
 
                 if (rs)
                 {
@@ -678,11 +678,11 @@ namespace Welbetor.LS.PFAnalysis.Region
                 }
 
                 var cond = new SelectColumnValue(DetectResult.CLocationID.Name, loationIDList, loationIDList.GetType(),
-                    SelectColumnValue.ConditionEnum.InList);
+                    SelectColumnValue.ConditionEnum.IN);
 
                 System.Data.DataTable dt;
                 var rs = this.accessor.Select("DetectResult", out dt, DetectResult.GetTableStructure().ColumnDic.Keys.ToList(),
-                    this.accessor.CreateSelectWhere(cond));
+                    this.accessor.CreateSelectWhere(cond, BasicSQLite.ColumnConnectionEnum.AND), null);
 
                 if (rs)
                 {
@@ -786,11 +786,11 @@ namespace Welbetor.LS.PFAnalysis.Region
                 }
 
                 var cond = new SelectColumnValue(LinkResult.CLocationID.Name, loationIDList, loationIDList.GetType(),
-                    SelectColumnValue.ConditionEnum.InList);
+                    SelectColumnValue.ConditionEnum.IN);
 
                 System.Data.DataTable dt;
                 var rs = this.accessor.Select("LinkResult", out dt, LinkResult.GetTableStructure().ColumnDic.Keys.ToList(),
-                    this.accessor.CreateSelectWhere(cond));
+                    this.accessor.CreateSelectWhere(cond, BasicSQLite.ColumnConnectionEnum.AND), null);
 
                 if (rs)
                 {
@@ -887,11 +887,11 @@ namespace Welbetor.LS.PFAnalysis.Region
                 }
 
                 var cond = new SelectColumnValue(GateResult.CLocationID.Name, locationIDList, locationIDList.GetType(),
-                    SelectColumnValue.ConditionEnum.InList);
+                    SelectColumnValue.ConditionEnum.IN);
 
                 System.Data.DataTable dt;
                 var rs = this.accessor.Select("GateResult", out dt, GateResult.GetTableStructure().ColumnDic.Keys.ToList(),
-                    this.accessor.CreateSelectWhere(cond));
+                    this.accessor.CreateSelectWhere(cond, BasicSQLite.ColumnConnectionEnum.AND), null);
 
                 if (rs)
                 {
@@ -1041,7 +1041,7 @@ namespace Welbetor.LS.PFAnalysis.Region
 
                 System.Data.DataTable dt;
                 var rs = this.accessor.Select("TrackingResult", out dt, TrackingResult.GetTableStructure().ColumnDic.Keys.ToList(),
-                    this.accessor.CreateSelectWhere(cList));
+                    this.accessor.CreateSelectWhere(cList, BasicSQLite.ColumnConnectionEnum.AND), null);
 
                 if (rs)
                 {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 
+namespace Welbetor.LS.PF.Utility;
+
 public class SIValue
 {
     public enum Prefix

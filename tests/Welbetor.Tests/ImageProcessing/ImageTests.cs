@@ -57,7 +57,7 @@ namespace Welbetor.Tests
         public void DownSamplingAveragesBlocksRoundingUpAndAddsAPixelForAPartialBlock()
         {
             IImage output = null;
-            var image = Filled(new YImage(ImageType.U16, 5, 2), (x, y) => x == 4 ? 7 : x + y);
+            var image = Filled(new YImage(ImageType.U16, 5, 2), (x, y) => x == 4 ? 7 : x + 2 * y);
             ImageScaler.DownSampleImage(image, 2, ref output);
 
             Assert.Equal(3, output.Width);

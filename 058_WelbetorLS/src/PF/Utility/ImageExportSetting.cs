@@ -104,7 +104,7 @@ namespace Welbetor.LS.PF.Utility
         /// <summary>
         /// 出力画像テータフォーマット
         /// </summary>
-        private MovieFileFormat fileFormat = MovieFileFormat.Wmv;
+        private MovieFileFormat fileFormat = MovieFileFormat.WMV;
         /// <summary>
         /// 出力画像テータフォーマット
         /// </summary>
