@@ -1,3 +1,5 @@
+using GalaSoft.MvvmLight;
+
 namespace Welbetor.LS.ICM.ActivationView
 {
     public class ActivationModeViewModel : ViewModelBase

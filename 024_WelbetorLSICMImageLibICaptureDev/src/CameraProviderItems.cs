@@ -165,7 +165,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             /// with Fixed.
             /// </summary>
             Fixed = 0,    // Fixed value
-            SumForBinning // Total value for binning
+            SumForBinning, // Total value for binning
+            LowerLimit // Lower limit value
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
     /// <summary>
     /// Fluorescence image acquisition at a fixed X/Y/Z offset, with optional linked live options.
     /// </summary>
-    public class ActionAcquire : ActionItem, IHasChannelInAction
+    public class ActionAcquire : ActionItem, IHasChannelInAction, IActionAcquire
     {
         public static readonly XName ELEMENT_NAME = XmlUtil.NS + "ActionAcquire";
 

@@ -10,7 +10,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
     /// Bright-field/Phase-Contrast Acquisition action in a step.
     /// 明視野位相差観察取得アクションのデータを格納する型です。
     /// </summary>
-    public class ActionAcquireBF : ActionItem, IHasChannelInAction
+    public class ActionAcquireBF : ActionItem, IHasChannelInAction, IActionAcquire
     {
         /// <summary>
         /// Serialize this item to an XElement.

@@ -206,6 +206,17 @@ namespace Welbetor.LS.BTS.Measurement.Data
             set { _Contrast = value; }
         }
 
+        string _ImageProcessing;
+        /// <summary>
+        /// Z image processing of IActionAcquire3D; DPC has none of its own, so it is not written
+        /// to XML and stays null unless set.
+        /// </summary>
+        public string ImageProcessing
+        {
+            get { return this._ImageProcessing; }
+            set { this._ImageProcessing = value; }
+        }
+
         List<int> _Ch = new List<int>();
         /// <summary>
         /// Gets array of channel number.

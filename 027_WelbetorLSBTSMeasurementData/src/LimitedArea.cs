@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using Welbetor.LS.BTS.Portal.AppLog;
 using Welbetor.LS.BTS.Portal;
 
 

@@ -135,7 +135,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
             /// Must stay in step with ELEMENT_NAME and CURRENT_VERSION, because files written here
             /// are later read with LoadFile.
             /// </summary>
-            private const string TAG_ROOT_OPEN = @"<bts:MeasurementData bts:Version=""1.0"" xmlns:bts=""http://schemas.example/BTS/BTSSchema/1.0"">";
+            private const string TAG_ROOT_OPEN = @"<bts:MeasurementData bts:Version=""1.0"" xmlns:bts=""http://www.welbetor.co.jp/BTS/BTSSchema/1.0"">";
             private const string TAG_ROOT_CLOSE = @"</bts:MeasurementData>";
 
             private FileStream stream;

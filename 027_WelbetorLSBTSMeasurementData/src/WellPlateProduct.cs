@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using System.IO;
-using Welbetor.LS.BTS.Portal.AppLog;
 using Welbetor.LS.BTS.Portal;
 
 namespace Welbetor.LS.BTS.Measurement.Data

@@ -16,6 +16,7 @@ namespace Welbetor.LS.ICM.Util
     public static string Software_Name = "ICM";
     public static string System_Log = "SystemLog";
     public static string System_Temporary = "Temp";
+    public static string System_Configuration = "SystemConfiguration";
 
     /// <summary>
     /// システムのルートドライブ (例 C:\) を返す
@@ -57,6 +58,14 @@ namespace Welbetor.LS.ICM.Util
         Directory.CreateDirectory(path);
       }
       return path;
+    }
+
+    /// <summary>
+    /// システム構成ファイルのフォルダを返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// </summary>
+    public static string GetSystemConfiguration(bool isAbsolutePath)
+    {
+      return isAbsolutePath ? Path.Combine(GetSystemFolder(), System_Configuration) : System_Configuration;
     }
 
     private static string GetSystemFolder()

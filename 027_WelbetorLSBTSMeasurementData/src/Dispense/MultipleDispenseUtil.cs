@@ -277,12 +277,12 @@ namespace Welbetor.LS.BTS.Measurement.Data.Dispense
             List<DispenseOperation>[,] dispenseOperations = GetDispenseOperations(dispenseSettingNames[0]);
             // This holds the destination wells fed from any source plate; TargetWell equality and
             // hashing decide whether a target well counts as covered.
-            HashSet<TargetWell> dispenseWellSet = new HashSet<TargetWell>();
+            HashSet<Welbetor.LS.BTS.Measurement.Data.TargetWell> dispenseWellSet = new HashSet<Welbetor.LS.BTS.Measurement.Data.TargetWell>();
             for (int j = 0; j < this.sourcePlateCount; ++j)
             {
                 foreach (DispenseOperation op in dispenseOperations[destinationPlateIndex, j])
                 {
-                    dispenseWellSet.Add(new TargetWell
+                    dispenseWellSet.Add(new Welbetor.LS.BTS.Measurement.Data.TargetWell
                     {
                         Row = op.DestinationWell.Row,
                         Column = op.DestinationWell.Column
@@ -296,7 +296,7 @@ namespace Welbetor.LS.BTS.Measurement.Data.Dispense
             }
             // Any target well outside the dispensed set makes the measurement fail the check; an
             // empty target sequence passes.
-            foreach (TargetWell t in timeline.WellSequence.EnumTargetWell(mes.Rows, mes.Columns))
+            foreach (Welbetor.LS.BTS.Measurement.Data.TargetWell t in timeline.WellSequence.EnumTargetWell(mes.Rows, mes.Columns))
             {
                 if (!dispenseWellSet.Contains(t))
                 {
@@ -360,7 +360,7 @@ namespace Welbetor.LS.BTS.Measurement.Data.Dispense
             // Only target wells of this measurement are counted; a set makes the per-operation
             // filter a constant-time lookup.
             HashSet<WellIndex> targetWells = new HashSet<WellIndex>();
-            foreach (TargetWell t in timeline.WellSequence.EnumTargetWell(mes.Rows, mes.Columns))
+            foreach (Welbetor.LS.BTS.Measurement.Data.TargetWell t in timeline.WellSequence.EnumTargetWell(mes.Rows, mes.Columns))
             {
                 targetWells.Add(new WellIndex(t.Row, t.Column));
             }

@@ -137,6 +137,11 @@ namespace Welbetor.LS.BTS.Measurement.Data
 			// The same read-only channel list contract as IActionAcquire.Ch.
 			get;
 		}
+
+		/// <summary>
+		/// z方向のスライス数を取得します。
+		/// </summary>
+		int GetZSliceCount();
 	}
 
 	/// <summary>

@@ -66,12 +66,11 @@ namespace Welbetor.LS.BTS.Portal
         {
             get
             {
-                if (_BTSSchema == null)
+                if (_BTSSchema == null && System.Reflection.Assembly.GetEntryAssembly() != null)
                 {
 
-                    // The entry assembly's folder is tried first. GetEntryAssembly can return null
-                    // when the code is hosted from unmanaged code, which makes this line throw
-                    // before the fallback is reached.
+                    // The entry assembly's folder is tried first. GetEntryAssembly returns null
+                    // when the code is hosted from unmanaged code; then only the fallback is tried.
                     LoadBTSSchema(Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location));
                 }
                 // If the schema file was not beside the entry assembly, look beside the assembly

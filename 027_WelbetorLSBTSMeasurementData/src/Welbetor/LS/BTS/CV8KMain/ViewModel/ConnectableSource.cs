@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using Welbetor.LS.BTS.Measurement.Data;
 
 namespace Welbetor.LS.BTS.CV8KMain.ViewModel
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Media;
-using Welbetor.LS.ICM.ImageLib.Util;
 
 namespace Welbetor.LS.ICM.ImageLib.Images
 {

@@ -211,5 +211,9 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             return Exif.CreateUnsignedRational(numerator, denominator);
         }
 
+        /// <summary>
+        /// Values of the FocalPlaneResolutionUnit tag; 3 is centimetres.
+        /// </summary>
+        public enum FocalPlaneResolutionUnitEnum { CM = 3 }
     }
 }

@@ -20,8 +20,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
                     mapIndex = new MapIndex();
                     mapIndex.WellNumebr = ycvImage.Description.WellNumber;
                     mapIndex.ExpFolder = sourceFolder;
-                    mapIndex.StageX_um = ycvImage.Description.CenterPositionX;
-                    mapIndex.StageY_um = ycvImage.Description.CenterPositionY;
+                    mapIndex.StageX_um = (double)ycvImage.Description.CenterPositionX;
+                    mapIndex.StageY_um = (double)ycvImage.Description.CenterPositionY;
                 }
                 // Dictionary.Add throws on a duplicate channel number. So a second image of the
                 // same channel arriving before the entry is sent raises an exception, not an
@@ -75,8 +75,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
             mapIndex.ExpFolder = sourceFolder;
             mapIndex.RelativeFilePathDic.Add(ycvImage.Description.ChannelNumber, ycvImage.Description.FileNameRelativePath);
             mapIndex.ChannelImageDic.Add(ycvImage.Description.ChannelNumber, ycvImage);
-            mapIndex.StageX_um = ycvImage.Description.CenterPositionX;
-            mapIndex.StageY_um = ycvImage.Description.CenterPositionY;
+            mapIndex.StageX_um = (double)ycvImage.Description.CenterPositionX;
+            mapIndex.StageY_um = (double)ycvImage.Description.CenterPositionY;
         }
 
         public void Clear(int wellNumber) {

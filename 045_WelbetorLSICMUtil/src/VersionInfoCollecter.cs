@@ -1,0 +1,47 @@
+using System.Reflection;
+
+namespace Welbetor.LS.ICM.Util
+{
+    /// <summary>
+    /// 実行中のアプリケーション(メインアセンブリ)のバージョン情報を集める
+    /// </summary>
+    public static class VersionInfoCollecter
+    {
+        /// <summary>
+        /// 情報を読むアセンブリ。既定は起動したアセンブリ
+        /// </summary>
+        public static Assembly MainAssembly { get; set; } = Assembly.GetEntryAssembly();
+
+        /// <summary>
+        /// AssemblyProduct 属性の値そのまま(属性が無ければ空文字)
+        /// </summary>
+        public static string AssemblyProductRaw
+        {
+            get
+            {
+                var attr = MainAssembly?.GetCustomAttribute<AssemblyProductAttribute>();
+                return attr?.Product ?? string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// AssemblyProduct 属性の値(属性が無ければ空文字)
+        /// </summary>
+        public static string AssemblyProduct
+        {
+            get { return AssemblyProductRaw; }
+        }
+
+        /// <summary>
+        /// AssemblyCompany 属性の値(属性が無ければ空文字)
+        /// </summary>
+        public static string AssemblyCompany
+        {
+            get
+            {
+                var attr = MainAssembly?.GetCustomAttribute<AssemblyCompanyAttribute>();
+                return attr?.Company ?? string.Empty;
+            }
+        }
+    }
+}
