@@ -20,6 +20,10 @@ namespace Welbetor.LS.PF.ControlLibrary
 		public DateTime Start { get; set; }
 		public DateTime End { get; set; }
         protected byte Number { get; set;}
+		/// <summary>
+		/// The product a decoded code must name (CQVActivationCode sets it); IsUsable compares Number with it.
+		/// </summary>
+		protected EApplicationCode TargetSoftware { get; set; }
 		public Version Version  { get; set; }
 
 		public virtual byte[] ToBinary()
@@ -53,6 +57,11 @@ namespace Welbetor.LS.PF.ControlLibrary
 			}
 		}
 		
+		public bool IsUsable()
+		{
+			return this.Number == (byte)this.TargetSoftware;
+		}
+
 		protected void FromBinary(byte[] bin)
 		{
 			// MID and GUID

@@ -9,6 +9,7 @@ namespace Welbetor.LS.PF.ControlLibrary
 
     public enum EApplicationCode : byte 
     {
-        PFAnalyzer = 0x02
+        PFAnalyzer = 0x02,
+        CQVSoftware = 0x04
     }
 }

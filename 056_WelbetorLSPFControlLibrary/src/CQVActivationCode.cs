@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using Welbetor.LS.PF.Utility;
-using Welbetor.LS.PF.Model;
 
 namespace Welbetor.LS.PF.ControlLibrary
 {

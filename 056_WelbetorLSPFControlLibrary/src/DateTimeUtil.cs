@@ -17,7 +17,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         /// </summary>
         /// <param name="day">原点からの日数</param>
         /// <returns>Date Time形式</returns>
-        public static DateTime ConvertFromDay(ushort day)
+        public static DateTime ConvertFromDay(this ushort day)
         {
             return origin + TimeSpan.FromDays(day);
         }
@@ -27,7 +27,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         /// </summary>
         /// <param name="dt">Date Time形式</param>
         /// <returns>原点からの日数</returns>
-        public static ushort ConvertToDay(DateTime dt)
+        public static ushort ConvertToDay(this DateTime dt)
         {
             if ((dt.Ticks - origin.Ticks) < 0)
             {

@@ -132,7 +132,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         #region solve crossthread problem
 
         /// <summary>RaisePropertyChanged </summary>
-        protected override void RaisePropertyChanged(string name)
+        public override void RaisePropertyChanged(string name)
         {
             // From a background thread the event is posted asynchronously and fires after this
             // method returns. Other threads raise it directly.
