@@ -55,6 +55,9 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             ORCA_Flash_40,
 
             ORCA_Fusion,
+            // Appended (ModelData names it); appending keeps the numeric values of the others.
+            Andor_Ultra897,
+            MicroscopeCamera,
         }
 
         /// <summary>
@@ -85,6 +88,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             DUMMY,
 
             AndorSDK3,
+            // Appended (ModelData names it); appending keeps the numeric values of the others.
+            Nbit1,
         }
 
         /// <summary>
@@ -113,6 +118,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
 
             AndorSDK3,
 
+            // Appended (ModelData names it); appending keeps the numeric values of the others.
+            NBitCameraLink,
         }
 
         /// <summary>
@@ -153,6 +160,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             IOI,
 
             AndorSDK3,
+            // Appended (ModelData names it); appending keeps the numeric values of the others.
+            Base1N1bytes,
         }
 
         /// <summary>

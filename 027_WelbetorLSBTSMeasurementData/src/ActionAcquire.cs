@@ -8,7 +8,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
     /// <summary>
     /// Fluorescence image acquisition at a fixed X/Y/Z offset, with optional linked live options.
     /// </summary>
-    public class ActionAcquire : ActionItem, IHasChannelInAction, IActionAcquire
+    public class ActionAcquire : ActionItem, IHasChannelInAction, IActionAcquire, IMeasurementRecordAction
     {
         public static readonly XName ELEMENT_NAME = XmlUtil.NS + "ActionAcquire";
 
@@ -70,6 +70,13 @@ namespace Welbetor.LS.BTS.Measurement.Data
         {
             get { return _Ch; }
         }
+
+        // IMeasurementRecordAction: a 2D acquisition records plain images, no Z projection.
+        public string ActionName { get { return ELEMENT_NAME.LocalName; } }
+        public string ZImageProcessing { get { return null; } }
+        public bool IsMIP { get { return false; } }
+        public bool IsSum { get { return false; } }
+        public bool IsProjection { get { return false; } }
 
         /// <summary>
         /// LiveOption children are written before the Ch children. Loading selects each kind by

@@ -10,7 +10,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
     /// 3D Fluorescence Acquisition action in a step.
     /// 蛍光観察(3D)取得アクションのデータを格納する型です。
     /// </summary>
-    public class ActionAcquire3D : ActionItem, IHasChannelInAction, IActionAcquire3D
+    public class ActionAcquire3D : ActionItem, IHasChannelInAction, IActionAcquire3D, IMeasurementRecordAction
     {
         /// <summary>
         /// Serialize this item to an XElement.
@@ -203,6 +203,13 @@ namespace Welbetor.LS.BTS.Measurement.Data
         {
             get { return _Ch; }
         }
+
+        // IMeasurementRecordAction: the projection kind follows ImageProcessing (null for slices).
+        public string ActionName { get { return ELEMENT_NAME.LocalName; } }
+        public string ZImageProcessing { get { return this.ImageProcessing; } }
+        public bool IsMIP { get { return this.ImageProcessing == Data.ImageProcessing.MAXIMUM; } }
+        public bool IsSum { get { return this.ImageProcessing == Data.ImageProcessing.SUM; } }
+        public bool IsProjection { get { return this.ImageProcessing != null; } }
 
         /// <summary>
         /// Gets whether LiveOption has been specified.

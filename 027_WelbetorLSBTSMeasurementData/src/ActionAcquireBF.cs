@@ -10,7 +10,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
     /// Bright-field/Phase-Contrast Acquisition action in a step.
     /// 明視野位相差観察取得アクションのデータを格納する型です。
     /// </summary>
-    public class ActionAcquireBF : ActionItem, IHasChannelInAction, IActionAcquire
+    public class ActionAcquireBF : ActionItem, IHasChannelInAction, IActionAcquire, IMeasurementRecordAction
     {
         /// <summary>
         /// Serialize this item to an XElement.
@@ -146,6 +146,13 @@ namespace Welbetor.LS.BTS.Measurement.Data
         {
             get { return _Ch; }
         }
+
+        // IMeasurementRecordAction: a 2D acquisition records plain images, no Z projection.
+        public string ActionName { get { return ELEMENT_NAME.LocalName; } }
+        public string ZImageProcessing { get { return null; } }
+        public bool IsMIP { get { return false; } }
+        public bool IsSum { get { return false; } }
+        public bool IsProjection { get { return false; } }
 
         /// <summary>
         /// Gets whether LiveOption has been specified.

@@ -10,7 +10,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
     /// Z-stack Bright-field/Phase-Contrast Acquisition action in a step.
     /// Z-stack明視野位相差観察取得アクションのデータを格納する型です。
     /// </summary>
-    public class ActionAcquireBF3D : ActionItem, IHasChannelInAction, IActionAcquire3D
+    public class ActionAcquireBF3D : ActionItem, IHasChannelInAction, IActionAcquire3D, IMeasurementRecordAction
     {
         /// <summary>
         /// Serialize this item to an XElement.
@@ -167,6 +167,14 @@ namespace Welbetor.LS.BTS.Measurement.Data
         {
             get { return _Ch; }
         }
+
+        // IMeasurementRecordAction: the projection kind follows ImageProcessing (null for slices);
+        // the bright-field projection is a minimum one, recorded under the MIP flag.
+        public string ActionName { get { return ELEMENT_NAME.LocalName; } }
+        public string ZImageProcessing { get { return this.ImageProcessing; } }
+        public bool IsMIP { get { return this.ImageProcessing == Data.ImageProcessing.MINIMUM; } }
+        public bool IsSum { get { return this.ImageProcessing == Data.ImageProcessing.SUM; } }
+        public bool IsProjection { get { return this.ImageProcessing != null; } }
 
         /// <summary>
         /// Gets whether LiveOption has been specified.

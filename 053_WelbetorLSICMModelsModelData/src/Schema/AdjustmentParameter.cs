@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.Util;
 
 namespace Welbetor.LS.ICM.Models.ModelData.Schema
@@ -160,7 +160,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
             // Only Zyla gets its own laser table. Every other camera value falls back to the Orca
             // table.
-            if (camera == CameraName.Zyla)
+            if (camera == CameraName.Zyla_55)
             {
                 func = LaserSpecification.GenDefault_Zyla;
             }

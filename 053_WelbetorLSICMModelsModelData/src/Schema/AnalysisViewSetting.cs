@@ -163,7 +163,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
 			if (fileInfoElement != null)
 			{
-				this.FileInformation = Welbetor.LS.ICM.Util.FileInformation.GetInstance(fileInfoElement);
+				this.FileInformation = FileInformation.GetInstance(fileInfoElement);
 			}
 
 			XElement commonSettingElement = element.Element(ns + "RegionViewCommonSetting");

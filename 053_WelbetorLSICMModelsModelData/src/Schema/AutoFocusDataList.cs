@@ -132,7 +132,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         {
             // The string cast gives null when the attribute is missing instead of throwing.
             structVersion = (string)element.Attribute(ns + "StructVersion");
-            FileInformation = Welbetor.LS.ICM.Util.FileInformation.GetInstance(element.Element(ns + "FileInformation"));
+            FileInformation = FileInformation.GetInstance(element.Element(ns + "FileInformation"));
             MeasurementTarget = ModelData.Schema.MeasurementTarget.GetInstance(element.Element(ns + "MeasurementTarget"));
             // A file without an AutoFocusDataList child throws a NullReferenceException in the
             // helper below.

@@ -9,7 +9,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
     /// EnvironmentCalibration.xmlの情報を保持するクラス
     /// </summary>
     [Serializable]
-    [XmlRoot(Namespace = "http://www.fabrikam.example/LSC/ICMSchema/1.0")]
+    [XmlRoot(Namespace = ICMSchemaUtil.Default_Namespace)]
     public class EnvironmentCalibration : ElementsConvertibleFile
     {
         #region デフォルトパラメータ
@@ -87,7 +87,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <summary>
         /// ファイル情報
         /// </summary>
-        public override Util.FileInformation FileInformation { get; set; } = new FileInformation();
+        public override FileInformation FileInformation { get; set; } = new FileInformation();
 
         /// <summary>
         /// CO2ガスミキサー校正

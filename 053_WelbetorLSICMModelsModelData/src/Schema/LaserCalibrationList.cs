@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Welbetor.LS.ICM.Util;
 using System.Xml.Linq;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 
 namespace Welbetor.LS.ICM.Models.ModelData.Schema
 {

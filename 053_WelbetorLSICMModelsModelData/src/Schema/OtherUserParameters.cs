@@ -291,7 +291,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             // ZProperStepMode is not set here, so it keeps the enum default value.
             OtherUserParameters result = new OtherUserParameters()
             {
-                FolderDividingMethod = Welbetor.LS.ICM.ImageLib.Images.EFolderDividingMethod.Val_1,
+                FolderDividingMethod = Welbetor.LS.ICM.ImageLib.Images.EFolderDividingMethod.ByWell,
                 AsMaintenanceModeFromFile = false,
                 IsOffLineViewerModeFromFile = false,
                 IsShownSaveSettingWindowAtRec = false

@@ -146,7 +146,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 			// StructVersion loads with a null version.
 			this.StructVersion = (string)element.Attribute(ns + "StructVersion");
 
-			this.FileInformation = Welbetor.LS.ICM.Util.FileInformation.GetInstance(element.Element(ns + "FileInformation"));
+			this.FileInformation = FileInformation.GetInstance(element.Element(ns + "FileInformation"));
 
 			// A missing SaveImageFileInfo element is passed on as null rather than keeping the
 			// default created in the field initializer.

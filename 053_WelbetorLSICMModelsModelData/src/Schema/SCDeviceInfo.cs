@@ -8,7 +8,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
     /// <summary>
     /// SCDeviceInfo.xml設定ファイル
     /// </summary>
-    [Serializable, XmlRoot(Namespace = "http://www.welbetor.co.jp/LSC/ICMSchema/1.0")]
+    [Serializable, XmlRoot(Namespace = ICMSchemaUtil.Default_Namespace)]
     public class SCDeviceInfo : ElementsConvertibleFile
     {
         /// <summary>

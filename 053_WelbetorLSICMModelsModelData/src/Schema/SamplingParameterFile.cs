@@ -135,7 +135,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 		{
 			this.StructVersion = (string)element.Attribute(ns + "StructVersion");
 
-			this.FileInformation = Welbetor.LS.ICM.Util.FileInformation.GetInstance(element.Element(ns + "FileInformation"));
+			this.FileInformation = FileInformation.GetInstance(element.Element(ns + "FileInformation"));
 
 			// Missing FileInformation or SamplingParameter elements are passed on as null to
 			// GetInstance.

@@ -499,6 +499,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Well,
         /// <remarks/>
         Area,
+        /// <remarks/>
+        None,
     }
 
     /// <remarks/>
@@ -777,6 +779,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         Lamp,
+        /// <remarks/>
+        LD,
     }
 
     /// <remarks/>
@@ -805,6 +809,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         BrightField,
         /// <remarks/>
         CEBrightField,
+        /// <remarks/>
+        Epi,
     }
 
     /// <remarks/>

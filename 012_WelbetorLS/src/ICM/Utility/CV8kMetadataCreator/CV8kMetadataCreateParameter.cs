@@ -50,7 +50,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 					parameters.Add(CV8kMetadataCreateParameter.CreateParameter(param, OutputFolderType.Image));
 				}
 			}
-			else if (param.OutputTarget == CVMetadataOutputTarget.Projection)
+			else if (param.OutputTarget == CVMetadataOutputTarget.ImageAndProjection)
 			{
 				if (CV8kMetadataCreateParameter.IsCreateImageTarget(protocol))
 				{

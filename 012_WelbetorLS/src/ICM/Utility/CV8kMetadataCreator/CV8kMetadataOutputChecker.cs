@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
 
@@ -74,27 +75,27 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 			// still false.
 			if (CV8kMetadataOutputChecker.HasErrorProjectionFolder(param, protocol))
 			{
-				ret = AlarmDefines.AlarmExporterCV8kUnsupportedProjection;
+				ret = AlarmDefines.CV8k_METADATA_OUTPUT_PROJECTION_CAUTION;
 				hasError = true;
 			}
 			else if (CV8kMetadataOutputChecker.HasErrorEachArea(param, protocol))
 			{
-				ret = AlarmDefines.AlarmExporterCV8kUnsupportedArea;
+				ret = AlarmDefines.CV8k_METADATA_EACHAREA_CAUTION;
 				hasError = true;
 			}
 			else if (CV8kMetadataOutputChecker.HasErrorVariableTimelapse(param, protocol))
 			{
-				ret = AlarmDefines.AlarmExporterCV8kUnsupportedVariableTimelapse;
+				ret = AlarmDefines.CV8k_METADATA_VARIABLETIMELAPSE_CAUTION;
 				hasError = true;
 			}
 			else if (CV8kMetadataOutputChecker.HasErrorDivideFolderMode(param, user))
 			{
-				ret = AlarmDefines.AlarmExporterCV8kUnsupportedDivideFolderMode;
+				ret = AlarmDefines.CV8k_METADATA_DIVIDEFOLDER_CAUTION;
 				hasError = true;
 			}
 			else if (CV8kMetadataOutputChecker.HasWarningEachOverlapPixel(protocol, fieldOverlapX, fieldOverlapY))
 			{
-				ret = AlarmDefines.AlarmExporterCV8kUnsupportedEachOverlapPixel;
+				ret = AlarmDefines.CV8k_METADATA_EACHOVERLAPXY_ALARM;
 			}
 			return ret;
 		}
@@ -157,8 +158,8 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 			
 			bool ret = false;
 			TimelapsSetting timelapse = protocol.ImagingProtocol.TimelapsSetting;
-			// Only Multiple timelapse with at least one event can trigger this error.
-			if (timelapse.TimelapseSelectType == ETimelapseSelectType.Multiple && timelapse.TimelapsEventList.Count() > 0)
+			// Only a Normal timelapse with at least one event can trigger this error.
+			if (timelapse.TimelapseSelectType == ETimelapseSelectType.Normal && timelapse.TimelapsEventList.Count() > 0)
 			{
 				// Laborlogに合わせて 「0回のイベントは無視する」
 				IEnumerable<TimelapsEvent> triggeredEvents = timelapse.TimelapsEventList.Where(item => item.NumberTrigger > 0);
@@ -189,7 +190,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 			}
 			
 			// Any folder division is an error unless it is explicitly enabled.
-			return setting.OtherUserParameters.FolderDividingMethod != FolderDividingMethod.NoDividing;
+			return setting.OtherUserParameters.FolderDividingMethod != EFolderDividingMethod.None;
 		}
 		
 		/// <summary>

@@ -4,6 +4,9 @@ using Welbetor.LS.BTS.Measurement.Data;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
+using Channel = Welbetor.LS.ICM.Models.ModelData.Schema.Channel;
+using ChannelList = Welbetor.LS.ICM.Models.ModelData.Schema.ChannelList;
+using ChannelInfo = Welbetor.LS.ICM.Models.ModelData.Schema.ChannelInfo;
 
 namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 {
@@ -25,8 +28,8 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
                 OperatorName = GetOperatorName(result.FileInformation),
                 Title = measurementFolderName,
                 Application = "",
-                BeginTime = result.ResultInfo.BeginTime,
-                EndTime = result.ResultInfo.EndTime,
+                BeginTime = result.ResultInfo.BeginTime.LocalDateTime,
+                EndTime = result.ResultInfo.EndTime.LocalDateTime,
                 MeasurementSettingFileName = mesFileName,
                 ColumnCount = wpp.Columns,
                 RowCount = wpp.Rows,
@@ -85,11 +88,11 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
                 case EMeasurementResult.Aborted:
                     status = 0;
                     break;
-                case EMeasurementResult.NormalCompleted:
-                case EMeasurementResult.WithWarning:
+                case EMeasurementResult.Completed:
+                case EMeasurementResult.Stopped:
                     status = 1 << 24;
                     break;
-                case EMeasurementResult.WithError:
+                case EMeasurementResult.UnexpectedAbort:
                     status = 1 << 28;
                     break;
                 default:

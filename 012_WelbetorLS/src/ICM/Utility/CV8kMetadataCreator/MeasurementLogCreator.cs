@@ -8,6 +8,7 @@ using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.BTS.Measurement.Data;
 using Welbetor.LS.ICM.ImageLib.Images;
 using System.Threading;
+using ChannelList = Welbetor.LS.ICM.Models.ModelData.Schema.ChannelList;
 
 namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 {

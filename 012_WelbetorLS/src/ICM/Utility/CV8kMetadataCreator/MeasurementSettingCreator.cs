@@ -4,7 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Windows.Media;
 using Welbetor.LS.BTS.Measurement.Data;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using Welbetor.LS.ICM.Models.ModelData;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
 using Welbetor.LS.ICM.Util;
@@ -143,7 +144,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
         /// <param name="interval"> [OUT]算出したInterval </param>
         private static void GetPeriodAndInterval(TimelapsSetting timeSetting, int fieldCount, out int period, out int interval)
         {
-            if (timeSetting.TimelapseSelectType == ETimelapseSelectType.ComputeByInterval)
+            if (timeSetting.TimelapseSelectType == ETimelapseSelectType.Normal)
             {
                 double i = timeSetting.Interval.TotalSeconds;
                 // A zero or negative interval is treated as 1 second so that period is not forced
@@ -475,7 +476,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
                 var chNumber = ch.First();
                 // Only the first channel's method in each entry decides between fluorescence and
                 // bright-field. The entry's other channels are not checked.
-                if (chNumber.Method == MethodType.Epifluorescence || chNumber.Method == MethodType.ConfocalFluorescence)
+                if (chNumber.Method == MethodType.EpiFluorescence || chNumber.Method == MethodType.ConfocalFluorescence)
                 {
                     var actionAcquire = CreateActionAcquire(ch, zs, ts, useSoftFocus);
                     list.ActionItem.Add(actionAcquire);
@@ -500,7 +501,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
             foreach (var ch in actionChannelList)
             {
                 var chNumber = ch.First();
-                if (chNumber.Method == MethodType.Epifluorescence || chNumber.Method == MethodType.ConfocalFluorescence)
+                if (chNumber.Method == MethodType.EpiFluorescence || chNumber.Method == MethodType.ConfocalFluorescence)
                 {
                     // 蛍光
                     var actList = CreateActionAcquire3D(parameter, ch, zs, protocol, useSoftFocus);
@@ -535,7 +536,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
         {
             ActionAcquire acquire = new ActionAcquire
             {
-                IgnoreSoftFocus = null,
+                IgnoreSoftFocus = false,
             };
 
             SetActionAcquire(acquire, chList, zSetting, timeSetting);
@@ -568,7 +569,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
             }
 
             // 固定時間撮影はLiveを付ける
-            if (timeSetting.TimelapseSelectType == ETimelapseSelectType.FixedTime)
+            if (timeSetting.TimelapseSelectType == ETimelapseSelectType.Fast)
             {
                 LiveOption lo = new LiveOption
                 {
@@ -923,7 +924,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
             List<ObjectiveLens> objectiveList,
             EquipmentConfiguration equip,
             LightSourceList lightSourceList,
-            AcquisitionMethodParameter sfParam)
+            SFMethodParameter sfParam)
         {
             var chSetting = CreateChannel(chIndex, new List<int> { lightSourceIndex }, ch, objectiveList, equip, lightSourceList, imageAFPrefix);
             chSetting.ExposureTime = sfParam.Exposure;
@@ -991,7 +992,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
             id = (lens.IsLongLens) ? id + 2 : id;
 
             // 開口タイプだけ注意(2016/3/4現在の仕様では、SCLeverの値は"1"で固定。1000X100Oil で検証しているがCVOneと正しいIDを返している確認済み)
-            id = (lens.Purpose == PurposeType.Objective) ? id + 1 : id;
+            id = (lens.Purpose == PurposeType.Fluor) ? id + 1 : id;
 
             return id;
         }
@@ -1034,15 +1035,15 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
             {
                 kind = "ConfocalFluorescence";
             }
-            else if (type == MethodType.Epifluorescence)
+            else if (type == MethodType.EpiFluorescence)
             {
                 kind = "Epifluorescence";
             }
-            else if (type == MethodType.Brightfield)
+            else if (type == MethodType.BrightField)
             {
                 kind = "Brightfield";
             }
-            else if (type == MethodType.Phasecontrast)
+            else if (type == MethodType.PhaseContrast)
             {
                 kind = "PhaseContrast";
             }
@@ -1068,7 +1069,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
             {
                 type = "DCAM";
             }
-            else if (cardType == DeviceInterfaceType.Andor)
+            else if (cardType == DeviceInterfaceType.AndorSDK3)
             {
                 type = "Andor";
             }

@@ -89,11 +89,11 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 		{
 			// Accepts the string form of either enum, so ShapeType and ShapeEnum names both map
 			// here. Any unrecognised name falls back to "Round".
-			if (type == ShapeType.Round.ToString() || type == ShapeEnum.circle.ToString())
+			if (type == ShapeType.Round.ToString() || type == ShapeEnum.Circle.ToString())
 			{
 				return "Round";
 			}
-			else if (type == ShapeType.Rectangle.ToString() || type == ShapeEnum.rect.ToString())
+			else if (type == ShapeType.Rectangle.ToString() || type == ShapeEnum.Rectangle.ToString())
 			{
 				return "Rectangle";
 			}

@@ -2,14 +2,16 @@ using Welbetor.LS.ICM.Util;
 using System;
 using System.Xml.Linq;
 
-namespace Welbetor.LS.ICM.Models.ModelData.Primitive
+namespace Welbetor.LS.ICM.Models.ModelData.Schema
 {
     /// <summary>
     /// 解析フォルダの配置対象
     /// </summary>
     public enum ETargetFolder
     {
-        Client, Server
+        Client, Server,
+        // The targets the settings and providers name (SameFolder..Absolute as in Primitive/Enumerations.cs)
+        SameFolder, System, User, Absolute, CommonAppData, Roaming, Both
     }    
 
     /// <summary>

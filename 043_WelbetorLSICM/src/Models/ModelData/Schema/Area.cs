@@ -179,6 +179,30 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             return (centerRow * col) + centerCol;
         }
 
+        /// <summary>
+        /// The point at the centre of the area. With an even row or column count the centre lies
+        /// between the middle fields; centerIndexList gets their zero-based indexes.
+        /// </summary>
+        public Field GetAroundTheCenterField(out int[] centerIndexList)
+        {
+            int row = 0, col = 0;
+            this.CalcAreaRowColIndex(ref row, ref col);
+            var rows = row % 2 == 0 ? new[] { (row / 2) - 1, row / 2 } : new[] { row / 2 };
+            var cols = col % 2 == 0 ? new[] { (col / 2) - 1, col / 2 } : new[] { col / 2 };
+            centerIndexList = rows.SelectMany(r => cols.Select(c => (r * col) + c)).ToArray();
+            var around = centerIndexList.Select(i => this.Fields[i]).ToList();
+            var center = (Field)around[0].Clone();
+            center.X = around.Average(f => f.X);
+            center.Y = around.Average(f => f.Y);
+            return center;
+        }
+
+        public Field GetAroundTheCenterField()
+        {
+            int[] centerIndexList;
+            return GetAroundTheCenterField(out centerIndexList);
+        }
+
         #endregion
 
         #region GetInstace,GetElement

@@ -419,6 +419,19 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             return this.ContainerTypeName + "#" + this.ID_Number + ", " + this.Manufacturer + ", " + this.ProductID;
         }
 
+        public override void UpdateFilename()
+        {
+            if (FileInformation != null)
+            {
+                FileInformation.Name = File_Name_Prefix + "_" + this.Manufacturer + "_" + this.ProductID;
+            }
+        }
+
+        public override string ToInformation()
+        {
+            return Manufacturer + " " + ProductID;
+        }
+
         /// <summary>
         /// 指定したパスのXMLから<see cref="CoverGlassChamber"/>の値を取得して<see cref="CoverGlassChamber"/>インスタンスを作成して返します。
         /// </summary>

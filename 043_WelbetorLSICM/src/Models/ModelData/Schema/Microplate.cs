@@ -167,9 +167,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// 1.025 mm.
         /// </summary>
         [XmlIgnore]
-        public override decimal AFCrrectedBottomOffset_mm
+        public override decimal AFCorrectedBottomOffset_mm
         {
-            get => base.AFCrrectedBottomOffset_mm;
+            get => base.AFCorrectedBottomOffset_mm;
             // Zero is stored unchanged and does not become minus the glass thickness. Any other
             // value is stored with the cover glass thickness subtracted.
             set
@@ -185,7 +185,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// </summary>
         public override decimal OffsetFromObservOrigin_mm
         {
-            get { return AFCrrectedBottomOffset_mm - Dish.GeneralDishesBottomOffset_mm + SampleThickness_mm; ; }
+            get { return AFCorrectedBottomOffset_mm - Dish.GeneralDishesBottomOffset_mm + SampleThickness_mm; ; }
         }
 
         /// <summary>
@@ -203,6 +203,19 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public override string ToString()
         {
             return $"{ContainerTypeName}#{ID_Number}, {Manufacturer}, {ProductID}, {WellCount}well";
+        }
+
+        public override void UpdateFilename()
+        {
+            if (FileInformation != null)
+            {
+                FileInformation.Name = File_Name_Prefix + "_" + this.Manufacturer + "_" + this.ProductID;
+            }
+        }
+
+        public override string ToInformation()
+        {
+            return Manufacturer + " " + ProductID;
         }
 
         /// <summary>

@@ -67,6 +67,14 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             set { delayAfterExciterPowerOff = value; }
         }
 
+        // Stage centre offset added to the attachment's offset (AttachmentProvider); 0 unless a machine default sets it.
+        public decimal StageCenterOffsetX { get; set; }
+
+        public decimal StageCenterOffsetY { get; set; }
+
+        // Container AF uses the objective lens chosen for the container.
+        public bool OptimalLensRestrictionForContainerAF { get; set; } = true;
+
         #endregion
 
         #region "Get XML Element From Instance"
@@ -97,6 +105,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             element.Add( new XElement( ns + "EnabledWellOccupancyRatioOfSameArea", EnabledWellOccupancyRatioOfSameArea ) );
             element.Add( new XElement( ns + "EnabledWellOccupancyRatioOfEachArea", EnabledWellOccupancyRatioOfEachArea ) );
             element.Add( new XElement( ns + "DelayAfterExciterPowerOff", DelayAfterExciterPowerOff ) );
+            element.Add( new XElement( ns + "StageCenterOffsetX", StageCenterOffsetX ) );
+            element.Add( new XElement( ns + "StageCenterOffsetY", StageCenterOffsetY ) );
+            element.Add( new XElement( ns + "OptimalLensRestrictionForContainerAF", OptimalLensRestrictionForContainerAF ) );
 
             return element;
         }
@@ -112,6 +123,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             EnabledWellOccupancyRatioOfSameArea = (double)element.Element( ns + "EnabledWellOccupancyRatioOfSameArea");
             EnabledWellOccupancyRatioOfEachArea = (double)element.Element( ns + "EnabledWellOccupancyRatioOfEachArea");
             DelayAfterExciterPowerOff = (int)element.Element( ns + "DelayAfterExciterPowerOff");
+            // Files written before these settings existed keep the defaults.
+            StageCenterOffsetX = (decimal?)element.Element( ns + "StageCenterOffsetX") ?? 0m;
+            StageCenterOffsetY = (decimal?)element.Element( ns + "StageCenterOffsetY") ?? 0m;
+            OptimalLensRestrictionForContainerAF = (bool?)element.Element( ns + "OptimalLensRestrictionForContainerAF") ?? true;
         }
         #endregion
 

@@ -313,6 +313,19 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                 + " Slide W:" + this.Width_mm + ", D:" + this.Depth_mm;
         }
 
+        public override void UpdateFilename()
+        {
+            if (FileInformation != null)
+            {
+                FileInformation.Name = File_Name_Prefix + "_" + this.Manufacturer + "_" + this.ProductID;
+            }
+        }
+
+        public override string ToInformation()
+        {
+            return Manufacturer + " " + ProductID;
+        }
+
         /// <summary>
         /// SampleContainerがPreparedSlideか判定
         /// </summary>

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using Welbetor.LS.ICM.Util;
+
+namespace Welbetor.LS.ICM.Models.ModelData.Schema
+{
+    /// <summary>
+    /// 画像取得の設定（SystemSettingの AcquisitionParameter 要素）
+    /// </summary>
+    [Serializable]
+    public class AcquisitionParameter : ElementsConvertible
+    {
+        public static AcquisitionParameter GetInstance(XElement element)
+        {
+            var result = new AcquisitionParameter();
+            result.SetElement(element, ICMSchemaUtil.NS);
+            return result;
+        }
+
+        public static AcquisitionParameter GenDefault()
+        {
+            return new AcquisitionParameter();
+        }
+    }
+}
