@@ -85,6 +85,7 @@ namespace Welbetor.LS.PF.Utility.MediaFoundation
 
         public static readonly Guid MFMediaType_Video = new Guid("73646976-0000-0010-8000-00aa00389b71");
         public static readonly Guid MFVideoFormat_H264 = new Guid("34363248-0000-0010-8000-00aa00389b71");
+        public static readonly Guid MFVideoFormat_WMV3 = new Guid("33564d57-0000-0010-8000-00aa00389b71");
         public static readonly Guid MFVideoFormat_RGB32 = new Guid("00000016-0000-0010-8000-00aa00389b71");
     }
 
