@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Welbetor.LS.PFAnalysis.GateProcessor;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
-using Welbetor.LS.PFAnalysis.ImageProcessing.Encapsulation;
 namespace Welbetor.LS.PFAnalysis.GateProcessor {
     public partial class GateProcessor {
         /// <summary>

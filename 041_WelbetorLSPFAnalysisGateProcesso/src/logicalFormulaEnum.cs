@@ -1,5 +1,3 @@
-using ImageProcessor.Logic;
-
 namespace Welbetor.LS.PFAnalysis.GateProcessor
 {
     /// <summary>

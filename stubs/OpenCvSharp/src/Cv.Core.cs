@@ -9,6 +9,7 @@ namespace OpenCvSharp
         public static CvSize Size(int width, int height) { return new CvSize(width, height); }
         public static IplImage CreateImage(CvSize size, BitDepth depth, int channels) { return new IplImage(size, depth, channels); }
         public static CvMat CreateMat(int rows, int cols, MatrixType type) { return new CvMat(rows, cols, type); }
+        public static CvMat Mat<T>(int rows, int cols, MatrixType type, T[] data) { return new CvMat(rows, cols, type, data); }
         public static void ReleaseImage(IplImage image) { if (image != null) image.Dispose(); }
         public static void ReleaseMat(CvMat mat) { if (mat != null) mat.Dispose(); }
         public static void Zero(CvArr arr) { arr.Zero(); }

@@ -26,7 +26,30 @@ namespace OpenCvSharp
                 for (var j = j1; j < j2; j++) mask[i, j] = true;
             }
         }
-        public void Dispose() { }
+        public int NCols { get { return mask.GetLength(1); } }
+        public int NRows { get { return mask.GetLength(0); } }
+
+        IntPtr values;
+        /// <summary>The mask as NRows x NCols ints (1 inside, 0 outside), row by row.</summary>
+        public IntPtr Values
+        {
+            get
+            {
+                if (values == IntPtr.Zero)
+                {
+                    values = System.Runtime.InteropServices.Marshal.AllocHGlobal(4 * mask.Length);
+                    var i = 0;
+                    foreach (var m in mask) System.Runtime.InteropServices.Marshal.WriteInt32(values, 4 * i++, m ? 1 : 0);
+                }
+                return values;
+            }
+        }
+
+        public void Dispose()
+        {
+            if (values != IntPtr.Zero) System.Runtime.InteropServices.Marshal.FreeHGlobal(values);
+            values = IntPtr.Zero;
+        }
     }
 
     public static partial class Cv
@@ -199,6 +222,9 @@ namespace OpenCvSharp
         }
 
         /// <summary>Aperture 1 uses the 3 x 3 four-neighbour kernel; larger ones sum the second derivatives.</summary>
+        public static void Sobel(CvArr src, CvArr dst, int xorder, int yorder, ApertureSize apertureSize) { Sobel(src, dst, xorder, yorder, (int)apertureSize); }
+        public static void Laplace(CvArr src, CvArr dst, ApertureSize apertureSize) { Laplace(src, dst, (int)apertureSize); }
+
         public static void Laplace(CvArr src, CvArr dst, int apertureSize = 3)
         {
             if (apertureSize == 1) { Correlate(src, dst, new double[,] { { 0, 1, 0 }, { 1, -4, 1 }, { 0, 1, 0 } }, 1, 1); return; }
@@ -213,7 +239,7 @@ namespace OpenCvSharp
             return new IplConvKernel(cols, rows, anchorX, anchorY, shape);
         }
 
-        public static void ReleaseStructuringElement(IplConvKernel element) { }
+        public static void ReleaseStructuringElement(IplConvKernel element) { if (element != null) element.Dispose(); }
 
         /// <summary>Minimum (erode) or maximum (dilate) over the element; pixels outside the image are ignored.</summary>
         static void Morph(CvArr src, CvArr dst, IplConvKernel element, int iterations, bool dilate)

@@ -152,6 +152,23 @@ namespace OpenCvSharp
             data = fullData; w = fullW; h = fullH; fullData = IntPtr.Zero;
         }
 
+        /// <summary>Copies ImageSize bytes (the rows with their padding) from src.</summary>
+        public unsafe void CopyPixelData(IntPtr src)
+        {
+            Buffer.MemoryCopy((void*)src, (void*)data, ImageSize, ImageSize);
+        }
+
+        public void Smooth(CvArr dst, SmoothType type, int size1 = 3) { Cv.Smooth(this, dst, type, size1); }
+        public void Scale(CvArr dst, double scale) { Cv.Scale(this, dst, scale); }
+        public void Filter2D(CvArr dst, CvMat kernel, CvPoint anchor) { Cv.Filter2D(this, dst, kernel, anchor); }
+
+        /// <summary>Copies this image into dst at offset; the rest of dst takes the border value.</summary>
+        public void CopyMakeBorder(CvArr dst, CvPoint offset, BorderType borderType, CvScalar value)
+        {
+            Cv.Set(dst, value);
+            Cv.Map(dst, (y, x, c) => y >= offset.Y && x >= offset.X && y - offset.Y < h && x - offset.X < w ? Get(y - offset.Y, x - offset.X, c) : dst.Get(y, x, c));
+        }
+
         public IplImage Clone()
         {
             var img = new IplImage(w, h, depth, cn);
@@ -183,6 +200,36 @@ namespace OpenCvSharp
         public IntPtr Data { get { return data; } }
         public MatrixType ElemType { get { return (MatrixType)(Array.IndexOf(Depths, depth) + (cn - 1) * 8); } }
         public unsafe float* DataSingle { get { return (float*)data; } }
+        public unsafe int* DataInt32 { get { return (int*)data; } }
+
+        /// <summary>Element-wise sum, as a new matrix of a's type.</summary>
+        public static CvMat operator +(CvMat a, CvMat b)
+        {
+            var r = new CvMat(a.h, a.w, a.ElemType);
+            Cv.Add(a, b, r);
+            return r;
+        }
+
+        /// <summary>Matrix product, as a new matrix of a's type.</summary>
+        public static CvMat operator *(CvMat a, CvMat b)
+        {
+            var r = new CvMat(a.h, b.w, a.ElemType);
+            Cv.MatMul(a, b, r);
+            return r;
+        }
+
+        /// <summary>A matrix with every element set to value.</summary>
+        public CvMat(int rows, int cols, MatrixType type, CvScalar value) : this(rows, cols, type)
+        {
+            Cv.Set(this, value);
+        }
+
+        /// <summary>Element (row, col) of a one-channel matrix.</summary>
+        public double this[int row, int col]
+        {
+            get { return Get(row, col, 0); }
+            set { Set(row, col, 0, value); }
+        }
 
         /// <summary>A matrix filled row by row from the given values.</summary>
         public CvMat(int rows, int cols, MatrixType type, Array values) : this(rows, cols, type)

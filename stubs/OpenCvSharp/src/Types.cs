@@ -24,6 +24,10 @@ namespace OpenCvSharp
     public enum ElementShape { Rect = 0, Cross = 1, Ellipse = 2 }
     public enum MorphologyOperation { Open = 2, Close = 3 }
     public enum DistanceType { L1 = 1, L2 = 2, C = 3 }
+    /// <summary>Constant fills the border with the given value.</summary>
+    public enum BorderType { Constant = 0 }
+    /// <summary>Kernel sizes of the derivative filters.</summary>
+    public enum ApertureSize { Size1 = 1, Size3 = 3, Size5 = 5, Size7 = 7 }
     [Flags]
     public enum MulSpectrumsFlag { None = 0, Conj = 8, ConjB = 8 }
 
@@ -51,6 +55,7 @@ namespace OpenCvSharp
         public CvScalar(double v0, double v1 = 0, double v2 = 0, double v3 = 0) { Val0 = v0; Val1 = v1; Val2 = v2; Val3 = v3; }
         public static CvScalar ScalarAll(double v) { return new CvScalar(v, v, v, v); }
         public static implicit operator CvScalar(double v) { return new CvScalar(v); }
+        public static explicit operator double(CvScalar s) { return s.Val0; }
         public double this[int i]
         {
             get { return i == 0 ? Val0 : i == 1 ? Val1 : i == 2 ? Val2 : Val3; }
@@ -66,5 +71,6 @@ namespace OpenCvSharp
     public class OpenCVException : Exception
     {
         public OpenCVException(string message) : base(message) { }
+        public string ErrMsg { get { return Message; } }
     }
 }

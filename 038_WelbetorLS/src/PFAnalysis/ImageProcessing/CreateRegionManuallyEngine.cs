@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using OpenCvSharp;
 using OpenCvSharp.CPlusPlus;
-using Welbetor.LS.PFAnalysis.FactorManagement.ResourceProvider;
-using Welbetor.LS.PFAnalysis.Processing;
-using Welbetor.LS.PFAnalysis.Processing.PipeNode;
 using Welbetor.LS.PFAnalysis.Region;
 
 namespace Welbetor.LS.PFAnalysis.ImageProcessing

@@ -20,6 +20,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 	public enum ImageType
 	{
 		U8 = 8,
+		U16 = 16,
 		F32 = 32,
 	}
 }

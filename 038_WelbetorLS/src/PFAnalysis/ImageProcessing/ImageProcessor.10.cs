@@ -5,7 +5,6 @@ using OpenCvSharp.CPlusPlus;
 using Welbetor.LS.PFAnalysis.Region;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using Welbetor.LS.PFAnalysis.Region.Utility;
 using Welbetor.LS.PFAnalysis.Image;
 
 namespace Welbetor.LS.PFAnalysis.ImageProcessing
@@ -897,7 +896,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             {
                 // Inner slices 1..NumImages-2 get the plain 2D layout, since they have neighbours
                 // both in front and behind.
-                this.ParallelFor(1, lastNum, this.numThread, () => { return this.isStoping; }, action);
+                ParallelFor(1, lastNum, this.numThread, () => { return this.isStoping; }, action);
             }
             catch (AbortedException x)
             {
@@ -1009,7 +1008,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             var numImages = o_src.NumImages;
             try
             {
-                this.ParallelFor(0, numImages, this.numThread, () => { return this.isStoping; }, (z) =>
+                ParallelFor(0, numImages, this.numThread, () => { return this.isStoping; }, (z) =>
                 {
                     var srcdata = o_src.OImage[z].ImageDataPtr;
                     var dstdata = o_dst.OImage[z].ImageDataPtr;

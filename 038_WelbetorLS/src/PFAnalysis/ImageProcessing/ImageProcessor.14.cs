@@ -8,7 +8,6 @@ using System.Windows.Media.Media3D;
 
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Region;
-using Welbetor.LS.PFAnalysis.Utility;
 
 namespace Welbetor.LS.PFAnalysis.ImageProcessing
 {
@@ -823,6 +822,22 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             Right = 3,
             Down = 4,
             Top = 5,
+            // Forward and Backward are the Z neighbours that the six-neighbour tables name.
+            Forward = Up,
+            Backward = Down,
+        }
+
+        /// <summary>
+        /// Border code of a voxel, as SetBorderType* writes it and GetSixNeighborList reads it: which
+        /// sides lie on the image border (Forward: first slice, Backward: last slice).
+        /// </summary>
+        enum BorderType
+        {
+            Inside = 0, Left = 1, Right = 2, Top = 3, TopLeft = 4, TopRight = 5, Bottom = 6, BottomLeft = 7, BottomRight = 8,
+            Forward = 9, LeftForward = 10, RightForward = 11, TopForward = 12, LeftTopForward = 13, RightTopForward = 14,
+            BottomForward = 15, LeftBottomForward = 16, RightBottomForward = 17,
+            Backward = 18, LeftBackward = 19, RightBackward = 20, TopBackward = 21, LeftTopBackward = 22, RightTopBackward = 23,
+            BottomBackward = 24, LeftBottomBackward = 25, RightBottomBackward = 26,
         }
 
         /// <summary>

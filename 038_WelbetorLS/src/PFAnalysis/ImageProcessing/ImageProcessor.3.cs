@@ -1,6 +1,5 @@
 using OpenCvSharp;
 using OpenCvSharp.CPlusPlus;
-using PFImage;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -9,12 +9,9 @@ using OpenCvSharp;
 using OpenCvSharp.Blob;
 using OpenCvSharp.Extensions;
 
-using Welbetor.LS.PFData;
-using Welbetor.LS.PFImage;
 using Welbetor.LS.PFAnalysis.Region;
 
 using System.Windows.Media.Media3D;
-using Welbetor.LS.PFLibrary;
 
 namespace Welbetor.LS.PFAnalysis.ImageProcessing
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using OpenCvSharp;
-using Welbetor.LS.PFAnalysis.Utility;
 
 namespace Welbetor.LS.PFAnalysis.ImageProcessing
 {

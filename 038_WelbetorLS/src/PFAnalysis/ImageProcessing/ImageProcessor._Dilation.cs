@@ -275,7 +275,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 
 			var out_img = new IplImage(dstWid + offset, dstHei + offset, BitDepth.U8, 1);
 			//まんなかに書き込み。周りはborderVal
-			image.CopyMakeBorder(out_img, new CvPoint(offsetLength, offsetLength), BorderType.Constant, CvScalar.ScalarAll(borderVal));
+			image.CopyMakeBorder(out_img, new CvPoint(offsetLength, offsetLength), OpenCvSharp.BorderType.Constant, CvScalar.ScalarAll(borderVal));
 			return out_img;
 		}
 		private void ClipImage(IplImage image, IplImage dstImage, int offsetLength)

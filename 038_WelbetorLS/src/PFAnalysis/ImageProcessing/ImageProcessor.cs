@@ -17,7 +17,6 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
     using OpenCvSharp.Blob;
     using Welbetor.LS.PFAnalysis.Region;
     using OpenCvSharp.Extensions;
-    using Welbetor.LS.PFAnalysis.ImageProcessing.Util;
 
     /// <summary>
     /// 画像処理の実装クラス。
@@ -459,7 +458,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 {
                     // The ImageType value is passed straight as the OpenCV depth, with one channel
                     // per slice.
-                    IplImage iplImg = Cv.CreateImage(Cv.Size(width, height), type, 1);
+                    IplImage iplImg = Cv.CreateImage(Cv.Size(width, height), (BitDepth)type, 1);
                     imgData.OImage.Add(iplImg);
                 }
                 catch (OpenCVException e)
@@ -877,7 +876,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 
             // Type and size come from the first slice only. Files with mixed formats, for example
             // U8 and converted F32, give slices that do not match this header.
-            imgData.Type = imgData.OImage[0].Depth;
+            imgData.Type = (ImageType)imgData.OImage[0].Depth;
             imgData.Width = imgData.OImage[0].Width;
             imgData.Height = imgData.OImage[0].Height;
             imgData.NumImages = imgData.OImage.Count;

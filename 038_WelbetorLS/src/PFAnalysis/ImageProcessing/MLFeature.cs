@@ -116,9 +116,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             classNumberSet = GetClassNumberSet(featureVectors);
             // 学習
             Tuple<List<Tuple<int, float[]>>, double> svmParam = new Tuple<List<Tuple<int, float[]>>, double>(featureVectors, gamma);
-            // The result of training is ignored, so a failed training is not reported to the
-            // caller.
-            bool retval = mlEngine.Train(svmParam);
+            mlEngine.Train(svmParam);
         }
 
 

@@ -302,7 +302,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 Width = image.Width,
                 Height = image.Height,
                 NumImages = image.NumImages,
-                Type = (image.Type == ImageType.U8) ? RegionType.Binary : RegionType.LabelImage,
+                Type = (image.Type == ImageType.U8) ? RegionType.Binary : RegionType.Label,
                 Ch = ch,
                 ZTarget = zTarget
             };

@@ -172,7 +172,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 memoryStream.CopyTo(dataStream);
             }
             //IplImageを作る
-            IplImage data = Cv.CreateImage(new CvSize(width, height), imageType, 1);
+            IplImage data = Cv.CreateImage(new CvSize(width, height), (BitDepth)imageType, 1);
             //IplImage内に、先ほど作った領域から画像データをコピーする
             data.CopyPixelData(ptr);
             //領域を解放する
