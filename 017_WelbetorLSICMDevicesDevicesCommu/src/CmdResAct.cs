@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Xml.Serialization;
 namespace Welbetor.LS.ICM.Devices.DevicesCommunication
@@ -21,6 +23,62 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             actQuery = (prms, it) => !returnsError;
             actWrite = (prms, it) => !returnsError;
         }
+        /// <summary>
+        /// Handler for one command name. It answers writes and queries with the same action, which
+        /// tells them apart by the parameters it gets.
+        /// </summary>
+        public CmdResAct(string matchStr, Func<string[], ICmdResAct, bool> act)
+            : this((List<CmdResAct>)null, matchStr, act)
+        {
+        }
+        /// <summary>
+        /// Handler added to a group list. The first handler of a name in the list writes and the
+        /// second answers queries, so a set/query pair under one name acts as one command whichever
+        /// of the two is looked up; further handlers of the name take over the pair's actions.
+        /// </summary>
+        public CmdResAct(List<CmdResAct> list, string matchStr, Func<string[], ICmdResAct, bool> act)
+            : this()
+        {
+            this.matchStr = matchStr;
+            var head = list?.Find(x => x.MatchStr == matchStr);
+            if (head == null)
+            {
+                actQuery = act;
+                actWrite = act;
+            }
+            else
+            {
+                if (head.ActQuery == head.ActWrite)
+                {
+                    head.ActQuery = act;
+                }
+                actWrite = head.ActWrite;
+                actQuery = head.ActQuery;
+            }
+            list?.Add(this);
+        }
+        /// <summary>
+        /// Handler of a command that several sensors share: matchStrs are the sensor numbers that
+        /// the command is answered for.
+        /// </summary>
+        public CmdResAct(IEnumerable<string> matchStrs, string command, Func<string[], ICmdResAct, bool> act)
+            : this((List<CmdResAct>)null, command, act)
+        {
+            this.SubMatchStrs = matchStrs.ToList();
+        }
+        /// <summary>
+        /// Handler whose match string is the comma-joined names (empty for none).
+        /// </summary>
+        public CmdResAct(IEnumerable<string> matchStrs, Func<string[], ICmdResAct, bool> act, bool returnsError)
+            : this((List<CmdResAct>)null, string.Join(",", matchStrs), act)
+        {
+            this.returnsError = returnsError;
+        }
+        /// <summary>
+        /// Sensor numbers a shared command answers for; null for a plain handler.
+        /// </summary>
+        [XmlIgnore]
+        public List<string> SubMatchStrs { get; private set; }
         private string matchStr;
         public virtual string MatchStr
         {

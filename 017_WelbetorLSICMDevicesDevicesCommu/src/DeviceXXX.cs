@@ -149,6 +149,32 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             return SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1];
         }
         // パラメーターの取得 //
+        // パラメーターの取得 (チャンネルなし) //
+        public int GetParameter(string secondaryCommand)
+        {
+            // A query without a channel: primary "A" and command "X" give "AX,?".
+            string command = AddQuery(PrimaryChar + secondaryCommand);
+
+            // Return value
+            return int.Parse(SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1]);
+        }
+
+        public float GetParameterFloat(string secondaryCommand)
+        {
+            string command = AddQuery(PrimaryChar + secondaryCommand);
+
+            // Return value
+            return float.Parse(SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1]);
+        }
+
+        public string GetParameterString(string secondaryCommand)
+        {
+            string command = AddQuery(PrimaryChar + secondaryCommand);
+
+            // Return value
+            return SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1];
+        }
+
         public List<int> GetParameterIntList(string secondaryCommand, int ch)
         {
             string command = AddQuery(MakeCommand(secondaryCommand, ch));

@@ -509,7 +509,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
                 // The room environment sensor always reports the fixed room-air status and never
                 // follows a control channel.
-                if(sensorCh == EThermoSensorChNum.No12Ch)
+                if(sensorCh == EThermoSensorChNum.RoomAir)
                 {
                     cmdResActList.Add(new CmdResAct
                     {
@@ -526,20 +526,20 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 // rebuilt on each loop pass, and each closure captures its own copy together with
                 // its own sensorCh.
                 Dictionary<EThermoSensorChNum, EDaCtrlChNum> SensordaDic = new Dictionary<EThermoSensorChNum, EDaCtrlChNum>{
-                    { EThermoSensorChNum.No1Ch, EDaCtrlChNum.No1ch },
-                    { EThermoSensorChNum.No2Ch, EDaCtrlChNum.No1ch },
-                    { EThermoSensorChNum.No3Ch, EDaCtrlChNum.No1ch },
-                    { EThermoSensorChNum.No4Ch, EDaCtrlChNum.No1ch },
-                    { EThermoSensorChNum.No5Ch, EDaCtrlChNum.No1ch },
-                    { EThermoSensorChNum.No6Ch, EDaCtrlChNum.No1ch },
-                    { EThermoSensorChNum.No8Ch, EDaCtrlChNum.No2ch },
-                    { EThermoSensorChNum.No9Ch, EDaCtrlChNum.No3ch },
-                    { EThermoSensorChNum.No10Ch, EDaCtrlChNum.No4ch },
-                    { EThermoSensorChNum.No11Ch, EDaCtrlChNum.No5ch },
+                    { EThermoSensorChNum.ObjectiveLenz1, EDaCtrlChNum.ObjectiveLenz },
+                    { EThermoSensorChNum.ObjectiveLenz2, EDaCtrlChNum.ObjectiveLenz },
+                    { EThermoSensorChNum.ObjectiveLenz3, EDaCtrlChNum.ObjectiveLenz },
+                    { EThermoSensorChNum.ObjectiveLenz4, EDaCtrlChNum.ObjectiveLenz },
+                    { EThermoSensorChNum.ObjectiveLenz5, EDaCtrlChNum.ObjectiveLenz },
+                    { EThermoSensorChNum.ObjectiveLenz6, EDaCtrlChNum.ObjectiveLenz },
+                    { EThermoSensorChNum.PreHeater, EDaCtrlChNum.PreHeater },
+                    { EThermoSensorChNum.UpperOrRightPeltier, EDaCtrlChNum.UpperOrRightPeltier },
+                    { EThermoSensorChNum.LowerOrLeftPeltier, EDaCtrlChNum.LowerOrLeftPeltier },
+                    { EThermoSensorChNum.GlassHeater, EDaCtrlChNum.GlassHeater },
                 };
 
                 Dictionary<EThermoSensorChNum, ESsCtrlChNum> SensorSsrDic = new Dictionary<EThermoSensorChNum, ESsCtrlChNum>{
-                    { EThermoSensorChNum.No13Ch, ESsCtrlChNum.No1ch }
+                    { EThermoSensorChNum.ZMotor, ESsCtrlChNum.SSR }
                 };
 
                 cmdResActList.Add(new CmdResAct
@@ -602,13 +602,13 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
             // Reference sensor for each control channel. It agrees with the sensor-to-channel maps
             // used by TC_CURRTEMP above.
-            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.No1ch).ToString(), ResStr = ((int)EThermoSensorChNum.No1Ch).ToString() });
-            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.No2ch).ToString(), ResStr = ((int)EThermoSensorChNum.No8Ch).ToString() });
-            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.No3ch).ToString(), ResStr = ((int)EThermoSensorChNum.No9Ch).ToString() });
-            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.No4ch).ToString(), ResStr = ((int)EThermoSensorChNum.No10Ch).ToString() });
-            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.No5ch).ToString(), ResStr = ((int)EThermoSensorChNum.No11Ch).ToString() });
-            cmdResActList.Add(new CmdResAct { MatchStr = "TC_SSREFTMCH," + ((int)ESsCtrlChNum.No1ch).ToString(), ResStr = ((int)EThermoSensorChNum.No13Ch).ToString() });
-            cmdResActList.Add(new CmdResAct { MatchStr = "TC_SSREFTMCH," + ((int)ESsCtrlChNum.No2ch).ToString(), ResStr = ((int)EThermoSensorChNum.No14Ch).ToString() });
+            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.ObjectiveLenz).ToString(), ResStr = ((int)EThermoSensorChNum.ObjectiveLenz1).ToString() });
+            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.PreHeater).ToString(), ResStr = ((int)EThermoSensorChNum.PreHeater).ToString() });
+            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.UpperOrRightPeltier).ToString(), ResStr = ((int)EThermoSensorChNum.UpperOrRightPeltier).ToString() });
+            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.LowerOrLeftPeltier).ToString(), ResStr = ((int)EThermoSensorChNum.LowerOrLeftPeltier).ToString() });
+            cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAREFTMCH," + ((int)EDaCtrlChNum.GlassHeater).ToString(), ResStr = ((int)EThermoSensorChNum.GlassHeater).ToString() });
+            cmdResActList.Add(new CmdResAct { MatchStr = "TC_SSREFTMCH," + ((int)ESsCtrlChNum.SSR).ToString(), ResStr = ((int)EThermoSensorChNum.ZMotor).ToString() });
+            cmdResActList.Add(new CmdResAct { MatchStr = "TC_SSREFTMCH," + ((int)ESsCtrlChNum.Spare).ToString(), ResStr = ((int)EThermoSensorChNum.Spare).ToString() });
             cmdResActList.Add(new CmdResAct { MatchStr = "TC_DAMODE,1", ResStr = "0" });
             // One set of on/PID/target entries per DA control channel, all starting at "0". A
             // channel therefore starts with control off, and its TC_CURRTEMP shows room air.

@@ -88,7 +88,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             foreach (EICMThermoSensorChNum sensorCh in Enum.GetValues(typeof(EICMThermoSensorChNum)))
             {
                 int channel = (int)sensorCh;
-                if (sensorCh == EICMThermoSensorChNum.Inside)
+                if (sensorCh == EICMThermoSensorChNum.InHousing1)
                 {
                     // 温度コントローラ室温の現在温度は常に25.0℃
                     cmdResActList.Add(
@@ -103,12 +103,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
                 // センサとSSRチャンネルの対応
                 var sensorssrDic = new Dictionary<EICMThermoSensorChNum, EICMSsCtrlChNum>();
-                sensorssrDic.Add(EICMThermoSensorChNum.Sensor1, EICMSsCtrlChNum.Channel01);
-                sensorssrDic.Add(EICMThermoSensorChNum.Sensor2, EICMSsCtrlChNum.Channel02);
-                sensorssrDic.Add(EICMThermoSensorChNum.Sensor3, EICMSsCtrlChNum.Channel03);
-                sensorssrDic.Add(EICMThermoSensorChNum.Penetrate, EICMSsCtrlChNum.Channel04);
-                sensorssrDic.Add(EICMThermoSensorChNum.Sensor4, EICMSsCtrlChNum.Channel05);
-                sensorssrDic.Add(EICMThermoSensorChNum.Sensor5, EICMSsCtrlChNum.Channel06);
+                sensorssrDic.Add(EICMThermoSensorChNum.TopStageHeater1, EICMSsCtrlChNum.TopStageHeater1);
+                sensorssrDic.Add(EICMThermoSensorChNum.TopStageHeater2, EICMSsCtrlChNum.TopStageHeater2);
+                sensorssrDic.Add(EICMThermoSensorChNum.TopStageHeater3, EICMSsCtrlChNum.TopStageHeater3);
+                sensorssrDic.Add(EICMThermoSensorChNum.LensChnager, EICMSsCtrlChNum.LensChnager);
+                sensorssrDic.Add(EICMThermoSensorChNum.MiddleStageHeater1, EICMSsCtrlChNum.MiddleStageHeater1);
+                sensorssrDic.Add(EICMThermoSensorChNum.MiddleStageHeater2, EICMSsCtrlChNum.MiddleStageHeater2);
                 var cmdTargetTemp = new CmdResAct
                 {
                     MatchStr = "TC_CURRTEMP," + channel,

@@ -42,7 +42,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                 motorCommand.Pos = int.Parse(prms[3]);
 
                                 // Emulate to move device in emulator UI
-                                if (MotorBoardID.Motor1 == boardCh && AxisNum.Axis1 == axisCh)
+                                if (MotorBoardID.Board1 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     emurateParams.StagePositionXPos = motorCommand.Pos;
                                     // The pulse text for the screen comes from a lookup on ("CQ",
@@ -54,7 +54,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                         emurateParams.StagePositionStrX = pulse.ToString();
                                     }
                                 }
-                                else if (MotorBoardID.Motor2 == boardCh && AxisNum.Axis1 == axisCh)
+                                else if (MotorBoardID.Board2 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     emurateParams.StagePositionYPos = motorCommand.Pos;
                                     if (xyzPosition2PulseDic.TryGetValue(Tuple.Create("CQ", 2, motorCommand.Pos), out int pulse))
@@ -62,7 +62,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                         emurateParams.StagePositionStrY = pulse.ToString();
                                     }
                                 }
-                                else if (MotorBoardID.Motor3 == boardCh && AxisNum.Axis1 == axisCh)
+                                else if (MotorBoardID.Board3 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     emurateParams.ZPosition = motorCommand.Pos;
                                     // The lookup uses ZPosition, which was just set to
@@ -107,7 +107,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                 // The three mapped pairs overwrite it just below.
                                 motorCommand.Pulse = int.Parse(prms[3]);
                                 motorCommand.Pos = -1;
-                                if (MotorBoardID.Motor1 == boardCh && AxisNum.Axis1 == axisCh)
+                                if (MotorBoardID.Board1 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     emurateParams.StagePositionStrX = motorCommand.Pulse.ToString();
                                     // UpdatePulse2Position converts the pulse back to a position.
@@ -117,14 +117,14 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                     motorCommand.Pos = pos;
                                     emurateParams.StagePositionXPos = pos;
                                 }
-                                else if (MotorBoardID.Motor2 == boardCh && AxisNum.Axis1 == axisCh)
+                                else if (MotorBoardID.Board2 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     emurateParams.StagePositionStrY = motorCommand.Pulse.ToString();
                                     UpdatePulse2Position("CQ", 2, motorCommand.Pulse, out int pos);
                                     motorCommand.Pos = pos;
                                     emurateParams.StagePositionYPos = pos;
                                 }
-                                else if (MotorBoardID.Motor3 == boardCh && AxisNum.Axis1 == axisCh)
+                                else if (MotorBoardID.Board3 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     emurateParams.ZMMove(motorCommand.Pulse.ToString());
                                     UpdatePulse2Position("CQ", 3, motorCommand.Pulse, out int pos);
@@ -169,7 +169,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                 // As with MT_MOVE, the position becomes -1 unless the pair maps to
                                 // a screen axis.
                                 motorCommand.Pos = -1;
-                                if (MotorBoardID.Motor1 == boardCh && AxisNum.Axis1 == axisCh)
+                                if (MotorBoardID.Board1 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     // The screen pulse for X is advanced from its own displayed
                                     // text, not from motorCommand.Pulse. The two only stay equal
@@ -182,7 +182,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                     motorCommand.Pos = pos;
                                     emurateParams.StagePositionXPos = pos;
                                 }
-                                else if (MotorBoardID.Motor2 == boardCh && AxisNum.Axis1 == axisCh)
+                                else if (MotorBoardID.Board2 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     int currentPulse = int.Parse(emurateParams.StagePositionStrY);
                                     emurateParams.StagePositionStrY = (currentPulse + int.Parse(prms[3])).ToString();
@@ -191,7 +191,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                     motorCommand.Pos = pos;
                                     emurateParams.StagePositionYPos = pos;
                                 }
-                                else if (MotorBoardID.Motor3 == boardCh && AxisNum.Axis1 == axisCh)
+                                else if (MotorBoardID.Board3 == boardCh && AxisNum.Axis1 == axisCh)
                                 {
                                     // Z is moved relatively using the raw parameter text. The
                                     // stored Pos still comes from the accumulated

@@ -120,7 +120,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         /// <summary>
         /// indicator glow pattern for test
         /// </summary>
-        private IndicatorPattern indicatorPattern = IndicatorPattern.SlowBlinking;
+        private IndicatorPattern indicatorPattern = IndicatorPattern.Blink2;
 
         /// <summary>
         /// command & response object.

@@ -99,7 +99,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
                 // Uses the same door convention as SS2kEmulateParams: Position 2 is open, 1 is
                 // closed. The stage is then moved to (2, 2) when open or (1, 1) when closed.
-                this.SS2kEmuParams.CoverDoor[CoverDoorCh.TSH].Position = Source.IsDoorOpened ? 2 : 1;
+                this.SS2kEmuParams.CoverDoor[CoverDoorCh.Incubator].Position = Source.IsDoorOpened ? 2 : 1;
                 int w = Source.IsDoorOpened ? 2 : 1;
                 ICMEmuCommandsMaker.UpdateXYStagePostion(this, w, w);
             }

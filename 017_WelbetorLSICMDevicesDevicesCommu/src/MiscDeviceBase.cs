@@ -175,6 +175,22 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         }
 
         /// <summary>
+        /// Mixed values, the first one being the channel: ("PX", 1, "IND", 2) gives "PX,1,IND,2".
+        /// Each value uses its default ToString form.
+        /// </summary>
+        protected string CombineSetCommandStr(string command, params object[] paramList)
+        {
+            string combinedCmd = DeviceID + command;
+
+            foreach (object param in paramList)
+            {
+                combinedCmd = combinedCmd + Delimiters[0].ToString() + param.ToString();
+            }
+
+            return combinedCmd;
+        }
+
+        /// <summary>
         /// コマンドの作成を行います。
         /// </summary>
         /// <param name="command">コマンド</param>

@@ -103,17 +103,17 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             this.CoverDoor = new Dictionary<CoverDoorCh, CoverDoorEmulator>()
             {
                 {CoverDoorCh.TipRack,new CoverDoorEmulator()},
-                {CoverDoorCh.TSH,new CoverDoorEmulator()},
+                {CoverDoorCh.Incubator,new CoverDoorEmulator()},
                 {CoverDoorCh.SampleRack,new CoverDoorEmulator()}
             };
             // Every valve starts Off.
             this.SolenoidValve = new Dictionary<SolenoidValveCh, OnOff>()
             {
-                {SolenoidValveCh.Valve1,OnOff.Off},
-                {SolenoidValveCh.Valve2,OnOff.Off},
-                {SolenoidValveCh.Valve3,OnOff.Off},
-                {SolenoidValveCh.Valve4,OnOff.Off},
-                {SolenoidValveCh.Valve5,OnOff.Off}
+                {SolenoidValveCh.Valve1,OnOff.OFF},
+                {SolenoidValveCh.Valve2,OnOff.OFF},
+                {SolenoidValveCh.Valve3,OnOff.OFF},
+                {SolenoidValveCh.Valve4,OnOff.OFF},
+                {SolenoidValveCh.Valve5,OnOff.OFF}
             };
             WaterSupplier = new WaterSupplierEmulator();
             TempController = new TemperatureEmulator();

@@ -179,7 +179,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     {
                         // Logged only after WriteLine returns, so a failed send is never logged as
                         // sent.
-                        FrameWorkService.Provider.Current.WriteLog(new FrameWorkService.ComLog() { Direction = FrameWorkService.ComLog.EDirection.Sent, Message = sndMsg, Peer = this.Peer });
+                        FrameWorkService.Provider.Current.WriteLog(new FrameWorkService.ComLog() { Direction = FrameWorkService.ComLog.EDirection.SD, Message = sndMsg, Peer = this.Peer });
                     }
                 }
                 catch (Exception e)
@@ -241,7 +241,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     this.propReplyMessage = ReadLine();
                     if (this.propIsTraceable)
                     {
-                        FrameWorkService.Provider.Current.WriteLog(new FrameWorkService.ComLog() { Direction = FrameWorkService.ComLog.EDirection.Receive, Message = this.propReplyMessage, Peer = this.Peer });
+                        FrameWorkService.Provider.Current.WriteLog(new FrameWorkService.ComLog() { Direction = FrameWorkService.ComLog.EDirection.RD, Message = this.propReplyMessage, Peer = this.Peer });
                     }
                 }
                 catch (Exception e)
@@ -271,7 +271,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     replyMessage = ReadLine();
                     if (this.propIsTraceable)
                     {
-                        FrameWorkService.Provider.Current.WriteLog(new FrameWorkService.ComLog() { Direction = FrameWorkService.ComLog.EDirection.Receive, Message = replyMessage, Peer = this.Peer });
+                        FrameWorkService.Provider.Current.WriteLog(new FrameWorkService.ComLog() { Direction = FrameWorkService.ComLog.EDirection.RD, Message = replyMessage, Peer = this.Peer });
                     }
                 }
                 catch (Exception e)

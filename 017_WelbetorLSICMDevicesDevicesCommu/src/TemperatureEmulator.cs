@@ -82,7 +82,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
         #region Settings
         public OnOff ManualCtrl { get; set; }
-        public OnOff AutoCtrl { get; set; } = OnOff.On;
+        public OnOff AutoCtrl { get; set; } = OnOff.ON;
         public float TargetTemp { get; set; } = 37.0f;
         public float MaxTargetTemp { get; set; } = 55.0f;
         /// <summary>

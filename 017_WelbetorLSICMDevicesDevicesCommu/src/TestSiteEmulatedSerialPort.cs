@@ -97,7 +97,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         #region param editor
 
         private bool isEmuParamsEditerActive;
-        private static Window emuParamsEditer;
+        // Typed by its WindowsBase base class, so the emulator class itself loads where WPF is absent;
+        // the editor window is only touched in ShowEmuParamsEditer.
+        private static DispatcherObject emuParamsEditer;
         private static Thread newWindowThread = null;
         public static string IconSource {get; set;}
 
@@ -127,15 +129,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
 
             Thread.CurrentThread.Name = "EmulaterWindow";
-            if (PortName == ICM_SpecialPortName || PortName == SS2K_SpecialPortName || PortName == CQV_SpecialPortName)
-            {
-                emuParamsEditer = new ICMEmuParamsEditer(EmurateParams);
-            }
-            else if (PortName == SpecialPortName)
-            {
-                emuParamsEditer = new EmuParamsEditer(EmurateParams);
-            }
-            else if (PortName == SS2K_MiscDeviceName ||
+            if (PortName == SS2K_MiscDeviceName ||
                 PortName == SS2K_LaserSensor ||
                 PortName == SS2K_Reader ||
                 PortName == SS2K_JigName ||
@@ -144,20 +138,35 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 // These devices have no editor window, so no dispatcher is bound to them.
                 return;
             }
+            ShowEmuParamsEditer();
+        }
+
+        private void ShowEmuParamsEditer()
+        {
+            Window editer = null;
+            if (PortName == ICM_SpecialPortName || PortName == SS2K_SpecialPortName || PortName == CQV_SpecialPortName)
+            {
+                editer = new ICMEmuParamsEditer(EmurateParams);
+            }
+            else if (PortName == SpecialPortName)
+            {
+                editer = new EmuParamsEditer(EmurateParams);
+            }
+            emuParamsEditer = editer;
 
             // Gives the parameter tables the window's dispatcher so updates from emulator tasks
             // can be marshalled to the editor.
-            EmurateParams.BindingWindowsDispatcher = emuParamsEditer.Dispatcher;
+            EmurateParams.BindingWindowsDispatcher = editer.Dispatcher;
 
             var icourceConverter = new ImageSourceConverter();
             if(IconSource != null)
             {
-                emuParamsEditer.Icon = (ImageSource)icourceConverter.ConvertFromString("pack://application:,,,/OperationWindowICM;component/Resources/" + IconSource);
+                editer.Icon = (ImageSource)icourceConverter.ConvertFromString("pack://application:,,,/OperationWindowICM;component/Resources/" + IconSource);
             }       
             System.Threading.Thread.Sleep(1000);
 
-            emuParamsEditer.Show();
-            emuParamsEditer.WindowState = WindowState.Minimized;
+            editer.Show();
+            editer.WindowState = WindowState.Minimized;
 
             // Mode for not called windows
             if (isTestProcess)

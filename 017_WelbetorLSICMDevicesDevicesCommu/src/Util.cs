@@ -56,18 +56,14 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
         public static long QueryPerformanceCounter()
         {
-            // If the native call fails, the value may stay Int64.MinValue; the return flag is
-            // ignored.
-            long val = Int64.MinValue;
-            QueryPerformanceCounterNative(ref val);
-            return val;
+            // Stopwatch reads the same performance counter on Windows and also runs where Kernel32
+            // is absent (Mono on Linux).
+            return System.Diagnostics.Stopwatch.GetTimestamp();
         }
 
         public static long QueryPerformanceFrequency()
         {
-            long val = Int64.MinValue;
-            QueryPerformanceFrequencyNative(ref val);
-            return val;
+            return System.Diagnostics.Stopwatch.Frequency;
         }
     }
 }

@@ -64,11 +64,11 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication.CQV
             }
 
             // Remove not used Objective and Wheel Motor
-            MotorCommandDic.Remove(new Tuple<MotorBoardID, AxisNum>(MotorBoardID.Comp4, AxisNum.AxisNum2));
-            MotorCommandDic.Remove(new Tuple<MotorBoardID, AxisNum>(MotorBoardID.Comp5, AxisNum.AxisNum2));
+            MotorCommandDic.Remove(new Tuple<MotorBoardID, AxisNum>(MotorBoardID.Board4, AxisNum.Axis2));
+            MotorCommandDic.Remove(new Tuple<MotorBoardID, AxisNum>(MotorBoardID.Board5, AxisNum.Axis2));
             // The dictionary ends with every board and axis pair except these three. Remove
             // returns false rather than throwing if a pair is absent.
-            MotorCommandDic.Remove(new Tuple<MotorBoardID, AxisNum>(MotorBoardID.TiNikon, AxisNum.AxisNum2));
+            MotorCommandDic.Remove(new Tuple<MotorBoardID, AxisNum>(MotorBoardID.Board7, AxisNum.Axis2));
         }
 
         #endregion

@@ -1,0 +1,14 @@
+namespace Welbetor.LS.ICM.Devices.DeviceInterface
+{
+    /// <summary>
+    /// Filter wheels of the extended filter unit; BFW addresses both wheels.
+    /// </summary>
+    public enum IFilterWheelCH
+    {
+        CH1 = 1,
+        CH2 = 2,
+        BFW = 3,
+        Ch1 = CH1,
+        Ch2 = CH2
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
+{
+    public enum ResetMode
+    {
+    }
+}

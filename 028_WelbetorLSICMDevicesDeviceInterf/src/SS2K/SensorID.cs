@@ -1,0 +1,7 @@
+namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
+{
+    public enum SensorID
+    {
+        LaserPower = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
+{
+    public enum SyringePosition
+    {
+        Origin,
+        Error = -1
+    }
+}
