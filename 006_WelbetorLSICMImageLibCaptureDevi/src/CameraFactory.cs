@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.C4742_80_12AG;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera;
@@ -31,13 +31,13 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
             // hard-coded models, so a name handled both here and in a branch above uses the
             // branch.
             Dictionary<CameraName, ICameraCrator> creater = new Dictionary<CameraName, ICameraCrator>();
-            creater.Add(CameraName.OrcaFlash4_0, new Camera.Hamamatsu.OrcaFlash4_CameraCreator());
-            creater.Add(CameraName.OrcaFusion, new Camera.Hamamatsu.OrcaFusion_CameraCreator());
+            creater.Add(CameraName.ORCA_Flash_40, new Camera.Hamamatsu.OrcaFlash4_CameraCreator());
+            creater.Add(CameraName.ORCA_Fusion, new Camera.Hamamatsu.OrcaFusion_CameraCreator());
 
             // Each branch sets SpecDefault and Spec to the same specification object, and
             // PropertyDefault and Property to the same property object, so a later change through
             // one is seen through the other.
-            if (param.Camera.Name == CameraName.ImagEM_1K)
+            if (param.Camera.Name == CameraName.C9100_13)
             {
                 // The info variables all read param.Camera; the assignments reach the caller's
                 // configuration only if CameraInfo is a reference type.
@@ -50,7 +50,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 specDefault.SensorVerticalPixels = 0x200;
                 specDefault.HorizonalCellSize_um = 16M;
                 specDefault.VerticalCellSize_um = 16M;
-                specDefault.GainType = CameraParameter.ECameraGainType.FixValue;
+                specDefault.GainType = CameraParameter.ECameraGainType.Percent;
                 // Binning values offered for this model; Property.Binning starts at 1, which must
                 // be one of them.
                 specDefault.AvailableBinnings = new int[] { 1, 2, 4 };
@@ -77,7 +77,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 cameraFunction = provider;
                 property = provider;
             }
-            else if (param.Camera.Name == CameraName.ImagEM_X2_1k)
+            else if (param.Camera.Name == CameraName.C9100_14)
             {
                 CameraParameter.CameraInfo info5 = param.Camera;
                 CameraParameter.CameraInfo info6 = param.Camera;
@@ -88,7 +88,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 specification2.SensorVerticalPixels = 0x400;
                 specification2.HorizonalCellSize_um = 13M;
                 specification2.VerticalCellSize_um = 13M;
-                specification2.GainType = CameraParameter.ECameraGainType.FixValue;
+                specification2.GainType = CameraParameter.ECameraGainType.Percent;
                 specification2.AvailableBinnings = new int[] { 1, 2, 4 };
                 info6.SpecDefault = specification2 = specification2;
                 info5.Spec = specification2;
@@ -110,7 +110,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 cameraFunction = imagEMX2;
                 property = imagEMX2;
             }
-            else if (param.Camera.Name == CameraName.ImagEM_X2_2k)
+            else if (param.Camera.Name == CameraName.ORCA)
             {
                 CameraParameter.CameraInfo info9 = param.Camera;
                 CameraParameter.CameraInfo info10 = param.Camera;
@@ -121,7 +121,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 specification3.SensorVerticalPixels = 0x7d0;
                 specification3.HorizonalCellSize_um = new decimal(6.5);
                 specification3.VerticalCellSize_um = new decimal(6.5);
-                specification3.GainType = CameraParameter.ECameraGainType.FixValue;
+                specification3.GainType = CameraParameter.ECameraGainType.Percent;
                 // This model also offers binning 8 besides 1, 2 and 4.
                 specification3.AvailableBinnings = new int[] { 1, 2, 4, 8 };
                 info10.SpecDefault = specification3 = specification3;
@@ -147,7 +147,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 cameraFunction = dummy;
                 property = dummy;
             }
-            else if (param.Camera.Name == CameraName.Apo_TIRF)
+            else if (param.Camera.Name == CameraName.DUMMY)
             {
                 CameraParameter.CameraInfo info13 = param.Camera;
                 CameraParameter.CameraInfo info14 = param.Camera;
@@ -158,7 +158,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 specification4.SensorVerticalPixels = 0x200;
                 specification4.HorizonalCellSize_um = 16M;
                 specification4.VerticalCellSize_um = 16M;
-                specification4.GainType = CameraParameter.ECameraGainType.FixValue;
+                specification4.GainType = CameraParameter.ECameraGainType.Percent;
                 specification4.AvailableBinnings = new int[] { 1, 2, 4 };
                 info14.SpecDefault = specification4 = specification4;
                 info13.Spec = specification4;
@@ -192,7 +192,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 specification5.SensorVerticalPixels = 0x540;
                 specification5.HorizonalCellSize_um = new decimal(6.45);
                 specification5.VerticalCellSize_um = new decimal(6.45);
-                specification5.GainType = CameraParameter.ECameraGainType.FixValue;
+                specification5.GainType = CameraParameter.ECameraGainType.Percent;
                 specification5.AvailableBinnings = new int[] { 1, 2, 4 };
                 info18.SpecDefault = specification5 = specification5;
                 info17.Spec = specification5;
@@ -213,7 +213,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 cameraFunction = c4742;
                 property = c4742;
             }
-            else if (param.Camera.Name == CameraName.Zyla_1)
+            else if (param.Camera.Name == CameraName.Zyla_55)
             {
                 CameraParameter.CameraInfo info21 = param.Camera;
                 CameraParameter.CameraInfo info22 = param.Camera;
@@ -226,7 +226,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 specification6.VerticalCellSize_um = new decimal(6.5);
                 // Zyla uses DualProperty gain, so dark frame gain is chosen by name through
                 // GainSelectForDarkFrameAcquisition_percent instead of a percent list.
-                specification6.GainType = CameraParameter.ECameraGainType.DualProperty;
+                specification6.GainType = CameraParameter.ECameraGainType.Select;
                 specification6.AvailableBinnings = new int[] { 1, 2, 4, 8 };
                 info22.SpecDefault = specification6 = specification6;
                 info21.Spec = specification6;

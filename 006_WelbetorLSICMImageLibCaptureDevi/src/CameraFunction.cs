@@ -90,7 +90,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
             {
                 camProp.IFunc.Open();
                 camProp.IProp.IGrabber.RegistCallback(CallBack);
-                camProp.Status = ECameraStatus.Working;
+                camProp.Status = ECameraStatus.OK;
             }
             catch
             {
@@ -104,14 +104,14 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
         public void Close()
         {
             // 撮像中の場合は撮像終了する
-            if (camProp.AcquireMode == ECameraAcquireMode.Capture
-                && camProp.Status != ECameraStatus.Closed)
+            if (camProp.AcquireMode == ECameraAcquireMode.FreeRunning
+                && camProp.Status != ECameraStatus.CLOSED)
             {
                 // Capture is stopped before the status becomes Closed, because the check above
                 // relies on the status not yet being Closed.
                 camProp.IFunc.CaptureStop();
             }
-            camProp.Status = ECameraStatus.Closed;
+            camProp.Status = ECameraStatus.CLOSED;
             // グラバークローズ
             if (camProp.IProp.IGrabber != null)
             {
@@ -132,7 +132,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
         {
             if (camProp.IsClosed)
             {
-                return ECameraStatus.Closed;
+                return ECameraStatus.CLOSED;
             }
             return camProp.IProp.Status;
         }
@@ -323,7 +323,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
         public void SetParameter(uint ulExposure, int gain_percent, int binning)
         {
             // モードの変更は静止画にしかしないので、それ以前にstopする
-            SetAcquireMode(ECameraAcquireMode.Snap);
+            SetAcquireMode(ECameraAcquireMode.PcTrigger);
 
             SetExposureTime_us(ulExposure);
 
@@ -575,7 +575,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
 
                     // A skipped frame only marks the device status as Error; capture is not
                     // stopped here.
-                    camProp.IProp.Status = ECameraStatus.Error;
+                    camProp.IProp.Status = ECameraStatus.ERROR;
                     Provider.Current.WriteLog(new TraceLog { Information = "***** Grab Error FRAMESKIP" }); //tempTrace
 
                     break;

@@ -8,7 +8,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
     /// </summary>
     public class CameraInitializeCaptureForORCAFusion : CameraSequence, ICameraSequenceMethod
     {
-        public CameraInitializeCaptureForORCAFusion() : base("CameraInitializeCaptureForORCAFusion", RequestTiming.CaptureInitialize )
+        public CameraInitializeCaptureForORCAFusion() : base("CameraInitializeCaptureForORCAFusion", RequestTiming.None )
         {
         }
 

@@ -48,8 +48,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
         {
             CameraParameter para = new CameraParameter();
 
-            return CreateParameter(CameraProviderItems.CameraName.DUMMY_CAMERA, CameraParameter.ECameraGainType.IGNORE_GAIN_AND_TARGET, camIniSourceFolder, camIniFileRelativePath, 
-                Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.GrabberName.DUMMY_GRABBER, CameraProviderItems.DeviceInterfaceType.DUMMY, CameraProviderItems.DeviceInterfaceName.DUMMY, -1, -1, "-1", "", "",
+            return CreateParameter(CameraProviderItems.CameraName.DUMMY, CameraParameter.ECameraGainType.Index, camIniSourceFolder, camIniFileRelativePath, 
+                Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.GrabberName.DUMMY, CameraProviderItems.DeviceInterfaceType.DUMMY, CameraProviderItems.DeviceInterfaceName.DUMMY, -1, -1, "-1", "", "",
                 ImageRotation.CreateImageRotation(RotateFlipType.RotateNoneFlipNone));
         }
 
@@ -57,8 +57,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
         {
             CameraParameter para = new CameraParameter();
 
-            return CreateParameter(CameraProviderItems.CameraName.DUMMY_CAMERA, CameraParameter.ECameraGainType.IGNORE_GAIN_AND_TARGET, "", "",
-                Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.GrabberName.DUMMY_GRABBER, CameraProviderItems.DeviceInterfaceType.DUMMY, CameraProviderItems.DeviceInterfaceName.DUMMY, -1, -1, "-1", "", "",
+            return CreateParameter(CameraProviderItems.CameraName.DUMMY, CameraParameter.ECameraGainType.Index, "", "",
+                Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.GrabberName.DUMMY, CameraProviderItems.DeviceInterfaceType.DUMMY, CameraProviderItems.DeviceInterfaceName.DUMMY, -1, -1, "-1", "", "",
                 ImageRotation.NoRotation );
         }
 
@@ -66,8 +66,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
         {
             CameraParameter para = new CameraParameter();
 
-            return CreateParameter(CameraProviderItems.CameraName.NO_ASSIGNED_DEVICE, CameraParameter.ECameraGainType.IGNORE_GAIN_AND_TARGET, "", "",
-                Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.GrabberName.DUMMY_GRABBER, CameraProviderItems.DeviceInterfaceType.DUMMY, CameraProviderItems.DeviceInterfaceName.NO_ASSIGNED_DEVICE, -1, -1, "-1", "", "",
+            return CreateParameter(CameraProviderItems.CameraName.NotAssigned, CameraParameter.ECameraGainType.Index, "", "",
+                Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.GrabberName.DUMMY, CameraProviderItems.DeviceInterfaceType.DUMMY, CameraProviderItems.DeviceInterfaceName.NotAssigned, -1, -1, "-1", "", "",
                 ImageRotation.CreateImageRotation(RotateFlipType.RotateNoneFlipNone));
         }
 
@@ -145,12 +145,12 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
             {
                 // Any line containing "C14440" maps to the C14440-20UP model; every other line
                 // maps to C11440-22CU.
-                CameraProviderItems.CameraName cameraName = line.Contains("C14440") == true ? CameraProviderItems.CameraName.HAMAMATSU_C14440_20UP : CameraProviderItems.CameraName.HAMAMATSU_C11440_22CU;
+                CameraProviderItems.CameraName cameraName = line.Contains("C14440") == true ? CameraProviderItems.CameraName.ORCA_Fusion : CameraProviderItems.CameraName.ORCA_Flash_40;
 
                 string camIniRelativePath = GetCameraDirectoryOfRelativePath(cameraName);
 
-                para = CreateParameter(cameraName, CameraParameter.ECameraGainType.Normal, FolderUtil.GetSystemConfiguration(true), camIniRelativePath, CameraProviderItems.GrabberName.Hamamatsu_DCAM_API,
-                    CameraProviderItems.DeviceInterfaceType.USB, CameraProviderItems.DeviceInterfaceName.USB3, ImageRotation.CreateImageRotation(RotateFlipType.RotateNoneFlipNone));
+                para = CreateParameter(cameraName, CameraParameter.ECameraGainType.Percent, FolderUtil.GetSystemConfiguration(true), camIniRelativePath, CameraProviderItems.GrabberName.DCAM,
+                    CameraProviderItems.DeviceInterfaceType.DCAM, CameraProviderItems.DeviceInterfaceName.DCAM, ImageRotation.CreateImageRotation(RotateFlipType.RotateNoneFlipNone));
 
                 // The raw model line is kept so the comparer can tell apart two cameras of the
                 // same model.
@@ -181,10 +181,10 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
             // Andor cameras are set to rotation 0 with both horizontal and vertical flips.
             ImageRotation rotation = new ImageRotation { Rotation = 0, HorizontalFrip = true, VerticalFrip = true };
 
-            string camIniRelativePath = GetCameraDirectoryOfRelativePath(CameraProviderItems.CameraName.ANDORSDK3_SYS);
+            string camIniRelativePath = GetCameraDirectoryOfRelativePath(CameraProviderItems.CameraName.Zyla_55);
 
-            para = CreateParameter(CameraProviderItems.CameraName.ANDORSDK3_SYS, CameraParameter.ECameraGainType.Normal, FolderUtil.GetSystemConfiguration(true), camIniRelativePath, CameraProviderItems.GrabberName.ANDORSDK3,
-                CameraProviderItems.DeviceInterfaceType.PCIE, CameraProviderItems.DeviceInterfaceName.PCIe, rotation);
+            para = CreateParameter(CameraProviderItems.CameraName.Zyla_55, CameraParameter.ECameraGainType.Percent, FolderUtil.GetSystemConfiguration(true), camIniRelativePath, CameraProviderItems.GrabberName.AndorSDK3,
+                CameraProviderItems.DeviceInterfaceType.AndorSDK3, CameraProviderItems.DeviceInterfaceName.AndorSDK3, rotation);
 
             // Only SIMCAM entries are dropped; the result is never null, so only Count decides
             // whether a parameter is added.

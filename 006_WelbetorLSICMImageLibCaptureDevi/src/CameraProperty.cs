@@ -90,7 +90,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
             {
                 // Status is a default-initialized auto-property, so whether a new instance counts
                 // as closed depends on the enum's zero value.
-                return Object.Equals(Status, ECameraStatus.Closed);
+                return Object.Equals(Status, ECameraStatus.CLOSED);
             }
         }
 

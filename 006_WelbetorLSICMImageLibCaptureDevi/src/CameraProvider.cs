@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
@@ -46,7 +46,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 camera.IFunction.Open();
 
                 // 定期シーケンスを実行する。
-                camera.ISequenceProvider.ExecAll(camera, rt => rt == RequestTiming.Startup);
+                camera.ISequenceProvider.ExecAll(camera, rt => rt == RequestTiming.Opened);
 
                 // Registered only after Open and the startup sequences succeed; if either throws,
                 // nothing is stored.
@@ -110,7 +110,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
             else
             {
                 //カメラの状態がOpenになっていない場合はリセットを実行する。
-                if (accessor.IFunction.GetStatus() != ECameraStatus.Open)
+                if (accessor.IFunction.GetStatus() != ECameraStatus.OK)
                 {
                     // The camera returned by Reset is handed back but not stored, so the
                     // dictionary keeps the old accessor.

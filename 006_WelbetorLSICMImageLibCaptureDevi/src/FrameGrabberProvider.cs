@@ -1,6 +1,6 @@
 using System;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AcapLib2;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam;
@@ -18,29 +18,29 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
     {
         public static IFrameGrabber CreateFrameGrabber(CameraParameter param)
         {
-            if (param.Grabber.Name == GrabberName.Win65)
+            if (param.Grabber.Name == GrabberName.AcapLib2)
             {
                 return AcapLib2DeviceProvider.Instace.CreateGrabberDevice(param);
             }
-            else if (param.Grabber.Name == GrabberName.Dummy)
+            else if (param.Grabber.Name == GrabberName.DUMMY)
             {
                 return DummyDeviceProvider.CreateDevice(param);
             }
 
             //IPM_Win5.5
-            else if (param.Grabber.Name == GrabberName.Win55)
+            else if (param.Grabber.Name == GrabberName.IPM_Win55)
             {
                 return IPM_Win55DeviceProvider.Instace.CreateGrabberDevice(param);
             }
 
             //DCAM
-            else if(param.Grabber.Name == GrabberName.Orca)
+            else if(param.Grabber.Name == GrabberName.DCAM)
             {
                 return FrameGrabber.Dcam.Provider.Instance.CreateGrabberDevice(param);
             }
 
             //Andor SDK3
-            else if (param.Grabber.Name == GrabberName.Andor)
+            else if (param.Grabber.Name == GrabberName.AndorSDK3)
             {
                 return FrameGrabber.AndorSDK3.GrabberDevice.Provider.Instance.CreateGrabberDevice(param);
             }

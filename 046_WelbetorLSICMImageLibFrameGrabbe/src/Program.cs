@@ -5,7 +5,7 @@ using System.Threading;
 using System.Windows;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.NativeDLLWrapper;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.Util.IPC;
 using Welbetor.LS.ICM.Util.Service;
 
@@ -15,8 +15,8 @@ namespace Welbetor.LS.ICM.ImageLib.FrameGrabber
     {
         private static Dictionary<string, Func<IServiceHostManager>> createServiceHostManagerDic = new Dictionary<string, Func<IServiceHostManager>>()
         {
-            { GrabberName.Dcam.ToString(), () => { return new ServiceHostManager<DcamAPIService,IDcamAPIService>(); } },
-            { GrabberName.AndorNeo.ToString(), () => { return new ServiceHostManager<AtCoreService,IAtCoreService>(); } }
+            { GrabberName.DCAM.ToString(), () => { return new ServiceHostManager<DcamAPIService,IDcamAPIService>(); } },
+            { GrabberName.AndorSDK3.ToString(), () => { return new ServiceHostManager<AtCoreService,IAtCoreService>(); } }
         };
         private static WaitHandle[] autoEvent;
 
@@ -54,8 +54,8 @@ namespace Welbetor.LS.ICM.ImageLib.FrameGrabber
             {
                 // With two or more arguments the last one names the grabber and must be a key of
                 // createServiceHostManagerDic; with only one argument AndorNeo is used. For
-                // example, "base ep1 ep2 Dcam" hosts Dcam with endpoints ep1 and ep2.
-                var taregetGrabber = e.Args.Count() > 1 ? e.Args.Last() : GrabberName.AndorNeo.ToString();
+                // example, "base ep1 ep2 DCAM" hosts DCAM with endpoints ep1 and ep2.
+                var taregetGrabber = e.Args.Count() > 1 ? e.Args.Last() : GrabberName.AndorSDK3.ToString();
                 var baseAddress = e.Args.First();
                 var endPointAddressList = new List<string>();
                 foreach (var arg in e.Args)

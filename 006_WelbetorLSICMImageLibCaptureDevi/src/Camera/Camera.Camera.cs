@@ -1,5 +1,5 @@
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Welbetor.LS.ICM.Util;
+using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
 
 namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera
 {

@@ -33,7 +33,6 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55
 
         public struct IPMCLPAR
         {
-            public uint BAUDRATE;
         }
 
         public struct IPMUSERMEMORY

@@ -9,7 +9,7 @@ namespace OpenCvSharp
     /// A 2D array of width x height elements with cn interleaved channels, row stride in bytes.
     /// An owner frees its buffer; a sub-rectangle header only points into another array.
     /// </summary>
-    public abstract class CvArr : IDisposable
+    public abstract partial class CvArr : IDisposable
     {
         internal IntPtr data;
         internal int w, h, step, cn;
@@ -119,7 +119,7 @@ namespace OpenCvSharp
     }
 
     /// <summary>An image whose rows are padded to 4 bytes, as IplImage rows are.</summary>
-    public class IplImage : CvArr
+    public partial class IplImage : CvArr
     {
         public IplImage(int width, int height, BitDepth depth, int channels) { Alloc(width, height, depth, channels, 4); }
         public IplImage(CvSize size, BitDepth depth, int channels) : this(size.Width, size.Height, depth, channels) { }
@@ -178,7 +178,7 @@ namespace OpenCvSharp
     }
 
     /// <summary>A matrix with continuous rows, or a header into another array (GetSubRect).</summary>
-    public class CvMat : CvArr
+    public partial class CvMat : CvArr
     {
         internal CvMat() { }
 

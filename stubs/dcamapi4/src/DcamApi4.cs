@@ -57,10 +57,6 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
     {
         public int size;
         public int iDeviceCount;
-        public int reserved;
-        public int initoptionbytes;
-        public IntPtr initoption;
-        public IntPtr guid;
 
         public DCAMAPI_INIT(int _)
         {
@@ -92,18 +88,11 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
     public struct DCAMBUF_FRAME
     {
         public int size;
-        public int iKind;
-        public int option;
         public int iFrame;
         public IntPtr buf;
         public int rowbytes;
-        public int type;
         public int width;
         public int height;
-        public int left;
-        public int top;
-        public int framestamp;
-        public int camerastamp;
 
         public DCAMBUF_FRAME(int iFrame)
         {
@@ -114,22 +103,17 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
 
     public struct DCAMCAP_TRANSFERINFO
     {
-        public int size;
-        public int iKind;
-        public int nNewestFrameIndex;
         public int nFrameCount;
 
         public DCAMCAP_TRANSFERINFO(int iKind)
         {
             this = default(DCAMCAP_TRANSFERINFO);
-            this.iKind = iKind;
         }
     }
 
     public struct DCAMWAIT_OPEN
     {
         public int size;
-        public int supportevent;
         public IntPtr hwait;
         public IntPtr hdcam;
     }
@@ -144,75 +128,30 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
 
     public struct DCAMREC_OPEN
     {
-        public int size;
-        public int reserved;
-        public IntPtr hrec;
-        public string path;
-        public string ext;
-        public int maxframepersession;
     }
 
     public struct DCAMREC_STATUS
     {
-        public int size;
-        public int currentsession_index;
-        public int maxframecount_per_session;
-        public int currentframe_index;
-        public int missingframe_count;
-        public int flags;
     }
 
     public struct DCAMREC_FRAME
     {
-        public int size;
-        public int iKind;
-        public int option;
-        public int iFrame;
-        public IntPtr buf;
-        public int rowbytes;
-        public int type;
-        public int width;
-        public int height;
     }
 
     public struct DCAM_METADATAHDR
     {
-        public int size;
-        public int iKind;
-        public int option;
-        public int iFrame;
     }
 
     public struct DCAM_METADATABLOCKHDR
     {
-        public DCAM_METADATAHDR hdr;
-        public int in_count;
-        public int outcount;
     }
 
     public struct DCAMPROP_ATTR
     {
-        public int cbSize;
-        public int iProp;
-        public int option;
-        public int iReserved1;
-        public int attribute;
-        public int iGroup;
-        public int iUnit;
-        public int attribute2;
-        public double valuemin;
-        public double valuemax;
-        public double valuestep;
-        public double valuedefault;
     }
 
     public struct DCAMPROP_VALUETEXT
     {
-        public int cbSize;
-        public int iProp;
-        public double value;
-        public IntPtr text;
-        public int textbytes;
     }
 
     /// <summary>

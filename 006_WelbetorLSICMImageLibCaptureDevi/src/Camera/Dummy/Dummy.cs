@@ -46,12 +46,12 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Dummy
     #region Open&Close
     public void Open()
     {
-      _status = ECameraStatus.Opened;
+      _status = ECameraStatus.OK;
     }
 
     public void Close()
     {
-      _status = ECameraStatus.Closed;
+      _status = ECameraStatus.CLOSED;
     }
     #endregion
     #region 温度
@@ -72,7 +72,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Dummy
       get 
       {
         // MicroManagerカメラは-10からであるが、ダミーカメラの場合と気象カメラは0固定して、冷却しない
-        if (_param.Camera.Name == ICaptureDevice.CameraProviderItems.CameraName.Dummy)
+        if (_param.Camera.Name == ICaptureDevice.CameraProviderItems.CameraName.DUMMY)
         {
           return 0m;
         }
@@ -88,8 +88,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Dummy
     /// </summary>
     public void GetTemperatureStatus(ref string info, ref ECameraTemperatureStatus status)
     {
-      info = ECameraTemperatureStatus.Normal.ToString();
-      status = ECameraTemperatureStatus.Normal;
+      info = ECameraTemperatureStatus.Stabilised.ToString();
+      status = ECameraTemperatureStatus.Stabilised;
     }
     #endregion
     #region ファイル画像取得開始
@@ -114,9 +114,9 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Dummy
     {
       grabber.GrabStop();
       // Only Capturing falls back to Opened; Closed or Error are left unchanged by a stop.
-      if (_status == ECameraStatus.Capturing) // キャプチャ停止により完了する
+      if (_status == ECameraStatus.OK) // キャプチャ停止により完了する
       {
-        _status = ECameraStatus.Opened;
+        _status = ECameraStatus.OK;
       }
     }
 
@@ -169,7 +169,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Dummy
       get
       {
         // MicroManagerカメラは冷却が無い
-        if (_param.Camera.Name == ICaptureDevice.CameraProviderItems.CameraName.Dummy)
+        if (_param.Camera.Name == ICaptureDevice.CameraProviderItems.CameraName.DUMMY)
         {
           return null;
         }
@@ -193,7 +193,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Dummy
 
     public EImagingDevice ImagingDevice
     {
-      get { return EImagingDevice.ITEMDLA1001; }
+      get { return EImagingDevice.DUMMY; }
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu
                 SensorVerticalPixels = 2304,
                 HorizonalCellSize_um = 6.5M,
                 VerticalCellSize_um = 6.5M,
-                GainType = CameraParameter.ECameraGainType.Gain_percent,
+                GainType = CameraParameter.ECameraGainType.Percent,
                 AvailableBinnings = new int[] { 1, 2, 4 }
             };
 

@@ -57,7 +57,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
       lock (syncRoot)
       {
         // Once Error is set, every later command on this instance fails at once, with no retry.
-        if (status == ECameraStatus.Error)
+        if (status == ECameraStatus.ERROR)
         {
           // カメラがエラー中であれば、再度メッセージを送らない
           throw new InvalidOperationException(Welbetor.LS.ICM.LocalizeResource.Properties.Resources.EXEC_CommandMisc_ECameraStatusError);
@@ -92,7 +92,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
           {
             return SendCommand(port, command, --retryValue, port.propIsTraceable);
           }
-          status = ECameraStatus.Error;
+          status = ECameraStatus.ERROR;
           // Rethrowing with "throw ex" resets the stack trace to this point.
           throw ex;
         }

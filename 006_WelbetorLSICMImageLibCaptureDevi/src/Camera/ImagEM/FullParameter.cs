@@ -29,7 +29,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
       }
       // The C914 changes are applied after load or default on every start and are not saved, so
       // they override those three values whatever the file holds.
-      if (param.Camera.Name == CameraProviderItems.CameraName.C914)
+      if (param.Camera.Name == CameraProviderItems.CameraName.C9100_14)
       {
         ChangeToC9100_14Setting(instance);//カメラを切り替え
       }

@@ -90,7 +90,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
                 // The cooling type is read after the start-up commands and later selects the
                 // temperature stability value.
                 _cooling = _statusCommand.GetCoolingType(_serialPort);
-                _status = ECameraStatus.Normal;
+                _status = ECameraStatus.OK;
             }
             catch (Exception e)
             {
@@ -107,7 +107,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
         public void Close()
         {
             // The status is set to disconnected even when no port was ever opened.
-            _status = ECameraStatus.Disconnected;
+            _status = ECameraStatus.CLOSED;
             if (_serialPort != null && _serialPort.IsOpened)
             {
                 _serialPort.ClosePort();
@@ -229,7 +229,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
         public void GetTemperatureStatus(ref string info, ref ECameraTemperatureStatus status)
         {
             info = string.Empty;
-            status = ECameraTemperatureStatus.NotSupported;
+            status = ECameraTemperatureStatus.Undefined;
         }
 
         /// <summary>
@@ -245,6 +245,32 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
                 canSet = true;
             }
             return canSet;
+        }
+
+        // Mode, fps and AOI cannot be set on this camera (see CanSetParameter).
+        public void SetAcquireMode(ECameraAcquireMode acqMode)
+        {
+        }
+
+        public void SetFPS(double? fps)
+        {
+        }
+
+        public void GetMaxFPS(ref double fps)
+        {
+        }
+
+        public void SetBinningAOI(int binning, CameraAOI aoi)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        /// <summary>
+        /// The gain is set in percent; there are no named gain settings.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<int, string> AvailableGainDetails
+        {
+            get { return new System.Collections.Generic.Dictionary<int, string>(); }
         }
 
         #endregion
@@ -387,20 +413,20 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.ImagEM
                     // even when the mode is "AMD E".
                     if (_statusCommand.GetEMGainWaningStatus(_serialPort, 3).CompareTo("EMW P") == 0)
                     {
-                        _status = ECameraStatus.Warning;
+                        _status = ECameraStatus.GAIN_PROTECTED;
                     }
                     else if (mode.CompareTo("AMD E") == 0)
                     {
-                        _status = ECameraStatus.Normal;
+                        _status = ECameraStatus.OK;
                     }
                     else
                     {
-                        _status = ECameraStatus.Error;
+                        _status = ECameraStatus.ERROR;
                     }
                 }
                 catch (Exception e)
                 {
-                    _status = ECameraStatus.Error;
+                    _status = ECameraStatus.ERROR;
                     // This logs and rethrows, so the getter throws instead of returning Error.
                     ErrorHandlring("Exception in GetStatus", e);
                 }

@@ -21,7 +21,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AcapLib2
             // Only the combination of CameraLink interface and APX3312 is supported. Anything else
             // throws.
             if (param.Grabber.DeviceInterfaceType == DeviceInterfaceType.CameraLink &&
-                param.Grabber.DeviceInterfaceName == DeviceInterfaceName.APX3312
+                param.Grabber.DeviceInterfaceName == DeviceInterfaceName.APX_3312
                 )
             {
                 return new APX_3312(param);

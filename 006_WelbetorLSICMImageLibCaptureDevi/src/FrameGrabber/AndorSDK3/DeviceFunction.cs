@@ -2,7 +2,8 @@ using System;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Zyla;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Common;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice.Model;
-using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice.Provider;
+using Model = Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice.Model;
+using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.NativeDLLWrapper;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Common;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
@@ -799,11 +800,11 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
             // Failure.
             if (strAcqMode == "Software") // ソフトトリガーモード
             {
-                acqMode = ECameraAcquireMode.SynchronousSoftTrigger;
+                acqMode = ECameraAcquireMode.PcTrigger;
             }
             else if (strAcqMode == "Internal")  // フレームレートモード
             {
-                acqMode = ECameraAcquireMode.FreeRun;
+                acqMode = ECameraAcquireMode.FreeRunning;
 
             }
             else
@@ -854,10 +855,10 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
             // camera.
             switch (acqMode)
             {
-                case ECameraAcquireMode.SynchronousSoftTrigger:
+                case ECameraAcquireMode.PcTrigger:
                     mode = "Software";
                     break;
-                case ECameraAcquireMode.FreeRun:
+                case ECameraAcquireMode.FreeRunning:
                     mode = "Internal";
                     break;
                 default:
@@ -1020,7 +1021,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
                 switch (acqMode)
                 {
                     // ソフトトリガー
-                    case ECameraAcquireMode.SynchronousSoftTrigger:
+                    case ECameraAcquireMode.PcTrigger:
                         double sensorTiming = 0;
                         double exposure = 0;
 
@@ -1042,7 +1043,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
                         break;
 
                     // フリーラン
-                    case ECameraAcquireMode.FreeRun:
+                    case ECameraAcquireMode.FreeRunning:
                         // フレームレートからタイムアウト時間を計算する
                         double frameDuration = 0;
                         double fps = 0;

@@ -180,11 +180,11 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
             bool overlap = false;
             switch (acqMode)
             {
-                case ECameraAcquireMode.Normal:
+                case ECameraAcquireMode.PcTrigger:
                     overlap = false;
                     break;
 
-                case ECameraAcquireMode.Continuous:
+                case ECameraAcquireMode.FreeRunning:
                     overlap = true;
                     break;
 
@@ -221,7 +221,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
 
             // The frame rate is only changed in Continuous mode; an explicit rate disables
             // overlap, while null restores overlap at the maximum rate.
-            if (mode.HasValue && mode == ECameraAcquireMode.Continuous)
+            if (mode.HasValue && mode == ECameraAcquireMode.FreeRunning)
             {
                 if (fps.HasValue)
                 {

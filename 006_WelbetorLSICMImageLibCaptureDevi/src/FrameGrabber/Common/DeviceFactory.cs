@@ -14,25 +14,25 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Common
         /// </summary>
         internal static IFrameGrabber CreateGrabberDevice(CameraParameter param)
         {
-            if (param.Grabber.DeviceInterfaceType == CameraProviderItems.DeviceInterfaceType.Digital)
+            if (param.Grabber.DeviceInterfaceType == CameraProviderItems.DeviceInterfaceType.CameraLink)
             {
-                if (param.Grabber.DeviceInterfaceName == CameraProviderItems.DeviceInterfaceName.AcapLib2)
+                if (param.Grabber.DeviceInterfaceName == CameraProviderItems.DeviceInterfaceName.APX_3312)
                 {
                     return new APX_3312(param);
                 }
-                else if (param.Grabber.DeviceInterfaceName == CameraProviderItems.DeviceInterfaceName.IpmSCL)
+                else if (param.Grabber.DeviceInterfaceName == CameraProviderItems.DeviceInterfaceName.IPM5512_SCL)
                 {
                     return new IPM5512_SCL(param);
                 }
             }
-            else if (param.Grabber.DeviceInterfaceType == CameraProviderItems.DeviceInterfaceType.GigE)
+            else if (param.Grabber.DeviceInterfaceType == CameraProviderItems.DeviceInterfaceType.DCAM)
             {
-                if (param.Grabber.DeviceInterfaceName == CameraProviderItems.DeviceInterfaceName.DcamAPI)
+                if (param.Grabber.DeviceInterfaceName == CameraProviderItems.DeviceInterfaceName.DCAM)
                 {
                     return new DcamGrabber(param);
                 }
             }
-            else if(param.Grabber.DeviceInterfaceType == CameraProviderItems.DeviceInterfaceType.FullColorC)
+            else if(param.Grabber.DeviceInterfaceType == CameraProviderItems.DeviceInterfaceType.AndorSDK3)
             {
                 if (param.Grabber.DeviceInterfaceName == CameraProviderItems.DeviceInterfaceName.AndorSDK3)
                 {

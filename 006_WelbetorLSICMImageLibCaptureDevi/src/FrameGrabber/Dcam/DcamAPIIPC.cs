@@ -438,7 +438,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
                 addressList.Add(address + "/" + list[i]);
                 arguments = arguments + list[i] + " ";
             }
-            arguments += CameraProviderItems.GrabberName.FrameGrabber.ToString();
+            arguments += CameraProviderItems.GrabberName.DCAM.ToString();
             string appStartupFolder = FolderUtil.GetAppStartupFolder();
             string fileName = Path.Combine(appStartupFolder, "FrameGrabber.exe");
             ProcessLauncher processLauncher = new ProcessLauncher
@@ -466,7 +466,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
             this.manager = new ServiceProxyManager<IDcamAPIService>
             {
                 Address = address,
-                BindingMode = BindingCreator.BindingMode.Basic,
+                BindingMode = BindingCreator.BindingMode.NetNamedPipe,
                 ErrorAct = delegate (Exception ex)
                 {
                     ProviderBase<DCAMERR>.WriteTraceLog("Error: " + ex.Message);

@@ -24,6 +24,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
     /// </summary>
     public enum DCAM_TRIGMODE
     {
+        DCAM_TRIGMODE_INTERNAL = INTERNAL,
+        DCAM_TRIGMODE_SOFTWARE = 0x0020,
         /// <summary>
         /// A mode for inputting rectangular pulse signal from external. It is used for specifying arbitrary timing externally by setting trigger polarity to negative. <br/>
         /// 1.Read out scan starts after input of external trigger signal. After that, when DCAMCAP_START_SEQUENCE, it will be waiting for the input of the trigger signal from the outside before the next read scan starts.<br/>

@@ -246,7 +246,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
                 return false;
             }
 
-            switch(status) {
+            switch((DCAMCAP_STATUS)status) {
                 case DCAMCAP_STATUS.BUSY:
                     if(!DcamSdk.DcamIdle(pHandle)) {
                         Provider.Current.WriteLog(new TraceLog { Information = "Error: dcam_idle()"});
@@ -340,7 +340,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
             uint status = 0;
             // Capture is only treated as started once the status reads BUSY right after the
             // capture call.
-            if(!DcamSdk.DcamGetStatus(pHandle, ref status) || status != DCAMCAP_STATUS.BUSY) {
+            if(!DcamSdk.DcamGetStatus(pHandle, ref status) || status != (uint)DCAMCAP_STATUS.BUSY) {
                 Provider.Current.WriteLog(new TraceLog { Information = "Error: status must be BUSY"});
                 return false;
             }
@@ -360,7 +360,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
                 Provider.Current.WriteLog(new TraceLog { Information = "Error: dcam_getstatus()"});
             }
 
-            switch(status) {
+            switch((DCAMCAP_STATUS)status) {
                 case DCAMCAP_STATUS.BUSY:
                     if(!DcamSdk.DcamIdle(pHandle)) {
                         Provider.Current.WriteLog(new TraceLog { Information = "Error: dcam_idle()"});

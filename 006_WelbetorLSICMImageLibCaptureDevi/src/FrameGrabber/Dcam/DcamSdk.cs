@@ -319,7 +319,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
             Executor.Invoke(() =>
             {
                 dcamAPIDic.TryGetValue(handle, out var api);
-                return result = api.DcamBuf_Release(handle, DCAMBUF_ATTACHKIND.FRAME);
+                return result = api.DcamBuf_Release(handle, (int)DCAMBUF_ATTACHKIND.FRAME);
             });
             return (Results[handle] = result).Success();
         }

@@ -425,10 +425,10 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
             DCAM_TRIGMODE mode = DCAM_TRIGMODE.DCAM_TRIGMODE_SOFTWARE;
             switch (acqMode)
             {
-                case ECameraAcquireMode.SingleFrame:
+                case ECameraAcquireMode.PcTrigger:
                     mode = DCAM_TRIGMODE.DCAM_TRIGMODE_SOFTWARE;
                     break;
-                case ECameraAcquireMode.Continuous:
+                case ECameraAcquireMode.FreeRunning:
                     mode = DCAM_TRIGMODE.DCAM_TRIGMODE_INTERNAL;
                     break;
                 default:

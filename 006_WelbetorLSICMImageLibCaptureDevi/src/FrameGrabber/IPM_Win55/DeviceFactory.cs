@@ -1,6 +1,6 @@
 using System;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AcapLib2;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
@@ -16,8 +16,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55
     {
         internal static IPM5512_SCL CreateGrabberDevice(CameraParameter param)
         {
-            if (param.Grabber.DeviceInterfaceType == DeviceInterfaceType.PCIeCamLink &&
-                param.Grabber.DeviceInterfaceName == DeviceInterfaceName.PointGreaY)
+            if (param.Grabber.DeviceInterfaceType == DeviceInterfaceType.CameraLink &&
+                param.Grabber.DeviceInterfaceName == DeviceInterfaceName.IPM5512_SCL)
             {
                 return new IPM5512_SCL(param);
             }

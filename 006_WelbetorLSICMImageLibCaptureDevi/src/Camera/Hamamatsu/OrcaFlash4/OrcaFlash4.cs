@@ -4,7 +4,7 @@ using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.C4742_80_12AG;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 
 namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu.OrcaFlash4
 {
@@ -28,7 +28,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu.OrcaFlash4
             // Frame rate is left to the camera and driver, matching the empty SetFPS.
             _param.CameraBaseProperty.IsFPSSettingDisabled = true;
             _param.CameraBaseProperty.IsFastTimelaps = true;
-            _param.CameraBaseProperty.DarkOffsetType = DarkOffsetType.ICAP_DARKOFFSETTYPE_DETECTORSHUTTER_AFTER_DARK;
+            _param.CameraBaseProperty.DarkOffsetType = DarkOffsetType.Fixed;
         }
 
         public override void Open()
@@ -88,7 +88,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu.OrcaFlash4
         {
             get 
             { 
-                return EImagingDevice.ORCA_FLASH4; 
+                return EImagingDevice.sCMOS; 
             }
         }
 
@@ -170,7 +170,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu.OrcaFlash4
                 }
                 catch (Exception ex)
                 {
-                    Provider.Current.WriteLog(new HandledException() { Information = "Error: GetSensorTemperature() ", InnerException = ex });
+                    FrameWorkService.Provider.Current.WriteLog(new HandledException() { Information = "Error: GetSensorTemperature() ", InnerException = ex });
                 }
                 return decTemp;
             }
@@ -213,7 +213,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu.OrcaFlash4
         {
             // Exposure, gain, binning, fps and area are not checked here; only the mode decides,
             // and a null mode is accepted.
-            if (mode == null || mode == ECameraAcquireMode.FreeContinueAcquire || mode == ECameraAcquireMode.DarkOffset)
+            if (mode == null || mode == ECameraAcquireMode.FreeRunning || mode == ECameraAcquireMode.External)
             {
                 return true;
             }

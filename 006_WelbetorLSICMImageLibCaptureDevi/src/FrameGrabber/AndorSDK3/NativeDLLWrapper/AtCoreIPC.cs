@@ -6,7 +6,7 @@ using System.IO;
 
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Common;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.Util.IPC;
@@ -39,7 +39,7 @@ public class AtCoreIPC : IAtCore, IAtCoreService, IDisposable
         };
         // The helper receives the pipe address and the grabber name as command-line arguments; it
         // has to listen on exactly this address for Connect to reach it.
-        if (pl.TryLaunch(commserviceFole, pipeName + " " + GrabberName.Andor_SDK3.ToString(), ProcessPriorityClass.RealTime) == true)
+        if (pl.TryLaunch(commserviceFole, pipeName + " " + GrabberName.AndorSDK3.ToString(), ProcessPriorityClass.RealTime) == true)
         {
             this.atProcess = pl.Process;
         }
@@ -53,7 +53,7 @@ public class AtCoreIPC : IAtCore, IAtCoreService, IDisposable
         this.manager = new ServiceProxyManager<IAtCoreService>()
         {
             Address = pipeName,
-            BindingMode = BindingCreator.BindingMode.NetNamedPipeBinding,
+            BindingMode = BindingCreator.BindingMode.NetNamedPipe,
             ErrorAct = (ex) =>
             {
                 ProviderBase<int>.WriteTraceLog(@"Error: " + ex.Message);

@@ -191,6 +191,26 @@ public class AtCoreLib : IAtCore, IAtCoreService, IDisposable
         return AtCore.AT_Flush(hndl);
     }
     /// <summary>
+    /// In process the frames stay in this process's own buffers (DataManager), so no shared
+    /// buffers are made.
+    /// </summary>
+    public bool CreateBuffers(int hndl, int imageSizeBytes, int bufcount, out string[] mmfname, out long[] ptrs)
+    {
+        mmfname = null;
+        ptrs = null;
+        return false;
+    }
+
+    public void DeleteBuffers()
+    {
+    }
+
+    public bool KeepAlive()
+    {
+        return true;
+    }
+
+    /// <summary>
     /// Nothing to release: the native library is finalised with AT_FinaliseLibrary, not here.
     /// </summary>
     public void Dispose()

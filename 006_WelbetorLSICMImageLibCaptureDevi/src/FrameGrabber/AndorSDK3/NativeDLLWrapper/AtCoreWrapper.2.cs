@@ -11,6 +11,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.NativeDL
     /// </summary>
     public static class AtCore
     {
+        public const int AT_SUCCESS = 0;
+
         /// <summary>
         /// The library is resolved by file name at the first call, so atcore.dll must be on the DLL
         /// search path of the process that calls these methods. A missing file surfaces as

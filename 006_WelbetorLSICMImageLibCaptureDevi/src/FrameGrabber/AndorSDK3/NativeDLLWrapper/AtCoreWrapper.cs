@@ -18,6 +18,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.NativeDL
     /// </summary>
     static class AtCoreWrapper
     {
+        public const int AT_SUCCESS = (int)AT_ERROR.AT_SUCCESS;
+
         /// <summary>
         /// 関数を実行するスレッドを取得する
         /// </summary>
