@@ -15,7 +15,7 @@ namespace Welbetor.Tests
     {
         static readonly string Root = Path.Combine(Path.GetTempPath(), "fws-" + Guid.NewGuid().ToString("N"));
         static readonly string LogFolder = Path.Combine(Root, "SystemLog");
-        static readonly Provider Fw = Start();
+        internal static readonly Provider Fw = Start();
 
         static Provider Start()
         {
@@ -239,4 +239,23 @@ namespace Welbetor.Tests
             }
         }
     }
+
+    /// <summary>
+    /// Other tests reach Provider.Current too; the folders above must be set before any of them
+    /// creates it, so the test assembly sets them up when it loads.
+    /// </summary>
+    internal static class FrameWorkServiceSetup
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init()
+        {
+            GC.KeepAlive(FrameWorkServiceTests.Fw);
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }
