@@ -16,6 +16,22 @@ namespace Welbetor.Tests
         [Fact]
         public void DcamService_HostedPerCameraEndpoint_AnswersItsClientAndMapsTheClientsFrameMemory()
         {
+            // Mono's WCF client leaves a completed TransactionScope on the calling thread, which
+            // breaks every later SQLite connection on that thread: the calls run on a thread of
+            // their own.
+            Exception failure = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                try { CallTheService(); }
+                catch (Exception e) { failure = e; }
+            });
+            thread.Start();
+            thread.Join();
+            if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        private static void CallTheService()
+        {
             string baseAddress = "net.tcp://127.0.0.1:18771/DCAM-API";
             string endPoint = Guid.NewGuid().ToString();
             Exception error = null;
