@@ -93,5 +93,21 @@ namespace Welbetor.LS.PFData.MetaData
 
 			return dic;
 		}
+
+		/// <summary>
+		/// Selects the given columns of every row of the table.
+		/// </summary>
+		public bool Select( string tableName, out System.Data.DataTable table, List<string> selectList )
+		{
+			return Select( tableName, out table, selectList, null, null );
+		}
+
+		/// <summary>
+		/// Selects the given columns of the rows that meet the condition, in stored order.
+		/// </summary>
+		public bool Select( string tableName, out System.Data.DataTable table, List<string> selectList, string whereStr )
+		{
+			return Select( tableName, out table, selectList, whereStr, null );
+		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Welbetor.LS.Measurement.DB;
 using Welbetor.LS.Utility.SQLite;
 using System.Collections.Generic;
 using System.Text;

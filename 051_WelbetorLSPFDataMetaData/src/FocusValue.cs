@@ -5,7 +5,6 @@ using System.Text;
 using System.Reflection;
 using System.Data.Common;
 using System.Linq;
-using Welbetor.LS.Measurement.DB;
 using Welbetor.LS.Utility.SQLite;
 
 namespace Welbetor.LS.PFData.MetaData

@@ -357,7 +357,7 @@ namespace Welbetor.LS.PFData.MetaData
                 conditionList.Add(FocusValue.CType.ToColumnValue(type.Value));
             if (wellIDList != null)
                 conditionList.Add(new SelectColumnValue(FocusValue.CWellID.Name, wellIDList, wellIDList.GetType(),
-                    SelectColumnValue.ConditionEnum.In));
+                    SelectColumnValue.ConditionEnum.IN));
             return conditionList;
         }
 
@@ -426,7 +426,7 @@ namespace Welbetor.LS.PFData.MetaData
                 conditionList.Add(MeasurementLog.CType.ToColumnValue(type));
             if (wellIDList != null)
                 conditionList.Add(new SelectColumnValue(MeasurementLog.CWellID.Name, wellIDList, wellIDList.GetType(),
-                    SelectColumnValue.ConditionEnum.In));
+                    SelectColumnValue.ConditionEnum.IN));
             return conditionList;
         }
 
@@ -818,7 +818,7 @@ namespace Welbetor.LS.PFData.MetaData
                 List<IColumnValue> conditionList = new List<IColumnValue>()
                 {
                     new SelectColumnValue(ObjectiveLens.CID.Name, indices, indices.GetType(),
-                        SelectColumnValue.ConditionEnum.In),
+                        SelectColumnValue.ConditionEnum.IN),
                 };
 
                 DataTable dt = null;
@@ -847,7 +847,7 @@ namespace Welbetor.LS.PFData.MetaData
                 List<IColumnValue> conditionList = new List<IColumnValue>()
                 {
                     new SelectColumnValue(Camera.CID.Name, indices, indices.GetType(),
-                        SelectColumnValue.ConditionEnum.In),
+                        SelectColumnValue.ConditionEnum.IN),
                 };
 
                 DataTable dt = null;
@@ -876,7 +876,7 @@ namespace Welbetor.LS.PFData.MetaData
                 List<IColumnValue> conditionList = new List<IColumnValue>()
                 {
                     new SelectColumnValue(LightSource.CID.Name, indices, indices.GetType(),
-                        SelectColumnValue.ConditionEnum.In),
+                        SelectColumnValue.ConditionEnum.IN),
                 };
 
                 DataTable dt = null;
@@ -905,7 +905,7 @@ namespace Welbetor.LS.PFData.MetaData
                 List<IColumnValue> conditionList = new List<IColumnValue>()
                 {
                     new SelectColumnValue(LightSourceParameter.CChannelID.Name, indices, indices.GetType(),
-                        SelectColumnValue.ConditionEnum.In),
+                        SelectColumnValue.ConditionEnum.IN),
                 };
 
                 DataTable dt = null;
@@ -934,7 +934,7 @@ namespace Welbetor.LS.PFData.MetaData
                 List<IColumnValue> conditionList = new List<IColumnValue>()
                 {
                     new SelectColumnValue(EmissionFilter.CID.Name, indices, indices.GetType(),
-                        SelectColumnValue.ConditionEnum.In),
+                        SelectColumnValue.ConditionEnum.IN),
                 };
 
                 DataTable dt = null;
@@ -963,7 +963,7 @@ namespace Welbetor.LS.PFData.MetaData
                 List<IColumnValue> conditionList = new List<IColumnValue>()
                 {
                     new SelectColumnValue(Projection.CChannelID.Name, indices, indices.GetType(),
-                        SelectColumnValue.ConditionEnum.In),
+                        SelectColumnValue.ConditionEnum.IN),
                 };
 
                 DataTable dt = null;
@@ -1050,7 +1050,7 @@ namespace Welbetor.LS.PFData.MetaData
             else
             {
                 condition = new SelectColumnValue(ImageInfo.CID.Name, list, list.GetType(),
-                    SelectColumnValue.ConditionEnum.In);
+                    SelectColumnValue.ConditionEnum.IN);
             }
             var result = GetImageFileList(new List<IColumnValue>() { condition });
 
@@ -1130,7 +1130,7 @@ namespace Welbetor.LS.PFData.MetaData
                 List<IColumnValue> conditionList = new List<IColumnValue>()
                 {
                     new SelectColumnValue(ImageSize.CID.Name, indices, indices.GetType(),
-                        SelectColumnValue.ConditionEnum.In),
+                        SelectColumnValue.ConditionEnum.IN),
                 };
 
                 DataTable dt = null;

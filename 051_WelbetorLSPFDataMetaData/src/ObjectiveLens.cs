@@ -57,7 +57,7 @@ namespace Welbetor.LS.PFData.MetaData
         private double magnificationRatio = 1;
         public  double MagnificationRatio { get { return magnificationRatio; } set { magnificationRatio = value; } }
 
-        private ImmersionType immersion = ImmersionType.Air;
+        private ImmersionType immersion = ImmersionType.Dry;
         public  ImmersionType Immersion { get { return immersion; } set { immersion = value; } }
 
         private double immersionRefractiveIndex = 1;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Welbetor.LS.PFAnalysis.Enum;
 using Welbetor.LS.PF.ModelCommon;
 
 namespace Welbetor.LS.PFAnalysis.Model

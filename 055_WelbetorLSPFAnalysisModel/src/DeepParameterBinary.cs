@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Windows;
 using Welbetor.LS.PF.Utility;
+using Welbetor.LS.ICM.Util;
 using System.Windows.Media.Imaging;
 using System.Collections.Generic;
 

@@ -42,7 +42,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             }
             else
             {
-                return Welbetor.LS.PF.Utility.Serializer<ExeManager>.Load(fileName);
+                return Welbetor.LS.ICM.Util.Serializer<ExeManager>.Load(fileName);
             }
         }
 

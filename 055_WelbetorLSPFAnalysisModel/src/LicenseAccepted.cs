@@ -2,6 +2,7 @@ namespace Welbetor.LS.PFAnalysis.Model
 {
     using System;
     using Welbetor.LS.PF.Utility;
+    using Welbetor.LS.ICM.Util;
     using System.Xml.Serialization;
 
     /// <summary>

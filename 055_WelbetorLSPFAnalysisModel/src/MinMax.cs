@@ -1,6 +1,7 @@
 using Welbetor.LS.PF.ModelCommon;
 using System;
 using System.Xml.Linq;
+using Welbetor.LS.ICM.Util;
 using System.Xml.Serialization;
 
 namespace Welbetor.LS.PFAnalysis.Model

@@ -114,7 +114,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             this.ProcessType = (PostProcessType)Enum.Parse(typeof(PostProcessType), element.Attribute(ns + "ProcessType").Value);
             // For any other ProcessType the stored list is skipped and the default empty list is
             // kept, so its content is not preserved through a save and load.
-            if(this.ProcessType == PostProcessType.CalcStatistics)
+            if(this.ProcessType == PostProcessType.OutputFeature)
             {
                 this.OutputFeatureSettingList = OutputFeatureSettingList.GetInstance(element.Element(PFSchemaUtil.NS + OutputFeatureSettingList.Element_Name));
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Welbetor.LS.PF.ModelCommon;
-using Welbetor.LS.PFAnalysis.Enum;
 
 namespace Welbetor.LS.PFAnalysis.Model
 {

@@ -5,7 +5,7 @@ using System.Text;
 using Welbetor.LS.PFData.MetaData.Model;
 
 using MC = Welbetor.LS.BTS.Measurement.Data;
-using M = Welbetor.LS.PFData.MetaData.Model;
+using M = Welbetor.LS.PFData.MetaData;
 using PFU = Welbetor.LS.PF.Utility;
 
 namespace Welbetor.LS.PFData.MetaData.CV7_8k
@@ -305,7 +305,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
                 channelFromActionIndexDic = value;
             }
         }
-        public Dictionary<PFU.WellKey, M.MeasurementWell> MeasurementWellDic
+        public Dictionary<WellKey, M.MeasurementWell> MeasurementWellDic
         {
             get
             {
@@ -343,7 +343,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
             get { return lastMeasurementTimeSpanDic; }
             set { lastMeasurementTimeSpanDic = value; }
         }
-        public Dictionary<PFU.WellKey, M.Well> WellDic { get; set; }
+        public Dictionary<WellKey, M.Well> WellDic { get; set; }
         public Dictionary<int, M.ObjectiveLens> ObjectiveLensDic { get; set; }
         public Dictionary<int, M.Camera> CameraDic { get; set; }
         public Dictionary<string, M.LightSource> LightSourceDic { get; set; }
@@ -355,7 +355,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
         /// says so when one is present.
         /// </summary>
         public static M.MeasurementLog CreateMeasurementLogNoBlock(
-            Dictionary<PFU.WellKey, M.Well> wellDic,
+            Dictionary<WellKey, M.Well> wellDic,
             PFU.WellNameConvertor.ConvertMode wellNameMode,
             MC.MeasurementRecord record)
         {
@@ -379,7 +379,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
         /// The well is resolved only when both column and row are present. It must exist in
         /// wellDic, and the name uses "." as its separator.
         /// </summary>
-        public static M.MeasurementLog CreateMeasurementLogBase(Dictionary<PFU.WellKey, M.Well> wellDic, PFU.WellNameConvertor.ConvertMode wellNameMode, MC.MeasurementRecord record, out string wellName)
+        public static M.MeasurementLog CreateMeasurementLogBase(Dictionary<WellKey, M.Well> wellDic, PFU.WellNameConvertor.ConvertMode wellNameMode, MC.MeasurementRecord record, out string wellName)
         {
             var log = new M.MeasurementLog()
             {
@@ -398,7 +398,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
 
             if (record.Column != null && record.Row != null)
             {
-                var key = new PFU.WellKey(record.Column.Value, record.Row.Value);
+                var key = new WellKey(record.Column.Value, record.Row.Value);
                 log.WellID = wellDic[key].ID;
                 wellName = PFU.WellNameConvertor.ColRowToWellName(record.Column.Value, record.Row.Value, wellNameMode, ".");
             }
@@ -574,7 +574,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
         List<MetaChannelInfo> channelList;
         Dictionary<int, MetaChannelInfo> channelFromActionIndexDic;
         bool useRecordTimepoint;
-        Dictionary<PFU.WellKey, M.MeasurementWell> measurementWellDic = new Dictionary<PFU.WellKey, M.MeasurementWell>();
+        Dictionary<WellKey, M.MeasurementWell> measurementWellDic = new Dictionary<WellKey, M.MeasurementWell>();
         Dictionary<TimepointConvertKey, int> timepointConvertDic = new Dictionary<TimepointConvertKey, int>();
         Dictionary<ImageKey, DateTimeOffset> firstMeasurementTimeDic = new Dictionary<ImageKey, DateTimeOffset>();
         Dictionary<ImageKey, TimeSpan> lastMeasurementTimeSpanDic = new Dictionary<ImageKey, TimeSpan>();
@@ -657,7 +657,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
         /// </summary>
         private M.MeasurementWell GetMeasurementWell(int col, int row)
         {
-            var key = new PFU.WellKey(col, row);
+            var key = new WellKey(col, row);
 
             if (!measurementWellDic.ContainsKey(key))
             {
@@ -761,7 +761,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
             if (block.ZMax < zIndex) { block.ZMax = zIndex; }
         }
 
-        private void UpdateMeasurementWell(Model.MeasurementWell well, int area, int field)
+        private void UpdateMeasurementWell(M.MeasurementWell well, int area, int field)
         {
             if (well.AreaCount < area) { well.AreaCount = area; }
             if (well.FieldCount < field) { well.FieldCount = field; }
@@ -781,7 +781,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
                 return null;
             }
 
-            PFU.WellKey wellKey = new PFU.WellKey(record.Column.Value, record.Row.Value);
+            WellKey wellKey = new WellKey(record.Column.Value, record.Row.Value);
 
             var focus = new M.FocusValue()
             {

@@ -13,6 +13,8 @@ using Welbetor.LS.PF.CQ1Model;
 
 namespace Welbetor.LS.PFData.MetaData.CV7_8k
 {
+    using Channel = Welbetor.LS.BTS.Measurement.Data.Channel;
+
     /// <summary>
     /// CV7-8kDB作成クラス
     /// </summary>

@@ -10,7 +10,6 @@ using Welbetor.LS.Utility.SQLite;
 
 using Welbetor.LS.PFData.MetaData.Common;
 using Welbetor.LS.PFData.MetaData.Ex.CV7;
-using Welbetor.LS.PFData.Utility;
 
 namespace Welbetor.LS.PFData.MetaData.Ex {
 
@@ -281,7 +280,7 @@ namespace Welbetor.LS.PFData.MetaData.Ex {
             List<ImageInfo> list =
                 paramKey.HasValue ?
                 new List<ImageInfo>(this.parentEx.GetTileImageInfoList(paramKey.Value, this.ID, mewl.WellID, field, time, z, ch)) :
-                this.BaseBlock.GetImageFileList(col, row, null, field, time, z, ch, FileOffsetCorrectionIndex.NotSpecified);
+                this.BaseBlock.GetImageFileList(col, row, null, field, time, z, ch, MeasurementMetaData.Projection_NotSpecified);
 
             // Skips the registration lookup when there is nothing to correct.
             if(list.Count <= 0) return list;

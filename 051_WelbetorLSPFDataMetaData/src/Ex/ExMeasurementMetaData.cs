@@ -4,7 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using Welbetor.LS.Utility.SQLite;
-using Welbetor.LS.Utility.SQLite.BasicSQLite;
+using static Welbetor.LS.Utility.SQLite.BasicSQLite;
 
 
 namespace Welbetor.LS.PFData.MetaData.Ex
@@ -279,14 +279,14 @@ namespace Welbetor.LS.PFData.MetaData.Ex
       else if ( z.HasValue )
       {
         // This keeps locations whose ZLoc + ZOffset lies strictly between z-1 and z+1. For z = 5
-        // that is the open range (4, 6), so 4 and 6 themselves are excluded. Which of LESS or
-        // GREATER maps to which bound is up to SelectColumnValue.
+        // that is the open range (4, 6), so 4 and 6 themselves are excluded: the expression is
+        // over the lower bound and less than the upper one.
         const int DeltaZ = 1;
         // The right-hand side is raw SQL with bracket-quoted column names, which is why
         // IsExpression is set.
         string z_right = "[" + TileLocation.CZLoc.Name + "] + [" + TileLocation.CZOffset.Name + "]";
-        list.Add( new SelectColumnValue( z_right, z.Value - DeltaZ, typeof( double ), SelectColumnValue.ConditionEnum.LESS ) { IsExpression = true } );
-        list.Add( new SelectColumnValue( z_right, z.Value + DeltaZ, typeof( double ), SelectColumnValue.ConditionEnum.GREATER ) { IsExpression = true } );
+        list.Add( new SelectColumnValue( z_right, z.Value - DeltaZ, typeof( double ), SelectColumnValue.ConditionEnum.Over ) { IsExpression = true } );
+        list.Add( new SelectColumnValue( z_right, z.Value + DeltaZ, typeof( double ), SelectColumnValue.ConditionEnum.Less ) { IsExpression = true } );
       }
       return list;
     }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Welbetor.LS.Utility.SQLite;
-using Welbetor.LS.Utility.SQLite.BasicSQLite;
+using static Welbetor.LS.Utility.SQLite.BasicSQLite;
 
 namespace Welbetor.LS.PFData.MetaData.Ex
 {

@@ -155,11 +155,11 @@ namespace Welbetor.LS.PFData.MetaData.Ex
             table.ColumnDic.Add(CCh.Name, new ColumnStructure(CCh));
             // X, Y, Time, TimeSpan and DefaultPixelValue are nullable columns. The loaders skip
             // DBNull for these, and GetColumnValue leaves them out when unset.
-            table.ColumnDic.Add(CX.Name, new ColumnStructure(CX, nullable: true));
-            table.ColumnDic.Add(CY.Name, new ColumnStructure(CY, nullable: true));
-            table.ColumnDic.Add(CTime.Name, new ColumnStructure(CTime, nullable: true));
-            table.ColumnDic.Add(CTimeSpan.Name, new ColumnStructure(CTimeSpan, nullable: true));
-            table.ColumnDic.Add(CDefaultPixelValue.Name, new ColumnStructure(CDefaultPixelValue, nullable: true));
+            table.ColumnDic.Add(CX.Name, new ColumnStructure(CX, isNullValue: true));
+            table.ColumnDic.Add(CY.Name, new ColumnStructure(CY, isNullValue: true));
+            table.ColumnDic.Add(CTime.Name, new ColumnStructure(CTime, isNullValue: true));
+            table.ColumnDic.Add(CTimeSpan.Name, new ColumnStructure(CTimeSpan, isNullValue: true));
+            table.ColumnDic.Add(CDefaultPixelValue.Name, new ColumnStructure(CDefaultPixelValue, isNullValue: true));
             table.ColumnDic.Add(CSizeID.Name, new ColumnStructure(CSizeID));
 
             // インデックス

@@ -418,7 +418,7 @@ namespace Welbetor.LS.PFData.MetaData.Manual
             MeasurementBlock block = new MeasurementBlock()
             {
                 ID = 1,
-                Type = parameter.ImageInfoParameter.ZCount == 1 ? MeasurementBlockType.Single : MeasurementBlockType.ZStack,
+                Type = parameter.ImageInfoParameter.ZCount == 1 ? MeasurementBlockType.TwoD : MeasurementBlockType.ThreeD_Same_Z,
                 WMin = 1,
                 AMin = 1,
                 FMin = 1,

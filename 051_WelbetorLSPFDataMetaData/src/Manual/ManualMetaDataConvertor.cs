@@ -160,6 +160,26 @@ namespace Welbetor.LS.PFData.MetaData.Manual
         }
 
         /// <summary>
+        /// The manual settings (plate, optics, image layout) come from the caller as the first
+        /// conversion argument; without one the defaults of ManualMetaDataConvertParameter are used.
+        /// </summary>
+        public MetaDataConvertParameter CreateParameter(string convertUser, string convertMachineIP, object[] convParam)
+        {
+            ManualMetaDataConvertParameter parameter = null;
+            if (convParam != null && convParam.Length > 0)
+            {
+                parameter = convParam[0] as ManualMetaDataConvertParameter;
+            }
+            if (parameter == null)
+            {
+                parameter = new ManualMetaDataConvertParameter();
+            }
+            parameter.ConvertUser = convertUser;
+            parameter.ConvertMachineIP = convertMachineIP;
+            return parameter;
+        }
+
+        /// <summary>
         /// メタデータ再変換可否
         /// </summary>
         /// <param name="path"></param>

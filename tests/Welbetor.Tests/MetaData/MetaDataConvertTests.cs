@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Welbetor.LS.BTS.Measurement.Data;
+using Welbetor.LS.PFData.MetaData;
+using Welbetor.LS.PFData.MetaData.CV7_8k;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    // The conversion itself and the metadata database (MeasurementMetaDataWriter.Create,
+    // MeasurementMetaData) can't run under Mono: the writer creates the Channel table, and
+    // Channel holds a WPF Color (PresentationCore), so every conversion stops there. These tests
+    // cover what the program does before that: choosing the convertor for a folder and refusing
+    // an incomplete measurement folder.
+    public class MetaDataConvertTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "md-" + Guid.NewGuid().ToString("N"));
+
+        public MetaDataConvertTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        private void WriteDetail()
+        {
+            var detail = new MeasurementDetail { OperatorName = "user", Title = "t", Application = "a", MeasurementSettingFileName = "setting.mes", ColumnCount = 2, RowCount = 1, FieldCount = 1, TimePointCount = 1, ZCount = 1 };
+            detail.MeasurementSamplePlate.Add(new MeasurementSamplePlate { Name = "Plate1", WellPlateFileName = "plate.wpl", WellPlateProductFileName = "plate.wpp" });
+            detail.SaveFile(Path.Combine(dir, MeasurementDetail.FILE_NAME), false);
+        }
+
+        [Fact]
+        public void GetConvertor_MeasurementFolder_GetsCV7_8kUntilItHoldsAResult()
+        {
+            Assert.Null(MetaDataManager.GetConvertor(dir));
+
+            WriteDetail();
+            var convertor = MetaDataManager.GetConvertor(dir);
+            Assert.IsType<CV7_8kMetaDataConvertor>(convertor);
+            // A copy is handed out, never the listed instance.
+            Assert.DoesNotContain(convertor, MetaDataManager.ConvertorList);
+
+            // A folder that already holds a measurement result is not a CV7000/CV8000 folder.
+            File.WriteAllText(Path.Combine(dir, "MeasurementResult.xml"), "<MeasurementResult/>");
+            Assert.Null(MetaDataManager.GetConvertor(dir));
+        }
+
+        [Fact]
+        public void Convert_FolderWithoutMeasurementData_FailsAndWritesNoMetadata()
+        {
+            WriteDetail();
+            var convertor = MetaDataManager.GetConvertor(dir);
+            var parameter = convertor.CreateParameter("user", "127.0.0.1", null);
+            Assert.Equal("user", parameter.ConvertUser);
+
+            var result = convertor.Convert(dir, parameter);
+
+            Assert.False(result.Result);
+            Assert.IsType<FileNotFoundException>(result.Exception);
+            Assert.Empty(Directory.GetFiles(dir, "*" + MetaDataManager.MetaDataExtension, SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void Convert_MissingFolder_IsReportedNotThrown()
+        {
+            var convertor = new CV7_8kMetaDataConvertor();
+
+            var result = convertor.Convert(Path.Combine(dir, "none"), null);
+
+            Assert.False(result.Result);
+            Assert.IsType<DirectoryNotFoundException>(result.Exception);
+        }
+    }
+}
