@@ -232,7 +232,8 @@ namespace Welbetor.LS.ICM.FrameWorkService
 
         private void LogWorkerThread()
         {
-            while (isRunning)
+            // Runs at least once, so what was queued before a quick Close is still written.
+            do
             {
                 AutoResetEvent localArE;
                 Queue<string> localQ;
@@ -297,7 +298,7 @@ namespace Welbetor.LS.ICM.FrameWorkService
                         break;
                     }
                 }
-            }
+            } while (isRunning);
         }
 
         private bool WriteNThread(string text, ref Exception writeError, int maxRetry = 5, int retryWait = 100)
