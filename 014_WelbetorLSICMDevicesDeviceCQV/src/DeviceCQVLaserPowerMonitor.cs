@@ -33,8 +33,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetFIXEDNUMA(int ch, float num)
         {
             var combinedCmd = base.CombineSetCommandStr("FIXEDNUMA", ch, num);
-            // The success flag is ignored, so a failed write goes unreported to the caller.
-            var val = base.SetParameter(combinedCmd);
+            // The reply is not checked, so a failed write goes unreported to the caller.
+            base.SetParameter(combinedCmd);
         }
         public float GetFIXEDNUMA(int ch)
         {
@@ -44,8 +44,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetFIXEDNUMB(int ch, float num)
         {
             var combinedCmd = base.CombineSetCommandStr("FIXEDNUMB", ch, num);
-            // The success flag is ignored here as well.
-            var val = base.SetParameter(combinedCmd);
+            // The reply is not checked here either.
+            base.SetParameter(combinedCmd);
         }
         public float GetFIXEDNUMB(int ch)
         {

@@ -67,19 +67,19 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void LoadInit(int ch)
         {
             var cmd = CombineSetCommandStr("LOADINIT", ch);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public void LoadMemory()
         {
             var cmd = CombineSetCommandStr("LOADMEM", 1);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public void SaveMemory()
         {
             var cmd = CombineSetCommandStr("SAVEMEM", 1);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public string GetErrorID(int ch)
@@ -111,7 +111,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetInt(int integer)
         {
             var cmd = CombineSetCommandStr("INT", 1, integer);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public string GetSerialNumber()
@@ -123,7 +123,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetSerialNumber(string serialNumber)
         {
             var cmd = CombineSetCommandStr("SN", 1, serialNumber);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public string GetProductID()
@@ -135,7 +135,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetProductID(string productId)
         {
             var cmd = CombineSetCommandStr("PRODUCTID", 1, productId);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public OnOff GetSafeMode()
@@ -147,7 +147,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetSafeMode(OnOff onOff)
         {
             var cmd = CombineSetCommandStr("SAFEMODE", 1, (int)onOff);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public OnOff GetCO2Pump()
@@ -159,7 +159,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetCO2Pump(OnOff onOff)
         {
             var cmd = CombineSetCommandStr("CO2PUMP", 1, (int)onOff);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         {
             // Concentration and flow rate are sent as one command rather than two.
             var cmd = CombineSetCommandStr("CO2", 1, concentration, flowRate);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetFlow(int ch)
@@ -187,7 +187,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetFlow(int ch, float flowRate)
         {
             var cmd = CombineSetCommandStr("FLOW", ch, flowRate);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetSlope()
@@ -199,7 +199,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetSlope(float slope)
         {
             var cmd = CombineSetCommandStr("FIXEDNUMA", 1, slope);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetIntercept()
@@ -211,7 +211,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetIntercept(float intercept)
         {
             var cmd = CombineSetCommandStr("FIXEDNUMB", 1, intercept);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         /// <summary>
@@ -234,9 +234,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetFixedNum(float slope, float intercept)
         {
             var cmd = CombineSetCommandStr("FIXEDNUMA", 1, slope);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
             cmd = CombineSetCommandStr("FIXEDNUMB", 1, intercept);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetParameterP()
@@ -248,7 +248,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetParameterP(float proportional)
         {
             var cmd = CombineSetCommandStr("CO2PARAMP", 1, proportional);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetParameterI()
@@ -260,7 +260,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetParameterI(float integral)
         {
             var cmd = CombineSetCommandStr("CO2PARAMI", 1, integral);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetParameterD()
@@ -272,7 +272,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetParameterD(float differential)
         {
             var cmd = CombineSetCommandStr("CO2PARAMD", 1, differential);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public List<float> GetParametersPID()
@@ -304,7 +304,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetTargetConcentration(float concentration)
         {
             var cmd = CombineSetCommandStr("CO2TRGT", 1, concentration);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetTargetFlowRate()
@@ -316,7 +316,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetTargetFlowRate(float flowRate)
         {
             var cmd = CombineSetCommandStr("MFCTRGT", 1, flowRate);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public OnOff GetConcentrationAutoCtrlState()
@@ -328,7 +328,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetConcentrationAutoCtrlState(OnOff onOff)
         {
             var cmd = CombineSetCommandStr("CO2CTRLON", 1, (int)onOff);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public int GetConcentrationSamplingPeriod()
@@ -340,7 +340,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetConcentrationSamplingPeriod(int period)
         {
             var cmd = CombineSetCommandStr("CO2CYCLE", 1, period);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public CO2IndicatorState GetIndicator(CO2Indicator kind)
@@ -352,7 +352,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetIndicator(CO2Indicator kind, CO2IndicatorState state)
         {
             var cmd = CombineSetCommandStr("IND", (int)kind, (int)state);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         public float GetPIDManipulated()
@@ -373,7 +373,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void Reset(int mode)
         {
             var cmd = CombineSetCommandStr("RESET", mode);
-            _ = SetParameter(cmd);
+            SetParameter(cmd);
         }
 
         #endregion

@@ -46,7 +46,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetPos(int param)
         {
             var combinedCmd = CombineSetCommandStr("POS", 1, param);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }
 
         public int GetMove()
@@ -58,13 +58,13 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetMove(int param)
         {
             var combinedCmd = CombineSetCommandStr("MOVE", 1, param);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }
         public void SetMovePlus(int param)
         {
             // MOVE+ takes a relative step, while MOVE takes an absolute target.
             var combinedCmd = CombineSetCommandStr("MOVE+", 1, param);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }
 
         public int GetSpeed()
@@ -76,7 +76,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetSpeed(int param)
         {
             var combinedCmd = CombineSetCommandStr("SPEED", 1, param);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetCoff(int param)
         {
             var combinedCmd = CombineSetCommandStr("COFF", 1, param);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }
 
         public int GetTeachPos()
@@ -110,7 +110,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetTeachPos(int pos)
         {
             var combinedCmd = CombineSetCommandStr("TEACHPOS", 1, pos);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }
 
         public ObjType GetObjType(int lens)
@@ -124,7 +124,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // Sent as a set command with no value, telling the device to re-read the fitted
             // objective types.
             var combinedCmd = CombineSetCommandStr("READ", 1);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }        
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetObjLensOffset(ObjType id, ObjOffset offset, int offsetPulse)
         {
             var combinedCmd = CombineSetCommandStr("OBJOFFSET", (int)id, (int)offset, offsetPulse);
-            _ = SetParameter(combinedCmd);
+            SetParameter(combinedCmd);
         }       
         #endregion
 

@@ -4,7 +4,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
     using Welbetor.LS.ICM.Devices.DevicesCommunication;
     using Welbetor.LS.ICM.Devices.DeviceInterface;
     using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
-    using Welbetor.LS.ICM.FrameWorkService.FileIO;
 
     /// <summary>
     /// Opens and closes the sample door using the stage, Z motor and utility device, all of which

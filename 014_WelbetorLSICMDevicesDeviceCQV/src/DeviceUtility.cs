@@ -9,7 +9,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
 	/// <summary>
 	/// Utilityデバイスクラスの実装
 	/// </summary>
-	public class DeviceUtility : MiscDeviceBase, IUtility, ISystemUtilitys
+	public partial class DeviceUtility : MiscDeviceBase, IUtility, ISystemUtilitys
 	{
 		public DeviceBeamCombiner BeamUtility { get; set; }
 		public DeviceUtilityBox UtilityBox { get; set; }

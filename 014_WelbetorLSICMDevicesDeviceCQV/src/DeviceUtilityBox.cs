@@ -6,7 +6,7 @@ using Welbetor.LS.ICM.Devices.DevicesCommunication;
 
 namespace Welbetor.LS.ICM.Devices.DeviceCQV
 {
-	public class DeviceUtilityBox : MiscDeviceBase , IUtilityBox
+	public partial class DeviceUtilityBox : MiscDeviceBase , IUtilityBox
 	{
 		protected override string DeviceID => "UB_";
 

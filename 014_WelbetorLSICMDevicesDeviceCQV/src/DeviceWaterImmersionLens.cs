@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
-using Welbetor.LS.ICM.ModelData;
 
 namespace Welbetor.LS.ICM.Devices.DeviceCQV
 {

@@ -9,7 +9,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
 	/// <summary>
 	/// Driver for the Z focus motor; commands use the "ZM_" prefix and always channel 1.
 	/// </summary>
-	public class DeviceZMotor : MiscDeviceBase, IZMotor
+	public partial class DeviceZMotor : MiscDeviceBase, IZMotor
 	{
 		private int waitTime;
 		private Action waitAct;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using CV1K = Welbetor.LS.ICM.Devices.DeviceInterface.CV1K;
 
 namespace Welbetor.LS.ICM.Devices.DeviceCV1k
 {

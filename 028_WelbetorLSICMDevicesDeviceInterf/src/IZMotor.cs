@@ -12,6 +12,28 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         ESCAPE_FOR_STMOVE,
         FIRST,
         INCUBATOR_WARMING,
+        // Positions named by the device classes of each unit (CV1k, CQV, ICM); the CQV and ICM Z
+        // motors map them to their own position numbers.
+        FOCAL,
+        SAMPLE_LOADER_CHANGE,
+        HOME,
+        WORK,
+        INIT,
+        SAVED1,
+        SAVED2,
+        SAVED3,
+        SAVED4,
+        UNKNOWN,
+        オープン,
+        劣化度取得完了位置,
+        Up,
+        LASER_BANK_ETL,
+        Z_DETENT,
+        NONE,
+        MANUAL_UP,
+        MANUAL_DOWN,
+        REFLEX_MIRROR_LASER,
+        BOTTOM,
         /// <summary>
         /// Explicit value keeps UNDEFINED apart from every declared position.
         /// </summary>

@@ -29,6 +29,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
     /// </summary>
     public enum IndicatorColor
     {
+        None = 0x00,
         White = 0x01,
         Yellow = 0x02,
         Red = 0x03,
@@ -80,7 +81,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Uninitialized = 0,
         Initializing = 1,
         Idle = 2,
-        Busy = 3
+        Busy = 3,
+        State_InCalculation = 4
     }
 
     public enum OnOff

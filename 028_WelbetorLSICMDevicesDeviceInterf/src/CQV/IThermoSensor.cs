@@ -73,6 +73,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
     /// </summary>
     public enum WILActionMode
     {
+        NONE = 0,
         Normal = 1,
         SampleFrame,
         Disposal,
