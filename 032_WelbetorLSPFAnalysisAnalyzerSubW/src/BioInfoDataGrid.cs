@@ -569,7 +569,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerSubWindows
                 if (BioInfoDataGridErrorNotice != null)
                 {
                     // Without a subscriber, the error is dropped silently.
-                    BioInfoDataGridErrorNotice(AlarmInfoDictionary.GetLogObject(LogDefineEnum.LogMessageE300019, ex));
+                    BioInfoDataGridErrorNotice(AlarmInfoDictionary.GetLogObject(LogDefineEnum.EXPERIMENTINFO_DRAG_AND_DROP_ERROR, ex));
                 }
             }
             finally
