@@ -139,7 +139,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager {
 			lock( this.lockObjeFDB ) {
 				// These group function types are fixed for every initialization and are handed to
 				// the wrapper together with the protocol.
-				result =  this.featureDataBase.Initialize( protocol, new List<GroupFunctionType>() { GroupFunctionType.XEqual, GroupFunctionType.YEqual, GroupFunctionType.ZEqual, GroupFunctionType.SameReagent, GroupFunctionType.SameReagentAndPlatePosition, GroupFunctionType.NullAssign } );
+				result =  this.featureDataBase.Initialize( protocol, new List<GroupFunctionType>() { GroupFunctionType.Average, GroupFunctionType.Max, GroupFunctionType.StandardDeviation, GroupFunctionType.Count } );
 			}
 			return result;
 		}

@@ -94,7 +94,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             var linkList = new ObjectLinkSettingList() { linkSetting };
             var featureList = new FeatureSettingList(){
                 new FeatureSetting(){
-                    TargetNode = linkSetting.Name,     TargetNodeType = NodeType.Object }
+                    TargetNode = linkSetting.Name,     TargetNodeType = NodeType.Single }
             };
 
             var result = new List<TableInfo>();
@@ -213,8 +213,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 ObjectTrackingSetting trackingSetting = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.SingleOrDefault(gate => gate.TargetNode == targetNodeName);
 
                 // A table is listed only for roots whose tracking setting exists and is not
-                // TimeAnalysisType.None. Untracked roots produce no tracking table.
-                if (trackingSetting != null && trackingSetting.TTarget != TimeAnalysisType.None)
+                // TimeAnalysisType.TimeIndependent. Untracked roots produce no tracking table.
+                if (trackingSetting != null && trackingSetting.TTarget != TimeAnalysisType.TimeIndependent)
                 {
                     result.Add(ObjectTrackingData.GetTableInfo(vartableItem.RootTable.Caption, targetNodeName));
                 }
@@ -319,7 +319,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 var targetNodeName = vartableItem.RootTable.Name;
                 ObjectTrackingSetting trackingSetting = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.SingleOrDefault(gate => gate.TargetNode == targetNodeName);
 
-                if (trackingSetting != null && trackingSetting.TTarget != TimeAnalysisType.None)
+                if (trackingSetting != null && trackingSetting.TTarget != TimeAnalysisType.TimeIndependent)
                 {
                     result.Add(STAData.GetTableInfo(vartableItem.RootTable.Caption, targetNodeName));
                 }
@@ -347,7 +347,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 var targetNodeName = vartableItem.RootTable.Name;
                 ObjectTrackingSetting trackingSetting = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.SingleOrDefault(gate => gate.TargetNode == targetNodeName);
 
-                if (trackingSetting != null && trackingSetting.TTarget != TimeAnalysisType.None)
+                if (trackingSetting != null && trackingSetting.TTarget != TimeAnalysisType.TimeIndependent)
                 {
                     result.Add(GroupSTAData.GetTableInfo(vartableItem.RootTable.Caption, targetNodeName));
                 }
@@ -358,7 +358,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
         /// <summary>
         /// Maps each table source name to the link that owns it. A link name maps to itself as
-        /// ChildOf, and each Parent node in that link maps to the link as Parent. The first mapping
+        /// OneToMany, and each OneToOne node in that link maps to the link as OneToOne. The first mapping
         /// wins: a repeated link name is skipped whole, and a parent already mapped keeps its
         /// earlier link.
         /// </summary>
@@ -370,15 +370,15 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             {
                 if (!result.ContainsKey(linkset.Name))
                 {
-                    result.Add(linkset.Name, new Tuple<string, RelationshipType>(linkset.Name, RelationshipType.ChildOf));
+                    result.Add(linkset.Name, new Tuple<string, RelationshipType>(linkset.Name, RelationshipType.OneToMany));
 
                     foreach (var item4 in linkset.GetNodeList())
                     {
-                        if (item4.Relationship == RelationshipType.Parent)
+                        if (item4.Relationship == RelationshipType.OneToOne)
                         {
                             if (!result.ContainsKey(item4.TrgetNode))
                             {
-                                result.Add(item4.TrgetNode, new Tuple<string, RelationshipType>(linkset.Name, RelationshipType.Parent));
+                                result.Add(item4.TrgetNode, new Tuple<string, RelationshipType>(linkset.Name, RelationshipType.OneToOne));
                             }
                         }
                     }

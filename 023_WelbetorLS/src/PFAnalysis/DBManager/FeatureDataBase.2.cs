@@ -241,7 +241,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         {
             // The statistics group functions decide which statistic columns are generated for each
             // feature.
-            List<GroupFunctionType> groupFunctionList = this.GetStatisticsInfo().Select(item => item.GroupFunction).ToList();
+            List<Model.GroupFunctionType> groupFunctionList = this.GetStatisticsInfo().Select(item => item.GroupFunction).ToList();
 
             string targetNodeName = job.TargetNodeName;
             string gateName = job.GateName;
@@ -425,7 +425,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         private void InitializeGateData_New(AnalysisProtocol protocol)
         {
             //ゲートグループ計算関数を取る
-            List<GroupFunctionType> groupFunctionList = this.GetStatisticsInfo().Select(item => item.GroupFunction).ToList();
+            List<Model.GroupFunctionType> groupFunctionList = this.GetStatisticsInfo().Select(item => item.GroupFunction).ToList();
 
             //変数テーブルを取る
             List<VariableTableStructManager.VariableTables> variableTableInfoList = this.variableTableStructManager.GetTablesAndFeatures(protocol.ImagingAnalysisProtocol.FeatureSettingList, protocol.ImagingAnalysisProtocol.ObjectLinkSettingList, protocol.ImagingAnalysisProtocol.ObjectDetectSettingList);
@@ -697,7 +697,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="tableName">テーブル名</param>
         /// <param name="isFeature">特徴量だけを取るか</param>
         /// <returns>取得結果</returns>
-        public List<ColumnInfo> GetColumnInfo(string tableName, bool isFeature)
+        public List<ColumnInfo> GetColumnInfo(string tableName, bool isFeature = false)
         {
             List<IColumnValue> whereItemList = new List<IColumnValue>()
             {

@@ -169,7 +169,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 			{
 				// Insert reports the auto-assigned row ID through outPut. It stays -1 if the
 				// insert throws.
-				Insert("ContainerInfo", info.GetColumnValue(), out outPut);
+				Insert("ContainerInfo", info.GetColumnValue(), ref outPut);
 				ret.AutoSetID = outPut;
 			}
 			catch(Exception e)
@@ -320,7 +320,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 			// success.
 			try
 			{
-				Insert("WellInfo", wellInfo.GetColumnValue(), out outPut);
+				Insert("WellInfo", wellInfo.GetColumnValue(), ref outPut);
 				ret.AutoSetID = outPut;
 			}
 			catch (Exception e)

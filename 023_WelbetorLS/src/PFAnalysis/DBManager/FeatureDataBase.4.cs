@@ -14,7 +14,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
     /// per-object tables whose names are built by appending a suffix to the object name, for
     /// example "Nucleus" gives "NucleusObjectData".
     /// </summary>
-    internal class FeatureDataBase : BasicSQLite
+    internal partial class FeatureDataBase : BasicSQLite
     {
         #region ObjectData Table
 
@@ -461,10 +461,10 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
             foreach (var item in featureInfos)
             {
-                // At well level the feature name is built with no target object. Otherwise the
+                // For a single (object) node the feature name is built with no target object. Otherwise the
                 // FeatureInfo's target object name is used, so every item in featureInfos must be
                 // a FeatureInfo.
-                returnColumns.Add(item.ToName((nodeType == NodeType.WELL)? null : (item as FeatureInfo).TargetObjectName));
+                returnColumns.Add(item.ToName((nodeType == NodeType.Single)? null : (item as FeatureInfo).TargetObjectName));
             }
             var colInfosAll = GetColumnInfo(tableName, false);
             var colInfos = new List<ColumnInfo>();
@@ -522,8 +522,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             foreach (var item in featureInfos)
             {
                 // Same naming rule as the int version: each feature is resolved through
-                // FeatureInfo except at well level.
-                returnColumns.Add(item.ToName((nodeType == NodeType.WELL) ? null : (item as FeatureInfo).TargetObjectName));
+                // FeatureInfo except for a single (object) node.
+                returnColumns.Add(item.ToName((nodeType == NodeType.Single) ? null : (item as FeatureInfo).TargetObjectName));
             }
             var colInfosAll = GetColumnInfo(tableName, false);
             var colInfos = new List<ColumnInfo>();
@@ -704,7 +704,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                         WellInfo.CMeasurementID.ToColumnValue(measurementID)
                     },
                     Connection = ColumnConnectionEnum.AND,
-                }, ObjectTrackingData.CWellID.DataType, SelectColumnValue.ConditionEnum.EQUAL),
+                }, ObjectTrackingData.CWellID.DataType, SelectColumnValue.ConditionEnum.Equal),
             };
 
             return GetObjectTrackingDataList(objName, CreateSelectWhere(whereCondition, ColumnConnectionEnum.AND));

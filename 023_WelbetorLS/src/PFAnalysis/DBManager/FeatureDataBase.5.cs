@@ -194,7 +194,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             // Only the ID list filters here; wells outside the measurement still come back from
             // the query, and the well dictionary is left to resolve them.
             List<IColumnValue> conditionList = new List<IColumnValue>()
-            { new SelectColumnValue(TimeSTAData.CID.Name, IDs, IDs.GetType(),SelectColumnValue.ConditionEnum.In)
+            { new SelectColumnValue(TimeSTAData.CID.Name, IDs, IDs.GetType(),SelectColumnValue.ConditionEnum.IN)
             };
             List<ColumnInfo> columnList = GetColumnInfo(TimeSTAData.Table_Name(targetNodeName, gateName));
             return GetTimeSTADataList(targetNodeName, gateName, columnList, CreateSelectWhere(conditionList, ColumnConnectionEnum.AND), wellInfoDic);
@@ -215,7 +215,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             // all measurements.
             List<int> wellInfoIDs = wellInfoDic.Keys.ToList();
             List<IColumnValue> conditionList = new List<IColumnValue>()
-            { new SelectColumnValue(TimeSTAData.CWellID.Name, wellInfoIDs, wellInfoIDs.GetType(),SelectColumnValue.ConditionEnum.In),
+            { new SelectColumnValue(TimeSTAData.CWellID.Name, wellInfoIDs, wellInfoIDs.GetType(),SelectColumnValue.ConditionEnum.IN),
               TimeSTAData.CTimePoint.ToColumnValue(timepoint)
             };
             List<ColumnInfo> columnList = GetColumnInfo(TimeSTAData.Table_Name(targetNodeName, gateName));
@@ -444,7 +444,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     Connection = ColumnConnectionEnum.AND
                 },
                     ObjectData.CWellID.DataType,
-                    SelectColumnValue.ConditionEnum.In,
+                    SelectColumnValue.ConditionEnum.IN,
                     objectTable.Name
                 ));
             }

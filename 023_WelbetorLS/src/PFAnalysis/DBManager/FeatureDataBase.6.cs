@@ -19,15 +19,15 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
         private List<string> dummySelectColumn = new List<string>();
 
-        protected static Dictionary<GroupFunctionType, string> GroupFunctionToSQLFunctionDictionary = new Dictionary<GroupFunctionType, string>()
+        protected static Dictionary<Model.GroupFunctionType, string> GroupFunctionToSQLFunctionDictionary = new Dictionary<Model.GroupFunctionType, string>()
         { 
-            { GroupFunctionType.AVG,   "AVG" },
-            { GroupFunctionType.COUNT, "COUNT" },
-            { GroupFunctionType.MAX,   "MAX" },
-            { GroupFunctionType.MEDIAN,"MEDIAN" },
-            { GroupFunctionType.MIN,   "MIN" },
-            { GroupFunctionType.STDEV, "STDEV" },
-            { GroupFunctionType.SUM,   "SUM" },
+            { Model.GroupFunctionType.Average, "AVG" },
+            { Model.GroupFunctionType.Count, "COUNT" },
+            { Model.GroupFunctionType.Max, "MAX" },
+            { Model.GroupFunctionType.Median,"MEDIAN" },
+            { Model.GroupFunctionType.Min, "MIN" },
+            { Model.GroupFunctionType.StandardDeviation, "STDEV" },
+            { Model.GroupFunctionType.Total, "SUM" },
         };
 
         public FeatureDataBase() : base() { }
@@ -359,7 +359,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 long id = 0;
                 // Insert reports success and gives back the new row ID, which is passed on as
                 // AutoSetID.
-                result.Result = base.Insert(query.ToString(), out id);
+                result.Result = base.Insert(query.ToString(), ref id);
                 result.AutoSetID = id;
             }
             catch (Exception e)

@@ -49,11 +49,11 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             // Create where string.
             List<IColumnValue> Selects = new List<IColumnValue>()
             {
-                new SelectColumnValue(GroupTimeSTAData.CWellGroupID.Name, wellGroupIDList, wellGroupIDList.GetType(), SelectColumnValue.ConditionEnum.In),
+                new SelectColumnValue(GroupTimeSTAData.CWellGroupID.Name, wellGroupIDList, wellGroupIDList.GetType(), SelectColumnValue.ConditionEnum.IN),
                 ObjectData.CTimePoint.ToColumnValue(timePoint),
             };
 
-            return GetGroupTimeSTADataList(targetNodeName, gateName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.And), wellGroupIDKeyDic);
+            return GetGroupTimeSTADataList(targetNodeName, gateName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.AND), wellGroupIDKeyDic);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             // Create where string.
             List<IColumnValue> Selects = new List<IColumnValue>()
             {
-                new SelectColumnValue(GroupTimeSTAData.CID.Name, IDs, IDs.GetType(), SelectColumnValue.ConditionEnum.In),
+                new SelectColumnValue(GroupTimeSTAData.CID.Name, IDs, IDs.GetType(), SelectColumnValue.ConditionEnum.IN),
             };
 
             // Get column info.
@@ -90,7 +90,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 }
             }
             
-            return GetGroupTimeSTADataList(targetNodeName, gateName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.And), wellGroupIDKeyDic);
+            return GetGroupTimeSTADataList(targetNodeName, gateName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.AND), wellGroupIDKeyDic);
         }
 
         /// <summary>
@@ -196,8 +196,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 TableName = "ReagentInfo",
                 RelationColumn = ReagentInfo.CWellID.Name,
                 Conditions = new List<IColumnValue>() { ReagentInfo.CWellGroupID.ToColumnValue(wellGroupID) },
-                Connection = ColumnConnectionEnum.And
-            }, ObjectData.CWellID.DataType, SelectColumnValue.ConditionEnum.In, objectDataTable.Name));
+                Connection = ColumnConnectionEnum.AND
+            }, ObjectData.CWellID.DataType, SelectColumnValue.ConditionEnum.IN, objectDataTable.Name));
             // Both conditions are qualified with the ObjectData table name because the FROM clause
             // may list several tables with the same column names.
             conditionList.Add(new SelectColumnValue(ObjectData.CTimePoint.Name, timePoint, ObjectData.CTimePoint.DataType, SelectColumnValue.ConditionEnum.Equal, objectDataTable.Name));
@@ -209,8 +209,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     TableName = ObjectGateData.Table_Name(targetNodeName, gateName),
                     RelationColumn = ObjectGateData.CObjectID.Name,
                     Conditions = null,
-                    Connection = ColumnConnectionEnum.And
-                }, ObjectData.CWellID.DataType, SelectColumnValue.ConditionEnum.In, objectDataTable.Name));
+                    Connection = ColumnConnectionEnum.AND
+                }, ObjectData.CWellID.DataType, SelectColumnValue.ConditionEnum.IN, objectDataTable.Name));
             }
             // Extra source tables are joined to ObjectData by matching their ID column to
             // ObjectData's ID. Index 0 is skipped because it is assumed to be ObjectData itself;
@@ -320,7 +320,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 }
             }
 
-            sb.Append(" Where " + CreateSelectWhere(conditionList, ColumnConnectionEnum.And));
+            sb.Append(" Where " + CreateSelectWhere(conditionList, ColumnConnectionEnum.AND));
 
             // Insert failures are returned in the result object instead of being thrown, leaving
             // the caller to check Result.

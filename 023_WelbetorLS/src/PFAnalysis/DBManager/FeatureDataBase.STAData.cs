@@ -50,7 +50,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
             List<ColumnInfo> columnList = GetColumnInfo(STAData.Table_Name(targetNodeName), false);
 
-            List<STAData> returnList = GetSTADataList(targetNodeName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.And),
+            List<STAData> returnList = GetSTADataList(targetNodeName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.AND),
                 new Dictionary<int, WellInfo>() { { wellInfo.ID, wellInfo } });
             // One row is expected per well. Zero rows also falls into the final branch and throws
             // the duplicate message, so a well with no stored result raises an error instead of
@@ -127,12 +127,12 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             // Create where string.
             List<IColumnValue> Selects = new List<IColumnValue>()
             {
-                new SelectColumnValue(STAData.CID.Name, IDs, IDs.GetType(), SelectColumnValue.ConditionEnum.In),
+                new SelectColumnValue(STAData.CID.Name, IDs, IDs.GetType(), SelectColumnValue.ConditionEnum.IN),
             };
 
             List<ColumnInfo> columnList = GetColumnInfo(STAData.Table_Name(targetNodeName), false);
 
-            return GetSTADataList(targetNodeName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.And), wellIDKeyDic);
+            return GetSTADataList(targetNodeName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.AND), wellIDKeyDic);
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     WellInfo.CRow.ToColumnValue(wellInfo.Row),
                     WellInfo.CMeasurementID.ToColumnValue(wellInfo.MeasurementID)
                 },
-                Connection = ColumnConnectionEnum.And
+                Connection = ColumnConnectionEnum.AND
             }, ObjectTrackingData.CWellID.DataType, SelectColumnValue.ConditionEnum.Equal));
 
             TableInfo objectDataTable = GetTableInfo(sourceTargetIDs.First());
@@ -243,7 +243,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
             sb.Append(" From " + sourceTable.Name);
 
-            sb.Append(" Where " + CreateSelectWhere(conditionList, ColumnConnectionEnum.And));
+            sb.Append(" Where " + CreateSelectWhere(conditionList, ColumnConnectionEnum.AND));
 
             try
             {

@@ -33,7 +33,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="protocol">Analysis Protocol</param>
         /// <param name="functionList">function List</param>
         /// <returns></returns>
-        public ResultObj Initialize(AnalysisProtocol protocol, List<GroupFunctionType> functionList)
+        public ResultObj Initialize(AnalysisProtocol protocol, List<Model.GroupFunctionType> functionList)
         {
             ResultObj result = new ResultObj() { Result = true };
             // All tables and metadata rows below are written inside one transaction. Any exception
@@ -186,11 +186,11 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// Add Default Statistics Info
         /// </summary>
         /// <param name="functionList"></param>
-        private void AddDefaultStatisticsInfo(List<GroupFunctionType> functionList)
+        private void AddDefaultStatisticsInfo(List<Model.GroupFunctionType> functionList)
         {
             // One StatisticsInfo row is inserted per entry, in list order. Duplicate functions
             // give duplicate rows, and an empty list gives none.
-            foreach (GroupFunctionType function in functionList)
+            foreach (Model.GroupFunctionType function in functionList)
             {
                 StatisticsInfo statistics = new StatisticsInfo() { GroupFunction = function };
                 //StatisticsInfo情報追加
@@ -275,8 +275,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 // exception rolls back the whole initialization.
                 ObjectTrackingSetting target = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.SingleOrDefault(gate => gate.TargetNode == targetNodeName);
                 // No tracking table is built for a node without a tracking setting or with
-                // TimeAnalysisType.None.
-                if (target == null || target.TTarget == TimeAnalysisType.None)
+                // TimeAnalysisType.TimeIndependent.
+                if (target == null || target.TTarget == TimeAnalysisType.TimeIndependent)
                 {
                     continue;
                 }
@@ -307,7 +307,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="getTableStructureFunc"></param>
         /// <param name="getTableInfoFunc"></param>
         /// <param name="getColumnsInfoFunc"></param>
-        private void CreateAndAddCommonTimeSTATable(AnalysisProtocol protocol, List<VariableTableStructManager.VariableTables> variableTableInfoList, List<VariableTableStructManager.GateScoreVariableTable> gateScoreVariableTables, List<GroupFunctionType> functionList,
+        private void CreateAndAddCommonTimeSTATable(AnalysisProtocol protocol, List<VariableTableStructManager.VariableTables> variableTableInfoList, List<VariableTableStructManager.GateScoreVariableTable> gateScoreVariableTables, List<Model.GroupFunctionType> functionList,
             Func<string, string, List<ColumnInfo>, TableStructure> getTableStructureFunc, Func<string, string, string, string, TableInfo> getTableInfoFunc, Func<int, List<ColumnInfo>, List<ColumnInfo>> getColumnsInfoFunc)
         {
             foreach (VariableTableStructManager.VariableTables variableTables in variableTableInfoList)
@@ -379,7 +379,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="getTableStructureFunc"></param>
         /// <param name="getTableInfoFunc"></param>
         /// <param name="getColumnsInfoFunc"></param>
-        private void CreateAndAddCommonSTATable(AnalysisProtocol protocol, List<VariableTableStructManager.VariableTables> variableTableInfoList, List<GroupFunctionType> functionList,
+        private void CreateAndAddCommonSTATable(AnalysisProtocol protocol, List<VariableTableStructManager.VariableTables> variableTableInfoList, List<Model.GroupFunctionType> functionList,
             Func<string, List<ColumnInfo>, TableStructure> getTableStructureFunc, Func<string, string, TableInfo> getTableInfoFunc, Func<int, List<ColumnInfo>, List<ColumnInfo>> getColumnsInfoFunc)
         {
             foreach (VariableTableStructManager.VariableTables variableTables in variableTableInfoList)
@@ -390,7 +390,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 // same skip rule as in CreateAndAddTrackingTables keeps the ObjectTrackingData
                 // lookup below from running for a node without a tracking table.
                 ObjectTrackingSetting target = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.SingleOrDefault(gate => gate.TargetNode == targetNodeName);
-                if (target == null || target.TTarget == TimeAnalysisType.None)
+                if (target == null || target.TTarget == TimeAnalysisType.TimeIndependent)
                 {
                     continue;
                 }
@@ -426,7 +426,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="functionList"></param>
         /// <param name="sourceName"></param>
         /// <returns></returns>
-        private List<ColumnInfo> GetSTATimeFeatureColumns(List<GroupFunctionType> functionList, string sourceName)
+        private List<ColumnInfo> GetSTATimeFeatureColumns(List<Model.GroupFunctionType> functionList, string sourceName)
         {
             // The source ObjectData table must already be registered, since its columns are read
             // back from the database.
@@ -443,7 +443,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="gateScoreVariableTables"></param>
         /// <param name="parentGateName"></param>
         /// <returns></returns>
-        private List<ColumnInfo> GetSTATimeGateScoreColumns(List<GroupFunctionType> functionList, string sourceName, List<VariableTableStructManager.GateScoreVariableTable> gateScoreVariableTables, string parentGateName)
+        private List<ColumnInfo> GetSTATimeGateScoreColumns(List<Model.GroupFunctionType> functionList, string sourceName, List<VariableTableStructManager.GateScoreVariableTable> gateScoreVariableTables, string parentGateName)
         {
             //変数初期化
             List<ColumnInfo> columns = null;

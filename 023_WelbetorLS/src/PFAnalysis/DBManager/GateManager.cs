@@ -33,7 +33,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     (gateSetting) => gateSetting.TargetNode == oldGateSetting.TargetNode
                         && gateSetting.TargetNodeType == oldGateSetting.TargetNodeType).SingleOrDefault();
 
-                foreach (GateInfo oldGateInfo in oldGateSetting.GateInfoList)
+                foreach (Model.GateInfo oldGateInfo in oldGateSetting.GateInfoList)
                 {
                     GateJobInfo gateJobInfo = new GateJobInfo() {
                         GateInfo = oldGateInfo,
@@ -77,7 +77,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     (gateSetting) => gateSetting.TargetNode == newGageSetting.TargetNode
                         && gateSetting.TargetNodeType == newGageSetting.TargetNodeType).SingleOrDefault();
 
-                foreach (GateInfo newGateInfo in newGageSetting.GateInfoList)
+                foreach (Model.GateInfo newGateInfo in newGageSetting.GateInfoList)
                 {
                     GateJobInfo gateJobInfo = new GateJobInfo()
                     {
@@ -133,9 +133,9 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="info">個ゲート情報</param>
         /// <param name="gateSetting">ゲート設定情報</param>
         /// <returns>true:ゲートがすべて同じの場合、false:よりない場合</returns>
-        private static bool EqualGageInfo(GateInfo info, GateSetting gateSetting)
+        private static bool EqualGageInfo(Model.GateInfo info, GateSetting gateSetting)
         {
-            foreach (GateInfo gageInfo in gateSetting.GateInfoList)
+            foreach (Model.GateInfo gageInfo in gateSetting.GateInfoList)
             {
                 // This returns on the first match, so a duplicate gate in the setting does not
                 // change the result.
@@ -153,9 +153,9 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="info">個ゲート情報</param>
         /// <param name="gateSetting">ゲート設定情報</param>
         /// <returns>true:パラメータだけ異なる場合、false:よりない場合</returns>
-        private static bool ChangeGageInfo(GateInfo info, GateSetting gateSetting)
+        private static bool ChangeGageInfo(Model.GateInfo info, GateSetting gateSetting)
         {
-            foreach (GateInfo gateInfo in gateSetting.GateInfoList)
+            foreach (Model.GateInfo gateInfo in gateSetting.GateInfoList)
             {
                 // The comparison ignores parameters, so an exact match also returns true here.
                 // Callers test EqualGageInfo first.
@@ -175,7 +175,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         /// <param name="jobList">ゲート情報操作オブジェクトのリスト</param>
         /// <returns>true:親nodeが移送される場合、false:ならない場合</returns>
         private static bool ChangeGageInfoByParent
-            (GateInfo info, GateSetting gateSetting, List<GateJobInfo> jobList)
+            (Model.GateInfo info, GateSetting gateSetting, List<GateJobInfo> jobList)
         {
             // SingleOrDefault throws InvalidOperationException when two gates in the old setting
             // share the parent's name. A gate with no parent in the old setting is never marked by
@@ -208,7 +208,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             private string targetNodeName;
             private string gateName;
             private string gateCaption;
-            private GateInfo gateInfo;
+            private Model.GateInfo gateInfo;
             private GateSetting gateSetting;
 
             /// <summary>
@@ -250,7 +250,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             /// <summary>
             /// ゲート情報
             /// </summary>
-            public GateInfo GateInfo
+            public Model.GateInfo GateInfo
             {
                 set { this.gateInfo = value; }
                 get { return this.gateInfo; }

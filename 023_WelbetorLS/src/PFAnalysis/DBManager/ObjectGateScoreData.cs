@@ -290,7 +290,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 IsPrimary = false,
                 IsFeature = true,
                 DataFlags = EDataFlags.Fixed,
-                FeatureType = AnalysisFeatureType.DoubleLR,
+                FeatureType = AnalysisFeatureType.GateScore,
                 GateName = gateScoreColumn.GateName,
                 DecimalPlaces = 4,
             };

@@ -73,7 +73,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             var tableAndFeatures = new List<VariableTables>();
             foreach (var featuresetting in featureSettingList)
             {
-                if (featuresetting.TargetNodeType == NodeType.ObjectNode)
+                if (featuresetting.TargetNodeType == NodeType.Single)
                 {
                     tableAndFeatures.Add(GetTablesAndFeatures_ObjectNode(featuresetting, objectNameToRefChannel, objectNameToCaption));
                 }
@@ -366,8 +366,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             var gateTables = new List<GateScoreVariableTable>();
             foreach (var gateSetting in gateSettingList)
             {
-                var scoreGates = gateSetting.GateInfoList.Where(gate => gate.GateAnalysis == GateAnalysisType.GateScore);
-                // Gate settings with no GateScore gates produce no table.
+                var scoreGates = gateSetting.GateInfoList.Where(gate => gate.GateAnalysis == GateAnalysisType.DeepImage);
+                // Gate settings with no DeepImage (score) gates produce no table.
                 if (scoreGates == null || scoreGates.Count() == 0) continue;
 
                 // Single requires exactly one link setting named after the gate target.
@@ -543,7 +543,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                         createColumn.Type = typeof(double);
                         createColumn.DecimalPlaces = createColumn.DecimalPlaces + 2;
                     }
-                    else if (function == GroupFunctionType.Variance)
+                    else if (function == GroupFunctionType.StandardDeviation)
                     {
                         createColumn.Type = typeof(double);
                         createColumn.DecimalPlaces = createColumn.DecimalPlaces + 1;

@@ -43,9 +43,9 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
         {
             // Every column defined for TableInfo is requested so each instance can be filled
             // completely.
-            List<ColumnInfo> colInfoList = PFAnalysis.DBManager.TableInfo.GetColumnsInfo();
+            List<PFAnalysis.DBManager.ColumnInfo> colInfoList = PFAnalysis.DBManager.TableInfo.GetColumnsInfo();
             List<string> columnList = new List<string>();
-            foreach (ColumnInfo column in colInfoList)
+            foreach (PFAnalysis.DBManager.ColumnInfo column in colInfoList)
             {
                 columnList.Add(column.Name);
             }
@@ -56,11 +56,11 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
         {
             // The table type is compared by its enum name as text, so stored OriginalType values
             // must match the enum member names exactly.
-            ColumnValue colType = PFAnalysis.DBManager.TableInfo.COriginalType.ToColumnValue(type.ToString());
+            ColumnValue colType = TableInfo.COriginalType.ToColumnValue(type.ToString());
 
-            List<ColumnInfo> colInfoList = PFAnalysis.DBManager.TableInfo.GetColumnsInfo();
+            List<PFAnalysis.DBManager.ColumnInfo> colInfoList = PFAnalysis.DBManager.TableInfo.GetColumnsInfo();
             List<string> columnList = new List<string>();
-            foreach (ColumnInfo column in colInfoList)
+            foreach (PFAnalysis.DBManager.ColumnInfo column in colInfoList)
             {
                 columnList.Add(column.Name);
             }
@@ -70,7 +70,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
 
         internal override TableInfo GetTableInfo(int id)
         {
-            ColumnValue colId = PFAnalysis.DBManager.TableInfo.CID.ToColumnValue(id);
+            ColumnValue colId = TableInfo.CID.ToColumnValue(id);
 
             DataTable table;
             bool ret = Select("TableInfo", out table, null, CreateSelectWhere(colId));
@@ -120,9 +120,9 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                 Name = info.Name,
                 SourceName = info.SourceName,
                 Caption = info.Caption,
-                OriginalType = info.OriginalType,
+                OriginalType = (EOriginalTableType)Enum.Parse(typeof(EOriginalTableType), info.OriginalType.ToString()),
                 Version = info.Version,
-                Type = info.Type,
+                Type = (ETableType)Enum.Parse(typeof(ETableType), info.Type.ToString()),
                 Description = info.Description
             };
         }
@@ -164,9 +164,9 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
         {
             List<IColumnValue> columnValues = new List<IColumnValue>()
             {
-                PFAnalysis.DBManager.WellInfo.CColumn.ToColumnValue(column),
-                PFAnalysis.DBManager.WellInfo.CRow.ToColumnValue(row),
-                PFAnalysis.DBManager.WellInfo.CMeasurementID.ToColumnValue(measurementID)
+                WellInfo.CColumn.ToColumnValue(column),
+                WellInfo.CRow.ToColumnValue(row),
+                WellInfo.CMeasurementID.ToColumnValue(measurementID)
             };
 
             DataTable table;
@@ -198,12 +198,12 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
         {
             List<IColumnValue> columnValues = new List<IColumnValue>()
             {
-                PFAnalysis.DBManager.WellInfo.CMeasurementID.ToColumnValue(measurementID)
+                WellInfo.CMeasurementID.ToColumnValue(measurementID)
             };
 
-            List<ColumnInfo> colInfoList = PFAnalysis.DBManager.WellInfo.GetColumnsInfo();
+            List<PFAnalysis.DBManager.ColumnInfo> colInfoList = PFAnalysis.DBManager.WellInfo.GetColumnsInfo();
             List<string> columnList = new List<string>();
-            foreach (ColumnInfo column in colInfoList)
+            foreach (PFAnalysis.DBManager.ColumnInfo column in colInfoList)
             {
                 columnList.Add(column.Name);
             }
@@ -457,7 +457,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
 
             // With no timepoint, gated IDs from every timepoint of the well are collected, so the
             // caller's object query can mix timepoints unless it also filters.
-            if (timepoint.HasValue) columnValues.Add(PFAnalysis.DBManager.ObjectGateData.CTimePoint.ToColumnValue(timepoint));
+            if (timepoint.HasValue) columnValues.Add(new ColumnValue(PFAnalysis.DBManager.ObjectGateData.CTimePoint.Name, timepoint, PFAnalysis.DBManager.ObjectGateData.CTimePoint.DataType));
 
             //データ取得
             string gatingTableName = objName + gateName + "ObjectGateData";
@@ -517,7 +517,10 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
 
             DbDataReader reader = Select(tableName, columnList, whereStr);
 
-            PFAnalysis.DBManager.ObjectGateScoreData.GetAndMergeInstance(reader, colInfoList, objectDataDic);
+            // The merge takes the score table's columns as the feature DB's own column infos; it
+            // reads their name, type and feature flag.
+            List<PFAnalysis.DBManager.ColumnInfo> scoreColumnList = colInfoList.Select(col => new PFAnalysis.DBManager.ColumnInfo() { ID = col.ID, TableID = col.TableID, Name = col.Name, Type = col.Type, IsFeature = col.IsFeature }).ToList();
+            PFAnalysis.DBManager.ObjectGateScoreData.GetAndMergeInstance(reader, scoreColumnList, objectDataDic);
             reader.Close();
             reader.Dispose();
         }

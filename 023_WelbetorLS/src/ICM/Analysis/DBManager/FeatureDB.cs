@@ -178,7 +178,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                 return featureDataBase.Initialize(protocol, new List<GroupFunctionType>()
                 {
                     GroupFunctionType.Average,
-                    GroupFunctionType.Maximum,
+                    GroupFunctionType.Max,
                     GroupFunctionType.StandardDeviation,
                     GroupFunctionType.Count
                 });

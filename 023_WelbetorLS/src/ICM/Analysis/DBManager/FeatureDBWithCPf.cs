@@ -194,7 +194,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                     //本来なら参照が０のテーブルをいれたいけど、現状でゲートを選択していないときはスコア格納テーブルにアクセスしており、Nullが返却される。
                     if (TableList != null && TableList.Count() == 1)
                     {
-                        foreach (var col in FeatureDataBase.GetColumnInfo(TableList.First().Name, isIncludeHideColumn: true))
+                        foreach (var col in FeatureDataBase.GetColumnInfo(TableList.First().Name, isFeature: true))
                         {
                             // Score columns are relabelled with the object table's ID, so callers
                             // see them as columns of that table.

@@ -15,6 +15,15 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
         private VariableTableStructManager variableTableStructManager = new VariableTableStructManager();
 
         /// <summary>
+        /// The statistics SQL aggregates with STDEV and MEDIAN, registered before the first
+        /// connection (the SQLite engine of the package has neither).
+        /// </summary>
+        static FeatureDataBase()
+        {
+            Welbetor.LS.PFAnalysis.DBManager.SQLiteStatisticsFunctions.Register();
+        }
+
+        /// <summary>
         /// Builds the whole schema in one transaction. Any failure rolls everything back and is
         /// reported through Result and Exception, not thrown.
         /// </summary>

@@ -335,9 +335,9 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                 return null;
             }
 
-            // Only NodeType.Object takes the single-table path. Every other target node type is
+            // Only NodeType.Single takes the single-table path. Every other target node type is
             // treated as a link node.
-            if (featureSetting.TargetNodeType == NodeType.Object)
+            if (featureSetting.TargetNodeType == NodeType.Single)
             {
                 return this.GetTablesAndFeatures_ObjectNode(featureSetting, objectNameToRefChannel, objectNameToCaption);;
             }
@@ -392,10 +392,10 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
             // reaches the root are left out of the sorted list and get no table.
             foreach (SubLinkSetting setting in this.SortedHierarchicalSubLinkSetting(linkSetting))
             {
-                // A Hierarchy sublink adds no table of its own. It is attached to its parent's
+                // A one-to-one (hierarchy) sublink adds no table of its own. It is attached to its parent's
                 // table and registered under that same table, so its own hierarchy children land
                 // there as well.
-                if (setting.Relationship == RelationshipType.Hierarchy)
+                if (setting.Relationship == RelationshipType.OneToOne)
                 {
                     TableNode table = tableInfo.LinkKeyObjectTablesAddInfo[setting.ParentNode];
                     table.LinkSettingList.Add(setting);
@@ -508,9 +508,9 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                     // Without a group function, every hierarchy link yields its own column. The
                     // column is tagged with the link name and takes the link target's channel, so
                     // the same feature may appear several times in one table.
-                    if(feature.GroupFunction == null && groupByRelationship.ContainsKey(RelationshipType.Hierarchy))
+                    if(feature.GroupFunction == null && groupByRelationship.ContainsKey(RelationshipType.OneToOne))
                     {
-                        foreach (var link in groupByRelationship[RelationshipType.Hierarchy].grouping)
+                        foreach (var link in groupByRelationship[RelationshipType.OneToOne].grouping)
                         {
                             // Each column gets its own clone, so later per-column edits to Info do
                             // not leak into the shared FeatureSetting entry.
@@ -523,19 +523,19 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                     // Without a group function, only one column is added for all non-hierarchy
                     // links to the object, and it uses the first link's target. The table itself
                     // represents that object, so one value per row is enough.
-                    if (feature.GroupFunction == null && groupByRelationship.ContainsKey(RelationshipType.Relationship))
+                    if (feature.GroupFunction == null && groupByRelationship.ContainsKey(RelationshipType.OneToMany))
                     {
                         FeatureInfo copiedInfo = (FeatureInfo)feature.Clone();
-                        ITargetNode link = groupByRelationship[RelationshipType.Relationship].grouping.First();
+                        ITargetNode link = groupByRelationship[RelationshipType.OneToMany].grouping.First();
                         FeatureColumn featureColumn = new FeatureColumn() { Info = copiedInfo, IsStatistics = false, SourceObject = link.TrgetNode, SourceImageChannel = objectNameToRefChannel[link.TrgetNode] };
                         tableAndLink.Item1.FeatureList.Add(featureColumn);;
                     }
 
                     // With a group function, the statistics columns go to the table's Parent, one
                     // per link. On the root table, Parent is null.
-                    if (feature.GroupFunction != null && groupByRelationship.ContainsKey(RelationshipType.Relationship))
+                    if (feature.GroupFunction != null && groupByRelationship.ContainsKey(RelationshipType.OneToMany))
                     {
-                        foreach (var link in groupByRelationship[RelationshipType.Relationship].grouping)
+                        foreach (var link in groupByRelationship[RelationshipType.OneToMany].grouping)
                         {
                             FeatureInfo copiedInfo = (FeatureInfo)feature.Clone();
                             TableNode linkedChild = tableAndLink.Item1.Parent;
@@ -583,11 +583,11 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                         calcedColumn.IsFeature = true;
                         calcedColumn.STATargetTableID = feature.TableID;
                         calcedColumn.STATargetColumnID = feature.ID;
-                        // Rate and Average become double with 2 more decimals, and
+                        // Average becomes double with 2 more decimals, and
                         // StandardDeviation becomes double with 1 more. For example, a 1-decimal
                         // feature shows 3 decimals for its average. Other functions keep the
                         // source type and decimals.
-                        if (function == GroupFunctionType.Rate || function == GroupFunctionType.Average)
+                        if (function == GroupFunctionType.Average)
                         {
                             calcedColumn.Type = typeof(double);
                             calcedColumn.DecimalPlaces += 2;

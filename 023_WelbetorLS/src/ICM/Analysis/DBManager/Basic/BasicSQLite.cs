@@ -100,7 +100,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
             {GroupFunctionType.Max, "MAX"},
             {GroupFunctionType.Median, "MEDIAN"},
             {GroupFunctionType.Min, "MIN"},
-            {GroupFunctionType.STDEV, "STDEV"},
+            {GroupFunctionType.StandardDeviation, "STDEV"},
             {GroupFunctionType.Sum, "SUM"}
         };
 
@@ -849,7 +849,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
             return SendSql(SelectSql.ToString(), out table) != null;
         }
 
-        public bool Select(string tableName, out DataTable table, List<string> selectList, string whereStr, List<string> orderbyList)
+        public bool Select(string tableName, out DataTable table, List<string> selectList, string whereStr, List<string> orderbyList = null)
         {
             return SendSql(CreateSelectStr(tableName, selectList, whereStr, orderbyList), out table) != null;
         }
@@ -885,7 +885,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
         /// <param name="whereStr"></param>
         /// <param name="orderbyList"></param>
         /// <returns></returns>
-        public DbDataReader Select(string tableName, List<string> selectList, string whereStr, List<string> orderbyList)
+        public DbDataReader Select(string tableName, List<string> selectList, string whereStr, List<string> orderbyList = null)
         {
             return ExecuteReader(CreateSelectStr(tableName, selectList, whereStr, orderbyList));
         }
@@ -900,7 +900,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
             return ExecuteReader(sql);
         }
 
-        protected string CreateSelectStr(string tableName, List<string> selectList, string whereStr, List<string> orderbyList)
+        protected string CreateSelectStr(string tableName, List<string> selectList, string whereStr, List<string> orderbyList = null)
         {
             StringBuilder SelectSql = new StringBuilder();
 
@@ -1197,7 +1197,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
         /// <param name="where"></param>
         /// <param name="connection"></param>
         /// <returns></returns>
-        protected string CreateSelectWhere(List<IColumnValue> where, ColumnConnectionEnum connection)
+        protected string CreateSelectWhere(List<IColumnValue> where, ColumnConnectionEnum connection = ColumnConnectionEnum.AND)
         {
             StringBuilder targetWhereSql = new StringBuilder();
 
@@ -1220,7 +1220,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
         /// <param name="cv"></param>
         /// <param name="connection"></param>
         /// <returns></returns>
-        protected string CreateSelectWhere(IColumnValue cv, ColumnConnectionEnum connection)
+        protected string CreateSelectWhere(IColumnValue cv, ColumnConnectionEnum connection = ColumnConnectionEnum.AND)
         {
             StringBuilder sql = new StringBuilder();
 

@@ -50,7 +50,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
         /// </summary>
         /// <param name="name">Index Name</param>
         /// <param name="column">Target Column Name</param>
-        public IndexStructure(string name, string[] column)
+        public IndexStructure(string name, params string[] column)
         {
             this.targetColumnName.AddRange(column);
             this.Name = name == null || name == string.Empty ? GetDefaultName() : name;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BasicSQLite;
+using static Welbetor.LS.ICM.Analysis.DBManager.Basic.BasicSQLite;
 
 namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
 {
