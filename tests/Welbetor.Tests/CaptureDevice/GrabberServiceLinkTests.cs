@@ -16,13 +16,20 @@ namespace Welbetor.Tests
         [Fact]
         public void DcamService_HostedPerCameraEndpoint_AnswersItsClientAndMapsTheClientsFrameMemory()
         {
-            // Mono's WCF client leaves a completed TransactionScope on the calling thread, which
-            // breaks every later SQLite connection on that thread: the calls run on a thread of
-            // their own.
+            OnOwnThread(CallTheService);
+        }
+
+        /// <summary>
+        /// Mono's WCF client leaves a completed TransactionScope on the calling thread, which
+        /// breaks every later SQLite connection on that thread: WCF calls run on a thread of
+        /// their own.
+        /// </summary>
+        internal static void OnOwnThread(Action body)
+        {
             Exception failure = null;
             var thread = new System.Threading.Thread(() =>
             {
-                try { CallTheService(); }
+                try { body(); }
                 catch (Exception e) { failure = e; }
             });
             thread.Start();

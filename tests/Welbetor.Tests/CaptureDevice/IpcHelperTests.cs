@@ -42,6 +42,11 @@ namespace Welbetor.Tests
         [Fact]
         public void ProxyWithoutAHost_ReportsTheConnectFailureThroughErrorAct()
         {
+            GrabberServiceLinkTests.OnOwnThread(ProxyWithoutAHost);
+        }
+
+        private static void ProxyWithoutAHost()
+        {
             Exception error = null;
             var proxy = new ServiceProxyManager<IDcamAPIService>
             {
