@@ -5,7 +5,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
     /// <summary>
     /// IGasMixerExt: the members its callers use, implemented by DeviceGasMixer (014).
     /// </summary>
-    public interface IGasMixerExt
+    public interface IGasMixerExt : ISerialDevice
     {
         void Connect(string portName = null);
         void Disconnect();

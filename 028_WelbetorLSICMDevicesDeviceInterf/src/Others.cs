@@ -82,7 +82,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Initializing = 1,
         Idle = 2,
         Busy = 3,
-        State_InCalculation = 4
+        State_InCalculation = 4,
+        // Names the connection manager uses: not yet initialised, and initialised and idle.
+        Init = Uninitialized,
+        Online = Idle
     }
 
     public enum OnOff

@@ -7,8 +7,6 @@ using Welbetor.LS.ICM.Model.ViewModels;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.Model.Primitive;
-using Welbetor.LS.ICM.Model.AnalysisLogics;
-using Welbetor.LS.ICM.Model.FrameWorkService;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

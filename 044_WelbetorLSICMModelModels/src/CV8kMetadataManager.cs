@@ -8,10 +8,8 @@ using Welbetor.LS.BTS.Measurement.Data;
 using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Model.Models.R104;
-using Welbetor.LS.ICM.Models.ModelData.Measurement2;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
-using Welbetor.LS.ICM.Models.ModelData.Support;
 using Welbetor.LS.ICM.Utility.CV8kMetadataCreator;
 
 namespace Welbetor.LS.ICM.Model.Models
@@ -114,17 +112,17 @@ namespace Welbetor.LS.ICM.Model.Models
         }
 
         /// <summary>
-        /// Any folder type other than ImageFolder or ProjectionImageFolder writes straight into the
+        /// Any folder type other than Image or Projection writes straight into the
         /// measurement folder.
         /// </summary>
         private String GetOutputFolder(String measurementFolder, OutputFolderType outputFolderType)
         {
             string outputFolder = measurementFolder;
-            if (outputFolderType == OutputFolderType.ImageFolder)
+            if (outputFolderType == OutputFolderType.Image)
             {
                 outputFolder = Path.Combine(measurementFolder, "Image");
             }
-            else if (outputFolderType == OutputFolderType.ProjectionImageFolder)
+            else if (outputFolderType == OutputFolderType.Projection)
             {
                 outputFolder = Path.Combine(measurementFolder, "Projection");
             }

@@ -6,13 +6,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Xml.Serialization;
 
-using Welbetor.LS.ICM.DBManager.DAO;
-using Welbetor.LS.ICM.Log;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
-using Welbetor.LS.ICM.Util.Config;
-using Welbetor.LS.ICM.Util.FileIO;
-using Welbetor.LS.ICM.Util.UIMessage;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -9,6 +9,8 @@ using Welbetor.LS.ICM.Models.ModelData.Data;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.PFAnalysis.Model;
+// Named in both the PF analysis model and ModelData; this file means the one below.
+using AnalysisProtocol = Welbetor.LS.PFAnalysis.Model.AnalysisProtocol;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

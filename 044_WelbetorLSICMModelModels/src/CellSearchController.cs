@@ -8,6 +8,9 @@ using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.ICM.Analysis.DBManager;
 using System.Xml.Linq;
+// Named in both the PF analysis model and ModelData; this file means the one below.
+using FeatureSetting = Welbetor.LS.PFAnalysis.Model.FeatureSetting;
+using GateSetting = Welbetor.LS.PFAnalysis.Model.GateSetting;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

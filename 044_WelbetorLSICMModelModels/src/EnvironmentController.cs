@@ -7,7 +7,6 @@ using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Devices.DeviceInterface.ICM;
 using Welbetor.LS.ICM.FrameWorkService;
-using Welbetor.LS.ICM.FrameWorkService.Provider;
 using Welbetor.LS.ICM.Model.Models.ECParam;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;

@@ -6,9 +6,7 @@ using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
-using Welbetor.LS.ICM.Model.Models.Command;
 using Welbetor.LS.ICM.Model.Models.ECParam;
-using Welbetor.LS.ICM.Model.Models.SignalFlow;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

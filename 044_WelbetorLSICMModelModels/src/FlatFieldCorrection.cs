@@ -5,8 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraParameter;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using System.IO;
 using System.Reflection;
 using Welbetor.LS.ICM.Util;

@@ -1,9 +1,7 @@
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
-using Welbetor.LS.ICM.MeasurementIPCModel;
 using System.Windows;
 using System.Windows.Controls;
-using PFAModel;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

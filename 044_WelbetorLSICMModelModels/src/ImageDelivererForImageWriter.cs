@@ -1,10 +1,8 @@
 using System;
-using Welbetor.LS.ICM.Models.Models;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Util;
-using Welbetor.LS.ICM.FrameWorkService.SupportModels.ModelData;
 using System.Windows.Media.Imaging;
 
 namespace Welbetor.LS.ICM.Model.Models

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Security.Permissions;
 using System.Windows;
-using Welbetor.LS.ICM.Model.FileManager.DataCycle;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
 using System.Windows.Media;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Welbetor.LS.ICM.ImageLib.Images;
-using Welbetor.LS.ICM.ImageLib.Images.SupportTools;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
 
 namespace Welbetor.LS.ICM.Model.Models

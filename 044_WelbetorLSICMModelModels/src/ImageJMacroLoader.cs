@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using Welbetor.LS.ICM.Model.FileManager;
 using System.Xml.Serialization;
-using Welbetor.LS.ICM.Model.Tokens;
-using Welbetor.LS.ICM.Model.FileManager.DataCycle;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

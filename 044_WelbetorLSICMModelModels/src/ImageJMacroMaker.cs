@@ -1,7 +1,5 @@
 using System;
-using Welbetor.LS.ICM.Model.FileManager;
 using System.Diagnostics;
-using Welbetor.LS.ICM.Model.FileManager.DataCycle;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
 using Welbetor.LS.ICM.WindowsAPI;
 using Microsoft.Win32;

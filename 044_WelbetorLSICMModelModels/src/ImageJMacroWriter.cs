@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using Welbetor.LS.ICM.Model.FileManager;
 using System.Xml.Serialization;
-using Welbetor.LS.ICM.Model.Tokens;
-using Welbetor.LS.ICM.Model.FileManager.DataCycle;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Welbetor.LS.ICM.ImageLib.Images;
-using Welbetor.LS.ICM.ImageLib.Images.SupportTools;
 using Welbetor.LS.ICM.ImageLib.ImageProcessingLib;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using System.Windows;

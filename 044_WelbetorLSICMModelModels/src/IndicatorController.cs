@@ -3,10 +3,7 @@ using System;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Model.ViewModels;
 
-using Welbetor.LS.ICM.Devices.DeviceInterface.KeyenceCQV;
-using Welbetor.LS.ICM.Devices.DiController;
 using Welbetor.LS.ICM.FrameWorkService;
-using Welbetor.LS.ICM.Devices.DeviceInterface.VS1;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

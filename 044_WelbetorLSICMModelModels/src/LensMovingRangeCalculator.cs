@@ -6,6 +6,8 @@ using Welbetor.LS.ICM.FrameWorkService;
 
 namespace Welbetor.LS.ICM.Model.Models
 {
+    // Primitive.Position is the ModelData one, not Welbetor.LS.ICM.Model.Primitive
+    using Primitive = Welbetor.LS.ICM.Models.ModelData.Primitive;
     /// <summary>
     /// コンテナとレンズのWDから撮影時のレンズ移動範囲を計算する機能を提供するクラス
     /// </summary>

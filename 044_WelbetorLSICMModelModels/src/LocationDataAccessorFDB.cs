@@ -7,7 +7,9 @@ using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.Analysis.DBManager;
-using Welbetor.LS.PFAnalysis.Model;
+// Of the PF analysis model only these two: its MinMax would hide ModelData's, which ILocationDataAccessor names.
+using AnalysisProtocol = Welbetor.LS.PFAnalysis.Model.AnalysisProtocol;
+using AnalysisFeatureType = Welbetor.LS.PFAnalysis.Model.AnalysisFeatureType;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -9,6 +9,9 @@ using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice;
+// Named in both the PF analysis model and ModelData; this file means the one below.
+using AnalysisProtocol = Welbetor.LS.PFAnalysis.Model.AnalysisProtocol;
+using PostProcess = Welbetor.LS.ICM.Models.ModelData.Schema.PostProcess;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using ImagingProtocolProvider;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
+// WellIdxSubItemIx and AreaIDSubItemIx are nested in ImagingProtocolProvider.
+using static Welbetor.LS.ICM.Model.Models.ImagingProtocolProvider;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

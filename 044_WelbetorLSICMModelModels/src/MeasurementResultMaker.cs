@@ -5,7 +5,6 @@ using System.Linq;
 using System.IO;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
 using Welbetor.LS.ICM.ImageLib.Images;
-using Welbetor.LS.ICM.ImageLib.ImageAnalyzer.ToBeAdjustedToMathDotNetNumerics;
 using Welbetor.LS.ICM.Model.Models.R104;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;

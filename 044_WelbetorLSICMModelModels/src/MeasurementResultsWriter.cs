@@ -468,7 +468,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // empty after the close loop above.
             if (mode == ERecordingMode.Rec)
             {
-                CV8kMetadataCreateParameter[] metadataCreateParams = CV8kMetadataCreateParameter.CreateCV8kMetadataCreateParameter(measurement.Protocol.MeasurementProtocol,
+                List<CV8kMetadataCreateParameter> metadataCreateParams = CV8kMetadataCreateParameter.CreateCV8kMetadataCreateParameter(measurement.Protocol.MeasurementProtocol,
                     setting.System, setting.User, imagingResult);
 
                 foreach (CV8kMetadataCreateParameter item in metadataCreateParams)

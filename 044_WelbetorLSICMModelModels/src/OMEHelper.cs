@@ -2,7 +2,6 @@ using OME;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Welbetor.LS.ICM.ImageLib.Correction.Rectification.Equations;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Model.ViewModels;
@@ -531,11 +530,11 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             switch (bitDepth)
             {
-                case 8: return OME.PixelType.Item8Uint;     // 今はこの値にしか遭わないはず
-                case 16: return OME.PixelType.Item16Uint;   // 今はこの値にしか遭わないはず
-                case 32: return OME.PixelType.Item32Uint;
+                case 8: return OME.PixelType.uint8;     // 今はこの値にしか遭わないはず
+                case 16: return OME.PixelType.uint16;   // 今はこの値にしか遭わないはず
+                case 32: return OME.PixelType.uint32;
                 // Bit depths other than 8, 16 or 32 map to 16-bit unsigned.
-                default: return OME.PixelType.Item16Uint;
+                default: return OME.PixelType.uint16;
             }
         }
     }

@@ -7,7 +7,6 @@ using System.Windows.Media.Imaging;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
 using Welbetor.LS.ICM.Model.Models.Report;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
-using Welbetor.LS.ICM.Models.Report;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Welbetor.LS.ICM.Models.Basic;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
-using Welbetor.LS.PFAContract.Model;
 using Welbetor.LS.PFAnalysis.Model;
+// Named in both the PF analysis model and ModelData; this file means the one below.
+using PostProcess = Welbetor.LS.ICM.Models.ModelData.Schema.PostProcess;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

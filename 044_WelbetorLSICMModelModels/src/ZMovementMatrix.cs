@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using CVPPModel.Models;
 using Welbetor.LS.ICM.Models.ModelData;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
-using Welbetor.LS.ICM.Model.Models.Common;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -11,6 +11,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         Escape = 2,
         Incubator = 3,
         Observation = 4,
+        RackPosition,
+        DispenserPosition,
     }
     
 }

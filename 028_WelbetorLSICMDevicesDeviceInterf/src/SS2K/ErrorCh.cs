@@ -8,6 +8,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
     {
         PreviousOne = 0,
         Latest = 1,
+        ARM,
+        TipRackCamera,
     }
     
 }

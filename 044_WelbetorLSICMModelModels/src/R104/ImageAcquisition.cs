@@ -10,7 +10,6 @@ using System.Text;
 
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraParameter;
 
 using Welbetor.LS.ICM.Model.ViewModels;
 using Welbetor.LS.ICM.Model.Models.Analysis;
@@ -25,8 +24,6 @@ using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
 using System.Runtime;
-using Welbetor.LS.ICM.Model.Models.Analysis.Correction;
-using Welbetor.LS.ICM.Models.ModelData.Analysis;
 
 namespace Welbetor.LS.ICM.Model.Models.R104
 {

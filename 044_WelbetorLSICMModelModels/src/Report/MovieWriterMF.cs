@@ -3,8 +3,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Media.Imaging;
-using Welbetor.LS.ICM.ImageLib.ImageProcessingLib.MediaFoundation;
-using  Welbetor.LS.ICM.ImageLib.ImageProcessingLib.MovieWriter;
+// The Media Foundation sink writer stands in PFUtility (058).
+using Welbetor.LS.PF.Utility;
+using Welbetor.LS.PF.Utility.MediaFoundation;
 
 namespace Welbetor.LS.ICM.Model.Models.Report
 {

@@ -22,10 +22,10 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
         /// </summary>
         public static IDictionary<EAlarmKind, string> ALARM_KIND_MESSAGE_LEVEL_MAP = new Dictionary<EAlarmKind, string>
         {
-            { ALARM, "ALARM" },
-            { CAUTION, "CAUTION" },
-            { ERROR, "ERROR" },
-            { MAINTENANCE, "MAINTENANCE" }
+            { EAlarmKind.Alarm, "ALARM" },
+            { EAlarmKind.Caution, "CAUTION" },
+            { EAlarmKind.Error, "ERROR" },
+            { EAlarmKind.MaintenanceInfo, "MAINTENANCE" }
         };
 
         /// <summary>
@@ -34,14 +34,14 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
         /// </summary>
         private static readonly IDictionary<EDialogButton_N, PossibleTask> BUTTON_TASK_MAP = new Dictionary<EDialogButton_N, PossibleTask>
         {
-            { CLOSE, new PossibleTask {TaskType = TaskTypes.CLOSE, TaskText = TaskTexts.CLOSE} },
+            { Close, new PossibleTask {TaskType = TaskTypes.CLOSE, TaskText = TaskTexts.CLOSE} },
             { OK, new PossibleTask {TaskType = TaskTypes.OK, TaskText = TaskTexts.OK} },
-            { EDialogButton_N.CANCEL, new PossibleTask {TaskType = TaskTypes.CANCEL, TaskText = TaskTexts.CANCEL} },
-            { EDialogButton_N.ABORT, new PossibleTask {TaskType = TaskTypes.ABORT, TaskText = TaskTexts.ABORT} },
-            { EDialogButton_N.RETRY, new PossibleTask {TaskType = TaskTypes.RETRY, TaskText = TaskTexts.RETRY} },
-            { IGNORE, new PossibleTask {TaskType = TaskTypes.IGNORE, TaskText = TaskTexts.IGNORE} },
-            { ACCEPT, new PossibleTask {TaskType = TaskTypes.ACCEPT, TaskText = TaskTexts.ACCEPT} },
-            { EDialogButton_N.STOP, new PossibleTask {TaskType = TaskTypes.STOP, TaskText = TaskTexts.STOP} }
+            { EDialogButton_N.Cancel, new PossibleTask {TaskType = TaskTypes.CANCEL, TaskText = TaskTexts.CANCEL} },
+            { EDialogButton_N.Abort, new PossibleTask {TaskType = TaskTypes.ABORT, TaskText = TaskTexts.ABORT} },
+            { EDialogButton_N.Retry, new PossibleTask {TaskType = TaskTypes.RETRY, TaskText = TaskTexts.RETRY} },
+            { Ignore, new PossibleTask {TaskType = TaskTypes.IGNORE, TaskText = TaskTexts.IGNORE} },
+            { Accept, new PossibleTask {TaskType = TaskTypes.ACCEPT, TaskText = TaskTexts.ACCEPT} },
+            { EDialogButton_N.Stop, new PossibleTask {TaskType = TaskTypes.STOP, TaskText = TaskTexts.STOP} }
         };
 
         public static EDialogButton_N? GetSelectedButton(string continuationTask, EDialogButton[] dialogButtons)
@@ -103,7 +103,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             // With no buttons the alarm still offers a single CLOSE task.
             if (null == dialogButtons || dialogButtons.Length < 1)
             {
-                dialogButtons = new[] {CLOSE};
+                dialogButtons = new[] {Close};
             }
             return dialogButtons.Select(b => GetPossibleTask(b)).ToArray();
         }

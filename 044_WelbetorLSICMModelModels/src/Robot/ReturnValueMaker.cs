@@ -8,6 +8,10 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
     /// </summary>
     public class ReturnValueMaker
     {
+        // The codes the checkers read through ReturnValueMaker (ParamInfoChecker).
+        public const int ReturnCode_OK = (int)ReturnCodes.OK;
+        public const int ReturnCode_NG = (int)ReturnCodes.Error;
+
         /// <summary>
         /// Copied into each result as it is built; set it before building any.
         /// </summary>

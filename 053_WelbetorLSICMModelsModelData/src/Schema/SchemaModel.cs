@@ -345,6 +345,18 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Prototype,
         /// <remarks/>
         SS2000,
+        /// <remarks/>
+        ParallelPlate,
+        /// <remarks/>
+        DRAVIRIA_COBAS8800,
+        // Names the instrument model (044) uses: None is Nothing; the others are the handling units it tells apart.
+        None = Nothing,
+        Standard = 100,
+        CV1500,
+        CVPP,
+        MM,
+        NoneMM,
+        SS_Z,
     }
 
     /// <remarks/>

@@ -692,6 +692,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         #endregion
 
         /// <summary>
+        /// Default settings without arguments, for callers that invoke GenDefault by reflection
+        /// (ICMSchemaUtil), which does not fill in optional parameters.
+        /// </summary>
+        public static SystemSetting GenDefault() => GenDefault(EMachineType.CQ);
+
+        /// <summary>
         /// Default settings for the machine type
         /// </summary>
         /// <returns></returns>

@@ -2,7 +2,6 @@ namespace Welbetor.LS.ICM.Model.Primitive
 {
     using System.Collections.Generic;
 
-    using Welbetor.LS.ICM.Model.Interface;
 
     /// <summary>
     /// Children is not created here, so it stays null until something assigns it.
