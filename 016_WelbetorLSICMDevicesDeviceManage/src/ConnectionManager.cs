@@ -88,7 +88,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 {
                     portName = TestSiteEmulatedSerialPort.SS2K_SpecialPortName;
                 }
-                else if (provider.MachineType == EMachineType.ICM)
+                else if (provider.MachineType == EMachineType.CV1000)
                     portName = TestSiteEmulatedSerialPort.SpecialPortName;
                 else if (provider.MachineType == EMachineType.CQ)
                     portName = TestSiteEmulatedSerialPort.CQV_SpecialPortName;
@@ -298,9 +298,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         public SystemState? CheckFirmStatus()
         {
             SystemState? state = null;
-            // FirmStatus is reset first, so any failure below leaves it Unknown; all exceptions
+            // FirmStatus is reset first, so any failure below leaves it Undefined; all exceptions
             // are swallowed and only the system state is returned.
-            FirmStatus = ModelFirmStatus.Unknown;
+            FirmStatus = ModelFirmStatus.Undefined;
             try
             {
                 state = GetSystemStatus();

@@ -157,12 +157,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// </summary>
         public bool Shutter
         {
-            // Open only when the reply equals OpenClose.Open; any other value reads as closed.
-            get { return GetAFShutter() == OpenClose.Open; }
+            // Open only when the reply equals OpenClose.OPEN; any other value reads as closed.
+            get { return GetAFShutter() == OpenClose.OPEN; }
 
             // Maps true to Open and false to Close. The enum value cast to int is the command
             // argument.
-            set { SetAFShutter(value ? OpenClose.Open : OpenClose.Close); }
+            set { SetAFShutter(value ? OpenClose.OPEN : OpenClose.CLOSE); }
         }
 
         //// AFを実行する

@@ -1,6 +1,7 @@
 using System;
 using Welbetor.LS.ICM.Devices.DeviceCQV;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
+using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CV1K;
@@ -241,7 +242,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 // the shared link.
                 var gasMixerPara = setting.GasMixerParameter;
                 var isDummy = gasMixerPara.SerialCommunication.GetIsDummyDevice(isDefaultDummyDevice);
-                this.DeviceGasMixer = new DeviceGasMixer(gasMixerPara, isDummy);
+                this.DeviceGasMixer = new DeviceCQV.DeviceGasMixer(gasMixerPara, isDummy);
             }
 
             // Must run last, because it polls DeviceUtility, which is created above.
@@ -346,6 +347,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         public void InitDeviceModelObjects(EquipmentConfiguration eqConf)
         {
             IinitBeammodel(eqConf.LightSourceList);
+        }
+        public string GetParameterFromDeviceXXX(int ch, string command)
+        {
+            return DeviceXXX.GetParameterString(command, ch);
         }
         //StageModel 中のAF 追加
         public void InitDeviceModelStage(EquipmentConfiguration eqConf, AutoFocusRetryParameter autoFocusRetry)

@@ -117,7 +117,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
     private void SwitchRemoteDevice(CheckerBoardType boardType)
     {
       // Any value other than Inc selects the sample side.
-      Remote = (boardType == CheckerBoardType.Inc) ? IncubatorSide : SampleSide;
+      Remote = (boardType == CheckerBoardType.Incubator) ? IncubatorSide : SampleSide;
     }
 
 
@@ -129,7 +129,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
     {
       SwitchRemoteDevice(boardType);
       // Reports "Dummy" for an emulated port rather than the emulator's port name.
-      if (boardType == CheckerBoardType.Inc) return JigParam.IncDummyDevice ? "Dummy" : Remote.PortName;
+      if (boardType == CheckerBoardType.Incubator) return JigParam.IncDummyDevice ? "Dummy" : Remote.PortName;
       return JigParam.SampleDummyDevice ? "Dummy" : Remote.PortName;
     }
 
@@ -152,7 +152,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
     /// <param name="portName">新たなIncubatorのSerialPort名称</param>
     public void ReConnectSerialDevice(CheckerBoardType boardType, string portName)
     {
-      if (boardType == CheckerBoardType.Inc)
+      if (boardType == CheckerBoardType.Incubator)
       {
         // The old link is kept so it can be reopened if the new port fails to respond.
         var backup = IncubatorSide;
@@ -165,7 +165,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
           IncubatorSide.SerialClient.PropReadTimeout = 100;
           // The temperature read serves as a probe. If it throws, the previous link is restored
           // and reopened, and the exception is rethrown to the caller.
-          GetTemperature(CheckerBoardType.Inc);
+          GetTemperature(CheckerBoardType.Incubator);
         }
         catch
         {
@@ -184,7 +184,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
           SampleSide = new RemoteDeviceSerial(portName, JigParam.SampleBaudRate);
           SampleSide.SerialClient.Peer = "Sample.Jig";
           SampleSide.SerialClient.PropReadTimeout = 100;
-          GetTemperature(CheckerBoardType.Sample);
+          GetTemperature(CheckerBoardType.SampleRack);
         }
         catch
         {

@@ -166,11 +166,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                     // local readCommand hides the class constant of the same name.
                     if (result != null && !result.IsError && result[3] == "0")
                     {
-                        // After a successful status read the emitter is switched with OnOff.On;
+                        // After a successful status read the emitter is switched with OnOff.ON;
                         // this send is not checked.
                         IsAvailable = true;
                         // Emitter Off
-                        LaserStop(OnOff.On);
+                        LaserStop(OnOff.ON);
                         return;
                     }
                 }

@@ -65,6 +65,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         public IUtility DeviceUtility { get => this.deviceUtility; set => this.deviceUtility = value; }
         public IAF DeviceAF { get => this.deviceAF; set => this.deviceAF = value; }
         public ISampleLoadable DeviceSampleLoader { get; private set; }
+        // This generation has none of the following units; they stay null.
+        public IUtilityBox DeviceUtilityBox { get; private set; }
+        public ITemperature2 DeviceTemperatureControl2 { get; private set; }
+        public ITopStageHeater DeviceTopTopStageHeater { get; private set; }
+        public ILaserPowerMonitor DeviceLaserPowerMonitor { get; private set; }
+        public IAttachment DeviceAttachment { get; private set; }
         #endregion
 
         #region メソッド

@@ -275,7 +275,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 .ToArray();
 
             remote.SerialClient.Write(sendBytes, 0, sendBytes.Length);
-            WriteComLog(command, ComLog.EDirection.Send);
+            WriteComLog(command, ComLog.EDirection.SD);
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             string receiveStr = Encoding.ASCII
                                         .GetString(recvBytes, 0, recvSize)
                                         .TrimEnd(trimChar);
-            WriteComLog(receiveStr, ComLog.EDirection.Receive);
+            WriteComLog(receiveStr, ComLog.EDirection.RD);
 
             return receiveStr;
         }

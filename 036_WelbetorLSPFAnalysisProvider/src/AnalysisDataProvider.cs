@@ -92,7 +92,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 hasAnalysisData = true;
 
                 //AnalysisResult
-                AnalysisResult result;
+                AnalysisResult result = null;
                 // The out value is assigned even on failure, so Result can briefly hold null
                 // before the throw below.
                 isImplementSuccessful = isImplementSuccessful && LoadAnalysisResult(path, out result);

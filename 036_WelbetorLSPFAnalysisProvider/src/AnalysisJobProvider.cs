@@ -778,6 +778,16 @@ namespace Welbetor.LS.PFAnalysis.Provider
             DeepLearningTrainOnly,
             //Preview Gate
             GatePreview,
+            /// <summary>
+            /// Protocol-only updates reported by SingleAnalysisProvider.SetMeasurementProtocolOnly.
+            /// </summary>
+            FullUpdate,
+            HeaderUpdate,
+            /// <summary>
+            /// The main (normal) analysis run, as SingleAnalysisProvider names it; listed last so it
+            /// does not shift the values after it.
+            /// </summary>
+            Main = Normal,
         }
     }
 }

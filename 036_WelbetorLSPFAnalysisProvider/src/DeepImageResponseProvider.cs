@@ -705,16 +705,16 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             deepImageResponseTrainDataProvider.Initialize(
                 analysisProtocol: firstAnalysisProtocol,
-                dirSetting: deepImageResponseSetting,
-                rootPath: MeasurementData.Folders.PFAnalysis,
-                analysisName: MeasurementData.AnalysisData.AnalysisFolder,
-                analysisFolderSuffix: firstAnalysisFolderSuffix,
-                outputRootPath: MeasurementData.Folders.PFTrain,
+                setting: deepImageResponseSetting,
+                pfAnalysisFolder: MeasurementData.Folders.PFAnalysis,
+                analysisFolder: MeasurementData.AnalysisData.AnalysisFolder,
+                firstAnalysisFolderSuffix: firstAnalysisFolderSuffix,
+                pfTrainFolder: MeasurementData.Folders.PFTrain,
                 userName: AccountProvider.Account.UserName,
-                measurementData: MeasurementData,
-                sourceDictionary: MeasurementData.Source,
-                exSource: MeasurementData.ExSource,
-                measurementBlock: MeasurementData.MeasurementBlock,
+                data: MeasurementData,
+                metaData: MeasurementData.Source,
+                exMetaData: MeasurementData.ExSource,
+                block: MeasurementData.MeasurementBlock,
                 regionDB: MeasurementData.AnalysisData.RegionDB);
 
             deepImageResponseTrainDataProvider.Start();

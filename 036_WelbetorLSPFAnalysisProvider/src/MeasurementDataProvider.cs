@@ -643,7 +643,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             MeasurementBlock baseBlock = block is ExMeasurementBlock ? (block as ExMeasurementBlock).BaseBlock : block;
             return MeasurementBlockList.IndexOf(baseBlock);
         }
-        public void SetMeasurementBlock(int blockIndex, bool isResetProtocol)
+        public void SetMeasurementBlock(int blockIndex, bool isResetProtocol = true)
         {
             // Reselecting the current block without a protocol reset does nothing, so the analysis
             // is kept.

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PFAnalysis.DBManager;
+using DBInfo = Welbetor.LS.PFAnalysis.DBManager.DBInfo;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFData;

@@ -14,6 +14,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
     using Welbetor.LS.PF.ModelCommon;
     using Channel = Welbetor.LS.PFData.MetaData.Channel;
     using ModelChannel = Welbetor.LS.PFAnalysis.Model.Channel;
+    using GateInfo = Welbetor.LS.PFAnalysis.Model.GateInfo;
 
     /// <summary>
     /// This class is responsible for protocol processing.

@@ -6,6 +6,7 @@ using System.Linq;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFAnalysis.DBManager;
+using DBInfo = Welbetor.LS.PFAnalysis.DBManager.DBInfo;
 using Welbetor.LS.PFAnalysis.Common;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Image;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using ImageProcessor;
 using Welbetor.LS.PFAnalysis.Model;
 
 namespace Welbetor.LS.PFAnalysis.Controller

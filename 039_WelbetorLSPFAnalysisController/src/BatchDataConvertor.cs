@@ -4,7 +4,6 @@ using Welbetor.LS.PF.Model;
 using Welbetor.LS.PF.Reporter;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Model;
-using Welbetor.LS.PFAnalysis.PostProcess;
 using Welbetor.LS.PFData.MetaData;
 using System.Collections.Generic;
 using System.IO;

@@ -8,6 +8,7 @@ using Welbetor.LS.PFAnalysis.ImageProcessing;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 namespace Welbetor.LS.PFAnalysis.Controller
 {

@@ -7,6 +7,7 @@ using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
 using Welbetor.LS.PFAnalysis.Model;
+using RecognitionArea = Welbetor.LS.PFAnalysis.ImageProcessing.RecognitionArea;
 
 namespace Welbetor.LS.PFAnalysis.Controller
 {

@@ -6,6 +6,7 @@ using System.Text;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 using Welbetor.LS.PFData.MetaData.Ex;
 using Welbetor.LS.Utility.SQLite;
 

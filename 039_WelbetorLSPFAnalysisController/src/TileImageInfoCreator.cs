@@ -8,6 +8,7 @@ using Welbetor.LS.PFData.MetaData.Ex;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Utility;
 using System.Threading.Tasks;
+using Channel = Welbetor.LS.PFAnalysis.Model.Channel;
 
 namespace Welbetor.LS.PFAnalysis.Controller
 {

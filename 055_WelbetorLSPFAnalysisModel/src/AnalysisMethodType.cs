@@ -61,5 +61,16 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// 手動リージョン作成
         /// </summary>
         CreateRegionManually,
+        Func_IM_BINARIZE,
+        Func_IM_BINARYMORPHOLOGY,
+        Func_IM_FILTER,
+        Func_IM_LABELCONVERSION,
+        Func_IM_REGIONMANIPULATION,
+        Func_PFA_INHERITANCE_ARITHMETIC,
+        Func_PFA_INHERITANCE_BINARY,
+        Func_PFA_INHERITANCE_MANUALREGION,
+        Func_PFA_INHERITANCE_PARENTNODE,
+        Func_PFA_INHERITANCE_PROGRAM,
+        Func_PFA_INHERITANCE_SUPPLEMENT,
     }
 }

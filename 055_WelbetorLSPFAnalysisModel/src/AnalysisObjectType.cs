@@ -15,6 +15,12 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// and is left out of All.
         /// </summary>
         All = Image + Binary + Label + LinkLabel,
-        SameInput = 1048576
+        SameInput = 1048576,
+        AnalysisObject = 16,
+        Clear = 32,
+        ImagingMethodInput = 64,
+        Object = 128,
+        Region = 256,
+        Void = 512,
     }
 }

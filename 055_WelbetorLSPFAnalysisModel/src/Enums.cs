@@ -10,6 +10,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// 65 is AllSameObjectType (64) plus UseReferenceNone (1), as 64 | 1.
         /// </summary>
         AllSameObjectTypeAndRefNone = 65,
+        OnlySameObjectID = 128,
+        RequireInput = 256,
     }
 
     public enum NodeType

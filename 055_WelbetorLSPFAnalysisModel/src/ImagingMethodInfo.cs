@@ -16,6 +16,15 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         public string MethodName { get; set; }
 
+        /// <summary>
+        /// Imaging (deconvolution) method ID, its display order and its display name.
+        /// </summary>
+        public string ImagingMethodId { get; set; }
+
+        public int Index { get; set; }
+
+        public string ImagingMethodName { get; set; }
+
         private string caption;
         /// <summary>
         /// キャプションを設定、参照します。

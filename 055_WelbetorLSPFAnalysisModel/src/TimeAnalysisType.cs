@@ -8,5 +8,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         TimeIndependent,
         TimeInSameRegion,
         ObjectRegionTracking,
+        TimeOrTimelapse,
+        Tracking,
     }
 }

@@ -1,6 +1,4 @@
-using Welbetor.LS.PFAnalysis.Common;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
-using Welbetor.LS.PFAnalysis.PFData;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PF.Utility;
 

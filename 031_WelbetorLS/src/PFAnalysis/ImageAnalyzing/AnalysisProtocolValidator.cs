@@ -210,7 +210,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             if (!activateOption.EnableDeepImageGate)
             {
-                ValidateGateTypes(gateSettingList, ref errorMessageHash, GateAnalysisType.DeepImageGate);
+                ValidateGateTypes(gateSettingList, ref errorMessageHash, GateAnalysisType.DeepImage);
             }
         }
 
@@ -315,7 +315,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             if (!activateOption.EnableMachineLearning)
             {
-                ValidateGateTypes(gateSettingList, ref errorMessageHash, GateAnalysisType.MachineLearning);
+                ValidateGateTypes(gateSettingList, ref errorMessageHash, GateAnalysisType.MLFeature);
             }
         }
 

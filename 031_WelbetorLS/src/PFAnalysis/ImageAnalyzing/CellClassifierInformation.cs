@@ -23,7 +23,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// <summary> Get Default Basic Algorithm </summary>
         public override ImagingAlgorithm GetDefaultBasicAlgorithm(string objName, ZTargetEnum zTarget, string referenceRegion1, string referenceRegion2)
         {
-            ImagingAlgorithm algorithm = new ImagingAlgorithm() { Mode = AlgorithmType.Basic, ClassifierName = ClassifierType.CellClassifier };
+            ImagingAlgorithm algorithm = new ImagingAlgorithm() { Mode = AlgorithmType.Basic, ClassifierName = ClassifierType.Cell };
             algorithm.Add(new ImagingMethod()
             {
                 MethodName = AnalysisMethodName.CellClassifier,

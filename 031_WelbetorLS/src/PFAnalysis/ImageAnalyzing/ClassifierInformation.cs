@@ -170,12 +170,12 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         public static ImagingMethod GetMeanImage(double masksize, string objName, string src, int number, int outputListCount)
         {
             ImagingMethod meanMethod = new ImagingMethod();
-            meanMethod.MethodName = AnalysisMethodName.Mean;
+            meanMethod.MethodName = AnalysisMethodName.MeanImage;
             meanMethod.MethodType = AnalysisMethodType.Smoothing;
             // Output names follow objName[number + outputListCount]MethodName. For example, "Cell"
-            // with number 2 and outputListCount 3 gives "Cell[5]Mean". Later steps find this
+            // with number 2 and outputListCount 3 gives "Cell[5]MeanImage". Later steps find this
             // output by that exact string through their "src" parameters.
-            meanMethod.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Mean.ToString();
+            meanMethod.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.MeanImage.ToString();
             meanMethod.ParameterList = new List<IValueData>();
             // "src" names the output of an earlier step and must match that step's
             // OutputObjectName exactly.
@@ -183,7 +183,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             meanMethod.ParameterList.Add(new ValueData<double>
             {
                 Name = "maskSize",
-                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Mean.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.MeanImage.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return meanMethod;
         }
@@ -369,15 +369,15 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         public static ImagingMethod GetErosionImage(double maskSize, string objName, string src, int number, int outputListCount)
         {
             ImagingMethod method = new ImagingMethod();
-            method.MethodName = AnalysisMethodName.Erosion;
+            method.MethodName = AnalysisMethodName.ErosionImage;
             method.MethodType = AnalysisMethodType.Smoothing;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Erosion.ToString();
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.ErosionImage.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "maskSize",
-                Value = Math.Round(maskSize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Erosion.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(maskSize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.ErosionImage.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -394,15 +394,15 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         public static ImagingMethod GetDilationImage(double maskSize, string objName, string src, int number, int outputListCount)
         {
             ImagingMethod method = new ImagingMethod();
-            method.MethodName = AnalysisMethodName.Dilation;
+            method.MethodName = AnalysisMethodName.DilationImage;
             method.MethodType = AnalysisMethodType.Smoothing;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Dilation.ToString();
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.DilationImage.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "maskSize",
-                Value = Math.Round(maskSize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Dilation.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(maskSize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.DilationImage.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -442,15 +442,15 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         public static ImagingMethod GetLaplaceInfo(double maskSize, string objName, string src, int number, int outputListCount)
         {
             ImagingMethod method = new ImagingMethod();
-            method.MethodName = AnalysisMethodName.Laplacian;
+            method.MethodName = AnalysisMethodName.Laplace;
             method.MethodType = AnalysisMethodType.Smoothing;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Laplacian.ToString();
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Laplace.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "maskSize",
-                Value = Math.Round(maskSize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Laplacian.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(maskSize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Laplace.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -710,7 +710,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "maskSize",
-                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Mean.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.MeanImage.ToString()]["maskSize"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             method.ParameterList.Add(new ValueData<double>
             {
@@ -772,8 +772,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.Binarization;
-            method.MethodName = AnalysisMethodName.ThresholdNumber;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.ThresholdNumber.ToString();
+            method.MethodName = AnalysisMethodName.Threshold;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Threshold.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             // The value is stored under "threshold" and rounded with the ThresholdNumber entry's
@@ -782,7 +782,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "threshold",
-                Value = Math.Round(grayOffset, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.ThresholdNumber.ToString()]["threshold"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(grayOffset, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Threshold.ToString()]["threshold"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -800,14 +800,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.MorphologyGradation;
-            method.MethodName = AnalysisMethodName.Opening;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Opening.ToString();
+            method.MethodName = AnalysisMethodName.OpeningCircle;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.OpeningCircle.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "size",
-                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Opening.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.OpeningCircle.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -825,14 +825,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.MorphologyGradation;
-            method.MethodName = AnalysisMethodName.Closing;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Closing.ToString();
+            method.MethodName = AnalysisMethodName.ClosingCircle;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.ClosingCircle.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "size",
-                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Closing.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.ClosingCircle.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -850,14 +850,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.MorphologyGradation;
-            method.MethodName = AnalysisMethodName.CircleErode;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.CircleErode.ToString();
+            method.MethodName = AnalysisMethodName.ErosionCircle;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.ErosionCircle.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "size",
-                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.CircleErode.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.ErosionCircle.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -875,14 +875,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.MorphologyGradation;
-            method.MethodName = AnalysisMethodName.CircleDilate;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.CircleDilate.ToString();
+            method.MethodName = AnalysisMethodName.DilationCircle;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.DilationCircle.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "size",
-                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.CircleDilate.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(masksize, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.DilationCircle.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -901,8 +901,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.MorphologyGradation;
-            method.MethodName = AnalysisMethodName.MaxImage;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.MaxImage.ToString();
+            method.MethodName = AnalysisMethodName.FindMaximumImage;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.FindMaximumImage.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src1", Value = src1 });
             method.ParameterList.Add(new ValueData<string> { Name = "src2", Value = src2 });
@@ -911,7 +911,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "size",
-                Value = Math.Round(size, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.MaxImage.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(size, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.FindMaximumImage.ToString()]["size"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -930,20 +930,20 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.MorphologyGradation;
-            method.MethodName = AnalysisMethodName.MaxDistance;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.MaxDistance.ToString();
+            method.MethodName = AnalysisMethodName.FindMaximumDistance;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.FindMaximumDistance.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             // size1 and size2 are each rounded using their own MaxDistance entry.
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "size1",
-                Value = Math.Round(size1, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.MaxDistance.ToString()]["size1"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(size1, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.FindMaximumDistance.ToString()]["size1"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "size2",
-                Value = Math.Round(size2, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.MaxDistance.ToString()]["size2"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(size2, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.FindMaximumDistance.ToString()]["size2"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -980,15 +980,15 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.MorphologyGradation;
-            method.MethodName = AnalysisMethodName.Pruning;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Pruning.ToString();
+            method.MethodName = AnalysisMethodName.Pruning3D;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.Pruning3D.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             // The pruning length is rounded with the Pruning entry's decimal places.
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "length",
-                Value = Math.Round(length, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Pruning.ToString()]["length"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(length, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.Pruning3D.ToString()]["length"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             return method;
         }
@@ -1267,8 +1267,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingMethod method = new ImagingMethod();
             method.MethodType = AnalysisMethodType.Division;
-            method.MethodName = AnalysisMethodName.ExpandImage;
-            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.ExpandImage.ToString();
+            method.MethodName = AnalysisMethodName.ExpandImage3D;
+            method.OutputObjectName = objName + "[" + (number + outputListCount) + "]" + AnalysisMethodName.ExpandImage3D.ToString();
             method.ParameterList = new List<IValueData>();
             method.ParameterList.Add(new ValueData<string> { Name = "src", Value = src });
             method.ParameterList.Add(new ValueData<string> { Name = "expandArea", Value = expandArea });
@@ -1277,7 +1277,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             method.ParameterList.Add(new ValueData<double>
             {
                 Name = "threshold",
-                Value = Math.Round(expandGrayOffset, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.ExpandImage.ToString()]["threshold"]).DecimalPlaces, MidpointRounding.AwayFromZero)
+                Value = Math.Round(expandGrayOffset, ((NumericValueInfo)ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.ExpandImage3D.ToString()]["threshold"]).DecimalPlaces, MidpointRounding.AwayFromZero)
             });
             method.ParameterList.Add(new ValueData<int>
             {

@@ -417,11 +417,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             GroupFunctionType.Region,
 
             GroupFunctionType.Count,
-            GroupFunctionType.Sum,
+            GroupFunctionType.Total,
 
-            GroupFunctionType.Avg,
+            GroupFunctionType.Average,
             GroupFunctionType.Min,
-            GroupFunctionType.STD
+            GroupFunctionType.StandardDeviation
         };
 
         public static readonly List<GroupFunctionType> wellStatisticsGroupFunctionList = new List<GroupFunctionType>
@@ -429,13 +429,13 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             GroupFunctionType.Region,
 
             GroupFunctionType.Count,
-            GroupFunctionType.Sum,
+            GroupFunctionType.Total,
 
-            GroupFunctionType.Avg,
+            GroupFunctionType.Average,
             GroupFunctionType.Max,
             GroupFunctionType.Min,
 
-            GroupFunctionType.STD
+            GroupFunctionType.StandardDeviation
         };
 
 

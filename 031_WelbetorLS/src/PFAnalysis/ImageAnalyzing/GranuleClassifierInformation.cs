@@ -35,8 +35,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             // ones the conversion reads back.
             ImagingAlgorithm algorithm = new ImagingAlgorithm
             {
-                Mode = AlgorithmType.BASIC,
-                ClassifierName = ClassifierType.GRANULE_ANALYZER_3D
+                Mode = AlgorithmType.Basic,
+                ClassifierName = ClassifierType.Granule
             };
             algorithm.Add(
                 new ImagingMethod
@@ -102,7 +102,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
             ImagingAlgorithm algorithm = new ImagingAlgorithm
             {
-                Mode = AlgorithmType.ADVANCE,
+                Mode = AlgorithmType.Advance,
                 ClassifierName = basicAlgorithm.ClassifierName
             };
 
@@ -126,7 +126,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             ImagingAlgorithm algorithm = new ImagingAlgorithm
             {
-                Mode = AlgorithmType.ADVANCE,
+                Mode = AlgorithmType.Advance,
                 ClassifierName = basicAlgorithm.ClassifierName
             };
 
@@ -158,7 +158,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             ImagingAlgorithm basicAlgorithm = listObjectDetectSetting[index].ImagingAlgorithm;
             ImagingAlgorithm algorithm = new ImagingAlgorithm
             {
-                Mode = AlgorithmType.ADVANCE,
+                Mode = AlgorithmType.Advance,
                 ClassifierName = basicAlgorithm.ClassifierName
             };
 

@@ -223,14 +223,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             }
             else if (parameter.Method.KeyName == BasicBaseMethod.G2.ToString())
             {
-                abstractionMethod.MethodName = AnalysisMethodName.GridAbstraction;
-                abstractionMethod.OutputObjectName = string.Concat(objName, "[", number + result.Count(), "]", AnalysisMethodName.GridAbstraction.ToString());
+                abstractionMethod.MethodName = AnalysisMethodName.GridTileLabeling;
+                abstractionMethod.OutputObjectName = string.Concat(objName, "[", number + result.Count(), "]", AnalysisMethodName.GridTileLabeling.ToString());
 
                 abstractionMethod.ParameterList.Add(
                     new ValueData<double>()
                     {
                         Name = "gridLength",
-                        Value = Math.Round(parameter.GridLength, (ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.GridAbstraction.ToString()]["gridLength"] as NumericValueInfo).DecimalPlaces, MidpointRounding.AwayFromZero)
+                        Value = Math.Round(parameter.GridLength, (ImageAnalyzingInformation.DetectionValueInfoMap[AnalysisMethodName.GridTileLabeling.ToString()]["gridLength"] as NumericValueInfo).DecimalPlaces, MidpointRounding.AwayFromZero)
                     });
             }
             abstractionMethod.MethodType = AnalysisMethodType.Abstraction;

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.DBManager;
+using DBInfo = Welbetor.LS.PFAnalysis.DBManager.DBInfo;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Model;
@@ -1156,7 +1157,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                     break;
                 }
             }
-            DetectionMethodName detectionMethodName = methodNameEnum;
+            DetectionMethodName detectionMethodName = (DetectionMethodName)Enum.Parse(typeof(DetectionMethodName), methodNameEnum.ToString());
             var imgInfo = ImageAnalyzingInformation.MethodInfoDic[detectionMethodName.ToString()];
             // The input type is taken from the first parameter whose info is an
             // AnalysisObjectValueInfo. First throws if the method has no such parameter, and the
@@ -1274,7 +1275,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                         break;
                     }
                 }
-                DetectionMethodName detectionMethodName = methodNameEnum;
+                DetectionMethodName detectionMethodName = (DetectionMethodName)Enum.Parse(typeof(DetectionMethodName), methodNameEnum.ToString());
                 var imgInfo = ImageAnalyzingInformation.MethodInfoDic[detectionMethodName.ToString()];
                 var information = new Tuple<AnalysisObjectType, AnalysisObjectType>(((AnalysisObjectValueInfo)imgInfo.ParamValueAndInfos.First(x => x.ValueInfo is AnalysisObjectValueInfo).ValueInfo).ObjectType, imgInfo.OutputInfo.ObjectType);
                 for (int i = 1; i < keys.Length; i++) {

@@ -8,6 +8,9 @@ using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.GateProcessor;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFAnalysis.DBManager;
+using GateInfo = Welbetor.LS.PFAnalysis.Model.GateInfo;
+using RelationshipType = Welbetor.LS.PFAnalysis.Model.RelationshipType;
+using RecognitionArea = Welbetor.LS.PFAnalysis.ImageProcessing.RecognitionArea;
 
 namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 {
@@ -1538,7 +1541,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 ObjectRegionTrackingParameter trackParam = trackSetting.ObjectRegionTrackingParameter;
 
                 // Used imaging analysis protocol
-                FeatureMethodName sizeMethodName = protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoDimensional ? FeatureMethodName.WholeSpotArea : FeatureMethodName.WholeSpotVolume;
+                FeatureMethodName sizeMethodName = protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD ? FeatureMethodName.Area : FeatureMethodName.Volume;
                 FeatureMethodName cxMethodName = FeatureMethodName.CentroidX;
                 FeatureMethodName cyMethodName = FeatureMethodName.CentroidY;
                 FeatureMethodName czMethodName = FeatureMethodName.CentroidZ;
@@ -1661,19 +1664,19 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             private static Dictionary<string, Func<long[], long[], double[], double[], decimal, decimal, bool, bool, long[]>> GateQuadtreeMap =
                 new Dictionary<string, Func<long[], long[], double[], double[], decimal, decimal, bool, bool, long[]>>()
             {
-                {SectionType.S1TopRight.ToString(),  gatePro.GateQuadtreeS1TopRight},
-                {SectionType.S2TopLeft.ToString(), gatePro.GateQuadtreeS2TopLeft},
-                {SectionType.S3BottomLeft.ToString(), gatePro.GateQuadtreeS3BottomLeft},
-                {SectionType.S4BottomRight.ToString(), gatePro.GateQuadtreeS4BottomRight},
+                {SectionType.S1.ToString(),  gatePro.GateQuadtreeS1TopRight},
+                {SectionType.S2.ToString(), gatePro.GateQuadtreeS2TopLeft},
+                {SectionType.S3.ToString(), gatePro.GateQuadtreeS3BottomLeft},
+                {SectionType.S4.ToString(), gatePro.GateQuadtreeS4BottomRight},
             };
 
             private static Dictionary<string, Func<long[], long[], double[], double[], decimal, decimal, decimal, decimal, decimal, decimal, bool, bool, long[]>> GateQuadtreeWithHingeMap =
                 new Dictionary<string, Func<long[], long[], double[], double[], decimal, decimal, decimal, decimal, decimal, decimal, bool, bool, long[]>>()
             {
-                {SectionType.S1TopRight.ToString(), gatePro.GateQuadtreeWithHingeS1TopRight},
-                {SectionType.S2TopLeft.ToString(), gatePro.GateQuadtreeWithHingeS2TopLeft},
-                {SectionType.S3BottomLeft.ToString(), gatePro.GateQuadtreeWithHingeS3BottomLeft},
-                {SectionType.S4BottomRight.ToString(), gatePro.GateQuadtreeWithHingeS4BottomRight},
+                {SectionType.S1.ToString(), gatePro.GateQuadtreeWithHingeS1TopRight},
+                {SectionType.S2.ToString(), gatePro.GateQuadtreeWithHingeS2TopLeft},
+                {SectionType.S3.ToString(), gatePro.GateQuadtreeWithHingeS3BottomLeft},
+                {SectionType.S4.ToString(), gatePro.GateQuadtreeWithHingeS4BottomRight},
             };
 
             /// <summary>
@@ -1684,13 +1687,13 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             private static Dictionary<string, Func<decimal, decimal, decimal, decimal, decimal, decimal, decimal, decimal, Tuple<decimal, decimal, decimal, decimal>>> GateQuadtreeWithHingeParamMap =
                 new Dictionary<string, Func<decimal, decimal, decimal, decimal, decimal, decimal, decimal, decimal, Tuple<decimal, decimal, decimal, decimal>>>()
             {
-                {SectionType.S1TopRight.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
+                {SectionType.S1.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
                                                     new Tuple<decimal, decimal, decimal, decimal>(CrossYAxisRight, CrossXAxisTop, XAxisMax, YAxixMax)},
-                {SectionType.S2TopLeft.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
+                {SectionType.S2.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
                                                    new Tuple<decimal, decimal, decimal, decimal>(CrossYAxisLeft, CrossXAxisTop, XAxisMin, YAxixMax)},
-                {SectionType.S3BottomLeft.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
+                {SectionType.S3.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
                                                       new Tuple<decimal, decimal, decimal, decimal>(CrossYAxisLeft, CrossXAxisBottom, XAxisMin, YAxisMin)},
-                {SectionType.S4BottomRight.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
+                {SectionType.S4.ToString(), (CrossYAxisLeft, CrossYAxisRight, CrossXAxisTop, CrossXAxisBottom, XAxisMin, XAxisMax, YAxisMin, YAxixMax) =>
                                                        new Tuple<decimal, decimal, decimal, decimal>(CrossYAxisRight, CrossXAxisBottom, XAxisMax, YAxisMin)},
             };
 
@@ -1952,14 +1955,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
             /// <summary>
             /// This map translates the protocol's LogicOperator into the gate processor's enum by
-            /// member name. Only NOT, AND and OR are mapped; any other operator throws
+            /// member name. Only Sub, And and Or are mapped; any other operator throws
             /// KeyNotFoundException.
             /// </summary>
             private static Dictionary<string, logicalFormulaEnum> LogicGateParamMap = new Dictionary<string, logicalFormulaEnum>
             {
-                { LogicOperator.NOT.ToString(), logicalFormulaEnum.NOT },
-                { LogicOperator.AND.ToString(), logicalFormulaEnum.AND },
-                { LogicOperator.OR.ToString(), logicalFormulaEnum.OR },
+                { LogicOperator.Sub.ToString(), logicalFormulaEnum.Sub },
+                { LogicOperator.And.ToString(), logicalFormulaEnum.And },
+                { LogicOperator.Or.ToString(), logicalFormulaEnum.Or },
             };
 
             private static void SetLogicGateParam(Delegate[] delArray, ImageProcessorAction action, object[] inputParam, GateInfo gateInfo, string targetNode, string ID, Func<FeatureSetting, string> featureSettingToKey, Func<GraphScaleType, bool> isLog)
@@ -2002,8 +2005,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                     IUpdateObjectDicAction action;
                     GateInfo gateInfo = gateSetting.GateInfoList[index];
 
-                    if (gateInfo.GateAnalysis == GateAnalysisType.MachineLearning ||
-                        gateInfo.GateAnalysis == GateAnalysisType.MachineLearningImage ||
+                    if (gateInfo.GateAnalysis == GateAnalysisType.MLFeature ||
+                        gateInfo.GateAnalysis == GateAnalysisType.MLImage ||
                         gateInfo.GateAnalysis == GateAnalysisType.DeepImage)
                     {
                         // Search same multi-class analysis located after specified gateInfo
@@ -2119,7 +2122,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
         private bool GraphScaleTypeToIsLog(GraphScaleType scaleType)
         {
-            return scaleType == GraphScaleType.Log;
+            return scaleType == GraphScaleType.Logarithmic;
         }
 
         private IUpdateObjectDicAction InterpretGateInfoMLAndDeep(ObjectLinkSettingList linkSettingList, List<GateInfo> gateInfoList, string targetNode, ImageProcessor imageProcessor, DeepLearningEngine engine, FeatureDB db)
@@ -2127,7 +2130,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             GateInfo gateInfo = gateInfoList.First();
             GateAnalysisType gateType = gateInfo.GateAnalysis;
 
-            if (gateType == GateAnalysisType.MachineLearning)
+            if (gateType == GateAnalysisType.MLFeature)
             {
                 // Multi-Class Analysis: Machine Learning(Feature)
                 GateMLFeatureAction action = new GateMLFeatureAction();
@@ -2149,7 +2152,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
                 return action;
             }
-            else if (gateType == GateAnalysisType.MachineLearningImage)
+            else if (gateType == GateAnalysisType.MLImage)
             {
                 // Multi-Class Analysis: Machine Learning(Image)
                 GateMLImageAction action = new GateMLImageAction();
@@ -2345,7 +2348,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             dstScoreName = new Dictionary<int, string>();
 
             // Single requires exactly one group-gate table for this tree; none or several throw.
-            TableInfo tableInfo = db.GetTableInfo().Single(table => table.OriginalType == EOriginalTableType.GroupGate && table.SourceName == linkTreeName);
+            TableInfo tableInfo = db.GetTableInfo().Single(table => table.OriginalType == EOriginalTableType.ObjectGateScoreData && table.SourceName == linkTreeName);
 
             List<ColumnInfo> columnInfo = db.GetColumnInfo(tableInfo.Name, true);
 
@@ -2443,7 +2446,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             // One write action is made per link table, and target objects are grouped inside it.
             foreach (var linkTable in db.GetLinkInfo().GroupBy(link => link.ObjectLinkTableName))
             {
-                string parentObject = GetSourceObjectFromTable(tableInfoList, linkTable.Key, EOriginalTableType.ObjectLinkSetting);
+                string parentObject = GetSourceObjectFromTable(tableInfoList, linkTable.Key, EOriginalTableType.ObectLinkData);
 
                 FeatureDBWriteLinkDataAction action = new FeatureDBWriteLinkDataAction()
                 {
@@ -2533,7 +2536,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 {
                     // SingleOrDefault throws if several group-gate tables match. A missing table
                     // leaves null, which throws on the next line.
-                    TableInfo tableInfo = db.GetTableInfo().SingleOrDefault(table => table.OriginalType == EOriginalTableType.GroupGate && table.SourceName == sourceName);
+                    TableInfo tableInfo = db.GetTableInfo().SingleOrDefault(table => table.OriginalType == EOriginalTableType.ObjectGateData && table.SourceName == sourceName);
                     List<ColumnInfo> columnInfoList = db.GetColumnInfo(tableInfo.Name, false);
                     List<Tuple<string, ColumnInfo>> gateScoreIDNames = new List<Tuple<string, ColumnInfo>>();
                     foreach (GateInfo gate in deepImageGateList)
@@ -2613,14 +2616,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             // Generate individual(level) Statistics action
             foreach (TableInfo tableInfo in
-                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.IndividualStatics))
+                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellDataStatistics))
             {
                 actionList.Add(MakeFeatureDBCalcSTAAction(tableInfo, db));
             }
 
             // individual (level) statistics on tracking
             foreach (TableInfo tableInfo in
-                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.TrackingStatics))
+                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellTimeDataStatistics))
             {
                 string sourceName = tableInfo.SourceName;
 
@@ -2647,7 +2650,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                                            ref List<IFeatureDBAction> actionList, ref List<IFeatureDBAction> actionTrackList)
         {
             // individual(level) statistics
-            var statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.IndividualStatics);
+            var statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellDataStatistics);
 
             // Find statistics processing relationship between objects to avoid target object more than once
             TableInfo oldStatisticsTableInfo = statisticsTableInfoList.Where(table => table.GateName == null).First();
@@ -2701,7 +2704,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             IEnumerable<int?> wellGroupIDList = db.GetReagent(measurementID).Select(reg => reg.WellGroupID).Distinct();
 
             //  well(level) statistics
-            IEnumerable<TableInfo> statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellStatics);
+            IEnumerable<TableInfo> statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupDataStatistics);
 
             foreach (int? wellGroupID in wellGroupIDList)
             {
@@ -2729,7 +2732,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             }
 
             // well statistics in tracking
-            statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.TrackingWellStatics);
+            statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics);
 
             foreach (int? wellGroupID in wellGroupIDList)
             {
@@ -2763,7 +2766,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         public void CreateDBInsertTrackingDataAction(FeatureDB db, ref List<IFeatureDBAction> actionList)
         {
             foreach (TableInfo tableInfo in
-                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.ObjectTracking))
+                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.ObjectTrackingData))
             {
                 string sourceName = tableInfo.SourceName;
 
@@ -2782,12 +2785,12 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
         public static readonly Dictionary<GroupFunctionType, FeatureMethodName> FunctionToMethodDic = new Dictionary<GroupFunctionType, FeatureMethodName>
         {
-            { GroupFunctionType.Mean, FeatureMethodName.LinkedAverage },
+            { GroupFunctionType.Average, FeatureMethodName.LinkedAverage },
             { GroupFunctionType.Count, FeatureMethodName.LinkedCount },
             { GroupFunctionType.Max, FeatureMethodName.LinkedMax },
             { GroupFunctionType.Min, FeatureMethodName.LinkedMin },
-            { GroupFunctionType.SD, FeatureMethodName.LinkedSD },
-            { GroupFunctionType.Sum, FeatureMethodName.LinkedSum },
+            { GroupFunctionType.StandardDeviation, FeatureMethodName.LinkedSD },
+            { GroupFunctionType.Total, FeatureMethodName.LinkedSum },
             { GroupFunctionType.Median, FeatureMethodName.LinkedMedian },
         };
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Welbetor.LS.PFLab.PFUtility;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
 using Welbetor.LS.PFAnalysis.Model;
 

@@ -6,6 +6,7 @@ using System.Windows.Media.Media3D;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFAnalysis.Model;
+using ImageType = Welbetor.LS.PFAnalysis.Image.ImageType;
 
 namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 {

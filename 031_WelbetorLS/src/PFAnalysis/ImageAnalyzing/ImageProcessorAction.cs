@@ -1,19 +1,10 @@
 using Welbetor.LS.PFAnalysis.ImageProcessing;
-using Welbetor.LS.PFAnalysis.PFData;
 using Welbetor.LS.PFAnalysis.Region;
 using System;
 using System.Collections.Generic;
 using Welbetor.LS.PF.Utility;
 namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 {
-    /// <summary>
-    /// A step whose work is a delegate supplied at setup time.
-    /// </summary>
-    interface IImageProcessorAction
-    {
-        Delegate Function { get; set; }
-    }
-
     /// <summary>
     /// Converts the image stored under InputImageKey and writes the result under OutputImageKey,
     /// releasing any image it overwrites.
@@ -285,11 +276,6 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             disposeAction = DisposeMethod;
         }
-    }
-
-    interface IUpdateObjectDicAction
-    {
-        void Execution(ref Dictionary<string, object> objectDic);
     }
 
     /// <summary>

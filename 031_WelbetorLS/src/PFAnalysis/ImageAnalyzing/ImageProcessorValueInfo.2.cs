@@ -2,9 +2,6 @@ using Welbetor.LS.PFAnalysis.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Welbetor.LS.PFAnalysis.Model.Utils;
-using Welbetor.LS.PFAnalysis.Utils;
-using static Welbetor.LS.PFAnalysis.Model.AnalysisInfoConsts;
 
 namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 {

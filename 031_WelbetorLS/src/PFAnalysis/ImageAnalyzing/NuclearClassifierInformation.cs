@@ -19,7 +19,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// </summary>
         public override ImagingAlgorithm GetDefaultBasicAlgorithm(string objName, ZTargetEnum zTarget, string referenceRegion1, string referenceRegion2)
         {
-            var algorithm = new ImagingAlgorithm() { Mode = AlgorithmType.Basic, ClassifierName = ClassifierType.Named };
+            var algorithm = new ImagingAlgorithm() { Mode = AlgorithmType.Basic, ClassifierName = ClassifierType.Nuclear };
             algorithm.Add(new ImagingMethod()
             {
                 MethodName = AnalysisMethodName.NuclearClassifier,

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Welbetor.LS.PFAnalysis.Common;
 using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
 using Welbetor.LS.PFAnalysis.Region;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Collections.Concurrent;
 using Welbetor.LS.PFAnalysis.DBManager;
+using DBInfo = Welbetor.LS.PFAnalysis.DBManager.DBInfo;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFAnalysis.Image;

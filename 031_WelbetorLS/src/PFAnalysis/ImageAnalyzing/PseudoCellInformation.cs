@@ -191,9 +191,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
 			convertedMethods.Add(new ImagingMethod()
 			{
-				MethodName = AnalysisMethodName.Dilation,
+				MethodName = AnalysisMethodName.DilationImage,
 				MethodType = AnalysisMethodType.Morphology,
-				OutputObjectName = objName + "[" + (number + convertedMethods.Count) + "]" + AnalysisMethodName.Dilation.ToString(),
+				OutputObjectName = objName + "[" + (number + convertedMethods.Count) + "]" + AnalysisMethodName.DilationImage.ToString(),
 				ParameterList = new List<IValueData>() {
 						new ValueData<string>(){ Name = "src", Value = ImageAnalyzingInformation.PREVIOUSOUTPUT},
 						new ValueData<double>() { Name = "size", Value = expandDistance * 2 },

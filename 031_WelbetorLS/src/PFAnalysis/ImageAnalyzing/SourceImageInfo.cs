@@ -1,4 +1,3 @@
-using PFAModel;
 
 namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 {

@@ -283,7 +283,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             this.CellChartViewModel.Setting.SelectedChartTable = this.CellChartViewModel.Setting.ChartTableList[this.CellChartViewModel.Setting.ChartTableList.IndexOf(item)];
 
             this.CellChartViewModel.Setting.DataGates.Clear();
-            foreach (GateInfo info in this.Source.Single(item2 => item2.TargetNode == TargetNode).GateInfoList)
+            foreach (Model.GateInfo info in this.Source.Single(item2 => item2.TargetNode == TargetNode).GateInfoList)
             {
                 this.CellChartViewModel.Setting.DataGates.Add(new CheckViewModel(EChartTableElement.Gate, info.Caption, info.Name, typeof(string), true) { IsChecked = false });
             }

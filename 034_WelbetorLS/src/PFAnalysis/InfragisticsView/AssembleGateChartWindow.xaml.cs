@@ -2,7 +2,6 @@ using PFProvider;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Welbetor.LS.PF.ControlLibrary.ViewModelBase;
 
 namespace Welbetor.LS.PFAnalysis.InfragisticsView
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Welbetor.LS.PF.ControlLibrary.ViewModelBase;
 
 namespace Welbetor.LS.PFAnalysis.InfragisticsView
 {

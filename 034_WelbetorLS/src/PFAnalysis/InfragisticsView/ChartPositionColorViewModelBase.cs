@@ -15,7 +15,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
     /// Base view model for one chart cell. It holds the cell's data, its grid position, its view
     /// and axis sizes, the label settings and the colours.
     /// </summary>
-    public abstract class ChartPositionColorViewModelBase : ViewModelBase
+    public abstract class ChartPositionColorViewModelBase : Welbetor.LS.PF.ControlLibrary.ViewModelBase
     {
 
 

@@ -555,7 +555,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                             else
                             {
                                 enableTabVm.CreateChart();
-                                var cellCtl = new Controls.CellChartControl(this.ChartType);
+                                var cellCtl = new CellChartControl(this.ChartType);
                                 cellCtl.DataContext = enableTabVm;
 
                                 Window win = new System.Windows.Window()
@@ -694,7 +694,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             else
             {
                 enableTabVm.CreateChart();
-                var cellCtl = new Controls.CellChartControl(this.ChartType);
+                var cellCtl = new CellChartControl(this.ChartType);
                 cellCtl.DataContext = enableTabVm;
 
                 Window win = new System.Windows.Window()

@@ -82,7 +82,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 this.tableInfos = fDB.GetTableInfo();
                 // Time points are taken only from ungated TimeSTAData tables and made distinct
                 // through a HashSet. The resulting list has no defined order.
-                foreach (var item in this.tableInfos.Where(item => item.OriginalType == EOriginalTableType.TimeSTAData && item.GateName == null))
+                foreach (var item in this.tableInfos.Where(item => item.OriginalType == EOriginalTableType.WellTimeDataStatistics && item.GateName == null))
                 {
                     var timePoints = fDB.GetTimePointRangeFromTimeSTADataTable(item.SourceName);
                     HashSet<int> timePointHash = new HashSet<int>();

@@ -639,7 +639,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
                         CellChartViewSettingWindow window = new CellChartViewSettingWindow();
                         window.DataContext = vm;
-                        window.Owner = ViewModelBase.GetTargetWindow(this);
+                        window.Owner = Welbetor.LS.PF.ControlLibrary.ViewModelBase.GetTargetWindow(this);
 
                         this.BeforeShowingViewSetting();
 

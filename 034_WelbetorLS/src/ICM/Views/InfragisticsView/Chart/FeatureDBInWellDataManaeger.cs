@@ -57,7 +57,7 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Chart
             var key = Tuple.Create(col, row, tbInfo.SourceName);
             if (datasDic.ContainsKey(key) && datasDic[key] != null) return datasDic[key];
 
-            var datas = fDB.SelectObjectInWell(tbInfo.SourceName, EMTableType.FEATURE_TABLE, col, row, t);
+            var datas = fDB.SelectObjectInWell(tbInfo.SourceName, 1, col, row, t, null);
 
             // Null results are not cached, so the next call for this well queries the database
             // again.
