@@ -8,7 +8,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
     /// <summary>
     /// Class for Application entry point
     /// </summary>
-    public class App : Application
+    public partial class App : Application
     {
 
         protected override void OnStartup(StartupEventArgs e)
