@@ -7,5 +7,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Data
     {
         Binary = 1,
         Label = 2,
+        Points,
+        Outline,
     }
 }

@@ -19,5 +19,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
         All = Image | Bianry | Label | LinkLabel,
 
         SameInput = 0x0001 << 20,
+        Binary = 0x10, Region = 0x20, DependencyResult = 0x40, IImageData = 0x80,
     }
 }

@@ -68,6 +68,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <remarks/>
 
         BinaryOperation,
+        MathematicalMorphology, MathematicalMorphologyLabels, FilteringImage, Algebraic, SegmentingImage, LabelingImage, ConversionImageData, DependencyAnalysis, BinaryImages,
     }
 
     /// <remarks/>
@@ -1010,6 +1011,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Sum,
         /// <remarks/>
         SUM = Sum,
+        ZStackImage, EachZImage, MIPImage, SumImage,
     }
 
     #region IGrainParamater

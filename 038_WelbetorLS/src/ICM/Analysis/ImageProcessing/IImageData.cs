@@ -9,6 +9,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// </summary>
         U8 = 8,
         F32 = 32,
+        /// <summary>
+        /// Signed 16 bit; the value is that of BitDepth.S16, as the image is made with (BitDepth)type.
+        /// </summary>
+        S16 = unchecked((int)0x80000010),
     }
 
     public interface IImageData : IDisposable, ICloneable

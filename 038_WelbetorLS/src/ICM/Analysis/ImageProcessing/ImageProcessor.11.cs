@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using OpenCvSharp;
-using Welbetor.LS.ICM.Models.Image;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
-using Welbetor.LS.ICM.Models.ModelData.Primitive.Async;
 #pragma warning disable 1570
 
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing

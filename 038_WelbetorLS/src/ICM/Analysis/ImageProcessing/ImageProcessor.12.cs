@@ -1,19 +1,11 @@
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
-using Welbetor.LS.ICM.Models.Images;
-using Welbetor.LS.ICM.Analysis.ImageProcessing.ImageAbstract.ImageTypeConverter;
 using OpenCvSharp;
 using OpenCvSharp.Blob;
 using OpenCvSharp.Extensions;
 using System.Collections.Generic;
 using System;
-using Welbetor.LS.ICM.Analysis.ImageProcessing.Utils;
-using Welbetor.LS.ICM.Models.ModelData.Rules;
 using Welbetor.LS.ICM.Models.ModelData;
-using Welbetor.LS.ICM.Commons.LogUtil;
-using Welbetor.LS.ICM.Models.SegmentationMarkers;
 using System.Linq;
-using Welbetor.LS.ICM.Models.SegmentationMarkers.MarkerInstances;
-using Welbetor.LS.ICM.Analysis.ImageProcessing.ImageAbstract.ImageAccessor;
 using System.Windows.Media.Media3D;
 
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
@@ -672,11 +664,11 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             uint labelIndex;
             if (repLabelRefer.Z == -1)
             {
-                // With AppendThreshold, an object touching no large label gets 0 and is left
+                // With Original, an object touching no large label gets 0 and is left
                 // unpainted. With Or, it becomes a new label. The pre-increment leaves
                 // maxLabelIndex equal to the last label handed out: starting from 5, the object
                 // gets 6 and maxLabelIndex becomes 6.
-                if (type == OperationTypeOfExpandRegion3D.AppendThreshold)
+                if (type == OperationTypeOfExpandRegion3D.Original)
                 {
                     labelIndex = 0;
                 }

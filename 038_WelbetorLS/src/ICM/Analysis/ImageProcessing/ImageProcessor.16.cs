@@ -1,5 +1,3 @@
-using Welbetor.LS.ICM.MLog;
-using Welbetor.LS.ICM.Models.ModelData.Collection;
 using Welbetor.LS.ICM.Models.ModelData.Data;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using OpenCvSharp;

@@ -609,7 +609,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             OcvImageData o_data = new OcvImageData();
             o_data.OImage.Add(img);
             // The wrapper holds the given IplImage itself and takes its type and size from it.
-            o_data.Type = o_data.OImage[0].Depth;
+            o_data.Type = (ImageType)o_data.OImage[0].Depth;
             o_data.Width = o_data.OImage[0].Width;
             o_data.Height = o_data.OImage[0].Height;
             o_data.NumImages = o_data.OImage.Count;
@@ -712,7 +712,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             }
             // The image type, width and height are taken from the first plane, and all planes are
             // assumed to match it.
-            img_p.Type = img_p.OImage[0].Depth;
+            img_p.Type = (ImageType)img_p.OImage[0].Depth;
             img_p.Width = img_p.OImage[0].Width;
             img_p.Height = img_p.OImage[0].Height;
             img_p.NumImages = img_p.OImage.Count;
@@ -821,7 +821,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             }
 
 
-            img_p.Type = img_p.OImage[0].Depth;
+            img_p.Type = (ImageType)img_p.OImage[0].Depth;
             img_p.Width = img_p.OImage[0].Width;
             img_p.Height = img_p.OImage[0].Height;
             img_p.NumImages = img_p.OImage.Count;
@@ -1097,7 +1097,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             {
                 try
                 {
-                    IplImage ipl = Cv.CreateImage(Cv.Size(width, height), type, 1);
+                    IplImage ipl = Cv.CreateImage(Cv.Size(width, height), (BitDepth)type, 1);
 
                     img_p.OImage.Add(ipl);
                 }

@@ -12,9 +12,7 @@ using Welbetor.LS.ICM.Analysis.ImageProcessing;
 using Welbetor.LS.ICM.ImageLib.Images;
 using OpenCvSharp.Extensions;
 using Welbetor.LS.ICM.Models.ModelData;
-using Welbetor.LS.ICM.Models.ModelData.Option;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
-using Welbetor.LS.ICM.Models.ModelData.Result;
 using System.Linq;
 using OpenCvSharp.Blob;
 
@@ -563,7 +561,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             }
             
             // The stack's type and size come from the first slice.
-            o_img.Type = o_img.OImage[0].Depth;
+            o_img.Type = (ImageType)o_img.OImage[0].Depth;
             o_img.Width = o_img.OImage[0].Width;
             o_img.Height = o_img.OImage[0].Height;
             o_img.NumImages = o_img.OImage.Count;

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Media.Media3D;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
+using ImageData = Welbetor.LS.ICM.Analysis.ImageProcessing;
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {
     public partial class ImageProcessor

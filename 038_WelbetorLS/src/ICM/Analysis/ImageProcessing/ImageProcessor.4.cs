@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OpenCvSharp;
-using Welbetor.LS.ICM.Analysis.Data;
-using Welbetor.LS.ICM.Analysis.DataStructure;
 
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {

@@ -1,6 +1,5 @@
 using System;
 using OpenCvSharp;
-using Welbetor.LS.ICM.BusinessProcess.Exceptions;
 
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {

@@ -463,12 +463,12 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                     {
                         for (int x = 0; x < opt_img_w1; x++)
                         {
-                            double absvalue1 = Math.Sqrt((double)picdft1real[y] * (double)picdft1real[y] + (double)picdft1imag[y] * (double)picdft1imag[y]);
-                            picdft1real[y] = (CvScalar)((double)picdft1real[y] / absvalue1);
-                            picdft1imag[y] = (CvScalar)((double)picdft1imag[y] / absvalue1);
-                            double absvalue2 = Math.Sqrt((double)picdft2real[y] * (double)picdft2real[y] + (double)picdft2imag[y] * (double)picdft2imag[y]);
-                            picdft2real[y] = (CvScalar)((double)picdft2real[y] / absvalue2);
-                            picdft2imag[y] = (CvScalar)((double)picdft2imag[y] / absvalue2);
+                            double absvalue1 = Math.Sqrt((double)picdft1real[y, x] * (double)picdft1real[y, x] + (double)picdft1imag[y, x] * (double)picdft1imag[y, x]);
+                            picdft1real[y, x] = (CvScalar)((double)picdft1real[y, x] / absvalue1);
+                            picdft1imag[y, x] = (CvScalar)((double)picdft1imag[y, x] / absvalue1);
+                            double absvalue2 = Math.Sqrt((double)picdft2real[y, x] * (double)picdft2real[y, x] + (double)picdft2imag[y, x] * (double)picdft2imag[y, x]);
+                            picdft2real[y, x] = (CvScalar)((double)picdft2real[y, x] / absvalue2);
+                            picdft2imag[y, x] = (CvScalar)((double)picdft2imag[y, x] / absvalue2);
 
                             picresultreal[y, x] = (CvScalar)((double)picdft1real[y, x] * (double)picdft2real[y, x] - (double)picdft1imag[y, x] * (double)picdft2imag[y, x]);
                             picresultimag[y, x] = (CvScalar)((double)picdft1real[y, x] * (double)picdft2imag[y, x] + (double)picdft2real[y, x] * (double)picdft1imag[y, x]);

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using Welbetor.LS.ICM.Analysis.ImageProcessing.FilterProcessing;
 
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using OpenCvSharp;
 using System.Windows.Media.Media3D;
-using Images;
 
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {

@@ -1022,7 +1022,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             {
                 LinkTree tree = linkTrees.TreeFromLinkIIDDic[indexOfchildPair];
                 List<int> children = new List<int>(img.ChannelLinkSet[indexOfchildPair]);
-                Node targetNode = tree.GetNode(path);
+                INode targetNode = tree.GetNode(path);
                 targetNode.IndexIndices = children;
                 foreach (int child in children)
                 {

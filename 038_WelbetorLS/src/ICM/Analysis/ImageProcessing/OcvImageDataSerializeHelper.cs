@@ -112,7 +112,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// <returns></returns>
         static unsafe IplImage GetImageFromBinary(MemoryStream memoryStream, int width, int height, ImageType imageType, int dataSize)
         {
-            var ipImage = Cv.CreateImage(new CvSize(width, height), imageType, 1);
+            var ipImage = Cv.CreateImage(new CvSize(width, height), (BitDepth)imageType, 1);
             // Rejects input shorter than the allocated image. For example, a one-channel 8-bit
             // 640x480 image with a 640-byte row stride has ImageSize 307200, so dataSize must be
             // at least 307200.

@@ -1,0 +1,15 @@
+using System;
+
+namespace Welbetor.LS.ICM.Analysis.ImageProcessing
+{
+    /// <summary>
+    /// Thrown when a run is stopped part way; the message names the step that was stopped.
+    /// (Written for this build: the callers throw and catch it, no part holds it.)
+    /// </summary>
+    public class AbortedException : Exception
+    {
+        public AbortedException(string message) : base(message)
+        {
+        }
+    }
+}
