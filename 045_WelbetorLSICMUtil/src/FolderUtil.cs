@@ -132,6 +132,124 @@ namespace Welbetor.LS.ICM.Util
       return path;
     }
 
+    public static string Configuration_Attachment = "Attachment";
+    public static string Configuration_CollectionAttachment = "CollectionAttachment";
+
+    /// <summary>
+    /// システム構成のアタッチメント定義ファイルのフォルダ (システム構成フォルダの下) を返す。
+    /// </summary>
+    public static string GetSystemConfigurationAttachment()
+    {
+      return Path.Combine(GetSystemConfiguration(true), Configuration_Attachment);
+    }
+
+    /// <summary>
+    /// システム構成のコレクションアタッチメント (ハンドリング装置用) 定義ファイルのフォルダを返す。
+    /// </summary>
+    public static string GetSystemConfigurationCollectionAttachment()
+    {
+      return Path.Combine(GetSystemConfiguration(true), Configuration_CollectionAttachment);
+    }
+
+    public static string Simple_Diagnosis = "SimpleDiagnosis";
+
+    /// <summary>
+    /// 簡易診断の結果フォルダ (結果ごとのサブフォルダを持つ) を返す。isCreate が真なら無ければ作成する。
+    /// </summary>
+    public static string GetSimpleDiagnosisFolder(bool isCreate)
+    {
+      string path = Path.Combine(GetSystemFolder(), Simple_Diagnosis);
+      if (isCreate && !Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+      }
+      return path;
+    }
+
+    public static string PDCalibration_Tool = "PDCalibrationTool";
+
+    /// <summary>
+    /// PDCalibrationTool の設定ファイル (SerialComToolSetting) のフォルダを返す。無ければ作成する。
+    /// </summary>
+    public static string GetPDCalibrationTool()
+    {
+      string path = Path.Combine(GetSystemFolder(), PDCalibration_Tool);
+      if (!Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+      }
+      return path;
+    }
+
+    public static string Administration_Tool = "AdministrationTool";
+    public static string System_Condition = "SystemCondition";
+    public static string Configuration_Container = "Container";
+    public static string User_Configuration = "UserConfiguration";
+    public static string Calibration_Protocol = "CalibrationProtocol";
+    public static string Calibration_Setting = "CalibrationSetting";
+    public static string Preset_Channel = "PresetChannel";
+
+    /// <summary>
+    /// AdministrationTool の作業フォルダを返す。無ければ作成する。
+    /// </summary>
+    public static string GetAdministrationTool()
+    {
+      string path = Path.Combine(GetSystemFolder(), Administration_Tool);
+      if (!Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+      }
+      return path;
+    }
+
+    /// <summary>
+    /// システム条件ファイル (AutoFocusParameterList.xml, LaserCalibrationList.xml, AdjustmentParameter.xml) のフォルダを返す。
+    /// </summary>
+    public static string GetSystemCondition()
+    {
+      return Path.Combine(GetSystemFolder(), System_Condition);
+    }
+
+    /// <summary>
+    /// システム構成の容器定義ファイルのフォルダ (システム構成フォルダの下) を返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// </summary>
+    public static string GetSystemConfigurationContainer(bool isAbsolutePath)
+    {
+      return Path.Combine(GetSystemConfiguration(isAbsolutePath), Configuration_Container);
+    }
+
+    /// <summary>
+    /// ユーザー構成の容器定義ファイルのフォルダ (ユーザー設定フォルダの UserConfiguration の下) を返す。
+    /// </summary>
+    public static string GetUserConfigurationContainer()
+    {
+      return Path.Combine(GetUserSettingFolder(), User_Configuration, Configuration_Container);
+    }
+
+    /// <summary>
+    /// 校正プロトコルのフォルダを返す。
+    /// </summary>
+    public static string GetCalibrationProtocolFolder()
+    {
+      return Path.Combine(GetSystemFolder(), Calibration_Protocol);
+    }
+
+    /// <summary>
+    /// 校正設定ファイル (FlatFieldCalibrationParameter.xml) のフォルダを返す。
+    /// </summary>
+    public static string GetCalibrationSettingFolder()
+    {
+      return Path.Combine(GetSystemFolder(), Calibration_Setting);
+    }
+
+    /// <summary>
+    /// システムのチャンネルプリセットのフォルダを返す。
+    /// </summary>
+    public static string GetSystemPresetChannel()
+    {
+      return Path.Combine(GetSystemFolder(), Preset_Channel);
+    }
+
     private static string GetSystemFolder()
     {
       return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Company, Software_Name);

@@ -33,6 +33,14 @@ namespace Welbetor.LS.ICM.Util
         }
 
         /// <summary>
+        /// アセンブリのバージョン(アセンブリが無ければ空文字)
+        /// </summary>
+        public static string AssemblyVersion
+        {
+            get { return MainAssembly?.GetName().Version?.ToString() ?? string.Empty; }
+        }
+
+        /// <summary>
         /// AssemblyCompany 属性の値(属性が無ければ空文字)
         /// </summary>
         public static string AssemblyCompany

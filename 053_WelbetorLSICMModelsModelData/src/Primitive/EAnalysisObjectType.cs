@@ -20,5 +20,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
 
         SameInput = 0x0001 << 20,
         Binary = 0x10, Region = 0x20, DependencyResult = 0x40, IImageData = 0x80,
+        BinaryImage = 0x100,
+        ObjectAndObjectList = 0x200,
     }
 }

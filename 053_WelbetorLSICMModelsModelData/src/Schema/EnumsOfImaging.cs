@@ -45,11 +45,13 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             CircularityOrSphericity = 5,
 
             /// <summary>強度</summary>
-            Intensity = 6
+            Intensity = 6,
+            Midline = 7,
+            Woundrect = 8,
         }
 
         /// <summary>
-        /// SortedList keeps entries ordered by numeric enum value, 0 through 6. Each value is the
+        /// SortedList keeps entries ordered by numeric enum value, 0 through 8. Each value is the
         /// member's name. A repeated key would throw during type initialization.
         /// </summary>
         public static readonly System.Collections.Generic.SortedList<TypeEnum, string> TypeDic
@@ -62,6 +64,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                     { TypeEnum.ContlengthOrSurfacearea, TypeEnum.ContlengthOrSurfacearea.ToString()},
                     { TypeEnum.CircularityOrSphericity, TypeEnum.CircularityOrSphericity.ToString()},
                     { TypeEnum.Intensity,               TypeEnum.Intensity.ToString()},
+                    { TypeEnum.Midline,                 TypeEnum.Midline.ToString()},
+                    { TypeEnum.Woundrect,               TypeEnum.Woundrect.ToString()},
                 };
     }
 }

@@ -69,6 +69,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         BinaryOperation,
         MathematicalMorphology, MathematicalMorphologyLabels, FilteringImage, Algebraic, SegmentingImage, LabelingImage, ConversionImageData, DependencyAnalysis, BinaryImages,
+        DetectionFilter,
+        ImageProcessing,
     }
 
     /// <remarks/>
@@ -197,7 +199,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <remarks/>
         SS2000CollectionOption,
         /// <remarks/>
-        SS2000CollectionBlock
+        SS2000CollectionBlock,
+        // The stage positions of the CVPP handler that the instrument model (044) tells apart
+        // (each has its own empty-stage height window).
+        MicroPlateStage,
+        DirectMSStage,
     }
 
     /// <summary>
@@ -294,6 +300,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         ICMAttachment = 3000,
         ICMAttachmentEnviroment = 3001,
         CQAttachmentEnviroment = 4001,
+        // The kinds the instrument model (044) filters by machine: the CQ attachment beside its
+        // environment one, and the HM attachment that the CQV alone sees (a range of its own).
+        CQAttachment = 4000,
+        HMAttachment = 5000,
 
     }
 
@@ -326,6 +336,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         NSlices,
         /// <remarks/>
         CenterNSlices,
+        Average,
+        None,
     }
 
     /// <remarks/>
@@ -382,6 +394,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         PCRBlock100 = PCR | Block | Volume100,
         /// <remarks/>
         PCRBlock200 = PCR | Block | Volume200,
+        // The Z-bottom microplate the instrument model (044) sets on the CVPP microplate stage: a
+        // microplate (AsBase gives Microplate) with a flag of its own.
+        MicroplateZBottom = Microplate | 64,
     }
 
     /// <remarks/>
@@ -427,6 +442,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         ICM = 1,
         /// <remarks/>
         CQ = 2,
+        // The CQV, which the instrument model (044) and the tools (001, 005, 019) tell apart from CQ.
+        CQV = 3,
     }
 
     /// <remarks/>
@@ -638,6 +655,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         Max,
+        FoFidListup = 7,
+        None = 8,
     }
 
     /// <summary>
@@ -683,6 +702,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Dark,
         /// <remarks/>
         DarkAndShading,
+        Auto,
+        Others,
     }
 
     /// <remarks/>
@@ -835,6 +856,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         Link,
+        Grainset,
+        IndependentNode,
     }
 
     /// <remarks/>
@@ -898,6 +921,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         OneToOne,
         /// <remarks/>
         OneToMany,
+        NoLink,
+        Parent,
     }
 
     /// <remarks/>
@@ -1012,6 +1037,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <remarks/>
         SUM = Sum,
         ZStackImage, EachZImage, MIPImage, SumImage,
+        ExistZSeries = 8,
+        ForceToZ0 = 9,
+        None = 10,
+        SkipUsingScaleBarConfig = 11,
+        TargetZ = 12,
     }
 
     #region IGrainParamater

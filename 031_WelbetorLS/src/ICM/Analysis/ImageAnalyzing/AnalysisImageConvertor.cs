@@ -1,5 +1,4 @@
 using Welbetor.LS.ICM.Analysis.ImageProcessing;
-using Welbetor.LS.ICM.Analysis.Model;
 using Welbetor.LS.ICM.Models.ModelData;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.ImageLib.Images;

@@ -209,11 +209,11 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
                     // images it is 0, meaning there is no per-slice index.
                     zCount = channelOfImagesCheck[measuredChannel].Item2;
                     break;
-                case ZTargetType.MIPImage:
+                case ZTargetType.MIP:
                     yCVImage = chYCVImg[measuredChannel].MIPImage;
                     zCount = 0;
                     break;
-                case ZTargetType.SumImage:
+                case ZTargetType.Sum:
                     yCVImage = chYCVImg[measuredChannel].SumImage;
                     zCount = 0;
                     break;

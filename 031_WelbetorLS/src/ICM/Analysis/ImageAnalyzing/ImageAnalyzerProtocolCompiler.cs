@@ -26,7 +26,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             { enGroupFunctionType.Count, FeatureMethodName.LinkedCount },
             { enGroupFunctionType.Max, FeatureMethodName.LinkedMax },
             { enGroupFunctionType.Min, FeatureMethodName.LinkedMin },
-            { enGroupFunctionType.SD, FeatureMethodName.LinkedSD },
+            { enGroupFunctionType.StandardDeviation, FeatureMethodName.LinkedSD },
             { enGroupFunctionType.Sum, FeatureMethodName.LinkedSum },
             { enGroupFunctionType.Median, FeatureMethodName.LinkedMedian }
         };
@@ -754,7 +754,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             List<TableInfo> returnList = new List<TableInfo>();
             foreach (var tableInfo in list)
             {
-                if (tableInfo.OriginalType == EOriginalTableType.TB_DetectionObject)
+                if (tableInfo.OriginalType == EOriginalTableType.ObjectData)
                     returnList.Add(tableInfo);
             }
             return returnList;
@@ -775,7 +775,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             var linkTables = db.GetLinkInfo().GroupBy(link => link.ObjectLinkTableName);
             foreach (var linkTable in linkTables)
             {
-                var sourceTableName = GetSourceObjectFromTable(list, linkTable.Key, EOriginalTableType.TB_LinkTable);
+                var sourceTableName = GetSourceObjectFromTable(list, linkTable.Key, EOriginalTableType.ObectLinkData);
                 FeatureDBWriteLinkDataAction action = new FeatureDBWriteLinkDataAction()
                 {
                     DB = db,
@@ -787,7 +787,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
                 foreach (var linkedTable in linkTable.GroupBy(link => link.TargetObjectTableName))
                 {
                     // The source name is null when no detection table with this name exists.
-                    string strLinkedTableName = GetSourceObjectFromTable(list, linkedTable.Key, EOriginalTableType.TB_DetectionObject);
+                    string strLinkedTableName = GetSourceObjectFromTable(list, linkedTable.Key, EOriginalTableType.ObjectData);
                     List<string> targetColumnNameList = new List<string>();
                     foreach (var linkInfo in linkedTable)
                     {
@@ -909,15 +909,15 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
         /// </summary>
         static readonly Dictionary<Tuple<enItemKind, enZTargetType>, string> convertorString = new Dictionary<Tuple<enItemKind, enZTargetType>, string> {
                 { Tuple.Create(enItemKind.Auto, enZTargetType.None),    DetectionMethodName.ConvertYCVImageToIImageData.ToString() },
-                { Tuple.Create(enItemKind.Auto, enZTargetType.Center),  DetectionMethodName.ConvertYCVImageToIImageDataCenter.ToString() },
+                { Tuple.Create(enItemKind.Auto, enZTargetType.CenterOne),  DetectionMethodName.ConvertYCVImageToIImageDataCenter.ToString() },
                 { Tuple.Create(enItemKind.Auto, enZTargetType.MIP),     DetectionMethodName.ConvertYCVImageToIImageDataMIP.ToString() },
                 { Tuple.Create(enItemKind.Auto, enZTargetType.Sum),     DetectionMethodName.ConvertYCVImageToIImageDataSum.ToString() },
                 { Tuple.Create(enItemKind.None, enZTargetType.None),    "" },
-                { Tuple.Create(enItemKind.None, enZTargetType.Center),  "" },
+                { Tuple.Create(enItemKind.None, enZTargetType.CenterOne),  "" },
                 { Tuple.Create(enItemKind.None, enZTargetType.MIP),     "" },
                 { Tuple.Create(enItemKind.None, enZTargetType.Sum),     "" },
                 { Tuple.Create(enItemKind.Others, enZTargetType.None),    DetectionMethodName.ConvertCorrectedImage.ToString() },
-                { Tuple.Create(enItemKind.Others, enZTargetType.Center),  DetectionMethodName.ConvertCorrectedImageCenter.ToString() },
+                { Tuple.Create(enItemKind.Others, enZTargetType.CenterOne),  DetectionMethodName.ConvertCorrectedImageCenter.ToString() },
                 { Tuple.Create(enItemKind.Others, enZTargetType.MIP),     DetectionMethodName.ConvertCorrectedImageMIP.ToString() },
                 { Tuple.Create(enItemKind.Others, enZTargetType.Sum),     DetectionMethodName.ConvertCorrectedImageSum.ToString() }
             };

@@ -935,7 +935,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             // methodInfoDic is built separately from the maps above, from whatever
             // ImagingMethodInfoGenerator.Generate returns.
             methodInfoDic = new Dictionary<string, ImagingMethodInfo>();
-            ImagingMethodInfo[] infos = ImagingMethodInfoGenerator.Generate();
+            IEnumerable<ImagingMethodInfo> infos = ImagingMethodInfoGenerator.Generate();
             foreach (ImagingMethodInfo info in infos)
             {
                 // Add, not the indexer: two generated infos with the same MethodName throw

@@ -49,7 +49,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			new Dictionary<string, FeatureInfoChangeItemList>
 				{
 					{
-						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.Area],
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.AreaOrVolume],
 						new FeatureInfoChangeItemList
 							{
 								TwoD = new List<FeatureInfoChangeItem>
@@ -224,7 +224,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 							}
 					},
 					{
-						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.Contour],
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.ContlengthOrSurfacearea],
 						new FeatureInfoChangeItemList
 							{
 								TwoD = new List<FeatureInfoChangeItem>
@@ -249,7 +249,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 							}
 					},
 					{
-						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.Circularity],
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.CircularityOrSphericity],
 						new FeatureInfoChangeItemList
 							{
 								TwoD = new List<FeatureInfoChangeItem>
@@ -263,7 +263,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 							}
 					},
 					{
-						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.IntensityData],
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.Intensity],
 						new FeatureInfoChangeItemList
 							{
 								TwoD = new List<FeatureInfoChangeItem>
@@ -1184,7 +1184,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 
 			// 輝度の対象となるチャンネルの個数分の特徴量をListに追加する
 			if (featureInfo.FeatureType ==
-				ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.IntensityData])
+				ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.Intensity])
 			{
 				if (featureInfo.TargetChannel == null)
 				{

@@ -49,15 +49,15 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             string subFolderName = "";
             switch (folderDividingMethod)
             {
-                case EFolderDividingMethod.Field:
+                case EFolderDividingMethod.ByField:
                     subFolderName = "Field" + f.ToString("0000");
                     subFolderName = Path.Combine(defaultName, subFolderName);
                     break;
-                case EFolderDividingMethod.Well:
+                case EFolderDividingMethod.ByWell:
                     subFolderName = "Well" + w.ToString("0000");
                     subFolderName = Path.Combine(defaultName, subFolderName);
                     break;
-                case EFolderDividingMethod.TimePoint:
+                case EFolderDividingMethod.ByTimePoint:
                     subFolderName = "TimePoint" + t.ToString("0000");
                     subFolderName = Path.Combine(defaultName, subFolderName);
                     break;

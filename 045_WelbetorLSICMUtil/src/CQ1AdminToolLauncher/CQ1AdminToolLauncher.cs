@@ -1,0 +1,14 @@
+namespace Welbetor.LS.ICM.Util
+{
+    /// <summary>
+    /// Starter of the administration tool. Its 8.3 file name option is passed on the command line
+    /// ("/S83 value") and given to "fsutil 8dot3name set" by the tool.
+    /// </summary>
+    public static partial class CQ1AdminToolLauncher
+    {
+        public enum Setting8dot3Option
+        {
+            Enable = 0,
+        }
+    }
+}
