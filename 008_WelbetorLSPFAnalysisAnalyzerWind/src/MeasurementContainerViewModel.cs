@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
-using MeasurementContainerControl;
+using static Welbetor.LS.PFAnalysis.AnalyzerWindows.MeasurementContainerControl;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

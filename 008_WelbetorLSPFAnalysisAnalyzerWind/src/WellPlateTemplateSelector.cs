@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using MeasurementContainerControl;
+using static Welbetor.LS.PFAnalysis.AnalyzerWindows.MeasurementContainerControl;
 using Welbetor.LS.PFData.MetaData;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

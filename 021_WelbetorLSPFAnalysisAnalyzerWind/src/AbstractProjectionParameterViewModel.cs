@@ -19,6 +19,7 @@ using Welbetor.LS.PFData.Shared;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PF.Region;
 using Welbetor.LS.PF.ModelCommon;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

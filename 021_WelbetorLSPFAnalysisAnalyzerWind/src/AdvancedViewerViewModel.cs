@@ -8,7 +8,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     using System.Linq;
     using System.Windows.Media.Imaging;
     using GalaSoft.MvvmLight;
-    using ImageLocationControl;
+    using static ImageLocationControl;
     using Welbetor.LS.PFAnalysis.Image;
     using Welbetor.LS.PFAnalysis.Model;
     using Welbetor.LS.PFAnalysis.Provider;

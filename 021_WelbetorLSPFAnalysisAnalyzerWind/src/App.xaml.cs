@@ -1,7 +1,6 @@
 using System.Windows;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
-using Welbetor.LS.PFAnalysis.MultiImage3DDisplayControl;
 using Welbetor.LS.PF.Utility;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

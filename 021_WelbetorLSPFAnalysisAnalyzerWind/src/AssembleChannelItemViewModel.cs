@@ -6,6 +6,7 @@ using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFAnalysis.Model.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

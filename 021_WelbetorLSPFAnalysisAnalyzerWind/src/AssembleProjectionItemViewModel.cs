@@ -8,6 +8,7 @@ using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.AnalyzerWindows;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

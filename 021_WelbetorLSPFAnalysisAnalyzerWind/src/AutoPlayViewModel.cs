@@ -6,7 +6,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
-using Welbetor.LS.PFAnalysis.AnalyzerWindows.ImageLocationControl;
+using static Welbetor.LS.PFAnalysis.AnalyzerWindows.ImageLocationControl;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;

@@ -7,7 +7,7 @@ using Welbetor.LS.PF.Graphics;
 using Welbetor.LS.PFAnalysis.CommonImage;
 using Welbetor.LS.PFAnalysis.DeepLearningTool;
 using Welbetor.LS.PFAnalysis.Model;
-using Welbetor.LS.PFAnalysis.Model.DeepParameterBinary;
+using static Welbetor.LS.PFAnalysis.Model.DeepParameterBinary;
 using static Welbetor.LS.PFAnalysis.DeepLearningTool.TrainWindowViewModel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

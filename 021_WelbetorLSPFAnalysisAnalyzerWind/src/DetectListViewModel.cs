@@ -8,6 +8,7 @@ using Welbetor.LS.PFData.MetaData;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PFLibrary.Common;
 using System;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
     /// <summary>

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.Model;
-using Welbetor.LS.PFAnalysis.Model.DeepParameterBinary;
+using static Welbetor.LS.PFAnalysis.Model.DeepParameterBinary;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
 

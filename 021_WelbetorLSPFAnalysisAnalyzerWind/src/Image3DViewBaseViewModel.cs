@@ -7,6 +7,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     using System.Windows.Controls;
     using System.Windows.Media;
     using SlimDX;
+    using Matrix = SlimDX.Matrix;
     using SlimDX.Direct3D11;
     using SlimDX.DXGI;
     using PFDataModel = Welbetor.LS.PFData.MetaData;

@@ -256,16 +256,6 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     }
 
     /// <summary>
-    /// Normal is the default value, because it is the zero member.
-    /// </summary>
-    public enum InfomationPreprocessType
-    {
-        Normal,
-        DeepImageResponse,
-        DeepImageThreshold
-    }
-
-    /// <summary>
     /// Shares member names with MLFilterDeepSegMode, but the two are distinct types and need an
     /// explicit cast to convert between them.
     /// </summary>

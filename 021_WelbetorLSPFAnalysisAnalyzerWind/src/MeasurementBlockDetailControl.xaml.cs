@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using MeasurementContainerControl;
+using static Welbetor.LS.PFAnalysis.AnalyzerWindows.MeasurementContainerControl;
 using Welbetor.LS.PF.ControlLibrary;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

@@ -1,4 +1,4 @@
-using MeasurementContainerControl;
+using static Welbetor.LS.PFAnalysis.AnalyzerWindows.MeasurementContainerControl;
 using System.Windows.Controls;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

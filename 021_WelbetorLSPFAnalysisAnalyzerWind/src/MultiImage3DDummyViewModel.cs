@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-using TimeStampControl = Welbetor.LS.PFAnalysis.AnalyzerWindows.TimeStampControl;
+using TimeStampControl = Welbetor.LS.PFAnalysis.AnalyzerWindows.TimeStampControlView;
 using Welbetor.LS.PFAnalysis.Reporter;
 using Welbetor.LS.Show;
 using Welbetor.LS.PFImage;

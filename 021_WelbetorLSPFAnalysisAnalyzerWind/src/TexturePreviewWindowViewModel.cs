@@ -1,4 +1,4 @@
-using ImageLocationControl;
+using static Welbetor.LS.PFAnalysis.AnalyzerWindows.ImageLocationControl;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Image;

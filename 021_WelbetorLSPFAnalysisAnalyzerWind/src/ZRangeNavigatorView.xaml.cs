@@ -13,6 +13,7 @@ using System.Text;
 using System;
 using System.Windows;
 using Welbetor.LS.PF.Utility;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
