@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Models.Function;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Schema.Robot;
 using Welbetor.LS.ICM.Util;
-using Welbetor.LS.ICM.Util.CQ1AdminToolLauncher;
+using static Welbetor.LS.ICM.Util.CQ1AdminToolLauncher;
 
 namespace Welbetor.LS.ICM.AdministrationTool
 {

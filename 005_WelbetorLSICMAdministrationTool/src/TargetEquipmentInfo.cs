@@ -6,7 +6,7 @@ using System.Reflection;
 
 using Welbetor.LS.ICM.ImageLib.CaptureDevice;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu.OrcaFlash4;
-using Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
+using static Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Schema.Robot;

@@ -250,6 +250,34 @@ namespace Welbetor.LS.ICM.Util
       return Path.Combine(GetSystemFolder(), Preset_Channel);
     }
 
+    public static string Template_AnalysisProtocol = "TemplateAnalysisProtocol";
+    public static string System_Application = "SystemApplication";
+    public static string PostProcess_Setting = "PostProcessSetting";
+
+    /// <summary>
+    /// システムのテンプレート解析プロトコルのフォルダを返す。
+    /// </summary>
+    public static string GetSystemTemplateAnalysisProtocolFolder()
+    {
+      return Path.Combine(GetSystemFolder(), Template_AnalysisProtocol);
+    }
+
+    /// <summary>
+    /// システムのテンプレートアプリケーションのフォルダを返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// </summary>
+    public static string GetSystemTemplateApplicationFolder(bool isAbsolutePath)
+    {
+      return isAbsolutePath ? Path.Combine(GetSystemFolder(), System_Application) : System_Application;
+    }
+
+    /// <summary>
+    /// CV 後処理のシステム設定のフォルダを返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// </summary>
+    public static string GetCVPostProcessSystemSettingFolder(bool isAbsolutePath)
+    {
+      return isAbsolutePath ? Path.Combine(GetSystemFolder(), PostProcess_Setting) : PostProcess_Setting;
+    }
+
     private static string GetSystemFolder()
     {
       return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Company, Software_Name);

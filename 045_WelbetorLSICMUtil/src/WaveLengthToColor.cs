@@ -60,6 +60,14 @@ namespace Welbetor.LS.ICM.Util
             return Color.FromRgb(ToByte(r, factor), ToByte(g, factor), ToByte(b, factor));
         }
 
+        /// <summary>
+        /// 波長を可視域(380-780nm)に収めてからの色。可視域の外も端の色になり、黒にならない
+        /// </summary>
+        public static Color GetColorFromWavelengthLimit(int waveLength)
+        {
+            return GetColorFromWavelengthRaw(Math.Min(Math.Max(waveLength, 380), 780));
+        }
+
         private static byte ToByte(double value, double factor)
         {
             return value == 0.0 ? (byte)0 : (byte)Math.Round(255.0 * Math.Pow(value * factor, GAMMA));
