@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Welbetor.LS.ICM.Devices.DeviceInterface;
+using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
+using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.LocalizeResource.Properties;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Util;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The device managers connect their devices over the project's device emulator, reached by
+    /// its misc-device port name (the emulator ports that open an editor window need WPF, which
+    /// Mono lacks). The system folder (where the managers read SystemSetting.xml and
+    /// EquipmentConfiguration.xml) and the user folder (the emulator's saved settings) are moved
+    /// to a temporary folder while a test runs.
+    /// </summary>
+    public abstract class DeviceManagerSite : IDisposable
+    {
+        readonly string root = Path.Combine(Path.GetTempPath(), "devmgr-" + Guid.NewGuid().ToString("N"));
+        readonly string prevCompany = FolderUtil.Company;
+        protected readonly List<Action> Cleanup = new List<Action>();
+
+        protected DeviceManagerSite()
+        {
+            // An absolute company name puts both FolderUtil roots under the temporary folder.
+            FolderUtil.Company = root;
+            Directory.CreateDirectory(FolderUtil.GetSystemSettingFolder(true));
+            ICMEmuCommandsMaker.SaveEmuCommands(new ICMEmurateParams
+            {
+                MachineName = "SS2000",
+                Commands = new List<CmdResAct>(),
+                LaserStates = new List<LaserState>
+                {
+                    new LaserState { ChannelNumber = 1 }, new LaserState { ChannelNumber = 2 },
+                    new LaserState { ChannelNumber = 3 }, new LaserState { ChannelNumber = 4 },
+                },
+            });
+        }
+
+        public void Dispose()
+        {
+            this.Cleanup.ForEach(a => a());
+            FolderUtil.Company = this.prevCompany;
+            try { Directory.Delete(this.root, true); } catch { }
+        }
+
+        /// <summary>The configuration is saved where the managers read it again.</summary>
+        protected static EquipmentConfiguration Saved(EquipmentConfiguration config)
+        {
+            config.Save(Path.Combine(FolderUtil.GetSystemSettingFolder(true), "EquipmentConfiguration.xml"));
+            return config;
+        }
+
+        protected RemoteDeviceSerial OpenLink(string portName = null)
+        {
+            var remote = new RemoteDeviceSerial(portName ?? TestSiteEmulatedSerialPort.CQV_MiscDeviceName);
+            this.Cleanup.Add(remote.Close);
+            return remote;
+        }
+
+        protected static TestSiteEmulatedSerialPort Emulator(RemoteDeviceSerial remote)
+        {
+            return (TestSiteEmulatedSerialPort)remote.SerialClient.PortObj;
+        }
+
+        protected static void Reply(TestSiteEmulatedSerialPort port, string key, string value)
+        {
+            port.EmurateParams.CommandDictionary[key] = new CmdResAct { MatchStr = key, ResStr = value };
+        }
+    }
+
+    public class DeviceManagerTests : DeviceManagerSite
+    {
+        [Fact]
+        public void CqManagerBuildsItsUnitsOnOneLinkAndItsGasMixerOnItsOwn()
+        {
+            var mgr = new DeviceCQVManager { Equipment = Saved(EquipmentConfiguration.GenDefaultCQV()) };
+            var remote = OpenLink();
+            this.Cleanup.Insert(0, () => mgr.DeviceGasMixer?.Disconnect());
+
+            mgr.CreateDeviceObjects(remote, true);
+            mgr.ConnectOtherDevice();
+
+            Assert.Equal(2, remote.ResultIndex);
+            Assert.IsType<Welbetor.LS.ICM.Devices.DeviceCQV.DeviceStage>(mgr.DeviceStage);
+            Assert.IsType<DeviceStub>(mgr.DeviceStageIncubator);
+            Assert.Same(mgr.DeviceUtility, mgr.DeviceSystemUtility);
+            // The gas mixer is the CQV one (the handling robot's class has the same name), on its
+            // own link: the emulator, since the devices are dummies.
+            Assert.IsType<Welbetor.LS.ICM.Devices.DeviceCQV.DeviceGasMixer>(mgr.DeviceGasMixer);
+            Assert.True(mgr.DeviceGasMixer.IsOpen);
+            Assert.NotSame(remote, mgr.DeviceGasMixer.GetDevice());
+            Assert.Equal(new ISerialDevice[] { mgr.DeviceGasMixer }, mgr.GetOtherDevices());
+
+            // A unit command reaches the emulator and its reply is read back.
+            Reply(Emulator(remote), "SYS_STATE,1", "3");
+            Assert.Equal(SystemState.Busy, mgr.DeviceSystemUtility.GetSystemState());
+        }
+
+        [Fact]
+        public void HandlingManagerSetsUpTheLinkAndRefusesToMountASecondTip()
+        {
+            var ss = new SS2kDeviceManager();
+            var remote = OpenLink(TestSiteEmulatedSerialPort.SS2K_MiscDeviceName);
+            try
+            {
+                ss.CreateDeviceObjects(remote);
+            }
+            catch (FileNotFoundException)
+            {
+                // Under Mono the tip-rack camera, built last, cannot be made: its constructor
+                // names the WPF dispatcher. The units on the link are built before it.
+            }
+            Assert.Equal("SS2K", remote.SerialClient.Peer);
+            Assert.Equal(0, remote.CommandNameIndex);
+            Assert.Equal(2, remote.ResultIndex);
+
+            // The tip sensor reports a tip already mounted.
+            var port = Emulator(remote);
+            Reply(port, "SYS_SENSOR,7", "1");
+            var ex = Assert.Throws<InvalidOperationException>(() => ss.MountTip(DispenserYPosition.TipRowA, TipRackPosition.Rack2));
+            Assert.Equal(Resources.EXEC_SS2kDM_MountTip_already, ex.Message);
+            Assert.False(port.EmurateParams.CommandDictionary.ContainsKey("SYS_TIPSET,1"));
+        }
+    }
+}
