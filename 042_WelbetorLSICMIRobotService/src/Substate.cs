@@ -12,5 +12,7 @@ namespace Welbetor.LS.ICM.IRobotService
         Processing,
         ResponseWaiting,
         DataWaiting,
+        // The error substate the instrument model's debug setter (044 SilaDeviceManager) names.
+        InError,
     }
 }

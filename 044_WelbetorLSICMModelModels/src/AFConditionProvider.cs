@@ -24,34 +24,34 @@ namespace Welbetor.LS.ICM.Model.Models {
         static List<PeakSurfaceDetectLogic> PeakSurfaceDetectLogicTable = new List<PeakSurfaceDetectLogic>()
             {
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Air, Surface = ESurface.GlassUpper, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
+                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Dry, Surface = ESurface.GlassUpper, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
                 },
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Air, Surface = ESurface.GlassUpper, PeakN = 2, PeakDetectionMode = EPeakDetectionMode.Double
+                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Dry, Surface = ESurface.GlassUpper, PeakN = 2, PeakDetectionMode = EPeakDetectionMode.Double
                 },
                 new PeakSurfaceDetectLogic() {
                     Sample = ESampleKindAs.Dish , LensImmersion = ImmersionType.Oil, Surface = ESurface.GlassUpper, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
                 },
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Glycerol, Surface = ESurface.GlassUpper, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
+                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Glycerin, Surface = ESurface.GlassUpper, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
                 },
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Glycerol, Surface = ESurface.GlassUpper, PeakN = 2, PeakDetectionMode = EPeakDetectionMode.Double
+                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Glycerin, Surface = ESurface.GlassUpper, PeakN = 2, PeakDetectionMode = EPeakDetectionMode.Double
                 },
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Silicon, Surface = ESurface.GlassUpper, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
+                    Sample = ESampleKindAs.Dish, LensImmersion = ImmersionType.Silicone, Surface = ESurface.GlassUpper, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
                 },
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Slide, LensImmersion = ImmersionType.Air, Surface = ESurface.GlassLower, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
+                    Sample = ESampleKindAs.Slide, LensImmersion = ImmersionType.Dry, Surface = ESurface.GlassLower, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
                 },
                 new PeakSurfaceDetectLogic() {
                     Sample = ESampleKindAs.Slide, LensImmersion = ImmersionType.Oil, Surface = ESurface.Unable, PeakN = 0
                 },
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Slide, LensImmersion = ImmersionType.Glycerol, Surface = ESurface.GlassLower, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
+                    Sample = ESampleKindAs.Slide, LensImmersion = ImmersionType.Glycerin, Surface = ESurface.GlassLower, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
                 },
                 new PeakSurfaceDetectLogic() {
-                    Sample = ESampleKindAs.Slide, LensImmersion = ImmersionType.Silicon, Surface = ESurface.GlassLower, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
+                    Sample = ESampleKindAs.Slide, LensImmersion = ImmersionType.Silicone, Surface = ESurface.GlassLower, PeakN = 1, PeakDetectionMode = EPeakDetectionMode.Single
                 },
             };
 
@@ -191,7 +191,7 @@ namespace Welbetor.LS.ICM.Model.Models {
             {
                 // Long-range search for Dish-kind containers needs an Air lens and a sample
                 // thicker than 0.3 mm; exactly 0.3 mm does not qualify.
-                if (lens.Immersion == ImmersionType.Air &&  sampleContainer.SampleThickness_mm > 0.3M)
+                if (lens.Immersion == ImmersionType.Dry &&  sampleContainer.SampleThickness_mm > 0.3M)
                 {
                     result = true;
                 }
@@ -224,7 +224,7 @@ namespace Welbetor.LS.ICM.Model.Models {
             // Air or Glycerol; these are also the only immersions with PeakN 2 rows in the table.
             // Anything else falls back to 1.
             return (sampleContainer.IsAF2ndPeekDetectable &&
-                (lens.Immersion == ImmersionType.Air || lens.Immersion == ImmersionType.Glycerol)) ? 2 : 1;
+                (lens.Immersion == ImmersionType.Dry || lens.Immersion == ImmersionType.Glycerin)) ? 2 : 1;
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // thickness into a stage offset.
             var sampleRI = RefractiveIndexes.GetImmersionRefractiveIndex(lens.Immersion) / AFCalcUtil.GetRefractiveIndex(sample);
 
-            if (sample is PreparedSlide && (sample as PreparedSlide).CellPosition == ECellPosition.Slide)
+            if (sample is PreparedSlide && (sample as PreparedSlide).CellPosition == ECellPosition.Bottom)
             {
                 switch (afRes.TergetSurface)
                 {

@@ -336,7 +336,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     ObjectiveIndex = 0,
                     ZParameter = new ZParameter()
                     {
-                        ZStackMode = EChannelZStackMode.Middle,
+                        ZStackMode = EChannelZStackMode.Center1,
                         ZSliceNumber = 3,
                         ZOffset = 0,
                     }

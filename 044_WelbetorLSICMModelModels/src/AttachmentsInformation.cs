@@ -53,14 +53,14 @@ namespace Welbetor.LS.ICM.Model.Models
         /// <returns>試藥資訊</returns>
         public Attachment GetAttachmentFromID(string id)
         {
-            // Each machine type sees only its own attachment kinds. ICM800 excludes the CQ and HM
+            // Each machine type sees only its own attachment kinds. ICM excludes the CQ and HM
             // kinds, CQV sees only HMAttachment, and every other type sees only the CQ kinds.
             // SingleOrDefault throws if two visible entries share an ID.
-            if (FilterMode == EMachineType.ICM800)
+            if (FilterMode == EMachineType.ICM)
             {
                 return AttachmentList.SingleOrDefault(
                     item => item.AttachmentType != EAttachmentType.CQAttachment
-                         && item.AttachmentType != EAttachmentType.CQAttachmentEnvironment
+                         && item.AttachmentType != EAttachmentType.CQAttachmentEnviroment
                          && item.AttachmentType != EAttachmentType.HMAttachment
                          && item.ID == id);
             }
@@ -74,7 +74,7 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 return AttachmentList.SingleOrDefault(
                     item => (item.AttachmentType == EAttachmentType.CQAttachment
-                          || item.AttachmentType == EAttachmentType.CQAttachmentEnvironment) 
+                          || item.AttachmentType == EAttachmentType.CQAttachmentEnviroment) 
                          && item.ID == id);
             }
         }
@@ -381,8 +381,8 @@ namespace Welbetor.LS.ICM.Model.Models
             }
 
             Attachment att = null;
-            // Targets other than SystemFolder and SameFolder return null.
-            if (pathData.Target == ETargetFolder.SystemFolder)
+            // Targets other than System and SameFolder return null.
+            if (pathData.Target == ETargetFolder.System)
             {
                 string path = Path.Combine(FolderUtil.GetSystemSettingFolder(true), pathData.Value);
                 att = GetAttachment_System(pathData, path);
@@ -470,7 +470,7 @@ namespace Welbetor.LS.ICM.Model.Models
             }
 
             AdditionalAttachment addAtt = null;
-            if (pathData.Target == ETargetFolder.SystemFolder)
+            if (pathData.Target == ETargetFolder.System)
             {
                 string path = Path.Combine(FolderUtil.GetSystemSettingFolder(true), pathData.Value);
                 addAtt = GetAdditionalAttachment_System(pathData, path);
@@ -589,7 +589,7 @@ namespace Welbetor.LS.ICM.Model.Models
             }
 
             CollectionAttachment collectAtt = null;
-            if (pathData.Target == ETargetFolder.SystemFolder)
+            if (pathData.Target == ETargetFolder.System)
             {
                 string path = Path.Combine(FolderUtil.GetSystemSettingFolder(true), pathData.Value);
                 collectAtt = GetCollectionAttachment_System(pathData, path);

@@ -223,12 +223,12 @@ namespace Welbetor.LS.ICM.Model.Models
 
         public MethodType GetDefaultLampMethod(bool isPhaseLampUnit, EMachineType machineType, EHandlingMachineType handlingMachineType)
         {
-            MethodType res = MethodType.BF;
+            MethodType res = MethodType.BrightField;
             // Phase contrast is the default only on a CQ1 with a phase lamp unit and a handling
             // type that is not SS2000. Every other case gets bright field.
             if (isPhaseLampUnit && machineType == EMachineType.CQ1 && !EnumExtendMethod.IsSS2000(handlingMachineType))
             {
-                res = MethodType.PC;
+                res = MethodType.PhaseContrast;
             }
 
             return res;
@@ -289,23 +289,23 @@ namespace Welbetor.LS.ICM.Model.Models
                     }
                 }
 
-                if (ch.Method == MethodType.PC)
+                if (ch.Method == MethodType.PhaseContrast)
                 {
                     if (!equip.OptionUnits.IsPhaseLampUnit)
                     {
-                        ch.Method = MethodType.BF;
+                        ch.Method = MethodType.BrightField;
                     }
                 }
 
-                if (ch.Method == MethodType.CEBF)
+                if (ch.Method == MethodType.CEBrightField)
                 {
                     if (!setting.OtherUserParameters.IsUsingCEBrightFieldEnabled)
                     {
-                        ch.Method = MethodType.BF;
+                        ch.Method = MethodType.BrightField;
                     }
                 }
 
-                if (ch.Method == MethodType.BF || ch.Method == MethodType.CEBF)
+                if (ch.Method == MethodType.BrightField || ch.Method == MethodType.CEBrightField)
                 {
                     if (!ch.UseCSU)
                     {
@@ -316,7 +316,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     }
                 }
 
-                if (ch.Method == MethodType.BF || ch.Method == MethodType.CEBF)
+                if (ch.Method == MethodType.BrightField || ch.Method == MethodType.CEBrightField)
                 {
                     if (!equip.OptionUnits.IsBrightFieldLampUnit)
                     {

@@ -306,7 +306,7 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             decimal zOffset = 0;
             // The channel Z offset is subtracted only in Z-priority mode.
-            if (this.ZMovementMatrix?.PriorityMode == EPriorityMode.Z)
+            if (this.ZMovementMatrix?.PriorityMode == EPriorityMode.ZStakingPriority)
             {
                 zOffset = this.CurrentChannel.ZParameter.ZOffset;
             }

@@ -90,7 +90,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 // In Z montage mode every channel uses the full stack, except channels set to
                 // Center. Those keep only the centre slice.
                 allzStackModes.ForEach(zstkMode => dic.Add(zstkMode, new List<string>() { "All" }));
-                dic.TryGetValue(EChannelZStackMode.Center, out modeArray);
+                dic.TryGetValue(EChannelZStackMode.CenterNSlices, out modeArray);
                 // The list made just above is replaced in place, so the dictionary entry for
                 // Center changes to "Center".
                 modeArray.Clear();

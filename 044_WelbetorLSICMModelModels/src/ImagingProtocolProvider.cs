@@ -30,15 +30,15 @@ namespace Welbetor.LS.ICM.Model.Models
 					(Channel c, ZSetting zr) => Enumerable.Range(1, zr.Slices).ToArray()
 				},
 				{
-					EChannelZStackMode.Focus,
+					EChannelZStackMode.Center1,
 					(Channel c, ZSetting zr) => NumericSequence.GetCenter1(zr.Slices)
 				},
 				{
-					EChannelZStackMode.Select,
+					EChannelZStackMode.NSlices,
 					(Channel c, ZSetting zr) => NumericSequence.GetExpressedSequence(zr.Slices, c.ZParameter.ZSliceNumber)
 				},
 				{
-					EChannelZStackMode.CenterN,
+					EChannelZStackMode.CenterNSlices,
 					(Channel c, ZSetting zr) => NumericSequence.GetCenterNSequence(zr.Slices, c.ZParameter.ZSliceNumber)
 				}
 			};
@@ -829,7 +829,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					// The preview stack mode is applied inverted: StackMode.All yields only the
 					// focus slice, and every other mode yields every slice. The channel's own Z
 					// stack mode is only checked for support and is not used.
-					result = GetChannelZIndexesDic[EChannelZStackMode.Focus](ch, currentSubItem?.ZSetting ?? Protocol.ZSetting);
+					result = GetChannelZIndexesDic[EChannelZStackMode.Center1](ch, currentSubItem?.ZSetting ?? Protocol.ZSetting);
 				}
 				else
 				{

@@ -987,9 +987,9 @@ namespace Welbetor.LS.ICM.Model.Models
                 HasStopedRecording = imagingResult.ResultInfo.Result != EMeasurementResult.Completed//Result列挙体が0以外なら何らかの不正な終了方法で測定が終わっている
             };
             //強制終了のフラグ
-            measurementContext.HasForcedRecordingExit = imagingResult.ResultInfo.Result == EMeasurementResult.AbnormalEnd ||
-                imagingResult.ResultInfo.Result == EMeasurementResult.ExceptionEnd;
-            measurementContext.HasExceptionExit = imagingResult.ResultInfo.Result == EMeasurementResult.ExceptionEnd;
+            measurementContext.HasForcedRecordingExit = imagingResult.ResultInfo.Result == EMeasurementResult.Stopped ||
+                imagingResult.ResultInfo.Result == EMeasurementResult.UnexpectedAbort;
+            measurementContext.HasExceptionExit = imagingResult.ResultInfo.Result == EMeasurementResult.UnexpectedAbort;
             // Map sizes come from the saved result when present, otherwise from the device
             // template. In that case templateMapParameter must not be null.
             measurementContext.MapViewUISize_Pixel = imagingResult.MapParameter != null ? imagingResult.MapParameter.MapViewUISize : templateMapParameter.MapViewUISize;
@@ -1004,7 +1004,7 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 // For timelapse runs that ended abnormally or by exception, the last recorded time
                 // point is taken to be unfinished, so it is stepped back by one.
-                int offset = imagingResult.ResultInfo.Result == EMeasurementResult.AbnormalEnd || imagingResult.ResultInfo.Result == EMeasurementResult.ExceptionEnd ? -1 : 0;
+                int offset = imagingResult.ResultInfo.Result == EMeasurementResult.Stopped || imagingResult.ResultInfo.Result == EMeasurementResult.UnexpectedAbort ? -1 : 0;
                 int? tp = measurementContext.LastTimePoint + offset;
                 // Clamps the result to at least 1. A null LastTimePoint makes tp null, the
                 // comparison false, and the value 1.

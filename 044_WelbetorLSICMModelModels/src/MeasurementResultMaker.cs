@@ -86,24 +86,24 @@ namespace Welbetor.LS.ICM.Model.Models
                 // flags are set.
                 if (con.HasCompleted.Value)
                 {
-                    ri.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Finished;
+                    ri.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Completed;
                 }
                 else if (con.HasExceptionExit.Value)
                 {
-                    ri.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Error;
+                    ri.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.UnexpectedAbort;
                 }
                 else
                 {
                     // Reached only when the exit was neither completed nor an exception exit: a
-                    // forced recording exit is reported as Cancelled, any other stop as Aborted.
-                    ri.Result = con.HasForcedRecordingExit.Value ? Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Cancelled : Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Aborted;        //中止
+                    // forced recording exit is reported as Stopped, any other stop as Aborted.
+                    ri.Result = con.HasForcedRecordingExit.Value ? Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Stopped : Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Aborted;        //中止
                 }
             }
             else
             {
-                // When the call is not an exit process, the result is always Error, whatever the
+                // When the call is not an exit process, the result is always UnexpectedAbort, whatever the
                 // context flags say.
-                ri.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Error;
+                ri.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.UnexpectedAbort;
             }
             imaging.ResultInfo = ri;
             imaging.ImageDataInfo = new ImageDataInfo();
@@ -404,7 +404,7 @@ namespace Welbetor.LS.ICM.Model.Models
             }
             else
             {
-                info.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.Error;
+                info.Result = Welbetor.LS.ICM.Models.ModelData.Schema.EMeasurementResult.UnexpectedAbort;
             }
             analysis.ResultInfo = info;
             string path = Path.Combine(outputFolderPath, Welbetor.LS.ICM.Models.ModelData.Schema.AnalysisResult.XMLFILENAME);

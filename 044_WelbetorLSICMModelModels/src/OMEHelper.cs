@@ -55,8 +55,8 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 case ImmersionType.Oil: return ObjectiveImmersion.Oil;
                 case ImmersionType.Water: return ObjectiveImmersion.Water;
-                case ImmersionType.Air: return ObjectiveImmersion.Air;
-                case ImmersionType.Glycerol: return ObjectiveImmersion.Glycerol;
+                case ImmersionType.Dry: return ObjectiveImmersion.Air;
+                case ImmersionType.Glycerin: return ObjectiveImmersion.Glycerol;
                 case ImmersionType.Multi_Immersion: return ObjectiveImmersion.Water;
                 default: return ObjectiveImmersion.Other;
             }
@@ -68,8 +68,8 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 case ImmersionType.Oil: return ObjectiveSettingsMedium.Oil;
                 case ImmersionType.Water: return ObjectiveSettingsMedium.Water;
-                case ImmersionType.Air: return ObjectiveSettingsMedium.Air;
-                case ImmersionType.Glycerol: return ObjectiveSettingsMedium.Glycerol;
+                case ImmersionType.Dry: return ObjectiveSettingsMedium.Air;
+                case ImmersionType.Glycerin: return ObjectiveSettingsMedium.Glycerol;
                 case ImmersionType.Multi_Immersion: return ObjectiveSettingsMedium.Water;
                 default: return ObjectiveSettingsMedium.Other;
             }
@@ -81,8 +81,8 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 case ImmersionType.Oil: return ObjectiveSettingsMedium.Oil;
                 case ImmersionType.Water: return ObjectiveSettingsMedium.Water;
-                case ImmersionType.Air: return ObjectiveSettingsMedium.Air;
-                case ImmersionType.Glycerol: return ObjectiveSettingsMedium.Glycerol;
+                case ImmersionType.Dry: return ObjectiveSettingsMedium.Air;
+                case ImmersionType.Glycerin: return ObjectiveSettingsMedium.Glycerol;
                 case ImmersionType.Multi_Immersion: return ObjectiveSettingsMedium.Water;
                 default: return ObjectiveSettingsMedium.Other;
             }

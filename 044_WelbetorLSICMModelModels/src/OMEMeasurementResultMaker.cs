@@ -561,10 +561,10 @@ namespace Welbetor.LS.ICM.Model.Models {
             case EChannelZStackMode.Center1:
                 return NumericSequence.GetCenter1(nZAllSlices);
 
-            case EChannelZStackMode.Center:
+            case EChannelZStackMode.CenterNSlices:
                 return NumericSequence.GetCenterNSequence(nZAllSlices, ch.ZParameter.ZSliceNumber);
 
-            case EChannelZStackMode.Expressed:
+            case EChannelZStackMode.NSlices:
                 return NumericSequence.GetExpressedSequence(nZAllSlices, ch.ZParameter.ZSliceNumber);
 
             default:

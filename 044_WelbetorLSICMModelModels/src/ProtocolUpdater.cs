@@ -49,7 +49,7 @@ namespace Welbetor.LS.ICM.Model.Models
             if (protocol.AnalysisProtocol != null)
             {
                 protocol.AnalysisProtocol.StructVersion = "2.0";
-                protocol.AnalysisProtocol.AnalysisSequenceSetting.ZTarget = ZTargetType.Best;
+                protocol.AnalysisProtocol.AnalysisSequenceSetting.ZTarget = ZTargetType.CenterOne;
 
                 // Adds a missing "mode" parameter set to false to the DoG and Sobel detection
                 // methods. Methods that already have a "mode" entry keep their value, so running

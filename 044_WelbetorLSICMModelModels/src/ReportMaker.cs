@@ -608,9 +608,9 @@ namespace Welbetor.LS.ICM.Model.Models
         /// <returns>文字列</returns>
         private string GetZNameStr(int zIndex, ZImageType zImageType)
         {
-            // Z gives a 3-digit index such as "Z007"; any other type uses its enum name, e.g.
+            // Slice gives a 3-digit index such as "Z007"; any other type uses its enum name, e.g.
             // "ZMip" for a value named Mip, and the index is ignored.
-            return (zImageType == ZImageType.Z) ? "Z" + zIndex.ToString("000") : "Z" + zImageType.ToString();
+            return (zImageType == ZImageType.Slice) ? "Z" + zIndex.ToString("000") : "Z" + zImageType.ToString();
         }
     }
 }

@@ -107,14 +107,14 @@ namespace Welbetor.LS.ICM.Model.Models
                             channels.Select(ch => {
                                 decimal stepHeight = zSetting.StepHeight_um;
                                 decimal indexHeight = stepHeight;
-                                // In Speed priority the per-channel Z offsets are ignored, so
+                                // In channel priority the per-channel Z offsets are ignored, so
                                 // channels on the same plane collapse into one group.
-                                decimal offset = priorityMode == EPriorityMode.Speed ? decimal.Zero : ch.ZParameter.ZOffset;
+                                decimal offset = priorityMode == EPriorityMode.ChannelPriority ? decimal.Zero : ch.ZParameter.ZOffset;
                                 int Slices  = zSetting.Slices;
                                 int stepsInSlice = 1;
 
                                 if (dpcEnable
-                                    && ch.Method == MethodType.DPC)
+                                    && ch.Method == MethodType.CEBrightField)
                                 {
                                     if (ch.DPCParameter.DPCMode == DPCModeType.Multi && ch.DPCParameter.DPCMultiParameter != null)
                                     {

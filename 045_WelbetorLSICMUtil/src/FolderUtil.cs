@@ -181,6 +181,16 @@ namespace Welbetor.LS.ICM.Util
       return path;
     }
 
+    public static string Engineering_Tool = "Tool";
+
+    /// <summary>
+    /// EngineeringTool の設定ファイル (SerialComToolSetting など) のフォルダを返す。
+    /// </summary>
+    public static string GetTool()
+    {
+      return Path.Combine(GetSystemFolder(), Engineering_Tool);
+    }
+
     public static string Administration_Tool = "AdministrationTool";
     public static string System_Condition = "SystemCondition";
     public static string Configuration_Container = "Container";

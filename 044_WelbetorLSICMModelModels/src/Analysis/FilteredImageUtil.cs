@@ -31,7 +31,7 @@ namespace Welbetor.LS.ICM.Model.Models.Analysis
            {
                 return ToBinaryImageBitmapBinary(img.binaryData, img.Width, img.Height, ref color);
             }
-           else if(img.ImageType == EImageType.Raw)
+           else if(img.ImageType == EImageType.Gray16)
            {
                 return ToBinaryImageBitmapGray(img.data, img.Width, img.Height, thresh, ref color);
             }

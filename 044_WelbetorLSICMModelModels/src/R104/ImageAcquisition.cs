@@ -1448,7 +1448,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
         /// </summary>
         private bool IsCreateDPCImage(FootPrintCursor cursor, MeasurementContextViewModel context)
         {
-            return cursor.CurrentChannel.Method == MethodType.DPC
+            return cursor.CurrentChannel.Method == MethodType.CEBrightField
                 && context.RecordingMode.Status != ERecordingMode.SampleSearch
                 && !cursor.IsSoftFocus;
         }

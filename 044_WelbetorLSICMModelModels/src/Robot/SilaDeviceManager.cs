@@ -215,40 +215,40 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             //switchを使って、該当するSilaSubStateManagerのイベントを発火する。
             switch (state)
             {
-                case Substate.Paused:
+                case Substate.AsynchPaused:
                     // Transitions replay the chain to the target, so the substate manager records
                     // the requested BeforeState, which CheckDoContinue and DoContinue read. Other
                     // before values are ignored.
-                    if (before == Substate.Waiting)
+                    if (before == Substate.ResponseWaiting)
                     {
-                        SubStateManager.ChangeState(this,new RobotStateEventArgs((int)Substate.Waiting));
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Paused));
-                    } else if(before == Substate.Pausing)
+                        SubStateManager.ChangeState(this,new RobotStateEventArgs((int)Substate.ResponseWaiting));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.AsynchPaused));
+                    } else if(before == Substate.PauseRequested)
                     {
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Pausing));
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Paused));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.PauseRequested));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.AsynchPaused));
                     } else if (before == null)
                     {
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Pausing));
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Paused));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.PauseRequested));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.AsynchPaused));
                     }
                     break;
                 case Substate.InError:
                     SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.InError));
                     break;
-                case Substate.Pausing:
-                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Pausing));
+                case Substate.PauseRequested:
+                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.PauseRequested));
                     break;
-                case Substate.Waiting:
-                    if (before == Substate.Paused)
+                case Substate.ResponseWaiting:
+                    if (before == Substate.AsynchPaused)
                     {
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Pausing));
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Paused));
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Waiting));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.PauseRequested));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.AsynchPaused));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.ResponseWaiting));
                     }
                     else if (before == null || before == Substate.Processing)
                     {
-                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Waiting));
+                        SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.ResponseWaiting));
                     }
                     break;
                 default: break;
@@ -312,12 +312,12 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Idle));
                     StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Busy));
                     break;
-                case State.Pause:
+                case State.Paused:
                     StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Resetting));
                     StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Standby));
                     StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Initializing));
                     StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Idle));
-                    StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Pause));
+                    StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Paused));
                     break;
                 case State.InError:
                     StateManager.ChangeState(this, new RobotStateEventArgs((int)State.Resetting));
@@ -438,7 +438,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                             {
                                 if (before == Substate.Processing.ToString())
                                 {
-                                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Waiting));
+                                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.ResponseWaiting));
                                 }
                             }
                             // .Result blocks until the send finishes. A cancellation or timeout
@@ -526,18 +526,18 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
         {
             var result = new CheckResult();
             var state = StateManager.ActiveState.State;
-            if (state == State.Pause.ToString())
+            if (state == State.Paused.ToString())
             {
                 result.Code = ReturnCodes.Success;
             }
             else if (state == State.Busy.ToString() && SubStateManager != null)//コマンドが実行中
             {
-                if (SubStateManager.ActiveState.State == Substate.Paused.ToString())
+                if (SubStateManager.ActiveState.State == Substate.AsynchPaused.ToString())
                 {
                     // Continue is allowed only from a Paused substate reached through Pausing or
                     // Waiting. DoContinue branches on that same BeforeState.
-                    if (SubStateManager.BeforeState.State == Substate.Pausing.ToString()
-                        || SubStateManager.BeforeState.State == Substate.Waiting.ToString()
+                    if (SubStateManager.BeforeState.State == Substate.PauseRequested.ToString()
+                        || SubStateManager.BeforeState.State == Substate.ResponseWaiting.ToString()
                         )
                     {
                         result.Code = ReturnCodes.Success;
@@ -568,7 +568,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 // BeforeState decides the path: Pausing resumes the device, Waiting only restores
                 // Waiting, and anything else throws.
                 var ss = SubStateManager.BeforeState.State;
-                if (ss == Substate.Pausing.ToString()) //処理中に停止した場合は処理を再開
+                if (ss == Substate.PauseRequested.ToString()) //処理中に停止した場合は処理を再開
                 {
                     SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Processing));
                     var r = SlaveDevice.DoContinue();
@@ -576,9 +576,9 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     // and on success the state stays Busy.
                     AfterAct(r, sender, State.Busy, State.InError,true);
                 }
-                else if (ss == Substate.Waiting.ToString())      //Waitingから停止した場合はWaitingに戻す
+                else if (ss == Substate.ResponseWaiting.ToString())      //Waitingから停止した場合はWaitingに戻す
                 {
-                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Waiting));
+                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.ResponseWaiting));
                     AfterAct(ReturnValueMaker.MakeReturnValue(ReturnCodes.Success, "DoContine OK", TimeSpan.Zero), sender, State.Busy, State.InError,true);
                 }
                 else
@@ -856,7 +856,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             if (data == State.Idle.ToString())
             {
                 result.Code = ReturnCodes.Success;
-            } else if(data == State.ErrorHandling.ToString() || (data == State.Busy.ToString() && SubStateManager != null && SubStateManager.ActiveState.State == Substate.Paused.ToString()))
+            } else if(data == State.ErrorHandling.ToString() || (data == State.Busy.ToString() && SubStateManager != null && SubStateManager.ActiveState.State == Substate.AsynchPaused.ToString()))
             {
                 result.Code = ReturnCodes.Success;
                 //エラーハンドリング中の即時Returnはプロトコルで明記されていないため、詳細グレーゾーンな部分は独自処理になる。
@@ -889,7 +889,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             if (data == State.Idle.ToString())
             {
                 var res = ReturnValueMaker.MakeReturnValue(ReturnCodes.Success, "Pause OK", TimeSpan.Zero);
-                AfterAct(res, sender, State.Pause, State.InError);
+                AfterAct(res, sender, State.Paused, State.InError);
             }
             else if (data == State.Busy.ToString())//Busy相当    
             {
@@ -898,14 +898,14 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 string processingState = SubStateManager.ActiveState.State;
                 if (processingState == Substate.Processing.ToString())//デバイスを停止
                 {
-                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Pausing));
+                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.PauseRequested));
                     // Pausing is set before the device call, and Paused after it, regardless of
                     // the device result. AfterAct then picks Busy or InError from that result.
                     var r = SlaveDevice.Pause();
-                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.Paused));
+                    SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.AsynchPaused));
                     AfterAct(r, sender, State.Busy, State.InError);
                 }
-                else if (processingState == Substate.Waiting.ToString())//送信待ちをキャンセルしSuccessとして返却
+                else if (processingState == Substate.ResponseWaiting.ToString())//送信待ちをキャンセルしSuccessとして返却
                 {
                     // Cancelling every pending send makes the waiting AfterAct hit
                     // OperationCanceledException and finish without error. That AfterAct then
@@ -917,7 +917,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     var res = ReturnValueMaker.MakeReturnValue(ReturnCodes.Success, "Pause OK", TimeSpan.Zero);
                     // Paused is set after the cancels, so the cancelled AfterAct sees the substate
                     // manager still present and treats the cancel as non-fatal.
-                    SubStateManager.ChangeState(this,new RobotStateEventArgs((int)Substate.Paused));
+                    SubStateManager.ChangeState(this,new RobotStateEventArgs((int)Substate.AsynchPaused));
                     AfterAct(res, sender, State.Busy, State.InError);
                    
                 }
@@ -1089,7 +1089,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                         var state = SubStateManager.ActiveState.State;
                         // A paused or pausing command blocks new commands with
                         // ConditionNotSatisfied, ahead of the CommandRejected busy check.
-                        if (state == Substate.Paused.ToString() || state == Substate.Pausing.ToString())
+                        if (state == Substate.AsynchPaused.ToString() || state == Substate.PauseRequested.ToString())
                         {
                             coincidenceckresult.Code = ReturnCodes.ConditionNotSatisfied;
                         }

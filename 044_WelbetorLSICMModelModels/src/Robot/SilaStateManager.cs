@@ -3,7 +3,7 @@ using Welbetor.LS.ICM.IRobotService;
 namespace Welbetor.LS.ICM.Model.Models.Robot
 {
     /// <summary>
-    /// Builds the main-state table; a new manager starts in Unknown, where Reset is the only
+    /// Builds the main-state table; a new manager starts in Startup, where Reset is the only
     /// accepted trigger.
     /// </summary>
     public class SilaStateManager : ITransitionCreatable
@@ -113,9 +113,9 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
         public RobotState CreateTransition(RobotStateManager mgr)
         {
             // state define
-            var unknown = new RobotState(State.Unknown.ToString());
+            var unknown = new RobotState(State.Startup.ToString());
             var reset = new RobotState(State.Resetting.ToString());
-            var stanby = new RobotState(State.Stanby.ToString());
+            var stanby = new RobotState(State.Standby.ToString());
             var init = new RobotState(State.Initializing.ToString());
             var idle = new RobotState(State.Idle.ToString());
             var pause = new RobotState(State.Paused.ToString());
@@ -186,7 +186,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             // errorhandling -> busy; by task
             mgr.Add(new RoboTransition(handling, new RobotStateEventArgs((int)TransitionState.Busy), busy, busying));
 
-            // Unknown is only the start; no transition leads back into it.
+            // Startup is only the start; no transition leads back into it.
             return unknown;
 
         }

@@ -12,6 +12,13 @@ namespace OME {
     public partial class OME {
 
         [System.Xml.Serialization.XmlElementAttribute("BinaryOnly", typeof(OMEBinaryOnly))]
+        [System.Xml.Serialization.XmlElementAttribute("Experiment", typeof(Experiment))]
+        [System.Xml.Serialization.XmlElementAttribute("Experimenter", typeof(Experimenter))]
+        [System.Xml.Serialization.XmlElementAttribute("Image", typeof(Image))]
+        [System.Xml.Serialization.XmlElementAttribute("Instrument", typeof(Instrument))]
+        [System.Xml.Serialization.XmlElementAttribute("Plate", typeof(Plate), Namespace="http://www.openmicroscopy.org/Schemas/SPW/2013-06")]
+        [System.Xml.Serialization.XmlElementAttribute("Screen", typeof(Screen), Namespace="http://www.openmicroscopy.org/Schemas/SPW/2013-06")]
+        [System.Xml.Serialization.XmlElementAttribute("StructuredAnnotations", typeof(StructuredAnnotations), Namespace="http://www.openmicroscopy.org/Schemas/SA/2013-06")]
         public object[] Items { get; set; }
 
         [System.Xml.Serialization.XmlAttributeAttribute()]

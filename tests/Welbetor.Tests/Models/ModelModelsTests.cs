@@ -7,6 +7,8 @@ using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.IRobotService;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Models.Robot;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Util;
 using Xunit;
 
 namespace Welbetor.Tests
@@ -123,6 +125,110 @@ namespace Welbetor.Tests
             Assert.Equal(1.0, x[0], 9);
             Assert.Equal(1.0, x[1], 9);
             Assert.Equal(2.0, x[2], 9);
+        }
+
+        [Fact]
+        public void MeasurementResultMetadata_PlateImagesAndInstrument_RoundTripThroughOmeXml()
+        {
+            var ome = new OME.OME
+            {
+                UUID = "urn:uuid:1",
+                Items = new object[]
+                {
+                    new OME.Instrument { ID = "Instrument:0" },
+                    new OME.Image { ID = "Image:0", Name = "A01" },
+                    new OME.Plate { ID = "Plate:0", Name = "plate", Rows = 8, RowsSpecified = true },
+                    new OME.StructuredAnnotations(),
+                },
+            };
+
+            string xml = StringSerializer<OME.OME>.EncodeToXML(ome);
+            var back = StringSerializer<OME.OME>.DecodeFromXML(xml);
+
+            Assert.Equal(new[] { typeof(OME.Instrument), typeof(OME.Image), typeof(OME.Plate), typeof(OME.StructuredAnnotations) },
+                back.Items.Select(i => i.GetType()));
+            Assert.Equal("A01", ((OME.Image)back.Items[1]).Name);
+            Assert.Equal(8, ((OME.Plate)back.Items[2]).Rows);
+            // The plate is written in the SPW schema, as OME readers expect.
+            Assert.Contains("http://www.openmicroscopy.org/Schemas/SPW/2013-06", XDocument.Parse(xml).Descendants().Single(e => e.Name.LocalName == "Plate").Name.NamespaceName);
+        }
+
+        private static Channel ZChannel(int number, MethodType method, decimal zOffset, DPCParameter dpc = null)
+        {
+            return new Channel { Number = number, Method = method, ZParameter = new ZParameter { ZOffset = zOffset }, DPCParameter = dpc };
+        }
+
+        [Fact]
+        public void ZPositions_OffsetsCountOnlyInZStackPriority_AndDpcAddsPlanesAroundEachSlice()
+        {
+            var z = new ZSetting { Range = 2, Slices = 2 };   // slices at 0 and 2 um
+            var channels = new[] { ZChannel(1, MethodType.EpiFluorescence, 0), ZChannel(2, MethodType.EpiFluorescence, 1) };
+
+            var zStack = ZMovementMatrix.GetPositions(channels, z, false, EPriorityMode.ZStakingPriority);
+            Assert.Equal(new[] { 0m, 1m, 2m, 3m }, zStack.Select(p => p.Position));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, zStack.Select(p => p.SubCursor));
+
+            // Channel priority drops the offsets: both channels share each plane.
+            var channelFirst = ZMovementMatrix.GetPositions(channels, z, false, EPriorityMode.ChannelPriority);
+            Assert.Equal(new[] { 0m, 0m, 2m, 2m }, channelFirst.Select(p => p.Position));
+            Assert.Equal(new[] { 0, 0, 1, 1 }, channelFirst.Select(p => p.SubCursor));
+
+            // A DPC channel images -DeltaZ and +DeltaZ around each slice, but only when DPC is on.
+            var dpc = new[] { ZChannel(1, MethodType.CEBrightField, 0, new DPCParameter { DPCMode = DPCModeType.Simple, DeltaZ = 0.5m }) };
+            Assert.Equal(new[] { -0.5m, 0.5m, 1.5m, 2.5m }, ZMovementMatrix.GetPositions(dpc, z, true, EPriorityMode.ZStakingPriority).Select(p => p.Position));
+            Assert.Equal(new[] { 0m, 2m }, ZMovementMatrix.GetPositions(dpc, z, false, EPriorityMode.ZStakingPriority).Select(p => p.Position));
+        }
+
+        [Fact]
+        public void Attachments_DefaultsWrittenToTheConfigurationFolderLoadBack_AndEachMachineSeesOnlyItsKinds()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "h044-att-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                AttachmentsInformation.GenDefault(folder, EMachineType.CQ, EHandlingMachineType.Nothing);
+
+                var loaded = new AttachmentsInformation { FilterMode = EMachineType.ICM };
+                loaded.LoadAttachments(folder);
+                Assert.Equal(EAttachmentType.ICMAttachment, loaded.GetAttachmentFromID("1").AttachmentType);
+                // ID 0 is both the ICM and the CQ environment attachment; each machine sees its own.
+                Assert.Equal(EAttachmentType.ICMAttachmentEnviroment, loaded.GetAttachmentFromID("0").AttachmentType);
+
+                loaded.FilterMode = EMachineType.CQ;
+                Assert.Null(loaded.GetAttachmentFromID("1"));
+                Assert.Equal(EAttachmentType.CQAttachmentEnviroment, loaded.GetAttachmentFromID("0").AttachmentType);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void RobotStateTables_TriggersAreTheStatesTheyLeadTo_AndUnlistedTriggersThrow()
+        {
+            var main = new SilaStateManager();
+            main.ResetMgr();
+            Assert.Equal("Startup", main.ActiveState.State);
+
+            // The device manager's debug setter fires (int)State.X; each must land in X.
+            foreach (var state in new[] { State.Resetting, State.Standby, State.Initializing, State.Idle, State.Busy, State.ErrorHandling })
+            {
+                main.ChangeState(this, new RobotStateEventArgs((int)state));
+                Assert.Equal(state.ToString(), main.ActiveState.State);
+            }
+            // ErrorHandling accepts no Pause: the state stays.
+            Assert.Throws<KeyNotFoundException>(() => main.ChangeState(this, new RobotStateEventArgs((int)TransitionState.Pause)));
+            Assert.Equal("ErrorHandling", main.ActiveState.State);
+
+            var sub = new SilaSubStateManager();
+            sub.ResetMgr();
+            Assert.Equal("Processing", sub.ActiveState.State);
+            sub.ChangeState(this, new RobotStateEventArgs((int)Substate.PauseRequested));
+            sub.ChangeState(this, new RobotStateEventArgs((int)Substate.AsynchPaused));
+            Assert.Equal("AsynchPaused", sub.ActiveState.State);
+            sub.ChangeState(this, new RobotStateEventArgs((int)TransitionSubstate.Wake));
+            Assert.Equal("Processing", sub.ActiveState.State);
         }
     }
 }
