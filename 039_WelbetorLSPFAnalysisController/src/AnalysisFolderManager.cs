@@ -174,7 +174,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             protocol.Save(Path.Combine(analysisPath, analysisProtocol));
 
             // 解析結果を作成する
-            var pr = CreateAnalysisResult(ResultType.Analyzing, analysisProtocol, metadata, exMetadata, protocol, startTime, null);
+            var pr = CreateAnalysisResult(ResultType.Started, analysisProtocol, metadata, exMetadata, protocol, startTime, null);
 
             // 解析結果を保存する
             pr.Save(Path.Combine(analysisPath, "AnalysisResultBegin" + ".arf"), userName);
@@ -183,7 +183,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             if ((pr.ResultInfo.ExMetaDataName != null) && (pr.ResultInfo.ExMetaDataName.Value != null))
             {
                 // ExMetaDataName is set only when exMetadata is non-null and FTarget is not
-                // Disable, so exMetadata.Path is available here. File.Copy throws if the file
+                // Single, so exMetadata.Path is available here. File.Copy throws if the file
                 // already exists in the analysis folder.
                 File.Copy(exMetadata.Path, Path.Combine(analysisPath, Path.GetFileName(exMetadata.Path)));
             }
@@ -322,7 +322,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 CreateUser = userName,
                 CreateDate = startTime,
                 MeasurementBlock = protocol.AnalysisRangeSetting.MeasurementBlockIndex,
-                EnabledZIndex = protocol.ChannelSetting.ZTarget == ZTargetEnum.Disable
+                EnabledZIndex = protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice
             };
 
             rdb.SetDBInfo(dbInfo);
@@ -445,7 +445,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             result.ResultInfo.MetaDataName.Value = fileName;
             // The extra metadata name is set only when FTarget is enabled and an extra metadata
             // file exists.
-            if ((protocol.ChannelSetting.FTarget != FTargetEnum.Disable)
+            if ((protocol.ChannelSetting.FTarget != FTargetEnum.Single)
                 && (exFileName != null))
             {
                 result.ResultInfo.ExMetaDataName = new ValueData<string>

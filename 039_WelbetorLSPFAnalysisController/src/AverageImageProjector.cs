@@ -23,7 +23,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             // Sums are kept in 32-bit floats so adding many 16-bit values cannot overflow as a
             // ushort would.
-            YImage projectionImage = new YImage(ImageType._GRAY32f, targetImageList[0].Data.Width, targetImageList[0].Data.Height);
+            YImage projectionImage = new YImage(ImageType.F32, targetImageList[0].Data.Width, targetImageList[0].Data.Height);
             projectionImage.SetZero();
             var rangePartition = Partitioner.Create(0, projectionImage.Height);
 
@@ -51,7 +51,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 });
             }
 
-            YImage projectionImage_U16 = new YImage(ImageType._GRAY16u, projectionImage.Width, projectionImage.Height);
+            YImage projectionImage_U16 = new YImage(ImageType.U16, projectionImage.Width, projectionImage.Height);
             // Divides by the count of images with data, not by the length of the original list.
             int divideValue = targetImageList.Count;
             Parallel.ForEach(rangePartition, (range, loopState) =>

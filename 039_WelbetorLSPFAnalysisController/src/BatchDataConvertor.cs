@@ -198,18 +198,18 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     // A stop is logged but not added to the error list.
                     if (ret.Exception is StopException)
                     {
-                        ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.PostProcessConvertDataStopped);
+                        ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CONVERT_METADATA_CANCELED);
                         SendLogAct(this, logObj);
                     }
                     else if (ret.Exception != null)
                     {
-                        ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.PostProcessDataConvertError, ret.Exception);
+                        ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CONVERT_METADATA_ERROR, ret.Exception);
                         SendLogAct(this, logObj);
                         errList.Add(ret.Exception);
                     }
                     else
                     {
-                        SendLogAct(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.PostProcessConvertDataCompleted));
+                        SendLogAct(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.EXIT_CONVERT_MEASUREMENT));
                     }
 
                     metadataConvertor.ProgressChanged -= convProgress;

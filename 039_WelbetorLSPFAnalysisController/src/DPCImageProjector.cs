@@ -39,11 +39,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
             FilterType filter = (FilterType)Enum.Parse(typeof(FilterType), dpcParam.Filter);
 
             // DPC画像を作成
-            YImage dpcImage = new YImage(ImageType.ExecutionImage, width, height);
+            YImage dpcImage = new YImage(ImageType.F32, width, height);
             int dpcStride = dpcImage.Stride;
             // Normal mode uses only the first and last planes; the other mode passes every plane,
             // all assumed to share image1's size and stride.
-            if (dpcParam.DPCMode == DPCModeType.NormalDPC)
+            if (dpcParam.DPCMode == DPCModeType.Simple)
             {
                 DPCCreator.CreateDPCImage(image1.ImageData, image2.ImageData, dpcImage.ImageData, width, height, stride, dpcStride, filter, dpcParam.Alpha, dpcParam.Beta);
             }
@@ -56,12 +56,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
 
                 DPCCreator.CreateDPCImage(imageDatalist, dpcImage.ImageData, width, height, stride, dpcStride, filter, dpcParam.Alpha, dpcParam.Beta
-                                                                , dpcParam.DPCMultiParameter.NormalizeEnergy, dpcParam.DPCMultiParameter.GridSize, dpcParam.DPCMultiParameter.ZStep);
+                                                                , (double)dpcParam.DPCMultiParameter.NormalizeEnergy, dpcParam.DPCMultiParameter.GridSize, dpcParam.DPCMultiParameter.ZStep);
             }
             // 16bitのDPC画像を作成
-            YImage dpcImage16 = new YImage(ImageType.Luminance16, dpcImage.Width, dpcImage.Height);
+            YImage dpcImage16 = new YImage(ImageType.U16, dpcImage.Width, dpcImage.Height);
             int dpc16Stride = dpcImage16.Stride;
-            DPCCreator.ConvertImageFolatToUshort(dpcImage.ImageData, dpcImage16.ImageData, width, height, dpcStride, dpc16Stride, (double)dpcParam.ContrastAbsValue, (double)dpcParam.Scale);
+            DPCCreator.ConvertImageFolatToUshort(dpcImage.ImageData, dpcImage16.ImageData, width, height, dpcStride, dpc16Stride, dpcParam.ContrastAbsValue, dpcParam.Scale);
 
             // The intermediate image is freed; only the 16-bit result goes back to the caller, who
             // owns it.
@@ -127,10 +127,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         // Mean assumes both planes share z1's size; z2 is read with z1's width and
                         // height.
                         double Mean = S / (tWidth * tHeight);
-                        double tmp1 = S - 1 == 0 ? 0 : 1 / (S - 1);
-                        // The score is derived from the sum and the sum of squares of the
-                        // differences; a pair with S equal to 1 scores zero.
-                        double IS = ((SS / S) - (Mean * Mean)) * S * tmp1;
+                        double tmp1 = tWidth * tHeight - 1 == 0 ? 0 : 1 / (tWidth * tHeight - 1.0);
+                        // The score is the sample variance of the differences; a one-pixel plane
+                        // scores zero.
+                        double IS = ((SS / (tWidth * tHeight)) - (Mean * Mean)) * (tWidth * tHeight) * tmp1;
                         // A tiny score can come out slightly negative; clamping keeps it from
                         // beating the initial maximum of 0.
                         if (IS < 0) IS = 0; //結果的に小さすぎる値というだけで、演算ミスとかそういうのではない。-0と出たら補正必要

@@ -26,7 +26,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
           LastUpdateUser = userName,
           Version = "1.0"
         },
-        PreProcessList = new PreProcessList { new PreProcess { IsValid = true, ProcessType = PreProcessType.DeepLearningTrain, DeepLearningTrainSetting = setting } },
+        PreProcessList = new PreProcessList { new PreProcess { IsValid = true, ProcessType = PreProcessType.DeepLearningTrainOnly, DeepLearningTrainSetting = setting } },
       };
       return protocol;
     }

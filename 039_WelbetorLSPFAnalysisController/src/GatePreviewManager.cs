@@ -170,7 +170,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             var lp = (LinearParameter)gateParameter;
             // The Log flag tells the processor that the X axis is drawn on a log scale.
-            return gateProPreview.GateLinear(ids, xDatas, lp.XRange.Min, lp.XRange.Max, gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log);
+            return gateProPreview.GateLinear(ids, xDatas, lp.XRange.Min, lp.XRange.Max, gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic);
         }
 
         private long[] Exec_Quad(long[] ids, double[] xDatas, double[] yDatas, IGateParameter gateParameter)
@@ -178,28 +178,28 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var qp = (QuadtreeParameter)gateParameter;
 
             // Any section other than 1 to 3 falls through to the bottom-right quadrant.
-            if (qp.Section == SectionType.Section1)
+            if (qp.Section == SectionType.S1)
             {
                 return gateProPreview.GateQuadtreeS1TopRight(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
-                    gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                    gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                    gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                    gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
             }
-            else if (qp.Section == SectionType.Section2)
+            else if (qp.Section == SectionType.S2)
             {
                 return gateProPreview.GateQuadtreeS2TopLeft(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
-                  gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                  gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                  gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                  gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
             }
-            else if (qp.Section == SectionType.Section3)
+            else if (qp.Section == SectionType.S3)
             {
                 return gateProPreview.GateQuadtreeS3BottomLeft(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
-                  gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                  gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                  gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                  gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
             }
 
             return gateProPreview.GateQuadtreeS4BottomRight(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
-                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
         }
 
         private long[] Exec_QuadWithHinge(long[] ids, double[] xDatas, double[] yDatas, IGateParameter gateParameter)
@@ -207,39 +207,39 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var qp = (QuadtreeWithHingeParameter)gateParameter;
 
             // As with plain quadrants, any section other than 1 to 3 is treated as bottom right.
-            if (qp.Section == SectionType.Section1)
+            if (qp.Section == SectionType.S1)
             {
                 // The hinged sections pair each corner with its own axis limits: top right uses
                 // the X and Y maxima, top left the X minimum and Y maximum, and so on.
                 return gateProPreview.GateQuadtreeWithHingeS1TopRight(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
                                                                        qp.CrossYAxisRight, qp.CrossXAxisTop,
                                                                        qp.GraphParameter.XAxis.Max, qp.GraphParameter.YAxis.Max,
-                                                                       gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                                                                       gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                                                                       gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                                                                       gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
             }
-            else if (qp.Section == SectionType.Section2)
+            else if (qp.Section == SectionType.S2)
             {
                 return gateProPreview.GateQuadtreeWithHingeS2TopLeft(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
 
                    qp.CrossYAxisLeft, qp.CrossXAxisTop,
                  qp.GraphParameter.XAxis.Min, qp.GraphParameter.YAxis.Max,
-                 gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                    gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                 gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                    gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
             }
-            else if (qp.Section == SectionType.Section3)
+            else if (qp.Section == SectionType.S3)
             {
                 return gateProPreview.GateQuadtreeWithHingeS3BottomLeft(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
                     qp.CrossYAxisLeft, qp.CrossXAxisBottom,
                     qp.GraphParameter.XAxis.Min, qp.GraphParameter.YAxis.Min,
-                   gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                   gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                   gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                   gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
             }
 
             return gateProPreview.GateQuadtreeWithHingeS4BottomRight(ids, xDatas, yDatas, qp.Center.X, qp.Center.Y,
                 qp.CrossYAxisRight, qp.CrossXAxisBottom,
                 qp.GraphParameter.XAxis.Max, qp.GraphParameter.YAxis.Min,
-                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
         }
 
         private long[] Exec_Rectangle(long[] ids, double[] xDatas, double[] yDatas, IGateParameter gateParameter)
@@ -248,8 +248,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // Bounds are passed as minX, minY, maxX, maxY, not paired per axis as in the
             // parameter.
             return gateProPreview.GateRectangle(ids, xDatas, yDatas, rectP.XRange.Min, rectP.YRange.Min, rectP.XRange.Max, rectP.YRange.Max,
-                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
         }
 
         private long[] Exec_Polygon(long[] ids, double[] xDatas, double[] yDatas, IGateParameter gateParameter)
@@ -262,8 +262,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var plY = pp.PointList.Select(item => item.Y).ToList();
 
             return gateProPreview.GatePolygon(ids, xDatas, yDatas, plX, plY,
-                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Log,
-                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Log);
+                gateParameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic,
+                gateParameter.GraphParameter.GraphScaleY == GraphScaleType.Logarithmic);
         }
     }
 }

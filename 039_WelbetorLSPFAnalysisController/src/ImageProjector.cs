@@ -24,27 +24,27 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private static Dictionary<ProjectionType, Func<Channel, Model.Channel, IProjectionParameter, List<ImageData>, IImage>> projectorDic
             = new Dictionary<ProjectionType, Func<Channel, Model.Channel, IProjectionParameter, List<ImageData>, IImage>>()
             {
-                {  ProjectionType.Normal, null },
-                { ProjectionType.Minimum, (metaCh,virtualCh,parameter,list) =>
+                {  ProjectionType.None, null },
+                { ProjectionType.MinIP, (metaCh,virtualCh,parameter,list) =>
                     {
                         // 投影仕様には輝度補正が入っていないため、ここで補正する
                         return MinImageProjector.Projection(list, metaCh.OffsetValue);
                     }
                 },
-                { ProjectionType.Maximum, (metaCh, virtualCh, parameter, list) =>
+                { ProjectionType.MaxIP, (metaCh, virtualCh, parameter, list) =>
                     {
                         // 投影仕様には輝度補正が入っていないため、ここで補正する
                         return MaxImageProjector.Projection(list, metaCh.OffsetValue);
                     }
                 },
-                { ProjectionType.Average , (metaCh, virtualCh, parameter, list) =>
+                { ProjectionType.AveIP , (metaCh, virtualCh, parameter, list) =>
                     {
                         // The average and sum projectors take the per-image offset and scale it
                         // themselves, because their results mix several images.
                         return AverageImageProjector.Projection(list, metaCh.OffsetValue);
                     }
                 },
-                { ProjectionType.Sum, (metaCh, virtualCh, parameter, list) =>
+                { ProjectionType.SumIP, (metaCh, virtualCh, parameter, list) =>
                     {
                         return SumImageProjector.Projection(list, metaCh.OffsetValue);
                     }

@@ -97,7 +97,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // assumes evenly spaced ids in ascending order; one id gives stride 1.
             var stride = bufferIds.Count == 1 ? 1 : bufferIds[1] - bufferIds[0];
             ImageStack imageStack;
-            imageProcessor.ConvertIImageDataToImageStack(resultImg, ImageType.HrscRaw, new Tuple<int, int, int>(bufferIds.Min(), bufferIds.Max(), stride), null, out imageStack);
+            imageProcessor.ConvertIImageDataToImageStack(resultImg, Image.ImageType.F32, new Tuple<int, int, int>(bufferIds.Min(), bufferIds.Max(), stride), null, out imageStack);
 
             return ConvertIImageDataToResultIndex8(imageStack, colors);
         }

@@ -233,9 +233,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// <returns>	The image size dic. </returns>
         public static Dictionary<int, ImageSize> GetImageSizeDic(ChannelSetting chSetting, MeasurementMetaData metaData, ExMeasurementMetaData exMetaData)
         {
-            // A well target takes tile sizes from the extended metadata, a scan target takes them
+            // A tile target takes tile sizes from the extended metadata, a single target takes them
             // from the base metadata, and any other target gives null.
-            if(chSetting.FTarget == FTargetEnum.Well)
+            if(chSetting.FTarget == FTargetEnum.Tile)
             {
                 var ret = new Dictionary<int, ImageSize>();
                 foreach(var item in exMetaData.GetTileImageSizeDic())
@@ -245,7 +245,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
                 return ret;
             }
-            else if(chSetting.FTarget == FTargetEnum.Scan)
+            else if(chSetting.FTarget == FTargetEnum.Single)
             {
                 return metaData.GetImageSizeDic();
             }

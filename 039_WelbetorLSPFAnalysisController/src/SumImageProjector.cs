@@ -34,7 +34,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             // The sum is accumulated in Float32 because adding many 16-bit pixels would overflow a
             // ushort; it is narrowed to U16 only at the end.
-            var projectionImage = new YImage(ImageType.Float32,
+            var projectionImage = new YImage(Image.ImageType.F32,
                 imageList[0].Data.Width, imageList[0].Data.Height);
             // The accumulator must start at zero because every pass adds into it.
             projectionImage.SetZero();
@@ -63,7 +63,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                  });
             }
 
-            var projectionImage_U16 = new YImage(ImageType.U16,
+            var projectionImage_U16 = new YImage(Image.ImageType.U16,
                 projectionImage.Width, projectionImage.Height);
 
             // Each summed image carries its own offset, so the total offset grows with the count:

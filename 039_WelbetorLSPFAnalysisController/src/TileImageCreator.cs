@@ -53,9 +53,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             if (chSetting.FTarget == FTargetEnum.Tile)
             {
-                // Only the registration target (TTarget == reg) selects registered tile positions.
+                // Only the registration target (TTarget == Registration) selects registered tile positions.
                 // Any FTarget other than Tile takes the non-tile path.
-                image = this.CreateTileImage(paramKey, block, virtualCh, col, row, field, time, z, chSetting, chSetting.TTarget == TTargetEnum.reg, ref exceptionList);
+                image = this.CreateTileImage(paramKey, block, virtualCh, col, row, field, time, z, chSetting, chSetting.TTarget == TTargetEnum.Registration, ref exceptionList);
             }
             else
             {
@@ -119,7 +119,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 return null;
             };
 
-            var imageInfoList = block.GetCorrectionImageInfoList(col, row, field, time, z, metCch.Index);
+            var imageInfoList = block.GetCorrectionImageInfoList(col, row, field, time, z, metCch.Index, null);
             var imageInfo = imageInfoList.Count > 0 ? imageInfoList.First() : null;
             if (imageInfo == null || this.IsStop)
             {
@@ -133,7 +133,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private List<Tuple<TileLocation, ImageInfo>> GetTileLocationList(TileImageInfo tileInfo, ExMeasurementBlock block, Channel virtualCh, PFData.MetaData.Channel metCch, int z)
         {
-            var projection = virtualCh.ZProjection == ProjectionType.NoProjection ? "NotSpecified" : virtualCh.ZProjection.ToString();
+            var projection = virtualCh.ZProjection == ProjectionType.None ? "NotSpecified" : virtualCh.ZProjection.ToString();
             var locationList = block.GetTileLocationList(tileInfo.ID, z, projection);
 
             // projection is never null here. When the block has original data and nothing matches
@@ -174,7 +174,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private ImageData CreateTileImageWithBinningFactor(ExMeasurementBlock block, Channel virtualCh, TileImageInfo tileInfo, List<Tuple<TileLocation, ImageInfo>> locationList, int col, int row, int time, int z, ChannelSetting chSetting, ref List<Exception> exceptionList)
         {
             tileInfo.ZIndex = z;
-            tileInfo.IsProjection = virtualCh.ZProjection != ProjectionType.NoProjection;
+            tileInfo.IsProjection = virtualCh.ZProjection != ProjectionType.None;
             if (!tileInfo.IsProjection)
             {
                 // When there is no projection, the tile's Z is the mean Z of all the located
@@ -241,7 +241,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             int right = left + width;
             int bottom = top + height;
 
-            var tileImage = new YImage(ImageType.USHORT, width, height);
+            var tileImage = new YImage(Image.ImageType.U16, width, height);
             // A zero data pointer means the allocation failed, and the caller receives null
             // instead of an exception.
             if (tileImage.ImageData == IntPtr.Zero)
@@ -391,13 +391,13 @@ namespace Welbetor.LS.PFAnalysis.Controller
         // byte配列を直接操作して画像を作成する
         private ImageData CreateTileImageMultiZ(ExMeasurementBlock block, Channel virtualCh, TileImageInfo tileInfo, List<Tuple<TileLocation, ImageInfo>> locationList, int col, int row, int time, int z, ChannelSetting chSetting, ref List<Exception> exceptionList)
         {
-            var tileImage = new YImage(ImageType.INT, tileInfo.Width, tileInfo.Height);
+            var tileImage = new YImage(Image.ImageType.I32, tileInfo.Width, tileInfo.Height);
             if (tileImage.ImageData == IntPtr.Zero)
             {
                 return null;
             }
 
-            var tileCountImage = new YImage(ImageType.USHORT, tileInfo.Width, tileInfo.Height);
+            var tileCountImage = new YImage(Image.ImageType.U16, tileInfo.Width, tileInfo.Height);
             if (tileCountImage.ImageData == IntPtr.Zero)
             {
                 return null;

@@ -71,10 +71,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             List<ImageInfo> imageList = null;
             // 投影Fの場合は、tileの画像情報を作成
-            if (chSetting.FTarget == FTargetEnum.Tiles)
+            if (chSetting.FTarget == FTargetEnum.Tile)
             {
                 // Registered tiles are requested only when the T target is Reg.
-                imageList = CreateTileImage(paramKey, block, virtualCh, col, row, field, time, z, chSetting.TTarget == TTargetEnum.Reg, ref exceptionList);
+                imageList = CreateTileImage(paramKey, block, virtualCh, col, row, field, time, z, chSetting.TTarget == TTargetEnum.Registration, ref exceptionList);
             }
             else
             {
@@ -148,7 +148,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private List<System.Tuple<TileLocation, ImageInfo>> GetTileLocationList(TileImageInfo tileInfo, ExMeasurementBlock block, Channel virtualCh, Welbetor.LS.PFData.MetaData.Channel metCch, int z)
         {
             // タイルの位置情報を取得
-            var zProjection = virtualCh.ZProjection == ProjectionType.Undefined ? "NotSpecified" : virtualCh.ZProjection.ToString();
+            var zProjection = virtualCh.ZProjection == ProjectionType.None ? "NotSpecified" : virtualCh.ZProjection.ToString();
             // An undefined projection is passed to the lookup as "NotSpecified".
             List<TileLocation> tileLocationList = block.GetTileLocationList(tileInfo.ID, z, zProjection);
 

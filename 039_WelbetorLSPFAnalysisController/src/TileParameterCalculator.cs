@@ -21,44 +21,44 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private static Dictionary<OpticalMethodType, List<string>>
             opticalPriorityProjectionDic = new Dictionary<OpticalMethodType, List<string>>() {
                 {
-                OpticalMethodType.Epi_Fluorescence,
+                OpticalMethodType.EpiFluorescence,
                     new List<string>{
-                        ProjectionType.SUM.ToString(),
-                        ProjectionType.AVG.ToString(),
-                        ProjectionType.MAX.ToString(),
-                        ProjectionType.MEDIAN.ToString()
+                        ProjectionType.SumIP.ToString(),
+                        ProjectionType.AveIP.ToString(),
+                        ProjectionType.MaxIP.ToString(),
+                        ProjectionType.MedianIP.ToString()
                     }
                 },
                 {
-                OpticalMethodType.Transmitted_Light_Phase_Contrast_Imaging,
+                OpticalMethodType.PhaseContrast,
                     new List<string>{
-                        ProjectionType.SUM.ToString(),
-                        ProjectionType.AVG.ToString(),
-                        ProjectionType.MAX.ToString()
+                        ProjectionType.SumIP.ToString(),
+                        ProjectionType.AveIP.ToString(),
+                        ProjectionType.MaxIP.ToString()
                     }
                 },
                 {
-                OpticalMethodType.Transmitted_Light_Brightfield_Imaging,
+                OpticalMethodType.BrightField,
                     new List<string>{
-                        ProjectionType.MIN.ToString(),
-                        ProjectionType.AVG.ToString(),
-                        ProjectionType.MAX.ToString()
+                        ProjectionType.MinIP.ToString(),
+                        ProjectionType.AveIP.ToString(),
+                        ProjectionType.MaxIP.ToString()
                     }
                 },
                 {
-                OpticalMethodType.Transmitted_Light_Darkfield_Imaging,
+                OpticalMethodType.DarkField,
                     new List<string>{
                         ProjectionType.EDF.ToString(),
-                        ProjectionType.MIN.ToString(),
-                        ProjectionType.MAX.ToString()
+                        ProjectionType.MinIP.ToString(),
+                        ProjectionType.MaxIP.ToString()
                     }
                 },
                 {
-                OpticalMethodType.Undefined,
+                OpticalMethodType.Unspecified,
                     new List<string>{
-                        ProjectionType.SUM.ToString(),
-                        ProjectionType.AVG.ToString(),
-                        ProjectionType.MAX.ToString()
+                        ProjectionType.SumIP.ToString(),
+                        ProjectionType.AveIP.ToString(),
+                        ProjectionType.MaxIP.ToString()
                     }
                 }
 
@@ -69,11 +69,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// priority.
         /// </summary>
         private static List<OpticalMethodType> opticalPriorityList = new List<OpticalMethodType>() {
-            OpticalMethodType.Epi_Fluorescence,
-            OpticalMethodType.Transmitted_Light_Phase_Contrast_Imaging,
-            OpticalMethodType.Transmitted_Light_Brightfield_Imaging,
-            OpticalMethodType.Transmitted_Light_Darkfield_Imaging,
-            OpticalMethodType.Undefined
+            OpticalMethodType.EpiFluorescence,
+            OpticalMethodType.PhaseContrast,
+            OpticalMethodType.BrightField,
+            OpticalMethodType.DarkField,
+            OpticalMethodType.Unspecified
         };
 
         public class TileInnerParameter
@@ -152,9 +152,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     // projection set on the contained channel.
                     var cs = new ChannelSetting()
                     {
-                        ZTarget = ZTargetEnum.VIRTUAL_IMAGE,
-                        FTarget = FTargetEnum.VIRTUAL_IMAGE,
-                        TTarget = TTargetEnum.VIRTUAL_IMAGE,
+                        ZTarget = ZTargetEnum.TwoD,
+                        FTarget = FTargetEnum.Single,
+                        TTarget = TTargetEnum.None,
                     };
                     cs.Add(setting);
 
@@ -193,7 +193,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// </summary>
         private static void SendLog(MeasurementBlock block, TileParameterCalculator.TileInnerParameter param, Action<object, ILogObject> logMessageAct)
         {
-            var proInfo = param.Ch[0].ZProjection == ProjectionType.NONE ? "" : " (" + param.Ch[0].ZProjection + ")";
+            var proInfo = param.Ch[0].ZProjection == ProjectionType.None ? "" : " (" + param.Ch[0].ZProjection + ")";
             StringBuilder sb = new StringBuilder();
             sb.Append("Group:" + block.ID);
             sb.Append(" TargetCh:" + param.Ch[0].ReferenceChannel + proInfo);
@@ -470,14 +470,14 @@ namespace Welbetor.LS.PFAnalysis.Controller
             };
             result.AnalysisZStack = new AnalysisZStack()
             {
-                ZStackTarget = ZStackTargetType.ZProjection
+                ZStackTarget = ZStackTargetType.All
             };
 
             result.ProjectionParameterDic = new Dictionary<ParameterTarget, IProjectionParameter>();
             // zProjectionが取得できなかった場合は、ただの画像に対してZProjectionとして処理させる
-            result.ZProjection = projection == null ? ProjectionType.NONE : (ProjectionType)Enum.Parse(typeof(ProjectionType), projection);
-            result.FProjection = ProjectionType.NONE;
-            result.TProjection = ProjectionType.NONE;
+            result.ZProjection = projection == null ? ProjectionType.None : (ProjectionType)Enum.Parse(typeof(ProjectionType), projection);
+            result.FProjection = ProjectionType.None;
+            result.TProjection = ProjectionType.None;
 
             result.ProjectionParameterDic.Add(ParameterTarget.Z, new ProjectionParameter()
             {
@@ -554,9 +554,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         }
                         catch (Exception ex)
                         {
-                            var wellName = WellNameConvertor.ColRowToWellName(well.Well.Column, well.Well.Row, block.Parent.SampleContainer.Row);
-                            var proInfo = ch[0].ZProjection == ProjectionType.NONE ? "" : " (" + ch[0].ZProjection + ")";
-                            var alarm = AlarmInfoDictionary.GetLogObject(LogDefineEnum.DPC0605, ex);
+                            var wellName = WellNameConvertor.ColRowToWellName(well.Well.Column, well.Well.Row, WellNameConvertor.GetConvertMode(block.Parent.SampleContainer.Row), ".");
+                            var proInfo = ch[0].ZProjection == ProjectionType.None ? "" : " (" + ch[0].ZProjection + ")";
+                            var alarm = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CALCULATE_TILE_FEATURE_ERROR, ex);
                             var alarmEx = alarm as HandledException;
                             alarmEx.Information += wellName + " T:" + time + " F:" + pos + "C" + ch[0].ReferenceChannel + proInfo;
                             logMessageAct.Invoke(null, alarm);

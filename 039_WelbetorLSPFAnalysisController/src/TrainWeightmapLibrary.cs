@@ -27,7 +27,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             YImage image1;
             IImageData imgData1, imgData2, imgData3, imgData4;
 
-            image1 = new YImage(ImageType.Gray16, width, height);
+            image1 = new YImage(Image.ImageType.U16, width, height);
             TrainImageLibrary.BinarizingU16(segmentationImage.BackBuffer, image1.ImageData,
                 width, height, segmentationImage.BackBufferStride, image1.Stride, 1);
 
@@ -50,7 +50,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             // Key 1 here must match the key used when the stack was built and the key read back
             // from dstimgStk.
-            imageProcessor.ConvertIImageDataToImageStack(imgData4, ImageType.Float32,
+            imageProcessor.ConvertIImageDataToImageStack(imgData4, Image.ImageType.F32,
                 new System.Tuple<int, int, int>(1, 1, 1), null, out dstimgStk);
 
             var img2 = dstimgStk[1];
@@ -80,9 +80,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
             int width, int height, YImage wegImg)
         {
             YImage image1, image2, image3;
-            image1 = new YImage(ImageType.Gray8, width, height);
-            image2 = new YImage(ImageType.B16Bit, width, height);
-            image3 = new YImage(ImageType.B16Bit, width, height);
+            image1 = new YImage(Image.ImageType.U8, width, height);
+            image2 = new YImage(Image.ImageType.U16, width, height);
+            image3 = new YImage(Image.ImageType.U16, width, height);
 
             // All three buffers are cleared before the library calls write into them.
             image1.SetZero();

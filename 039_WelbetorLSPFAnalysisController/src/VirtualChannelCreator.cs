@@ -203,7 +203,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         // エラー情報を出力
                         foreach (Exception e in exceptionList)
                         {
-                            ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.PFVCC01B003, e);
+                            ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.IMAGE_LOAD_ERROR, e);
                             this.OccurredLog(this, log);
                         }
                     }
@@ -213,12 +213,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // in Case of Image Size is wrong !
                 catch (TileImageCreator.ImageSizeException e)
                 {
-                    var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.PFVCC01B021, e);
+                    var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.IMAGE_SIZE_ERROR, e);
                     this.OccurredLog(this, logObj);
                 }
                 catch (Exception e)
                 {
-                    ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.PFVCC01B003, e);
+                    ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.IMAGE_LOAD_ERROR, e);
                     this.OccurredLog(this, log);
                 }
             };
@@ -251,7 +251,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 this.ResizeImage(dic, resizeVal);
 
                 // マトリクスデータのときは画像サイズ変更前にダウンサンプリングを行う
-                if (chSetting.FTarget != FTargetEnum.Matrix)
+                if (chSetting.FTarget != FTargetEnum.Tile)
                 {
                     Stopwatch stopWatch = new Stopwatch();
                     stopWatch.Start();
@@ -380,7 +380,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             // 平面投影仮想チャネル
-            if (virtualCh.ZProjection == ProjectionType.Plane && virtualCh.TProjection == ProjectionType.Plane && virtualCh.FProjection == ProjectionType.Plane)
+            if (virtualCh.ZProjection == ProjectionType.None && virtualCh.TProjection == ProjectionType.None && virtualCh.FProjection == ProjectionType.None)
             {
                 var list = this.LoadImage(
                     block, col, row, field, time, z, virtualCh.ReferenceChannel, null, resetROI, roiOffsetX, roiOffsetY, chSetting, ref exceptionList);
@@ -397,45 +397,45 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             // Z正面投影の時の処理
-            if (virtualCh.ZProjection != ProjectionType.Plane &&
-                virtualCh.TProjection == ProjectionType.Plane && virtualCh.FProjection == ProjectionType.Plane)
+            if (virtualCh.ZProjection != ProjectionType.None &&
+                virtualCh.TProjection == ProjectionType.None && virtualCh.FProjection == ProjectionType.None)
             {
                 return this.CreateVirtualChannelZProjection(block, metaCh, virtualCh, col, row, field, time, resetROI, roiOffsetX, roiOffsetY, chSetting, ref exceptionList);
             }
 
             // Time正面投影の時の処理
-            if (virtualCh.ZProjection == ProjectionType.Plane &&
-                virtualCh.TProjection != ProjectionType.Plane && virtualCh.FProjection == ProjectionType.Plane)
+            if (virtualCh.ZProjection == ProjectionType.None &&
+                virtualCh.TProjection != ProjectionType.None && virtualCh.FProjection == ProjectionType.None)
             {
                 throw new NotSupportedException();
             }
 
             // Field正面投影の時の処理
-            if (virtualCh.ZProjection == ProjectionType.Plane &&
-                virtualCh.TProjection == ProjectionType.Plane && virtualCh.FProjection != ProjectionType.Plane)
+            if (virtualCh.ZProjection == ProjectionType.None &&
+                virtualCh.TProjection == ProjectionType.None && virtualCh.FProjection != ProjectionType.None)
             {
                 throw new NotSupportedException();
             }
 
             // Z断面投影の時の処理
-            if (virtualCh.ZProjection != ProjectionType.Plane &&
-                virtualCh.TProjection != ProjectionType.Plane &&
-                virtualCh.FProjection == ProjectionType.Plane)
+            if (virtualCh.ZProjection != ProjectionType.None &&
+                virtualCh.TProjection != ProjectionType.None &&
+                virtualCh.FProjection == ProjectionType.None)
             {
                 throw new NotSupportedException();
             }
 
             // Z断面投影の時の処理
-            if (virtualCh.ZProjection != ProjectionType.Plane &&
-                virtualCh.TProjection == ProjectionType.Plane &&
-                virtualCh.FProjection != ProjectionType.Plane)
+            if (virtualCh.ZProjection != ProjectionType.None &&
+                virtualCh.TProjection == ProjectionType.None &&
+                virtualCh.FProjection != ProjectionType.None)
             {
                 throw new NotSupportedException();
             }
 
             // T断面投影の時の処理
-            if (virtualCh.ZProjection == ProjectionType.Plane &&
-                virtualCh.TProjection != ProjectionType.Plane)
+            if (virtualCh.ZProjection == ProjectionType.None &&
+                virtualCh.TProjection != ProjectionType.None)
             {
                 throw new NotSupportedException();
             }
@@ -468,7 +468,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             // z is passed through as given, so the file list is narrowed to that Z position. The
             // area argument is always null.
-            List<ImageInfo> imageInfoList = block is ExMeasurementBlock ? (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, z, ch) : this.GetImageInfoList(block, col, row, null, field, time, z, ch, projection, resetROI, roiOffsetX, roiOffsetY);
+            List<ImageInfo> imageInfoList = block is ExMeasurementBlock ? (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, z, ch, null) : this.GetImageInfoList(block, col, row, null, field, time, z, ch, projection, resetROI, roiOffsetX, roiOffsetY);
             return this.LoadImage(imageInfoList, chSetting, ref exceptionList);
         }
 
@@ -499,12 +499,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // z is null here, so every Z slice of the channel is returned before the range filter
             // below narrows it.
             List<ImageInfo> imageInfoList = block is ExMeasurementBlock
-                                ? (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, null, ch)
+                                ? (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, null, ch, null)
                                 : this.GetImageInfoList(block, col, row, null, field, time, null, ch, null, resetROI, roiOffsetX, roiOffsetY);
 
             // The range filter applies only when the Z stack targets Plane. Both bounds are
             // inclusive. For example, Min 2 and Max 4 keep Z indices 2, 3 and 4.
-            if (zStack != null && zStack.ZStackTarget == ZStackTargetType.Plane)
+            if (zStack != null && zStack.ZStackTarget == ZStackTargetType.Range)
             {
                 imageInfoList =
                     imageInfoList.Where(info => (zStack.ZStackRange.Min <= info.ZIndex && info.ZIndex <= zStack.ZStackRange.Max)).ToList();
@@ -512,7 +512,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             // 2枚以上はロードしないようにしておきます
-            if (type == ProjectionType.DPC && (parameter as DPCParameter).DPCMode == DPCModeType.R_L && imageInfoList.Count > 1)
+            if (type == ProjectionType.DPC && (parameter as DPCParameter).DPCMode == DPCModeType.Simple && imageInfoList.Count > 1)
             {
                 var minInfo = imageInfoList[0];
                 var maxInfo = imageInfoList[1];
@@ -625,15 +625,15 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // The ROI values are read through .Value only when EnabledROI is set. In the other
             // case the image is read whole, with zero ROI values.
             image = info.Size.EnabledROI ?
-                ImageReader.Current.ReadYImage(info.FullPath, ImageType.Unsigned, out exception, info.Size.EnabledROI, info.Size.ROIX.Value, info.Size.ROIY.Value,
+                ImageReader.Current.ReadYImage(info.FullPath, Image.ImageType.U16, out exception, info.Size.EnabledROI, info.Size.ROIX.Value, info.Size.ROIY.Value,
                                                                                                          info.Size.ROIWidth.Value, info.Size.ROIHeight.Value) :
-                ImageReader.Current.ReadYImage(info.FullPath, ImageType.Unsigned, out exception, false, 0, 0, 0, 0);
+                ImageReader.Current.ReadYImage(info.FullPath, Image.ImageType.U16, out exception, false, 0, 0, 0, 0);
 
             // If no downsampling happens, imitateImage stays the same instance that was read.
             imitateImage = image;
 
             // Matrix data is binned right after reading, which makes the later size pass skip it.
-            if (chSetting.FTarget == FTargetEnum.Matrix)
+            if (chSetting.FTarget == FTargetEnum.Tile)
             {
                 ImageScaler.DownSampleImage(image, chSetting.BinningFactor, ref imitateImage);
             }
@@ -660,15 +660,15 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 IImage image = info.Size.EnabledROI ?
                                 this.imageBuffer.ReadYImage(info.FullPath,
-                                                            ImageType.Unsigned, out exception, info.Size.EnabledROI,
+                                                            Image.ImageType.U16, out exception, info.Size.EnabledROI,
                                                             info.Size.ROIX.Value, info.Size.ROIY.Value,
                                                             info.Size.ROIWidth.Value, info.Size.ROIHeight.Value) :
                                 this.imageBuffer.ReadYImage(info.FullPath,
-                                                            ImageType.Unsigned, out exception, false, 0, 0, 0, 0);
+                                                            Image.ImageType.U16, out exception, false, 0, 0, 0, 0);
 
                 imitateImage = image;
 
-                if (chSetting.FTarget == FTargetEnum.Matrix)
+                if (chSetting.FTarget == FTargetEnum.Tile)
                 {
                     ImageScaler.DownSampleImage(image, chSetting.BinningFactor, ref imitateImage);
                 }
@@ -711,9 +711,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // A file projection is used when there is no Plane parameter, the parameter is
                 // null, or the parameter asks for the file to take priority. Otherwise the
                 // projection is always computed from the slices below.
-                if (!virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Plane) ||
-                    virtualCh.ProjectionParameterDic[ParameterTarget.Plane] == null ||
-                    virtualCh.ProjectionParameterDic[ParameterTarget.Plane].IsPriorityToFile)
+                if (!virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) ||
+                    virtualCh.ProjectionParameterDic[ParameterTarget.Z] == null ||
+                    virtualCh.ProjectionParameterDic[ParameterTarget.Z].IsPriorityToFile)
                 {
                     var list = this.LoadImage(
                         block, col, row, field, time, null, virtualCh.ReferenceChannel, projection.Name, resetROI, roiOffsetX, roiOffsetY, chSetting, ref exceptionList);
@@ -733,7 +733,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // 正面投影情報がなかった場合はImageProcessorを利用して作成
             if (metaCh.HasOriginalData && image == null)
             {
-                var parameter = virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Plane) ? virtualCh.ProjectionParameterDic[ParameterTarget.Plane] : null;
+                var parameter = virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) ? virtualCh.ProjectionParameterDic[ParameterTarget.Z] : null;
 
                 var infoImagesList = 
                         this.LoadImageZRange(
@@ -962,10 +962,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
             List<ImageInfo> imageInfoList = null;
 
             //-- タイル画像を対象とする場合
-            if (chSetting.FTarget == FTargetEnum.Matrix)
+            if (chSetting.FTarget == FTargetEnum.Tile)
             {
                 //-- タイル画像の場合は、FでZを指定しない
-                if (chSetting.TTarget == TTargetEnum.Tiling)
+                if (chSetting.TTarget == TTargetEnum.None)
                 {
                     imageInfoList = new List<ImageInfo>(block.GetTileImageInfoList(
                                                          tileParameterKey, col, row, field, time, null, false));
@@ -1031,7 +1031,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // For Matrix data the size is divided by the binning factor, because those images were
             // already binned at load time. For example, 2048 divided by 2 gives 1024, and any
             // remainder is truncated.
-            if (chSetting.FTarget == FTargetEnum.Matrix)
+            if (chSetting.FTarget == FTargetEnum.Tile)
             {
                 resize0 = info.Width / chSetting.BinningFactor;
                 resize1 = info.Height / chSetting.BinningFactor;

@@ -144,7 +144,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         // do not stop the other channels.
                         foreach (Exception ex in exceptionList)
                         {
-                            ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.LogID303003CalculateError, ex);
+                            ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.IMAGE_LOAD_ERROR, ex);
                             this.OccurredLog(this, logObj);
                         }
                     }
@@ -155,12 +155,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
                 catch (TileImageCreator.ImageSizeException ex)
                 {
-                    ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.LogID303021CreateTileImageError, ex);
+                    ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.IMAGE_SIZE_ERROR, ex);
                     this.OccurredLog(this, logObj);
                 }
                 catch (Exception ex)
                 {
-                    ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.LogID303003CalculateError, ex);
+                    ILogObject logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.IMAGE_LOAD_ERROR, ex);
                     this.OccurredLog(this, logObj);
                 }
             });
@@ -300,7 +300,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
             else
             {
-                return (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, z, ch);
+                return (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, z, ch, null);
             }
         }
 
@@ -326,11 +326,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
             else
             {
-                list = (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, null, ch);
+                list = (block as ExMeasurementBlock).GetCorrectionImageInfoList(col, row, field, time, null, ch, null);
             }
 
             // ZStack 範囲から絞り込み
-            if(zStack != null && zStack.ZStackTarget == ZStackTargetType.Metadata)
+            if(zStack != null && zStack.ZStackTarget == ZStackTargetType.Range)
             {
                 // Only images whose ZIndex lies in the inclusive range Min..Max are kept. For
                 // example, Min 2 and Max 4 keep Z indices 2, 3 and 4. The range is applied only
@@ -339,7 +339,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             // DPC の場合は最大 2 画像
-            if (type == ProjectionType.DPC && (parameter as DPCParameter).DPCMode == DPCModeType.Default
+            if (type == ProjectionType.DPC && (parameter as DPCParameter).DPCMode == DPCModeType.Simple
                     && list.Count > 1)
             {
                 // Both ends start from real elements, so the scan below can compare against them.
@@ -434,9 +434,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // by setting IsPriorityToFile to false, which forces the projection to be built
                 // from raw data.
                 bool isPriority = true;
-                if (virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Self) && virtualCh.ProjectionParameterDic[ParameterTarget.Self] != null)
+                if (virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) && virtualCh.ProjectionParameterDic[ParameterTarget.Z] != null)
                 {
-                    isPriority = virtualCh.ProjectionParameterDic[ParameterTarget.Self].IsPriorityToFile;
+                    isPriority = virtualCh.ProjectionParameterDic[ParameterTarget.Z].IsPriorityToFile;
                 }
                 if (isPriority)
                 {
@@ -450,7 +450,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             if (metaCh.HasOriginalData && list == null)
             {
                 // The parameter may be null here. It is used only for the DPC mode check.
-                IProjectionParameter parameter = virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Self) ? virtualCh.ProjectionParameterDic[ParameterTarget.Self] : null;
+                IProjectionParameter parameter = virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) ? virtualCh.ProjectionParameterDic[ParameterTarget.Z] : null;
                 list = LoadImageZRange(block, col, row, field, time, virtualCh.ReferenceChannel, virtualCh.ZProjection, virtualCh.AnalysisZStack, parameter, resetROI, roiOffsetX, roiOffsetY, ref exceptionList);
             }
 

@@ -25,6 +25,8 @@ namespace Welbetor.LS.PFData.MetaData {
     PhaseContrast,
     /// <summary>明視野</summary>
     BrightField,
+    /// <summary>暗視野</summary>
+    DarkField,
   }
 
   /// <summary>液浸タイプ</summary>

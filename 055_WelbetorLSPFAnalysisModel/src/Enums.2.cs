@@ -20,5 +20,16 @@ namespace Welbetor.LS.PFAnalysis.Model
         SumIP,
         DPC,
         Advance,
+        /// <summary>
+        /// Projections the controller's ImageProjector names but has no projector for.
+        /// </summary>
+        WhiteAfterBlack,
+        DPCOverwrite,
+        /// <summary>
+        /// Extended depth of field and OPCI projections, named by the controller's tile and
+        /// virtual channel code.
+        /// </summary>
+        EDF,
+        OPCI,
     }
 }

@@ -126,7 +126,7 @@ namespace Welbetor.LS.PFAnalysis.Controller.Measurement
         private RegionViewTarget CreateRegionViewTargetFromDetectObject(ObjectDetectSettingList list, List<System.Windows.Media.Color> colors_template)
         {
             var regionViewSettingDic = new Dictionary<IViewSetting, bool>();
-            RegionViewTarget target = new RegionViewTarget() { Name = "Objects", Caption = "Objects", ViewMode = RegionViewModeType.Each, IsLink = false };
+            RegionViewTarget target = new RegionViewTarget() { Name = "Objects", Caption = "Objects", ViewMode = RegionViewModeType.Object, IsLink = false };
             foreach (var obj in list)
             {
                 var view = GetDefaultRegionViewSetting(obj.Name, obj.Caption);
@@ -140,7 +140,7 @@ namespace Welbetor.LS.PFAnalysis.Controller.Measurement
 
         private RegionViewTarget CreateRegionViewTargetFromLinkTree(ObjectLinkSetting link, ObjectTrackingSetting tacking, GateSetting gate, ref Dictionary<IViewSetting, bool> linkViewSettingDic, List<System.Windows.Media.Color> colors_template, Dictionary<string, int> priorityDic)
         {
-            RegionViewTarget target = new RegionViewTarget() { Name = link.Name, Caption = link.Caption, ViewMode = RegionViewModeType.Each, IsLink = true };
+            RegionViewTarget target = new RegionViewTarget() { Name = link.Name, Caption = link.Caption, ViewMode = RegionViewModeType.Object, IsLink = true };
 
             var rootView = GetDefaultRegionViewSetting(link.RootLinkSetting.Name, link.RootLinkSetting.Caption);
             rootView.ParentName = target.Name;
@@ -155,7 +155,7 @@ namespace Welbetor.LS.PFAnalysis.Controller.Measurement
                 linkViewSettingDic.Add(view, true);
             }
 
-            if(tacking.TTarget == TimeAnalysisType.Track)
+            if(tacking.TTarget == TimeAnalysisType.Tracking)
             {
                 var trackingLine = GetDefaultRegionViewSetting("TrackLine", "Track Line");
                 trackingLine.ParentName = target.Name;
@@ -224,7 +224,7 @@ namespace Welbetor.LS.PFAnalysis.Controller.Measurement
         private RegionViewSetting GetDefaultRegionViewSetting(string name, string caption)
         {
             return new RegionViewSetting() { Name = name, Caption = caption, IsVisible = true, IsFill = false, Opacity = 1.0, 
-                StrokeThickness = 1.0, Color = Colors.Blue };
+                StrokeThickness = 1, Color = Colors.Blue };
         }
 
         private GateViewSetting GetDefaultGateViewSetting(string name, string caption, string groupName, System.Windows.Media.Color color)
