@@ -191,6 +191,16 @@ namespace Welbetor.LS.ICM.Util
       return Path.Combine(GetSystemFolder(), Engineering_Tool);
     }
 
+    public static string Firmware_Parameter = "FirmwareParameter";
+
+    /// <summary>
+    /// ファームウェアパラメータ (バックアップ) のフォルダを返す。
+    /// </summary>
+    public static string GetFirmwareParameterFolder()
+    {
+      return Path.Combine(GetSystemFolder(), Firmware_Parameter);
+    }
+
     public static string Administration_Tool = "AdministrationTool";
     public static string System_Condition = "SystemCondition";
     public static string Configuration_Container = "Container";

@@ -1,4 +1,7 @@
 using GalaSoft.MvvmLight;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.IO.Ports;
 
@@ -9,6 +12,42 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
     /// </summary>
     public class COMPortSettingViewModel : ViewModelBase
     {
+        private COMPort selectComPort;
+
+        public COMPortSettingViewModel()
+        {
+        }
+
+        /// <summary>
+        /// 設定中のCOMポートを指定して作成する
+        /// </summary>
+        public COMPortSettingViewModel(COMPort comPort)
+        {
+            this.selectComPort = comPort;
+        }
+
+        /// <summary>
+        /// 選択中のCOMポート
+        /// </summary>
+        public COMPort SelectComPort
+        {
+            get { return selectComPort; }
+            set { Set(() => SelectComPort, ref selectComPort, value); }
+        }
+
+        /// <summary>
+        /// COMポートの一覧を読み直したときに発生する
+        /// </summary>
+        public event Action UpdatedComPortList;
+
+        /// <summary>
+        /// PCにあるCOMポートの一覧を取得する
+        /// </summary>
+        public static IEnumerable<COMPort> GetComPortList()
+        {
+            return SerialPort.GetPortNames().Select(name => new COMPort { Name = name, Caption = name }).ToList();
+        }
+
         /// <summary>
         /// PCにあるCOMポート名の一覧
         /// </summary>
@@ -24,6 +63,7 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
             {
                 this.ComPortList.Add(name);
             }
+            UpdatedComPortList?.Invoke();
         }
     }
 }

@@ -16,8 +16,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
 		/// <summary>
 		/// WTYPE_NUM counts the write types and must stay last.
 		/// </summary>
-		WTYPE_PROGRAM = 0,
-		WTYPE_PARAMETER = 1,
+		PROGRAM = 0,
+		PARAMETER = 1,
 
 		WTYPE_NUM,
 	}

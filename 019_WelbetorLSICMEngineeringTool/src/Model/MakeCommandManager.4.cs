@@ -6,7 +6,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
     /// <summary>
     /// Holds no state or behavior; the constructor does nothing.
     /// </summary>
-    public class MakeCommandManager
+    public partial class MakeCommandManager
     {
         public MakeCommandManager()
         {

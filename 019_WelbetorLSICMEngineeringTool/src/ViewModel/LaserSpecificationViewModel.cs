@@ -3,7 +3,7 @@ using GalaSoft.MvvmLight.Command;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
-using Welbetor.LS.ICM.Util.Common;
+//using Welbetor.LS.ICM.Util.Common;
 
 namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 {

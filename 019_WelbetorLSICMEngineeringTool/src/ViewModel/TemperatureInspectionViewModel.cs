@@ -72,7 +72,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         // are set there.
                         var result = await Task.Run<TemperatureInspectionResult>(() => TemperatureInspectionModel.StartInspection());
 
-                        if (result == TemperatureInspectionResult.Pass)
+                        if (result == TemperatureInspectionResult.OK)
                         {
                             this.Decision = "OK";
                         }
