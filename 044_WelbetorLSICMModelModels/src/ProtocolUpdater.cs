@@ -58,8 +58,8 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
                     foreach (var imaging_method in detect_setting.ImagingAlgorithm)
                     {
-                        if (imaging_method.MethodName != DetectionMethodName.DetectObject_By_DoG.ToString()
-                            && imaging_method.MethodName != DetectionMethodName.DetectObject_By_Sobel.ToString())
+                        if (imaging_method.MethodName != "DetectObject_By_DoG"
+                            && imaging_method.MethodName != "DetectObject_By_Sobel")
                             continue;
                         var flag = false;
                         foreach (var parameter in imaging_method.ParameterList)
@@ -100,8 +100,8 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
                     foreach (var imaging_method in detect_setting.ImagingAlgorithm)
                     {
-                        if (imaging_method.MethodName != DetectionMethodName.SplitTouchedObject_By_DistanceTransform.ToString()
-                            && imaging_method.MethodName != DetectionMethodName.SplitTouchedObject_By_DistanceTransformWatershed.ToString())
+                        if (imaging_method.MethodName != "SplitTouchedObject_By_DistanceTransform"
+                            && imaging_method.MethodName != "SplitTouchedObject_By_DistanceTransformWatershed")
                             continue;
                         var flag = false;
                         foreach (var parameter in imaging_method.ParameterList)

@@ -316,6 +316,13 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         }
 
         /// <summary>
+        /// Sets the file's time stamps back to time after its content (changeType) was rewritten.
+        /// </summary>
+        public static void UpdateTimeStamp( string path, DateTime time, YCVImage.TimeStampChangeType changeType, int retry = 5, bool throwException = false ) {
+            UpdateTimeStamp( path, time, retry, throwException );
+        }
+
+        /// <summary>
         /// Tiff Tag270 に格納する ImageDescription を書き込むか setter
         /// </summary>
         public static bool WriteOriginalDescriptionTag270 {

@@ -13,6 +13,13 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
     /// </summary>
     public class YCVImage : ICloneable {
         /// <summary>
+        /// What changed in an image file whose time stamp is set back.
+        /// </summary>
+        public enum TimeStampChangeType {
+            ChangeImageData,
+        }
+
+        /// <summary>
         /// The buffer is row-major, one ushort per pixel, with Width*Height entries. It is public
         /// so loaders can assign it and pass it by ref without copying.
         /// </summary>
