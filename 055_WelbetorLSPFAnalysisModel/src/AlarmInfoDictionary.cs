@@ -164,6 +164,8 @@ namespace Welbetor.LS.PFAnalysis.Model
             { LogDefineEnum.VIEW_UPDATE_ERROR, new HandledException() { Code = 303023, Information = "There was an error updating the view" } },
             { LogDefineEnum.ANALYSIS_SERVER_ERROR, new HandledException() { Code = 303024, Information = "Server analysis error" } },
             { LogDefineEnum.ANALYSIS_DEEP_IMAGE_RESPONSE_ERROR, new HandledException() { Code = 303025, Information = "There was an error in deep image response" } },
+            { LogDefineEnum.ID_OExMetaData, new OperationLog() { Code = 100023, Information = "Open extension metadata", Kind = LogKindEnum.Information } },
+            { LogDefineEnum.OtherDLLException, new HandledException() { Code = 303027, Information = "Other DLL exception" } },
             { LogDefineEnum.ANALYSIS_DEEP_IMAGE_THRESHOLD_ERROR, new HandledException() { Code = 303026, Information = "There was an error in deep image thresold" } },
 
             // 例外対象外

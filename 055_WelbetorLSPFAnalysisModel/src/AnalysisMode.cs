@@ -9,6 +9,14 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// Implicit values are Auto 0 and Manual 1.
         /// </summary>
         Auto,
-        Manual
+        Manual,
+        /// <summary>
+        /// The name the automatic analysis provider uses for Auto.
+        /// </summary>
+        AutoAnalysis = Auto,
+        /// <summary>
+        /// No mode given (status change events).
+        /// </summary>
+        Null = -1
     }
 }

@@ -6,6 +6,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// Tile gets the implicit value 1.
         /// </summary>
         Single = 0,
-        Tile
+        Tile,
+        Adjacent = 2,
+        NONE = 3,
     }
 }

@@ -12,6 +12,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// 選択中のフィールド
         /// </summary>
-        Selection
+        Selection,
+        ALL = All,
     }
 }

@@ -45,5 +45,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// カーブフィット(ディープラーニング学習)
         /// </summary>
         DeepImage = 10,
+        DeepImageResponse = 11,
     }
 }

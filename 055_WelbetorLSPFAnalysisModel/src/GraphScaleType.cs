@@ -9,6 +9,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// Implicit values are Linear 0 and Logarithmic 1.
         /// </summary>
         Linear,
-        Logarithmic
+        Logarithmic,
+        /// <summary>
+        /// The name the gate preview provider uses for Logarithmic.
+        /// </summary>
+        LogarithmicAxis = Logarithmic
     }
 }

@@ -15,5 +15,11 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// ("Message Processing"): the processing value under its other name.
         /// </summary>
         Undefined = No2003MsgProcessing,
+        /// <summary>
+        /// The names AutoAnalysisProvider sets: OFF when it goes idle again (the idle value), and
+        /// NotDetection when automatic analysis halts.
+        /// </summary>
+        OFF = No2003MsgIdle,
+        NotDetection = 2,
     }
 }

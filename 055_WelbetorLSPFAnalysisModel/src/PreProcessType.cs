@@ -8,5 +8,11 @@ namespace Welbetor.LS.PFAnalysis.Model
         DeepImageResponse,
         DeepImageThreshold,
         DeepLearningTrainOnly,
+        CommentFilter,
+        PeakRemoval,
+        DeepLearningOutResponse,
+        DeepLearningOutThreshold,
+        DeepLearningTrain,
+        training_image_threshold,
     }
 }

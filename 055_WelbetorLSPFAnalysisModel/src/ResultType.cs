@@ -10,5 +10,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Stopped,
         Aborted,
         UnexpectedAbort,
+        Done = Completed,
     }
 }

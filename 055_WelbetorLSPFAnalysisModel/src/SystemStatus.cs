@@ -98,6 +98,41 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         [Description("AutoPlaying")]
         AutoPlaying = 0x202,
+
+        // The names below are the ones the providers set. The group is decided by value
+        // (SoftwareStatusProvider): below Busy (0x100) idle, from Busy up to Op busy, from Op upward
+        // operating.
+
+        // Idle: data shown, nothing running.
+        NoMeasurement = 0x10,
+        MeasurementLoaded = 0x11,
+        MeasurementLoadedWithAnlysis = 0x12,
+        WaitingRawData = 0x13,
+        Preparing = 0x14,
+        PreviewReady = 0x15,
+        Setting = 0x16,
+        DeepLearningAnalysisComplete = 0x17,
+        Opening_Completed_Analysis = 0x18,
+        Opening_Completed_Measurement = 0x19,
+        解析データ開放済み = 0x1A,
+        VIEW = 0x1B,
+        VIEW_MEASURE = 0x1C,
+        SplitPage = 0x1D,
+
+        // Busy: a job or a file operation is running.
+        RunningMain = 0x160,
+        RunningOneAndMulti = 0x161,
+        FirstAnalysis = 0x162,
+        DeepLearningAnalysis = 0x163,
+        Batch = 0x164,
+        Convert = 0x165,
+        DeleteFile = 0x166,
+        Import = 0x167,
+
+        // Operating: Op is the first value of the group, the same as Operating.
+        Op = Operating,
+        Op_Ready = 0x203,
+        BatchPreparation = 0x204,
     }
 
     /// <summary>
@@ -138,6 +173,16 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// ステータス：初期化中
         /// </summary>
-        Initializing
+        Initializing,
+
+        // Names the batch job provider uses: the same states as above where the meaning is the
+        // same; WaitForStart (taken out of the queue, about to run) and STOPPED are new.
+        WaitForStart = 8,
+        WaitForMeasureData = Data_Waiting,
+        Processing = Analyzing,
+        Complete = Completed,
+        Skip = Skipped,
+        StoppedRun = Aborted,
+        STOPPED = 9,
     }
 }

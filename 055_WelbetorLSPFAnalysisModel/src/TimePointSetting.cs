@@ -16,5 +16,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         All,
         Range,
         Selection,
+        // Names DeepImageResponseProvider uses: the full range, and the listed time points.
+        NORMAL = All,
+        SITUATION2 = Selection,
     }
 }

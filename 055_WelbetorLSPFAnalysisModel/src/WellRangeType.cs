@@ -7,5 +7,6 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         All,
         Wells,
+        OnlyValid = 2,
     }
 }

@@ -6,6 +6,9 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         All,
         Range,
+        // Names DeepImageResponseProvider uses: all slices, and a range with a step.
+        NORMAL = All,
+        SELECTION = Range,
     }
 
     /// <summary>
@@ -16,5 +19,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         TwoD,
         ThreeD,
         Slice,
+        Abusolute = 3,
     }
 }

@@ -44,5 +44,11 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         ObjectTrackingData,
         WellDataStatistics,
         WellGroupDataStatistics,
+        TrackRoot,
+        TrackArrival,
+        ObjectGateBoundaryStats,
+        DoseObjectGateBoundaryStats,
+        TrackRootGateBoundaryStats,
+        DoseTrackRootGateBoundaryStats,
     }
 }
