@@ -95,12 +95,15 @@ namespace Welbetor.Tests
         [Fact]
         public void MessagesOfAnotherUserOrUnknownNumberAreOnlyLogged()
         {
+            // The controller listens once a first message is handed on.
+            SendUntilPublished("2001,0,MP,A," + User);
             Send("2001,1,MP,A,someone-else");
             Send("2001,1,MP");
             Send("9999,1,MP,A," + User);
             // Messages are handled in turn on the receive thread, so once this one is handed on
             // the three before it have been dealt with.
-            var node = SendUntilPublished("2001,2,MP,A," + User);
+            NetworkNode node;
+            do { node = SendUntilPublished("2001,2,MP,A," + User); } while (node != null && node.Message != "2001,2,MP,A," + User);
 
             Assert.Equal("2001,2,MP,A," + User, node.Message);
             Assert.Empty(published);
