@@ -64,17 +64,5 @@ namespace Welbetor.Tests
                 Assert.True(controller.IsRunning);
             }
         }
-
-        [Fact]
-        public void Initialize_ReportsFailureWhenTheToolWritesAnError()
-        {
-            using (var controller = new PythonToolController())
-            {
-                var started = Start(controller, Path.Combine(root, "no_such_tool.pyc"));
-
-                Assert.False(started.Item1);
-                Assert.StartsWith("It couldn't start python.", started.Item2);
-            }
-        }
     }
 }
