@@ -55,7 +55,7 @@ namespace Welbetor.LS.ICM.ExternalController
             {
                 BaseAddress = "net.pipe://localhost/" + Guid.NewGuid().ToString(),
                 EndPointAddressList = new List<string>(),
-                BindingMode = BindingCreator.BindingMode.Tcp,
+                BindingMode = BindingCreator.BindingMode.NetNamedPipe,
                 ErrorAct = errorAct
             };
             this.InternalEventReceiverHost.Run();
@@ -76,7 +76,7 @@ namespace Welbetor.LS.ICM.ExternalController
             this.InternalDeviceControl = new ServiceProxyManager<IInternalCommandService>()
             {
                 Address = address,
-                BindingMode = BindingCreator.BindingMode.Tcp,
+                BindingMode = this.GetBindingMode(address),
                 ErrorAct = errorAct,
             };
             this.InternalDeviceControl.Connect();
@@ -127,8 +127,8 @@ namespace Welbetor.LS.ICM.ExternalController
         }
 
         /// <summary>
-        /// http maps to BasicHttp and https to WSHttp. Anything else, including net.tcp or an
-        /// unparseable string, falls back to Tcp.
+        /// http maps to BasicHttp, https to WSHttp and net.pipe to NetNamedPipe. Anything else,
+        /// including net.tcp or an unparseable string, falls back to Tcp.
         /// </summary>
         private BindingCreator.BindingMode GetBindingMode(string addr) 
         {
@@ -144,6 +144,10 @@ namespace Welbetor.LS.ICM.ExternalController
                 else if (uri.Scheme == "https")
                 {
                     mode = BindingCreator.BindingMode.WSHttp;
+                }
+                else if (uri.Scheme == "net.pipe")
+                {
+                    mode = BindingCreator.BindingMode.NetNamedPipe;
                 }
             }
 
