@@ -251,7 +251,7 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker
 
                         msg = tempInfo.CausedCommand + " : " + tempInfo.ArengedMessage + Environment.NewLine + tempInfo.ArengedAction;
                     }
-                    Provider.Current.RaiseAlarm(EAlarmKind.Dialog, Welbetor.LS.ICM.FrameWorkService.AlarmDefines.CommandFailure,false,null, null, null, null, msg);
+                    Provider.Current.RaiseAlarm(EAlarmKind.Dialog, AlarmDefines.CommandFailure,false,null, null, null, null, msg);
                 }
                 else if (e.Error is RiseErrorException)
                 {
@@ -260,7 +260,7 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker
                 }
                 else
                 {
-                    Provider.Current.RaiseAlarm(EAlarmKind.Error, Welbetor.LS.ICM.FrameWorkService.AlarmDefines.UnknownError, false, null, null, null, null, msg);
+                    Provider.Current.RaiseAlarm(EAlarmKind.Error, AlarmDefines.UnknownError, false, null, null, null, null, msg);
                 }
 
                 // The error path always ends with StopCompleted, never Completed.

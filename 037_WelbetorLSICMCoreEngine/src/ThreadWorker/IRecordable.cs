@@ -1,12 +1,5 @@
-using Welbetor.LS.ICM.CoreEngine.Flag;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData;
-using Welbetor.LS.ICM.Models.ModelData.Component.Analyzer.Measurement;
-using Welbetor.LS.ICM.Models.ModelData.Component.Device;
-using Welbetor.LS.ICM.Models.ModelData.Component.Microscope;
-using Welbetor.LS.ICM.Models.ModelData.Component.Microscope.PFS;
-using Welbetor.LS.ICM.Models.ModelData.Component.Microscope.PFS.Async;
-using Welbetor.LS.ICM.ImageAnalyzer;
 using System;
 using System.ComponentModel;
 using Welbetor.LS.ICM.Util;
