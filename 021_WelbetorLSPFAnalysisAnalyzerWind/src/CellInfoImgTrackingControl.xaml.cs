@@ -14,6 +14,7 @@ using Welbetor.LS.PFAnalysis.Provider;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
+    using Image = System.Windows.Controls.Image;
     /// <summary>
     /// CellInfoImgTrackingControl.xaml の相互作用ロジック
     /// </summary>

@@ -1393,7 +1393,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <param name="width"></param>
         /// <param name="height"></param>
         /// <param name="image"></param>
-        public void AddImage(string name, double x, double y, double width, double height, ref Image image)
+        public void AddImage(string name, double x, double y, double width, double height, ref System.Windows.Controls.Image image)
         {
             // 既に存在したら削除
             RemoveCanvasItem(name);
@@ -1472,7 +1472,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <param name="width"></param>
         /// <param name="height"></param>
         /// <param name="image"></param>
-        public void InsertImage(int zindexOffset, string name, double x, double y, double width, double height, ref Image image)
+        public void InsertImage(int zindexOffset, string name, double x, double y, double width, double height, ref System.Windows.Controls.Image image)
         {
             // 既に存在したら削除
             RemoveCanvasItem(name);

@@ -18,7 +18,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// Runs when the container has built its well grid and pushes that grid into the container
         /// view model.
         /// </summary>
-        private void InitializedWell(MeasurementContainerControl.MeasurementContainerControl sender, WellData[,] welldata)
+        private void InitializedWell(MeasurementContainerControl sender, WellData[,] welldata)
         {
             var viewModel = this.DataContext as MeasurementBlockDetailControlViewModel;
             // Nothing happens until the DataContext is a MeasurementBlockDetailControlViewModel.

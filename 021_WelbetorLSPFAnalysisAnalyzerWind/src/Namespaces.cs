@@ -127,7 +127,6 @@ namespace Welbetor.LS.PFAnalysis.Model.ZIndex.ZStackSelectinfo { }
 namespace Welbetor.LS.PFAnalysis.ModelCommon { }
 namespace Welbetor.LS.PFAnalysis.ModuleFacade { }
 namespace Welbetor.LS.PFAnalysis.MultiLink { }
-namespace Welbetor.LS.PFAnalysis.PFData.MetaData { }
 namespace Welbetor.LS.PFAnalysis.PFException { }
 namespace Welbetor.LS.PFAnalysis.PFRegion { }
 namespace Welbetor.LS.PFAnalysis.PFUtility { }

@@ -9,7 +9,6 @@ using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Model.Application;
-using Welbetor.LS.PFAnalysis.PFData.MetaData;
 using Welbetor.LS.PFAnalysis.PFRegion;
 using Welbetor.LS.PFAnalysis.PFUtility;
 using Welbetor.LS.PFAnalysis.Protocols.Analysis;

@@ -37,7 +37,14 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         /// <summary>
         /// Explicit value keeps UNDEFINED apart from every declared position.
         /// </summary>
-        UNDEFINED = -1
+        UNDEFINED = -1,
+        // The positions the action components (001) name. FirstPosition and Bottom are FIRST and
+        // BOTTOM; BottomStop, Lo and Change are positions of their own.
+        BottomStop = 27,
+        Lo = 28,
+        Change = 29,
+        FirstPosition = FIRST,
+        Bottom = BOTTOM,
     }
 
     public interface IZMotor

@@ -21,7 +21,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         /// <summary>
         /// Nothing sits at 63, away from every lens value.
         /// </summary>
-        Nothing = 63
+        Nothing = 63,
+        // The revolver hole names the action components (001) skip when saving lens offsets: an empty
+        // hole (no lens, Nothing) and a lens not registered in the ROM (Uninitialized).
+        Empty = Nothing,
+        NoReg = Uninitialized,
     }
 
     /// <summary>
@@ -36,6 +40,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Green = 0x04,
         Blue = 0x05,
         Orange = 0x06,
+        // Off is the instrument model's (044) name for no colour. Measuring is the colour it shows while
+        // the measurement software runs the indicator; no file gives its code, so it has one of its own.
+        Off = None,
+        Measuring = 0x07,
     }
 
     /// <summary>
@@ -91,14 +99,21 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
     public enum OnOff
     {
         OFF,
-        ON
+        ON,
+        // The names the action components (001) and the instrument model (044) use.
+        Off = OFF,
+        On = ON,
     }
 
     public enum ObjOffset
     {
         X = 1,
         Y,
-        Z
+        Z,
+        // The names the action components (001) use: the main (Z) offset and the X and Y corrections.
+        Main = Z,
+        Xcorr = X,
+        Ycorr = Y,
     }
 
     public enum ThermoSensorStatus

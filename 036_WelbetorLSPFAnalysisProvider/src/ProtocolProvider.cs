@@ -942,7 +942,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             string message = null;
 
             // 解析ウィンドウからの設定変更のため、timepointsだけ更新パターンを作成して実施する
-            AnalysisProtocolUtility.UpdateProtocolInTimepoint(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInTimepoint(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangeAnalysisRangeSetting.Invoke(this);
 
@@ -991,7 +991,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             string message = null;
             // The utility can replace this.source through ref, so the events below see the updated
             // protocol.
-            AnalysisProtocolUtility.UpdateProtocolInChannel(ref this.source, metaData, measurementBlock, isZTargetChanged, isFTargetChanged, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInChannel(ref this.source, metaData, measurementBlock, isZTargetChanged, isFTargetChanged, out message);
 
             // A channel change can also change the analysis range, so both the channel and range
             // notifications are raised, channel first.
@@ -1021,7 +1021,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             string message = null;
             // Runs after the caption update, so the protocol update works with the renamed link
             // captions.
-            AnalysisProtocolUtility.UpdateProtocolInObjectDetect(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInObjectDetect(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangeObjectDetectSettingList.Invoke(this);
 
@@ -1042,7 +1042,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.Source.ImagingAnalysisProtocol.ObjectLinkSettingList = list;
 
             string message = null;
-            AnalysisProtocolUtility.UpdateProtocolInLink(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInLink(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangeLinkSettingList.Invoke(this);
 
@@ -1061,7 +1061,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.Source.ImagingAnalysisProtocol.ObjectTrackingSettingList = list;
 
             string message = null;
-            AnalysisProtocolUtility.UpdateProtocolInObjectTrackingSettingList(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInObjectTrackingSettingList(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangeObjectTrackingSettingList.Invoke(this);
 
@@ -1080,7 +1080,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.Source.ImagingAnalysisProtocol.FeatureSettingList = list;
 
             string message = null;
-            AnalysisProtocolUtility.UpdateProtocolInFeatureSettingList(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInFeatureSettingList(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangeFeatureSettingList.Invoke(this);
 
@@ -1099,7 +1099,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.Source.ImagingAnalysisProtocol.GateSettingList = list;
 
             string message = null;
-            AnalysisProtocolUtility.UpdateProtocolInGateSettingList(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInGateSettingList(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangeGateSettingList.Invoke(this);
 
@@ -1120,7 +1120,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.Source.PostProcessList = list;
 
             string message = null;
-            AnalysisProtocolUtility.UpdateProtocolInPostProcessSettingList(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInPostProcessSettingList(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangePostProcessSettingList.Invoke(this);
 
@@ -1141,7 +1141,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.Source.PreProcessList = list;
 
             string message = null;
-            AnalysisProtocolUtility.UpdateProtocolInPreProcessSettingList(ref this.source, metaData, measurementBlock, ref message);
+            AnalysisProtocolUtility.UpdateProtocolInPreProcessSettingList(ref this.source, metaData, measurementBlock, out message);
 
             this.ChangePreProcessSettingList.Invoke(this);
 

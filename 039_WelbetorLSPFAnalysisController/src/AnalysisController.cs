@@ -834,7 +834,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
         public enum AnalysisFolderMode
         {
             Fix = 0,
-            Auto = 1
+            Auto = 1,
+            // AnalysisJobProvider's name: the folder gets the date and time and then the suffix.
+            Suffix = Auto
         }
 
         private class StartAnalysisParam

@@ -105,7 +105,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             string analysisFolder, string pfTrainFolder, string userName,
             MeasurementBlock block, MeasurementMetaData metaData, ExMeasurementMetaData exMetaData,
             RegionDB regionDB, Func<int, int, int, int, int, ChannelSetting, Dictionary<int, ImageData>> getImage,
-            DeepLearningTrainModeType trainMode, string targetNode, string outputFolder, string folderSufix, Dispatcher dispatcher)
+            DeepLearningTrainModeType trainMode, string targetNode, string outputFolder, string folderSufix, Dispatcher dispatcher = null)
         {
             this.trainSetting = trainSetting;
             this.analysisProtocol = analysisProtocol;
@@ -296,7 +296,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
                 // The label image is 16-bit, so it holds up to 65535 distinct object labels. Its
                 // size comes from the annotation, which must already be filled in.
-                YImage labelImage = new YImage(ImageType.UInt16_1ch, width, height);
+                YImage labelImage = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.UInt16_1ch, width, height);
                 linkTree.ToLabelImagePointer(upperLinkNodes, labelImage.ImageData, width, height, labelImage.Stride, yregionDic.Values, isPaintLink: true,
                    morphCount: 5, dilationCount: 1, erosionCount: 1, ignoreTouchingRegion: true);
                 string labelFileName = AnnotationFileManager.CreateLabelSourceFileName(blockID, wellID, row, colmun, f_index, t_index, z_index);

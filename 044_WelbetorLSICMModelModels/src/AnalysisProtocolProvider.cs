@@ -364,7 +364,7 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             var methodInfoList = ImagingMethodInfoProvider.GetImagingMethodInfoDefines()
                 .Where((methodInfo) => methodInfo.MethodType == AnalysisMethodType.Link
-                            && methodInfo.MethodName == LinkMethodName.JoinTouchingObject.ToString());
+                            && methodInfo.MethodName == "JoinTouchingObject");
             var setting = new SubLinkSetting()
             {
                 Name = name,

@@ -135,7 +135,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 wellData = dataSource.GetWellData(
                     well.Row,
                     well.Column,
-                    isWellWhole: false); 
+                    false); 
                 UpdateWellGridPattern(parameter, well, wellData, imagingFieldInfo);
             }
 

@@ -11,6 +11,8 @@ using Welbetor.LS.ICM.Util;
 using Welbetor.LS.PFAnalysis.Model;
 // Named in both the PF analysis model and ModelData; this file means the one below.
 using AnalysisProtocol = Welbetor.LS.PFAnalysis.Model.AnalysisProtocol;
+using TraceLog = Welbetor.LS.ICM.FrameWorkService.TraceLog;
+using OperationLog = Welbetor.LS.ICM.FrameWorkService.OperationLog;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -11,6 +11,7 @@ using System.Xml.Linq;
 // Named in both the PF analysis model and ModelData; this file means the one below.
 using FeatureSetting = Welbetor.LS.PFAnalysis.Model.FeatureSetting;
 using GateSetting = Welbetor.LS.PFAnalysis.Model.GateSetting;
+using AnalysisProtocol = Welbetor.LS.PFAnalysis.Model.AnalysisProtocol;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

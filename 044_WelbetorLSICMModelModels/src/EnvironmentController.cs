@@ -283,18 +283,18 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
 					TemperatureControllerDevice.GetCurrentTemperature(
 	                    sensor.Ch,
-	                    out currentTemperature,
-	                    out status);
+	                    ref currentTemperature,
+	                    ref status);
 				}
                 else
                 {
 					// The status read from the device is discarded, so the sensor is recorded with
 					// the placeholder status rather than its real one.
-					EThermoSensorStatus dummy;
+					EThermoSensorStatus dummy = status;
 					TemperatureControllerDevice.GetCurrentTemperature(
 	                    sensor.Ch,
-	                    out currentTemperature,
-	                    out dummy);
+	                    ref currentTemperature,
+	                    ref dummy);
 				}
 
                 sensor.CurrentTemperature_degree

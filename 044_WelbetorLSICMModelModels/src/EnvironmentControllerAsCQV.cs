@@ -69,7 +69,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 ThermoSensorStatus deviceStatus = (ThermoSensorStatus)9999;
                 currentTemp = TemperatureContorolSensor.GetCurrentTemp((ThermoSensorID)sensor.Ch, ref deviceStatus);
                 sensor.CurrentTemperature_degree = Convert.ToDecimal(currentTemp);
-                sensor.ThermoSensorStatus = deviceStatus;
+                sensor.ThermoSensorStatus = (EThermoSensorStatus)deviceStatus;
                 //温度センサーのステータス判定
                 if (IsStatusCheckEnabled && deviceStatus != ThermoSensorStatus.OK)
                 {

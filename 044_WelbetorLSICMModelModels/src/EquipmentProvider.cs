@@ -334,7 +334,7 @@ namespace Welbetor.LS.ICM.Model.Models
             this.ObjectiveLensCalibrationList = ICMSchemaUtil.ReadAndCreateDefaultFile<ObjectiveLensCalibrationList>(lensCalibrationFilePath, true);
 
             // AF情報を初期化
-            this.AFParamList = ICMSchemaUtil.ReadAndCreateDefaultFile<AutoFocusParameterList>(afParameterFilePath);
+            this.AFParamList = ICMSchemaUtil.ReadAndCreateDefaultFile<AutoFocusParameterList>(afParameterFilePath, true);
             // Cross join of every configured lens with every AF parameter entry, keeping the pairs
             // whose names match. A lens with no matching entry gets no dictionary key, and
             // GetAutoFocusParameterOfLens will later throw for it.
@@ -839,7 +839,7 @@ namespace Welbetor.LS.ICM.Model.Models
             return calibrationList;
         }
 
-        public int GetZMotorLimit_pulse(AttachmentProvider attachmentProvider, SampleContainer container)
+        public int GetZMotorLimit_pulse(AttachmentProvider attachmentProvider = null, SampleContainer container = null)
         {
             if (this.Config == null)
             {

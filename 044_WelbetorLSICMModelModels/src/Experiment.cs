@@ -14,6 +14,7 @@ using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.WindowsAPI;
+using DriveUtil = Welbetor.LS.PF.Utility.DriveUtil;
 
 namespace Welbetor.LS.ICM.Model.Models
 {

@@ -15,6 +15,8 @@ using ML = Welbetor.LS.ICM.LocalizeResource.Properties.Resources;
 using System.Threading.Tasks;
 using Welbetor.LS.ICM.FrameWorkService;
 using System.Windows.Media.Imaging;
+using DarkOffsetType = Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.DarkOffsetType;
+using ECameraGainType = Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraParameter.ECameraGainType;
 
 namespace Welbetor.LS.ICM.Model.Models
 {
@@ -497,7 +499,7 @@ namespace Welbetor.LS.ICM.Model.Models
             FileInfo fInfo = CreateLightImageFileInfo(ch, lens);
             ImageDescription desc = new ImageDescription();
             StitchHelper sth = new StitchHelper { Stitcher = new Stitcher() };
-            sth.Merge(desc, ch, doRoiPosition:false);
+            sth.Merge(desc, ch, false);
             string lightImageName = fInfo.FullName;
             int binningNumber = ch.CameraSetting.Binning;
             int width;
@@ -878,7 +880,7 @@ namespace Welbetor.LS.ICM.Model.Models
                                                                          ch.CameraSetting.Binning,
                                                                          GetImageShiftX,
                                                                          GetImageShiftY),
-                    PixelInterpolation = (flatFieldSetting.PixelInterpolation == PixelInterpolationType.None) ? ImageAffineConvertor.PixelInterpolationEnum.None : ImageAffineConvertor.PixelInterpolationEnum.TWO_DIMENSION
+                    PixelInterpolation = (flatFieldSetting.PixelInterpolation == PixelInterpolationType.None) ? ImageAffineConvertor.PixelInterpolationEnum.NearestNeighbor : ImageAffineConvertor.PixelInterpolationEnum.Bilinear
                 };
                 SetAffineParameter(key, parameter);
             }

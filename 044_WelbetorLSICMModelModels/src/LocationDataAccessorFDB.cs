@@ -160,7 +160,7 @@ namespace Welbetor.LS.ICM.Model.Models
 
         private void InitializeColumnAccessInfo()
         {
-            var columnInfo = db.GetColumnInfo(db.TargetObject);
+            var columnInfo = db.GetColumnInfo(db.TargetObject, false);
 
             columnAccessInfo = new ColumnAccessInfo();
 

@@ -10,6 +10,7 @@ using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.FrameWorkService;
+using ChannelInfo = Welbetor.LS.ICM.Models.ModelData.Schema.ChannelInfo;
 
 namespace Welbetor.LS.ICM.Model.Models
 {
@@ -328,7 +329,7 @@ namespace Welbetor.LS.ICM.Model.Models
 
         public void DeleteImageIndex(string imageIndexFolder)
         {
-            string ii = System.IO.Path.Combine(imageIndexFolder, Welbetor.LS.ICM.Models.ModelData.Schema.ImageIndex.XMLFILENAME);
+            string ii = System.IO.Path.Combine(imageIndexFolder, Welbetor.LS.ICM.ImageLib.Images.ImageDatabase.FILE_NAME);
             if (System.IO.File.Exists(ii))
             {
                 // Deletion is tried up to 3 times through FileUtil.

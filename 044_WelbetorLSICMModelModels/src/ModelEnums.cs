@@ -201,7 +201,9 @@ namespace Welbetor.LS.ICM.Model.Models
     {
         Completed,
         Stopped,
-        Aborted
+        Aborted,
+        Finished,
+        Failed
     }
 
     public enum ESampleKindAs

@@ -6,6 +6,7 @@ namespace Welbetor.LS.ICM.Model.Models
     public enum StackMode
     {
         Snap,
-        ZStack
+        ZStack,
+        All
     }
 }

@@ -298,6 +298,99 @@ namespace Welbetor.LS.ICM.Util
       return isAbsolutePath ? Path.Combine(GetSystemFolder(), PostProcess_Setting) : PostProcess_Setting;
     }
 
+    /// <summary>
+    /// システム構成ファイルのフォルダ (絶対パス) を返す。
+    /// </summary>
+    public static string GetSystemConfiguration()
+    {
+      return GetSystemConfiguration(true);
+    }
+
+    public static string Configuration_CollectionContainer = "CollectionContainer";
+
+    /// <summary>
+    /// システム構成のコレクション容器 (ハンドリング装置用) 定義ファイルのフォルダ (システム構成フォルダの下) を返す。
+    /// </summary>
+    public static string GetSystemConfigurationCollectionContainer()
+    {
+      return Path.Combine(GetSystemConfiguration(true), Configuration_CollectionContainer);
+    }
+
+    /// <summary>
+    /// フォルダの存在チェックと作成
+    /// </summary>
+    public static void CheckDirectory(string target)
+    {
+      if (!Directory.Exists(target))
+      {
+        Directory.CreateDirectory(target);
+      }
+    }
+
+    /// <summary>
+    /// パスがドライブ (またはルート) から始まる絶対パスか
+    /// </summary>
+    public static bool CheckIsPathRooted(string path)
+    {
+      return !string.IsNullOrWhiteSpace(path) && Path.IsPathRooted(path);
+    }
+
+    /// <summary>
+    /// フォルダにファイルを書けるか、試しに書いて確かめる。書けなければ message に理由を返す。
+    /// </summary>
+    public static bool CheckAccessFolder(string path, out string message)
+    {
+      string testFileName = @"file_writing_test._txt_";
+      try
+      {
+        string testFilePath = Path.Combine(path, testFileName);
+        using (StreamWriter sw = File.CreateText(testFilePath))
+          sw.WriteLine("test");
+        System.Threading.Thread.Sleep(10); //直後に削除するとエラーになることがあるため少し待つ
+        File.Delete(testFilePath);
+      }
+      catch (UnauthorizedAccessException e)
+      {
+        message = e.Message.Replace(testFileName, "");
+        return false;
+      }
+
+      message = null;
+      return true;
+    }
+
+    /// <summary>
+    /// フォルダを中身ごと削除する。消えたのを確かめられなければ false (例外は exception に返す)。
+    /// </summary>
+    public static bool DeleteFolder(string path, out Exception exception)
+    {
+      int retryMax = 5;
+      int retryCount = 0;
+      bool result = true;
+      exception = null;
+
+      try
+      {
+        Directory.Delete(path, true);
+        result = !Directory.Exists(path);
+
+        //削除完了チェック
+        while (result == false && retryMax > retryCount)
+        {
+          System.Threading.Thread.Sleep(50);
+          retryCount++;
+          result = !Directory.Exists(path);
+        }
+      }
+      catch (Exception ex)
+      {
+        result = false;
+        exception = ex;
+      }
+
+      return result;
+    }
+
     private static string GetSystemFolder()
     {
       return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Company, Software_Name);

@@ -51,5 +51,15 @@ namespace Welbetor.LS.ICM.Util
                 return attr?.Company ?? string.Empty;
             }
         }
+
+        /// <summary>
+        /// 頭に prefix を付けたファイルバージョン (例 "R" + "1.2.3.4" → "R1.2.3.4")。アセンブリが無ければ prefix だけ
+        /// </summary>
+        public static string GetAssemblyFileVersion(string prefix)
+        {
+            var location = MainAssembly?.Location;
+            var fileVersion = string.IsNullOrEmpty(location) ? null : System.Diagnostics.FileVersionInfo.GetVersionInfo(location).FileVersion;
+            return prefix + (fileVersion ?? string.Empty);
+        }
     }
 }

@@ -469,4 +469,31 @@ public enum AlarmDefines
     /// </summary>
     CAMERA_HEATUP = 9994,
     #endregion
+    #region 計測装置モデル・アクションのアラーム
+    // The codes the instrument model (044), the action components (001) and the core engine (037)
+    // raise. The ERR__ names carry the code of the alarm they are; the others have no code in any
+    // file here, so they get codes of their own in this range (the alarm definition file gives their
+    // texts; an unknown code shows "Unknown Alarm Code").
+    ERR__1203_DISTORTION_ABERRATION_DATA = FlatFieldCorrection_Aborted,
+    ERR__7003_AUTOFOCUS_CONV_IMAGE = FlatFieldCalibrationFileNotFound,
+    ERR__7004_AUTOFOCUS_CONV_DARK = DarkFrameImageFileNotFound,
+    ACCESS_DENIED_EXPFOLDER = 8001,
+    EXEC_ENVIRONMENT_CURRENTTEMP_ALARM = 8002,
+    EXEC_INTERPRETATION_EXCEPTION_ERROR = 8003,
+    INTERNAL_ERROR_IMAGE_WRITING_WORKER = 8004,
+    ImageAcquisitionCaptureError = 8005,
+    SEQ_Common_ParameterError = 8006,
+    SOFTWARE_ERROR_R_MEASSET_XML_OF_CV8K_MEASUREMENT_CREATOR = 8007,
+    ObjectiveLensRecognitionError = 8008,
+    ObjectiveLensRecognitionErrorManual = 8009,
+    StageMotorError = 8010,
+    LensOffsetIOError = 8011,
+    CommandFailure = 8012,
+    UnknownError = 8013,
+    // Compared with the error code a device command returns (001): the shutter interlock and the
+    // stage motor interlock. No file gives the device numbers, so these codes match no device error
+    // until the numbers are known.
+    MTFLOGIC_MTFMEASURE_006 = 8101,
+    StageMotorInterlock = 8102,
+    #endregion
 }

@@ -23,5 +23,10 @@ namespace Welbetor.LS.ICM.FrameWorkService
         /// 設備メンテナンス
         /// </summary>
         MaintenanceInfo,
+        // The kinds the instrument model (044) and the core engine (037) name: written to the system
+        // alarm log, a warning, a dialog. Provider raises a kind it has no class for as an Alarm.
+        SystemAlarm,
+        WARNING,
+        Dialog,
     }
 }

@@ -43,6 +43,9 @@ namespace Welbetor.LS.ICM.FrameWorkService
         /// <summary>
         /// 停止
         /// </summary>
-        Stop
+        Stop,
+        // Yes / No (001 ActionItemExciterPower: retry / abort).
+        YES,
+        NO,
     }
 }

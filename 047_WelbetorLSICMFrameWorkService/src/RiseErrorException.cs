@@ -27,6 +27,14 @@ namespace Welbetor.LS.ICM.FrameWorkService
         {
             AlarmCode = alarmCode;
         }
+
+        /// <summary>
+        /// The alarm's text comes from its code (MsgArgs, ActArgs), so no message is given.
+        /// </summary>
+        public RiseErrorException(AlarmDefines alarmCode)
+            : this(alarmCode, null)
+        {
+        }
     }
 
 }

@@ -3,7 +3,8 @@ namespace Welbetor.LS.PFAnalysis.Model
     public enum AlgorithmType
     {
         Basic,
-        Advance
+        Advance,
+        Manual,
     }
     /// <summary>
     /// The numbers are not contiguous. Keep each existing value when adding members, because stored
@@ -21,6 +22,35 @@ namespace Welbetor.LS.PFAnalysis.Model
         D2 = 11,
         D3 = 12,
         G1 = 13,
-        G2 = 14
+        G2 = 14,
+        DeepAreaFinder,
+        FlowDeepAreaFinder,
+        DeepNucleusDetector,
+        T1_D2,
+        AI,
+        AI_D2,
+        UserThreshold,
+        Laplacian,
+        MultiScaleImage,
+        FocusDepthImage,
+        BilateralFilter,
+        ANF,
+        DynamicThreshold,
+        GradThreshold,
+        ThresholdSigma,
+        Threshold,
+        OstuThreshold,
+        T4,
+        F0,
+        F2,
+        ML,
+        AdvancedNeuriteDetector,
+        WatershedD2,
+        MachineLearning2,
+        MachineLearning1,
+        Threshold1,
+        DeepCellMask,
+        DeepCellMaskD2,
+        Threshold3,
     }
 }

@@ -22,5 +22,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         Object = 128,
         Region = 256,
         Void = 512,
+        ImageBinaryWithRegion = Image + Binary + Region,
+        Original = 1024,
+        BackgroundCorrected = 2048,
+        ImageSet = 4096,
     }
 }

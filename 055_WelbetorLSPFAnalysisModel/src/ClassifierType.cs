@@ -16,6 +16,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         Filament = 4,
         PseudoCell = 5,
         PseudoMembrane = 6,
-        Grid = 7
+        Grid = 7,
+        UserDefined_2D,
+        UserDefined_3D,
+        LSTM_L2,
+        Value,
     }
 }

@@ -6,6 +6,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// Starts at 1, so the default value 0 is not a named member.
         /// </summary>
         Simple = 1,
-        Multi = 2
+        Multi = 2,
+        Single = Simple,
     }
 }

@@ -16,6 +16,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// 細胞／時間系列／投与量／
         /// </summary>
-        DoseOnTimePointSeries
+        DoseOnTimePointSeries,
+        Doses = Dose,
+        TimePoints = TimePoint,
     }
 }

@@ -13,5 +13,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// AdaGrad
         /// </summary>
         AdaGrad,
+        Stable,
+        VeryFast,
+        AdaDelta,
     }
 }

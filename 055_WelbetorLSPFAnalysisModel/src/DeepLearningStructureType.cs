@@ -18,6 +18,23 @@ namespace Welbetor.LS.PFAnalysis.Model
         SLC,
         VGG,
         VGGW,
+        Segmentation,
+        Detection,
+        GateSingleLayer,
+        GateVGG,
+        GateVGGWide,
+        BoundingBoxSingleImage,
+        BoundingBoxSequenceImage,
+        DenseBox,
+        ResNet50,
+        DenseNet101,
+        DenseNet161,
+        DenseNet201,
+        CNN,
+        CNN_MultiOut,
+        CNN_MultiOut_Regression,
+        CGAN,
+        PSGAN_ZStack,
 
     }
 }

@@ -17,5 +17,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// 検出(オブジェクト検出)
         /// </summary>
         Detection,
+        Train,
+        QualityManagement,
+        ZStacking,
+        DeepImageResponse,
+        Semantic,
     }
 }

@@ -24,6 +24,13 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// N: 分割無し
         /// </summary>
-        None
+        None,
+        R5,
+        R6,
+        CalcRegion,
+        CalcRegionMorphologically,
+        ExpandRegion,
+        Rough3,
+        Rough5,
     }
 }

@@ -5,6 +5,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         Z,
         Field,
         Timepoint,
+        ZProjection = Z,
     }
 
     /// <summary>
@@ -31,5 +32,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         EDF,
         OPCI,
+        FocusMapExtendedDepthFocus = EDF,
+        AsIs = None,
+        MIP = MaxIP,
+        MaximumIntensity = MaxIP,
     }
 }

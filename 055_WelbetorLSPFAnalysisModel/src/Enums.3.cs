@@ -9,10 +9,16 @@ namespace Welbetor.LS.PFAnalysis.Model
         U16,
         F32,
         Color,
+        TiffGray16,
+        TiffGray8,
+        TiffRGB24,
+        RGB = Color,
     }
 
     public enum PostProcessType
     {
         OutputFeature,
+        Output,
+        FeatureOutput = OutputFeature,
     }
 }

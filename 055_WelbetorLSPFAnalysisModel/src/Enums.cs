@@ -12,23 +12,44 @@ namespace Welbetor.LS.PFAnalysis.Model
         AllSameObjectTypeAndRefNone = 65,
         OnlySameObjectID = 128,
         RequireInput = 256,
+        ApplyBlurFilterImage = 512,
+        ApplySmoothingImage = 1024,
     }
 
     public enum NodeType
     {
         Single,
         Link,
+        Object,
+        Node = Single,
+        Detect = Single,
+        LinkedNode = Link,
     }
 
     public enum RelationshipType
     {
         OneToOne,
         OneToMany,
+        an_individual,
+        Parent_Child,
+        Tree,
+        Child,
+        Root,
+        Statistics,
+        Many,
+        OR,
+        Serial,
+        Parent,
+        ParentChild = Parent_Child,
     }
 
     public enum SectionType
     {
         S1 = 1,
-        S2, S3, S4, 
+        S2, S3, S4,
+        Q1 = S1,
+        Q2 = S2,
+        Q3 = S3,
+        Q4 = S4, 
     }
 }

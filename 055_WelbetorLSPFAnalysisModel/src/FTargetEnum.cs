@@ -9,5 +9,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         Tile,
         Adjacent = 2,
         NONE = 3,
+        TileID,
+        None = NONE,
     }
 }

@@ -14,5 +14,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         Selection,
         ALL = All,
+        Is = 2,
+        IsInclude,
+        WELL,
     }
 }

@@ -46,5 +46,18 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         DeepImage = 10,
         DeepImageResponse = 11,
+        Plane = 12,
+        Triangle,
+        Multi_linear,
+        AssemblyGate,
+        ObjectSorting,
+        LinearGate = Linear,
+        LinearX = Linear,
+        LogicAnalysis = LogicGate,
+        QuadTree = Quadtree,
+        QuadTreeWithHinge = QuadtreeWithHinge,
+        Joining = MLFeature,
+        DeepLearning = DeepImage,
+        Logic = LogicGate,
     }
 }

@@ -13,6 +13,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// The name the gate preview provider uses for Logarithmic.
         /// </summary>
-        LogarithmicAxis = Logarithmic
+        LogarithmicAxis = Logarithmic,
+        Log = Logarithmic,
+        Linig = Linear,
     }
 }

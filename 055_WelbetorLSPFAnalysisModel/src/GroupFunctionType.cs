@@ -32,6 +32,13 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// 最大
         /// </summary>
-        Max
+        Max,
+        Region,
+        Plus,
+        CountNotNull,
+        Standard_Deviation = StandardDeviation,
+        SingleRegion = 10,
+        COUNT = Count,
+        Sum = Total,
     }
 }

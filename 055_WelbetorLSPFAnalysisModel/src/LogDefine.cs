@@ -241,6 +241,19 @@ namespace Welbetor.LS.PFAnalysis.Model
         // Undefined
         //////////////////////////////
         UNDEFINED = 999999,
+        LogID300018 = CSV_OUTPUT_ERROR,
+        AnalysisResultOpenError = 300020,
+        RegionDBLoadError = 300021,
+        UserDeleteError = 300022,
+        SaveFilesOfAnalysisEnd_Error = 300023,
+        SequencerStart_Error = 300024,
+        StartAnalysis_Aborted = 300025,
+        StartAnalysis_Progress_lackLicence = 300026,
+        CMN_AGGR_02 = 300027,
+        CMN_AGGR_14 = 300028,
+        CMN_AGGR_15 = 300029,
+        CMN_AGGR_16 = 300030,
+        EX_MSG_0012 = 300031,
     }
     /// <summary>
     /// Values are explicit, so reordering keeps them; Caution is 6, after DebugInfo, not beside
@@ -255,5 +268,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         NonHandledException = 4,
         DebugInfo = 5,        // Verbose
         Caution = 6,
+        OperationHistory,
+        Require,
+        Exception,
+        FatalError,
+        Message,
     }
 }

@@ -14,5 +14,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         DeepLearningOutThreshold,
         DeepLearningTrain,
         training_image_threshold,
+        FlatField,
+        ThresholdAcquisition,
+        DeepLearning = DeepImageThreshold,
+        DeepLearningImageClassification = DeepLearningTrainOnly,
     }
 }

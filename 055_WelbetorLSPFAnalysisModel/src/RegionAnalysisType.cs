@@ -20,5 +20,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// Ellipse.
         /// </summary>
         Ellipse,
+        Area,
     }
 }

@@ -22,5 +22,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         [Description("Gate")]
         Gate,
+        AnalysisResultViewMode,
+        TrackViewMode,
+        GateViewMode,
+        Selected,
     }
 }

@@ -11,5 +11,11 @@ namespace Welbetor.LS.PFAnalysis.Model
         Aborted,
         UnexpectedAbort,
         Done = Completed,
+        None = 5,
+        Failed,
+        Success,
+        Unknown = 8,
+        UnknownError,
+        Abortion = Aborted,
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Xml.Linq;
 using Welbetor.LS.PF.ModelCommon;
 
@@ -35,6 +36,27 @@ namespace Welbetor.LS.PFAnalysis.Model
         public void Save(string path, string user)
         {
             PFSchemaUtil.Save(path, this.GetElement(), null);
+        }
+
+        /// <summary>
+        /// 指定したファイルから読み込む。ファイルが無い場合は既定値で作成し、読めない場合は既定値を返す。
+        /// </summary>
+        public static SystemSetting LoadOrCreate(string path, string user)
+        {
+            if (File.Exists(path))
+            {
+                try
+                {
+                    return Load(path);
+                }
+                catch
+                {
+                    return GenDefault();
+                }
+            }
+            SystemSetting setting = GenDefault();
+            setting.Save(path, user);
+            return setting;
         }
 
         /// <summary>

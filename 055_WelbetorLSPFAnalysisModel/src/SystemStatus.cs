@@ -133,6 +133,22 @@ namespace Welbetor.LS.PFAnalysis.Model
         Op = Operating,
         Op_Ready = 0x203,
         BatchPreparation = 0x204,
+        Writing = 0x168,
+        NON = 0x1E,
+        STANDBY = 0x1F,
+        EXECUTED_Analysis = 0x20,
+        EXECUTED_MS = 0x21,
+        EXECUTED_MS_DL = 0x22,
+        EXECUTED_OTHER = 0x23,
+        LoadingCore = 0x169,
+        Processing = 0x16A,
+        Util = 0x16B,
+        Report = 0x16C,
+        Snap = 0x16D,
+        MovieReport = 0x16E,
+        ViewSetting = 0x16F,
+        OnlyZoom = 0x170,
+        Runing = 0x171,
     }
 
     /// <summary>
@@ -184,5 +200,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         Skip = Skipped,
         StoppedRun = Aborted,
         STOPPED = 9,
+        Pausing = 10,
+        NotStarted = Waiting,
     }
 }

@@ -10,5 +10,15 @@ namespace Welbetor.LS.PFAnalysis.Model
         ObjectRegionTracking,
         TimeOrTimelapse,
         Tracking,
+        Trajectory,
+        Mip,
+        Time,
+        XYZ,
+        All,
+        FULL,
+        SINGLE,
+        NoTimeAnalysis = TimeIndependent,
+        TIMEINSAMEREGION = TimeInSameRegion,
+        Timelapse = TimeOrTimelapse,
     }
 }

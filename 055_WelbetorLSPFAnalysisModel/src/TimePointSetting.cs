@@ -10,6 +10,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         Individual,
         Each,
         Total,
+        MergeAndOutputAllTimePoints = Total,
     }
     public enum TimePointTargetType
     {
@@ -19,5 +20,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         // Names DeepImageResponseProvider uses: the full range, and the listed time points.
         NORMAL = All,
         SITUATION2 = Selection,
+        Select = Selection,
+        CustomValues = Selection,
+        PartialRange = Range,
+        WholeRange = All,
     }
 }

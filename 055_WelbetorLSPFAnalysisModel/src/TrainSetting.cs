@@ -81,6 +81,75 @@ namespace Welbetor.LS.PFAnalysis.Model
 
         public TrainLabelList TrainLabelList { get; set; } = new TrainLabelList();
 
+        public TrainChannelList TrainChannelList { get; set; } = new TrainChannelList();
+
+        public AnnotationFileList AnnotationFileList { get; set; } = new AnnotationFileList();
+
+        public TrainClipSetting TrainClipSetting { get; set; } = new TrainClipSetting();
+
+        /// <summary>解析フォルダ (PF解析フォルダからの相対パス)</summary>
+        public string AnalysisFolder { get; set; }
+
+        public DeepLearningTrainModeType DeepLearningTrainMode { get; set; }
+
+        public int BlockID { get; set; }
+
+        public double? PixelSizePerMicro { get; set; }
+
+        public bool HasWeightmap { get; set; }
+
+        public bool IsExported { get; set; }
+
+        public static TrainSetting GenDefault()
+        {
+            return new TrainSetting();
+        }
+
+        /// <summary>
+        /// 指定したファイルから読み込む。Any exception of PFSchemaUtil.Load or of parsing reaches the caller.
+        /// </summary>
+        public static TrainSetting Load(string path)
+        {
+            return GetInstance(PFSchemaUtil.Load(path, true));
+        }
+
+        /// <summary>
+        /// 指定したファイルへ保存
+        /// </summary>
+        public void Save(string path, string user)
+        {
+            PFSchemaUtil.Save(path, this.GetElement(), null);
+        }
+
+        /// <summary>
+        /// The training mode a network structure is trained in.
+        /// </summary>
+        public static DeepLearningTrainModeType ConvertDeepLearningStructureTypeToDeepLearningTrainModeType(DeepLearningStructureType structureType)
+        {
+            switch (structureType)
+            {
+                case DeepLearningStructureType.FCN:
+                case DeepLearningStructureType.Segmentation:
+                    return DeepLearningTrainModeType.Segmentation;
+                case DeepLearningStructureType.Detection:
+                case DeepLearningStructureType.BoundingBoxSingleImage:
+                case DeepLearningStructureType.BoundingBoxSequenceImage:
+                case DeepLearningStructureType.DenseBox:
+                    return DeepLearningTrainModeType.Detection;
+                case DeepLearningStructureType.CNN:
+                case DeepLearningStructureType.CNN_MultiOut:
+                case DeepLearningStructureType.CNN_MultiOut_Regression:
+                    return DeepLearningTrainModeType.QualityManagement;
+                case DeepLearningStructureType.CGAN:
+                    return DeepLearningTrainModeType.Semantic;
+                case DeepLearningStructureType.PSGAN_ZStack:
+                    return DeepLearningTrainModeType.ZStacking;
+                default:
+                    // The gate (image classification) structures.
+                    return DeepLearningTrainModeType.Gate;
+            }
+        }
+
         public static TrainSetting GetInstance(XElement element)
         {
             var setting = new TrainSetting();
@@ -89,22 +158,79 @@ namespace Welbetor.LS.PFAnalysis.Model
             {
                 setting.TrainLabelList = TrainLabelList.GetInstance(labels);
             }
+            var channels = element.Element(PFSchemaUtil.NS + TrainChannelList.Element_Name);
+            if (channels != null)
+            {
+                setting.TrainChannelList = TrainChannelList.GetInstance(channels);
+            }
+            var files = element.Element(PFSchemaUtil.NS + AnnotationFileList.Element_Name);
+            if (files != null)
+            {
+                setting.AnnotationFileList = AnnotationFileList.GetInstance(files);
+            }
+            var clip = element.Element(PFSchemaUtil.NS + TrainClipSetting.Element_Name);
+            if (clip != null)
+            {
+                setting.TrainClipSetting = TrainClipSetting.GetInstance(clip);
+            }
+            XNamespace ns = PFSchemaUtil.NS;
+            setting.AnalysisFolder = (string)element.Attribute(ns + "AnalysisFolder");
+            var mode = element.Attribute(ns + "DeepLearningTrainMode");
+            if (mode != null)
+            {
+                setting.DeepLearningTrainMode = (DeepLearningTrainModeType)Enum.Parse(typeof(DeepLearningTrainModeType), mode.Value);
+            }
+            setting.BlockID = (int?)element.Attribute(ns + "BlockID") ?? 0;
+            setting.PixelSizePerMicro = (double?)element.Attribute(ns + "PixelSizePerMicro");
+            setting.HasWeightmap = (bool?)element.Attribute(ns + "HasWeightmap") ?? false;
+            setting.IsExported = (bool?)element.Attribute(ns + "IsExported") ?? false;
             return setting;
         }
 
         public XElement GetElement()
         {
             var element = new XElement(PFSchemaUtil.NS + Element_Name);
+            XNamespace ns = PFSchemaUtil.NS;
+            element.SetAttributeValue(ns + "AnalysisFolder", AnalysisFolder);
+            element.SetAttributeValue(ns + "DeepLearningTrainMode", DeepLearningTrainMode);
+            element.SetAttributeValue(ns + "BlockID", BlockID);
+            element.SetAttributeValue(ns + "PixelSizePerMicro", PixelSizePerMicro);
+            element.SetAttributeValue(ns + "HasWeightmap", HasWeightmap);
+            element.SetAttributeValue(ns + "IsExported", IsExported);
             if (TrainLabelList != null)
             {
                 element.Add(TrainLabelList.GetElement());
+            }
+            if (TrainChannelList != null)
+            {
+                element.Add(TrainChannelList.GetElement());
+            }
+            if (AnnotationFileList != null)
+            {
+                element.Add(AnnotationFileList.GetElement());
+            }
+            if (TrainClipSetting != null)
+            {
+                element.Add(TrainClipSetting.GetElement());
             }
             return element;
         }
 
         public object Clone()
         {
-            return new TrainSetting { TrainLabelList = TrainLabelList?.Clone() as TrainLabelList };
+            return new TrainSetting
+            {
+                TrainLabelList = TrainLabelList?.Clone() as TrainLabelList,
+                TrainChannelList = TrainChannelList?.Clone() as TrainChannelList,
+                AnnotationFileList = AnnotationFileList?.Clone() as AnnotationFileList,
+                TrainClipSetting = TrainClipSetting?.Clone() as TrainClipSetting,
+                AnalysisFolder = AnalysisFolder,
+                DeepLearningTrainMode = DeepLearningTrainMode,
+                BlockID = BlockID,
+                PixelSizePerMicro = PixelSizePerMicro,
+                HasWeightmap = HasWeightmap,
+                IsExported = IsExported,
+            };
         }
 
         /// <summary>

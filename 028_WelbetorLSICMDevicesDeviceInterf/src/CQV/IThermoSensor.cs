@@ -77,7 +77,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         Normal = 1,
         SampleFrame,
         Disposal,
-        Refill
+        Refill,
+        // Clear: the water-immersion lens control off (001 ActionItemWell), as NONE.
+        Clear = NONE,
     }
 
     /// <summary>
@@ -207,7 +209,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
     {
         Origin,
         ViaDisk,
-        BypassDisk
+        BypassDisk,
+        // The names the action components (001) use: the disk in the light path (IN) or bypassed (OUT).
+        IN = ViaDisk,
+        OUT = BypassDisk,
     }
 
     public enum CSUDiskEscapePosition

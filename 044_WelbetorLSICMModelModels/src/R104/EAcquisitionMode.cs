@@ -7,6 +7,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
     {
         Snap,
         SnapLoop,
-        Live
+        Live,
+        FramePart
     }
 }

@@ -24,6 +24,7 @@ using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
 using System.Runtime;
+using ECameraGainType = Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraParameter.ECameraGainType;
 
 namespace Welbetor.LS.ICM.Model.Models.R104
 {
@@ -248,7 +249,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
                     {
                         // 0.01 is passed when asking for the live maximum FPS, because 0 cannot be
                         // set as an FPS.
-                        fps = isgetLiveMaxFps ? 0.01 : timelapsSetting.FPS; // FPSに0は設定できない。
+                        fps = isgetLiveMaxFps ? 0.01 : (double)timelapsSetting.FPS; // FPSに0は設定できない。
                     }
                     else
                     {

@@ -41,6 +41,30 @@ namespace Welbetor.LS.PF.Utility
         }
 
         /// <summary>
+        /// Column part of the caption: "01" (Normal), or block and position joined by "." (BlockNumber, e.g. 6 gives "02.2").
+        /// </summary>
+        public static string ConvertColumn(int column, ConvertMode mode)
+        {
+            if (mode == ConvertMode.BlockNumber)
+            {
+                return ((column - 1) / BlockSize + 1).ToString("00") + "." + ((column - 1) % BlockSize + 1).ToString();
+            }
+            return column.ToString("00");
+        }
+
+        /// <summary>
+        /// Row part of the caption: "A" (Normal), or block and position joined by "." (BlockNumber, e.g. 5 gives "B.a").
+        /// </summary>
+        public static string ConvertRow(int row, ConvertMode mode)
+        {
+            if (mode == ConvertMode.BlockNumber)
+            {
+                return ConvertRowNormal((row - 1) / BlockSize + 1) + "." + ConvertRowNormal((row - 1) % BlockSize + 1).ToLower();
+            }
+            return ConvertRowNormal(row);
+        }
+
+        /// <summary>
         /// 1 = A, 26 = Z, 27 = AA.
         /// </summary>
         public static string ConvertRowNormal(int row)

@@ -11,6 +11,16 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
     [Serializable]
     public class AcquisitionParameter : ElementsConvertible
     {
+        /// <summary>
+        /// 画像補正の設定
+        /// </summary>
+        public ImageCorrectionSetting ImageCorrectionSetting { get; set; } = ImageCorrectionSetting.GenDefault();
+
+        /// <summary>
+        /// 最小取得時間の設定
+        /// </summary>
+        public MinImagingTimeParameter MinImagingTimeParameter { get; set; } = MinImagingTimeParameter.GenDefault();
+
         public static AcquisitionParameter GetInstance(XElement element)
         {
             var result = new AcquisitionParameter();

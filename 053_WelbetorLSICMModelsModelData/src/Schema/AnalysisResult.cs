@@ -16,6 +16,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public const string Current_Version = "1.0";	//最新バージョン
         public const string Element_Name = "AnalysisResult";
         public const string File_Name = "AnalysisResult.xml";
+        /// <summary>The name the instrument model (044) uses for File_Name.</summary>
+        public const string XMLFILENAME = File_Name;
         
 		private string structVersion;
 		private bool isSameAnalysis;

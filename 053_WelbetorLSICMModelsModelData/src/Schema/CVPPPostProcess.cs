@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 using Welbetor.LS.ICM.Util;
 
@@ -15,6 +17,24 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         private bool toAnalysis;
         /// <summary>解析へ渡すか</summary>
         public bool ToAnalysis { get { return toAnalysis; } set { toAnalysis = value; } }
+
+        /// <summary>計測データのファイル操作</summary>
+        public CVPPFileMoveAction FileMoveAction { get; set; } = CVPPFileMoveAction.Nothing;
+
+        /// <summary>移動・コピー先フォルダ</summary>
+        public string DestFolder { get; set; }
+
+        /// <summary>移動・コピー後に元データを削除するか</summary>
+        public bool RemoveSource { get; set; }
+
+        /// <summary>解析へ渡すプロトコル</summary>
+        public List<string> SendProtocolList { get; set; } = new List<string>();
+
+        /// <summary>移動・コピーの操作があるか</summary>
+        public bool HasMoveAction
+        {
+            get { return FileMoveAction == CVPPFileMoveAction.Move || FileMoveAction == CVPPFileMoveAction.Copy; }
+        }
 
         public override bool IsCloseMeasurementData()
         {
@@ -42,6 +62,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         {
             base.SetValuesToXElement(element, ns);
             element.SetAttributeValue(ns + "ToAnalysis", ToAnalysis);
+            element.SetAttributeValue(ns + "FileMoveAction", FileMoveAction);
+            element.SetAttributeValue(ns + "DestFolder", DestFolder);
+            element.SetAttributeValue(ns + "RemoveSource", RemoveSource);
+            element.Add(new XElement(ns + "SendProtocolList", SendProtocolList.Select(protocol => new XElement(ns + "Protocol", protocol))));
         }
 
         protected override void SetValuesFromXElement(XElement element, XNamespace ns)
@@ -49,6 +73,17 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             base.SetValuesFromXElement(element, ns);
             var toAnalysisAttribute = element.Attribute(ns + "ToAnalysis");
             ToAnalysis = toAnalysisAttribute != null && (bool)toAnalysisAttribute;
+            var fileMoveActionAttribute = element.Attribute(ns + "FileMoveAction");
+            FileMoveAction = fileMoveActionAttribute != null
+                ? (CVPPFileMoveAction)Enum.Parse(typeof(CVPPFileMoveAction), fileMoveActionAttribute.Value)
+                : CVPPFileMoveAction.Nothing;
+            DestFolder = (string)element.Attribute(ns + "DestFolder");
+            var removeSourceAttribute = element.Attribute(ns + "RemoveSource");
+            RemoveSource = removeSourceAttribute != null && (bool)removeSourceAttribute;
+            var sendProtocolListElement = element.Element(ns + "SendProtocolList");
+            SendProtocolList = sendProtocolListElement != null
+                ? sendProtocolListElement.Elements(ns + "Protocol").Select(protocol => protocol.Value).ToList()
+                : new List<string>();
         }
 
         public static CVPPPostProcess GetInstance(XElement element)
@@ -65,7 +100,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         public override object Clone()
         {
-            return this.MemberwiseClone();
+            var result = (CVPPPostProcess)this.MemberwiseClone();
+            result.SendProtocolList = new List<string>(SendProtocolList);
+            return result;
         }
     }
 }

@@ -12,6 +12,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
     {
         public new const string Element_Name = "CellPathfinderPostProcess";
 
+        /// <summary>解析プロトコルの格納先</summary>
+        public PathData ProtocolPath { get; set; }
+
         public override bool IsCloseMeasurementData()
         {
             return false;
@@ -37,13 +40,17 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         protected override void SetValuesToXElement(XElement element, XNamespace ns)
         {
             base.SetValuesToXElement(element, ns);
-
+            if (ProtocolPath != null)
+            {
+                element.Add(ProtocolPath.GetElement("ProtocolPath"));
+            }
         }
 
         protected override void SetValuesFromXElement(XElement element, XNamespace ns)
         {
             base.SetValuesFromXElement(element, ns);
-
+            var protocolPathElement = element.Element(ns + "ProtocolPath");
+            ProtocolPath = protocolPathElement != null ? PathData.GetInstance(protocolPathElement) : null;
         }
 
         public static CellPathfinderPostProcess GetInstance(XElement element)
@@ -60,7 +67,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         public override object Clone()
         {
-            return this.MemberwiseClone();
+            var result = (CellPathfinderPostProcess)this.MemberwiseClone();
+            result.ProtocolPath = ProtocolPath?.Clone() as PathData;
+            return result;
         }
     }
 }

@@ -60,10 +60,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 			|| mode == CellSamplingMode.ManualTissueSampling;
 
 		/// <summary>
-		/// True for both CQ and ICM. IsCQV is true only for CQ.
+		/// True for CQ, ICM and CQ2 (the instrument model sets the CQ2's pinhole speed among the CQ
+		/// series). IsCQV is true only for CQ.
 		/// </summary>
 		public static bool IsCQSeries(this EMachineType machineType)
-			=> machineType == EMachineType.CQ || machineType == EMachineType.ICM;
+			=> machineType == EMachineType.CQ || machineType == EMachineType.ICM || machineType == EMachineType.CQ2;
 
 		public static bool IsSS2000(this EHandlingMachineType handlingMachineType)
 			=> handlingMachineType == EHandlingMachineType.SS2000;

@@ -48,10 +48,20 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             Intensity = 6,
             Midline = 7,
             Woundrect = 8,
+
+            // The features the instrument model (044) gives its default feature setting: the
+            // detection result and the raw optical value statistics.
+            DetectResult = 9,
+            RawOpticalValueMin = 10,
+            RawOpticalValueMax = 11,
+            RawOpticalValueMean = 12,
+            RawOpticalValueStdDev = 13,
+            RawOpticalValueMedian = 14,
+            RawOpticalValueMode = 15,
         }
 
         /// <summary>
-        /// SortedList keeps entries ordered by numeric enum value, 0 through 8. Each value is the
+        /// SortedList keeps entries ordered by numeric enum value, 0 through 15. Each value is the
         /// member's name. A repeated key would throw during type initialization.
         /// </summary>
         public static readonly System.Collections.Generic.SortedList<TypeEnum, string> TypeDic
@@ -66,6 +76,13 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                     { TypeEnum.Intensity,               TypeEnum.Intensity.ToString()},
                     { TypeEnum.Midline,                 TypeEnum.Midline.ToString()},
                     { TypeEnum.Woundrect,               TypeEnum.Woundrect.ToString()},
+                    { TypeEnum.DetectResult,            TypeEnum.DetectResult.ToString()},
+                    { TypeEnum.RawOpticalValueMin,      TypeEnum.RawOpticalValueMin.ToString()},
+                    { TypeEnum.RawOpticalValueMax,      TypeEnum.RawOpticalValueMax.ToString()},
+                    { TypeEnum.RawOpticalValueMean,     TypeEnum.RawOpticalValueMean.ToString()},
+                    { TypeEnum.RawOpticalValueStdDev,   TypeEnum.RawOpticalValueStdDev.ToString()},
+                    { TypeEnum.RawOpticalValueMedian,   TypeEnum.RawOpticalValueMedian.ToString()},
+                    { TypeEnum.RawOpticalValueMode,     TypeEnum.RawOpticalValueMode.ToString()},
                 };
     }
 }

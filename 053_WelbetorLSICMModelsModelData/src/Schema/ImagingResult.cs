@@ -47,6 +47,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// ファイル名
         /// </summary>
         public const string File_Name = "ImagingResult.xml";
+        /// <summary>The name the instrument model (044) uses for File_Name.</summary>
+        public const string XMLFILENAME = File_Name;
 
         /// <summary>
         /// ベース情報

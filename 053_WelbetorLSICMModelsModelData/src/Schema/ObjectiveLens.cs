@@ -24,6 +24,15 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public const string UnkonownID = "NA";
 
         /// <summary>
+        /// The objective IDs an OME image refers to (044 OMEImageDescriptionMaker): the instrument
+        /// lists the measurement's objectives from 0, so the objective under the sample is 0.
+        /// </summary>
+        public static class ObjectiveDirection
+        {
+            public const int ObjectiveBottom = 0;
+        }
+
+        /// <summary>
         /// The revolver position takes no part in the key, hash or equality.
         /// </summary>
         private int? revolverPosition;

@@ -16,6 +16,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         
         /// <remarks/>
         Sequential,
+        // The mode the instrument model (044) gives its default imaging protocol; the acquisition
+        // setting builds it one channel per item, as Manual.
+        ContinuousImaging,
     }
 
 
@@ -71,6 +74,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         MathematicalMorphology, MathematicalMorphologyLabels, FilteringImage, Algebraic, SegmentingImage, LabelingImage, ConversionImageData, DependencyAnalysis, BinaryImages,
         DetectionFilter,
         ImageProcessing,
+        // The method types the instrument model (044) gives its default analysis protocol.
+        Contrast,
+        Lebel,
+        FilterObject,
     }
 
     /// <remarks/>
@@ -82,6 +89,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         CSV,
+        // The analysis database of an earlier job (044): the Database source under its name there.
+        EarlierResultDB = Database,
+        FishEye = 2,
     }
 
     /// <remarks/>
@@ -93,6 +103,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         GridPattern,
+        // Objects found by their centre texture (044 target search).
+        CenterTexture,
     }
 
     /// <summary>
@@ -114,6 +126,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// 画像（Image）およびProjectionに出力。選択オプションによらず出力先は固定でOutputMetadata指定が無視される
         /// </summary>
         ImageAndProjection,
+        // The names the administration tool (005) lists: the measurement folder, and the image (and
+        // projection) folder.
+        MeasurementFolder = Measurement,
+        BuildInFolder = Image,
     }
 
     /// <summary>
@@ -129,6 +145,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Nothing = 0,
         Move,
         Copy,
+        // The name the CVPP post-process controller (044) uses for Move.
+        MoveFile = Move,
+        // The action the start-up loader (011) sets in maintenance mode; no file tells more of it, so it
+        // is an action of its own and no move or copy (CVPPPostProcess.HasMoveAction).
+        DoOnlyYKWoCode = 3,
     }
 
     /// <summary>
@@ -144,6 +165,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Resume = 0,
         Suspend = 1,
         ForceNormal = 2,
+        // The states the CVPP post-process controller (044) changes to: busy suspends, free resumes
+        // once and reset resumes all.
+        Busy = Suspend,
+        Free = Resume,
+        Reset = ForceNormal,
     }
 
     /// <remarks/>
@@ -305,6 +331,19 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         CQAttachment = 4000,
         HMAttachment = 5000,
 
+        // The attachment kinds the instrument model (044) names (a range of their own): the base
+        // holders (whole-cell, all-wells, slide, dish jig, others, well handling) and the lens
+        // layouts over a well plate or well area.
+        WholeCellImaging = 6000,
+        AllWellsImaging = 6001,
+        Slide = 6002,
+        DishJig = 6003,
+        Others = 6004,
+        WellHandling = 6005,
+        WellPlate_FixedLens = 6100,
+        WellPlate_MoveLens = 6101,
+        WellPlateEx_MoveLens = 6102,
+        WellArea_MoveLens = 6103,
     }
 
     /// <remarks/>
@@ -338,6 +377,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         CenterNSlices,
         Average,
         None,
+        // The names the action components (001, 002) and the instrument model (044) use for the modes above.
+        ZStack = All,
+        LoadAllZSlices = All,
+        SingleSlice = Center1,
+        SeveralSlice = NSlices,
     }
 
     /// <remarks/>
@@ -397,6 +441,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         // The Z-bottom microplate the instrument model (044) sets on the CVPP microplate stage: a
         // microplate (AsBase gives Microplate) with a flag of its own.
         MicroplateZBottom = Microplate | 64,
+        // A microplate held in a rack (044 adds such 96-well plates as handling containers): a flag of its own.
+        RackType = 128,
     }
 
     /// <remarks/>
@@ -444,6 +490,16 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         CQ = 2,
         // The CQV, which the instrument model (044) and the tools (001, 005, 019) tell apart from CQ.
         CQV = 3,
+        // The names the instrument model (044) and the engineering tool (019) use: CQ1 is the CQ and
+        // CellVoyagerBased the CV1000; CQ2 and Single are machines of their own.
+        CQ1 = CQ,
+        CellVoyagerBased = CV1000,
+        CQ2 = 4,
+        Single = 5,
+        // Machine types the engineering tool (019) names: the medium one (SSR heaters) and the separate
+        // one (analog heaters).
+        Medium = 6,
+        Separate = 7,
     }
 
     /// <remarks/>
@@ -483,6 +539,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         AbtPict,
         /// <remarks/>
         LiPict,
+        // The application icon resource (019 SerialComToolWindow looks it up by this name).
+        ICMApp,
     }
 
     /// <remarks/>
@@ -509,6 +567,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         LensTeachPosPulse,
         /// <remarks/>
         LaserThresh,
+        // The names the action components (001) use for the modes above.
+        LensPos = LensTeachPosPulse,
+        Laser = LaserThresh,
     }
 
     /// <remarks/>
@@ -531,6 +592,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Area,
         /// <remarks/>
         None,
+        // The names the instrument model (044) uses for the split and the specialized settings.
+        PerWell = Well,
+        PerArea = Area,
+        SpecializedWell = Well,
+        SpecializedArea = Area,
     }
 
     /// <remarks/>
@@ -540,6 +606,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Heater,
         /// <remarks/>
         Peltier,
+        // Control to a constant target temperature (044 default environment setting).
+        Constant,
     }
 
     /// <remarks/>
@@ -551,6 +619,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         HolderCount,
         /// <remarks/>
         ContainerWellCount,
+        // The names the instrument model (044) counts wells by: the holder sites, the container wells
+        // on every site, and one field of view.
+        ByContainerHolderSites = HolderCount,
+        ByContainerTotalSites = ContainerWellCount,
+        ByFOV = Single,
     }
 
     /// <remarks/>
@@ -588,6 +661,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <summary>LOH圧縮ありモードで測定します。</summary>
         LOHCompaction = 3,
 
+        // The name the image acquisition (044) uses for NormalCollection.
+        NormalGC = NormalCollection,
     }
 
 
@@ -600,6 +675,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         TilingArea,
         /// <remarks/>
         SelectedSingle,
+        // Field analysis over the Z/T items, or over fields alone (044 analysis protocol).
+        ZT,
+        F,
     }
 
     /// <remarks/>
@@ -614,6 +692,15 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         CenterWell,
+        // The names the action components (001, 002) use: every well / the well (the well centre), the
+        // area (the area centre); OFF, within the area and before the first field are locations of
+        // their own.
+        EveryWell = CenterWell,
+        WELL = CenterWell,
+        AREA = CenterArea,
+        OFF = 3,
+        WithinTheArea,
+        BeforeFirstField,
     }
 
     /// <remarks/>
@@ -627,6 +714,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         MinObject,
+        // The names the analysed-area controller (044) uses for the modes above.
+        Max = MaxField,
+        Min = MinObject,
     }
 
     /// <remarks/>
@@ -678,6 +768,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         SlideChamber,
         /// <remarks/>
         Dish60mm,
+        // The names the instrument model (044) uses: the cover glass chamber, the Petri dish and the
+        // prepared slide; OneSite is a holder of one site.
+        CoverGlass = CoverGlassChamber,
+        PetriDish = Dish,
+        Slide = PreparedSlide,
+        OneSite = 7,
     }
 
         /// <remarks/>
@@ -720,6 +816,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Glycerin,
         /// <remarks/>
         Silicone,
+        // WaterImmersion is the name the action components (001) use for Water. NIL (no lens), LIGHT
+        // and Multi_Immersion are the further kinds the instrument model (044) names.
+        WaterImmersion = Water,
+        NIL = 5,
+        LIGHT,
+        Multi_Immersion,
     }
 
     /// <remarks/>
@@ -815,6 +917,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Lamp,
         /// <remarks/>
         LD,
+        // The names the action components (001) use for the laser and the bright-field lamp.
+        Beam = Laser,
+        BF = Lamp,
     }
 
     /// <remarks/>
@@ -845,6 +950,14 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         CEBrightField,
         /// <remarks/>
         Epi,
+        // The methods the instrument model (044) names beyond those above. They are members of their
+        // own: aliases of ConfocalFluorescence would change the name every saved channel is written
+        // with (Enum.ToString picks among equal values).
+        FL,
+        Fluorescence,
+        Fluorescent,
+        DIC,
+        HoloMonitor,
     }
 
     /// <remarks/>
@@ -858,6 +971,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Link,
         Grainset,
         IndependentNode,
+        // The node type of a link tree root (044 analysis protocol).
+        Node,
     }
 
     /// <remarks/>
@@ -869,6 +984,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         Bilinear,
+        // No interpolation (044 flat-field correction).
+        None,
     }
 
     /// <remarks/>
@@ -888,6 +1005,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         FixedArea,
         AnalyzedArea,
         InheritArea,
+        // The area is taken from a pre-measurement: the previous job's analysis (044 target search).
+        PreMeasurement,
     }
 
     /// <remarks/>
@@ -902,6 +1021,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         PH,
+        // The purposes the administration tool (005) names: a new lens's standard purpose and
+        // bright field.
+        Standard,
+        BF,
     }
 
     /// <remarks/>
@@ -954,6 +1077,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Round,
         /// <remarks/>
         Rectangle,
+        // The name the instrument model (044) uses for Round.
+        Circle = Round,
     }
 
     /// <remarks/>
@@ -968,6 +1093,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         TopToBottom,
+        // Random order (044 analysed-area controller).
+        Random,
     }
 
     /// <summary>
@@ -1042,6 +1169,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         None = 10,
         SkipUsingScaleBarConfig = 11,
         TargetZ = 12,
+        // The raw slices and one slice (044 protocol provider; both shown as "Slice").
+        Raw = 13,
+        Slice = 14,
     }
 
     #region IGrainParamater

@@ -142,6 +142,13 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
             return true;
         }
+        /// <summary>
+        /// 有効なウェルをジグザグ順（行毎に列の向きを反転）で返す（ImagingProtocol.GetZigzagWells）
+        /// </summary>
+        public List<Well> GetZigzagWells()
+        {
+            return ImagingProtocol.GetZigzagWells(this);
+        }
         public int GetRowMax()
         {
             // An empty list reports 1 so that a plate grid built from these values never has zero

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PfaDelegate = System.Delegate;
 
 namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
@@ -19,7 +20,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             // This returns the shared static dictionary itself, not a copy, so a change made by
             // any caller is seen by all of them.
-            get { return methodInfoDic; }
+            get { return methodInfoDic ?? (methodInfoDic = ImagingMethodInfoGenerator.Generate().ToDictionary(info => info.MethodName)); }
         }
 
         /// <summary>検知属性キー。</summary>

@@ -47,12 +47,12 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// <summary>
         /// DetectedValue info map
         /// </summary>
-        internal static readonly Dictionary<string, Dictionary<string, object>> DetectionValueInfoMap = new Dictionary<string, Dictionary<string, object>>()
+        internal static readonly Dictionary<string, Dictionary<string, object>> DetectionValueInfoMap = new Dictionary<string, Dictionary<string, object>>(ImageProcessorValueInfo.ValueInfo)
         {
-            { ImageAnalysisMethodID.DESCRIPTION_METHOD_DIVISION, DetectionValue.GetDetectionValuesDivision()},
-            { ImageAnalysisMethodID.DESCRIPTION_METHOD_LABELING, DetectionValue.GetDetectionValues()},
-            { ImageAnalysisMethodID.DESCRIPTION_METHOD_MACHINELEARNING, DetectionValue.GetDetectionTrainValues()},
-            { ImageAnalysisMethodID.DESCRIPTION_METHOD_DEEPLEARNING, DetectionValue.GetDetectionValuesDeepLearning()}
+            [ImageAnalysisMethodID.DESCRIPTION_METHOD_DIVISION] = DetectionValue.GetDetectionValuesDivision(),
+            [ImageAnalysisMethodID.DESCRIPTION_METHOD_LABELING] = DetectionValue.GetDetectionValues(),
+            [ImageAnalysisMethodID.DESCRIPTION_METHOD_MACHINELEARNING] = DetectionValue.GetDetectionTrainValues(),
+            [ImageAnalysisMethodID.DESCRIPTION_METHOD_DEEPLEARNING] = DetectionValue.GetDetectionValuesDeepLearning()
         };
 
         /// <summary>
@@ -69,16 +69,16 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// <summary>
         /// DetectionImagingMethod info map
         /// </summary>
-        private static readonly Dictionary<string, ImagingMethodInfo> DetectionImagingMethodInfoMap = new Dictionary<string, ImagingMethodInfo>()
+        private static readonly Dictionary<string, ImagingMethodInfo> DetectionImagingMethodInfoMap = new Dictionary<string, ImagingMethodInfo>(ImageProcessorValueInfo.ImagingMethodInfoDic)
         {
-            { ImageAnalysisMethodID.DETECT_METHOD_DIVISION, ImageAnalysisMethodID.METHOD_INFO_DETECT_DIVISION},
-            { ImageAnalysisMethodID.DETECT_METHOD_CSPECTRUM, ImageAnalysisMethodID.METHOD_INFO_DETECT_CSPECTRUM},
-            { ImageAnalysisMethodID.DETECT_METHOD_MSPECTRUM, ImageAnalysisMethodID.METHOD_INFO_DETECT_MSPECTRUM},
-            { ImageAnalysisMethodID.DETECT_METHOD_PSPECTRUM, ImageAnalysisMethodID.METHOD_INFO_DETECT_PSPECTRUM},
-            { ImageAnalysisMethodID.DETECT_METHOD_CELLDETECTION, ImageAnalysisMethodID.METHOD_INFO_DETECT_CELLDETECTION},
-            { ImageAnalysisMethodID.DETECT_METHOD_LIQUIDDETECTION, ImageAnalysisMethodID.METHOD_INFO_DETECT_LIQUIDDETECTION},
-            { ImageAnalysisMethodID.DETECT_METHOD_MACHINELEARNING, ImageAnalysisMethodID.METHOD_INFO_DETECT_MACHINELEARNING},
-            { ImageAnalysisMethodID.DETECT_METHOD_DEEPLEARNING, ImageAnalysisMethodID.METHOD_INFO_DETECT_DEEPLEARNING}
+            [ImageAnalysisMethodID.DETECT_METHOD_DIVISION] = ImageAnalysisMethodID.METHOD_INFO_DETECT_DIVISION,
+            [ImageAnalysisMethodID.DETECT_METHOD_CSPECTRUM] = ImageAnalysisMethodID.METHOD_INFO_DETECT_CSPECTRUM,
+            [ImageAnalysisMethodID.DETECT_METHOD_MSPECTRUM] = ImageAnalysisMethodID.METHOD_INFO_DETECT_MSPECTRUM,
+            [ImageAnalysisMethodID.DETECT_METHOD_PSPECTRUM] = ImageAnalysisMethodID.METHOD_INFO_DETECT_PSPECTRUM,
+            [ImageAnalysisMethodID.DETECT_METHOD_CELLDETECTION] = ImageAnalysisMethodID.METHOD_INFO_DETECT_CELLDETECTION,
+            [ImageAnalysisMethodID.DETECT_METHOD_LIQUIDDETECTION] = ImageAnalysisMethodID.METHOD_INFO_DETECT_LIQUIDDETECTION,
+            [ImageAnalysisMethodID.DETECT_METHOD_MACHINELEARNING] = ImageAnalysisMethodID.METHOD_INFO_DETECT_MACHINELEARNING,
+            [ImageAnalysisMethodID.DETECT_METHOD_DEEPLEARNING] = ImageAnalysisMethodID.METHOD_INFO_DETECT_DEEPLEARNING
         };
 
         /// <summary>
@@ -102,8 +102,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         private static readonly Dictionary<ClassifierType, ClassifierInformation> classifierInformationDic =
             new Dictionary<ClassifierType, ClassifierInformation>()
             {
-                { ClassifierType.SVM, new ClassifierInformation("SVM", "OpencvDLLWrapper.dll", "PFMachineLearning")},
-                { ClassifierType.LDA, new ClassifierInformation("LDA", "OpencvDLLWrapper.dll", "PFMachineLearning")}
+                { ClassifierType.Nuclear, new NuclearClassifierInformation()},
+                { ClassifierType.Cell, new CellClassifierInformation()},
+                { ClassifierType.Granule, new GranuleClassifierInformation()},
+                { ClassifierType.Neurite, new NeuriteClassifierInformation()},
+                { ClassifierType.Filament, new FilamentClassifierInformation()},
+                { ClassifierType.PseudoCell, new PseudoCellInformation()},
+                { ClassifierType.PseudoMembrane, new PseudoMembraneInformation()},
+                { ClassifierType.Grid, new GridClassifierInformation()}
             };
 
         /// <summary>
@@ -122,12 +128,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         };
 
         /// <summary>
-        /// Names of the supported machine-learning classifiers. These strings must stay identical
-        /// to the names passed to ClassifierInformation in classifierInformationDic ("SVM" and
-        /// "LDA"). Nothing links the two collections, so adding a new ClassifierType requires a
-        /// matching entry in both places, or one lookup will succeed while the other fails. As with
-        /// the deep-learning set, matching is exact and case-sensitive, and a repeated name is
-        /// silently dropped rather than reported.
+        /// Names of the supported machine-learning classifiers. As with the deep-learning set,
+        /// matching is exact and case-sensitive, and a repeated name is silently dropped rather
+        /// than reported.
         /// </summary>
         private static readonly HashSet<string> machineLearningMethodList = new HashSet<string>()
         {

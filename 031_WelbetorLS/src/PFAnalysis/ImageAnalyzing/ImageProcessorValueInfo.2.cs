@@ -106,7 +106,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 1001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
-                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } }
+                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } },
+                        { "isRoundZero", new BoolValueInfo(){ Default = true, Attribute = null } }
                     }
                 },
                 { "HoleEnergy", new Dictionary<string, Object>()
@@ -114,7 +115,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 1001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
-                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } }
+                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } },
+                        { "isRoundZero", new BoolValueInfo(){ Default = true, Attribute = null } }
                     }
                 },
                 { "RidgeEnergy", new Dictionary<string, Object>()
@@ -122,7 +124,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 1001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
-                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } }
+                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } },
+                        { "isRoundZero", new BoolValueInfo(){ Default = true, Attribute = null } }
                     }
                 },
                 { "ValleyEnergy", new Dictionary<string, Object>()
@@ -130,7 +133,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 1001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
-                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } }
+                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } },
+                        { "isRoundZero", new BoolValueInfo(){ Default = true, Attribute = null } }
                     }
                 },
                 { "EdgeEnergy", new Dictionary<string, Object>()
@@ -138,7 +142,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 1001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
-                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } }
+                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } },
+                        { "isRoundZero", new BoolValueInfo(){ Default = true, Attribute = null } }
                     }
                 },
                 { "SaddleEnergy", new Dictionary<string, Object>()
@@ -146,7 +151,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 1001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
-                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } }
+                                    Attribute = new ItemAttr() { Name = "maskSize", Caption="MaskSize", Description="Mask Size", Unit="pixel"} } },
+                        { "isRoundZero", new BoolValueInfo(){ Default = true, Attribute = null } }
                     }
                 },
                 { "ExtractionImage", new Dictionary<string, Object>()

@@ -23,7 +23,22 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// <summary>
         /// The Tracking Stats Mode.
         /// </summary>
-        TrackingStats
+        TrackingStats,
+
+        /// <summary>
+        /// The object-feature chart (CellChartViewModel, which sets Object); the chart code names it Feature.
+        /// </summary>
+        Feature = Object,
+
+        /// <summary>
+        /// Mode in which a gate's feature settings give the X/Y settings of the charts.
+        /// </summary>
+        BC = 4,
+
+        /// <summary>
+        /// Tracking-stats charts stacked vertically (MultiTrackingStatsChartViewModel).
+        /// </summary>
+        MultiVertical = 5
     }
 
     /// <summary>
@@ -59,6 +74,14 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// <summary>
         /// The Cell Info Mode.
         /// </summary>
-        CellInfo
+        CellInfo,
+
+        ShowLine,
+
+        ChartFilter,
+
+        Scattergram,
+
+        Setting
     }
 }

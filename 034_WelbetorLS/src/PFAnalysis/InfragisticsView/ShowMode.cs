@@ -21,6 +21,11 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         VerticalStack,
 
         /// <summary> Mode : Margeing display. </summary>
-        Marge
+        Marge,
+
+        /// <summary>
+        /// One panel per tile, as the lattice; the chart code names it Normal.
+        /// </summary>
+        Normal = Lattice,
     }
 }

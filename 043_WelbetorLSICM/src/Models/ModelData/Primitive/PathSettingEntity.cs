@@ -11,7 +11,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
     {
         Client, Server,
         // The targets the settings and providers name (SameFolder..Absolute as in Primitive/Enumerations.cs)
-        SameFolder, System, User, Absolute, CommonAppData, Roaming, Both
+        SameFolder, System, User, Absolute, CommonAppData, Roaming, Both,
+        // The targets the instrument model (044) names: the all-users folder, the folder common to
+        // the protocol, and the experiment folder; SYSTEM and USER are its names for System and User.
+        AllUsers, Common, ExperimentFolder,
+        SYSTEM = System, USER = User,
     }    
 
     /// <summary>
@@ -73,6 +77,27 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             return this.ToString().GetHashCode();
         }
 
+
+        /// <summary>
+        /// 完全なパスを取得する。Absolute はそのまま、CommonAppData / Roaming はその特殊フォルダの下、
+        /// それ以外（SameFolder など）は指定フォルダの下のパス。
+        /// </summary>
+        /// <param name="pathData">パス情報</param>
+        /// <param name="folder">相対パスの基準フォルダ</param>
+        public static string GetFolderPath(PathData pathData, string folder)
+        {
+            switch (pathData.Target)
+            {
+                case ETargetFolder.Absolute:
+                    return pathData.Value;
+                case ETargetFolder.CommonAppData:
+                    return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), pathData.Value);
+                case ETargetFolder.Roaming:
+                    return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), pathData.Value);
+                default:
+                    return System.IO.Path.Combine(folder, pathData.Value);
+            }
+        }
 
         /// <summary>
         /// XElementからインスタンスを取得する

@@ -67,6 +67,22 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             }
         }
 
+        private HumidityControlParameter humidityControlParameter;
+        /// <summary>
+        /// 湿度コントロールのパラメータ（SS2000・CQVの計測装置のみ。なければnull）
+        /// </summary>
+        public HumidityControlParameter HumidityControlParameter
+        {
+            get
+            {
+                return this.humidityControlParameter;
+            }
+            set
+            {
+                this.humidityControlParameter = value;
+            }
+        }
+
         #endregion
         #region Public Methods
 
@@ -119,6 +135,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             {
                 element.Add(this.XYStageControlParameter.GetElement());
             }
+            if (this.HumidityControlParameter != null)
+            {
+                element.Add(this.HumidityControlParameter.GetElement());
+            }
         }
 
         /// <summary>
@@ -146,6 +166,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             if (xy != null)
             {
                 this.XYStageControlParameter = XYStageControlParameter.GetInstance(xy);
+            }
+
+            XElement hc = element.Element(ns + HumidityControlParameter.Element_Name);
+            if (hc != null)
+            {
+                this.HumidityControlParameter = HumidityControlParameter.GetInstance(hc);
             }
         }
 
@@ -177,6 +203,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                 Co2ControlParameter = this.Co2ControlParameter == null ? null : this.Co2ControlParameter.Clone() as Co2ControlParameter,
                 TemperatureControlParameter = this.TemperatureControlParameter == null ? null : this.TemperatureControlParameter.Clone() as TemperatureControlParameter,
                 XYStageControlParameter = this.XYStageControlParameter == null ? null : this.XYStageControlParameter.Clone() as XYStageControlParameter,
+                HumidityControlParameter = this.HumidityControlParameter == null ? null : this.HumidityControlParameter.Clone() as HumidityControlParameter,
             };
         }
         #endregion
@@ -361,6 +388,14 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             // flow control enabled.
             return new Co2ControlParameter { DoCo2Control = true, TargetCO2Value = 5, TargetOValue = null, GasflowValue = 100, IsFlowControlEnabled = true };
         }
+
+        /// <summary>
+        /// CQV用のデフォルトデータ（標準と同じ値）
+        /// </summary>
+        public static Co2ControlParameter GenDefaultCQV()
+        {
+            return GenDefault();
+        }
         #endregion
 
         #region ICloneable メンバー
@@ -423,6 +458,22 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                 this.targetValue = value;
             }
         }
+
+        private ETemperatureControlMode? controlMode;
+        /// <summary>
+        /// 温度制御モード（nullなら指定なし）
+        /// </summary>
+        public ETemperatureControlMode? ControlMode
+        {
+            get
+            {
+                return this.controlMode;
+            }
+            set
+            {
+                this.controlMode = value;
+            }
+        }
         #endregion
 
         #region Public Methods
@@ -449,6 +500,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             XElement result = new XElement(ns + TemperatureControlParameter.Element_Name);
             result.SetAttributeValue(ns + "DoControl", this.DoControl);
             result.SetAttributeValue(ns + "TargetValue", this.TargetValue);
+            // ControlMode is written only when set, so a null mode reads back as null.
+            if (this.ControlMode.HasValue)
+            {
+                result.SetAttributeValue(ns + "ControlMode", this.ControlMode);
+            }
             return result;
         }
 
@@ -466,6 +522,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             // Both attributes are required, and the casts throw when either is missing.
             this.DoControl = (bool)element.Attribute(ns + "DoControl");
             this.TargetValue = (decimal)element.Attribute(ns + "TargetValue");
+            XAttribute ctrlModeAtt = element.Attribute(ns + "ControlMode");
+            if (ctrlModeAtt != null)
+            {
+                this.ControlMode = (ETemperatureControlMode)Enum.Parse(typeof(ETemperatureControlMode), ctrlModeAtt.Value);
+            }
         }
         #endregion
 
@@ -479,6 +540,14 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         {
             // Defaults are control on with target 37.
             return new TemperatureControlParameter { DoControl = true, TargetValue=37};
+        }
+
+        /// <summary>
+        /// CQV用のデフォルトデータ（標準と同じ値）
+        /// </summary>
+        public static TemperatureControlParameter GenDefaultCQV()
+        {
+            return GenDefault();
         }
         #endregion
 

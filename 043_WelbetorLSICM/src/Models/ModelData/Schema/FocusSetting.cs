@@ -78,6 +78,26 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
 
         /// <summary>
+        /// Z探索（オートフォーカス）の観察方法毎のパラメータ。なければnull
+        /// </summary>
+        private ZSearchParameter zSearchParameter;
+        public ZSearchParameter ZSearchParameter
+        {
+            get { return zSearchParameter; }
+            set { zSearchParameter = value; }
+        }
+
+        /// <summary>
+        /// 予測オートフォーカスのパラメータ。なければnull
+        /// </summary>
+        private PredictionAFParameter predictionAFParameter;
+        public PredictionAFParameter PredictionAFParameter
+        {
+            get { return predictionAFParameter; }
+            set { predictionAFParameter = value; }
+        }
+
+        /// <summary>
         /// Get instance from XElement
         /// </summary>
         /// <param name="element">XElement to use</param>
@@ -105,6 +125,15 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             // SFParameter must not be null here or this throws; GetInstance and the GenDefault
             // methods always set it.
             element.Add(this.SFParameter.GetElement());
+            // The optional parameters are written only when set.
+            if (this.ZSearchParameter != null)
+            {
+                element.Add(this.ZSearchParameter.GetElement());
+            }
+            if (this.PredictionAFParameter != null)
+            {
+                element.Add(this.PredictionAFParameter.GetElement(this.PredictionAFParameter.PredictionWells != null));
+            }
 
             return element;
         }
@@ -133,6 +162,16 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             // A missing SFParameter child passes null to SFParameter.GetInstance, which fails when
             // it reads attributes.
             this.SFParameter = SFParameter.GetInstance(element.Element(ns + SFParameter.Element_Name));
+            XElement zSearchElement = element.Element(ns + ZSearchParameter.Element_Name);
+            if (zSearchElement != null)
+            {
+                this.ZSearchParameter = ZSearchParameter.GetInstance(zSearchElement);
+            }
+            XElement predictionAFElement = element.Element(ns + PredictionAFParameter.Element_Name);
+            if (predictionAFElement != null)
+            {
+                this.PredictionAFParameter = PredictionAFParameter.GetInstance(predictionAFElement);
+            }
         }
 
         /// <summary>
@@ -180,6 +219,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             // clone.
             FocusSetting copyObj = this.MemberwiseClone() as FocusSetting;
             copyObj.SFParameter = this.SFParameter == null ? null : this.SFParameter.Clone() as Schema.SFParameter;
+            copyObj.ZSearchParameter = this.ZSearchParameter == null ? null : this.ZSearchParameter.Clone() as Schema.ZSearchParameter;
+            copyObj.PredictionAFParameter = this.PredictionAFParameter == null ? null : this.PredictionAFParameter.Clone() as Schema.PredictionAFParameter;
             return copyObj;
         }
     }

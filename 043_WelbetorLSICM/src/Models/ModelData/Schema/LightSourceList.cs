@@ -38,6 +38,47 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
 
         /// <summary>
+        /// Get light source from name
+        /// </summary>
+        /// <param name="name">light source name</param>
+        /// <returns>first light source of that name. not present, null</returns>
+        public ILightSource GetLightSource(string name)
+        {
+            foreach (ILightSource l in this)
+            {
+                if (l.Name == name)
+                {
+                    return l;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Get the laser of the wavelength a light source name begins with ("488nm/60mW" gives 488),
+        /// for a channel whose laser was replaced by one of another power.
+        /// </summary>
+        /// <param name="name">light source name</param>
+        /// <returns>first laser of that wavelength. no wavelength in the name or no such laser, null</returns>
+        public ILightSource GetSameWaveLengthLaserSource(string name)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(name ?? string.Empty, @"^\s*(\d+)\s*nm");
+            if (!match.Success)
+            {
+                return null;
+            }
+            int waveLength = int.Parse(match.Groups[1].Value);
+            foreach (ILightSource l in this)
+            {
+                if (l is Laser && l.GetWaveLength() == waveLength)
+                {
+                    return l;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Get instance from XElement
         /// </summary>
         /// <param name="element">XElement to use</param>

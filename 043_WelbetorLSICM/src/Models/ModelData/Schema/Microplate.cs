@@ -13,7 +13,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
     /// namespace and fingerprinted by a hash of its XML.
     /// </summary>
     [Serializable]
-    public class Microplate : SampleContainer, ICloneable, IWellHandling
+    // A handling container (HandlingSampleContainer, which names Microplate among its kinds), so the
+    // collection of handled containers (044 ContainersInformation) can hold plates.
+    public class Microplate : HandlingSampleContainer, ICloneable, IWellHandling
     {
         public const string Element_Name = "Microplate";
         public const string Parameter_Element_Name = "PlateParameter";
@@ -136,6 +138,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public override ESampleContainerType ContainerType
         {
             get { return ESampleContainerType.Microplate; }
+        }
+
+        public override EHandlingSampleContainerType HandlingContainerType
+        {
+            get { return EHandlingSampleContainerType.Microplate; }
         }
 
         /// <summary>
@@ -311,6 +318,15 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             }
             return result;
         }
+        /// <summary>
+        /// The system default microplates the instrument model (044) creates: the current
+        /// catalogue (GenDefaultListR104), with its IDs and legacy hashes.
+        /// </summary>
+        public static List<Microplate> GenDefaultListR106()
+        {
+            return GenDefaultListR104();
+        }
+
         /// <summary>
         /// Construct a List of the system default microplate.
         /// </summary>

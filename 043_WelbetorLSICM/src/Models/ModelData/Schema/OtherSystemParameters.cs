@@ -75,6 +75,16 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         // Container AF uses the objective lens chosen for the container.
         public bool OptimalLensRestrictionForContainerAF { get; set; } = true;
 
+        // Images merged into a stack between forced GCs (SettingProvider gives it to ImageStackMerge,
+        // whose own default is 1000).
+        public int NumberOfSuppressGCWithImageStackMerge { get; set; } = 1000;
+
+        // Free space [GB] kept on the system drive and on the data drive when the capacity of a
+        // measurement is estimated; 0 keeps none.
+        public double SystemDriveMarginGB { get; set; }
+
+        public double DataDriveMarginGB { get; set; }
+
         #endregion
 
         #region "Get XML Element From Instance"
@@ -108,6 +118,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             element.Add( new XElement( ns + "StageCenterOffsetX", StageCenterOffsetX ) );
             element.Add( new XElement( ns + "StageCenterOffsetY", StageCenterOffsetY ) );
             element.Add( new XElement( ns + "OptimalLensRestrictionForContainerAF", OptimalLensRestrictionForContainerAF ) );
+            element.Add( new XElement( ns + "NumberOfSuppressGCWithImageStackMerge", NumberOfSuppressGCWithImageStackMerge ) );
+            element.Add( new XElement( ns + "SystemDriveMarginGB", SystemDriveMarginGB ) );
+            element.Add( new XElement( ns + "DataDriveMarginGB", DataDriveMarginGB ) );
 
             return element;
         }
@@ -127,6 +140,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             StageCenterOffsetX = (decimal?)element.Element( ns + "StageCenterOffsetX") ?? 0m;
             StageCenterOffsetY = (decimal?)element.Element( ns + "StageCenterOffsetY") ?? 0m;
             OptimalLensRestrictionForContainerAF = (bool?)element.Element( ns + "OptimalLensRestrictionForContainerAF") ?? true;
+            NumberOfSuppressGCWithImageStackMerge = (int?)element.Element( ns + "NumberOfSuppressGCWithImageStackMerge") ?? 1000;
+            SystemDriveMarginGB = (double?)element.Element( ns + "SystemDriveMarginGB") ?? 0d;
+            DataDriveMarginGB = (double?)element.Element( ns + "DataDriveMarginGB") ?? 0d;
         }
         #endregion
 

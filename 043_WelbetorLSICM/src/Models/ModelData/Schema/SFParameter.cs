@@ -180,6 +180,24 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
 
         /// <summary>
+        /// SS2000用のデフォルト。ICMと同じで、明視野のパワーだけ100（ZSearchParameter.GenDefault_SS2000と同じ）。
+        /// 使えるビニングが渡されれば、各ビニングをその中から選ぶ。
+        /// </summary>
+        public static SFParameter GenDefault_SS2000(int[] availableBinnings = null)
+        {
+            SFParameter parameter = GenDefault_ICM();
+            foreach (SFMethodParameter item in parameter)
+            {
+                item.Binning = AcquisitionMethodParameterList.GetBinning(item.Binning, availableBinnings);
+                if (item.Method == MethodType.BrightField)
+                {
+                    item.Power = 100;
+                }
+            }
+            return parameter;
+        }
+
+        /// <summary>
         /// Create defalut instance.
         /// </summary>
         /// <returns>new instance</returns>

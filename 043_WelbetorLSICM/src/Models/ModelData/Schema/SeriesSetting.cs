@@ -25,6 +25,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// Separator between entries in Items, for example "1-3,7".
         /// </summary>
         private const char SEPERATER = ',';
+
+        /// <summary>
+        /// The Items a reset gives (see ResetItems): no series selected.
+        /// </summary>
+        public const string Reset_Value = "";
         /// <summary>
         /// 名称
         /// </summary>

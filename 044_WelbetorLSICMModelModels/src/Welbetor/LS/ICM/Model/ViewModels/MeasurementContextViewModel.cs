@@ -16,7 +16,9 @@ namespace Welbetor.LS.ICM.Model.ViewModels
 
         private StatusManager<EEcquipmentStatus> ecquipmentStatus = new StatusManager<EEcquipmentStatus>();
         private StatusManager<ERecordingMode> recordingMode = new StatusManager<ERecordingMode>();
+        private StatusManager<EMeasurementStatus> measurementStatus = new StatusManager<EMeasurementStatus>();
         private FootPrintCursor footPrintCursor = new FootPrintCursor();
+        private MeasurementPrevirewData measurementPrevirewData;
 
         public event EventHandler AttachmentAttached = delegate { };
         public event EventHandler AdditionalAttachmentAttached = delegate { };
@@ -44,9 +46,25 @@ namespace Welbetor.LS.ICM.Model.ViewModels
             get { return recordingMode; }
         }
 
+        public StatusManager<EMeasurementStatus> MeasurementStatus
+        {
+            get { return measurementStatus; }
+        }
+
+        public bool IsMaintenanceMode { get; set; }
+
         public FootPrintCursor FootPrintCursor
         {
             get { return footPrintCursor; }
+        }
+
+        /// <summary>
+        /// Preview state of the run: the live images ImageDeliverer hands on and the preview areas.
+        /// Made on first use (it holds WPF image types).
+        /// </summary>
+        public MeasurementPrevirewData MeasurementPrevirewData
+        {
+            get { return measurementPrevirewData ?? (measurementPrevirewData = new MeasurementPrevirewData()); }
         }
 
         public AttachmentProvider AttachmentProvider

@@ -45,6 +45,29 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
         }
 
         /// <summary>
+        /// Stitch（分割）が必要な場合は、ROI を切り出した新しい画像 (説明は複製) を返す。
+        /// 不要なら source そのものを返す。ROI が画像からはみ出すと例外になる。
+        /// </summary>
+        public YCVImage Stitch(YCVImage source) {
+            var description = source.Description;
+            if (!IsStitchEnabledImage(description)) {
+                return source;
+            }
+            int x = description.RoiRectX;
+            int y = description.RoiRectY;
+            int width = description.RoiRectWidth;
+            int height = description.RoiRectHeight;
+            if (x < 0 || y < 0 || width < 0 || height < 0 || x + width > source.Width || y + height > source.Height) {
+                throw new System.ArgumentOutOfRangeException(nameof(source), "The ROI reaches outside the image.");
+            }
+            var stitched = new YCVImage(width, height, (ImageDescription)description.Clone());
+            for (int row = 0; row < height; row++) {
+                System.Array.Copy(source.data, (y + row) * source.Width + x, stitched.data, row * width, width);
+            }
+            return stitched;
+        }
+
+        /// <summary>
         /// Stitch対象の画像かどうかを判定する
         /// </summary>
         public static bool IsStitchEnabledImage(ImageDescription description) {

@@ -13,6 +13,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
         public enum BinningMethod {
             Near,
             Average,
+            // The plain down-scaling of GetDownScaledImage, the same as Near.
+            Downscale = Near,
         }
 
         /// <summary>

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Welbetor.LS.PFAnalysis.Controller;
+using Welbetor.LS.PFAnalysis.DBManager;
+using Welbetor.LS.PFAnalysis.Model;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// CSV output of analysis results (CSVOutputController): the objects chosen in a chart or cell
+    /// list, and the files written after an analysis.
+    /// </summary>
+    public class CSVOutputControllerTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "csv-" + Guid.NewGuid().ToString("N"));
+        private FeatureDB db;
+
+        public void Dispose()
+        {
+            db?.Dispose();
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// Object "Cell" with the feature Area, its tables made as FeatureDataBase.Initialize makes
+        /// them (without the gate tables, whose GateInfo Mono cannot load).
+        /// </summary>
+        private static ImagingAnalysisProtocol CellProtocol()
+        {
+            var imaging = new ImagingAnalysisProtocol();
+            imaging.ObjectDetectSettingList.Add(new ObjectDetectSetting { Name = "Cell", Caption = "Cell", ReferenceChannel = 1 });
+            var featureSetting = new FeatureSetting { TargetNode = "Cell", TargetNodeType = NodeType.Single };
+            featureSetting.FeatureInfoList.Add(new FeatureInfo { FeatureType = AnalysisFeatureType.Area, Caption = "Area", DataType = typeof(double).FullName, DecimalPlace = 1, TargetChannel = 1 });
+            featureSetting.FeatureInfoList.Add(new FeatureInfo { FeatureType = AnalysisFeatureType.Perimeter, Caption = "Perimeter", DataType = typeof(double).FullName, DecimalPlace = 1, TargetChannel = 1 });
+            imaging.FeatureSettingList.Add(featureSetting);
+            return imaging;
+        }
+
+        private FeatureDB CreateCellDB(ImagingAnalysisProtocol imaging)
+        {
+            var tables = new VariableTableStructManager().GetTablesAndFeatures(imaging.FeatureSettingList, imaging.ObjectLinkSettingList, imaging.ObjectDetectSettingList);
+
+            Directory.CreateDirectory(folder);
+            var created = FeatureDB.Create(Path.Combine(folder, "Feature.fdb"));
+            FeatureDataBase fdb = created.FeatureDataBase;
+            void Step(string name, params object[] args) => typeof(FeatureDataBase).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(fdb, args);
+            fdb.BeginTransaction();
+            Step("CreateDefaultTables");
+            Step("AddDefaultTableInfo");
+            Step("AddDefaultColumnInfo");
+            Step("CreateAndAddObjectDataTables", tables);
+            fdb.Commit();
+            return created;
+        }
+
+        private void InsertThreeCells()
+        {
+            Assert.True(db.InsertWellInfo(1, 1, 1, "A01", 1, "").Result);
+            int a01 = db.GetWellID(1, 1, 1);
+            var statics = new Dictionary<string, object> { { "WellID", a01 }, { "TimePoint", 1 }, { "AreaIndex", 1 }, { "FieldIndex", 1 } };
+            var values = new Dictionary<string, Array>
+            {
+                { "ObjectNumber", new[] { 1, 2, 3 } },
+                { "AreaCH1", new[] { 10.5, 20.0, 30.0 } },
+                { "PerimeterCH1", new[] { 1.0, 2.0, 3.0 } },
+            };
+            Assert.True(db.InsertData("CellObjectData", statics, values).Result);
+        }
+
+        [Fact]
+        public void ChosenObjectsAreWrittenWithTheirWellAndFeatures()
+        {
+            db = CreateCellDB(CellProtocol());
+            InsertThreeCells();
+            var cells = db.SelectObjectInWell("Cell", null, 1, 1, 1, 1, null);
+            var chosen = cells.Where(c => Convert.ToDouble(c.DataDic["AreaCH1"]) != 20.0).Select(c => c.ID).ToList();
+            var info = db.GetTableInfo().Single(t => t.Name == "CellObjectData");
+
+            var controller = new CSVOutputController { FeatureDB = db, MeasurementFolderCSV = "Plate1", SampleContainerNameCSV = "" };
+            controller.SaveObjectData(folder, "Chart_Object", "20261213T094500", chosen, info);
+
+            var lines = File.ReadAllLines(Path.Combine(folder, "Chart_Object_" + info.Caption + "_20261213T094500.csv"));
+            var header = lines[0].Split(',').ToList();
+            Assert.Equal(new[] { "MeasurementName", "SampleContainer", "Well" }, header.Take(3));
+            int area = header.IndexOf("Area");
+            Assert.True(area > 2, lines[0]);
+            var rows = lines.Skip(1).Select(l => l.Split(',')).ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.All(rows, r => Assert.Equal(new[] { "Plate1", "", "A01" }, r.Take(3)));
+            Assert.Equal(new[] { "10.5", "30" }, rows.Select(r => r[area]).OrderBy(v => v));
+        }
+
+        /// <summary>
+        /// After an analysis the objects' CSV holds only the features the protocol's output setting
+        /// marks for output.
+        /// </summary>
+        [Fact]
+        public void AnalysisOutputKeepsOnlyTheFeaturesChosenForOutput()
+        {
+            var imaging = CellProtocol();
+            db = CreateCellDB(imaging);
+            InsertThreeCells();
+            var output = new OutputFeatureSetting { TargetNode = "Cell", TargetNodeType = NodeType.Single };
+            output.OutputFeatureInfoList.Add(new OutputFeatureInfo { TargetObjectName = "Cell", Name = "Area", TargetChannel = 1, IsOutput = true });
+            output.OutputFeatureInfoList.Add(new OutputFeatureInfo { TargetObjectName = "Cell", Name = "Perimeter", TargetChannel = 1, IsOutput = false });
+            var settingList = new OutputFeatureSettingList { TimePoint = TimePointType.Total, IsAnalysisFolder = true, IsOutputCSV = true, OutputStatisticsSetting = new OutputStatisticsSetting() };
+            settingList.Add(output);
+            var protocol = new AnalysisProtocol
+            {
+                ImagingAnalysisProtocol = imaging,
+                AnalysisRangeSetting = new AnalysisRangeSetting(),
+                PostProcessList = new PostProcessList { new PostProcess { ProcessType = PostProcessType.OutputFeature, IsValid = true, OutputFeatureSettingList = settingList } },
+            };
+            string reports = Path.Combine(folder, "Reports");
+
+            new CSVOutputController { FeatureDB = db, MeasurementFolder = "Plate1", MeasurementFolderCSV = "Plate1", SampleContainerNameCSV = "" }
+                .OutputAnalysisData(protocol, WellRangeType.All, reports, "A001");
+
+            var header = File.ReadAllLines(Path.Combine(reports, "Cell.csv"))[0].Split(',');
+            Assert.Contains("Area", header);
+            Assert.DoesNotContain("Perimeter", header);
+            Assert.Contains("ObjectNumber", header);
+        }
+    }
+}

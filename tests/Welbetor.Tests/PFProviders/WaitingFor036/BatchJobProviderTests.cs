@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using Welbetor.LS.PF.ModelCommon;
+using Welbetor.LS.PFAnalysis.Model;
+using Welbetor.LS.PFAnalysis.Provider;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// Batch analysis: jobs added to the list are saved in the user's BatchJobList.xml and come back
+    /// on the next load. (Kept out of the test build until 036 builds BatchJobProvider; it passes
+    /// against a build of 036 with stand-ins for what it still lacks.)
+    /// </summary>
+    public class BatchJobProviderTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "batch-" + Guid.NewGuid().ToString("N"));
+
+        public BatchJobProviderTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void TwoJobsAddedAreSavedAndLoadedBack()
+        {
+            AppProvider.Current.AccountProvider = new AccountProvider((s, l) => { });
+            Assert.True(AppProvider.Current.AccountProvider.Login());
+            AppProvider.Current.StatusProvider = new SoftwareStatusProvider((s, l) => { });
+            string protocolPath = Path.Combine(dir, "Cells.ptl");
+            new AnalysisProtocol { ProtocolInformation = new FileInformation() }.Save(protocolPath);
+            var batch = new BatchJobProvider((s, l) => { });
+            batch.Initialize();
+            int before = batch.BatchAnalysisSetting.WaitingJobList.Count;
+
+            batch.AddAnalysisJob(protocolPath, null, Path.Combine(dir, "Plate1"), null, false, AnalysisMode.Manual);
+            batch.AddAnalysisJob(protocolPath, "B", Path.Combine(dir, "Plate2"), null, false, AnalysisMode.Manual);
+
+            var loaded = new BatchJobProvider((s, l) => { });
+            loaded.Load();
+            var jobs = loaded.BatchAnalysisSetting.WaitingJobList.Skip(before).ToList();
+            Assert.Equal(new[] { Path.Combine(dir, "Plate1"), Path.Combine(dir, "Plate2") }, jobs.Select(j => j.MeasurementPath));
+            Assert.All(jobs, j => Assert.Equal("Cells", j.ProtocolName));
+            Assert.Equal(new[] { "", "B" }, jobs.Select(j => j.Suffix));
+
+            foreach (var job in jobs)
+            {
+                loaded.BatchAnalysisSetting.WaitingJobList.Remove(job);
+            }
+            loaded.Save(AppProvider.Current.AccountProvider.Account.UserName);
+        }
+    }
+}
