@@ -451,6 +451,10 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             Index,
             // Appended (ModelData names it); appending keeps the numeric values of the others.
             Select,
+            Value,
+            ConverterType,
+            Low,
+            Standard,
         }
     }
 }

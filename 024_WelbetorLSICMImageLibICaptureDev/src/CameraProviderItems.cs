@@ -58,6 +58,9 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             // Appended (ModelData names it); appending keeps the numeric values of the others.
             Andor_Ultra897,
             MicroscopeCamera,
+            ORCA_Flash_4_0,
+            VN_101,
+            Zyla_5_5,
         }
 
         /// <summary>
@@ -90,6 +93,9 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             AndorSDK3,
             // Appended (ModelData names it); appending keeps the numeric values of the others.
             Nbit1,
+            CsViewer,
+            EasyGrabberNone,
+            MicroEnable_V,
         }
 
         /// <summary>
@@ -120,6 +126,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
 
             // Appended (ModelData names it); appending keeps the numeric values of the others.
             NBitCameraLink,
+            CameraLinkMicroEnable,
+            None,
         }
 
         /// <summary>
@@ -162,6 +170,9 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             AndorSDK3,
             // Appended (ModelData names it); appending keeps the numeric values of the others.
             Base1N1bytes,
+            EasyCameraSoft,
+            FGFramework,
+            Symphony,
         }
 
         /// <summary>
@@ -175,7 +186,10 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             /// </summary>
             Fixed = 0,    // Fixed value
             SumForBinning, // Total value for binning
-            LowerLimit // Lower limit value
+            LowerLimit, // Lower limit value
+            Add,
+            AcquiredType,
+            SoftwarePixelSummation,
         }
     }
 }

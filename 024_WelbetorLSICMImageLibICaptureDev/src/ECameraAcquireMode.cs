@@ -19,6 +19,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         /// 外部トリガ信号によるイメージキャプチャ待ちです。
         /// </summary>
         External,
+        FramePart,
+        Live,
     }
 
 }

@@ -12,7 +12,12 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         /// Placeholder device type for running without camera hardware.
         /// </summary>
         DUMMY,
-        sCMOS
+        sCMOS,
+        AC_AF,
+        CV1k2,
+        FITStar,
+        PIVCamera,
+        Unknown,
     }
     
 }

@@ -124,7 +124,11 @@ namespace Welbetor.LS.ICM.Model.Models
         LoaderOpen,
         AnalyzingOnly,
         TipRackReading,
-        Sampling
+        Sampling,
+        // Names the action items use for two of the states above: Measuring is Recording (their
+        // status text reads "Recording"), Aborting is StopWaiting (shown as "Stop Waiting").
+        Measuring = Recording,
+        Aborting = StopWaiting
     }
 
     public enum EOperationMode

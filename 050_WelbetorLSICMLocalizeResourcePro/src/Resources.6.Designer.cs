@@ -1044,5 +1044,35 @@ namespace Welbetor.LS.ICM.LocalizeResource.Properties {
                 return ResourceManager.GetString("EXEC_ImageAcquisition_TimeOut_doneEvent", resourceCulture);
             }
         }
+        
+        public static string ImageAcquisition_AcquisitionError {
+            get {
+                return ResourceManager.GetString("ImageAcquisition_AcquisitionError", resourceCulture);
+            }
+        }
+        
+        public static string ImageAcquisition_LiveAcquisitionError {
+            get {
+                return ResourceManager.GetString("ImageAcquisition_LiveAcquisitionError", resourceCulture);
+            }
+        }
+        
+        public static string ImageAcquisition_ReleaseAction_NoAction {
+            get {
+                return ResourceManager.GetString("ImageAcquisition_ReleaseAction_NoAction", resourceCulture);
+            }
+        }
+        
+        public static string ImageAcquisition_ReleaseMemory_ForceLOHCompactionGC {
+            get {
+                return ResourceManager.GetString("ImageAcquisition_ReleaseMemory_ForceLOHCompactionGC", resourceCulture);
+            }
+        }
+        
+        public static string ImageAcquisition_ReleaseMemory_ForceNormalGC {
+            get {
+                return ResourceManager.GetString("ImageAcquisition_ReleaseMemory_ForceNormalGC", resourceCulture);
+            }
+        }
     }
 }

@@ -7,6 +7,7 @@ namespace Welbetor.LS.ICM.Model.Models.ECParam
     {
         DA,
         SSR,
-        TDU
+        TDU,
+        HeaterControl
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Windows;
 using GalaSoft.MvvmLight;
+using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
@@ -17,6 +20,9 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         private StatusManager<EEcquipmentStatus> ecquipmentStatus = new StatusManager<EEcquipmentStatus>();
         private StatusManager<ERecordingMode> recordingMode = new StatusManager<ERecordingMode>();
         private StatusManager<EMeasurementStatus> measurementStatus = new StatusManager<EMeasurementStatus>();
+        private StatusManager<WILCondition> waterImmersionLensStatus = new StatusManager<WILCondition>();
+        private AFPeaks afErrorPeaks;
+        private AFPeaks afContinuousPeaks;
         private FootPrintCursor footPrintCursor = new FootPrintCursor();
         private MeasurementPrevirewData measurementPrevirewData;
 
@@ -102,6 +108,69 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         public string SerialNumber
         {
             get { return source.SerialNumber; }
+        }
+
+        public StatusManager<WILCondition> WaterImmersionLensStatus
+        {
+            get { return waterImmersionLensStatus; }
+        }
+
+        /// <summary>
+        /// When the water-immersion lens was last filled; DateTime.MaxValue while it is not filled.
+        /// </summary>
+        public DateTime WaterLensFillTime { get; set; } = DateTime.MaxValue;
+
+        /// <summary>Peaks of the last autofocus that failed, for the autofocus view.</summary>
+        public AFPeaks AFErrorPeaks
+        {
+            get { return afErrorPeaks; }
+            private set { Set(ref afErrorPeaks, value); }
+        }
+
+        /// <summary>Peaks of the latest autofocus of a continuous autofocus, for the autofocus view.</summary>
+        public AFPeaks AFContinuousPeaks
+        {
+            get { return afContinuousPeaks; }
+            private set { Set(ref afContinuousPeaks, value); }
+        }
+
+        /// <summary>Focus curve points of the last soft focus, for the soft focus view.</summary>
+        public List<Point> SFPoints { get; private set; }
+
+        /// <summary>Points of the last soft focus that the curve fit left out.</summary>
+        public List<Point> SFCutOffPoints { get; private set; }
+
+        /// <summary>Centre (focus position) the last soft focus found.</summary>
+        public double SFCenter { get; private set; }
+
+        /// <summary>Coefficients of the curve fit of the last soft focus (null for the simple fit).</summary>
+        public double[] SFMatrix { get; private set; }
+
+        /// <summary>Debug text of the fit's linear solve (null for the simple fit).</summary>
+        public string SFDebugText { get; private set; }
+
+        public void AFErrorDetect(AFPeaks peaks)
+        {
+            AFErrorPeaks = peaks;
+        }
+
+        public void AFContinuouslyDetect(AFPeaks peaks)
+        {
+            AFContinuousPeaks = peaks;
+        }
+
+        /// <summary>
+        /// Takes the result of a soft focus; the view is told through one SFPoints change after
+        /// all values are set.
+        /// </summary>
+        public void GetSFData(List<Point> points, List<Point> cutOffPoints, double center, double[] matrix, string debugText)
+        {
+            SFCutOffPoints = cutOffPoints;
+            SFCenter = center;
+            SFMatrix = matrix;
+            SFDebugText = debugText;
+            SFPoints = points;
+            RaisePropertyChanged(nameof(SFPoints));
         }
     }
 }
