@@ -101,7 +101,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     bool isStable = false;
                     // Both outputs are pre-set to the failing values, so the alarm check runs
                     // first and a laser in alarm is reported as an alarm rather than as unstable.
-                    this.DeviceBeamCombiner.Check(ch.LightSource.LightSourceIndex, out isAlarm, out isStable);
+                    this.DeviceBeamCombiner.Check(ch.LightSource.LightSourceIndex, ref isAlarm, ref isStable);
                     if (isAlarm)
                     {
                         string msg = string.Format(Resources.EXEC_ActionItemCH_LaserAlarm, lightSource.Name);

@@ -2,7 +2,8 @@ using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.FrameWorkService;
 using System;
-using static Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
+using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
+using CQV = Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Model.ViewModels;
 
 namespace Welbetor.LS.ICM.ActionList.ActionComponents

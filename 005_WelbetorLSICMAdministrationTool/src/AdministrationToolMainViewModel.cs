@@ -1110,7 +1110,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
                     if (addModifyPermissionOfEveryone == true)
                     {
                         Exception exception = null;
-                        Util.FileUtil.AddFilePermissionForModify(destPath, ref exception, null);
+                        Util.FileUtil.AddFilePermissionForModify(destPath, out exception, null);
                     }
                 }
             }

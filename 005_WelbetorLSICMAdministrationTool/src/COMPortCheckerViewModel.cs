@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using SS2000Setting = Welbetor.LS.ICM.Models.ModelData.Schema.SS2000Setting;
 using Welbetor.LS.ICM.Utility.ConfigHost;
 using Welbetor.LS.ICM.Utility.Log;
 using Welbetor.LS.ICM.Utility.WpfControlLibrary;
@@ -439,7 +440,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
 				// Success is judged only by Connect not throwing, so any exception means the port
 				// is rejected.
-				lsDevice.Connect(null, timeout_ms, count: 5);
+				lsDevice.Connect(null, timeout_ms, retry: 5);
 
 				result = true;
 			}

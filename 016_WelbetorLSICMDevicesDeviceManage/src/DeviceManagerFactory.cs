@@ -17,7 +17,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             {
                 retval = CreateCV1000();
             }
-            else if (provider.MachineType == EMachineType.CQ)
+            else if (provider.MachineType == EMachineType.CQ || provider.MachineType == EMachineType.CQV)
             {
                 retval = CreateCQV(provider);
             }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
@@ -57,15 +59,95 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
                 User = ICMSchemaUtil.ReadAndCreateDefaultFile<UserSetting>(Path.Combine(FolderUtil.GetUserSettingFolder(), "UserSetting.xml"), true)
             };
 
-            MeasurementProtocol protocol = MeasurementProtocol.Load(inDir, (mesPro) => ProtocolUpdater.Execution(mesPro));
+            MeasurementProtocol protocol = MeasurementProtocol.Load(Path.Combine(inDir, "MeasurementProtocol.xml"), (mesPro) => ProtocolUpdater.Execution(mesPro));
             ImagingResult imagingResult = ImagingResult.Load(Path.Combine(inDir, ImagingResult.File_Name));
+
+            // The result makers read the equipment and the settings through the app model, as in
+            // the instrument program.
+            new AppModel() { EquipmentProvider = equipmentProvider, SettingProvider = setting };
 
             var measurement = new Measurement();
             measurement.RecordingItems.ImageDatabase = new ImageDatabase(inDir, equipmentProvider.Config.ProductInformation.Model);
             measurement.Protocol.SetProtocol(protocol, equipmentProvider.Config, imagingResult);
+            // The holder and container saved with the measurement (MeasurementResultsWriter) give
+            // back the context of the measurement.
+            MeasurementTarget target = protocol.MeasurementTarget;
+            var attachment = new AttachmentProvider();
+            attachment.SetAttachment(Attachment.Load(Path.Combine(inDir, target.AttachmentPath.Value)),
+                                     target.AdditionalAttachmentPath == null ? null : AdditionalAttachment.Load(Path.Combine(inDir, target.AdditionalAttachmentPath.Value)));
+            measurement.MeasurementContext = MeasurementContext.RestoreMeasurementContext(imagingResult, null, attachment,
+                SampleContainer.Load(Path.Combine(inDir, target.ContainerPath.Value)), null, null, null, protocol.ImagingProtocol.TimelapsSetting.TimelapseSelectType);
 
             new MeasurementResultMaker().MakeOMEFromCustomExport(model.OutputFolder, measurement, equipmentProvider, setting, imagingResult,
                                                                  model.RemoveSlice, model.RemoveMip, model.RemoveSum);
+
+            if (model.IsTile || model.IsStitch)
+            {
+                ExportTiles(model, protocol.ImagingProtocol, imagingResult);
+            }
+        }
+
+        /// <summary>
+        /// Joins the fields of each area into one image per well, area, time point, Z and channel
+        /// (TileMaker; the loader crops each field through its Stitcher). /TILE lays the fields
+        /// side by side; /STITCH first measures the shift of each field on the target channel
+        /// with an overlap of OverlapPixel pixels (0 when not given) and places every channel by
+        /// those shifts. The images go to Tile or Stitch under /OUTDIR, named like the fields with
+        /// the area number in place of the field number.
+        /// </summary>
+        private static void ExportTiles(DataExporterArgumentModel model, ImagingProtocol ip, ImagingResult imagingResult)
+        {
+            var tileMaker = new TileMaker();
+            var compressOption = imagingResult.ImageDataInfo.ImageCompressParameter.GetTiffCompressOption();
+            var dividing = imagingResult.ImageDataInfo.FolderDividingMethod;
+            int para = model.IsStitch ? (model.OverlapPixel ?? 0) : 0;
+            string destFolder = Path.Combine(model.OutputFolder, model.IsStitch ? "Stitch" : "Tile");
+            Directory.CreateDirectory(destFolder);
+            int lastTimePoint = imagingResult.ImageDataInfo.LastTimePoint;
+
+            foreach (var well in ip.Wells.Where(w => w.IsEnabled))
+            {
+                var areas = ip.Wells.UsesSameSettingParWell ? ip.Wells.SameSetting.Areas : well.Areas;
+                // Field numbers run on through the areas of a well.
+                int firstField = 1;
+                for (int a = 0; a < areas.Count; a++)
+                {
+                    int row = 0, col = 0;
+                    areas[a].CalcAreaRowColIndex(ref row, ref col);
+                    var fields = Enumerable.Range(firstField, col * row).ToList();
+                    firstField += areas[a].Fields.Count;
+                    for (int t = 1; t <= lastTimePoint; t++)
+                    {
+                        for (int z = 1; z <= ip.ZSetting.Slices; z++)
+                        {
+                            Func<int, List<string>> sources = c => fields.Select(f => Path.Combine(model.InputFolder,
+                                ImageUtility.CreateCVFolderName(well.Number, f, t, z, c, false, dividing), ImageUtility.CreateCVFileName(well.Number, f, t, z, c, false, false))).ToList();
+                            var momentX = new List<int>();
+                            var momentY = new List<int>();
+                            if (model.IsStitch)
+                            {
+                                int targetCh = model.TargetCh ?? ip.EnabledChannels.First().Number;
+                                tileMaker.CalcMontageImage(sources(targetCh), null, col, row, a + 1, 0, para, momentX, momentY);
+                            }
+                            if (momentX.Count == 0)
+                            {
+                                momentX.AddRange(fields.Select(f => 0));
+                                momentY.AddRange(fields.Select(f => 0));
+                            }
+                            foreach (var ch in ip.EnabledChannels)
+                            {
+                                var files = sources(ch.Number);
+                                if (!files.TrueForAll(File.Exists))
+                                {
+                                    continue;
+                                }
+                                string dest = Path.Combine(destFolder, ImageUtility.CreateCVFileName(well.Number, a + 1, t, z, ch.Number, false, false));
+                                tileMaker.MakeMontageImage(files, dest, Path.GetFileName(dest), col, row, a + 1, t, para, momentX, momentY, compressOption);
+                            }
+                        }
+                    }
+                }
+            }
         }
     }
 }

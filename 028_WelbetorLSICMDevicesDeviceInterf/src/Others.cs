@@ -93,7 +93,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         State_InCalculation = 4,
         // Names the connection manager uses: not yet initialised, and initialised and idle.
         Init = Uninitialized,
-        Online = Idle
+        Online = Idle,
+        // The incubator door is open or moving (011 LoaderICM).
+        IncubatorDoor = 5,
     }
 
     public enum OnOff

@@ -230,7 +230,7 @@ namespace Welbetor.LS.ICM.Model.Models
             string lensCalibrationFilePath,
             string afParameterFilePath,
             string laserCalibrationFilePath,
-            bool useDummyCamera,
+            bool useDummyCamera = false,
             ZPositions zPositions = null,
             bool doCreateDefaultFile = false,
             string systemCollectionAttachmentFolder = null,
@@ -550,6 +550,15 @@ namespace Welbetor.LS.ICM.Model.Models
             return config;
         }
 
+        /// <summary>
+        /// The default equipment: the ICM one, which LoadEquipmentFiles also makes when no
+        /// configuration file exists.
+        /// </summary>
+        public static EquipmentConfiguration GenDefaultEquipmentConfiguration()
+        {
+            return GenDefaultEquipmentConfigurationICM();
+        }
+
         /// <summary>EquipmentConfigurationの初期値（ICM用カメラ）を生成する。</summary>
         public static EquipmentConfiguration GenDefaultEquipmentConfigurationICM()
         {
@@ -584,6 +593,12 @@ namespace Welbetor.LS.ICM.Model.Models
         private static void SetDefaultCV1000EquipmentConfig(ref EquipmentConfiguration config)
         {
             config.CameraPortInfos = new List<CameraPortInformation> { GetCameraC9100_13() };
+        }
+
+        /// <summary>The cameras of the default (ICM) equipment.</summary>
+        public static List<CameraPortInformation> GetCameraList()
+        {
+            return GetCameraListICM();
         }
 
         /// <summary>

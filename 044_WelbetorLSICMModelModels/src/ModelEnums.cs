@@ -21,7 +21,10 @@ namespace Welbetor.LS.ICM.Model.Models
         RetrySuccessed,
         NearestField,
         Previous,
-        ReferDataNone
+        ReferDataNone,
+        MissingReferenceLog,
+        UnexpectedReferenceLog,
+        ReferenceLogAvailableWithNarrowSpacing
     }
 
     public enum EAnalysisMode
@@ -31,7 +34,10 @@ namespace Welbetor.LS.ICM.Model.Models
         SingleObjectAnalyze,
         OneFieldAnalyze,
         PreRecAnalyze,
-        PastAnalyze
+        PastAnalyze,
+        AnalysisForTargetObjectOnly,
+        AnalysisForLinkMapOfTargetObject,
+        AnalyzeOnly
     }
 
     public enum ECaptureRange
@@ -54,7 +60,8 @@ namespace Welbetor.LS.ICM.Model.Models
     {
         DisConnected,
         Connected,
-        Connecting
+        Connecting,
+        LidOpen
     }
 
     public enum EFirmStatus
@@ -125,10 +132,12 @@ namespace Welbetor.LS.ICM.Model.Models
         AnalyzingOnly,
         TipRackReading,
         Sampling,
-        // Names the action items use for two of the states above: Measuring is Recording (their
+        // Names the action items use for states above: Measuring is Recording (their
         // status text reads "Recording"), Aborting is StopWaiting (shown as "Stop Waiting").
         Measuring = Recording,
-        Aborting = StopWaiting
+        Aborting = StopWaiting,
+        // No measurement running (the loader hides its notice only then).
+        Ready = Idle
     }
 
     public enum EOperationMode
@@ -149,13 +158,16 @@ namespace Welbetor.LS.ICM.Model.Models
         LowSN,
         SecondPeakLost,
         SampleLost,
-        Undefined
+        Undefined,
+        CalculationError
     }
 
     public enum EPeakDetectionMode
     {
         Single,
-        Double
+        Double,
+        // The name the cover-glass measurement uses: detection with two peaks.
+        TwoPeaks = Double
     }
 
     /// <summary>
@@ -186,7 +198,8 @@ namespace Welbetor.LS.ICM.Model.Models
     public enum EProtocolStatus
     {
         CQ,
-        HDD
+        HDD,
+        ResetMeasurementStatus
     }
 
     public enum ERecordingMode
@@ -198,7 +211,8 @@ namespace Welbetor.LS.ICM.Model.Models
         CurrentArea,
         SampleSearch,
         PreRec,
-        Rec
+        Rec,
+        PFS_ZStack
     }
 
     public enum ERecordingStatus
@@ -213,7 +227,8 @@ namespace Welbetor.LS.ICM.Model.Models
     public enum ESampleKindAs
     {
         Dish,
-        Slide
+        Slide,
+        ByLens
     }
 
     /// <summary>
@@ -242,7 +257,10 @@ namespace Welbetor.LS.ICM.Model.Models
         GlassLower,
         GlassUpper,
         Medium_Air,
-        Air_Immersion
+        Air_Immersion,
+        // Names the action items use for the cover glass's bottom (lower) surface.
+        Botm = GlassLower,
+        BottomSurface = GlassLower
     }
 
     public enum ETubePumpType

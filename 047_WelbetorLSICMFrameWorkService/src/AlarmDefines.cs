@@ -495,5 +495,16 @@ public enum AlarmDefines
     // until the numbers are known.
     MTFLOGIC_MTFMEASURE_006 = 8101,
     StageMotorInterlock = 8102,
+    // The names the action components (001) and the start-up (011) use for the alarms of these
+    // codes (the AF warnings carry the code in their names).
+    WARN_AF_ERROR_CANNOT_GET_FOCUS_1206 = AutoFocusCurrentFieldFaild_Nearest,
+    WARN_AF_ERROR_IN1PLUS_1207 = AutoFocusCurrentFieldFaild_Previous,
+    WARN_AF_ERROR_CANNOT_GET_FOCUS_AND_NO_REFERENCE_1208 = AutoFocusCurrentFieldFaild_Teaching,
+    SYSTEM_ERROR_SYSTEM_LOG_OPEN = SYSTEM_LOG_EXCEPTION,
+    SYSTEM_ERROR_MEASUREMENT_LOG = MEASUREMENT_LOG_EXCEPTION,
+    // A channel's laser not in the beam model, in alarm, not stable (001 ActionItemCH).
+    IMGLIB_COLORMERGEIMAGEALIGNLOGIC_036 = 8014,
+    IMGLIB_COLORMERGEIMAGEALIGNPROC_P102 = 8015,
+    IMGLIB_COLORMERGEIMAGEALIGNPROC_P101 = 8016,
     #endregion
 }

@@ -90,7 +90,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         SUSPENDED = -1,
         DISABLE,
         READY,
-        ENABLE
+        ENABLE,
+        // LensMounted: the lens is mounted and set up, ready to be filled (001 ActionItemWILControl).
+        LensMounted = READY,
     }
 
     public enum WILState

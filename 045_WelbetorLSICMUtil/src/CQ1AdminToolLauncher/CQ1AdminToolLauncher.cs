@@ -9,6 +9,11 @@ namespace Welbetor.LS.ICM.Util
         public enum Setting8dot3Option
         {
             Enable = 0,
+            // The low bits carry the fsutil value; the flags above them tell the tool what to do
+            // with files whose short names change (the instrument program's start passes them).
+            Mask = 0x0000000F,
+            HideExistingIfMoved = 0x00000010,
+            MoveAvatedExisstingFile = 0x00000020,
         }
     }
 }

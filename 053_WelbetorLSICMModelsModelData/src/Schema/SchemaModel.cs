@@ -382,6 +382,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         LoadAllZSlices = All,
         SingleSlice = Center1,
         SeveralSlice = NSlices,
+        // The administration tool's (005) name for one slice.
+        OneSection = Center1,
     }
 
     /// <remarks/>
@@ -414,6 +416,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         MM,
         NoneMM,
         SS_Z,
+        // The administration tool's (005) names: Robot_SS2000 is the SS2000 handler; RobotOnly (no
+        // handler), SmartFeeder2000 and CQ (the CQV's handler) are kinds of their own.
+        RobotOnly = 200,
+        SmartFeeder2000,
+        CQ,
+        Robot_SS2000 = SS2000,
     }
 
     /// <remarks/>
@@ -500,6 +508,13 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         // one (analog heaters).
         Medium = 6,
         Separate = 7,
+        // The administration tool's (005) names: ICM1000 and CQ1000 are the ICM and the CQ; the
+        // high-resolution model, Inspection and Mounter are machines of their own.
+        ICM1000 = ICM,
+        CQ1000 = CQ,
+        ICM_HighResolution = 8,
+        Inspection = 9,
+        Mounter = 10,
     }
 
     /// <remarks/>
@@ -522,6 +537,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         ZStakingPriority,
         /// <remarks/>
         ChannelPriority,
+        // Focus on depth (channel Z offsets applied before capture) and TIRF (channel Z offset 0), 001.
+        FocusOnDepth,
+        TIRF,
     }
 
     /// <remarks/>
@@ -541,6 +559,13 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         LiPict,
         // The application icon resource (019 SerialComToolWindow looks it up by this name).
         ICMApp,
+        // Resources the start-up (011) and the administration tool (005) look up by name (ToString), so
+        // they are names of their own, not other names of the resources above.
+        AlarmInfo,
+        WindowIcon,
+        SplashImage,
+        LicenceText,
+        AlarmDefineData,
     }
 
     /// <remarks/>
@@ -822,6 +847,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         NIL = 5,
         LIGHT,
         Multi_Immersion,
+        // WI is the action components' (001) name for Water; OilAndTank (an oil lens with an oil tank)
+        // and MiddleLayer are kinds of their own.
+        WI = Water,
+        OilAndTank = 8,
+        MiddleLayer,
     }
 
     /// <remarks/>
@@ -854,6 +884,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// 常にデバイス補正値を焦点とする
         /// </summary>
         Nothing,
+        // A container whose AF detects the plate (001: AF is not run).
+        Plate,
     }
 
 
@@ -904,6 +936,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// 先読み
         /// </summary>
         Prediction,
+        // The laser AF kinds the action components (001) name: rapid (a near field's AF data of the same
+        // time point), by the AF-curve parameter, and after automatic surface detection.
+        Rapid,
+        AFCurveUsingParameter,
+        AutoFocusAfterAutoSurfaceDetection,
     }
 
     /// <remarks/>
@@ -973,6 +1010,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         IndependentNode,
         // The node type of a link tree root (044 analysis protocol).
         Node,
+        // The object node of a single-object link tree (002 AnalysisListMaker).
+        Obj,
     }
 
     /// <remarks/>

@@ -26,6 +26,7 @@ namespace Welbetor.Tests
             var remote = DeviceEmulatorSite.Open(out var port);
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            var micronParPulse = ZPositionMotorWrap.MicronParPulse;
             ZPositionMotorWrap.MicronParPulse = 0.1m;
             ZPositionMotorWrap.CurrentFieldsAFZeroPosition_mm = 1m;
             try
@@ -34,6 +35,7 @@ namespace Welbetor.Tests
             }
             finally
             {
+                ZPositionMotorWrap.MicronParPulse = micronParPulse;
                 ZPositionMotorWrap.CurrentFieldsAFZeroPosition_mm = null;
                 Thread.CurrentThread.CurrentCulture = culture;
                 remote.Close();

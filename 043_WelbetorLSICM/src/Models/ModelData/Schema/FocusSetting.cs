@@ -98,6 +98,34 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
 
         /// <summary>
+        /// Whether laser AF is used: the action components' (001) name for IsAutoFocusEnabled.
+        /// </summary>
+        public bool IsUseAF
+        {
+            get { return IsAutoFocusEnabled; }
+        }
+
+        /// <summary>
+        /// Soft focus runs at every time point, not only the first.
+        /// </summary>
+        private bool isSoftFocusRunEveryTimepoint = true;
+        public bool IsSoftFocusRunEveryTimepoint
+        {
+            get { return isSoftFocusRunEveryTimepoint; }
+            set { isSoftFocusRunEveryTimepoint = value; }
+        }
+
+        /// <summary>
+        /// The laser AF kind.
+        /// </summary>
+        private LaserAFType laserAFType = LaserAFType.EveryField;
+        public LaserAFType LaserAFType
+        {
+            get { return laserAFType; }
+            set { laserAFType = value; }
+        }
+
+        /// <summary>
         /// Get instance from XElement
         /// </summary>
         /// <param name="element">XElement to use</param>
@@ -122,6 +150,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             element.SetAttributeValue(ns + "AFFocusLocation", this.AFFocusLocation);
             element.SetAttributeValue(ns + "ImageFocusRange", this.ImageFocusRange);
             element.SetAttributeValue(ns + "ImageFocusSlices", this.ImageFocusSlices);
+            element.SetAttributeValue(ns + "IsSoftFocusRunEveryTimepoint", this.IsSoftFocusRunEveryTimepoint);
+            element.SetAttributeValue(ns + "LaserAFType", this.LaserAFType);
             // SFParameter must not be null here or this throws; GetInstance and the GenDefault
             // methods always set it.
             element.Add(this.SFParameter.GetElement());
@@ -159,6 +189,17 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             this.AFFocusLocation = (FocusLocationType)Enum.Parse(typeof(FocusLocationType), element.Attribute(ns + "AFFocusLocation").Value);
             this.ImageFocusRange = (decimal)element.Attribute(ns + "ImageFocusRange");
             this.ImageFocusSlices = (int)element.Attribute(ns + "ImageFocusSlices");
+            // Files written before these settings existed keep the defaults.
+            xAttr = element.Attribute(ns + "IsSoftFocusRunEveryTimepoint");
+            if (xAttr != null)
+            {
+                this.IsSoftFocusRunEveryTimepoint = (bool)xAttr;
+            }
+            xAttr = element.Attribute(ns + "LaserAFType");
+            if (xAttr != null)
+            {
+                this.LaserAFType = (LaserAFType)Enum.Parse(typeof(LaserAFType), xAttr.Value);
+            }
             // A missing SFParameter child passes null to SFParameter.GetInstance, which fails when
             // it reads attributes.
             this.SFParameter = SFParameter.GetInstance(element.Element(ns + SFParameter.Element_Name));

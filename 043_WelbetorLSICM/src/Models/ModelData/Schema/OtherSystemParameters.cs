@@ -85,6 +85,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         public double DataDriveMarginGB { get; set; }
 
+        // Start-up (011 LoaderICM) checks the display scaling and stops when it is not supported.
+        public bool IsCheckDisplayDPI { get; set; } = true;
+
         #endregion
 
         #region "Get XML Element From Instance"
@@ -121,6 +124,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             element.Add( new XElement( ns + "NumberOfSuppressGCWithImageStackMerge", NumberOfSuppressGCWithImageStackMerge ) );
             element.Add( new XElement( ns + "SystemDriveMarginGB", SystemDriveMarginGB ) );
             element.Add( new XElement( ns + "DataDriveMarginGB", DataDriveMarginGB ) );
+            element.Add( new XElement( ns + "IsCheckDisplayDPI", IsCheckDisplayDPI ) );
 
             return element;
         }
@@ -143,6 +147,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             NumberOfSuppressGCWithImageStackMerge = (int?)element.Element( ns + "NumberOfSuppressGCWithImageStackMerge") ?? 1000;
             SystemDriveMarginGB = (double?)element.Element( ns + "SystemDriveMarginGB") ?? 0d;
             DataDriveMarginGB = (double?)element.Element( ns + "DataDriveMarginGB") ?? 0d;
+            IsCheckDisplayDPI = (bool?)element.Element( ns + "IsCheckDisplayDPI") ?? true;
         }
         #endregion
 

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using GalaSoft.MvvmLight;
+using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
+using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
@@ -21,6 +23,10 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         private StatusManager<ERecordingMode> recordingMode = new StatusManager<ERecordingMode>();
         private StatusManager<EMeasurementStatus> measurementStatus = new StatusManager<EMeasurementStatus>();
         private StatusManager<WILCondition> waterImmersionLensStatus = new StatusManager<WILCondition>();
+        private StatusManager<SystemState> equipmentSystemState = new StatusManager<SystemState>();
+        private StatusManager<EProtocolStatus> protocolStatus = new StatusManager<EProtocolStatus>();
+        private EquipmentStatusMonitor equipmentStatusMonitor = new EquipmentStatusMonitor();
+        private EquipmentStatusMonitor handlingEquipmentStatusMonitor = new EquipmentStatusMonitor();
         private AFPeaks afErrorPeaks;
         private AFPeaks afContinuousPeaks;
         private FootPrintCursor footPrintCursor = new FootPrintCursor();
@@ -110,6 +116,49 @@ namespace Welbetor.LS.ICM.Model.ViewModels
             get { return source.SerialNumber; }
         }
 
+        public StatusManager<SystemState> EquipmentSystemState
+        {
+            get { return equipmentSystemState; }
+        }
+
+        public StatusManager<EProtocolStatus> ProtocolStatus
+        {
+            get { return protocolStatus; }
+        }
+
+        /// <summary>Option units of the instrument that the equipment status shows.</summary>
+        public EquipmentStatusMonitor EquipmentStatusMonitor
+        {
+            get { return equipmentStatusMonitor; }
+        }
+
+        /// <summary>Option units of the handling unit (SS2000) that its status shows.</summary>
+        public EquipmentStatusMonitor HandlingEquipmentStatusMonitor
+        {
+            get { return handlingEquipmentStatusMonitor; }
+        }
+
+        /// <summary>Lens top limit of the measurement (the MeasurementContext's).</summary>
+        public Func<Position> GetLensTopLimitMOrg
+        {
+            get { return source.GetLensTopLimitMOrg; }
+            set { source.GetLensTopLimitMOrg = value; }
+        }
+
+        /// <summary>Autofocus search top limit of the measurement (the MeasurementContext's).</summary>
+        public Func<Position> GetAfSerchTopLimitMOrg
+        {
+            get { return source.GetAfSerchTopLimitMOrg; }
+            set { source.GetAfSerchTopLimitMOrg = value; }
+        }
+
+        /// <summary>Sample stage origin of the measurement (the MeasurementContext's).</summary>
+        public Func<Position> GetZ0PosMOrg
+        {
+            get { return source.GetZ0PosMOrg; }
+            set { source.GetZ0PosMOrg = value; }
+        }
+
         public StatusManager<WILCondition> WaterImmersionLensStatus
         {
             get { return waterImmersionLensStatus; }
@@ -172,5 +221,21 @@ namespace Welbetor.LS.ICM.Model.ViewModels
             SFPoints = points;
             RaisePropertyChanged(nameof(SFPoints));
         }
+    }
+
+    /// <summary>
+    /// Which option units an equipment status shows (set by the loader from the equipment).
+    /// </summary>
+    public class EquipmentStatusMonitor : ViewModelBase
+    {
+        public bool IsTemperatureControlUnitMounted { get; set; }
+
+        public bool IsHumidityControlUnitMounted { get; set; }
+
+        public bool IsCo2ControlUnitMounted { get; set; }
+
+        public bool IsEditableCO2Concentration { get; set; }
+
+        public bool UseDummySerialDevice { get; set; }
     }
 }

@@ -1,0 +1,11 @@
+using Welbetor.LS.ICM.ActionList.ActionListMaker;
+
+namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
+{
+    public partial class MainViewModel
+    {
+        public ActionListMaker ActionListMaker { get; set; }
+
+        public AnalysisListMaker AnalysisListMaker { get; set; }
+    }
+}

@@ -1,0 +1,139 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using GalaSoft.MvvmLight;
+using Welbetor.LS.ICM.Devices.DeviceInterface;
+using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.FrameWorkService;
+using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Model.ViewModels;
+using Welbetor.LS.ICM.OperationWindowICM.Commands;
+using Welbetor.LS.ICM.OperationWindowICM.Views;
+
+namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
+{
+    /// <summary>
+    /// The main window's view model. LoaderICM fills it (app model, device managers, action list
+    /// makers) before the main window is shown; the window's Closing and Closed end the program.
+    /// </summary>
+    public partial class MainViewModel : ViewModelBase
+    {
+        public static MainViewModel Current { get; } = new MainViewModel();
+
+        public MainViewModel()
+        {
+            this.MainCommands = new MainCommands();
+            this.MenuCommands = new MenuCommands();
+        }
+
+        public AppModel AppModel { get; set; }
+
+        public MeasurementContextViewModel MeasurementContextViewModel
+        {
+            get { return this.AppModel?.MeasurementContextViewModel; }
+        }
+
+        /// <summary>
+        /// The current experiment's protocol.
+        /// </summary>
+        public ProtocolProvider ProtocolProvider
+        {
+            get { return this.AppModel?.Experiment.CurrentProtocol; }
+        }
+
+        public MainCommands MainCommands { get; }
+
+        public MenuCommands MenuCommands { get; }
+
+        public StatusNoticeViewModel StatusNoticeViewModel { get; } = new StatusNoticeViewModel();
+
+        public ConnectionManagerViewModel ConnectionManagerViewModel { get; } = new ConnectionManagerViewModel();
+
+        public ViewerViewModel ViewerViewModel { get; } = new ViewerViewModel();
+
+        /// <summary>
+        /// The time-lapse condition shown in the status bar. Typed ViewModelBase while 044's
+        /// TimelapseConditionViewModel stays out of its build (its estimates are not written); null until then.
+        /// </summary>
+        public ViewModelBase TimelapsConditionViewModel { get; set; }
+
+        public IDeviceManageable DeviceManager { get; set; }
+
+        public IExtendedDeviceManageable ExtendedDeviceManager { get; set; }
+
+        /// <summary>
+        /// The handling unit's device manager; null on equipment without handling.
+        /// </summary>
+        public IHandlingDeviceManageable HandlingDeviceManager { get; private set; }
+
+        public void InitializeHandlingDeviceAccessor(EquipmentProvider equipmentProvider, ConnectionManager connectionManager)
+        {
+            this.HandlingDeviceManager = equipmentProvider.HasHandling ? connectionManager.HandlingDeviceManager : null;
+        }
+
+        /// <summary>
+        /// Only the CQV drives an indicator light; other equipment has none (null).
+        /// </summary>
+        public IndicatorController GetIndicatorController(EquipmentProvider equipmentProvider)
+        {
+            if (!equipmentProvider.IsCQV)
+            {
+                return null;
+            }
+            return new IndicatorControllerCQV() { ExtendedDeviceManager = this.ExtendedDeviceManager };
+        }
+
+        /// <summary>
+        /// Stops the image acquisition at once; a failure is handed back, not thrown.
+        /// </summary>
+        public void StopMeasurementImmediately(out Exception exception)
+        {
+            exception = null;
+            try
+            {
+                this.MainCommands.ImageAcquisition?.AcquisitionExit();
+            }
+            catch (Exception ex)
+            {
+                exception = ex;
+            }
+        }
+
+        /// <summary>
+        /// The main window is closing: a running measurement is stopped first.
+        /// </summary>
+        public void OnClosing(object sender, CancelEventArgs e)
+        {
+            this.StopMeasurementImmediately(out var ex);
+            if (ex != null)
+            {
+                Provider.Current.WriteLog(new HandledException() { Information = "Failed to stop the measurement on closing.", InnerException = ex });
+            }
+        }
+
+        public void OnClosed(object sender, EventArgs e)
+        {
+            this.TerminateProcess();
+        }
+
+        /// <summary>
+        /// Readies the shutdown: the devices are disconnected and the application ends with the main window.
+        /// </summary>
+        public void TerminateProcess()
+        {
+            this.ConnectionManagerViewModel.Source?.PortClose();
+            if (Application.Current != null)
+            {
+                Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
+            }
+        }
+
+        /// <summary>
+        /// Brings the main window, shown just before, to the front.
+        /// </summary>
+        public void ShowInitialWindow()
+        {
+            WindowManager.Current.MainWindow?.Activate();
+        }
+    }
+}

@@ -1,0 +1,3 @@
+// Namespaces that files of this assembly import (using) but whose types are not part of any
+// folder of the repo; declared here so that the using directives resolve.
+namespace Welbetor.LS.ICM.Models.ModelData.Component.Microscope { }
