@@ -2,7 +2,7 @@ using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Model.ViewModels;
-using Welbetor.LS.ICM.Model.Models.ImageDeliverer;
+using static Welbetor.LS.ICM.Model.Models.ImageDeliverer;
 
 namespace Welbetor.LS.ICM.ActionList.ActionComponents
 {

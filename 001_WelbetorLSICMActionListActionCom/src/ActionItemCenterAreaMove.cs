@@ -7,7 +7,7 @@ using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Devices.DeviceManager;
-using Welbetor.LS.ICM.Model.Models.ImageDeliverer;
+using static Welbetor.LS.ICM.Model.Models.ImageDeliverer;
 using Welbetor.LS.ICM.Model.ViewModels;
 
 namespace Welbetor.LS.ICM.ActionList.ActionComponents

@@ -12,7 +12,7 @@ using Welbetor.LS.ICM.Model.Models.R104;
 using System.Windows;
 using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.Model.ViewModels;
-using Welbetor.LS.ICM.Model.Models.ImageDeliverer;
+using static Welbetor.LS.ICM.Model.Models.ImageDeliverer;
 
 namespace Welbetor.LS.ICM.ActionList.ActionComponents
 {

@@ -5,7 +5,7 @@ using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using System;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
-using Welbetor.LS.ICM.Model.Models.ImageDeliverer;
+using static Welbetor.LS.ICM.Model.Models.ImageDeliverer;
 
 namespace Welbetor.LS.ICM.ActionList.ActionComponents
 {

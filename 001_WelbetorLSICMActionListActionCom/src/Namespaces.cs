@@ -6,5 +6,4 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager.Exceptions { }
 namespace Welbetor.LS.ICM.Model.Exceptions { }
 namespace Welbetor.LS.ICM.FrameWorkService.Common { }
 namespace Welbetor.LS.ICM.Devices.Util.LocalizeResource { }
-namespace Welbetor.LS.ICM.Model.Models.ImageDeliverer { }
 namespace LocalizeResource { }

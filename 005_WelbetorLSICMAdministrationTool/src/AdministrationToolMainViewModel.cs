@@ -704,11 +704,11 @@ namespace Welbetor.LS.ICM.AdministrationTool
             MethodType methodType;
             if (lightSource.ToLightSourceParameter().Type == LightSourceType.Laser)
             {
-                methodType = useCSU ? MethodType.Confocal : MethodType.Epi;
+                methodType = useCSU ? MethodType.ConfocalFluorescence : MethodType.Epi;
             }
             else
             {
-                methodType = MethodType.Bright;
+                methodType = MethodType.BrightField;
             }
 
             var channel = new Channel()

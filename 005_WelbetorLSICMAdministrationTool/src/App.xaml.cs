@@ -129,12 +129,12 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
             if (argsModel.MachineType == "ICM")
             {
-                administrationToolModel.Initialize(ModelData_MachineType.ICM1000, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.None);
                 exeFileName = cq1exe;
             }
             else if (argsModel.MachineType == "CQ")
             {
-                administrationToolModel.Initialize(ModelData_MachineType.CQ1000, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.None);
                 exeFileName = cqvexe;
             }
             else if (argsModel.MachineType == "CV1000")
@@ -143,20 +143,20 @@ namespace Welbetor.LS.ICM.AdministrationTool
             }
             else if (argsModel.MachineType == "SS2000")
             {
-                administrationToolModel.Initialize(ModelData_MachineType.ICM1000, ModelData_HandlingMachineType.SS2000);
+                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.SS2000);
                 exeFileName = ss2000exe;
             }
             else if (exeFileName == cq1exe)
             {
-                administrationToolModel.Initialize(ModelData_MachineType.ICM1000, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.None);
             }
             else if (exeFileName == cqvexe)
             {
-                administrationToolModel.Initialize(ModelData_MachineType.CQ1000, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.None);
             }
             else if (exeFileName == ss2000exe)
             {
-                administrationToolModel.Initialize(ModelData_MachineType.ICM1000, ModelData_HandlingMachineType.SS2000);
+                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.SS2000);
             }
             else
             {

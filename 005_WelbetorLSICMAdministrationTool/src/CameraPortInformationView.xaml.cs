@@ -359,7 +359,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
                         List<CameraParameter> cameraParameters;
                         try
                         {
-                            cameraParameters = CameraParameterFactory.GetDcamCameraParameter(isPreview: true, IsDcamIPC);
+                            cameraParameters = CameraParameterFactory.GetDcamCameraParameter(true, IsDcamIPC);
                         }
                         catch (KeyNotFoundException)
                         {
@@ -427,7 +427,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
                     }
 
                     // 指定の画像撮影装置、情報が見当たらない場合は接続したとみなさない。
-                    var parameter = _source.CameraParameter; 
+                    var cameraParameter = _source.CameraParameter; 
                     // Every grabber that gets this far, including the dummy, must be reported as
                     // connected or the error below is raised.
                     bool isConnect = CameraAssignManager.Current.CameraHasConnected(_source);
@@ -501,7 +501,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             // Replaces the source's camera parameter; the settings file is named after the camera,
             // with .ini for the first grabber type and .dat for the second.
             _source.CameraParameter = CameraParameterFactory.CreateCameraLinkParameter(
-                cameraName, CameraParameter.ECameraGainType.LowLight, FolderUtil.GetSystemConfiguration(planningBase: true),
+                cameraName, CameraParameter.ECameraGainType.LowLight, FolderUtil.GetSystemConfiguration(true),
                 CameraParameterFactory.GetCameraDirectoryOfRelativePath(cameraName), grabberName,
                 deviceType, deviceName, deviceId, channel, comPort,
                 "", CameraParameterFactory.GetFrameGrabberDirectoryOfRelativePath(grabberName, cameraName.ToString() + fileType), rotation);

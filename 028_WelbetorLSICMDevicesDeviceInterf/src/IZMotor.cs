@@ -45,6 +45,14 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Change = 29,
         FirstPosition = FIRST,
         Bottom = BOTTOM,
+        // The engineering tool's (019) name for ORIGIN.
+        Origin = ORIGIN,
+        // Positions the engineering tool (019) names, of their own; no Z motor device maps them yet.
+        VIEW = 30,
+        MOUSE = 31,
+        ESCAPE = 32,
+        INSTRUMENT = 33,
+        Obj = 34,
     }
 
     public interface IZMotor

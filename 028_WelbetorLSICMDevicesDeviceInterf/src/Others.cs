@@ -70,13 +70,19 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Origin,
         Low,
         Middle,
-        Fast
+        Fast,
+        // The engineering tool's (019) names: High is Fast; SPEED_5 is a speed of its own (the fifth).
+        SPEED_5,
+        High = Fast,
     }
 
     public enum MotorCoff
     {
         CurrentOn,
-        CurrentOff
+        CurrentOff,
+        // The engineering tool's (019) names for the motor current on / off.
+        ON = CurrentOn,
+        OFF = CurrentOff,
     }
 
     /// <summary>
@@ -126,6 +132,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         /// <summary>
         /// UnKnown is 9999, away from the error codes, which are 0 or negative.
         /// </summary>
-        UnKnown = 9999
+        UnKnown = 9999,
+        // The engineering tool's (019) names: Success is OK; OFF and Not_Detected are the status a
+        // reading starts from before the sensor fills it in, as UnKnown.
+        Success = OK,
+        OFF = UnKnown,
+        Not_Detected = UnKnown,
     }
 }

@@ -5,7 +5,5 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
     public partial class MainViewModel
     {
         public ActionListMaker ActionListMaker { get; set; }
-
-        public AnalysisListMaker AnalysisListMaker { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using GalaSoft.MvvmLight;
+using Welbetor.LS.ICM.ActionList.ActionListMaker;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.FrameWorkService;
@@ -56,6 +57,8 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         /// TimelapseConditionViewModel stays out of its build (its estimates are not written); null until then.
         /// </summary>
         public ViewModelBase TimelapsConditionViewModel { get; set; }
+
+        public AnalysisListMaker AnalysisListMaker { get; set; }
 
         public IDeviceManageable DeviceManager { get; set; }
 

@@ -1,12 +1,7 @@
-using DeviceManagerControl.MessageAndEventUtil;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using ICMTool.Common;
 using Welbetor.LS.ICM.EngineeringTool.Model;
 using Welbetor.LS.ICM.EngineeringTool.View;
-using Welbetor.LS.ICM.Model.ADOModel;
-using Welbetor.LS.ICM.Model.DbModel;
-using Welbetor.LS.ICM.Model.Util;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Model.Provider;
 using Welbetor.LS.ICM.Devices.DeviceManager;
@@ -22,7 +17,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
-using static Welbetor.LS.ICM.Devices.DeviceInterface.CQV.CQVNames;
 
 namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 {

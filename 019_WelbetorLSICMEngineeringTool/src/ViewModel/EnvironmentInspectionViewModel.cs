@@ -2240,9 +2240,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                // Initialised because the out parameter must be assigned before it can be used.
+                // Initialised because the ref parameter must be assigned before it is passed.
                 ThermoSensorStatus thermoSensorStatus = ThermoSensorStatus.OFF;
-                CurrentTemp = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(SelectedSensor, out thermoSensorStatus);
+                CurrentTemp = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(SelectedSensor, ref thermoSensorStatus);
                 CurrentStatus = thermoSensorStatus;
                 CurrentAlarmTemp = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureContorolSensor.GetAlarmTemp(SelectedSensor);
                 this.IsReadSensorParams = true;

@@ -9,7 +9,6 @@ using Welbetor.LS.ICM.EngineeringTool.Model;
 using Welbetor.LS.ICM.EngineeringTool.View;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
-using Welbetor.LS.ICM.Models.ModelData.Schema.Device;
 
 namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 {

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Input;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
-using Welbetor.LS.ICM.EngineeringTool.Util;
 using Welbetor.LS.ICM.EngineeringTool.View;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;

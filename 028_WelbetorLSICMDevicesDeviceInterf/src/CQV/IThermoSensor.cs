@@ -22,7 +22,26 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         BottomStage2,
         BottomStage3,
         Ambient,
-        HumidificationBlock
+        HumidificationBlock,
+        // The names the engineering tool's environment inspection (019) lists the sensors by.
+        ObjectiveLens_NO1 = ObjLens1,
+        ObjectiveLens_NO2 = ObjLens2,
+        ObjectiveLens_NO3 = ObjLens3,
+        ObjectiveLens_NO4 = ObjLens4,
+        ObjectiveLens_NO5 = ObjLens5,
+        ObjectiveLens_NO6 = ObjLens6,
+        TopStage_NO1 = TopStage1,
+        TopStage_NO2 = TopStage2,
+        TopStage_NO3 = TopStage3,
+        ChamberSensor = Chamber,
+        MiddleStage_NO1 = MiddleStage1,
+        MiddleStage_NO2 = MiddleStage2,
+        BottomStage_NO1 = BottomStage1,
+        BottomStage_NO2 = BottomStage2,
+        BottomStage_NO3 = BottomStage3,
+        AmbientSensor = Ambient,
+        AMBIENT = Ambient,
+        StageBlock = HumidificationBlock,
     }
 
     /// <summary>
@@ -34,7 +53,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         Board2,
         Board3,
         Board4,
-        Board6 = 6
+        Board6 = 6,
+        // The engineering tool's (019) name for Board1.
+        ThermoBoard1 = Board1,
     }
 
     /// <summary>
@@ -64,7 +85,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         Thermistor2,
         Thermistor3,
         Thermistor4,
-        Thermistor5
+        Thermistor5,
+        // The engineering tool's (019) name for the jig's first temperature.
+        T1 = Temperature,
     }
 
     /// <summary>
@@ -270,7 +293,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         DrainageSyringe1,
         DrainageSyringe2,
         Ejector,
-        Humidification
+        Humidification,
+        // A value outside the valve list (019 CommandServiceViewModel leaves it out).
+        Unknown = 0,
     }
 
     /// <summary>

@@ -9,6 +9,8 @@ namespace Welbetor.LS.ICM.Model.Models.ECParam
         BlueWhite,
         CQ1,
         SS2000,
-        CQ
+        CQ,
+        // The CQV incubator's cover (EnvironmentControlParameter.IsCQVIncubator names it CQ).
+        CQV = CQ
     }
 }

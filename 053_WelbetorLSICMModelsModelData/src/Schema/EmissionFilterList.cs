@@ -188,6 +188,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// Lists every filter available for ICM, including three not in the default set; wheel
         /// positions are not assigned.
         /// </summary>
+        /// <summary>The plain list of all filters (005 TargetEquipmentInfo falls back to it): the ICM one.</summary>
+        public static EmissionFilterList GetAllFilter()
+        {
+            return GetAllFilterICM();
+        }
+
         public static EmissionFilterList GetAllFilterICM()
         {
             EmissionFilterList resFilters = new EmissionFilterList()

@@ -571,6 +571,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// are assigned. Each call builds new lens objects, so callers may change them without
         /// affecting other lists.
         /// </summary>
+        /// <summary>The plain list of all objective lenses (005 TargetEquipmentInfo falls back to it): the ICM one.</summary>
+        public static List<ObjectiveLens> GetAllObjectiveLenses()
+        {
+            return GetAllObjectiveLensesICM();
+        }
+
         public static List<ObjectiveLens> GetAllObjectiveLensesICM()
         {
             List<ObjectiveLens> instance = new List<ObjectiveLens>();

@@ -344,6 +344,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         WellPlate_MoveLens = 6101,
         WellPlateEx_MoveLens = 6102,
         WellArea_MoveLens = 6103,
+        // The engineering tool's (019) environment inspection names for the holders whose environment
+        // tables the instrument model (044 EnvironmentControlParameter) keys by 4001 (CQV) and 3000 (CQ1).
+        DefaultHolder = CQAttachmentEnviroment,
+        CQ1DefaultHolder = ICMAttachment,
     }
 
     /// <remarks/>
@@ -508,13 +512,13 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         // one (analog heaters).
         Medium = 6,
         Separate = 7,
-        // The administration tool's (005) names: ICM1000 and CQ1000 are the ICM and the CQ; the
-        // high-resolution model, Inspection and Mounter are machines of their own.
-        ICM1000 = ICM,
-        CQ1000 = CQ,
+        // Machines of their own the administration tool (005) names: the high-resolution model,
+        // Inspection and Mounter.
         ICM_HighResolution = 8,
         Inspection = 9,
         Mounter = 10,
+        // A machine of its own with its own motor list (019 MotorViewModel).
+        IDL = 11,
     }
 
     /// <remarks/>

@@ -156,6 +156,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <summary>
         /// default values
         /// </summary>
+        /// <summary>The plain default (005 TargetEquipmentInfo falls back to it): the ICM one.</summary>
+        public static SerialCommunication GenDefault()
+        {
+            return GenDefaultICM();
+        }
+
         public static SerialCommunication GenDefaultICM()
         {
             return new SerialCommunication()

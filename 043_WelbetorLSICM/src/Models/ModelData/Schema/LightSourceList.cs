@@ -167,6 +167,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// Get all light source object on ICM.
         /// </summary>
         /// <returns>light souce collection</returns>
+        /// <summary>The plain list of all light sources (005 TargetEquipmentInfo falls back to it): the ICM one.</summary>
+        public static LightSourceList GetAllLightSource()
+        {
+            return GetAllLightSourceICM();
+        }
+
         public static LightSourceList GetAllLightSourceICM()
         {
             // Currently the same set as the ICM default.

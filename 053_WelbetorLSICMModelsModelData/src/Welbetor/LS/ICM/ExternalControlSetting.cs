@@ -159,6 +159,12 @@ namespace Welbetor.LS.ICM
 				/// <summary>
 				/// 既定値(ICM用)でインスタンスを生成する
 				/// </summary>
+				/// <summary>The plain default (005 TargetEquipmentInfo falls back to it): the ICM one.</summary>
+				public static ExternalControlSetting GenDefault()
+				{
+					return GenDefaultICM();
+				}
+
 				public static ExternalControlSetting GenDefaultICM()
 				{
 						// Enabled with an empty URI; if IsEnabled were dropped from the file, it
