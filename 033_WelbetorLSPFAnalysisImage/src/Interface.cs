@@ -47,6 +47,9 @@ namespace Welbetor.LS.PFAnalysis.Image
         U8,
         U16,
         I32,
-        F32
+        F32,
+        // One-channel names used by the training code (039 TrainSettingManager); the same pixel types as U16 and F32.
+        UInt16_1ch = U16,
+        Float_1ch = F32
     }
 }

@@ -58,6 +58,14 @@ namespace Welbetor.LS.PFData.MetaData {
     ThreeD_Each_Z = 2,
     /// <summary>2次元</summary>
     TwoD = 3,
+    /// <summary>Z block (used by the analysis controller's protocol utility)</summary>
+    Z = 4,
+    /// <summary>time-lapse block</summary>
+    T = 5,
+    /// <summary>Z and time-lapse block</summary>
+    ZT = 6,
+    /// <summary>normal block (default protocol creation)</summary>
+    Normal = 7,
   }
 
   /// <summary>画像形式</summary>

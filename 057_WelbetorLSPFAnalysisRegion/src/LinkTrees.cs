@@ -560,6 +560,121 @@ namespace Welbetor.LS.PFAnalysis.Region
             ToLabelImagePointer(list, image, width, height, stride, regionsList, isDeleteBoudary, dilateSize, z, strokeThickness, isFill);
         }
         /// <summary>
+        /// リンク木ラベル画像を16ビットのポインタへ出力（学習用ラベル画像）
+        /// The labels are painted on a 32-bit buffer as in the overload above, worked on there and written as ushort.
+        /// </summary>
+        /// <param name="targetNode">ノード一覧</param>
+        /// <param name="image">出力ポインタ（16ビット）</param>
+        /// <param name="stride">出力ポインタのバイト幅</param>
+        /// <param name="isPaintLink">true: a region takes the label of its node in the link tree; false: each node's own regions take their own object ID + 1</param>
+        /// <param name="morphCount">size of the square morphology window (morphCount x morphCount)</param>
+        /// <param name="dilationCount">dilations into the background; a background pixel takes a label only when one label alone lies in its window, so objects do not merge</param>
+        /// <param name="erosionCount">erosions after the dilations (a labelled pixel with background in its window becomes background)</param>
+        /// <param name="ignoreTouchingRegion">clears the pixels where two labels touch, so touching objects stay apart</param>
+        public unsafe void ToLabelImagePointer(IEnumerable<LinkNodeInfo> targetNode, IntPtr image, int width, int height, int stride, IEnumerable<YRegions> regionsList, bool isPaintLink, int morphCount, int dilationCount, int erosionCount, bool ignoreTouchingRegion, int z = 1)
+        {
+            int labelStride = width * 4;
+            var label = new int[width * height];
+            fixed (int* labelPointer = label)
+            {
+                if (isPaintLink)
+                {
+                    RegionImageCreator.LinkTreesToLabelImagePointer(targetNode.Select(node => new Tuple<LinkTrees, LinkNodeInfo>(this, node)), (IntPtr)labelPointer, width, height, labelStride, regionsList, z);
+                }
+                else
+                {
+                    foreach (var node in targetNode)
+                    {
+                        var targetRegions = regionsList.SingleOrDefault(item => item.ObjectName == node.SourceObject);
+                        if (targetRegions != null && targetRegions.Count != 0)
+                        {
+                            RegionImageCreator.ToBitmapPointer_Main(targetRegions, (IntPtr)labelPointer, height, labelStride, (region, regionIndex) => (uint)(region[regionIndex].ObjectID + 1), z);
+                        }
+                    }
+                }
+            }
+
+            for (int i = 0; i < dilationCount; i++)
+            {
+                label = MorphLabel(label, width, height, morphCount, true);
+            }
+            for (int i = 0; i < erosionCount; i++)
+            {
+                label = MorphLabel(label, width, height, morphCount, false);
+            }
+
+            fixed (int* labelPointer = label)
+            {
+                if (ignoreTouchingRegion)
+                {
+                    RegionImageCreator.WriteRegionBoundary((IntPtr)labelPointer, width, height, labelStride, 0);
+                }
+            }
+
+            byte* pointer = (byte*)image.ToPointer();
+            for (int y = 0; y < height; y++)
+            {
+                ushort* row = (ushort*)(pointer + y * stride);
+                for (int x = 0; x < width; x++)
+                {
+                    row[x] = (ushort)label[y * width + x];
+                }
+            }
+        }
+
+        /// <summary>
+        /// One dilation (background pixels take the single label of their window) or erosion (labelled pixels with
+        /// background in their window become background) of a label image, with a size x size window.
+        /// </summary>
+        private static int[] MorphLabel(int[] source, int width, int height, int size, bool isDilation)
+        {
+            var result = (int[])source.Clone();
+            int lower = -(size / 2);
+            int upper = lower + size - 1;
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    int value = source[y * width + x];
+                    if (isDilation == (value != 0))
+                    {
+                        continue;
+                    }
+                    int found = 0;
+                    bool isConflict = false;
+                    for (int dy = lower; dy <= upper && !isConflict; dy++)
+                    {
+                        int ny = y + dy;
+                        if (ny < 0 || height <= ny) continue;
+                        for (int dx = lower; dx <= upper; dx++)
+                        {
+                            int nx = x + dx;
+                            if (nx < 0 || width <= nx) continue;
+                            int neighbor = source[ny * width + nx];
+                            if (!isDilation)
+                            {
+                                if (neighbor == 0) { isConflict = true; break; }
+                            }
+                            else if (neighbor != 0)
+                            {
+                                if (found == 0) found = neighbor;
+                                else if (found != neighbor) { isConflict = true; break; }
+                            }
+                        }
+                    }
+                    if (isDilation && !isConflict && found != 0)
+                    {
+                        result[y * width + x] = found;
+                    }
+                    else if (!isDilation && isConflict)
+                    {
+                        result[y * width + x] = 0;
+                    }
+                }
+            }
+            return result;
+        }
+        /// <summary>
         /// リンク木バイナリ画像をポインタへ出力
         /// </summary>
         /// <param name="targetNode">ノード一覧</param>

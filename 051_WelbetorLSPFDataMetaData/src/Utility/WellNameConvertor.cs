@@ -40,6 +40,11 @@ namespace Welbetor.LS.PF.Utility
             return ConvertRowNormal(row) + column.ToString("00");
         }
 
+        public static string ColRowToWellName(int column, int row)
+        {
+            return ColRowToWellName(column, row, ConvertMode.Normal, string.Empty);
+        }
+
         /// <summary>
         /// Column part of the caption: "01" (Normal), or block and position joined by "." (BlockNumber, e.g. 6 gives "02.2").
         /// </summary>

@@ -50,5 +50,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         DoseObjectGateBoundaryStats,
         TrackRootGateBoundaryStats,
         DoseTrackRootGateBoundaryStats,
+        ProcessingGroupInfo,
+        GroupStatistics,
+        GroupTimeStatistics,
     }
 }

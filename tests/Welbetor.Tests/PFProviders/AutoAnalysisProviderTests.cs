@@ -14,9 +14,7 @@ namespace Welbetor.Tests
 {
     /// <summary>
     /// Automatic analysis through the providers as the program joins them: an entry message from
-    /// the instrument side (UDP, 127.0.0.1) ends as an automatic job in the batch list. (Kept out of
-    /// the test build until 036 builds AutoAnalysisProvider; it passes against a build of 036 with
-    /// stand-ins for what it still lacks.)
+    /// the instrument side (UDP, 127.0.0.1) ends as an automatic job in the batch list.
     /// </summary>
     public class AutoAnalysisProviderTests : IDisposable
     {

@@ -10,8 +10,7 @@ namespace Welbetor.Tests
 {
     /// <summary>
     /// Batch analysis: jobs added to the list are saved in the user's BatchJobList.xml and come back
-    /// on the next load. (Kept out of the test build until 036 builds BatchJobProvider; it passes
-    /// against a build of 036 with stand-ins for what it still lacks.)
+    /// on the next load.
     /// </summary>
     public class BatchJobProviderTests : IDisposable
     {
