@@ -20,7 +20,7 @@ namespace Welbetor.LS.PFAnalysis.Startup
             // Logging out first lets logout handlers run while the providers still exist.
             if (app.AccountProvider.IsLogin) PFCommands.Logout();
 
-            app.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.PF02_002, null));
+            app.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.EXIT_APPLICATION, null));
             // Dispose comes last because the log entry above still needs the logger.
             if (AppProvider.Current != null) AppProvider.Current.Dispose();
         }

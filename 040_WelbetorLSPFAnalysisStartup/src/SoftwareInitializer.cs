@@ -11,6 +11,9 @@ using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PF.Utility;
+using Welbetor.LS.ICM.Util;
+using FolderUtil = Welbetor.LS.PF.ModelCommon.FolderUtil;
+using VersionInfoCollecter = Welbetor.LS.PF.Utility.VersionInfoCollecter;
 
 namespace Welbetor.LS.PFAnalysis.Startup
 {
@@ -223,7 +226,7 @@ namespace Welbetor.LS.PFAnalysis.Startup
         {
             // Requires InitializeLog to have run already, because the logger is used before the
             // providers exist.
-            app.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.PF02_001, null));
+            app.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.START_APPLICATION, null));
 
             InitializeProvider(app, isWindowMode);
             InitializeEvent(app, isWindowMode);

@@ -298,7 +298,7 @@ namespace Welbetor.LS.PFAnalysis.Startup
                 AppProvider.Current.Logger != null)
             {
                 AppProvider.Current.Logger.Write(null,
-                    AlarmInfoDictionary.GetLogObject(LogDefineEnum.DisplayUnhandledErrDialog, e.Exception));
+                    AlarmInfoDictionary.GetLogObject(LogDefineEnum.UNHANDLED_EXCEPTION, e.Exception));
             }
             // Marks the exception handled so the window keeps running after logging.
             e.Handled = true;
@@ -320,7 +320,7 @@ namespace Welbetor.LS.PFAnalysis.Startup
                 if (e.ExceptionObject is Exception)
                 {
                     AppProvider.Current.Logger.Write(null,
-                        AlarmInfoDictionary.GetLogObject(LogDefineEnum.DisplayUnhandledErrDialog, e.ExceptionObject as Exception));
+                        AlarmInfoDictionary.GetLogObject(LogDefineEnum.UNHANDLED_EXCEPTION, e.ExceptionObject as Exception));
                 }
                 else if (e.ExceptionObject != null)
                 {
