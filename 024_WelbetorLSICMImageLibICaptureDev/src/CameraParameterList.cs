@@ -455,6 +455,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             ConverterType,
             Low,
             Standard,
+            LowLight,
         }
     }
 }

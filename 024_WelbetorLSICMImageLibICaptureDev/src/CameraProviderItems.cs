@@ -61,6 +61,18 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             ORCA_Flash_4_0,
             VN_101,
             Zyla_5_5,
+            ICMCapture,
+            ICMCaptureTACmos,
+            CV8000_Capture1,
+            OrcaFlash4,
+            CL0010,
+            CL0011,
+            DCAM0008,
+            DCAM0009,
+            XIMEA0000,
+            ANDOR10,
+            ZMotorControlFeatureComputeCamera,
+            ZMotorControlOrcaVirtual,
         }
 
         /// <summary>
@@ -96,6 +108,10 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             CsViewer,
             EasyGrabberNone,
             MicroEnable_V,
+            DCAMGRABBER,
+            ANDORSDK3GRABBER,
+            IMAGINGGRABBER,
+            ASAHIGRABBER,
         }
 
         /// <summary>
@@ -128,6 +144,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             NBitCameraLink,
             CameraLinkMicroEnable,
             None,
+            CAMERALINK,
         }
 
         /// <summary>
@@ -173,6 +190,9 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             EasyCameraSoft,
             FGFramework,
             Symphony,
+            IL_PLAYNE2MMF,
+            ASAHI_ARAVIS,
+            SYNERGY,
         }
 
         /// <summary>

@@ -49,9 +49,9 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
         }
 
         /// <summary>
-        /// PCにあるCOMポート名の一覧
+        /// PCにあるCOMポートの一覧(表示名は書き換えられる)
         /// </summary>
-        public ObservableCollection<string> ComPortList { get; } = new ObservableCollection<string>();
+        public ObservableCollection<COMPort> ComPortList { get; } = new ObservableCollection<COMPort>();
 
         /// <summary>
         /// COMポート名の一覧を読み直す
@@ -59,9 +59,9 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
         public void UpdateComPortList()
         {
             this.ComPortList.Clear();
-            foreach (var name in SerialPort.GetPortNames())
+            foreach (var port in GetComPortList())
             {
-                this.ComPortList.Add(name);
+                this.ComPortList.Add(port);
             }
             UpdatedComPortList?.Invoke();
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Linq;
 using Welbetor.LS.ICM.Util;
 
@@ -8,7 +9,18 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Hamamatsu.OrcaFlash4
     /// </summary>
     public class OrcaFlash4Parameter : CaptureDevice.Camera.Parameter
     {
+        /// <summary>
+        /// Set by the application to fill in the machine-dependent defaults of the feature settings
+        /// of every new parameter (a loaded file then overrides them).
+        /// </summary>
+        public static Action<FeatureSettings> Initialize { get; set; }
+
         public FeatureSettings OrcaFeatureSettings { get; set; } = new FeatureSettings();
+
+        public OrcaFlash4Parameter()
+        {
+            Initialize?.Invoke(this.OrcaFeatureSettings);
+        }
 
         public override XElement GetElement()
         {
