@@ -519,6 +519,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Mounter = 10,
         // A machine of its own with its own motor list (019 MotorViewModel).
         IDL = 11,
+        // The CQ1 variant the administration tool (005) names beside CQ1.
+        CQ1_2LDDA = 12,
     }
 
     /// <remarks/>
