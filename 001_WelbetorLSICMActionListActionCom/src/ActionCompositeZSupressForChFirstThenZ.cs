@@ -137,7 +137,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 var zcm = enabledChs[arrayIndex].ZParameter.ZStackMode;
                 switch (zcm)
                 {
-                    case EChannelZStackMode.ZStack:
+                    case EChannelZStackMode.All:
                         //Zの動作位置か1次元配列をつくり、カッコ内が1のときにフォーカス。Indexを回数分カウントし終わったら取得。
                         if (!FootPrintCursor.IsProcessPosition(index: index, channelNumber: enabledChs[arrayIndex].Number))
                         {
@@ -154,7 +154,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                             ret = ActionComposite.ExecAction(i, item);
                         }
                         break;
-                    case EChannelZStackMode.SingleSlice:
+                    case EChannelZStackMode.Center1:
                         //スライスが中心スライスであった場合フォーカスを動作させる
                         if (cameraCounter == Center1SliceNum)
                         {
@@ -168,7 +168,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                             ret = ExecResult.OK;
                         }
                         break;
-                    case EChannelZStackMode.SeveralSlice:
+                    case EChannelZStackMode.NSlices:
                         if (cameraCounter == 1)
                         {//Indexが1の場合、スライス番号を求める
                             // The sequence is built on the first slice only, so it must hold

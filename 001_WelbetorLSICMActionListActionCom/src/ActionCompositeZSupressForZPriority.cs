@@ -86,13 +86,13 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             // A Z stack mode outside these four returns Unadministered without running anything.
             switch (ChannelModel.CurrentChannel.ZParameter.ZStackMode)
             {
-                case EChannelZStackMode.ZStack:
+                case EChannelZStackMode.All:
                     ret = ExecZStack();
                     break;
-                case EChannelZStackMode.SingleSlice:
+                case EChannelZStackMode.Center1:
                     ret = ExecSingleSlice();
                     break;
-                case EChannelZStackMode.SeveralSlice:
+                case EChannelZStackMode.NSlices:
                     ret = ExecSeveralSlices();
                     break;
                 case EChannelZStackMode.CenterNSlices:

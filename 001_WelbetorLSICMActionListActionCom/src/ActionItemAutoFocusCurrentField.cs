@@ -227,7 +227,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 double innerwidth = ((double)wellcontainer.WellBottomWidth_mm) * 1000 / 2;/* pulse */
                 double innerheight = ((double)wellcontainer.WellBottomHeight_mm) * 1000 / 2;/* pulse */
                 bool isOver = false;
-                if (wellcontainer.WellShape == ShapeType.Circle) {
+                if (wellcontainer.WellShape == ShapeType.Round) {
                     // For circular wells the current field is taken relative to the well centre
                     // and compared against the radius plus OverDistance, in microns. Rectangular
                     // wells use the plain half-size without OverDistance.
@@ -266,7 +266,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
                             double oversize = ((double)AutoFocusRetry.MoveInnerDistance) * 1000;//pulse
                             //プレート上のウエルサイズまでの位置を調整
-                            if (wellcontainer.WellShape == ShapeType.Circle) {
+                            if (wellcontainer.WellShape == ShapeType.Round) {
                                 // The field is pulled back along its own direction from the centre
                                 // to the radius minus MoveInnerDistance. A field exactly at the
                                 // centre gives d = 0, but it can only reach this point when the
@@ -311,7 +311,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             set { afEndMinusOffsetFromWD = value; }
             get { return afEndMinusOffsetFromWD; }
         }
-        private Position afEndMinusOffsetFromWD = null;
+        private Position afEndMinusOffsetFromWD;
 
         public ObjectiveLens ObjectiveLens {
             get {
@@ -456,7 +456,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             if (isAFExecuted) {
                 Provider.Current.WriteLog(
                     new ComLog {
-                        Direction = ComLog.EDirection.Recv,
+                        Direction = ComLog.EDirection.RD,
                         TimeStamp = DateTime.Now,
                         Message = mes
                     }
@@ -635,17 +635,17 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             // the status becomes MissingReferenceLog, which the caller treats as failure.
             if (nearData != null) {
                 //1206 AutoFocus Failed in x regions
-                this.RaiseMessage(AlarmDefines.WARN_AF_ERROR_CANNOT_GET_FOCUS_1206, nearData.ToMessageString(), "AF_RETRY_ERROR_0_NEARDATA");
+                this.RaiseMessage(AlarmDefines.AutoFocusCurrentFieldFaild_Nearest, nearData.ToMessageString(), "AF_RETRY_ERROR_0_NEARDATA");
                 res1.MainResult = new PeakInfo { P = nearData.AfGetResult };
                 res1.AFFailStatus = EAFFailStatus.UnexpectedReferenceLog;
             } else if (oldData != null) {
                 //1207 AutoFocus IN1PULSE
-                this.RaiseMessage(AlarmDefines.WARN_AF_ERROR_IN1PLUS_1207, oldData.ToMessageString(), "AF_RETRY_ERROR_0_OLDDATA");
+                this.RaiseMessage(AlarmDefines.AutoFocusCurrentFieldFaild_Previous, oldData.ToMessageString(), "AF_RETRY_ERROR_0_OLDDATA");
                 res1.MainResult = new PeakInfo { P = oldData.AfGetResult };
                 res1.AFFailStatus = EAFFailStatus.ReferenceLogAvailableWithNarrowSpacing;
             } else {
                 //1208 AutoFocus Failed and No Reference Data
-                this.RaiseMessage(AlarmDefines.WARN_AF_ERROR_CANNOT_GET_FOCUS_AND_NO_REFERENCE_1208, null, "AF_RETRY_ERROR_0_NOTHINGAF");
+                this.RaiseMessage(AlarmDefines.AutoFocusCurrentFieldFaild_Teaching, null, "AF_RETRY_ERROR_0_NOTHINGAF");
                 res1.AFFailStatus = EAFFailStatus.MissingReferenceLog;
             }
             return res1;
@@ -960,7 +960,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
                 isReliable = false;
                 //1206
-                this.RaiseMessage(AlarmDefines.WARN_AF_ERROR_CANNOT_GET_FOCUS_1206, Near_pulse.ToString(), "AF_RETRY_ERROR_12_Near");
+                this.RaiseMessage(AlarmDefines.AutoFocusCurrentFieldFaild_Nearest, Near_pulse.ToString(), "AF_RETRY_ERROR_12_Near");
                 // On disagreement the near point's Z is reported, with status
                 // UnexpectedReferenceLog and New2's surface and pattern details.
                 return new AFPeaks(new PeakInfo() { P = Near_pulse }) {
@@ -1142,7 +1142,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             // it.
             string mes = "AFResult," + AF.MainResult.P.ToString() + ",raw," + AF.ResultSurface.ToString() + "," + AF.Pattern.ToString() + "," + AF.PeakDetectionMode.ToString();
             ComLog log = new ComLog {
-                Direction = ComLog.EDirection.Recv,
+                Direction = ComLog.EDirection.RD,
                 TimeStamp = DateTime.Now,
                 Message = mes
             };

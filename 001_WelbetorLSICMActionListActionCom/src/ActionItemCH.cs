@@ -79,7 +79,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             foreach (var ch in acquisitionList)
             {
                 // Cam パラメータ設定(先行適用)
-                this.imageAquisition.BeginSetCameraParameter(ch, isUseDispSetting: false);
+                this.imageAquisition.BeginSetCameraParameter(ch);
 
                 // 光源
                 if (ch.LightSource.Type == LightSourceType.Laser)

@@ -74,11 +74,11 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
         switch (this.Mode)
         {
-          case ESaveMemoryMode.LensPos:      // レンズ位置
+          case ESaveMemoryMode.LensTeachPosPulse:      // レンズ位置
             //Teachして得た値をROMに戻す。Utilityから
             this.SetLensTeachPos(backupParam);
             break;
-          case ESaveMemoryMode.Laser:        // レーザー
+          case ESaveMemoryMode.LaserThresh:        // レーザー
             this.SetLaserThresh(backupParam);
             break;
         }
@@ -137,8 +137,8 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
         ObjType lensType = this.DeviceMSRevolver.GetObjType(lensPosNum);
         switch (lensType)
         {
-          case ObjType.Empty:
-          case ObjType.NoReg:
+          case ObjType.Nothing:
+          case ObjType.Uninitialized:
             continue;
         }
         Tuple<int, int, int, int> lensParam = new Tuple<int, int, int, int>(lensPosNum, this.DeviceUtility.GetObjLensOffsetX(lensPosNum), this.DeviceUtility.GetObjLensOffsetY(lensPosNum), this.DeviceUtility.GetObjLensObsPlus(lensPosNum));
@@ -155,10 +155,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
       foreach (var heaterData in parameter.TemperatureSettingList)
       {
         //オフにして温度をセット
-        this.DeviceTemperature.SetAutoControl(heaterData.Item1, OnOff.Off);
+        this.DeviceTemperature.SetAutoControl(heaterData.Item1, OnOff.OFF);
         this.DeviceTemperature.SetTargetTemp(heaterData.Item1, heaterData.Item3);
 
-        if (heaterData.Item2 != OnOff.Off)
+        if (heaterData.Item2 != OnOff.OFF)
         {
           //要素データがオンだったらオンにして終わり（もともとデフォルトでオフだから）
           this.DeviceTemperature.SetAutoControl(heaterData.Item1, heaterData.Item2);

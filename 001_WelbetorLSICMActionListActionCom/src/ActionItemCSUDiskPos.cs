@@ -75,8 +75,8 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     // CSU, otherwise OUT. Throws if CurrentChannels is empty, and the result
                     // overwrites any TargetPos set beforehand.
                     this.TargetPos = this.ChannelModel.CurrentChannels.First<Channel>().UseCSU
-                        ? CSUDiskRefugePosition.IN
-                        : CSUDiskRefugePosition.OUT;
+                        ? CSUDiskRefugePosition.ViaDisk
+                        : CSUDiskRefugePosition.BypassDisk;
                 }
 
                 // With PosFromCh false, TargetPos must already hold the wanted position.

@@ -188,7 +188,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
                 //水浸対物2013.07.18 Add Start
                 //ステージ移動と同期待ちになるので、次のコマンドが移動完了通知前に実行されることを防止
-                if (this.MSRevolverModel.CurrentObjectiveLens.Immersion == ImmersionType.WaterImmersion
+                if (this.MSRevolverModel.CurrentObjectiveLens.Immersion == ImmersionType.Water
                     && this.MSRevolverModel.CurrentObjectiveLens.IsCorrectWIL)
                 {
                     //2013.09.04 ステージ移動中に水浸充填モードで実施する動きに修正

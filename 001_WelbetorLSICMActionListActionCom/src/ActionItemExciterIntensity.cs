@@ -58,7 +58,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             foreach (var ch in ChannelModel.CurrentChannels)
             {
                 // lasor
-                if (ch.LightSource.Type == LightSourceType.Beam)
+                if (ch.LightSource.Type == LightSourceType.Laser)
                 {
                     // Beam
                     // ND:Position, Laser:PowerParamter, 
@@ -92,7 +92,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     BeamModel.Beams[ch.LightSource.LightSourceIndex].Power = ch.LightSource.Power;
                 }
 
-                if (ch.LightSource.Type == LightSourceType.BF)
+                if (ch.LightSource.Type == LightSourceType.Lamp)
                 {
                     // Bright Field LED
                     try

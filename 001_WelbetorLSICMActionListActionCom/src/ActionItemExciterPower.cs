@@ -222,7 +222,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     // 状態退避
                     this.BeamModel.Beams[ch.LightSource.LightSourceIndex].UnderEmission = this.IsOpen;
                 }
-                else if (ch.LightSource.Type == LightSourceType.BF)
+                else if (ch.LightSource.Type == LightSourceType.Lamp)
                 {
                     try
                     {

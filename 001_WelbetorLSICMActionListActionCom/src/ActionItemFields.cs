@@ -329,7 +329,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             afDateFromOldField = this.StageModel.GetNearFieldData(currentField, this.FootPrintCursor.T, true);
             if (afDateFromOldField != null)
             {
-              this.StageModel.SetAFOrigin(currentField, afDateFromOldField.ObserveOrignAbs_mm, afDateFromOldField.AfGetResult, this.FootPrintCursor.T);
+              this.StageModel.SetAFOrigin(currentField, afDateFromOldField.ObserveOrignAbs_mm, afDateFromOldField.AfGetResult, this.FootPrintCursor.T, afDateFromOldField.IsReliable);
             }
           }
 
@@ -381,7 +381,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
       this.CurrentY_Pulse = nextY_Pulse;
 
       // Z is not cached here; only X and Y are tracked in StageModel.
-      this.ExtendedDeviceManager.DeviceXYZMotors.SetMove(nextX_Pulse, nextY_Pulse, nextZ_Pulse, XYZMotorSyncOption.Async);
+      this.ExtendedDeviceManager.DeviceXYZMotors.SetMove(nextX_Pulse, nextY_Pulse, nextZ_Pulse, 1);
     }
 
     private int GetAFStartPulse(Field field)
@@ -426,7 +426,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
     private static void FillWILensIfNeeded(MeasurementContextViewModel measurementContextViewModel, MSRevolverModel msRevolverModel, IExtendedDeviceManageable extendedDeviceManager)
     {
       // Water lens handling runs only for water-immersion lenses that have IsCorrectWIL set.
-      if (msRevolverModel.CurrentObjectiveLens.Immersion == ImmersionType.WI && msRevolverModel.CurrentObjectiveLens.IsCorrectWIL)
+      if (msRevolverModel.CurrentObjectiveLens.Immersion == ImmersionType.Water && msRevolverModel.CurrentObjectiveLens.IsCorrectWIL)
       {
         ActionItemWILControl.CheckAndFillWaterLens(msRevolverModel, extendedDeviceManager, measurementContextViewModel);
       }
@@ -445,14 +445,14 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
       // RaiseAlarm returns.
       if (code == 30108)
       {
-        Provider.Current.RaiseAlarm((AlarmDefines)code, true, new[] { EDialogButton.Ok }, (btn) =>
+        Provider.Current.RaiseAlarm((AlarmDefines)code, true, new[] { EDialogButton.OK }, (btn) =>
               {
                 switch (btn)
                 {
                   case EDialogButton.Cancel:
                     retVal = new ExecResult { Result = EResult.AbortSequence };
                     break;
-                  case EDialogButton.Ok:
+                  case EDialogButton.OK:
                     retVal = new ExecResult { Result = EResult.ExecRetry };
                     break;
                 }

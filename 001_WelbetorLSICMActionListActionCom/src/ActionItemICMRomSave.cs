@@ -157,10 +157,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
         switch (this.Mode)
         {
-          case ESaveMemoryMode.LensPos:      // レンズ位置
+          case ESaveMemoryMode.LensTeachPosPulse:      // レンズ位置
             getTeachPosSaveFunc();
             break;
-          case ESaveMemoryMode.Laser:        // レーザー
+          case ESaveMemoryMode.LaserThresh:        // レーザー
             getLaserSaveFunc();
             break;
         }

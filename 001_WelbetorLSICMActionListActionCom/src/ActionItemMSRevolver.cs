@@ -40,7 +40,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     DeviceMSRevolver.SetPos(ObjectiveLens.RevolverPosition.Value);
                     if (IsAllowMovingZFirstPos)
                     {
-                        DeviceZMotor.SetPos(IZMotor_Pos.FirstPosition);
+                        DeviceZMotor.SetPos(IZMotor_Pos.FIRST);
                     }
 
                     if (temperatureControlUnitMounted)

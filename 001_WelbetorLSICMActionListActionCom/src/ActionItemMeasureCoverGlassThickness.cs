@@ -246,7 +246,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     "," + analyzedResult.Pattern.ToString() + "," + analyzedResult.PeakDetectionMode.ToString();
                 Provider.Current.WriteLog(new ComLog
                 {
-                    Direction = ComLog.EDirection.Receive,
+                    Direction = ComLog.EDirection.RD,
                     TimeStamp = DateTime.Now,
                     Message = message,
                 });

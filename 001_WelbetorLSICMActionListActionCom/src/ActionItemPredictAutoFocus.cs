@@ -312,7 +312,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     $"0," +
                     $"{record.Value.StageX_Pulse}," +
                     $"{record.Value.StageY_Pulse}," +
-                    $"{record.Value.ObserveOrignAbs_mm.MmToPulse()}");
+                    $"{AFCalcUtil.MmToPulse(record.Value.ObserveOrignAbs_mm)}");
             }
         }
 
@@ -353,9 +353,9 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 focusSetting.SFParameter.SFFocusLocation == FocusLocationType.OFF)
                 return;
 
-            if (focusSetting.SFParameter.SFFocusLocation == FocusLocationType.WELL)
+            if (focusSetting.SFParameter.SFFocusLocation == FocusLocationType.CenterWell)
                 WriteImageAFWellCenterPoints(writer, wells);
-            else if (focusSetting.SFParameter.SFFocusLocation == FocusLocationType.AREA)
+            else if (focusSetting.SFParameter.SFFocusLocation == FocusLocationType.CenterArea)
                 WriteImageAFAreaCenterPoints(writer, wells);
         }
 
@@ -427,7 +427,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             {
                 // This sum runs before the count check; with no entries it stays 0 and is not
                 // used.
-                sum += record.Value.ObserveOrignAbs_mm.MmToPulse() - record.Value.AfGetResult;
+                sum += AFCalcUtil.MmToPulse(record.Value.ObserveOrignAbs_mm) - record.Value.AfGetResult;
             }
 
             if (StageModel.CoordAFOffsetDic.Count == 0)
@@ -519,7 +519,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                                 StageX_Pulse = (int)(double.Parse(values[1]) + 0.5),
                                 StageY_Pulse = (int)(double.Parse(values[2]) + 0.5),
                                 AfGetResult = (int)(double.Parse(values[3]) - afOffset + 0.5),
-                                ObserveOrignAbs_mm = ((int)(zValue.Item2 + 0.5)).PulseToMm(),
+                                ObserveOrignAbs_mm = AFCalcUtil.PulseToMm((int)(zValue.Item2 + 0.5)),
                                 IsReliable = true,
                                 T_Index = timepoint
                             };
@@ -640,6 +640,6 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
         }
 
         List<Channel> GetFirstAcquisitionChannelEachFilterWheel() 
-            => this.ChList.GetFirstAcquisitionChannelEachFilterWheel(this.AcqSetting);
+            => ImagingProtocolProvider.GetFirstAcquisitionChannelEachFilterWheel(this.ChList, this.AcqSetting);
     }
 }

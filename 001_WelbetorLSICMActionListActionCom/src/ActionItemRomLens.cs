@@ -86,7 +86,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 try
                 {
                     // Z
-                    var offset_pulse = this.DeviceRevolver.GetObjLensOffset(dev, ObjOffset.Main);
+                    var offset_pulse = this.DeviceRevolver.GetObjLensOffset(dev, ObjOffset.Z);
                     // A negative Z offset leaves the stored origin unchanged. Example: 5000 pulses
                     // at 0.1 µm/pulse gives 5000 * 0.1 / 1000 = 0.5 mm.
                     if (offset_pulse >= 0)
@@ -96,11 +96,11 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     }
 
                     // X
-                    offset_pulse = this.DeviceRevolver.GetObjLensOffset(dev, ObjOffset.Xcorr);
+                    offset_pulse = this.DeviceRevolver.GetObjLensOffset(dev, ObjOffset.X);
                     itm.OffsetX_um = offset_pulse * FieldStageWrap.MicronParPulse;
 
                     // Y
-                    offset_pulse = this.DeviceRevolver.GetObjLensOffset(dev, ObjOffset.Ycorr);
+                    offset_pulse = this.DeviceRevolver.GetObjLensOffset(dev, ObjOffset.Y);
                     itm.OffsetY_um = offset_pulse * FieldStageWrap.MicronParPulse;
                 }
                 catch (RemoteDeviceBaseCommandException ee)

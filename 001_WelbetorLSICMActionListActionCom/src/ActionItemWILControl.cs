@@ -21,7 +21,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
         public static void CheckAndFillWaterLens(MSRevolverModel revolverModel, IExtendedDeviceManageable decive, MeasurementContextViewModel context)
         {
-            if (context.WaterImmersionLensStatus.Status != WILCondition.LensMounted)
+            if (context.WaterImmersionLensStatus.Status != WILCondition.READY)
             {
                 return;
             }

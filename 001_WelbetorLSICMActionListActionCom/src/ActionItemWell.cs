@@ -147,7 +147,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                         wafsiForZPos.Well.CenterCoord))
                 {
                     //水浸対物は、一旦上昇が無いパターンが続いてから下げる。
-                    if (this.ObjectiveLens.Immersion == ImmersionType.WaterImmersion 
+                    if (this.ObjectiveLens.Immersion == ImmersionType.Water 
                         && this.ObjectiveLens.IsCorrectWIL) //念のため
                     {
                         //2013.09.10 専用メソッドに変更
@@ -158,7 +158,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     {
                         // Any lens other than a correctly set water-immersion lens can go straight
                         // to the bottom position.
-                        DeviceZMotor.SetPos(IZMotor_Pos.Bottom);
+                        DeviceZMotor.SetPos(IZMotor_Pos.BOTTOM);
                     }
                     
                     //追加：Z底を、まぁＺ値が狂わない値にしておかないと行けない。
@@ -206,7 +206,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             ActionItemWILControl.ExecWaterLensControl(
                 this.ExtendedDeviceManager,
                 useWIL,
-                WILActionMode.Clear,
+                WILActionMode.NONE,
                 null);
         }
     }

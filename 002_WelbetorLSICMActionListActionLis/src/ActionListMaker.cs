@@ -232,10 +232,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
                 case EMachineType.CV1000:
                     actComposite.Add(this.makeActionItemSave());
                     break;
-                case EMachineType.ICM1000:
+                case EMachineType.ICM:
                     actComposite.Add(this.makeActionItemICMRomSave(saveMode, tempertureControlMounted));
                     break;
-                case EMachineType.ICMQUADRA:
+                case EMachineType.CQV:
                     actComposite.Add(this.makeActionItemCQVRomSave(saveMode, tempertureControlMounted));
                     break;
             }
@@ -537,7 +537,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             ActionItemFields actFields = null;
             // Modes not listed here leave actFields null, and the next dereference throws, so only
             // these recording modes are supported.
-            if (recordingMode == ERecordingMode.Rec_CV1100_Multiwell || recordingMode == ERecordingMode.Rec_ICM1100)
+            if (recordingMode == ERecordingMode.Rec)
             {
                 //ICM, CV1100Record測定
                 actFields = this.makeActionItemFieldsForRec();
@@ -594,7 +594,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             var actCompositeArea = new ActionItemArea();
             var actCompositeFieldsFocus = new ActionComposite() { IsCancelledPending = isCancelledPending };
             // Area-level counting differs between record and preview modes.
-            if (recordingMode == ERecordingMode.Rec_CV1100_Multiwell || recordingMode == ERecordingMode.Rec_ICM1100)
+            if (recordingMode == ERecordingMode.Rec)
             {
                 //ICM, CV1100Record測定
                 actCompositeFieldsFocus.GetIndexCountDelegate = wafsiManage.GetIndexAreaCountForRec;
@@ -678,7 +678,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             var noObjectiveSetWithMultiContainer = !AFConditionProvider.IsAvailable(this.MeasurementContextViewModel.SelectedSampleContainer, this.MeasurementManager.MSRevolverModel.CurrentObjectiveLens);
             //AF検出不可の両条件成立
             ActionItemFields actMeasurementFields = null;
-            if (recordingMode == ERecordingMode.Rec_CV1100_Multiwell || recordingMode == ERecordingMode.Rec_ICM1100)
+            if (recordingMode == ERecordingMode.Rec)
             {
                 //ICM, CV1100Record測定
                 actMeasurementFields = this.makeActionItemFieldsForRec();
@@ -721,7 +721,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             //View領域
             var actCompositeArea = new ActionItemArea();
             var actCompositeFieldsFocus = new ActionComposite() { IsCancelledPending = isCancelledPending };
-            if (recordingMode == ERecordingMode.Rec_CV1100_Multiwell || recordingMode == ERecordingMode.Rec_ICM1100)
+            if (recordingMode == ERecordingMode.Rec)
             {
                 //ICM, CV1100Record測定
                 actCompositeFieldsFocus.GetIndexCountDelegate = wafsiManage.GetIndexAreaCountForRec;
@@ -775,7 +775,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
         /// </summary>
         private bool IsEnableSoftFocus(ERecordingMode recordingMode, FocusSetting focusSetting)
         {
-            if (recordingMode == ERecordingMode.Rec_CV1100_Multiwell || recordingMode == ERecordingMode.Rec_ICM1100 ||
+            if (recordingMode == ERecordingMode.Rec ||
                 recordingMode == ERecordingMode.SampleSearch)
             {
                 // Record, SampleSearch
@@ -796,8 +796,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
                                                        Func<List<Channel>> getAcquisitionChannelListFunc)
         {
             // Record, SampleSearch以外では常に、Record, SampleSearchではFIELD間AF設定時のみ
-            bool isEveryFieldAFRequiring = !(recordingMode == ERecordingMode.Rec_CV1100_Multiwell ||
-                                             recordingMode == ERecordingMode.Rec_ICM1100 ||
+            bool isEveryFieldAFRequiring = !(recordingMode == ERecordingMode.Rec ||
                                              recordingMode == ERecordingMode.SampleSearch) ||
                                            (mes.FocusSetting.AFFocusLocation == FocusLocationType.EveryField);
 
@@ -830,7 +829,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
                                                        bool canNotDetectAFPeek , WAFSiManage wafsiManage, ActionComposite actionCompositeArea,
                                                        Func<List<Channel>> getAcquisitionChannelListFunc)
         {
-            if (recordingMode == ERecordingMode.Rec_CV1100_Multiwell || recordingMode == ERecordingMode.Rec_ICM1100 ||
+            if (recordingMode == ERecordingMode.Rec ||
                 recordingMode == ERecordingMode.SampleSearch)
             {
                 // Record, SampleSearch
@@ -890,8 +889,8 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             // detected, or for record modes set to every-well AF. The record branch does not check
             // the AF unit or the peak flag.
             if ((recordingMode == ERecordingMode.Preview && this.MeasurementContextViewModel.IsMultiWellMapMode && this.EquipmentProvider.OptionUnits.IsAutoFocusUnit && !canNotDetectAFPeek) ||
-                ((recordingMode == ERecordingMode.Rec_CV1100_Multiwell || recordingMode == ERecordingMode.Rec_ICM1100) &&
-                 mes.FocusSetting.AFFocusLocation == FocusLocationType.EveryWell))
+                ((recordingMode == ERecordingMode.Rec) &&
+                 mes.FocusSetting.AFFocusLocation == FocusLocationType.CenterWell))
             {
                 var actCenterWellMove = new ActionItemCenterWellMove()
                 {
@@ -1508,7 +1507,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             // protocol's channel.
             var channel = (Channel)GetSoftFocusChannel(this.ImagingProtocol).Clone();
             channel.IsEnabled = true;
-            channel.ZParameter.ZStackMode = EChannelZStackMode.ZStack;
+            channel.ZParameter.ZStackMode = EChannelZStackMode.All;
 
             // Reads the SF parameters from the app-wide current experiment, not from this
             // instance's protocol.

@@ -80,7 +80,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             TargetEquipmentInfo info = new TargetEquipmentInfo
             {
                 MachineType = EMachineType.ICM,
-                HandlingMachineType = EHandlingMachineType.Robot_SS2000,
+                HandlingMachineType = EHandlingMachineType.SS2000,
                 IsEditComPort = false,
                 Config = EquipmentProvider.GenDefaultEquipmentConfigurationSS2000(),
                 MachineData = MachineDataDefine.ICM,
@@ -107,7 +107,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             };
             // Every handler value used with CurrentEquipmentInfo must have an entry here, or the
             // lookup throws KeyNotFoundException.
-            EditHandlerItemDic.Add(EHandlingMachineType.Robot_SS2000, info);
+            EditHandlerItemDic.Add(EHandlingMachineType.SS2000, info);
 
             // High-resolution uses CV1000 defaults but the ICM emission filter list; it has no gas
             // mixer, external control or metadata defaults, so those stay unset.
@@ -188,7 +188,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             {
                 // Any handler other than None overrides the machine type, so both values must be
                 // set consistently before reading this property.
-                if (currentHandlingMachineType != EHandlingMachineType.None)
+                if (currentHandlingMachineType != EHandlingMachineType.Nothing)
                     return EditHandlerItemDic[currentHandlingMachineType];
                 else
                     return EditItemDic[currentMachineType];
@@ -375,7 +375,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
         /// </summary>
         /// <param name="machine">対象の機種</param>
         /// <param name="handlingMachine">対象のハンドラー</param>
-        public void Initialize(EMachineType machine, EHandlingMachineType handlingMachine = EHandlingMachineType.None)
+        public void Initialize(EMachineType machine, EHandlingMachineType handlingMachine = EHandlingMachineType.Nothing)
         {
             string filePath = this.EquipmentConfigPath;       // 装置定義ファイルのパス
 

@@ -719,7 +719,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
                 ObjectiveIndex = 0,
                 ZParameter = new ZParameter()
                 {
-                    ZStackMode = Schema.EChannelZStackMode.OneSection,
+                    ZStackMode = Schema.EChannelZStackMode.Center1,
                     ZSliceNumber = 3,
                     ZOffset = 0.0m,
                 },

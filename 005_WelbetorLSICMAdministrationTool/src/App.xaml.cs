@@ -129,17 +129,17 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
             if (argsModel.MachineType == "ICM")
             {
-                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.Nothing);
                 exeFileName = cq1exe;
             }
             else if (argsModel.MachineType == "CQ")
             {
-                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.Nothing);
                 exeFileName = cqvexe;
             }
             else if (argsModel.MachineType == "CV1000")
             {
-                administrationToolModel.Initialize(ModelData_MachineType.CV1000, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.CV1000, ModelData_HandlingMachineType.Nothing);
             }
             else if (argsModel.MachineType == "SS2000")
             {
@@ -148,11 +148,11 @@ namespace Welbetor.LS.ICM.AdministrationTool
             }
             else if (exeFileName == cq1exe)
             {
-                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.ICM, ModelData_HandlingMachineType.Nothing);
             }
             else if (exeFileName == cqvexe)
             {
-                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.None);
+                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.Nothing);
             }
             else if (exeFileName == ss2000exe)
             {

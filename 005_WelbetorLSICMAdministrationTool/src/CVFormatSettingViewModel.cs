@@ -64,8 +64,8 @@ namespace Welbetor.LS.ICM.AdministrationTool
         {
             return new Dictionary<CVMetadataOutputTarget, string>()
             {
-                {CVMetadataOutputTarget.MeasurementFolder, "Measurement Folder" },
-                {CVMetadataOutputTarget.BuildInFolder, "Image and Projection Folder" },
+                {CVMetadataOutputTarget.Measurement, "Measurement Folder" },
+                {CVMetadataOutputTarget.Image, "Image and Projection Folder" },
             };
         }
     }

@@ -469,7 +469,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
 		/// GetExpectedMethodNames reads them. Functions must be bound before settings are generated
 		/// from them.
 		/// </summary>
-		protected TargetEquipmentInfo(EMachineType machineType, EHandlingMachineType handlingMachineType = EHandlingMachineType.None)
+		protected TargetEquipmentInfo(EMachineType machineType, EHandlingMachineType handlingMachineType = EHandlingMachineType.Nothing)
 		{
 			MachineType = machineType;
 			HandlingMachineType = handlingMachineType;
@@ -523,7 +523,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
 		protected virtual IEnumerable<string> GetExpectedMethodNames(string templateMethodName)
 		{
 			yield return templateMethodName + (HandlingMachineType.IsSS2000() ? HandlingMachineType.ToString() : MachineType.ToString());
-			yield return templateMethodName + EMachineType.CQ1.ToString();
+			yield return templateMethodName + EMachineType.CQ.ToString();
 			yield return templateMethodName;
 		}
 
@@ -550,7 +550,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
 			// throws.
 			OrcaFlash4Parameter.Initialize = featureSettings =>
 			{
-				featureSettings.IsDisconnectAtPowerOff = MachineType == EMachineType.CQ1 || MachineType == EMachineType.CQ1_2LDDA;
+				featureSettings.IsDisconnectAtPowerOff = MachineType == EMachineType.CQ || MachineType == EMachineType.CQ1_2LDDA;
 				featureSettings.AmbientMaxTemperature = (double)this.Config.OperatingEnvironment.Temperature.Max;
 			};
 		}

@@ -432,7 +432,7 @@ namespace Welbetor.LS.ICM.StartUpView
             appModel.MeasurementContextViewModel.EcquipmentStatus.GetStatusObject(EEcquipmentStatus.LidOpen).Entry += (sender, arg) =>
             {
                 deviceManager.StageModel.InvalidateStagePosition();
-                deviceManager.DeviceSampleLoader.SetSampleDoorOpenHistory(DoorHistory.None);
+                deviceManager.DeviceSampleLoader.SetSampleDoorOpenHistory(DoorHistory.NoOpen);
             };
 
             appModel.MeasurementContextViewModel.EquipmentSystemState.GetStatusObject(SystemState.IncubatorDoor).Entry += (sender, arg) =>
@@ -894,9 +894,9 @@ namespace Welbetor.LS.ICM.StartUpView
 
             //エラーダイアログ表示
             Provider.Current.RaiseError(
-                AlarmDefines.SYSTEM_ERROR_SYSTEM_LOG_OPEN
+                AlarmDefines.SYSTEM_LOG_EXCEPTION
                 , true
-                , new[] { EDialogButton.Ok }
+                , new[] { EDialogButton.OK }
                 , (dialogButton) => { }
                 , new[] { exception.Message }
                 , null);
@@ -927,7 +927,7 @@ namespace Welbetor.LS.ICM.StartUpView
             if (mst != EMeasurementStatus.Ready)// Readyでないなら非表示では無い。
             {
                 Provider.Current.RaiseError(
-                    AlarmDefines.SYSTEM_ERROR_MEASUREMENT_LOG
+                    AlarmDefines.MEASUREMENT_LOG_EXCEPTION
                     , false
                     , new EDialogButton[1]
                     , (dialogButton) => { }

@@ -35,7 +35,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // itself.
             var posStageAxis = this.DeviceStage.GetPos(0);
 
-            if (posStageAxis != (isOpen ? IStage_Pos.サンプル扉オープン : IStage_Pos.サンプル扉クローズ))
+            if (posStageAxis != (isOpen ? IStage_Pos.OPEN : IStage_Pos.CLOSE))
             {
                 // When opening, the Z axis moves to its open position first, before the stage
                 // moves under it.
@@ -68,14 +68,14 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public bool IsOpen()
         {
             var posStageAxis = this.DeviceStage.GetPos(0);
-            return posStageAxis == IStage_Pos.サンプル扉オープン;
+            return posStageAxis == IStage_Pos.OPEN;
         }
 
         /// <summary>
         /// Any failure is swallowed and a null utility device is skipped, so this never throws;
         /// called with no argument it clears the history.
         /// </summary>
-        public void SetSampleDoorOpenHistory(DoorHistory value = DoorHistory.Clear)
+        public void SetSampleDoorOpenHistory(DoorHistory value = DoorHistory.NoOpen)
         {
             try
             {
@@ -93,7 +93,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         /// </summary>
         public DoorHistory GetSampleDoorOpenHistory(bool isResetHistory = true)
         {
-            DoorHistory value = DoorHistory.Clear;
+            DoorHistory value = DoorHistory.NoOpen;
             if (this.DeviceUtility != null)
             {
                 try
@@ -104,7 +104,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
 
                 // Only a non-Clear value triggers a reset, which avoids a needless write; if the
                 // read failed, the value stays Clear and nothing is reset.
-                if (isResetHistory && value != DoorHistory.Clear)
+                if (isResetHistory && value != DoorHistory.NoOpen)
                 {
                     SetSampleDoorOpenHistory();
                 }

@@ -22,7 +22,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
 		public void GetCurrentTemperature(ref float temp, ref EThermoSensorStatus status)
 		{
 			temp = 0;
-			status = EThermoSensorStatus.NORMAL;
+			status = EThermoSensorStatus.OK;
 			String strCommand = CombineGetCommandStr("CURRTEMP", 1);
 			List<String> strTemps = GetParameterStringList(strCommand);
 

@@ -161,5 +161,15 @@ namespace Welbetor.LS.ICM.Devices.DeviceCV1k
             isAlarm = false;
             isStable = true;
         }
+
+        /// <summary>
+        /// Laser enhancement on (1) or off (0); the same BC_ENHANCELASER command on channel 1 as
+        /// the CQV and ICM beam combiners send.
+        /// </summary>
+        public void SetLaserEnhancement(int param)
+        {
+            PrimaryChar = "BC_";
+            SetParameter("ENHANCELASER", 1, param);
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCV1k
         /// <summary>
         /// Does nothing; door history is not recorded by this device.
         /// </summary>
-        public void SetSampleDoorOpenHistory(DoorHistory value = DoorHistory.CLOSE)
+        public void SetSampleDoorOpenHistory(DoorHistory value = DoorHistory.NoOpen)
         {
         }
 
@@ -47,7 +47,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCV1k
         /// </summary>
         public DoorHistory GetSampleDoorOpenHistory(bool isResetHistory = true)
         {
-            return DoorHistory.CLOSE;
+            return DoorHistory.NoOpen;
         }
     }
 }

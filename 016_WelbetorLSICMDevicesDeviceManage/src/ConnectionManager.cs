@@ -306,7 +306,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 state = GetSystemStatus();
                 // An INT value of 0 is sent only when the state is known and neither Init nor
                 // Online.
-                if (state.HasValue && state.Value != SystemState.Init && state.Value != SystemState.Online)
+                if (state.HasValue && state.Value != SystemState.Uninitialized && state.Value != SystemState.Idle)
                 {
                     DeviceManager.DeviceUtility.SetINT(0);
                 }
@@ -341,7 +341,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         {
             var start = DateTime.Now;
             state = GetSystemStatus();
-            bool ret = (!state.HasValue || state.Value == SystemState.Init);
+            bool ret = (!state.HasValue || state.Value == SystemState.Uninitialized);
             if (!ret && waitTimeAtFailed > 0)
             {
                 int wt = waitTimeAtFailed - (int)((DateTime.Now - start).TotalMilliseconds);

@@ -378,7 +378,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             temp = 0.0f;
             // The status is always Normal, so range-over, short and disconnect handling paths are
             // never reached with this stub.
-            status = EThermoSensorStatus.Normal;
+            status = EThermoSensorStatus.OK;
         }
 
         /// <summary>

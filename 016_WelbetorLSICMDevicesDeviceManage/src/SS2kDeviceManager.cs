@@ -85,10 +85,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             {
                 // Z is raised before any sensor check or X/Y travel, so the head does not move
                 // sideways while it is lowered.
-                DispenserZ.SetPosition(DispenserZPosition.UP);
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
                 // If the tip sensor is already ON, a tip is taken to be mounted and the method
                 // refuses to mount another.
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.ON)
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.ON)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_already);
                 }
@@ -101,11 +101,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 Utility.MountTip();
                 // The sensor is read again after mounting; OFF means the tip did not attach. The
                 // final raise of Z is then skipped, leaving Z wherever the mount left it.
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.OFF)
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.OFF)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_not);
                 }
-                DispenserZ.SetPosition(DispenserZPosition.UP);
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
             }
             catch
             {
@@ -125,9 +125,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         {
             try
             {
-                DispenserZ.SetPosition(DispenserZPosition.UP);
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
                 // Releasing requires a mounted tip, so a sensor reading of OFF here is an error.
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.OFF)
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.OFF)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_not);
                 }
@@ -138,11 +138,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 Utility.ReleaseTip(TipReleasePosition.RackPosition);
                 // The sensor still being ON after release means the tip was not discarded, and Z
                 // is not raised again in that case.
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.ON)
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.ON)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_still);
                 }
-                DispenserZ.SetPosition(DispenserZPosition.UP);
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
             }
             catch
             {
@@ -157,8 +157,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         {
             try
             {
-                DispenserZ.SetPosition(DispenserZPosition.UP);
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.OFF)
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.OFF)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_not);
                 }
@@ -166,11 +166,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 // previous operation left.
                 DispenserX.SetPosition(DispenserXPosition.RackPosition);
                 Utility.ReleaseTip(TipReleasePosition.TrashCan);
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.ON)
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.ON)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_still);
                 }
-                DispenserZ.SetPosition(DispenserZPosition.UP);
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
             }
             catch
             {
@@ -186,8 +186,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         {
             try
             {
-                DispenserZ.SetPosition(DispenserZPosition.UP);
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.OFF)
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.OFF)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_not);
                 }
@@ -199,11 +199,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                 DispenserY.SetPosition(row);
                 DispenserX.SetPosition(DispenserXPosition.DispenserPosition);
                 Utility.ReleaseTip(TipReleasePosition.MSOption);
-                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipOff_UnitAngleB) == OnOff.ON)
+                if (Utility.GetDigitalSensorStatus(DigitalSensorID.TipMount) == OnOff.ON)
                 {
                     throw new InvalidOperationException(Resources.EXEC_SS2kDM_MountTip_still);
                 }
-                DispenserZ.SetPosition(DispenserZPosition.UP);
+                DispenserZ.SetPosition(DispenserZPosition.Safety);
             }
             catch
             {
@@ -218,7 +218,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// <returns>読み取り結果</returns>
         public string ReadQRCode()
         {
-            DispenserZ.SetPosition(DispenserZPosition.UP);
+            DispenserZ.SetPosition(DispenserZPosition.Safety);
             // Racks are tried in the order 4, 2, 6, and the first non-empty code wins. If none is
             // read, an empty string is returned rather than null.
             foreach (TipRackPosition racklist in new[] { TipRackPosition.Rack4, TipRackPosition.Rack2, TipRackPosition.Rack6, })

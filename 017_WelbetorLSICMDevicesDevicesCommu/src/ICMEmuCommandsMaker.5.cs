@@ -578,7 +578,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         static IEnumerable<CmdResAct> GetStageCommands(ICMEmurateParamsViewModel emurateParams)
         {
             {
-                var ch = Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.SolenoidValveCh.SV_3;
+                var ch = Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.SolenoidValveCh.Valve3;
                 yield return new CmdResAct("D70", (prms, self) =>
                 {
                     // Only "1" switches the valve on, and any other value switches it off.
@@ -592,7 +592,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 });
             }
             {
-                var ch = Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.SolenoidValveCh.SV_2;
+                var ch = Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.SolenoidValveCh.Valve2;
                 yield return new CmdResAct("D74", (prms, self) =>
                 {
                     emurateParams.SS2kEmuParams.SolenoidValve[ch] = (prms[2] == "1") ? OnOff.ON : OnOff.OFF;

@@ -640,7 +640,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         #region 2.x.x 資料変換
-        protected void UpdateImage(bool doTopImage, bool doBottomImage, bool doProjectionImage, bool forceAutoContrast)
+        protected void UpdateImage(bool doTopImage, bool doBottomImage, bool doProjectionImage, bool forceAutoContrast = false)
         {
             if (IsUpdateImage == false || this.Block == null
                 || this.SelectWell == null || this.WindowItemProvider.ViewMeasurement.Protocol.Source == null)
@@ -757,11 +757,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (this.Ch.OpticalMethod == OpticalMethodType.FluoIntensity
                 || this.Ch.OpticalMethod == OpticalMethodType.FluoLifeTime)
             {
-                mode = Welbetor.LS.PFAnalysis.Image.AdjustmentOfContrast.Mode.Fluorescence;
+                mode = Welbetor.LS.PFAnalysis.Image.AdjustmentOfContrast.Mode.Otsu;
             }
             else
             {
-                mode = Welbetor.LS.PFAnalysis.Image.AdjustmentOfContrast.Mode.Brightfield;
+                mode = Welbetor.LS.PFAnalysis.Image.AdjustmentOfContrast.Mode.Skip;
             }
 
             return AdjustmentOfContrast.GetContrastValueU16(list.ToArray(), width, height, stride, mode);

@@ -15,6 +15,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     using Welbetor.LS.PFAnalysis.Region;
     using Welbetor.LS.PFData.MetaData;
     using Welbetor.LS.PFUtility;
+    using ImageType = Welbetor.LS.PFAnalysis.Image.ImageType;
     #endregion
 
     public class AdvancedViewerViewModel : ViewerBaseViewModel
@@ -1094,12 +1095,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             image.Lock();
             // Only Binary, Original and F32 are written. Any other type leaves the back buffer as
             // it was, whether freshly allocated or reused.
-            if (srcImage.Type == ImageType.Binary)
+            if (srcImage.Type == ImageType.U8)
             {
                 // 二値化時はそのまま出力
                 GetOutputBinaryImageBitmap(width, height, imagePtr, stride, ref image);
             }
-            else if (srcImage.Type == ImageType.Original)
+            else if (srcImage.Type == ImageType.U16)
             {
                 // 元画像（UInt16）のContarastを出力
                 GetOutputOriginalImageBitmap(width, height, imagePtr, stride, 
@@ -1377,7 +1378,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             System.Windows.Media.Imaging.BitmapPalette palette;
 
             // 二値化の時は全て赤で出力する。
-            if (type == ImageType.Binary)
+            if (type == ImageType.U8)
             {
                 System.Windows.Media.Color color = System.Windows.Media.Colors.Red;
                 
@@ -1631,7 +1632,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var bitmapImage = GetImageBitmap(image);
 
             // 解析画像の出力はコントラスト調整しないため、コールバックは最小限
-            if (sourceImgL.First().Value.Type == ImageType.Binary)
+            if (sourceImgL.First().Value.Type == ImageType.U8)
             {
                 destBin(sourceImgL, bitmapImage);
             }
@@ -2119,9 +2120,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     int height = this.ProcessedImageSource.Height;
                     int stride = this.ProcessedImageSource.Stride;
                     // Fluorescence and luminescence channels use the fluorescence contrast mode.
-                    // All other optical methods use Mode.Other.
-                    var mode = this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.Fluorescence || this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.Luminescence
-                        ? AdjustmentOfContrast.Mode.Fluorescence : AdjustmentOfContrast.Mode.Other;
+                    // All other optical methods use Mode.Skip.
+                    var mode = this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.EpiFluorescence || this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.Luminescence
+                        ? AdjustmentOfContrast.Mode.Otsu : AdjustmentOfContrast.Mode.Skip;
                     var contrastValue = AdjustmentOfContrast.GetContrastValueU16(inputArray, width, height, stride, System.Windows.Media.Colors.Gray, 1, mode);
                     this.ChannelImagePresentationParams.First().UpdateContrast(new double[] { contrastValue[0], contrastValue[1] });
 

@@ -157,7 +157,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void Analyzer_Complete(AnalysisJobProvider sender, bool arg1, AnalysisJobProvider.Mode mode, string arg2)
         {
-            if (mode != AnalysisJobProvider.Mode.SingleRun)
+            if (mode != AnalysisJobProvider.Mode.Normal)
             {
                 return;
             }

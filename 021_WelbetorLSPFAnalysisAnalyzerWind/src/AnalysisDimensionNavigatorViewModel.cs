@@ -254,14 +254,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             AnalysisDimensionList.Clear();
             // Single is always offered; Z_Interval and Z_Section only when the channel setting
             // allows them.
-            AnalysisDimensionList.Add(zTargetToAnalysisDimensionDic[ZTarget.Single]);
+            AnalysisDimensionList.Add(zTargetToAnalysisDimensionDic[ZTarget.TwoD]);
             if(chViewModel.IsEnableAnalysisDimension_3D)
             {
-                AnalysisDimensionList.Add(zTargetToAnalysisDimensionDic[ZTarget.Z_Interval]);
+                AnalysisDimensionList.Add(zTargetToAnalysisDimensionDic[ZTarget.ThreeD]);
             }
             if(chViewModel.IsEnableAnalysisDimension_Slice)
             {
-                AnalysisDimensionList.Add(zTargetToAnalysisDimensionDic[ZTarget.Z_Section]);
+                AnalysisDimensionList.Add(zTargetToAnalysisDimensionDic[ZTarget.Slice]);
             }
             // Yields null if the protocol's dimension was filtered out of the list, and
             // UpdateAnalysisDimension then ignores it.
@@ -271,8 +271,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         void InitializeProjection(PFAProvider.MeasurementDataProvider measurement)
         {
             // Must run after InitializeCh, because it reads the dimension selected there.
-            bool isSingleDimension = this.selectedAnalysisDimension?.AnalysisDimension == ZTarget.Single ? true : false;
-            bool isEnableProjection = (measurement.MeasurementBlock?.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.XYZT) ? true : false;
+            bool isSingleDimension = this.selectedAnalysisDimension?.AnalysisDimension == ZTarget.TwoD ? true : false;
+            bool isEnableProjection = (measurement.MeasurementBlock?.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.ZT) ? true : false;
             // Projection is editable only for a single-plane analysis of an XYZT block; otherwise
             // the list stays empty and SelectedProjection keeps its previous value.
             CanEditProjection = isSingleDimension && isEnableProjection;
@@ -318,7 +318,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             IsEnableField_Tile = WindowItemProvider.ViewMeasurement.HasExMetadata;
 
             AnalysisFieldTypeList.Clear();
-            AnalysisFieldTypeList.Add(fTargetToFieldTypeDic[FTarget.FFT]);
+            AnalysisFieldTypeList.Add(fTargetToFieldTypeDic[FTarget.Single]);
             AnalysisFieldTypeList.Add(fTargetToFieldTypeDic[FTarget.Tile]);
             SelectedAnalysisFieldType = AnalysisFieldTypeList.SingleOrDefault(item => chViewModel.FieldAnalysisType == item.AnalysisFieldType);
         }

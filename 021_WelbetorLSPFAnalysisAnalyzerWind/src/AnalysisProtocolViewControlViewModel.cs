@@ -359,7 +359,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     // SingleOrDefault throws if two gate settings target the same link, so at most
                     // one gate per link is allowed; no match passes null to Initialize.
-                    var gateSetting = gateSettingList.SingleOrDefault(item => item.TargetNodeType == NodeType.Linking && item.TargetNode == linkSetting.Name);
+                    var gateSetting = gateSettingList.SingleOrDefault(item => item.TargetNodeType == NodeType.Link && item.TargetNode == linkSetting.Name);
                     gateViewModel = new GateSettingViewModel();
                     gateViewModel.Initialize(protocol, gateSetting);
                 }
@@ -372,7 +372,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // entry gives one initialized with null.
                 if (featureSettingList != null)
                 {
-                    var featureSetting = featureSettingList.SingleOrDefault(item => item.TargetNodeType == NodeType.Linking && item.TargetNode == linkSetting.Name);
+                    var featureSetting = featureSettingList.SingleOrDefault(item => item.TargetNodeType == NodeType.Link && item.TargetNode == linkSetting.Name);
                     featureViewModel = new FeatureListViewModel();
                     featureViewModel.Initialize(protocol, featureSetting, metaChannel);
                 }
@@ -385,7 +385,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // can show it when no tracking entry exists.
                 if (trackingSettingList != null)
                 {
-                    var targetSetting = trackingSettingList.SingleOrDefault(item => item.TargetNodeType == NodeType.Linking && item.TargetNode == linkSetting.Name);
+                    var targetSetting = trackingSettingList.SingleOrDefault(item => item.TargetNodeType == NodeType.Link && item.TargetNode == linkSetting.Name);
                     trackingParameterViewModel = new TrackingParameterViewModel();
                     trackingParameterViewModel.Initialize(targetSetting, linkSetting);
                 }              

@@ -196,7 +196,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             TimerStop();
             UpdateAnalysisTimes();
 
-            bool isPreview = mode == AnalysisJobProvider.Mode.Preview;
+            bool isPreview = mode == AnalysisJobProvider.Mode.SimpleAnalysis;
             if (isPreview)
             {
                 //プレビュー処理中に変更されている可能があるため

@@ -276,7 +276,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             channelSourceImgs = chUg.Select((ch) =>
                new WorkingDataViewModel()
                {
-                   AnalysisObjectType = AnalysisObjectType.Channel,
+                   AnalysisObjectType = AnalysisObjectType.Image,
                    WorkType = EWorkType.ChannelSource,
                    SourceChannelNo = ch.VirtualCh.Number,
 
@@ -405,7 +405,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 item.Color = System.Windows.Media.Colors.White;
                 item.IsAuto = true;
                 item.GammaValue = 1;
-                item.ViewMode = ImageViewModeType.Full;
+                item.ViewMode = ImageViewModeType.Normal;
             }
 
             // This has to run after channelViewSettingList is filled. SetChannelViewSetting does
@@ -425,7 +425,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 item.Color = System.Windows.Media.Colors.Cyan;
                 item.IsAuto = true;
                 item.GammaValue = 1;
-                item.ViewMode = ImageViewModeType.Full;
+                item.ViewMode = ImageViewModeType.Normal;
             }
         }
 
@@ -887,7 +887,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             AnalysisRangeSetting setting1 = (AnalysisRangeSetting)WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.Clone();
             foreach (AnalysisWell analysiswell in setting1.AnalysisWells)
                 analysiswell.IsAnalysis = analysiswell.Number == job.WellNumber;
-            setting1.AnalysisFields.FieldTarget = FieldTargetType.Custom;
+            setting1.AnalysisFields.FieldTarget = FieldTargetType.Selection;
             setting1.AnalysisFields.SameIgnoreFields = new HashSet<int>();
             setting1.AnalysisFields.Clear();
             // Every field in the measurement range except the job's own field goes into
@@ -899,9 +899,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             //time
-            if (WindowItemProvider.EditProtocol.Source.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget != TimeAnalysisType.AllPointInTimeSeries)
+            if (WindowItemProvider.EditProtocol.Source.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget != TimeAnalysisType.All)
             {
-                setting1.AnalysisTimePoints.TimePointTarget = TimePointTargetType.Custom;
+                setting1.AnalysisTimePoints.TimePointTarget = TimePointTargetType.Selection;
                 setting1.AnalysisTimePoints.Step = 1;
                 setting1.AnalysisTimePoints.TimePointRange = new PFAnalysis.Model.MinMax<int>() { Min = job.TIndex, Max = job.TIndex };
             }
@@ -919,7 +919,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             HashSet<string> first = new HashSet<string>();
             foreach (ObjectTrackingSetting objectTrackingSetting in protocol.ObjectTrackingSettingList)
             {
-                if (objectTrackingSetting.TTarget == TimeAnalysisType.AllPointInTimeSeries)
+                if (objectTrackingSetting.TTarget == TimeAnalysisType.All)
                     first.Add(objectTrackingSetting.TargetNode);
             }
             HashSet<string> stringSet = new HashSet<string>();

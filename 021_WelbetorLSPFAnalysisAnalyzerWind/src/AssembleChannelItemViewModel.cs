@@ -388,7 +388,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // 解析Z指定を1～nにしておく
             var analysisZStack = new AnalysisZStack
             {
-                ZStackTarget = ZStackTargetType.Wave,
+                ZStackTarget = ZStackTargetType.All,
                 ZStackRange = new MinMax<int>()
                 {
                     Min = 1,
@@ -417,8 +417,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // A missing ZStack parameter is stored as null, meaning the projection has no
                 // parameter.
-                selectedProjection.Parameter = ch.ProjectionParameterDic.ContainsKey(ParameterTarget.ZStackParameter) ?
-                                   ch.ProjectionParameterDic[ParameterTarget.ZStackParameter] :
+                selectedProjection.Parameter = ch.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) ?
+                                   ch.ProjectionParameterDic[ParameterTarget.Z] :
                                    null;
 
                 // Z指定の更新
@@ -499,11 +499,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // A null parameter removes the key rather than storing null, keeping the
                 // dictionary in step with the UI.
-                this.source.ProjectionParameterDic[ParameterTarget.ZStackParameter] = obj.Parameter;
+                this.source.ProjectionParameterDic[ParameterTarget.Z] = obj.Parameter;
             }
-            else if (this.source.ProjectionParameterDic.ContainsKey(ParameterTarget.ZStackParameter))
+            else if (this.source.ProjectionParameterDic.ContainsKey(ParameterTarget.Z))
             {
-                this.source.ProjectionParameterDic.Remove(ParameterTarget.ZStackParameter);
+                this.source.ProjectionParameterDic.Remove(ParameterTarget.Z);
             }
 
             // Z Range
@@ -520,7 +520,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             if (this.SelectedProjection != null && this.source.AnalysisZStack != null)
             {
-                var isWave = this.source.AnalysisZStack.ZStackTarget == ZStackTargetType.Wave;
+                var isWave = this.source.AnalysisZStack.ZStackTarget == ZStackTargetType.All;
 
                 // A Wave target always covers the full stack, while other targets are only clamped
                 // into 1..ZScliceCount.

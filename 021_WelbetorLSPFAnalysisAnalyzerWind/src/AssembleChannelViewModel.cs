@@ -609,7 +609,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 if (item.AnalysisZStack != null)
                 {
-                    if (item.AnalysisZStack.ZStackTarget == ZStackTargetType.NONE)
+                    if (item.AnalysisZStack.ZStackTarget == ZStackTargetType.SingleLayer)
                     {
                         // A Z range has no meaning when no Z stack target is chosen, so it is
                         // dropped from the returned copy only.

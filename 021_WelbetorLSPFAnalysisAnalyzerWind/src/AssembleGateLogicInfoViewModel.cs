@@ -134,7 +134,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 Color = Color,
                 ParentNode = ParentNode,
                 GraphName = GraphName,
-                GateAnalysis = GateAnalysisType.NormalMap,
+                GateAnalysis = GateAnalysisType.LogicGate,
                 GateParamter = Source,
             };
         }

@@ -9,6 +9,7 @@ using Welbetor.LS.PFAnalysis.InfragisticsView;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PF.ControlLibrary;
+using GateInfo = Welbetor.LS.PFAnalysis.Model.GateInfo;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -501,7 +502,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                             // Only the first child decides the type of the selected row; deep
                             // image gates are editable only with deep learning enabled.
-                            var isMLGate = SelectedEditGateViewModel.GateTableSettingViewModel.SelectedItem.GateNodeViewModel.Children.First().GateAnalysis == GateAnalysisType.DeepImageGate;
+                            var isMLGate = SelectedEditGateViewModel.GateTableSettingViewModel.SelectedItem.GateNodeViewModel.Children.First().GateAnalysis == GateAnalysisType.DeepImage;
                             return canExce && (!isMLGate || (isMLGate && SettingProvider.ActivateOptionSetting.EnableDeepLearning));
                         });
                 }
@@ -653,7 +654,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // The first child's analysis type picks the editor, and its graph name is passed so
             // the edit stays in the same graph.
             var gateAnalysisType = gateNodeViewModel.Children.First().GateAnalysis;
-            if (gateAnalysisType == GateAnalysisType.Logic)
+            if (gateAnalysisType == GateAnalysisType.LogicGate)
             {
                 // For a logic gate the first child's own name is passed as the pair node, so the
                 // dialog can edit that gate instead of adding a new one.
@@ -661,13 +662,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 LogicGateWindowCommand_Exec(gateNodeViewModel.Name, pairNode, gateNodeViewModel.Children.First().Source.GraphName);
                 return;
             }
-            if (gateAnalysisType == GateAnalysisType.MLLearningResult)
+            if (gateAnalysisType == GateAnalysisType.MLFeature)
             {
                 FeatureGateWindowCommand_Exec(gateNodeViewModel.Name, gateNodeViewModel.Children.First().Source.GraphName);
                 return;
             }
             
-            if (gateAnalysisType == GateAnalysisType.DeepImageGate)
+            if (gateAnalysisType == GateAnalysisType.DeepImage)
             {
                 DeepImageGateWindowCommand_Exec(gateNodeViewModel.Name, gateNodeViewModel.Children.First().Source.GraphName);
                 return;
@@ -675,7 +676,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Any type not handled above opens the chart editor, as a scatter plot unless it is a
             // histogram gate.
-            ECellChartMode mode = gateAnalysisType == GateAnalysisType.GateHistogram ? ECellChartMode.Histogram : ECellChartMode.ScatterPlot;
+            ECellChartMode mode = gateAnalysisType == GateAnalysisType.Linear ? ECellChartMode.Histogram : ECellChartMode.ScatterPlot;
             ChartGateWindowCommand_Exec(gateNodeViewModel.Name, gateNodeViewModel.Children.First().Source.GraphName, mode);
         }
 
@@ -937,15 +938,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 foreach (var gateInfo in gateSetting.GateInfoList)
                 {
-                    if (gateInfo.GateAnalysis == GateAnalysisType.Logic)
+                    if (gateInfo.GateAnalysis == GateAnalysisType.LogicGate)
                     {
                         result.Add(new AssembleGateLogicInfoViewModel(gateInfo, gateSetting.GateInfoList, gateSetting.TargetNode));
                     }
-                    else if (gateInfo.GateAnalysis == GateAnalysisType.MLLearningResult)
+                    else if (gateInfo.GateAnalysis == GateAnalysisType.MLFeature)
                     {
                         result.Add(new MLGateSVMFeatureClassViewModel(gateInfo, gateSetting.GateInfoList, gateSetting.TargetNode));
                     }
-                    else if (gateInfo.GateAnalysis == GateAnalysisType.DeepImageGate)
+                    else if (gateInfo.GateAnalysis == GateAnalysisType.DeepImage)
                     {
                         result.Add(new MLGateDeepImageClassViewModel(gateInfo, gateSetting.GateInfoList, gateSetting.TargetNode));
                     }
@@ -1098,7 +1099,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     // Gates that share a graph name share an analysis type, so the first gate
                     // decides how the whole group is processed.
                     var gateAnalysis = groupIten.First().GateAnalysis;
-                    if (gateAnalysis == GateAnalysisType.MLLearningResult)
+                    if (gateAnalysis == GateAnalysisType.MLFeature)
                     {
                         // An ML feature graph classifies all its objects at once and stores one
                         // result per class name, rather than one result per gate.
@@ -1109,7 +1110,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         }
                         continue;
                     }
-                    else if (gateAnalysis == GateAnalysisType.DeepImageGate)
+                    else if (gateAnalysis == GateAnalysisType.DeepImage)
                     {
                         //--- ディープイメージのゲートで保持するデータは解析実行時に保持する。
                         continue;
@@ -1151,7 +1152,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 Select<GateInfo, string>(item => item.GraphName);
             //--- 上記動作では一致するゲートグラフ名称を持つMLゲートまで削除対象にするために、上記で調べたグラフ名から
             //--- 削除対象になるMLゲートを先に調べてから削除する必要がある。
-            var mlGateNames = newGateInfos.Where<GateInfo>(gate => gate.GateAnalysis == GateAnalysisType.MLLearningResult && changeGateAndAddGateGraphNames.Contains(gate.GraphName)).
+            var mlGateNames = newGateInfos.Where<GateInfo>(gate => gate.GateAnalysis == GateAnalysisType.MLFeature && changeGateAndAddGateGraphNames.Contains(gate.GraphName)).
                 Select<GateInfo, string>(gate => gate.Name).ToList<string>();
             //--- 上記調べたゲート名を加える。
             mlGateNames.ForEach(name => changeGateAndAddGateNamesHashSet.Add(name));
@@ -1292,7 +1293,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         SelectedEditGateViewModel.GateSettingViewModel.CalcTreeDepthValue(SelectedEditGateViewModel.GateSettingViewModel.SelectedItem) < 3 &&
                         (SelectedEditGateViewModel.GateSettingViewModel.SelectedItem is GateRootNodeViewModel ||
                         SelectedEditGateViewModel.GateSettingViewModel.SelectedItem is GateNodeViewModel &&
-                        !((SelectedEditGateViewModel.GateSettingViewModel.SelectedItem as GateNodeViewModel).Source.GateAnalysis == GateAnalysisType.DeepImageGate));
+                        !((SelectedEditGateViewModel.GateSettingViewModel.SelectedItem as GateNodeViewModel).Source.GateAnalysis == GateAnalysisType.DeepImage));
         }
 
         #endregion コマンド定義

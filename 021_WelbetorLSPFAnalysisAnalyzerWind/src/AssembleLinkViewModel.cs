@@ -272,7 +272,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     // Only CHILD sub-links count as a used target. Other relationships leave their
                     // target free for a new root.
-                    if (subSetting.Relationship == RelationshipType.CHILD)
+                    if (subSetting.Relationship == RelationshipType.Child)
                     {
                         useTarget.Add(subSetting.TrgetNode);
                     }

@@ -672,8 +672,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             os.ImagingAlgorithm.Clear();
             os.ImagingAlgorithm.Add(new ImagingMethod
             {
-                MethodName = AnalysisMethodName.DeepCellClassifier,
-                MethodType = AnalysisMethodType.DetectPlugin,
+                MethodName = AnalysisMethodName.DeepCellDetector,
+                MethodType = AnalysisMethodType.Detection,
                 DeepParameter = this.Source,
                 OutputObjectName = os.Name + "[1]DeepCellDetector",
                 ParameterList = new List<IValueData>() 

@@ -469,8 +469,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             objDetect.ImagingAlgorithm.Clear();
             objDetect.ImagingAlgorithm.Add(new ImagingMethod()
             {
-                MethodName = AnalysisMethodName.ObjectDetectorFilterDeepSeg,
-                MethodType = AnalysisMethodType.FilterEffect,
+                MethodName = AnalysisMethodName.DeepAreaFinder,
+                MethodType = AnalysisMethodType.Filter,
                 DeepParameter = Source,
                 OutputObjectName = objDetect.Name + "[1]" + "DeepAreaFinder",
                 ParameterList = new System.Collections.Generic.List<IValueData>()

@@ -321,8 +321,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private ImagingMethod CreateMachineLearningImagingMethod(ImagingMethod method)
         {
             ImagingMethod returnMethod = new ImagingMethod();
-            returnMethod.MethodName = AnalysisMethodName.MACHINELEARNING;
-            returnMethod.MethodType = AnalysisMethodType.CLASSIFICATION;
+            returnMethod.MethodName = AnalysisMethodName.MachineLearning;
+            returnMethod.MethodType = AnalysisMethodType.Classification;
             returnMethod.MLParameter = method.MLParameter;
 
             // Keeps the output name up to and including the first ']' and appends

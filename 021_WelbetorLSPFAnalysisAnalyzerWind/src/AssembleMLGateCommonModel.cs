@@ -253,7 +253,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // 分類グラフ用のGate情報で初期化
             foreach (var info in target.Where(
-                info => info.GateAnalysis == GateAnalysisType.MLDeepLearning && info.MLFeatureParameter == null))
+                info => info.GateAnalysis == GateAnalysisType.MLImage && info.MLFeatureParameter == null))
             {
                 // Takes the ML feature parameter from the single gate view model with the same
                 // graph name and a non-null Source; Single throws when none or several match.

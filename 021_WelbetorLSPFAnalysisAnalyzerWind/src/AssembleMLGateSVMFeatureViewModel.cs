@@ -178,7 +178,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             // プレビュー中のプログレスウィンドウ
-            var progressWindow = new WaitProgressWindow(canCancel: true, isShowTimer: false)
+            var progressWindow = new WaitProgressWindow(true, false)
             {
                 Owner = GetTargetWindow(this),
                 Title = "Machine-Learning Gate Preview",

@@ -237,7 +237,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     // Only the first report-output post-process that is valid is used; any later
                     // ones are ignored.
-                    if (pp.ProcessType == PostProcessType.ReportOutput && pp.IsValid)
+                    if (pp.ProcessType == PostProcessType.OutputFeature && pp.IsValid)
                     {
                         outputFeatureSettingList = pp.OutputFeatureSettingList;
                         break;

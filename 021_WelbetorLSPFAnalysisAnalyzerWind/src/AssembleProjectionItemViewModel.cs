@@ -286,7 +286,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public ZStackTargetType ZStackTarget
         {
             // With no range, Ref is reported. The setter, by contrast, needs a range.
-            get { return this.zRange == null ? ZStackTargetType.Ref : this.zRange.ZStackTarget; }
+            get { return this.zRange == null ? ZStackTargetType.Range : this.zRange.ZStackTarget; }
             set
             {
                 if(this.zRange.ZStackTarget != value)
@@ -450,7 +450,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             get
             {
-                return (this.Parameter is DPCParameter) ? (this.Parameter as DPCParameter).DPCMode : DPCModeType.RGB;
+                return (this.Parameter is DPCParameter) ? (this.Parameter as DPCParameter).DPCMode : DPCModeType.Simple;
             }
             set
             {
@@ -476,7 +476,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public static ProjectionDefine projectionNone = new ProjectionDefine(ProjectionType.None, ch => null, (temp, min, max) => null, null, new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.TimeSeries,new UseProjectionWithDimension(true,false,true) },
+            { MeasurementBlockType.T,new UseProjectionWithDimension(true,false,true) },
             { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
             { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,false,false) }
         });
@@ -484,9 +484,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <summary>
         /// 投影画像に関する定義[maxIP]
         /// </summary>
-        public static ProjectionDefine projectionMaxIP = new ProjectionDefine(ProjectionType.maxIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.maxIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
+        public static ProjectionDefine projectionMaxIP = new ProjectionDefine(ProjectionType.MaxIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.MaxIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.TimeSeries,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
             { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
             { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
         });
@@ -494,9 +494,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <summary>
         /// 投影画像に関する定義[minIP]
         /// </summary>
-        public static ProjectionDefine projectionMinIP = new ProjectionDefine(ProjectionType.minIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.minIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
+        public static ProjectionDefine projectionMinIP = new ProjectionDefine(ProjectionType.MinIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.MinIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.TimeSeries,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
             { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
             { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
         });
@@ -504,9 +504,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <summary>
         /// 投影画像に関する定義[aveIP]
         /// </summary>
-        public static ProjectionDefine projectionAveIP = new ProjectionDefine(ProjectionType.aveIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.aveIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
+        public static ProjectionDefine projectionAveIP = new ProjectionDefine(ProjectionType.AveIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.AveIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.TimeSeries,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
             { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
             { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
         });
@@ -514,9 +514,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <summary>
         /// 投影画像に関する定義[sumIP]
         /// </summary>
-        public static ProjectionDefine projectionSumIP = new ProjectionDefine(ProjectionType.sumIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.sumIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
+        public static ProjectionDefine projectionSumIP = new ProjectionDefine(ProjectionType.SumIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.SumIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.TimeSeries,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
             { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
             { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
         });
@@ -524,9 +524,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <summary>
         /// 投影画像に関する定義[DPC]
         /// </summary>
-        public static ProjectionDefine projectionDPC = new ProjectionDefine(ProjectionType.DPC, ch => new DPCParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.DPC.ToString()) != null }, (tmp, min, max) => new AnalysisZStack() { ZStackTarget = ZStackTargetType.Use, ZStackRange = new MinMax<int>() { Min = min, Max = max } }, "ShowDPCParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
+        public static ProjectionDefine projectionDPC = new ProjectionDefine(ProjectionType.DPC, ch => new DPCParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.DPC.ToString()) != null }, (tmp, min, max) => new AnalysisZStack() { ZStackTarget = ZStackTargetType.Range, ZStackRange = new MinMax<int>() { Min = min, Max = max } }, "ShowDPCParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.TimeSeries,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
             { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
             { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
         });
@@ -652,8 +652,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // All three keys are always present, so lookups by any of these values never
                 // throw. A null value means availability is decided at run time by
                 // GetEffectiveProjection.
-                this[ZTargetEnum.threeD] = canUseTreeD;
-                this[ZTargetEnum.twoD] = canUseTwoD;
+                this[ZTargetEnum.ThreeD] = canUseTreeD;
+                this[ZTargetEnum.TwoD] = canUseTwoD;
                 this[ZTargetEnum.Slice] = canUseSlice;
             }
 
@@ -662,12 +662,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             /// <summary>
             /// 三次元で使用できるかどうか
             /// </summary>
-            public bool? CanUseTreeD { get { return this[ZTargetEnum.threeD]; } }
+            public bool? CanUseTreeD { get { return this[ZTargetEnum.ThreeD]; } }
 
             /// <summary>
             /// [2D=対象面,Slice]で使用できるかどうか
             /// </summary>
-            public bool? CanUseTwoD { get { return this[ZTargetEnum.twoD]; } }
+            public bool? CanUseTwoD { get { return this[ZTargetEnum.TwoD]; } }
 
             /// <summary>
             /// スライスで使用できるかどうか
@@ -784,7 +784,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (res.HasValue) { return res.Value; }
             else
             {
-                if (analysisDimension == ZTargetEnum.twoD)
+                if (analysisDimension == ZTargetEnum.TwoD)
                 {
                     // A null entry in the table means availability depends on the data. For 2D
                     // with more than one Z slice and original data present, every choice except

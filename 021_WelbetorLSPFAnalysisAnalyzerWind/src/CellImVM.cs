@@ -414,7 +414,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             List<TableInfo> tableInfos = null;
             // Only tables whose original type is Image are offered to the views.
             var selectedItems = from table in featureDB.GetTableInfo()
-                                where table.OriginalType == EOriginalTableType.Image
+                                where table.OriginalType == EOriginalTableType.ObjectData
                                 select table;
 
             if (selectedItems != null && selectedItems.Count() > 0)

@@ -298,7 +298,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // SingleOrDefault throws if two tracking tables share the source name; no match leaves
             // the panel in object mode. IsTrackingMode is set here, before anything that branches
             // on it.
-            TableInfo trackingTableInfo = database.GetTableInfo().SingleOrDefault( table => table.OriginalType == EOriginalTableType.Tracking && table.SourceName == tableInfo.SourceName );
+            TableInfo trackingTableInfo = database.GetTableInfo().SingleOrDefault( table => table.OriginalType == EOriginalTableType.ObjectTrackingData && table.SourceName == tableInfo.SourceName );
             this.IsTrackingMode = trackingTableInfo != null;
 
             // Single requires exactly one chart table with the selected table's name; otherwise
@@ -729,7 +729,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             List<LinkInfo> linkInfos = database.GetLinkInfo();
             // SingleOrDefault throws if more than one analysis table has this source name. No
             // match means the selected table has no parent tree, so it is its own tree.
-            TableInfo targetTableInfo = tableInfos.SingleOrDefault( item => item.OriginalType == EOriginalTableType.ObjectInceptorAnalysis && item.SourceName == this.SelectedTableInfo.SourceName );
+            TableInfo targetTableInfo = tableInfos.SingleOrDefault( item => item.OriginalType == EOriginalTableType.ObectLinkData && item.SourceName == this.SelectedTableInfo.SourceName );
 
             if(targetTableInfo == null)
             {

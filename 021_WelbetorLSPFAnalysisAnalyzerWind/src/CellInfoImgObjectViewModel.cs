@@ -201,7 +201,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var linkInfos = WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB.GetLinkInfo();
             // SingleOrDefault throws if more than one cell table shares this source name; null
             // means the table is itself the original data.
-            var originalTableInfo = tableInfos.SingleOrDefault(item => item.OriginalType == EOriginalTableType.Cell && item.SourceName == tableInfo.SourceName);
+            var originalTableInfo = tableInfos.SingleOrDefault(item => item.OriginalType == EOriginalTableType.ObectLinkData && item.SourceName == tableInfo.SourceName);
 
             if (originalTableInfo == null)
             {

@@ -59,7 +59,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // SingleOrDefault throws when more than one tracking table has the same
                 // SourceName.
                 trackingData = dataBase.GetTableInfo().SingleOrDefault(
-                    item => item.OriginalType == EOriginalTableType.CellInfoTracking && item.SourceName == tableInfo.SourceName);
+                    item => item.OriginalType == EOriginalTableType.ObjectTrackingData && item.SourceName == tableInfo.SourceName);
 
             }
             var gridView1 = new GridView();

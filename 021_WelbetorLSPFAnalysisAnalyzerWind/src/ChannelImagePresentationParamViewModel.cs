@@ -479,7 +479,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 if (Source.ViewSetting == null)
                 {
-                    return ImageViewModeType.Gray;
+                    return ImageViewModeType.Normal;
                 }
 
                 return Source.ViewSetting.ViewMode;
@@ -743,12 +743,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     var ch = viewCh.Item1.MetaCh;
 
-                    Image.AdjustmentOfContrast.Mode mode = Image.AdjustmentOfContrast.Mode.BackgroundRemove;
+                    Image.AdjustmentOfContrast.Mode mode = Image.AdjustmentOfContrast.Mode.Otsu;
                     // RHO and PL channels are auto-contrasted without background removal. Other
                     // methods remove the background.
                     if (ch.OpticalMethod == PFData.MetaData.OpticalMethodType.RHO || ch.OpticalMethod == PFData.MetaData.OpticalMethodType.PL)
                     {
-                        mode = Image.AdjustmentOfContrast.Mode.NoBackgroundRemove;
+                        mode = Image.AdjustmentOfContrast.Mode.Skip;
                     }
 
                     result = PFAnalysis.Image.AdjustmentOfContrast.GetContrastValueU16(

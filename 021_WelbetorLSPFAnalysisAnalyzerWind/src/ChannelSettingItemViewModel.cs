@@ -224,7 +224,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             this.Projection = ch.ZProjection;
             this.ZRange = ch.AnalysisZStack;
             // Without a Projection entry the parameter is null, and HasParameter is then false.
-            this.Parameter = ch.ProjectionParameterDic.ContainsKey(ParameterTarget.Projection) ? ch.ProjectionParameterDic[ParameterTarget.Projection] : null;
+            this.Parameter = ch.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) ? ch.ProjectionParameterDic[ParameterTarget.Z] : null;
 
             // The default mode is set first; for an unprojected channel that has a parameter, the
             // file-priority flag then overrides it.

@@ -33,9 +33,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         public ColorPickerViewModel() : base()
         {
-            modeList.Add(ImageViewModeType.COLOR);
-            modeList.Add(ImageViewModeType.MONO);
-            modeList.Add(ImageViewModeType.WAVELENGTH);
+            modeList.Add(ImageViewModeType.Normal);
+            modeList.Add(ImageViewModeType.Pseudo);
+            modeList.Add(ImageViewModeType.Luster);
         }
 
         public Color SelectedColor
@@ -113,9 +113,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                             this.SelectedColor = brush.Color;
                             // Picking a colour while in mono switches the mode to colour so the
                             // chosen colour takes effect.
-                            if (selectedMode == ImageViewModeType.MONO)
+                            if (selectedMode == ImageViewModeType.Pseudo)
                             {
-                                this.SelectedMode = ImageViewModeType.COLOR;
+                                this.SelectedMode = ImageViewModeType.Normal;
                             }
                             suppressColorChanged = false;
                             // This call runs even when nothing changed, so every use of the

@@ -37,7 +37,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // dropped.
                 if (convertParameter == null)
                 {
-                    return CQ1MetaDataConvertParameter.ImagingTimeMode.Elapsed;
+                    return CQ1MetaDataConvertParameter.ImagingTimeMode.LastModifiedDate;
                 }
                 else
                 {

@@ -369,7 +369,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             };
             // The DPC preview holds Source itself, so later edits to Alpha, mode, step and so on
             // reach the preview without rebuilding the setting.
-            ch.ProjectionParameterDic.Add(ParameterTarget.ZProjection, Source);
+            ch.ProjectionParameterDic.Add(ParameterTarget.Z, Source);
 
             ChannelSetting _setting = new ChannelSetting()
             {
@@ -692,7 +692,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // OK is enabled unconditionally in PreferAccuracy mode; otherwise the Top-Bottom span
             // must be at least one Z step. Example: TopZ 12, BottomZ 4, Step 10 gives a span of 8,
             // so OK stays disabled.
-            IsEnableOKButton = DPCMode == DPCModeType.PreferAccuracy || TopZ - BottomZ >= Step;
+            IsEnableOKButton = DPCMode == DPCModeType.Simple || TopZ - BottomZ >= Step;
         }
 
         #endregion Public Method
@@ -719,8 +719,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             public override void UpdateImage(MeasurementDataProvider provider, MeasurementBlock block, int col, int row, int fIndex, int tIndex, int zIndex)
             {
                 Model.Channel ch = ChSetting.FirstOrDefault();
-                DPCParameter parameter = (ch != null && ch.ProjectionParameterDic.ContainsKey(ParameterTarget.ZProjection))
-                    ? ch.ProjectionParameterDic[ParameterTarget.ZProjection] as DPCParameter
+                DPCParameter parameter = (ch != null && ch.ProjectionParameterDic.ContainsKey(ParameterTarget.Z))
+                    ? ch.ProjectionParameterDic[ParameterTarget.Z] as DPCParameter
                     : null;
                 int step = (parameter != null && parameter.DPCMode == DPCModeType.Multi) ? parameter.DPCMultiParameter.ZStep : 0;
                 // Outside Multi mode step is 0, so the image always updates. In Multi mode a step

@@ -330,7 +330,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 		private string ConvertMeasurement_Main(string path, IMetaDataConvertor convertor, object[] convParam)
 		{
-			WaitProgressWindow waitProgressWindow = new WaitProgressWindow(isTimer: true, progress: false)
+			WaitProgressWindow waitProgressWindow = new WaitProgressWindow(true, false)
 			{
 				Owner = GetTargetWindow(this),
 				Title = "Convert measurement data",
@@ -443,7 +443,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 					// The status reads ConvertMetaData only while converting. It is put back
 					// before the nested open, which returns early unless the status is idle.
 					SoftwareStatus status = StatusProvider.Status;
-					StatusProvider.Status = SoftwareStatus.ConvertMetaData;
+					StatusProvider.Status = SoftwareStatus.Convert;
 					text = ConvertMeasurement(measurementPath);
 					StatusProvider.Status = status;
 				}
@@ -685,7 +685,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				{
 					Application.Current.MainWindow.Cursor = Cursors.Arrow;
 					window.Close();
-					FolderModeViewModel.UpdateViewModel(isUpdated: true);
+					FolderModeViewModel.UpdateViewModel(selectedOnly: true);
 					StringBuilder stringBuilder = CreateErrorMessage(errorList);
 					// With no errors this reads "Completed" or "Cancelled". Otherwise it has a
 					// heading followed by the entries from CreateErrorMessage.
@@ -698,7 +698,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				command.Dispose();
 				ExecInSTAThread(method, null, sync: false);
 			};
-			StatusProvider.Status = SoftwareStatus.BatchProcess;
+			StatusProvider.Status = SoftwareStatus.Batch;
 			command.Exec(AccountProvider.Account.UserName, paramList, reportProgress, completeAct);
 			window.ShowDialog();
 		}
@@ -775,7 +775,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				{
 					Application.Current.MainWindow.Cursor = Cursors.Arrow;
 					window.Close();
-					FolderModeViewModel.UpdateViewModel(isUpdated: true);
+					FolderModeViewModel.UpdateViewModel(selectedOnly: true);
 					StringBuilder stringBuilder = CreateErrorMessage(errorList);
 					string messageBoxText = ((errorList.Count() == 0) ? (resultAct ? "Completed" : "Cancelled") : ("Some message has occurred on the calculate process:" + Environment.NewLine)) + Environment.NewLine + stringBuilder;
 					MessageBox.Show(GetTargetWindow(this), messageBoxText, "Image Alignment", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -786,7 +786,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				command.Dispose();
 				ExecInSTAThread(method, null, sync: false);
 			};
-			StatusProvider.Status = SoftwareStatus.BatchProcess;
+			StatusProvider.Status = SoftwareStatus.Batch;
 			command.Exec(AccountProvider.Account.UserName, paramList, reportProgress, completeAct);
 			window.ShowDialog();
 		}
@@ -833,7 +833,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// The status is BatchProcess while the modal window is open, so commands that need an
 			// idle status stay disabled. It is restored before the rescan.
 			SoftwareStatus status = StatusProvider.Status;
-			StatusProvider.Status = SoftwareStatus.BatchProcess;
+			StatusProvider.Status = SoftwareStatus.Batch;
 			bool? flag = new MainWindow
 			{
 				Owner = Application.Current.MainWindow,
@@ -855,7 +855,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 		public void ShowConvertOptionWindow()
 		{
 			SoftwareStatus status = StatusProvider.Status;
-			StatusProvider.Status = SoftwareStatus.BatchProcess;
+			StatusProvider.Status = SoftwareStatus.Batch;
 			// The dialog edits a clone, so cancelling leaves the user setting untouched.
 			ConvertOptionViewModel convertOptionViewModel = new ConvertOptionViewModel
 			{

@@ -625,7 +625,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Only finished non-preview analyses refresh the list; an unknown preview flag also
             // skips the refresh.
-            if (mode != AnalysisJobProvider.Mode.Analysis || provider.MeasurementData == null || provider.MeasurementData.Folders.IsPreview == null || provider.MeasurementData.Folders.IsPreview.Value == true)
+            if (mode != AnalysisJobProvider.Mode.Normal || provider.MeasurementData == null || provider.MeasurementData.Folders.IsPreview == null || provider.MeasurementData.Folders.IsPreview.Value == true)
             {
                 return;
             }
@@ -740,7 +740,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             System.Globalization.CompareInfo ci = System.Globalization.CultureInfo.CurrentCulture.CompareInfo;
-            var window = new WaitProgressWindow(true, false) { Owner = this.GetTargetWindow(this), Topmost = true, Title = "Find Folders", Message = "Find Folders." };
+            var window = new WaitProgressWindow(true, false) { Owner = GetTargetWindow(this), Topmost = true, Title = "Find Folders", Message = "Find Folders." };
 
             int totalJob = this.FolderModeDataList.TempDataList.Count * searchText.Length;
 
@@ -850,7 +850,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // A metadata read failure is logged and the item is then matched on folder name
                 // only.
-                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SoftwareError07, e));
+                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENTMETADATA_LOAD_OR_ACCESS_ERROR, e));
             }
             finally
             {

@@ -12,6 +12,7 @@ using Welbetor.LS.PFAnalysis.InfragisticsView;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFAnalysis.Model.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -327,7 +328,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Each load builds a new train-settings view model with these defaults; the
             // saved-setting overload then overwrites them.
-            deepLearningTrainSettingViewModel.Initialize(DeepLearningTrainModeType.ClassificationGate, 2500);
+            deepLearningTrainSettingViewModel.Initialize(DeepLearningTrainModeType.QualityManagement, 2500);
 
         }
 

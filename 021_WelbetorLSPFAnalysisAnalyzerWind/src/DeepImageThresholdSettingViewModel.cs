@@ -185,7 +185,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             DeepLearningTrainSettingViewModel = new DeepLearningTrainSettingViewModel();
             // Default starts in expert mode with 500 as the numeric setting; the edit overload
             // overwrites this afterwards.
-            DeepLearningTrainSettingViewModel.Initialize(DeepLearningTrainModeType.LearningSettingExpertMode, 500);
+            DeepLearningTrainSettingViewModel.Initialize(DeepLearningTrainModeType.QualityManagement, 500);
         }
 
         /// <summary>

@@ -21,20 +21,20 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
         static readonly Dictionary<Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>, string> methodKeyDic
             = new Dictionary<Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>, string> {
                 {
-                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Include, RelationshipType.MUTUAL),
-                    AnalysisMethodName.CellInclude.ToString()
+                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Include, RelationshipType.OneToOne),
+                    AnalysisMethodName.Include.ToString()
                 },
                 {
-                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Include, RelationshipType.PARENT),
-                    AnalysisMethodName.TumorInclude.ToString()
+                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Include, RelationshipType.Parent),
+                    AnalysisMethodName.IncludeToMany.ToString()
                 },
                 {
-                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Neighbor, RelationshipType.MUTUAL),
-                    AnalysisMethodName.CellNeighbor.ToString()
+                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Neighbor, RelationshipType.OneToOne),
+                    AnalysisMethodName.Neighbor.ToString()
                 },
                 {
-                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Neighbor, RelationshipType.PARENT),
-                    AnalysisMethodName.TumorNeigborhood.ToString()
+                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Neighbor, RelationshipType.Parent),
+                    AnalysisMethodName.NeighborToMany.ToString()
                 }
             };
 
@@ -263,7 +263,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 
         private Dictionary<string, ImagingMethod> CreateSelectableMethodInfo() {
             var methodInfos = ProtocolProvider.GetImagingMethodInfoDefines().Where(methodInfo => {
-                return methodInfo.MethodType == AnalysisMethodType.OBJECT_RELATIONSHIP;
+                return methodInfo.MethodType == AnalysisMethodType.Func_PFA_INHERITANCE_PARENTNODE;
             });
             var dic = new Dictionary<string, ImagingMethod>();
             foreach (var info in methodInfos) {
@@ -283,7 +283,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 
         private void ValidateCaption() {
             // Root links are never checked against used names or the length limit.
-            if (this.Relationship == RelationshipType.ROOT) {
+            if (this.Relationship == RelationshipType.Root) {
                 this.IsCaptionError = false;
                 this.CaptionErrorMessage = null;
                 return;

@@ -219,7 +219,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // If the calculation fails, the error is logged and nothing is registered: no
                 // vectors and no view are added.
-                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SVMSEG_SAMPLEREGIST_ERROR, e));
+                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MLFILTER_REGISTRATE_SAMPLE_ERROR, e));
                 return;
             }
             this.FeatureVectors.AddRange(fv);
@@ -359,7 +359,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             catch(Exception e)
             {
-                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SVMSEG_SERVER_ERROR, e));
+                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MLFILTER_REBUILD_ERROR, e));
             }
         }
 

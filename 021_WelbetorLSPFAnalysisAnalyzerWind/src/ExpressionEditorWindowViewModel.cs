@@ -8,7 +8,6 @@ using Welbetor.LS.PFAnalysis.DBManager;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Welbetor.LS.PF.ControlLibrary;
-using YLogPFAnalyzeVersion = Welbetor.LS.PFAnalysis.Provider.ProtocolProvider.YLogPFAnalyzeVersion;
 using Welbetor.LS.PFAnalysis.Provider.YLogPFAnalysis;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

@@ -77,7 +77,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
         }
 
-        private GateAnalysisType? gateAnalysisType = Model.GateAnalysisType.LinearX;
+        private GateAnalysisType? gateAnalysisType = Model.GateAnalysisType.Linear;
 
         /// <summary>
         /// ガイド線のタイプを設定します。
@@ -266,7 +266,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 HistogramChartViewModel.IsHorizontalZoom = false;
                 HistogramChartViewModel.IsVerticalZoom = false;
                 LinearXGateShapeViewModel gateShapeLinearX = new LinearXGateShapeViewModel();
-                gateShapeLinearX.GateAnalysisType = Model.GateAnalysisType.LinearX;
+                gateShapeLinearX.GateAnalysisType = Model.GateAnalysisType.Linear;
                 gateShapeLinearX.Sources.Clear();
                 var linearParameterX = new LinearParameter();
                 linearParameterX.GraphParameter.XAxis = new MinMax<decimal>();
@@ -579,7 +579,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     changeMouseToolLinearXCommand = new RelayCommand(
                     () =>
                     {
-                        this.GateAnalysisType = Model.GateAnalysisType.LinearX;
+                        this.GateAnalysisType = Model.GateAnalysisType.Linear;
                     },
                     () =>
                     {

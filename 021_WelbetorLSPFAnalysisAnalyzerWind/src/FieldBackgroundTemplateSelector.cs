@@ -26,13 +26,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 try
                 {
                     ShapeType shape = (ShapeType)item;
-                    if (shape == ShapeType.SQUARE)
+                    if (shape == ShapeType.Rectangle)
                     {
                         // Looks the template up from the container's resources, so both template
                         // keys must be reachable from where the item is shown.
                         return (container as FrameworkElement).TryFindResource("rectDataTemplate") as DataTemplate;
                     }
-                    else if (shape == ShapeType.ROUND)
+                    else if (shape == ShapeType.Round)
                     {
                         return (container as FrameworkElement).TryFindResource("circleDataTemplate") as DataTemplate;
                     }

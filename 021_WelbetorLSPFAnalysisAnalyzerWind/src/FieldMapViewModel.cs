@@ -8,6 +8,7 @@ using Welbetor.LS.PFData.MetaData;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using System.Linq;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -692,7 +693,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// The field list is rebuilt only when the well really changes and CheckUpdateField does
         /// not ask to skip. When it is skipped, SelectWell also keeps its old value.
         /// </summary>
-        private void UpdateSelectWell(MeasurementWell selectWell)
+        public void UpdateSelectWell(MeasurementWell selectWell)
         {
             if (Block == null ||
                 this.SelectWell == selectWell ||
@@ -777,7 +778,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // For a Z-stack block, plane 1 is requested so each field appears once for display.
             // Other block types pass null.
-            int? zStackBase = Block.Type == MeasurementBlockType.ZStack ? 1 : default(Nullable<int>);
+            int? zStackBase = Block.Type == MeasurementBlockType.Z ? 1 : default(Nullable<int>);
 
             List<ImageInfo> imageInfoList = MeasurementDataProvider.GetImageInfoListFromMeasurementBlock(block, channelSetting, selectWell.Well.Column, selectWell.Well.Row, null, 1, zStackBase);
 

@@ -313,7 +313,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             if (isInitialize) { return; }
 
-            source.FieldTarget = FieldTargetType.SelectInSingle;
+            source.FieldTarget = FieldTargetType.IsInclude;
             // Only the excluded fields are stored, so fields added to the block later are analysed
             // by default.
             source.SameIgnoreFields = new HashSet<int>(UnselectedValueList);

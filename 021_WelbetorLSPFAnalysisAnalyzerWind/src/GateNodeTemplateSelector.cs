@@ -43,12 +43,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 return ((FrameworkElement)container).TryFindResource("ellipseTemplate") as DataTemplate;
             }
-            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.LinearGate)
+            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.Linear)
             {
                 // Each key string must match the resource key in the XAML character for character.
                 return ((FrameworkElement)container).TryFindResource("linerTemplate") as DataTemplate;
             }
-            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.LogicAnalysis)
+            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.LogicGate)
             {
                 // Logic gates choose a template by operator. An operator other than AND, OR or SUB
                 // falls through to the final null. Source and LogicGateParameter are read without
@@ -70,7 +70,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 return ((FrameworkElement)container).TryFindResource("polygonTemplate") as DataTemplate;
             }
-            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.QuadTree)
+            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.Quadtree)
             {
                 // Quadtree nodes choose by section. A section outside S1 to S4 falls through to
                 // the final null.
@@ -91,7 +91,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     return ((FrameworkElement)container).TryFindResource("quadtreeS4Template") as DataTemplate;
                 }
             }
-            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.QuadTreeWithHinge)
+            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.QuadtreeWithHinge)
             {
                 // Same split as the plain quadtree, but it reads QuadtreeWithHingeParameter and
                 // uses the quadtreeHS keys.
@@ -116,11 +116,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 return ((FrameworkElement)container).TryFindResource("rectangleTemplate") as DataTemplate;
             }
-            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.Joining)
+            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.MLFeature)
             {
                 return ((FrameworkElement)container).TryFindResource("mlFeatureTemplate") as DataTemplate;
             }
-            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.DeepLearning)
+            else if (viewmodel.GateAnalysis.Value == GateAnalysisType.DeepImage)
             {
                 return ((FrameworkElement)container).TryFindResource("deepImageTemplate") as DataTemplate;
             }

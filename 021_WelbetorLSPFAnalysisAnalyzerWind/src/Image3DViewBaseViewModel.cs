@@ -1555,7 +1555,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             catch (Exception ex)
             {
-                AppProvider.Current.Logger.Write(null, AlarmInfoDictionary.GetLogObject(LogDefineEnum.LOG_SEC_No_303001, ex));
+                AppProvider.Current.Logger.Write(null, AlarmInfoDictionary.GetLogObject(LogDefineEnum.UNHANDLED_EXCEPTION, ex));
             }
             finally
             {

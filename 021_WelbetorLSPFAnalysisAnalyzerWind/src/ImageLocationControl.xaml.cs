@@ -1629,7 +1629,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       }
 
       // Caption mode names fit in 60; other modes get 75.
-      this.WellViewWidth = this.ContainerViewModel.WellCaptionMode == WellNameConvertor.ConvertMode.Caption ? 60 : 75;
+      this.WellViewWidth = this.ContainerViewModel.WellCaptionMode == WellNameConvertor.ConvertMode.Normal ? 60 : 75;
     }
 
     private void UpdateAnalysisWells(AnalysisWells setting)
@@ -1910,7 +1910,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       Well,
       Timepoint,
       Field,
-      Z
+      Z,
+      // The names the view models use for Init (the whole location is set: well, time point, field and Z).
+      All = Init,
+      Begin = Init,
+      Both = Init,
+      None = Init,
+      ChangeButtonState = Init
     }
     #endregion
   }

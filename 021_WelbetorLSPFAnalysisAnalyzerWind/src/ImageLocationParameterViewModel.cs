@@ -369,10 +369,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 if (this.wellOFAnalysisRange == null && this.RangeSetting != null)
                 {
                     this.wellOFAnalysisRange = new List<MeasurementWell>();
-                    ImageLocationControl.UpdateCanSelectWell(a_Wells: this.RangeSetting.AnalysisWells,
-                                                             a_Container: this.containerInfo,
-                                                             a_FieldIndexOfAnalysisRange: this.FieldIndexOfAnalysisRange,
-                                                             a_OutWells: ref this.wellOFAnalysisRange);
+                    ImageLocationControl.UpdateCanSelectWell(setting: this.RangeSetting.AnalysisWells,
+                                                             containerInfo: this.containerInfo,
+                                                             fieldIndexItemDic: this.FieldIndexOfAnalysisRange,
+                                                             canSelecteMeasurementWell: ref this.wellOFAnalysisRange);
                 }
 
                 return this.wellOFAnalysisRange;
@@ -397,9 +397,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 if (this.containerInfo != null && this.fieldIndexOfAnalysisRange == null && this.RangeSetting != null)
                 {
                     this.fieldIndexOfAnalysisRange = new Dictionary<MeasurementWell, ImageLocationControl.FieldLocationRangeItem>();
-                    ImageLocationControl.UpdateCanSelectFieldEachWell(a_Fields: this.RangeSetting.AnalysisFields,
-                                                                      a_Container: this.containerInfo,
-                                                                      a_FieldIndexOfAnalysisRange: ref this.fieldIndexOfAnalysisRange);
+                    ImageLocationControl.UpdateCanSelectFieldEachWell(setting: this.RangeSetting.AnalysisFields,
+                                                                      containerInfo: this.containerInfo,
+                                                                      fieldIndexItemDic: ref this.fieldIndexOfAnalysisRange);
                 }
 
                 return this.fieldIndexOfAnalysisRange;
@@ -441,8 +441,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 if (this.timepointListOFAnalysisRange == null && this.RangeSetting != null)
                 {
                     this.timepointListOFAnalysisRange = new List<int>();
-                    this.timepointListOFAnalysisRange.AddRange(this.RangeSetting.AnalysisTimePoints.GetTimePointList(a_TMin: this.Block.TMin,
-                                                                                                                     a_TMax: this.Block.TMax));
+                    this.timepointListOFAnalysisRange.AddRange(this.RangeSetting.AnalysisTimePoints.GetTimePointList(min: this.Block.TMin,
+                                                                                                                     max: this.Block.TMax));
                 }
 
                 return this.timepointListOFAnalysisRange;
@@ -505,8 +505,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     this.ZTarget = this.WindowItemProvider.ViewMeasurement.Protocol.Source.ChannelSetting.ZTarget;
                     // With the Focus Z target only one plane is shown, so both Z bounds are fixed
                     // at 1, for example Z_Min = Z_Max = 1 whatever the block's ZMin and ZMax are.
-                    this.Z_Min = this.ZTarget != ZTargetEnum.Focus ? this.Block.ZMin : 1;
-                    this.Z_Max = this.ZTarget != ZTargetEnum.Focus ? this.Block.ZMax : 1;
+                    this.Z_Min = this.ZTarget != ZTargetEnum.BEST ? this.Block.ZMin : 1;
+                    this.Z_Max = this.ZTarget != ZTargetEnum.BEST ? this.Block.ZMax : 1;
                 }
             }
             else
@@ -616,7 +616,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 this.F_Max = this.Block.FMax;
                 // Z_Max follows the same Focus rule as Initialize: 1 for Focus, otherwise the
                 // block's ZMax.
-                this.Z_Max = this.ZTarget != ZTargetEnum.Focus ? this.Block.ZMax : 1;
+                this.Z_Max = this.ZTarget != ZTargetEnum.BEST ? this.Block.ZMax : 1;
                 // Clearing the field list ends the auto-play field range so the default bounds
                 // apply.
                 this.AutoPlayFieldIndexListOFAnalysisRange = null;

@@ -364,7 +364,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // SameField applies one ignore set to all wells. The set is replaced and the field
             // list cleared so that nothing from the edit protocol survives in the preview range.
-            analysisRangeSetting.AnalysisFields.FieldTarget = FieldTargetType.SameField;
+            analysisRangeSetting.AnalysisFields.FieldTarget = FieldTargetType.IsInclude;
             analysisRangeSetting.AnalysisFields.SameIgnoreFields = new HashSet<int>();
             analysisRangeSetting.AnalysisFields.Clear();
             // Every field of the block except fIndex goes into the ignore set. For example, FMin

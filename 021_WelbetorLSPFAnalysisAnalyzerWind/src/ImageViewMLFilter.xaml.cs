@@ -1106,7 +1106,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             int x = cx - (SaveWidth / 2);
             int y = cy - (SaveWidth / 2);
-            var clip = new YImage(ImageType._32BIT_GRAY_FLOAT, SaveWidth, SaveWidth);
+            var clip = new YImage(ImageType.F32, SaveWidth, SaveWidth);
             // Byte offset of the patch's top-left pixel: 4 bytes per float pixel across, one
             // Stride per row down. With SaveWidth 30 and a click at (100, 50), x = 85 and y = 35,
             // so the start is 340 + 35 * Stride bytes from the buffer base. This relies on

@@ -31,6 +31,7 @@ using PFML;
 using PFML.LinearZernikeMethod;
 using Welbetor.LS.PFAnalysis.Method.DeepLearning;
 using Welbetor.LS.PFAnalysis.Method.Deeplearning;
+using ImageType = Welbetor.LS.PFAnalysis.Image.ImageType;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -778,7 +779,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             int south_west_y = y - this.SaveWidth / 2;
 
             IImage src = this.filterImageStack[this.zIndex];
-            YImage result = new YImage(ImageType.Grayscale, this.SaveWidth, this.SaveWidth);
+            YImage result = new YImage(ImageType.U16, this.SaveWidth, this.SaveWidth);
 
             // The copy starts at the top-left corner of the square patch: x is offset by
             // SaveWidth/2 in float-sized steps and y by whole strides. The bounds come from

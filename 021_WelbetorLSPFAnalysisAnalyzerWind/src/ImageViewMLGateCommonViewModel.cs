@@ -9,6 +9,7 @@ using Welbetor.LS.PFAnalysis.InfragisticsView;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
+using GateInfo = Welbetor.LS.PFAnalysis.Model.GateInfo;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -266,7 +267,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // gate its second node, in the map, and a missing key throws.
             foreach (var gate in this.GateInfos)
             {
-                if (gate.GateAnalysis == GateAnalysisType.ML_Feature)
+                if (gate.GateAnalysis == GateAnalysisType.MLFeature)
                 {
                     // The labels are assumed to line up with the parent list by index, one label
                     // per object.
@@ -286,9 +287,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     // this list.
                     gateFDList.Add(gate.Name, sourceFD);
                 }
-                else if (gate.GateAnalysis != GateAnalysisType.ML_Linear)
+                else if (gate.GateAnalysis != GateAnalysisType.Linear)
                 {
-                    if (gate.GateAnalysis == GateAnalysisType.Logical)
+                    if (gate.GateAnalysis == GateAnalysisType.LogicGate)
                     {
                         var sourceFD = WindowItemProvider.GatePreviewer.GetGatedLogictData(gateFDList[gate.ParentNode], gateFDList[gate.LogicGateParameter.CalcNode], gate.LogicGateParameter);
                         gateFDList.Add(gate.Name, sourceFD);
@@ -373,7 +374,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Every field except the current one is listed as ignored, so the range covers one
             // field; for FMin 1, FMax 4 and field 2, fields 1, 3 and 4 are ignored.
-            analysisRangeSetting.AnalysisFields.FieldTarget = FieldTargetType.IgnoreFields;
+            analysisRangeSetting.AnalysisFields.FieldTarget = FieldTargetType.IsInclude;
             analysisRangeSetting.AnalysisFields.Clear();
             for (int i = measurementBlock.FMin; i <= measurementBlock.FMax; i++)
             {
@@ -383,7 +384,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
             }
 
-            analysisRangeSetting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.User;
+            analysisRangeSetting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.Selection;
             analysisRangeSetting.AnalysisTimePoints.Step = 1;
             // The time range is the current time point only.
             analysisRangeSetting.AnalysisTimePoints.TimePointRange = new MinMax<int>() { Min = this.tIndex, Max = this.tIndex };

@@ -63,7 +63,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             var deepParameter = paramter as DeepImageParameter;
             // A Z index is passed only when the Z target is Fixed; otherwise it is null.
-            int? fixedZ = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Fixed ? (int?)ZIndex : null;
+            int? fixedZ = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.ZSelect ? (int?)ZIndex : null;
 
             var idLong = new long[parentFeatureDataList.Count];
             var idName = ObjectData.GetIDColumnName();

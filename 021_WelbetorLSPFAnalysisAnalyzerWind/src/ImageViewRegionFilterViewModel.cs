@@ -14,6 +14,7 @@ using Welbetor.LS.PFAnalysis.AnalyzerWindows.Helper;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -1130,7 +1131,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 item.IsAnalysis = item.Number == selectWell.WellID;
             }
 
-            setting.AnalysisFields.FieldTarget = Model.FieldTargetType.Range;
+            setting.AnalysisFields.FieldTarget = Model.FieldTargetType.Selection;
             setting.AnalysisFields.SameIgnoreFields = new HashSet<int>();
             setting.AnalysisFields.Clear();
             for (var i = m.FMin; i <= m.FMax; i++)

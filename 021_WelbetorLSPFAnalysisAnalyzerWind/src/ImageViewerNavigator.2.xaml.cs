@@ -1272,7 +1272,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             // The WellNumber40 caption mode gets a 60-pixel name box; every other mode gets 75.
-            this.WellViewWidth = this.ContainerViewModel.WellCaptionMode == WellNameConvertor.ConvertMode.WellNumber40 ?
+            this.WellViewWidth = this.ContainerViewModel.WellCaptionMode == WellNameConvertor.ConvertMode.BlockNumber ?
                 60 : 75;
         }
 
@@ -1374,7 +1374,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 this.timepointItem.InitFullRange(this.TimepointMin, this.TimepointMax);
             }
-            else if (setting.TimePointTarget == TimePointTargetType.Specified)
+            else if (setting.TimePointTarget == TimePointTargetType.Selection)
             {
                 this.timepointItem.InitRange(this.TimepointMin, this.TimepointMax,
                                           setting.TimePointRange.Min, setting.TimePointRange.Max, setting.Step);

@@ -11,6 +11,7 @@ using Welbetor.LS.PFData.MetaData;
 using Welbetor.LS.PFAnalysis.AnalyzerWindows;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
+using Channel = Welbetor.LS.PFData.MetaData.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -245,7 +246,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // is assigned.
             TimelapsFormat = GetTimelapseFormat();
 
-            bool isDefaultZTarget = defaultZTarget == ZTargetEnum.Focus;
+            bool isDefaultZTarget = defaultZTarget == ZTargetEnum.BEST;
 
             if (isReset)
             { 

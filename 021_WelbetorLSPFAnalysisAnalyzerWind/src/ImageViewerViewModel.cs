@@ -268,7 +268,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public int WellColumns { get { return wellColumns; } set { wellColumns = value; RaisePropertyChanged("WellColumns"); } }
 
-        ZTargetEnum viewZImageType = ZTargetEnum.Projection;
+        ZTargetEnum viewZImageType = ZTargetEnum.MIP;
         public ZTargetEnum ViewZImageType { get { return viewZImageType; } set { viewZImageType = value; } }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                     // Transmitted-light and phase-contrast images use the histogram mode, and
                     // every other optical method uses the entire mode.
-                    AdjustmentOfContrast.Mode mode = (pfChannel.OpticalMethod == OpticalMethodType.TL || pfChannel.OpticalMethod == OpticalMethodType.PC)? AdjustmentOfContrast.Mode.histogram : AdjustmentOfContrast.Mode.entire;
+                    AdjustmentOfContrast.Mode mode = (pfChannel.OpticalMethod == OpticalMethodType.BrightField || pfChannel.OpticalMethod == OpticalMethodType.PhaseContrast)? AdjustmentOfContrast.Mode.Skip : AdjustmentOfContrast.Mode.Otsu;
                     var c = AdjustmentOfContrast.GetContrastValueU16(imgData.Data.ImageData, imgData.Data.Width, imgData.Data.Height, imgData.Data.Stride, Colors.Gray, 1, mode);
                     // When the contrast dialog already holds per-channel parameters, the new range
                     // goes through it, indexed by channel number minus one, so channel 1 maps to
@@ -549,7 +549,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var regionSource = new RegionSourceViewModel();
             // Region data is read only after a successful analysis. Otherwise an empty source is
             // passed, which clears the overlay.
-            if(this.WindowItemProvider.ViewMeasurement.AnalysisData.RegionDB != null && AppProvider.Current.StatusProvider.Status == SoftwareStatus.AnalysisSucceeded)
+            if(this.WindowItemProvider.ViewMeasurement.AnalysisData.RegionDB != null && AppProvider.Current.StatusProvider.Status == SoftwareStatus.Analyzed)
             {
                 var region = this.WindowItemProvider.ViewMeasurement.AnalysisData.RegionDB;
                 int column = this.SelectWell.Well.Column;

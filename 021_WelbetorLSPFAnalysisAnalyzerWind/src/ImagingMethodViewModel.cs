@@ -665,7 +665,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var condition = Tuple.Create(WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget, MethodName);
                 bool disableCondition = DisabledFeatureFilterSet.Contains(condition);
 
-                if ((AnalysisMethodType == AnalysisMethodType.MLFilter && !disableCondition) || MethodName == AnalysisMethodName.Nucleus || MethodName == AnalysisMethodName.Spot
+                if ((AnalysisMethodType == AnalysisMethodType.MLFilter && !disableCondition) || MethodName == AnalysisMethodName.Nuclear || MethodName == AnalysisMethodName.Spot
                      || MethodName == AnalysisMethodName.Dot || MethodName == AnalysisMethodName.Line || MethodName == AnalysisMethodName.Plane
                      )
                 {
@@ -1481,7 +1481,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
             }
 
-            if ((mask & InputSelectionType.NoReference) > 0)
+            if ((mask & InputSelectionType.UseReferenceNone) > 0)
             {
                 target.Add(WorkingDataViewModel.ReferenceNone);
             }
@@ -2672,13 +2672,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private static HashSet<Tuple<ZTargetEnum, AnalysisMethodName>> DisabledFeatureFilterSet = new HashSet<Tuple<ZTargetEnum, AnalysisMethodName>>()
         {
-            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarMitochondria, AnalysisMethodName.DeepAreaFinderMLFilter),
-            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarMitochondria, AnalysisMethodName.DeepCellDetectorMLFilter),
-            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarMitochondria, AnalysisMethodName.DeepCellFinder),
+            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarMitochondria, AnalysisMethodName.DeepAreaFinder),
+            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarMitochondria, AnalysisMethodName.DeepCellDetector),
+            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarMitochondria, AnalysisMethodName.DeepCellFinderArea),
 
-            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarGolgi, AnalysisMethodName.DeepAreaFinderMLFilter),
-            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarGolgi, AnalysisMethodName.DeepCellDetectorMLFilter),
-            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarGolgi, AnalysisMethodName.DeepCellFinder),
+            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarGolgi, AnalysisMethodName.DeepAreaFinder),
+            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarGolgi, AnalysisMethodName.DeepCellDetector),
+            new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarGolgi, AnalysisMethodName.DeepCellFinderArea),
 
             new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarOrganelle, AnalysisMethodName.DeepNucleusFinderMLFilter),
             new Tuple<ZTargetEnum, AnalysisMethodName>(ZTargetEnum.ZTarget_FarOrganelle, AnalysisMethodName.DeepNucleusDetectorMLFilter),

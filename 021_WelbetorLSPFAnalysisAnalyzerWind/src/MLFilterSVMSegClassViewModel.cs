@@ -68,7 +68,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Shows only a centred cutWidth × cutWidth square of the sample, while the full image
             // stays in SampleImage for feature calculation.
-            var cut = new Welbetor.LS.PFAnalysis.Image.YImage(ImageType.Float, cutWidth, cutWidth);
+            var cut = new Welbetor.LS.PFAnalysis.Image.YImage(ImageType.F32, cutWidth, cutWidth);
             CutYImage(obj, cut);
 
             // WriteableBitMapを作成する。

@@ -56,7 +56,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 Color = Color,
                 ParentNode = ParentNode,
                 GraphName = GraphName,
-                GateAnalysis = GateAnalysisType.MLGateDeepImage,
+                GateAnalysis = GateAnalysisType.DeepImage,
                 GateParamter = Source
             };
 

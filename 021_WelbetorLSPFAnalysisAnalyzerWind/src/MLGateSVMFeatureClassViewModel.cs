@@ -91,7 +91,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 Color = this.Color,
                 ParentNode = this.ParentNode,
                 GraphName = this.GraphName,
-                GateAnalysis = GateAnalysisType.MachineLearning,
+                GateAnalysis = GateAnalysisType.MLFeature,
                 GateParamter = this.Source
             };
 

@@ -26,12 +26,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// Each view is created once, and its Name, taken from DockManagerContent, is the key
         /// passed to the dock manager and compared against pane header names.
         /// </summary>
-        private MultiImageViewControl MultiImageViewControl = new MultiImageViewControl() { Name = DockManagerContent.ImageView.ToString() };
-        private MultiThumbnailImageViewControl MultiThumbnailImageViewControl = new MultiThumbnailImageViewControl() { Name = DockManagerContent.MultiThumbnailImageView.ToString() };
-        private MultiImage3DViewControl MultiImage3DViewControl = new MultiImage3DViewControl() { Name = DockManagerContent.Image3DView.ToString() };
+        private MultiImageViewControl MultiImageViewControl = new MultiImageViewControl() { Name = DockManagerContent.Image.ToString() };
+        private MultiThumbnailImageViewControl MultiThumbnailImageViewControl = new MultiThumbnailImageViewControl() { Name = DockManagerContent.ThumbnailImage.ToString() };
+        private MultiImage3DViewControl MultiImage3DViewControl = new MultiImage3DViewControl() { Name = DockManagerContent.Image3D.ToString() };
         private CellImformationControl CellImformationControl = new CellImformationControl() { Name = DockManagerContent.CellInformation.ToString() };
         private MultiChartViewControl MultiCellChartControl = new MultiChartViewControl() { Name = DockManagerContent.CellChart.ToString() };
-        private MultiChartViewControl MultiStatsChartControl = new MultiChartViewControl() { Name = DockManagerContent.StatisticsChart.ToString() };
+        private MultiChartViewControl MultiStatsChartControl = new MultiChartViewControl() { Name = DockManagerContent.StatsChart.ToString() };
         private MultiChartViewControl MultiTrackingChartControl = new MultiChartViewControl() { Name = DockManagerContent.TrackingChart.ToString() };
         private MultiChartViewControl MultiTrackingStatsChartControl = new MultiChartViewControl() { Name = DockManagerContent.TrackingStatsChart.ToString() };
         private LogViewer LogViewerControl = new LogViewer() { Name = DockManagerContent.Log.ToString() };

@@ -543,14 +543,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         internal void Analyzer_Complete(AnalysisJobProvider sender, bool arg1, AnalysisJobProvider.Mode mode, string arg2)
         {
-            if (mode == AnalysisJobProvider.Mode.OnlyTestAnalyze)
+            if (mode == AnalysisJobProvider.Mode.SimpleAnalysis)
             {
                 return;
             }
 
             // Only a re-analysis keeps the current image viewers. For example, mode ReAnalysis
             // gives updateImage false, and any other mode that reaches here gives true.
-            var updateImage = (mode != AnalysisJobProvider.Mode.ReAnalysis) ? true : false;
+            var updateImage = (mode != AnalysisJobProvider.Mode.ProtocolChangeOnly) ? true : false;
 
             ExecInSTAThread(new Action(() =>
             {
@@ -787,7 +787,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             catch (Exception ex)
             {
-                var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.AI3023030, ex);
+                var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.VIEW_UPDATE_ERROR, ex);
                 Logger.Write(this, logObj);
             }
             finally

@@ -84,7 +84,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			nameof(Shape),
 			typeof(ShapeType),
 			typeof(MeasurementContainerControl),
-			new FrameworkPropertyMetadata(ShapeType.Well, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnShapeChanged));
+			new FrameworkPropertyMetadata(ShapeType.Round, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnShapeChanged));
 
 		public ShapeType Shape {
 			get { return (ShapeType)GetValue(ShapeProperty); }

@@ -4,7 +4,6 @@ using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
-using CellMiscResults = Welbetor.LS.PFData.MetaData.ExpFieldData.CellMiscellaneousResults;
 using static Welbetor.LS.PF.ControlLibrary.SoftwareKeyResource;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

@@ -13,7 +13,6 @@ using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
-using CellMiscResults = Welbetor.LS.PFData.MetaData.ExpFieldData.CellMiscellaneousResults;
 using static Welbetor.LS.PF.ControlLibrary.SoftwareKeyResource;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
@@ -84,7 +83,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public void DeleteData()
         {
             var tempStatus = StatusProvider.Status;
-            StatusProvider.Status = SoftwareStatus.MouseBusy;
+            StatusProvider.Status = SoftwareStatus.Busy;
             var pathList = new List<string>();
             bool doCloseMeasurement = false;
             foreach (var item in DataList)
@@ -205,7 +204,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 ExecInSTAThread(act);
             };
 
-            StatusProvider.Status = SoftwareStatus.MouseBusy;
+            StatusProvider.Status = SoftwareStatus.Busy;
             command.Exec(
                 pathList,
                 progressAct,
@@ -220,7 +219,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public void ExportData()
         {
             var tempStatus = StatusProvider.Status;
-            StatusProvider.Status = SoftwareStatus.MouseBusy;
+            StatusProvider.Status = SoftwareStatus.Busy;
             List<Tuple<string, string>> pathList;
             Tuple<string, string> totalSize_si;
 
@@ -352,7 +351,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 ExecInSTAThread(act, null, false);
             };
 
-            StatusProvider.Status = SoftwareStatus.MouseBusy;
+            StatusProvider.Status = SoftwareStatus.Busy;
             command.Exec(
                 pathList,
                 progressAct,

@@ -23,10 +23,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private static Dictionary<LogType, LogKindEnum> logTypeToLogKindEnumDic = new Dictionary<LogType, LogKindEnum>()
         {
-            {LogType.MeasurementEnd, LogKindEnum.Message},
-            {LogType.MeasurementStart, LogKindEnum.Message},
-            {LogType.OperationLog, LogKindEnum.Caution},
-            {LogType.SystemError, LogKindEnum.Error},
+            {LogType.Dispense, LogKindEnum.Message},
+            {LogType.Information, LogKindEnum.Message},
+            {LogType.Warning, LogKindEnum.Caution},
+            {LogType.Error, LogKindEnum.Error},
         };
         #endregion
 

@@ -284,7 +284,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 isLoad = false;
                 message = "MeasurementMetaData access error";
-                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.E300006, exception));
+                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENTMETADATA_ACCESS_EXCEPTION, exception));
             }
 
             string descriptionMessage = this.InitializeDescription(descriptionFolder);
@@ -404,7 +404,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             catch (Exception ex)
             {
                 message = "Description load error";
-                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.E303011, ex));
+                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.DESCRIPTION_LOAD_ERROR, ex));
             }
             return message;
         }

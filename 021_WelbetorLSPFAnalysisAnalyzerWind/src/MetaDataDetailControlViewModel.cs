@@ -243,7 +243,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                             // throws, the status stays at MetadataConvert because there is no
                             // finally block.
                             var oldStatus = StatusProvider.Status;
-                            StatusProvider.Status = SoftwareStatus.MetadataConvert;
+                            StatusProvider.Status = SoftwareStatus.Convert;
 
                             // メタデータ化
                             ConvertMeasurement(Path, Convertor);
@@ -417,7 +417,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 isSuccess = false;
                 errorMessage = "MeasurementMetaData load or access error";
-                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MmdFileOpenError, ex));
+                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENTMETADATA_LOAD_OR_ACCESS_ERROR, ex));
             }
             finally
             {

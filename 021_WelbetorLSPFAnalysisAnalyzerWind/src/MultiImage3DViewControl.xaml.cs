@@ -137,13 +137,5 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
     }
 
-    public class BinningFactorChangedEvent
-    {
-        public int Value { get; private set;}
-
-        public BinningFactorChangedEvent(int value)
-        {
-            Value = value;
-        }
-    }
+    // BinningFactorChangedEvent: built from 008 BinningFactorChangedEvent.cs (the same class).
 }

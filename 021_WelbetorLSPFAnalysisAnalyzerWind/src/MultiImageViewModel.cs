@@ -526,7 +526,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // ExportingReport makes the command's own can-execute condition, which
                         // needs an idle status, false while it runs.
                         var tmpStatus = StatusProvider.Status;
-                        StatusProvider.Status = SoftwareStatus.ExportingReport;
+                        StatusProvider.Status = SoftwareStatus.Reporting;
                         // The export result is a pair. The report folder is refreshed only when
                         // the export succeeded and the target is Assets.
                         var tuple = ImageExportSettingVM.Execute_ScreenShot(GetImage, imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports);
@@ -561,7 +561,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private BitmapSource GetImage()
         {
             var tmpStatus = StatusProvider.Status;
-            StatusProvider.Status = SoftwareStatus.SnapShotting;
+            StatusProvider.Status = SoftwareStatus.Snap;
             // Pending UI work is processed first so the status change and any pane update are
             // drawn before the element is rendered.
             UIThreadUtil.DoEvents();
@@ -607,7 +607,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public void ExecuteReportMovieCommand(Action<int> update)
         {
             var tmpStatus = StatusProvider.Status;
-            StatusProvider.Status = SoftwareStatus.ExportingReport;
+            StatusProvider.Status = SoftwareStatus.Reporting;
             // Only time points inside the analysis range of the measurement block are passed on,
             // so the movie can skip time points that were not analysed.
             var analysisedTimePoints = WindowItemProvider.ViewMeasurement.Protocol.Source.AnalysisRangeSetting.AnalysisTimePoints.GetTimePointList(WindowItemProvider.ViewMeasurement.MeasurementBlock.TMin, WindowItemProvider.ViewMeasurement.MeasurementBlock.TMax);

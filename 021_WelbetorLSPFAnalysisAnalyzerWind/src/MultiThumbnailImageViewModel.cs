@@ -10,7 +10,6 @@ using GalaSoft.MvvmLight.Command;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
 using ControlLibrary = Welbetor.LS.PF.ControlLibrary;
-using PFImage = Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.AnalyzerWindows;
@@ -18,6 +17,9 @@ using Welbetor.LS.PFAnalysis.Provider;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
+    // Inside the namespace, so that it is found before the namespace Welbetor.LS.PFImage.
+    using PFImage = Welbetor.LS.PFAnalysis.Image;
+
     public class MultiThumbnailImageViewModel : ControlLibrary.ViewModelBase, IDisposable
     {
         public AccountProvider AccountProvider
@@ -1026,7 +1028,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // Auto contrast uses the AF mode for the two listed optical methods and
                         // the normal mode for all other channels, with gamma fixed at 1.
                         PFImage.AdjustmentOfContrast.Mode adjustmentOfMode = ch.OpticalMethod == PFData.MetaData.OpticalMethodType.RT_Epi_AF647 || ch.OpticalMethod == PFData.MetaData.OpticalMethodType.RT_Epi_AF568 ?
-                            PFImage.AdjustmentOfContrast.Mode.ModeAF : PFImage.AdjustmentOfContrast.Mode.Normal;
+                            PFImage.AdjustmentOfContrast.Mode.Otsu : PFImage.AdjustmentOfContrast.Mode.Skip;
                         var contrast = PFImage.AdjustmentOfContrast.GetContrastValueU16(image.Data.ImageData, image.Data.Width, image.Data.Height, image.Data.Stride, System.Windows.Media.Colors.White, 1, adjustmentOfMode);
                         imageParameterList.Add(new PFImage.ScreenImageParameter() { MinContrast = contrast[0], MaxContrast = contrast[1], Color = tuple.Item2.Color, Gamma = 1, Mode = (int)tuple.Item2.ViewMode });
                     }
@@ -1577,7 +1579,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // The status is switched for the duration of the export and then restored.
                         // An exception thrown in between leaves it changed.
                         var saveStatus = StatusProvider.Status;
-                        StatusProvider.Status = SoftwareStatus.AnalyzerSnapShot;
+                        StatusProvider.Status = SoftwareStatus.Snap;
                         var tuple = ImageExportSettingVM.Execute_ScreenShot(GetImage, this.imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports);
                         // The report folder is refreshed only after a successful save to the
                         // current-channel target.
@@ -1598,7 +1600,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         BitmapSource GetImage()
         {
             var saveStatus = StatusProvider.Status;
-            StatusProvider.Status = SoftwareStatus.IsImageExport;
+            StatusProvider.Status = SoftwareStatus.Exporting;
             // Pending UI work is processed so that the status change is rendered before the
             // capture.
             UIThreadUtil.DoEvents();

@@ -87,6 +87,7 @@ namespace Welbetor.LS.PFAnalysis.Base { }
 namespace Welbetor.LS.PFAnalysis.Checker { }
 namespace Welbetor.LS.PFAnalysis.Checker.RangeInputChecker { }
 namespace Welbetor.LS.PFAnalysis.Common { }
+namespace Welbetor.LS.PFAnalysis.Common.Constant { }
 namespace Welbetor.LS.PFAnalysis.Common.CellSegmentationMethods { }
 namespace Welbetor.LS.PFAnalysis.Common.UI { }
 namespace Welbetor.LS.PFAnalysis.CommonImage { }
@@ -195,3 +196,7 @@ namespace WelbetorLS.PFAnalysis.Common.FeatureCommon { }
 namespace WelbetorLS.PFAnalysis.Common.ObjectLinkCommon { }
 namespace WelbetorLS.PFAnalysis.Common.Region { }
 namespace WelbetorLS.PFAnalysis.Common.Utility { }
+namespace Welbetor.LS.PF.UIStyle { }
+namespace Welbetor.LS.PFAnalysis.Model.Setting { }
+namespace Welbetor.LS.PFModelCommon { }
+namespace Welbetor.LS.PFModelCommon.InterFace { }

@@ -93,7 +93,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         WorkingDataViewModel resultImageViewModel = new WorkingDataViewModel()
         {
-            AnalysisObjectType = AnalysisObjectType.ObjectDetect,
+            AnalysisObjectType = AnalysisObjectType.Object,
             WorkType = EWorkType.Result
         };
 
@@ -290,7 +290,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public AnalysisObjectType GetPreviousItemType(int targetIndex)
         {
-            var result = AnalysisObjectType.ImageSegmentation;
+            var result = AnalysisObjectType.Label;
             foreach (var gr in MethodGroups)
                 foreach (var me in gr)
                 {
@@ -489,7 +489,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         var newMethod = new ImagingMethod()
                         {
                             MethodName = AnalysisMethodName.AddSImage,
-                            MethodType = AnalysisMethodType.BasicMethod,
+                            MethodType = AnalysisMethodType.BASIC_CLASSIFIER,
                             MLParameter = null,
                             OutputObjectName = name + "[1]AddSImage",
                             ParameterList = new List<IValueData>(){new ValueData<string>(){
@@ -549,7 +549,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         var newMethod = new ImagingMethod()
                         {
                             MethodName = AnalysisMethodName.AddSImage,
-                            MethodType = AnalysisMethodType.BasicMethod,
+                            MethodType = AnalysisMethodType.BASIC_CLASSIFIER,
                             MLParameter = null,
                             OutputObjectName = name + "[1]AddSImage",
                             ParameterList = new List<IValueData>(){new ValueData<string>(){

@@ -757,7 +757,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var feaDB = this.WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB;
             // SingleOrDefault throws if more than one table is of type Experiment. With none, the
             // result is false.
-            var table = feaDB.GetTableInfo().SingleOrDefault(item => { return item.OriginalType == EOriginalTableType.Experiment; });
+            var table = feaDB.GetTableInfo().SingleOrDefault(item => { return item.OriginalType == EOriginalTableType.ReagentInfo; });
             if (table == null)
             {
                 return false;

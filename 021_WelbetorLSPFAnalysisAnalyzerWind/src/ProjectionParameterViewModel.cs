@@ -28,7 +28,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         private List<ProjectionType> projectionList = new List<ProjectionType>(){
-            ProjectionType.Average, ProjectionType.Minimum, ProjectionType.Maximum, ProjectionType.EDF};
+            ProjectionType.AveIP, ProjectionType.MinIP, ProjectionType.MaxIP, ProjectionType.EDF};
         public List<ProjectionType> ProjectionList
         {
             get { return projectionList; }
@@ -197,7 +197,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             //UI項目作成
             ChannelSetting fChSetting = new ChannelSetting()
             {
-                ZTarget = (ZTargetEnum.ALL),
+                ZTarget = (ZTargetEnum.ThreeD),
                 FTarget = chSetting.FTarget,
                 TTarget = chSetting.TTarget
             };
@@ -207,14 +207,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             ChannelSetting tChSetting = new ChannelSetting()
             {
-                ZTarget = (ZTargetEnum.ALL),
+                ZTarget = (ZTargetEnum.ThreeD),
                 FTarget = chSetting.FTarget,
                 TTarget = chSetting.TTarget
             };
             // The projection channel shares the ZRange and Source objects held by this view model,
             // not copies, so later edits to them reach this channel directly.
             Channel tempChannel = new Channel { Number = 1, ReferenceChannel = metaCh.Index, ZProjection = projectionType, AnalysisZStack = ZRange };
-            tempChannel.ProjectionParameterDic.Add(ParameterTarget.Global, Source);
+            tempChannel.ProjectionParameterDic.Add(ParameterTarget.Z, Source);
             tChSetting.Add(tempChannel);
 
             projectionImage.ChSetting = tChSetting;

@@ -246,7 +246,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // While a job is running, the results pane is emptied rather than showing partial
             // data.
-            if (StatusProvider.Status == SoftwareStatus.AnalysisJob || StatusProvider.Status == SoftwareStatus.PreProcessingJob)
+            if (StatusProvider.Status == SoftwareStatus.RunningMain || StatusProvider.Status == SoftwareStatus.RunningOneAndMulti)
             {
                 AnalysisViewModel.Initialize(null);
             }

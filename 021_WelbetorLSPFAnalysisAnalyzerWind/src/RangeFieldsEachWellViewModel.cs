@@ -354,7 +354,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             finally
             {
                 IsUpdateImage = flag;
-                if (this.Source.FieldTarget == FieldTargetType.Selected)
+                if (this.Source.FieldTarget == FieldTargetType.Selection)
                 {
                     UpdateImage();
                 }
@@ -601,7 +601,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
                 catch (Exception ex)
                 {
-                    Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.FAVW203003, ex));
+                    Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.USE_OLD_EXTENSIONMETADATA, ex));
                 }
             }
         }
@@ -1145,9 +1145,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                             //メタ上のチャンネル情報を取得する
                             var metaCh = item.Item1.MetaCh;
 
-                            var mode = metaCh.OpticalMethod == OpticalMethodType.Bright || metaCh.OpticalMethod == OpticalMethodType.DIC
-                              ? AdjustmentOfContrast.Mode.BACK_GROUND_BLACK
-                              : AdjustmentOfContrast.Mode.BACK_GROUND_WHITE;
+                            var mode = metaCh.OpticalMethod == OpticalMethodType.BrightField || metaCh.OpticalMethod == OpticalMethodType.DIC
+                              ? AdjustmentOfContrast.Mode.Skip
+                              : AdjustmentOfContrast.Mode.Otsu;
 
                             AdjustmentOfContrast.GetContrastValueU16(
                                 imageData.Data.ImageData,

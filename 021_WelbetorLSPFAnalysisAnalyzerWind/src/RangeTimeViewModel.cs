@@ -89,7 +89,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // In Select mode the step is reset to 1, and both the range and the selection are
                 // cleared.
-                this.source.TimePointTarget = TimePointTargetType.Select;
+                this.source.TimePointTarget = TimePointTargetType.Selection;
                 this.source.Step = 1;
                 this.source.TimePointRange = null;
                 this.source.SelectionTimePoint = null;

@@ -704,7 +704,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             RangeWellsViewModel.Initialize(analysisRangeSetting.AnalysisWells, true);
             // The well mode is decided by comparing counts only. If every well is selected it is
             // All; otherwise it is Selected.
-            this.wellRangeType = (RangeWellsViewModel.ContainerViewModel.MeasurementWellList.Count == RangeWellsViewModel.ContainerViewModel.SelectedWellList.Count) ? WellRangeType.All : WellRangeType.Selected;
+            this.wellRangeType = (RangeWellsViewModel.ContainerViewModel.MeasurementWellList.Count == RangeWellsViewModel.ContainerViewModel.SelectedWellList.Count) ? WellRangeType.All : WellRangeType.Wells;
             this.WellCount = RangeWellsViewModel.ContainerViewModel.SelectedWellList.Count;
 
             RangeFieldsViewModel.Initialize(measurement, analysisRangeSetting.AnalysisFields, analysisRangeSetting.AnalysisWells, analysisChannelSetting, true);

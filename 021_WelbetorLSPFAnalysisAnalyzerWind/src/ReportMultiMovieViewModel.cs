@@ -26,22 +26,22 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <summary>
         /// 表示するprojectionList
         /// </summary>
-        private List<ProjectionType> projectionList = new List<ProjectionType>() { ProjectionType.Max, ProjectionType.Mean, ProjectionType.Min, ProjectionType.MIP };
+        private List<ProjectionType> projectionList = new List<ProjectionType>() { ProjectionType.MaxIP, ProjectionType.AveIP, ProjectionType.MinIP, ProjectionType.MaxIP };
 
         /// <summary>
         /// Colony Finderで選択する投影法
         /// </summary>
-        private ProjectionType selectedProjectionCF = ProjectionType.Max;
+        private ProjectionType selectedProjectionCF = ProjectionType.MaxIP;
 
         /// <summary>
         /// Blight Finderで選択する投影法
         /// </summary>
-        private ProjectionType selectedProjectionBF = ProjectionType.Mean;
+        private ProjectionType selectedProjectionBF = ProjectionType.AveIP;
 
         /// <summary>
         /// Envelope Finderで選択する投影法
         /// </summary>
-        private ProjectionType selectedProjectionEF = ProjectionType.Mean;
+        private ProjectionType selectedProjectionEF = ProjectionType.AveIP;
 
         /// <summary>
         /// 出力時のファイルフォーマット
@@ -284,7 +284,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
                 else
                 {
-                    projType = ProjectionType.Max;
+                    projType = ProjectionType.MaxIP;
                 }
 
                 item.ZProjection = projType;

@@ -131,7 +131,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // Keep the current status so it can be restored once the export has finished, whatever
             // the result.
             SoftwareStatus status = this.StatusProvider.Status;
-            this.StatusProvider.Status = SoftwareStatus.SCREEN_LOCK;
+            this.StatusProvider.Status = SoftwareStatus.Reporting;
             WaitProgressWindow progressWindow = new WaitProgressWindow(true, false)
             {
                 Owner = Application.Current.MainWindow,
@@ -298,8 +298,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                 if (outputImage == null)
                                 {
                                     string wellName = WellNameConvertor.ColRowToWellName(well.X, well.Y, this.ContainerViewModel.WellCaptionMode, ".");
-                                    ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.LogOutputImage001, null);
-                                    log.Information += " " + wellName + " Field:" + field + " Time:" + time + " Z:" + z;
+                                    ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CreateImage_Failure, null);
+                                    ((OperationLog)log).Information += " " + wellName + " Field:" + field + " Time:" + time + " Z:" + z;
                                     Logger.Write(this, log);
 
                                     count++;
@@ -510,8 +510,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                     if (imageDic == null || imageDic.Keys.Count == 0 || !imageDic.ContainsKey(channelIndex))
                                     {
                                         string wellName = WellNameConvertor.ColRowToWellName(well.X, well.Y, this.ContainerViewModel.WellCaptionMode, ".");
-                                        ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.LogOutputImage001, null);
-                                        log.Information += " " + wellName + " Field:" + field + " Time:" + time + " Z:" + z;
+                                        ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CreateImage_Failure, null);
+                                        ((OperationLog)log).Information += " " + wellName + " Field:" + field + " Time:" + time + " Z:" + z;
                                         Logger.Write(this, log);
 
                                         count++;

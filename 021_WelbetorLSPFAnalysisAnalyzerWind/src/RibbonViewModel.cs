@@ -1107,7 +1107,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                 // Ready state.
                                 if (this.BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(job => job.EntryMode == AnalysisMode.Manual).Count != 0)
                                 {
-                                    return this.BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(job => job.EntryMode == AnalysisMode.Manual)[0].Status != StatusMember.Ready;
+                                    return this.BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(job => job.EntryMode == AnalysisMode.Manual)[0].Status != StatusMember.Waiting;
                                 }
                             }
 
@@ -2351,12 +2351,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // allows those states except DataTabControlling, or any state once no auto job is
             // waiting.
             this.IsModeChange = (this.BatchJobProvider.AnalysisMode == AnalysisMode.Manual && 
-                                    (this.StatusProvider.Status == SoftwareStatus.Free ||
+                                    (this.StatusProvider.Status == SoftwareStatus.Idle ||
                                      this.StatusProvider.Status == SoftwareStatus.Pausing ||
                                      this.StatusProvider.Status == SoftwareStatus.Stopping || 
                                      this.StatusProvider.Status == SoftwareStatus.DataTabControlled || 
                                      this.StatusProvider.Status == SoftwareStatus.DataTabControlling)) || this.BatchJobProvider.AnalysisMode == AnalysisMode.Auto 
-                                      && (this.StatusProvider.Status == SoftwareStatus.Free ||
+                                      && (this.StatusProvider.Status == SoftwareStatus.Idle ||
                                           this.StatusProvider.Status == SoftwareStatus.Pausing ||
                                           this.StatusProvider.Status == SoftwareStatus.Stopping||
                                           this.StatusProvider.Status == SoftwareStatus.DataTabControlled ||
@@ -2964,7 +2964,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 PreviewAnalysisRangeSetting = null;
                 // Projection changes the Z handling, so the viewer is refreshed without image
                 // update and analysis data may be closed.
-                if(this.WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Projection)
+                if(this.WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.MIP)
                 {
                     this.SetProtocolToViewer(false, true, PropertyViewerViewModel.TabName.Protocol);
                 }
@@ -3320,13 +3320,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // sequence.
             if (objectTrackingSetting.TTarget != TimeAnalysisType.All)
             {
-                oldRangeSetting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.SelectionTimePoint;
+                oldRangeSetting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.Selection;
                 oldRangeSetting.AnalysisTimePoints.Step = 1;
                 oldRangeSetting.AnalysisTimePoints.SelectionTimePoint = viewingTimes.ToList();
             }
             //viewingFieldsに含まれてないFieldは非表示にしちゃう、WellもFieldが含まれてないなら除外する
             oldRangeSetting.AnalysisFields.Clear();
-            oldRangeSetting.AnalysisFields.FieldTarget = FieldTargetType.SelectionFields;
+            oldRangeSetting.AnalysisFields.FieldTarget = FieldTargetType.Selection;
             oldRangeSetting.AnalysisFields.SameIgnoreFields = new HashSet<int>();
             foreach (var well in oldRangeSetting.AnalysisWells)
             {
@@ -3416,7 +3416,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 AnalyzeSingleWindow window = new AnalyzeSingleWindow();
                 window.Owner = GetTargetWindow(this);
                 window.DataContext = vm;
-                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.I100010));
+                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.PRE_ANALYSIS));
                 vm.StartPreviewAnalysis("Preview");
                 window.ShowDialog();
                 vm.Dispose();
@@ -3453,13 +3453,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // The gate colour source is set to DisplayProtocol while the gates are applied,
                 // then to Update after the viewer refresh.
-                WindowItemProvider.ViewMeasurement.ViewSetting.GateColorSourceWithUpdate = ViewSettingProvider.GateColorSourceType.DisplayProtocol;
+                WindowItemProvider.ViewMeasurement.ViewSetting.GateColorSourceWithUpdate = ViewSettingProvider.GateColorSourceType.Protocol;
                 var srcInfo = this.WindowItemProvider.ViewMeasurement.Source;
                 var metaBlock = this.WindowItemProvider.ViewMeasurement.MeasurementBlock;
                 WindowItemProvider.EditProtocol.SetGateSettingList(vm.Source, srcInfo, metaBlock);
                 this.SetProtocolToViewer(false, false, PropertyViewerViewModel.TabName.Protocol); // プロトコルビューワ向けに毎回設定
 
-                WindowItemProvider.ViewMeasurement.ViewSetting.GateColorSourceWithUpdate = ViewSettingProvider.GateColorSourceType.Update;
+                WindowItemProvider.ViewMeasurement.ViewSetting.GateColorSourceWithUpdate = ViewSettingProvider.GateColorSourceType.ViewSetting;
             }
 
             // Clears the previous source so the window's view model does not keep the old gates.
@@ -3491,7 +3491,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     new PostProcess(){ 
                         OutputFeatureSettingList = vm.GetOutputFeatureSettingList(), 
                         IsValid = true,
-                        ProcessType=PostProcessType.WriteFeatureValue
+                        ProcessType=PostProcessType.OutputFeature
                     }
                 };
                 var postText = WindowItemProvider.EditProtocol.SetPostProcessSettingList(postPro, srcInfo, metaBlock);
@@ -3576,7 +3576,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var result = window.ShowDialog();
             if (result.HasValue && result.Value)
             {
-                StatusProvider.Status = SoftwareStatus.Outputting;
+                StatusProvider.Status = SoftwareStatus.Exporting;
                 // Works on a clone of the viewed protocol, so the export post-process is not
                 // written back.
                 var protocol = this.WindowItemProvider.ViewMeasurement.Protocol.Source.Clone() as AnalysisProtocol;
@@ -3591,7 +3591,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     new PostProcess(){ 
                         OutputFeatureSettingList = vm.GetOutputFeatureSettingList(), 
                         IsValid = true,
-                        ProcessType=PostProcessType.WriteFeatureValue
+                        ProcessType=PostProcessType.OutputFeature
                     }
                 };
 
@@ -3603,7 +3603,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     string resultText = "CSV output complete.";
                     MessageBoxImage icon = MessageBoxImage.Asterisk;
 
-                    if (rangeType != WellRangeType.Analysis)
+                    if (rangeType != WellRangeType.OnlyValid)
                     {
                         foreach (var selectWell in protocol.AnalysisRangeSetting.AnalysisWells)
                         {
@@ -3628,7 +3628,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         resultText = "CSV output error.";
                         icon = MessageBoxImage.Error;
 
-                        ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E300018, ex);
+                        ILogObject log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CSV_OUTPUT_ERROR, ex);
 
                         ((HandledException)log).Information += csvPath;
 
@@ -3671,12 +3671,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void ShowNavigationViewer()
         {
-            this.MainDockPanelViewModel.ActiveFrameworkElement_Execute(DockManagerContent.NavInfo.ToString());
+            this.MainDockPanelViewModel.ActiveFrameworkElement_Execute(DockManagerContent.Navigation.ToString());
         }
 
         private void ShowPropertyViewer()
         {
-            this.MainDockPanelViewModel.ActiveFrameworkElement_Execute(DockManagerContent.PropertyViewer.ToString());
+            this.MainDockPanelViewModel.ActiveFrameworkElement_Execute(DockManagerContent.Property.ToString());
         }
 
         #region common

@@ -9,6 +9,7 @@ using Welbetor.LS.PFAnalysis.AnalyzerWindows.Resource;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFAnalysis.Model.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

@@ -77,7 +77,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             Status = StatusProvider.StatusType.ToString();
             // Starting a new analysis or measurement clears the previous result and refreshes free
             // space before data is written.
-            if (current == SoftwareStatus.AnalyzeProcessing || current == SoftwareStatus.MeasurementProcessing)
+            if (current == SoftwareStatus.RunningMain || current == SoftwareStatus.MeasurementProcessing)
             {
                 AnalysisResult = null;
                 UpdateDriveInfo(WindowItem.ViewMeasurement.OpenFolder);
@@ -88,7 +88,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // Only new analyses update the result text, so other job modes leave the last result
             // in place.
-            if (analysisMode != AnalysisJobProvider.Mode.New)
+            if (analysisMode != AnalysisJobProvider.Mode.Normal)
                 return;
             AnalysisResult = result ? "Completed" : "Aborted";
             UpdateDriveInfo(WindowItem.ViewMeasurement.OpenFolder);
@@ -128,7 +128,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     // small, is written as a trace entry.
                     if (IsDiskFreeSpaceError)
                     {
-                        var l = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ApplicationError_LargeStorageNearlyFull, null);
+                        var l = AlarmInfoDictionary.GetLogObject(LogDefineEnum.DISK_FREESPACE_UNKNOWN, null);
                         ((OperationLog)l).Information = "(" + DriveLeter + ")" + message;
                         Logger.Write(this, l);
                     }
@@ -146,7 +146,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // Any failure, including a null root from GetPathRoot, also latches the error flag
                 // and logs the path with the exception.
                 IsDiskFreeSpaceError = true;
-                var l = AlarmInfoDictionary.GetLogObject(LogDefineEnum.TriedToCreateData_OSAccessingFileFailed_, ex);
+                var l = AlarmInfoDictionary.GetLogObject(LogDefineEnum.FAILED_GET_DISK_FREESPACE, ex);
                 ((HandledException)l).Information = path + ((HandledException)l).Information;
                 Logger.Write(this, l);
             }

@@ -61,7 +61,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public bool IsEnableLogout { get => (AccountProvider.IsLogin && StatusProvider.IsIdle); }
         public bool IsEnableOpen { get => (AccountProvider.IsLogin && StatusProvider.IsIdle); }
         public bool IsEnableAnalysisStart { get => (this.IsViewOperation && StatusProvider.IsIdle); }
-        public bool IsEnableAnalysisStop { get => (AccountProvider.IsLogin && StatusProvider.Status == SoftwareStatus.Analyze); }
+        public bool IsEnableAnalysisStop { get => (AccountProvider.IsLogin && StatusProvider.Status == SoftwareStatus.RunningMain); }
         /// <summary>
         /// Viewing needs a block and an idle status. Analysis start depends on this flag, so it is
         /// raised whenever either the block or the status changes.
@@ -118,7 +118,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             get
             {
                 var protocol = this.WindowItemProvider.ViewMeasurement.Protocol.Source;
-                return (protocol == null) ? false : protocol.ChannelSetting.ZTarget != ZTargetEnum.Off;
+                return (protocol == null) ? false : protocol.ChannelSetting.ZTarget != ZTargetEnum.NONE;
             }
         }
 
@@ -169,7 +169,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             get
             {
                 var protocol = this.WindowItemProvider.ViewMeasurement.Protocol.Source;
-                return (this.block != null && this.block.Type != MeasurementBlockType.D);
+                return (this.block != null && this.block.Type != MeasurementBlockType.TwoD);
             }
         }
 
@@ -179,7 +179,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// The first entry, "Original", means no projection. Every other entry must match a
         /// ProjectionType name for Enum.Parse.
         /// </summary>
-        private List<string> projectionTypeList = new List<string>(new string[] { "Original", ProjectionType.MaximumIntensity.ToString(), ProjectionType.MinimumIntensity.ToString(), ProjectionType.Average.ToString(), ProjectionType.Sum.ToString(), ProjectionType.DPC.ToString() });
+        private List<string> projectionTypeList = new List<string>(new string[] { "Original", ProjectionType.MaxIP.ToString(), ProjectionType.MinIP.ToString(), ProjectionType.AveIP.ToString(), ProjectionType.SumIP.ToString(), ProjectionType.DPC.ToString() });
         public List<string> ProjectionTypeList
         {
             get { return projectionTypeList; }
@@ -423,7 +423,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // Batch and automatic runs share the same analyzer, so their completions must not stop
             // this timer or show this message box.
-            if (mode != AnalysisJobProvider.Mode.Solo) return;
+            if (mode != AnalysisJobProvider.Mode.Normal) return;
             if (this.timer != null)
             {
                 this.timer.Stop();
@@ -521,7 +521,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     // Bright-field and phase-contrast channels use the bright-field contrast mode.
                     // Every other optical method uses fluorescence.
-                    var contrastMode = (channel.OpticalMethod == OpticalMethodType.BrightField || channel.OpticalMethod == OpticalMethodType.PhaseContrast) ? AdjustmentOfContrast.Mode.BrightField : AdjustmentOfContrast.Mode.Fluorescence;
+                    var contrastMode = (channel.OpticalMethod == OpticalMethodType.BrightField || channel.OpticalMethod == OpticalMethodType.PhaseContrast) ? AdjustmentOfContrast.Mode.Skip : AdjustmentOfContrast.Mode.Otsu;
                     var contrast = AdjustmentOfContrast.GetContrastValueU16(imageData.Data.ImageData, imageData.Data.Width, imageData.Data.Height, imageData.Data.Stride, contrastMode);
                     paramList.Add(new ScreenImageParameter() { MinContrast = contrast[0], MaxContrast = contrast[1], Gamma = 1, Mode = 0, Color = channel.Color });
                 }
@@ -551,7 +551,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     // A projection collapses Z, so the Z target is switched off. This also
                     // disables the Z index control through IsEnableZIndex.
-                    protocol.ChannelSetting.ZTarget = ZTargetEnum.Off;
+                    protocol.ChannelSetting.ZTarget = ZTargetEnum.NONE;
                     // Parsing works because every entry after "Original" in the list was produced
                     // by ProjectionType.ToString().
                     var projection = (ProjectionType)Enum.Parse(typeof(ProjectionType), selectedProjectionType);
@@ -561,7 +561,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     foreach (var item in protocol.ChannelSetting)
                     {
                         item.ZProjection = projection;
-                        item.ProjectionParameterDic[ParameterTarget.NotAsync] = isNotDpc;
+                        item.ProjectionParameterDic[ParameterTarget.Z] = isNotDpc;
                     }
                 }
             }

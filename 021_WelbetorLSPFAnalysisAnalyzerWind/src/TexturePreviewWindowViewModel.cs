@@ -865,7 +865,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             InitializeContainerItems();
 
             // z
-            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.Single)
+            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD)
             {
                 // 2次元
                 IsEnableZIndex = false;
@@ -879,14 +879,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                 // For 3D with a Z range other than Stack, ZMin and ZMax_protocol keep their
                 // earlier values, and ZMax then comes from the block.
-                if (protocol.AnalysisRangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.Stack)
+                if (protocol.AnalysisRangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.All)
                 {
                     ZMin = protocol.AnalysisRangeSetting.AnalysisZStack.ZStackRange.Min;
                     ZMax_protocol = protocol.AnalysisRangeSetting.AnalysisZStack.ZStackRange.Max;
                 }
             }
             IsSplitRegionsOfZ = protocol.ChannelSetting.ZTarget == ZTargetEnum.StackEach ||
-                (Block.Type == MeasurementBlockType.ThreeDimension && protocol.ChannelSetting.ZTarget == ZTargetEnum.ChannelGroup);
+                (Block.Type == MeasurementBlockType.ThreeD_Same_Z && protocol.ChannelSetting.ZTarget == ZTargetEnum.ChannelGroup);
 
             RangeSetting = protocol.AnalysisRangeSetting;
 
@@ -899,7 +899,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // A 2D protocol always uses the single plane 1; otherwise the analysis Z list is built
             // within the block's Z bounds.
-            IEnumerable<int> zIndexList = protocol.ChannelSetting.ZTarget == ZTargetEnum.Single ? new List<int>() { 1 } :
+            IEnumerable<int> zIndexList = protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD ? new List<int>() { 1 } :
                 RangeSetting.AnalysisZStack.GetZList(Block.ZMin, block.ZMax);
 
             ZIndexSelecterViewModel.Initialize(WindowItemProvider.ViewMeasurement, protocol.ChannelSetting.ZTarget, zIndexList, ZIndex, ZIndexSelecterViewModel.EMode.Single, ChangeZ);
@@ -1598,7 +1598,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             // 視野範囲情報
-            setting.AnalysisFields.FieldTarget = FieldTargetType.Field;
+            setting.AnalysisFields.FieldTarget = FieldTargetType.IsInclude;
             // Every field in the block except fIndex is ignored, leaving one field. For example,
             // fields 1 to 4 with fIndex 2 ignore 1, 3 and 4.
             setting.AnalysisFields.SameIgnoreFields = new HashSet<int>();

@@ -50,7 +50,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var trainSettingVM = this.DataContext as TrainSettingViewModel;
             if (trainSettingVM != null)
             {
-                if (trainSettingVM.DeepLearningTrainMode == DeepLearningTrainModeType.SemanticSegmentation)
+                if (trainSettingVM.DeepLearningTrainMode == DeepLearningTrainModeType.Semantic)
                 {
                     MenuItemSetROI.Visibility = Visibility.Collapsed;
                     var lastColumn = (listView1.View as GridView).Columns.Last();

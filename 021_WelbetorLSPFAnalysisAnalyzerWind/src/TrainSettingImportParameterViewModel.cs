@@ -142,7 +142,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			{
 				// The mode selects which parameter object is read. In Image mode
 				// DeepImageParameter must be set, and otherwise DeepParameter must be set.
-				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Image)
+				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Gate)
 				{
 					return this.DeepImageParameter.DeepImageParameterBinary;
 				}
@@ -152,7 +152,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 			set
 			{
-				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Image)
+				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Gate)
 				{
 					this.DeepImageParameter.DeepImageParameterBinary = value;
 				}
@@ -174,7 +174,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 		{
 			get
 			{
-				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Image)
+				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Gate)
 				{
 					return this.DeepImageParameter.DeepImageParameterBinary != null;
 				}
@@ -190,7 +190,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 		{
 			get
 			{
-				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Image)
+				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Gate)
 				{
 					return this.DeepImageParameter.InputChannelList;
 				}
@@ -200,7 +200,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 			set
 			{
-				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Image)
+				if (this.deepLearningTrainMode == DeepLearningTrainModeType.Gate)
 				{
 					this.DeepImageParameter.InputChannelList = value;
 				}
@@ -244,7 +244,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 				// SegmentationLevel3 passes Collapsed to the header view model, and every other
 				// mode passes Visible.
-				var headerCollapsed = this.deepLearningTrainMode == DeepLearningTrainModeType.SegmentationLevel3 ?
+				var headerCollapsed = this.deepLearningTrainMode == DeepLearningTrainModeType.Segmentation ?
 													Visibility.Collapsed : Visibility.Visible;
 				// A null header also clears the header view model, which in turn collapses the
 				// header area.
@@ -486,7 +486,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 		private void ImportParameterCommon(Window owner, string filePath, bool isSelectFileDialog)
 		{
 			HashSet<DeepLearningStructureType> structureTypeParameter = null;
-			if (this.deepLearningTrainMode == DeepLearningTrainModeType.Image)
+			if (this.deepLearningTrainMode == DeepLearningTrainModeType.Gate)
 			{
 				structureTypeParameter = DeepImageParameter.StructureTypeParameter;
 			}
@@ -572,7 +572,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// set. The binary setter writes into whichever one the mode selects.
 			this.DeepImageParameterBinary = DeepParameterBinary.GetDeepParameterBinary(filePath);
 
-			if (this.deepLearningTrainMode == DeepLearningTrainModeType.Image)
+			if (this.deepLearningTrainMode == DeepLearningTrainModeType.Gate)
 			{
 				this.DeepImageParameter.StructVersion = info.StructureVersion.ToString();
 				this.DeepImageParameter.StructureType = info.StructureType;
@@ -707,27 +707,27 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 		{
 			// SSD is the default when neither the method name nor the current method matches any
 			// case below.
-			var type = DeepLearningTrainModeType.SSD;
-			if (mName == AnalysisMethodName.DeepLearningTrain)
+			var type = DeepLearningTrainModeType.Detection;
+			if (mName == AnalysisMethodName.DeepAreaFinder)
 			{
 				// segmentation
-				type = DeepLearningTrainModeType.SegmentationLevel3;
+				type = DeepLearningTrainModeType.Segmentation;
 			}
-			else if (mName == AnalysisMethodName.DeepLearning)
+			else if (mName == AnalysisMethodName.DeepCellDetector)
 			{
 				// ssd
-				type = DeepLearningTrainModeType.SSD;
+				type = DeepLearningTrainModeType.Detection;
 			}
 			else if (currentMethodName == BasicBaseMethod.GateBasedImprovedSegmentation.ToString() ||
 				currentMethodName == BasicBaseMethod.GateBasedSegmentation.ToString())
 			{
 				// gate
-				type = DeepLearningTrainModeType.SegmentationLevel3;
+				type = DeepLearningTrainModeType.Segmentation;
 			}
 			else if (currentMethodName == BasicBaseMethod.SemanticGateSegmentation.ToString())
 			{
 				// semanticgate
-				type = DeepLearningTrainModeType.SSD;
+				type = DeepLearningTrainModeType.Detection;
 			}
 
 			return GetInitialImportParameterFolder(type, trainFolder);

@@ -9,6 +9,7 @@ using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
+using Channel = Welbetor.LS.PFAnalysis.Model.Channel;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -214,11 +215,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // A new map starts with a fixed class count: 1 for ClassificationImage, 4 for
                 // SegmentationImage and 2 for every other mode.
                 this.EditClassVM.RemoveAllClass();
-                if (deepLearningTrainMode == DeepLearningTrainModeType.ClassificationImage)
+                if (deepLearningTrainMode == DeepLearningTrainModeType.Gate)
                 {
                     this.EditClassVM.AddClass();
                 }
-                else if (deepLearningTrainMode == DeepLearningTrainModeType.SegmentationImage)
+                else if (deepLearningTrainMode == DeepLearningTrainModeType.Segmentation)
                 {
                     this.EditClassVM.AddClass(); //ROIClass
                     this.EditClassVM.AddClass(); //Annotation(Area)
@@ -434,7 +435,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private Tuple<bool?, TrainSetting, string, bool?> ShowMapListWindow(List<List<Tuple<string, string, TrainSetting>>> analysisFoldersList, System.Windows.Window parentWindow, bool canReOpen)
         {
-            bool isSegImage = deepLearningTrainMode == DeepLearningTrainModeType.SegmentationImage;
+            bool isSegImage = deepLearningTrainMode == DeepLearningTrainModeType.Segmentation;
             var win = new SelectMapListWindow(isSegImage);
 
             var vm = new SelectMapListWindowViewModel();
@@ -479,7 +480,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             SelectTrainChanelWindowViewModel cw_vm = new SelectTrainChanelWindowViewModel();
             cw_vm.Initialize(protocol.ChannelSetting, mb, LockChnlCount, currentAnalysisFolderName, DeepLearningTrainMode);
             SelectTrainChannelWindow win = new SelectTrainChannelWindow();
-            if (deepLearningTrainMode != DeepLearningTrainModeType.SegmentationImage)
+            if (deepLearningTrainMode != DeepLearningTrainModeType.Segmentation)
             {
                 // The weight-map option is hidden unless the mode is SegmentationImage, and
                 // HasWeightmap is copied only in that mode.
@@ -507,7 +508,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                 setting.BlockID = WindowItemProvider.ViewMeasurement.MeasurementBlock.ID;
                 setting.PixelSizePerMicro = MeasurementDataProvider.GetPixelSize(mb, protocol.ChannelSetting);
-                if (setting.DeepLearningTrainMode == DeepLearningTrainModeType.SegmentationImage)
+                if (setting.DeepLearningTrainMode == DeepLearningTrainModeType.Segmentation)
                 {
                     setting.HasWeightmap = cw_vm.HasWeightmap;
                 }

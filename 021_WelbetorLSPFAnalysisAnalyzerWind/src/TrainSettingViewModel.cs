@@ -67,7 +67,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return AppProvider.Current.Analyzer;
             }
         }
-        private DeepLearningTrainModeType deepLearningTrainMode = DeepLearningTrainModeType.ForSegmentationLearning;
+        private DeepLearningTrainModeType deepLearningTrainMode = DeepLearningTrainModeType.Segmentation;
         /// <summary>
         /// モードのタイプ
         /// </summary>
@@ -196,7 +196,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // Gate captions are editable only in SSD mode, and only once mapping is done or an
                 // imported binary parameter is present.
-                return deepLearningTrainMode == DeepLearningTrainModeType.ForSSDLearning
+                return deepLearningTrainMode == DeepLearningTrainModeType.Detection
                     && (IsAlreadyMapped || ParameterVM.DeepImageParameterBinary != null);
             }
         }
@@ -218,11 +218,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (isBox)
             {
                 deepLearningTrainMode = targetNode != null
-                                      ? DeepLearningTrainModeType.ForSSDLearning : DeepLearningTrainModeType.ForSegmentationLearning;
+                                      ? DeepLearningTrainModeType.Detection : DeepLearningTrainModeType.Segmentation;
             }
             else
             {
-                deepLearningTrainMode = DeepLearningTrainModeType.ForGateLearning;
+                deepLearningTrainMode = DeepLearningTrainModeType.Gate;
             }
 
             // The information VM must be initialized before the parameter and map VMs, because the

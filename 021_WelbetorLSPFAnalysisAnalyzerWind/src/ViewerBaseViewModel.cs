@@ -34,6 +34,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public event Action<ViewerBaseViewModel, double, int, int> ImageScale_Changed = (vm, scale, width, height) => { };
 
+        /// <summary>
+        /// The window items of the running program (the measurement shown, the protocol edited).
+        /// </summary>
+        public Welbetor.LS.PFAnalysis.Provider.WindowItemProvider WindowItemProvider { get { return Welbetor.LS.PFAnalysis.Provider.AppProvider.Current.WindowItem; } }
+
         /// <summary>Width of the shown image in pixels.</summary>
         public int ImageWidth
         {

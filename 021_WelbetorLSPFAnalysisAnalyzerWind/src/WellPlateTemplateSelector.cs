@@ -14,7 +14,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // The item is cast directly, so anything that is not a WellData throws here instead of
             // getting a null template.
-            if (((MeasurementContainerControl.WellData)item).Shape == ShapeType.ShapeRect)
+            if (((MeasurementContainerControl.WellData)item).Shape == ShapeType.Rectangle)
                 return (container as FrameworkElement).TryFindResource("dataTemplateRect") as DataTemplate;
             else
                 return (container as FrameworkElement).TryFindResource("dataTemplateEllipse") as DataTemplate;

@@ -143,7 +143,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // channel and Z axis information
             Channel = Block != null ? Block.ChannelList.FirstOrDefault() : null;
             // Focal plane analysis needs at least two slices; every other target needs one.
-            MinimumSelectedCount = protocol.ChannelSetting.ZTarget == ZTargetEnum.FocalPlane ? 2 : 1;
+            MinimumSelectedCount = protocol.ChannelSetting.ZTarget == ZTargetEnum.BEST ? 2 : 1;
             LensImmersionRefractiveIndex = Channel != null ? Channel.ObjectiveLens.ImmersionRefractiveIndex : 1;
             source = protocol.AnalysisRangeSetting.AnalysisZStack;
             // Free per-slice selection is not offered for Z; only a contiguous range with a step
@@ -158,7 +158,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             UpdateViewItemsAndErrorCheck();
 
             // ZIndeSelecterViewModel Set.
-            ZTargetEnum zTarget = WindowItemProvider.EditProtocol.Source != null ? WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget : ZTargetEnum.FocalPlane;
+            ZTargetEnum zTarget = WindowItemProvider.EditProtocol.Source != null ? WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget : ZTargetEnum.BEST;
             // Without a block only slice 1 is marked, so the selector always starts with something
             // selected.
             HashSet<int> zIndexSet = Block == null ? new HashSet<int> { 1 } : new HashSet<int>(source.GetZList(Block.ZMin, Block.ZMax));
@@ -171,7 +171,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         internal override void InitRangeSetting(AnalysisProtocol protocol)
         {
             // A single-slice target limits the range control to slice 1.
-            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.SelectInSingle)
+            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice)
             {
                 MinValue = 1;
                 MaxValue = 1;
@@ -366,7 +366,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             if (isInitialize) { return; }
 
-            source.ZStackTarget = ZStackTargetType.SelectInSingle;
+            source.ZStackTarget = ZStackTargetType.Range;
             source.Step = StepValue;
             // The range is stored as first to last slice; the step is applied by GetZList when
             // slices are listed.
@@ -392,7 +392,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private void CheckAndCloseAnalysisData()
         {
             // In focal plane mode, close the analysis data
-            bool isFocalPlane = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.FocalPlane;
+            bool isFocalPlane = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.BEST;
             // Existing focal plane results are closed only once the new range is valid, so they
             // stay open while fewer slices than needed are chosen.
             if (isFocalPlane && IsError == false) { CloseAnalysisData(); }

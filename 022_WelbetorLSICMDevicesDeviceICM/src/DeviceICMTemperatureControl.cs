@@ -134,7 +134,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceICM
         public void GetCurrentTemperature(int ch, ref float temp, ref EThermoSensorStatus status)
         {
             temp = 0;
-            status = EThermoSensorStatus.None;
+            status = EThermoSensorStatus.OK;
             var parameter = GetParameterStringList("CURRTEMP", ch);
             for (int i = 0; i < parameter.Count; i++)
             {

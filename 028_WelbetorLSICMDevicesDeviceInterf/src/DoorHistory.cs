@@ -6,9 +6,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
     public enum DoorHistory
     {
         NoOpen = 0,
-        TryingOpen = 1,
-        Clear = NoOpen,
-        CLOSE = NoOpen,
-        None = NoOpen
+        TryingOpen = 1
     }
 }

@@ -6,8 +6,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
     public enum DoorLock
     {
         UNLOCK = 0,
-        LOCK = 1,
-        Unlock = UNLOCK,
-        Lock = LOCK
+        LOCK = 1
     }
 }

@@ -10,9 +10,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         BIAS_FAULT = 1,
         HHSPLIMIT_ALARM = 2,
         LLSPLIMIT_ALARM = 3,
-        Not_Detected = 4,
-        NORMAL = OK,
-        Normal = OK,
-        None = OK
+        Not_Detected = 4
     }
 }

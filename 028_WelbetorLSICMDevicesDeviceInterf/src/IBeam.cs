@@ -14,6 +14,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         int GetSensor(int ch);
         void SetCoff(int ch, int param);
         void SetIntensity(int ch, float param);
+        void SetLaserEnhancement(int param);
         void SetMove(int ch, int param);
         void SetMovePlus(int ch, int param);
         void SetPos(int ch, float param);

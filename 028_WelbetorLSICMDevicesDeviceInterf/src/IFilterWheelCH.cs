@@ -7,8 +7,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
     {
         CH1 = 1,
         CH2 = 2,
-        BFW = 3,
-        Ch1 = CH1,
-        Ch2 = CH2
+        BFW = 3
     }
 }

@@ -9,6 +9,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         IZMotor DeviceZMotor { get; set; }
         void Exec(bool isOpen);
         bool IsOpen();
-        void SetSampleDoorOpenHistory(DoorHistory value = DoorHistory.CLOSE);
+        void SetSampleDoorOpenHistory(DoorHistory value = DoorHistory.NoOpen);
     }
 }

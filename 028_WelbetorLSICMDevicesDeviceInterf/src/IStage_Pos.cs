@@ -12,8 +12,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Center_Origin,
         Slide,
         WELL_1,
-        ObjectivePlace,
-        サンプル扉オープン = OPEN,
-        サンプル扉クローズ = CLOSE
+        ObjectivePlace
     }
 }

@@ -38,15 +38,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         /// Explicit value keeps UNDEFINED apart from every declared position.
         /// </summary>
         UNDEFINED = -1,
-        // The positions the action components (001) name. FirstPosition and Bottom are FIRST and
-        // BOTTOM; BottomStop, Lo and Change are positions of their own.
+        // Positions of their own the action components (001) name.
         BottomStop = 27,
         Lo = 28,
         Change = 29,
-        FirstPosition = FIRST,
-        Bottom = BOTTOM,
-        // The engineering tool's (019) name for ORIGIN.
-        Origin = ORIGIN,
         // Positions the engineering tool (019) names, of their own; no Z motor device maps them yet.
         VIEW = 30,
         MOUSE = 31,

@@ -22,10 +22,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         /// Nothing sits at 63, away from every lens value.
         /// </summary>
         Nothing = 63,
-        // The revolver hole names the action components (001) skip when saving lens offsets: an empty
-        // hole (no lens, Nothing) and a lens not registered in the ROM (Uninitialized).
-        Empty = Nothing,
-        NoReg = Uninitialized,
     }
 
     /// <summary>
@@ -40,9 +36,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Green = 0x04,
         Blue = 0x05,
         Orange = 0x06,
-        // Off is the instrument model's (044) name for no colour. Measuring is the colour it shows while
-        // the measurement software runs the indicator; no file gives its code, so it has one of its own.
-        Off = None,
+        // Measuring is the colour the instrument model (044) shows while the measurement software runs
+        // the indicator; no file gives its code, so it has one of its own.
         Measuring = 0x07,
     }
 
@@ -71,18 +66,14 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Low,
         Middle,
         Fast,
-        // The engineering tool's (019) names: High is Fast; SPEED_5 is a speed of its own (the fifth).
+        // The engineering tool's (019) speed of its own (the fifth).
         SPEED_5,
-        High = Fast,
     }
 
     public enum MotorCoff
     {
         CurrentOn,
         CurrentOff,
-        // The engineering tool's (019) names for the motor current on / off.
-        ON = CurrentOn,
-        OFF = CurrentOff,
     }
 
     /// <summary>
@@ -97,9 +88,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Idle = 2,
         Busy = 3,
         State_InCalculation = 4,
-        // Names the connection manager uses: not yet initialised, and initialised and idle.
-        Init = Uninitialized,
-        Online = Idle,
         // The incubator door is open or moving (011 LoaderICM).
         IncubatorDoor = 5,
     }
@@ -108,9 +96,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
     {
         OFF,
         ON,
-        // The names the action components (001) and the instrument model (044) use.
-        Off = OFF,
-        On = ON,
     }
 
     public enum ObjOffset
@@ -118,10 +103,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         X = 1,
         Y,
         Z,
-        // The names the action components (001) use: the main (Z) offset and the X and Y corrections.
-        Main = Z,
-        Xcorr = X,
-        Ycorr = Y,
     }
 
     public enum ThermoSensorStatus
@@ -133,10 +114,5 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         /// UnKnown is 9999, away from the error codes, which are 0 or negative.
         /// </summary>
         UnKnown = 9999,
-        // The engineering tool's (019) names: Success is OK; OFF and Not_Detected are the status a
-        // reading starts from before the sensor fills it in, as UnKnown.
-        Success = OK,
-        OFF = UnKnown,
-        Not_Detected = UnKnown,
     }
 }

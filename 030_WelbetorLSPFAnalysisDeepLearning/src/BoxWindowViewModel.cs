@@ -314,7 +314,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 var imageFiles = GetSourcePaths(annotation);
 
                 var bitmaps = TrainImageUtil.GetWritableBitmap(imageFiles);
-                var originalBitmap = GetMergedContrastedBitmapSource(bitmaps, isGrid: true) as WriteableBitmap;
+                var originalBitmap = GetMergedContrastedBitmapSource(bitmaps) as WriteableBitmap;
 
                 var answerMapImage = new WriteableBitmap(originalBitmap.PixelWidth, originalBitmap.PixelHeight, 96.0, 96.0, PixelFormats.Bgra32, null);
                 Paint(answerMapImage, annotation, ObjectNameSettingViewModels, lineThickness);

@@ -661,7 +661,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             {
                 foreach (var item in bmps)
                 {
-                    var img = new YImage(ImageType.Singlet, item.PixelWidth, item.PixelHeight);
+                    var img = new YImage(ImageType.F32, item.PixelWidth, item.PixelHeight);
                     unsafe
                     {
                         byte* pTarget0 = (byte*)item.BackBuffer.ToPointer();
@@ -687,7 +687,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             {
                 foreach (var item in bmps)
                 {
-                    var img = new YImage(ImageType.Singlet, item.PixelWidth, item.PixelHeight);
+                    var img = new YImage(ImageType.F32, item.PixelWidth, item.PixelHeight);
                     unsafe
                     {
                         byte* pTarget0 = (byte*)item.BackBuffer.ToPointer();
@@ -710,9 +710,9 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             else if (bmps.Count == 1 && bmps[0].Format == PixelFormats.Rgb24)
             {
                 var bmp = bmps[0];
-                YImage imgR = new YImage(ImageType.Singlet, bmp.PixelWidth, bmp.PixelHeight);
-                YImage imgG = new YImage(ImageType.Singlet, bmp.PixelWidth, bmp.PixelHeight);
-                YImage imgB = new YImage(ImageType.Singlet, bmp.PixelWidth, bmp.PixelHeight);
+                YImage imgR = new YImage(ImageType.F32, bmp.PixelWidth, bmp.PixelHeight);
+                YImage imgG = new YImage(ImageType.F32, bmp.PixelWidth, bmp.PixelHeight);
+                YImage imgB = new YImage(ImageType.F32, bmp.PixelWidth, bmp.PixelHeight);
                 unsafe
                 {
                     byte* pTarget0 = (byte*)bmp.BackBuffer.ToPointer();
@@ -848,7 +848,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
 
             var parameter = new DeepLearningTrainParameter(pythonSetting, engineSetting, resultPath, null, "best");
             TrainWindow window = new TrainWindow();
-            TrainWindowViewModel viewModel = new TrainWindowViewModel(parameter, isGate, isSSD, isSegmentation, isDataSelect: false, importParameter: null, isAutoALL: true, isDebug: isDebug);
+            TrainWindowViewModel viewModel = new TrainWindowViewModel(parameter, isGate, isSSD, isSegmentation, isFolderGate: false, isDebug: isDebug);
             window.Owner = owner;
             window.DataContext = viewModel;
             var dialogResult = window.ShowDialog();

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
+using ImageType = Welbetor.LS.PFAnalysis.Image.ImageType;
 using Welbetor.LS.PFAnalysis.Model;
 
 namespace Welbetor.LS.PFAnalysis.DeepLearningTool

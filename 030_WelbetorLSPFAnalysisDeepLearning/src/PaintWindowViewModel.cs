@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
+using ImageType = Welbetor.LS.PFAnalysis.Image.ImageType;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFAnalysis.Service;
@@ -456,7 +457,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                             // the label image's pixel size.
                             int width = annotation.PixelWidth;
                             int height = annotation.PixelHeight;
-                            YImage weightmapImg = new YImage(ImageType.F32C3, width, height);
+                            YImage weightmapImg = new YImage(ImageType.F32, width, height);
                             weightmapImg.SetZero();
 
                             // 重みマップを作る

@@ -198,7 +198,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
         public static unsafe void CalcMinMax(WriteableBitmap src, ref UInt16 min, ref UInt16 max, out YImage dst)
         {
             //YImageを生成
-            dst = new Welbetor.LS.PFAnalysis.Image.YImage(ImageType.Gray16, src.PixelWidth, src.PixelHeight);
+            dst = new Welbetor.LS.PFAnalysis.Image.YImage(ImageType.U16, src.PixelWidth, src.PixelHeight);
 
             var width = src.PixelWidth;
             var height = src.PixelHeight;

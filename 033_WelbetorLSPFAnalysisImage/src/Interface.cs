@@ -48,8 +48,8 @@ namespace Welbetor.LS.PFAnalysis.Image
         U16,
         I32,
         F32,
-        // One-channel names used by the training code (039 TrainSettingManager); the same pixel types as U16 and F32.
-        UInt16_1ch = U16,
-        Float_1ch = F32
+        // Only its name is used: the type string of an RGB map handed to the deep-learning engine
+        // (030 DeepLearningPreviewManager). YImage has no pixel size for it.
+        RGB
     }
 }

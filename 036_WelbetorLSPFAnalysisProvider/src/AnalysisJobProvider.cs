@@ -436,7 +436,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 // Only a result marked Done is reused; an interrupted or failed result always
                 // causes a full rerun.
                 if (metaDataFlag && mbFlag &&
-                    ResultType.Done == measurementData.AnalysisData.Result.ResultInfo.Result)
+                    ResultType.Completed == measurementData.AnalysisData.Result.ResultInfo.Result)
                 {
                     reuseAnalysisFolder = measurementData.AnalysisData.AnalysisFolder;
                 }
@@ -784,10 +784,9 @@ namespace Welbetor.LS.PFAnalysis.Provider
             FullUpdate,
             HeaderUpdate,
             /// <summary>
-            /// The main (normal) analysis run, as SingleAnalysisProvider names it; listed last so it
-            /// does not shift the values after it.
+            /// A magnification or pre-processing job, after which the analysis views need no refresh.
             /// </summary>
-            Main = Normal,
+            Preprocessing,
         }
     }
 }

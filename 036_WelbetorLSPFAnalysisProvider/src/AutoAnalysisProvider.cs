@@ -315,7 +315,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         public void No3005QueueInformationGetIndExe(object networkNode)
         {
             autoAnalysisController.No3005QueueInformationGetIndExe(networkNode, UserName, AutoAnalysisStatusModel,
-                BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(x => x.EntryMode == AnalysisMode.AutoAnalysis).FindAll(y => y.UserName == UserName));
+                BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(x => x.EntryMode == AnalysisMode.Auto).FindAll(y => y.UserName == UserName));
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             // Progress is reported only in automatic analysis mode, so manual batch runs send no
             // notices.
-            if (BatchJobProvider.AnalysisMode == AnalysisMode.AutoAnalysis)
+            if (BatchJobProvider.AnalysisMode == AnalysisMode.Auto)
             {
                 autoAnalysisController.No4006AutoAnalysisProgressNoticeExe(analysisJob, UserName);
             }
@@ -391,7 +391,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
             while (onWaitingAutoAnalysisListFlag)
             {
-                if (BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(x => x.EntryMode == AnalysisMode.AutoAnalysis).Count > 0)
+                if (BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(x => x.EntryMode == AnalysisMode.Auto).Count > 0)
                 {
                     // Clearing the flag here as well as breaking keeps the flag false once the
                     // watch ends, so a later halt and this loop agree on its state.
@@ -512,13 +512,13 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void OnWaitingAutoAnalysisList_Callback(IAsyncResult r)
         {
             // 2003メッセージ処理状態を変更
-            AutoAnalysisStatusModel.No2003MsgRcvProcessStatusManager.Status = No2003MessageProcessStatus.OFF;
+            AutoAnalysisStatusModel.No2003MsgRcvProcessStatusManager.Status = No2003MessageProcessStatus.No2003MsgIdle;
 
             // 4001メッセージ処理状態を変更
-            AutoAnalysisStatusModel.No4001MsgRcvProcessStatusManager.Status = No4001MessageProcessStatus.OFF;
+            AutoAnalysisStatusModel.No4001MsgRcvProcessStatusManager.Status = No4001MessageProcessStatus.No4001MsgIdle;
 
             // 自動解析リストに解析対象ﾃﾞｰﾀがあるか判定
-            if (BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(x => x.EntryMode == AnalysisMode.AutoAnalysis).Count > 0)
+            if (BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(x => x.EntryMode == AnalysisMode.Auto).Count > 0)
             {
                 WriteLog(this, new TraceLog("Detect AutoAnalysis List"));
                 // 解析を開始
@@ -570,7 +570,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void StatusChange(AnalysisJob analysisJob)
         {
             // Status transitions are forwarded as No.4004 notices only in automatic analysis mode.
-            if (BatchJobProvider.AnalysisMode == AnalysisMode.AutoAnalysis)
+            if (BatchJobProvider.AnalysisMode == AnalysisMode.Auto)
             {
                 No4004EntryStatusTransitionNoticeExe(analysisJob);
 
@@ -585,10 +585,10 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void ChangeMsgIdle()
         {
             // 2003メッセージ処理状態を変更
-            AutoAnalysisStatusModel.No2003MsgRcvProcessStatusManager.Status = No2003MessageProcessStatus.OFF;
+            AutoAnalysisStatusModel.No2003MsgRcvProcessStatusManager.Status = No2003MessageProcessStatus.No2003MsgIdle;
 
             // 4001メッセージ処理状態を変更
-            AutoAnalysisStatusModel.No4001MsgRcvProcessStatusManager.Status = No4001MessageProcessStatus.OFF;
+            AutoAnalysisStatusModel.No4001MsgRcvProcessStatusManager.Status = No4001MessageProcessStatus.No4001MsgIdle;
         }
 
         /// <summary>
@@ -601,7 +601,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             // The job is always added with the AutoAnalysis entry mode, which is what the list
             // watch and the queue query filter on.
-            BatchJobProvider.AddAnalysisJob(protocolPath, null, dataPath, netWorkNode, true, AnalysisMode.AutoAnalysis);
+            BatchJobProvider.AddAnalysisJob(protocolPath, null, dataPath, netWorkNode, true, AnalysisMode.Auto);
             // This runs after the job is added, so the list output includes the new job.
             BatchJobProvider.ChangeListSettingOut();
         }

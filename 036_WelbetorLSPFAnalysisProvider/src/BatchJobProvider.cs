@@ -285,7 +285,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     // Only jobs that have not started can be removed. A running or
                     // waiting-to-start job is left in place.
                     if (foundJob.Status == StatusMember.Waiting
-                        || foundJob.Status == StatusMember.WaitForMeasureData)
+                        || foundJob.Status == StatusMember.Data_Waiting)
                     {
                         try
                         {
@@ -295,7 +295,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                             foundJob.IsRemove = true;
                             // True is returned only for a job that was waiting for measurement
                             // data, and the auto-analysis waiting flag is cleared with it.
-                            if (foundJob.Status == StatusMember.WaitForMeasureData)
+                            if (foundJob.Status == StatusMember.Data_Waiting)
                             {
                                 result = true;
                                 this.AutoAnalysisProvider.OnWaitingMeasurementDataFlag = false;
@@ -443,8 +443,8 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     // Jobs cut off in mid-run by the last exit are put back to Waiting so they run
                     // again. Any other non-Waiting job has already finished and is moved to the
                     // processed list.
-                    if (job.Status == StatusMember.Processing
-                        || job.Status == StatusMember.WaitForMeasureData
+                    if (job.Status == StatusMember.Analyzing
+                        || job.Status == StatusMember.Data_Waiting
                         || job.Status == StatusMember.WaitForStart)
                     {
                         int idx = this.batchAnalysisSetting.WaitingJobList.IndexOf(job);
@@ -683,7 +683,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             {
                 // Missing measurement data is not an error here. The analyzer is never started,
                 // and the job keeps the WaitForMeasureData status.
-                if (job.Status == StatusMember.WaitForMeasureData)
+                if (job.Status == StatusMember.Data_Waiting)
                 {
                     this.ChangeListSetting(this.batchAnalysisSetting, null);
                     return job.Status;
@@ -733,14 +733,14 @@ namespace Welbetor.LS.PFAnalysis.Provider
             if (Directory.Exists(job.MeasurementPath))
             {
                 job.AnalysisStart = DateTime.Now;
-                ChangeJobStatus(job, StatusMember.Processing);
+                ChangeJobStatus(job, StatusMember.Analyzing);
                 ChangeListSetting(this.batchAnalysisSetting, null);
                 return this.runningProvider.InitJob(job.MeasurementPath, job.ProtocolPath, job.IsResetRange);
             }
             else
             {
                 // 測定データフォルダが存在しない場合は測定待ちへと移動する
-                this.ChangeJobStatus(job, StatusMember.WaitForMeasureData);
+                this.ChangeJobStatus(job, StatusMember.Data_Waiting);
                 // Returning true keeps the caller from treating a missing folder as an
                 // initialization error. The caller checks the WaitForMeasureData status instead.
                 return true; // warningレベル相当
@@ -774,7 +774,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 switch (job.Status)
                 {
                     case StatusMember.Error:
-                    case StatusMember.Processing:
+                    case StatusMember.Analyzing:
                         if (job.AnalysisStart == null || job.AnalysisStart == default(DateTimeOffset))
                         {
                             job.AnalysisStart = DateTime.Now;
@@ -782,7 +782,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                         job.AnalysisEnd = DateTime.Now;
                         this.EndProcessOfJob(job, false, message);
                         break;
-                    case StatusMember.WaitForMeasureData:
+                    case StatusMember.Data_Waiting:
                         // The run ends without picking the next job. The job stays in
                         // WaitingJobList until its measurement data arrives.
                         AutoAnalysisProvider.OnWaitingMeasurementData_BeginAsyncWork(job);
@@ -807,7 +807,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             if (result)
             {
-                this.ChangeJobStatus(job, StatusMember.Complete);
+                this.ChangeJobStatus(job, StatusMember.Completed);
             }
             else
             {
@@ -815,7 +815,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 // Error, and a stopped batch (isRunNextJob false) gives StoppedRun.
                 if (this.isSkip)
                 {
-                    this.ChangeJobStatus(job, StatusMember.Skip);
+                    this.ChangeJobStatus(job, StatusMember.Skipped);
                 }
                 else if (this.isRunNextJob)
                 {
@@ -823,7 +823,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 }
                 else
                 {
-                    this.ChangeJobStatus(job, StatusMember.StoppedRun);
+                    this.ChangeJobStatus(job, StatusMember.Aborted);
                 }
             }
 
@@ -886,7 +886,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void ChangeAnalysisModeToManual()
         {
             this.AnalysisMode = AnalysisMode.Manual;
-            this.AutoAnalysisProvider.No2008AutoAnalysisModeCancelNoticeExe(runningProvider.Tag as AnalysisJob, StatusMember.Complete);
+            this.AutoAnalysisProvider.No2008AutoAnalysisModeCancelNoticeExe(runningProvider.Tag as AnalysisJob, StatusMember.Completed);
             this.ChangeMsgIdle();
         }
 

@@ -320,12 +320,12 @@ namespace Welbetor.LS.PFAnalysis.Provider
         /// </summary>
         private static void MergeAnalysisZStack(AnalysisZStack main, AnalysisZStack sub)
         {
-            if (main.ZStackTarget == ZStackTargetType.NORMAL && sub.ZStackTarget == ZStackTargetType.NORMAL)
+            if (main.ZStackTarget == ZStackTargetType.All && sub.ZStackTarget == ZStackTargetType.All)
             {
                 return;
             }
             else
-                if (main.ZStackTarget == ZStackTargetType.SELECTION && sub.ZStackTarget == ZStackTargetType.SELECTION)
+                if (main.ZStackTarget == ZStackTargetType.Range && sub.ZStackTarget == ZStackTargetType.Range)
             {
                 if (main.Step == sub.Step && main.ZStackRange.Min == sub.ZStackRange.Min && main.ZStackRange.Max == sub.ZStackRange.Max)
                 {
@@ -346,7 +346,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             // When both groups target ALL, nothing is merged. Otherwise both sides are expanded
             // into explicit per-well ignore entries and then combined.
-            if (main.FieldTarget == FieldTargetType.ALL && sub.FieldTarget == FieldTargetType.ALL)
+            if (main.FieldTarget == FieldTargetType.All && sub.FieldTarget == FieldTargetType.All)
             {
                 return;
             }
@@ -420,10 +420,10 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             // When either side covers the normal full time range, the union is simply that full
             // range.
-            if (main.TimePointTarget == TimePointTargetType.NORMAL ||
-                sub.TimePointTarget == TimePointTargetType.NORMAL)
+            if (main.TimePointTarget == TimePointTargetType.All ||
+                sub.TimePointTarget == TimePointTargetType.All)
             {
-                main.TimePointTarget = TimePointTargetType.NORMAL;
+                main.TimePointTarget = TimePointTargetType.All;
                 return;
             }
 
@@ -448,7 +448,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             var timePoints = set.OrderBy(t => t).ToList();
 
             // To avoid the empty selection, have to use normal or specifiled selections.
-            main.TimePointTarget = TimePointTargetType.SITUATION2;
+            main.TimePointTarget = TimePointTargetType.Selection;
             main.SelectionTimePoint = timePoints;
             main.Step = 1;
         }

@@ -88,7 +88,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             if (xAxiesName == null) { var x = parameter.GraphParameter.XAxisFeature.GetIFeatureInfoForGate(); xAxiesName = x.ToName(x.TargetObjectName); }
         
             //対数変換するかどうか
-            bool xPlog = (parameter.GraphParameter.GraphScaleX == GraphScaleType.LogarithmicAxis) ? true : false;
+            bool xPlog = (parameter.GraphParameter.GraphScaleX == GraphScaleType.Logarithmic) ? true : false;
         
             int featureLength = inputDatas.Count;
             long[] featureKey = new long[featureLength];

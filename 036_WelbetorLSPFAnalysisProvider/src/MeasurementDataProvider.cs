@@ -631,7 +631,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     // block. Every later reader of that block sees the flags from the most recent
                     // call.
                     ret.IsTile = chSetting.FTarget == FTargetEnum.Tile;
-                    ret.IsTReg = chSetting.TTarget == TTargetEnum.Correction;
+                    ret.IsTReg = chSetting.TTarget == TTargetEnum.Registration;
                 }
             }
             return ret;

@@ -357,7 +357,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             StatusProvider.Status = completedSoftwareStatus;
             // Only a main run refreshes the report folder, which is named only once that run has
             // finished.
-            if (mode == AnalysisJobProvider.Mode.Main)
+            if (mode == AnalysisJobProvider.Mode.Normal)
             {
                 // Get the main analysis File Name at the moment once analysis is completed
                 sender.MeasurementData.OnUpdateReportFolder();

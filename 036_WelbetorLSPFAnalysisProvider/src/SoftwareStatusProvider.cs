@@ -117,7 +117,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         /// </summary>
         public bool IsBusy {
             get {
-                return ((int)SoftwareStatus.Busy <= (int)Status && (int)Status < (int)SoftwareStatus.Op);
+                return ((int)SoftwareStatus.Busy <= (int)Status && (int)Status < (int)SoftwareStatus.Operating);
             }
         }
 
@@ -126,7 +126,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         /// </summary>
         public bool IsOperating {
             get {
-                return ((int)SoftwareStatus.Op <= (int)Status);
+                return ((int)SoftwareStatus.Operating <= (int)Status);
             }
         }
 
@@ -184,8 +184,8 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // Grouping depends on the enum's numeric order. Values below Busy are idle, values
             // from Busy up to Op are busy, and values from Op upward are operating.
             if ((int)status < (int)SoftwareStatus.Busy) return SoftwareStatus.Idle;
-            if ((int)SoftwareStatus.Busy <= (int)status && (int)status < (int)SoftwareStatus.Op) return SoftwareStatus.Busy;
-            return SoftwareStatus.Op;
+            if ((int)SoftwareStatus.Busy <= (int)status && (int)status < (int)SoftwareStatus.Operating) return SoftwareStatus.Busy;
+            return SoftwareStatus.Operating;
         }
 
         public void SetBusyMutex() {

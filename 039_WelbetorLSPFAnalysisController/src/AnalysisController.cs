@@ -344,7 +344,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 if (this.IsStop)
                 {
                     isSuccess = false;
-                    resultType = ResultType.Abortion;
+                    resultType = ResultType.Aborted;
                     message = "Aborted";
                 }
                 else
@@ -512,7 +512,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 if (this.IsStop)
                 {
                     isSuccess = false;
-                    resultType = ResultType.Abortion;
+                    resultType = ResultType.Aborted;
                     message = "Aborted";
                 }
                 else

@@ -434,7 +434,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 string targetCaption = null;
                 // Only Detect-type targets are looked up among detects; every other type is looked
                 // up among links.
-                if (setting.TargetNodeType == NodeType.Detect && detectList != null)
+                if (setting.TargetNodeType == NodeType.Single && detectList != null)
                 {
                     var detect = detectList.SingleOrDefault(item => item.Name == setting.TargetNode);
                     if (detect != null)
@@ -753,7 +753,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // falls back to the whole stack with step 1.
                 if (analysisRangeSetting.AnalysisZStack.GetZList(measurementBlock.ZMin, measurementBlock.ZMax).Count() < 2)
                 {
-                    analysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.WholeRange;
+                    analysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.All;
                     analysisRangeSetting.AnalysisZStack.Step = 1;
                     analysisRangeSetting.AnalysisZStack.ZStackRange = null;
                 }
@@ -762,7 +762,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 // Under the T target, Z range selection is ignored, so it is reset to the whole
                 // range.
-                analysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.WholeRange;
+                analysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.All;
                 analysisRangeSetting.AnalysisZStack.Step = 1;
                 analysisRangeSetting.AnalysisZStack.ZStackRange = null;
             }
@@ -849,10 +849,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             // Time and Z always restart at the whole range with step 1 for a new measurement.
-            measurementAnalysisRangeSetting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.WholeRange;
+            measurementAnalysisRangeSetting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.All;
             measurementAnalysisRangeSetting.AnalysisTimePoints.Step = 1;
 
-            measurementAnalysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.WholeRange;
+            measurementAnalysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.All;
             measurementAnalysisRangeSetting.AnalysisZStack.Step = 1;
 
             int index = 0;
@@ -970,7 +970,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             var timeSetting = new AnalysisTimePoints();
             timeSetting.TimePointTarget = importProtocol.AnalysisRangeSetting.AnalysisTimePoints.TimePointTarget;
-            if (timeSetting.TimePointTarget == TimePointTargetType.PartialRange)
+            if (timeSetting.TimePointTarget == TimePointTargetType.Range)
             {
                 MinMax<int> timePointRange = importProtocol.AnalysisRangeSetting.AnalysisTimePoints.TimePointRange;
                 int min = RoundValue(timePointRange.Min, block.TMin, block.TMax);
@@ -993,7 +993,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // If no selected time point survives, the target falls back to the whole range.
                 if (timeSetting.SelectionTimePoint.Count == 0)
                 {
-                    timeSetting.TimePointTarget = TimePointTargetType.WholeRange;
+                    timeSetting.TimePointTarget = TimePointTargetType.All;
                     timeSetting.Step = 1;
                     timeSetting.TimePointRange = null;
                     timeSetting.SelectionTimePoint = null;
@@ -1007,14 +1007,14 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             var zSetting = new AnalysisZStack();
             zSetting.ZStackTarget = importProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackTarget;
-            if (zSetting.ZStackTarget == ZStackTargetType.PartialRange)
+            if (zSetting.ZStackTarget == ZStackTargetType.Range)
             {
                 // A single-slice block or the T target cannot use a partial Z range.
                 if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.T || block.ZMin == block.ZMax)
                 {
-                    zSetting.ZStackTarget = ZStackTargetType.WholeRange;
+                    zSetting.ZStackTarget = ZStackTargetType.All;
                 }
-                else if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.ZProjection)
+                else if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.MIP)
                 {
                     MinMax<int> zRange = importProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackRange;
                     int min = RoundValue(zRange.Min, block.ZMin, block.ZMax);
@@ -1128,7 +1128,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 return newProtocol.ChannelSetting.FTarget;
             }
 
-            return FTargetEnum.None;
+            return FTargetEnum.NONE;
         }
 
         private static TTargetEnum GetUpdatedTTarget(AnalysisProtocol newProtocol, ExMeasurementMetaData exMetaData)
@@ -1148,7 +1148,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // which the clamping below works on.
             CheckChInProjection(ch, metaCh, setting, measurementBlock);
 
-            if (ch.ZProjection != ProjectionType.AsIs && ch.AnalysisZStack != null && ch.AnalysisZStack.ZStackTarget == ZStackTargetType.PartialRange)
+            if (ch.ZProjection != ProjectionType.None && ch.AnalysisZStack != null && ch.AnalysisZStack.ZStackTarget == ZStackTargetType.Range)
             {
                 // The partial Z range is clamped to 1..ZScliceCount of the meta channel.
                 if (ch.AnalysisZStack.ZStackRange.Min < 1)
@@ -1204,7 +1204,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // A single-slice range forces single DPC mode and resets the range minimum to 1.
             if (max == min)
             {
-                dpcParameter.DPCMode = DPCModeType.Single;
+                dpcParameter.DPCMode = DPCModeType.Simple;
                 dpcParameter.DPCMultiParameter = new DPCMultiParameter();
                 ch.AnalysisZStack.ZStackRange.Min = 1;
             }
@@ -1227,13 +1227,13 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 // Z blocks analyzed per time need a projection; Z and Z-projection targets use
                 // slices as they are.
-                if (setting.ZTarget == ZTargetEnum.T && ch.ZProjection == ProjectionType.AsIs)
+                if (setting.ZTarget == ZTargetEnum.T && ch.ZProjection == ProjectionType.None)
                 {
                     ch.ZProjection = GetDefaultProjectionType(metaCh);
                 }
-                else if (setting.ZTarget == ZTargetEnum.Z || setting.ZTarget == ZTargetEnum.ZProjection)
+                else if (setting.ZTarget == ZTargetEnum.Z || setting.ZTarget == ZTargetEnum.MIP)
                 {
-                    ch.ZProjection = ProjectionType.AsIs;
+                    ch.ZProjection = ProjectionType.None;
                 }
             }
             else if (measurementBlock.Type == MeasurementBlockType.T)
@@ -1243,20 +1243,20 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // when there is no original data.
                 if (metaCh.ZScliceCount > 1 && metaCh.HasOriginalData)
                 {
-                    if (ch.ZProjection == ProjectionType.AsIs)
+                    if (ch.ZProjection == ProjectionType.None)
                     {
                         ch.ZProjection = GetDefaultProjectionType(metaCh);
                     }
                 }
                 else
                 {
-                    ch.ZProjection = metaCh.HasOriginalData ? ProjectionType.AsIs : GetDefaultProjectionType(metaCh);
+                    ch.ZProjection = metaCh.HasOriginalData ? ProjectionType.None : GetDefaultProjectionType(metaCh);
                 }
             }
             else if (measurementBlock.Type == MeasurementBlockType.ZT)
             {
                 // ZT blocks always need a projection.
-                if (ch.ZProjection == ProjectionType.AsIs)
+                if (ch.ZProjection == ProjectionType.None)
                 {
                     ch.ZProjection = GetDefaultProjectionType(metaCh);
                 }
@@ -1290,7 +1290,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private static void CheckChInTSetting(ModelChannel ch, MeasurementBlock measurementBlock)
         {
-            if (ch.TProjection != ProjectionType.AsIs && ch.AnalysisTimePoints != null && ch.AnalysisTimePoints.TimePointTarget == TimePointTargetType.PartialRange)
+            if (ch.TProjection != ProjectionType.None && ch.AnalysisTimePoints != null && ch.AnalysisTimePoints.TimePointTarget == TimePointTargetType.Range)
             {
                 // A partial time range is clamped to TMin..TMax of the block.
                 if (ch.AnalysisTimePoints.TimePointRange.Min < measurementBlock.TMin)
@@ -1595,7 +1595,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // The list is rebuilt in order: settings for existing detects, then one per link in
             // link order. Missing link settings are created empty.
             analysisProtocol.FeatureSettingList.Clear();
-            foreach (var setting in nodeFeatureDic.Values.Where(item => item.TargetNodeType == NodeType.Detect))
+            foreach (var setting in nodeFeatureDic.Values.Where(item => item.TargetNodeType == NodeType.Single))
             {
                 if (analysisProtocol.ObjectDetectSettingList.SingleOrDefault(item => item.Name == setting.TargetNode) != null)
                 {
@@ -1624,7 +1624,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private static void RemoveFeatureSetting(FeatureSetting setting, ObjectLinkSetting linkSetting)
         {
             // Detect-level settings have no link tree to check against.
-            if (setting.TargetNodeType == NodeType.Detect) return;
+            if (setting.TargetNodeType == NodeType.Single) return;
 
             RemoveFeatureSetting(setting, GetNameRelationDic(linkSetting), linkSetting.RootLinkSetting.Name);
         }
@@ -1856,7 +1856,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             analysisProtocol.GateSettingList.Clear();
             // Detect-owned gates survive only while their detect exists.
-            foreach (GateSetting setting in nodeGateDic.Values.Where(item => item.TargetNodeType == NodeType.Detect))
+            foreach (GateSetting setting in nodeGateDic.Values.Where(item => item.TargetNodeType == NodeType.Single))
             {
                 if (analysisProtocol.ObjectDetectSettingList.SingleOrDefault(item => item.Name == setting.TargetNode) != null)
                 {
@@ -2111,7 +2111,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 // If any tracking is timelapse, the others are switched to timelapse and lose
                 // their region-tracking parameter.
-                if (setting.TTarget == TimeAnalysisType.Timelapse) isChanged = true;
+                if (setting.TTarget == TimeAnalysisType.TimeOrTimelapse) isChanged = true;
                 else noTimelapseTracking.Add(setting);
             }
 
@@ -2120,7 +2120,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 foreach (ObjectTrackingSetting setting in noTimelapseTracking)
                 {
-                    setting.TTarget = TimeAnalysisType.Timelapse;
+                    setting.TTarget = TimeAnalysisType.TimeOrTimelapse;
                     setting.ObjectRegionTrackingParameter = null;
                 }
             }
@@ -2136,7 +2136,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             analysisProtocol.ObjectTrackingSettingList.Clear();
-            foreach (ObjectTrackingSetting setting in nodeTrackingDic.Values.Where(item => item.TargetNodeType == NodeType.Detect))
+            foreach (ObjectTrackingSetting setting in nodeTrackingDic.Values.Where(item => item.TargetNodeType == NodeType.Single))
             {
                 if (analysisProtocol.ObjectDetectSettingList.SingleOrDefault(item => item.Name == setting.TargetNode) != null)
                 {
@@ -2159,7 +2159,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private static void UpdateTracking(ObjectTrackingSetting setting, ObjectLinkSetting link)
         {
-            if (setting.TargetNodeType == NodeType.Detect) return;
+            if (setting.TargetNodeType == NodeType.Single) return;
 
             if (setting.TTarget == TimeAnalysisType.Tracking)
             {
@@ -2204,7 +2204,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 var post = protocol.PostProcessList[i];
 
                 // Only processed if it is output Feature
-                if (post.ProcessType == PostProcessType.Output)
+                if (post.ProcessType == PostProcessType.OutputFeature)
                 {
                     var outputFeatureSettingList = UpdateOutputFeatureSettingList(protocol, post.OutputFeatureSettingList, metaData, measurementBlock, excludeOutputFeature, excludeOutputExcludeSetting);
 
@@ -2683,7 +2683,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             foreach (ResponseGroup responseGroup in deepImageResponseSetting.ResponseGroupList)
             {
-                if (responseGroup.AnalysisRangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.PartialRange)
+                if (responseGroup.AnalysisRangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.Range)
                 {
                     var range = responseGroup.AnalysisRangeSetting.AnalysisZStack.ZStackRange;
                     if ((range.Max > block.ZMax) || (range.Min < block.ZMin))
@@ -2717,7 +2717,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         }
                     }
                 }
-                else if (responseGroup.AnalysisRangeSetting.AnalysisTimePoints.TimePointTarget == TimePointTargetType.PartialRange)
+                else if (responseGroup.AnalysisRangeSetting.AnalysisTimePoints.TimePointTarget == TimePointTargetType.Range)
                 {
                     var range = responseGroup.AnalysisRangeSetting.AnalysisTimePoints.TimePointRange;
                     if ((range.Max > block.TMax) || (range.Min < block.TMin))

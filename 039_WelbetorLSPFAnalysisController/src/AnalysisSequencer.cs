@@ -482,7 +482,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // Z解析ありで、ALLでないときは、範囲による指定の場合があるので、取得する。
             int? min = null, max = null;
             step = 1;
-            if (setting.ZStackTarget == ZStackTargetType.ALL)
+            if (setting.ZStackTarget == ZStackTargetType.All)
             {
                 min = block.ZMin;
                 max = block.ZMax;

@@ -109,7 +109,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 string result = "1";
                 try
                 {
-                    if (analysisMode == AnalysisMode.AutoAnalysis)
+                    if (analysisMode == AnalysisMode.Auto)
                     {
                         result = "0";
                     }
@@ -120,7 +120,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     }
                     else if (modeChangeJudge(modeSwitchCancelTimer))
                     {
-                        ChangeAnalysisMode(AnalysisMode.AutoAnalysis);
+                        ChangeAnalysisMode(AnalysisMode.Auto);
                         if (CheckTimerTimeOut())
                         {
                             openTimeoutMessageWindow();
@@ -138,7 +138,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
                 finally
                 {
-                    SendNotice(node, "2005", userName, result, new[] { result == "0" ? ((int)AnalysisMode.AutoAnalysis).ToString() : ((int)analysisMode).ToString() });
+                    SendNotice(node, "2005", userName, result, new[] { result == "0" ? ((int)AnalysisMode.Auto).ToString() : ((int)analysisMode).ToString() });
                     statusModel.No2003MsgRcvProcessStatusManager.Status = No2003MessageProcessStatus.No2003MsgIdle;
                 }
             });

@@ -337,7 +337,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
 						// In ZSlice mode each z in the range is queried separately. Otherwise
 						// regions are read with a null z.
-						if (protocol.ChannelSetting.ZTarget == ZTargetEnum.ZSlice)
+						if (protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice)
 						{
 							Tuple<int, int, int> ZRange = trainSequencerItem.BaseItem.ZRange;
 							cellItems = GetCellItemsSlice(block.ID, well.ID, well.Row, well.Column, t_index, job.Filed, ZRange, this.targetNode, regionDB);
@@ -388,7 +388,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
 						Tuple<int, int, int> ZRange = trainSequencerItem.BaseItem.ZRange;
 
-						if (protocol.ChannelSetting.ZTarget == ZTargetEnum.ZSlice)
+						if (protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice)
 						{
 							cellItems = GetCellItemsSlice(block.ID, well.ID, well.Row, well.Column, t_index, job.Filed, ZRange, this.targetNode, regionDB);
 						}

@@ -75,7 +75,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             // Single throws unless exactly one valid deep-learning pre-process exists in the
             // protocol.
-            var preProcess = analysisProtocol.PreProcessList.Single(p => (p.IsValid && p.ProcessType == PreProcessType.DeepLearning));
+            var preProcess = analysisProtocol.PreProcessList.Single(p => (p.IsValid && p.ProcessType == PreProcessType.DeepImageThreshold));
 
             string msg = "";
             var initItem = GetInitItem(preProcess.DeepImageThresholdSetting, analysisProtocol.AnalysisRangeSetting, experimetInfo, block, out msg);
@@ -186,11 +186,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private static Tuple<DeepImageResponseSetting, List<Tuple<string, Dictionary<int, int>>>> GetInitItem(DeepImageThresholdSetting setting, AnalysisRangeSetting rangeSetting, ExperimentInfo experimentInfo, MeasurementBlock block, out string errorMsg)
         {
             errorMsg = null;
-            if (setting.TrainType == DeepImageThresholdTrainType.Doses)
+            if (setting.TrainType == DeepImageThresholdTrainType.Dose)
             {
                 return GetInitItemDose(setting, rangeSetting, experimentInfo, out errorMsg);
             }
-            else if (setting.TrainType == DeepImageThresholdTrainType.TimePoints)
+            else if (setting.TrainType == DeepImageThresholdTrainType.TimePoint)
             {
                 return GetInitItemTimePoint(setting, rangeSetting, block, out errorMsg);
             }
@@ -303,7 +303,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 responseSetting.ResponseGroupList.Add(rG);
                 rG.AnalysisRangeSetting = rangeSetting.Clone() as AnalysisRangeSetting;
                 // Each group is narrowed to the single time point t.
-                rG.AnalysisRangeSetting.AnalysisTimePoints = new AnalysisTimePoints() { TimePointTarget = TimePointTargetType.CustomValues, Step = 1, SelectionTimePoint = new List<int>() { t } };
+                rG.AnalysisRangeSetting.AnalysisTimePoints = new AnalysisTimePoints() { TimePointTarget = TimePointTargetType.Selection, Step = 1, SelectionTimePoint = new List<int>() { t } };
                 rG.Name = "Time" + t.ToString();
                 rG.Caption = "Time" + t.ToString();
 

@@ -357,7 +357,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             bool isMultiDirectoryTrain = !Directory.Exists(this.trainDataPath);
 
             // Single throws unless the protocol has exactly one image-classification preprocess.
-            DeepLearningTrainSetting deepLearningProcessTrainSetting = Protocol.PreProcessList.Single(pre => pre.ProcessType == PreProcessType.DeepLearningImageClassification).DeepLearningTrainSetting;
+            DeepLearningTrainSetting deepLearningProcessTrainSetting = Protocol.PreProcessList.Single(pre => pre.ProcessType == PreProcessType.DeepLearningTrainOnly).DeepLearningTrainSetting;
 
             // 深層学習プロセスのトレインセッティングを取得
             TrainSetting trainSetting = GetTrainSetting(isMultiDirectoryTrain, this.trainDataPath);

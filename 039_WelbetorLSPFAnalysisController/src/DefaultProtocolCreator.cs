@@ -232,9 +232,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
       imagingProtocol.ObjectLinkSettingList.Add(linkSetting);
       // Count, total area and channel-1 mean intensity are taken from the root object of the link
       // tree and attached to the linked node.
-      imagingProtocol.FeatureSettingList.Add(GetDefaultFeatureSetting(linkSetting.Name, NodeType.LinkedNode, linkSetting.RootLinkSetting.Name, 1));
-      imagingProtocol.ObjectTrackingSettingList.Add(GetDefaultObjectTrackingSetting(linkSetting.Name, NodeType.LinkedNode));
-      imagingProtocol.GateSettingList.Add(GetDefaultGateSetting(linkSetting.Name, NodeType.LinkedNode));
+      imagingProtocol.FeatureSettingList.Add(GetDefaultFeatureSetting(linkSetting.Name, NodeType.Link, linkSetting.RootLinkSetting.Name, 1));
+      imagingProtocol.ObjectTrackingSettingList.Add(GetDefaultObjectTrackingSetting(linkSetting.Name, NodeType.Link));
+      imagingProtocol.GateSettingList.Add(GetDefaultGateSetting(linkSetting.Name, NodeType.Link));
       return imagingProtocol;
     }
 
@@ -278,7 +278,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         LinkNode = linkTarget.Name,
         Caption = linkTarget.Caption,
         ImagingMethod = ImagingMethodInfoManager.GetImagingMethodInfo(AnalysisMethodName.ParentChildComponentData.ToString()).ToImagingMethod(),
-        Relationship = RelationshipType.ParentChild
+        Relationship = RelationshipType.Parent_Child
       };
     }
 
@@ -327,7 +327,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
       {
         OutputFeatureSettingList = CreateDefaultOutputFeatureSettingList(protocol),
         IsValid = true,
-        ProcessType = PostProcessType.FeatureOutput,
+        ProcessType = PostProcessType.OutputFeature,
       });
       // StructVersion is cleared on purpose after the list is filled.
       postProcessList.StructVersion = null;
@@ -338,7 +338,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
     {
       var osList = new OutputFeatureSettingList()
       {
-        TimePoint = TimePointType.MergeAndOutputAllTimePoints,
+        TimePoint = TimePointType.Total,
         IsAnalysisFolder = true,
         IsOutputCSV = true,
         IsOutputFCS = false,
@@ -356,7 +356,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
       var oss = new OutputStatisticsSetting();
       // Per-group statistics written alongside the features: average, then sum.
       oss.OutputStatisticsInfoList.Add(new OutputStatisticsInfo { GroupFunction = GroupFunctionType.Average });
-      oss.OutputStatisticsInfoList.Add(new OutputStatisticsInfo { GroupFunction = GroupFunctionType.Sum });
+      oss.OutputStatisticsInfoList.Add(new OutputStatisticsInfo { GroupFunction = GroupFunctionType.Total });
       osList.OutputStatisticsSetting = oss;
       return osList;
     }

@@ -216,7 +216,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         MeasurementDataAccesor.DisposeImageDic(old_img);
                     }
                     var annotation = annotationFileListManager.GetAnnotation(blockID, wellID, row, colmun, f_index, t_index, maxZIndex);
-                    annotation.TrainImageSourceList.Add(new TrainImageSource() { Path = imagePath, Type = TrainImageSourceType.RGB });
+                    annotation.TrainImageSourceList.Add(new TrainImageSource() { Path = imagePath, Type = TrainImageSourceType.Color });
                     annotation.PixelWidth = w;
                     annotation.PixelHeight = h;
                     if (deepLearningTrainMode == DeepLearningTrainModeType.Detection)
@@ -296,7 +296,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
                 // The label image is 16-bit, so it holds up to 65535 distinct object labels. Its
                 // size comes from the annotation, which must already be filled in.
-                YImage labelImage = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.UInt16_1ch, width, height);
+                YImage labelImage = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.U16, width, height);
                 linkTree.ToLabelImagePointer(upperLinkNodes, labelImage.ImageData, width, height, labelImage.Stride, yregionDic.Values, isPaintLink: true,
                    morphCount: 5, dilationCount: 1, erosionCount: 1, ignoreTouchingRegion: true);
                 string labelFileName = AnnotationFileManager.CreateLabelSourceFileName(blockID, wellID, row, colmun, f_index, t_index, z_index);
@@ -430,7 +430,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             Annotation annotation = annotationFileListManager.GetAnnotation(blockID, wellID, row, colmun, f_index, t_index, z_index);
             int width = annotation.PixelWidth;
             int height = annotation.PixelHeight;
-            YImage weightMap = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.Float_1ch, width, height);
+            YImage weightMap = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.F32, width, height);
             // The weight map starts at zero before the library fills it.
             weightMap.SetZero();
             TrainWeightmapLibrary.CreateWeightmapFromOneCellDisctance(segmentation, width, height, weightMap);
@@ -1080,7 +1080,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
                     if (hasWeightmap)
                     {
-                        YImage weightMap = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.Float_1ch, annotation.PixelWidth, annotation.PixelHeight);
+                        YImage weightMap = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.F32, annotation.PixelWidth, annotation.PixelHeight);
                         weightMap.SetZero();
                         TrainWeightmapLibrary.CreateWeightmapFromOneCellDisctance(img, annotation.PixelWidth, annotation.PixelHeight, weightMap);
                         ImageWriter.WriteTIFF(Path.Combine(dstPath, Weightmap_Folder_Name, weightmapFileName), weightMap, TiffCompressOption.None);

@@ -250,7 +250,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             Int32 result = 0;
 
             // No2001MsgRcvProcessStatusモデル クリア
-            autoAnalysisStatusModel.No2001MsgRcvProcessStatusManager.Status = No2001MessageProcessStatus.Undefined;
+            autoAnalysisStatusModel.No2001MsgRcvProcessStatusManager.Status = No2001MessageProcessStatus.No2001MsgProcessing;
 
             var networkNode = new NetworkNode
             {
@@ -294,7 +294,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 resultStatus = "1";
                 reason = "Parameter is wrong.";
             }
-            else if (autoAnalysisStatusModel.No2003MsgRcvProcessStatusManager.Status == No2003MessageProcessStatus.Undefined)
+            else if (autoAnalysisStatusModel.No2003MsgRcvProcessStatusManager.Status == No2003MessageProcessStatus.No2003MsgProcessing)
             {
                 resultStatus = "1";
                 reason = "No2003 Message Processing.";
@@ -368,7 +368,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 resultStatus = "1";
                 reason = "Parameter is wrong.";
             }
-            else if (autoAnalysisStatusModel.No3001MsgRcvProcessStatusManager.Status == No3001MessageProcessStatus.Undefined)
+            else if (autoAnalysisStatusModel.No3001MsgRcvProcessStatusManager.Status == No3001MessageProcessStatus.No3001MsgProcessing)
             {
                 resultStatus = "1";
                 reason = "No3001 Message Processing.";
@@ -439,7 +439,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 resultStatus = "1";
                 reason = "Parameter is wrong.";
             }
-            else if (autoAnalysisStatusModel.No3005MsgRcvProcessStatusManager.Status == No3005MessageProcessStatus.Undefined)
+            else if (autoAnalysisStatusModel.No3005MsgRcvProcessStatusManager.Status == No3005MessageProcessStatus.No3005MsgProcessing)
             {
                 resultStatus = "1";
                 reason = "No3005 Message Processing.";
@@ -470,7 +470,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             if (resultStatus == "0")
             {
                 // No3005MsgRcvProcessStatusモデル を初期化
-                autoAnalysisStatusModel.No3005MsgRcvProcessStatusManager.Status = No3005MessageProcessStatus.Undefined;
+                autoAnalysisStatusModel.No3005MsgRcvProcessStatusManager.Status = No3005MessageProcessStatus.No3005MsgProcessing;
 
                 var networkNode = new NetworkNode
                 {

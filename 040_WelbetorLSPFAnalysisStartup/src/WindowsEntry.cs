@@ -178,7 +178,7 @@ namespace Welbetor.LS.PFAnalysis.Startup
 
                 AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
-                AppProvider.Current.StatusProvider.Status = SoftwareStatus.Initialize;
+                AppProvider.Current.StatusProvider.Status = SoftwareStatus.Initialzed;
 
                 if (isWindowMode)
                 {

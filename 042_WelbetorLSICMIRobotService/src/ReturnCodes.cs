@@ -2,21 +2,16 @@ namespace Welbetor.LS.ICM.IRobotService
 {
     /// <summary>
     /// Return codes of SiLAReturnValue.returnCode, written from their users in 020 and 044.
-    /// 1 is success (020 tests returnCode != 1); a finished asynchronous command reports 3. The
-    /// names the callers spell twice (NOERROR/Success/OK, INVALID_REQUEST_ID/InvalidRequestID)
-    /// are one code.
+    /// 1 is success (020 tests returnCode != 1); a finished asynchronous command reports 3.
     /// </summary>
     public enum ReturnCodes
     {
         Success = 1,
-        NOERROR = Success,
-        OK = Success,
         AsynchronousCommandAccepted = 2,
         AsynchronousCommandFinished = 3,
         DEVICE_BUSY_ERROR = 4,
         Locked = 5,
         INVALID_REQUEST_ID = 6,
-        InvalidRequestID = INVALID_REQUEST_ID,
         INVALID_COMMAND = 9,
         CommandRejected = 10,
         ParameterError = 11,

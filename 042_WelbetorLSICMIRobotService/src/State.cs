@@ -16,5 +16,8 @@ namespace Welbetor.LS.ICM.IRobotService
         InError,
         Busy,
         ErrorHandling,
+        // No state read yet (044 SilaInternalDeviceService.GetStatus pre-fills its out state with it); a
+        // value of its own, outside the states above.
+        None = -1,
     }
 }

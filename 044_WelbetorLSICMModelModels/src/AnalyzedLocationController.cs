@@ -44,7 +44,7 @@ namespace Welbetor.LS.ICM.Model.Models
             var analyzedAreaDataSourceParameter = jobItems.Setting.UpdateProtocolOption.AnalyzedAreaParameter.AnalyzedAreaDataSourceParameter;
             var analysisPath = jobItems.GetAnalysisDataSourcePath();
             ILocationDataAccessor dataSource = null;
-            if (analyzedAreaDataSourceParameter.AnalyzedAreaDataSourceType == AnalyzedAreaDataSourceType.EarlierResultDB)
+            if (analyzedAreaDataSourceParameter.AnalyzedAreaDataSourceType == AnalyzedAreaDataSourceType.Database)
             {
                 var mpWhenAnalysis = jobItems.GetMeasurementProtocolWhenAnalysisData();
                 dataSource = new LocationDataAccessorFDB(jobItems.PreviousMeasurementJobItems?.AnalysisProtocol, mpWhenAnalysis, jobItems.ImagingFieldInfo.ReflectiveIndexOfMortor, analyzedAreaDataSourceParameter.DBDataSourceParameter);
@@ -493,13 +493,13 @@ namespace Welbetor.LS.ICM.Model.Models
                     well.Areas.Add(area1);
                     objectCountPerWell += item.Value.ObjectCount;
                     // オブジェクト数が最低数を超えない場合は次のフィールドも撮影したいので、フィールド数が最大数を超えたら終了
-                    if (gridParam.FieldSelectMode == GridPatternFieldSelectMode.Max &&
+                    if (gridParam.FieldSelectMode == GridPatternFieldSelectMode.MaxField &&
                         gridParam.MaxFieldNumber <= well.Areas.Count)
                     {
                         break;
                     }
                     // 最低数を超えたら終了
-                    else if (gridParam.FieldSelectMode == GridPatternFieldSelectMode.Min &&
+                    else if (gridParam.FieldSelectMode == GridPatternFieldSelectMode.MinObject &&
                         gridParam.MinObjectNumberInWell <= objectCountPerWell)
                     {
                         return;
@@ -513,8 +513,8 @@ namespace Welbetor.LS.ICM.Model.Models
             var objectThreshold = gridParam.IsThresholdObjectNumber ? gridParam.MinThresholdObjectNumber : 0;
 
             IOrderedEnumerable<KeyValuePair<Tuple<int, int>, RectangleAreaForGrid>> query;
-            if (gridParam.FieldSelectMode == GridPatternFieldSelectMode.Max ||
-                gridParam.FieldSelectMode == GridPatternFieldSelectMode.Min)
+            if (gridParam.FieldSelectMode == GridPatternFieldSelectMode.MaxField ||
+                gridParam.FieldSelectMode == GridPatternFieldSelectMode.MinObject)
             {
                 // 最大最小は認識数が多い方優先
                 query = areaGridDic.Where(gridKeyVal => (gridKeyVal.Value.ObjectCount > objectThreshold))

@@ -279,16 +279,16 @@ namespace Welbetor.LS.ICM.Model.Models
 
             switch (WellCountMethod)
             {
-                case EWellCountMethod.ByContainerHolderSites:
+                case EWellCountMethod.HolderCount:
                     wellCount = this.HolderInfoList.Count;
                     break;
-                case EWellCountMethod.ByContainerTotalSites:
+                case EWellCountMethod.ContainerWellCount:
                     // Total sites are wells per container times the container sites on the first
                     // holder. Example: a 96-well plate with 2 sites gives 192. A container without
                     // wells falls back to the holder count.
                     wellCount = sampleContainer is IWellHandling ? (sampleContainer as IWellHandling).WellCount * this.HolderInfoList[0].ContainerSites.Count : this.HolderInfoList.Count;
                     break;
-                case EWellCountMethod.ByFOV:
+                case EWellCountMethod.Single:
                     wellCount = 1;
                     break;
                 default:
@@ -305,17 +305,17 @@ namespace Welbetor.LS.ICM.Model.Models
 
             switch (WellCountMethod)
             {
-                case EWellCountMethod.ByContainerHolderSites:
+                case EWellCountMethod.HolderCount:
                     colCount = this.HolderInfoList.Count;
                     break;
-                case EWellCountMethod.ByContainerTotalSites:
+                case EWellCountMethod.ContainerWellCount:
                     // Columns multiply by the site count in the same way as GetWellsCount, while
                     // rows stay the container's row count. Example: 12 columns × 2 sites and 8
                     // rows gives (24, 8).
                     colCount = sampleContainer is IWellHandling ? (sampleContainer as IWellHandling).ColumnCount * this.HolderInfoList[0].ContainerSites.Count : 1;
                     rowCount = sampleContainer is IWellHandling ? (sampleContainer as IWellHandling).RowCount : 1;
                     break;
-                case EWellCountMethod.ByFOV:
+                case EWellCountMethod.Single:
                     colCount = 1;
                     break;
                 default:
@@ -627,7 +627,7 @@ namespace Welbetor.LS.ICM.Model.Models
 
         public ShapeType GetWellSizeInfo(SampleContainer sampleContainer, out decimal width_mm, out decimal height_mm)
         {
-            ShapeType wellShape = ShapeType.Circle;
+            ShapeType wellShape = ShapeType.Round;
             if (sampleContainer is IWellHandling)
             {
                 IWellHandling w = sampleContainer as IWellHandling;
@@ -640,7 +640,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 Dish w = sampleContainer as Dish;
                 width_mm = w.ObservableCircleDiameter_mm;
                 height_mm = w.ObservableCircleDiameter_mm;
-                wellShape = ShapeType.Circle;
+                wellShape = ShapeType.Round;
             }
             else
             {
@@ -650,7 +650,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 var holder = this.HolderInfoList.FirstOrDefault();
                 width_mm = holder != null ? holder.LensAccessWindowSize.X : 0M;
                 height_mm = holder != null ? holder.LensAccessWindowSize.Y : 0M;
-                wellShape = holder != null && holder.Shape == ShapeEnum.Rectangle ? ShapeType.Rectangle : ShapeType.Circle;
+                wellShape = holder != null && holder.Shape == ShapeEnum.Rectangle ? ShapeType.Rectangle : ShapeType.Round;
             }
 
             return wellShape;

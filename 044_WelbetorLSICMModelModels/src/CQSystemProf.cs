@@ -67,7 +67,7 @@ namespace Welbetor.LS.ICM.Model.Models
         /// </summary>
         public CQSystemProf(EMachineType machineType)
         {
-            if (machineType == EMachineType.CQ1)
+            if (machineType == EMachineType.CQ)
                 InitializeCQFirmQuery();
             else
                 InitializeFirmQuery();

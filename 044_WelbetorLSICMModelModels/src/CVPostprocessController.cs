@@ -74,7 +74,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     // CVPostProcessorが起動しており使用可
                     this.isAvailablePostprocess = true;
                     // Modeをアクティブに変更
-                    if (resetMode) this.ChangeStatus(CVPPMode.Reset);
+                    if (resetMode) this.ChangeStatus(CVPPMode.ForceNormal);
                 }
                 else
                 {
@@ -418,7 +418,7 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 SourcePath = source,
                 DestinationPath = parameter.HasMoveAction ? parameter.DestFolder : source,
-                FileOperation = parameter.FileMoveAction == CVPPFileMoveAction.MoveFile ? MeasurementIPCModel.FileMode.Move : MeasurementIPCModel.FileMode.Copy,
+                FileOperation = parameter.FileMoveAction == CVPPFileMoveAction.Move ? MeasurementIPCModel.FileMode.Move : MeasurementIPCModel.FileMode.Copy,
                 ImageCorrection = new ImageCorrectionParameter()
                 {
                     DarkShading = MeasurementIPCModel.DarkShadingCorrectionMode.ApplyInfoFile,
@@ -446,14 +446,14 @@ namespace Welbetor.LS.ICM.Model.Models
 
             // Busy suspends only when not already suspended. When already suspended it falls
             // through, and the final check skips the resume loop.
-            if (mode == CVPPMode.Busy && !Accessor.IsSuspend)
+            if (mode == CVPPMode.Suspend && !Accessor.IsSuspend)
             {
                 // サスペンド
                 Accessor.SuspendPostProcess();
                 return;
             }
             // Free resumes at most once, even if the suspend counter is above 1.
-            if (mode == CVPPMode.Free)
+            if (mode == CVPPMode.Resume)
             {
                 if (Accessor.IsSuspend)
                 {
@@ -464,7 +464,7 @@ namespace Welbetor.LS.ICM.Model.Models
             }
             // Any other mode, such as Reset, resumes repeatedly until the counter reaches 0 or the
             // processor is no longer suspended, pausing 100 ms after each resume.
-            if (mode != CVPPMode.Busy)
+            if (mode != CVPPMode.Suspend)
             {
                 while (Accessor.SuspendCounter > 0 && Accessor.IsSuspend)
                 {

@@ -226,7 +226,7 @@ namespace Welbetor.LS.ICM.Model.Models
             MethodType res = MethodType.BrightField;
             // Phase contrast is the default only on a CQ1 with a phase lamp unit and a handling
             // type that is not SS2000. Every other case gets bright field.
-            if (isPhaseLampUnit && machineType == EMachineType.CQ1 && !EnumExtendMethod.IsSS2000(handlingMachineType))
+            if (isPhaseLampUnit && machineType == EMachineType.CQ && !EnumExtendMethod.IsSS2000(handlingMachineType))
             {
                 res = MethodType.PhaseContrast;
             }

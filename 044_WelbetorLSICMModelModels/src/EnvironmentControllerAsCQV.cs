@@ -35,7 +35,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // Only Enableにする温調制御機器のOFF
             DaPidControlables.ForEach(pid =>
             {
-                TemperatureControlHeater.SetAutoControl((AnalogHeaterID)pid.Item1.Ch, OnOff.Off);
+                TemperatureControlHeater.SetAutoControl((AnalogHeaterID)pid.Item1.Ch, OnOff.OFF);
             });
         }
 

@@ -52,8 +52,8 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 // Auto control is switched on before fans 6 and 7 start. StopAllDevice undoes the
                 // same three steps.
-                this.PeltierControlDevice.SetAutoControl(OnOff.On);
-                this.CoolingFanDevice.TurnOn(CoolingFanCh.CoolingFan6);
+                this.PeltierControlDevice.SetAutoControl(OnOff.ON);
+                this.CoolingFanDevice.TurnOn(CoolingFanCh.SampleRackFan2);
                 this.CoolingFanDevice.TurnOn(CoolingFanCh.CoolingFan7);
             }
         }
@@ -67,8 +67,8 @@ namespace Welbetor.LS.ICM.Model.Models
             base.StopAllDevice();
             if (this.IsPeltierControllerEnabled)
             {
-                this.PeltierControlDevice.SetAutoControl(OnOff.Off);
-                this.CoolingFanDevice.TurnOff(CoolingFanCh.CoolingFan6);
+                this.PeltierControlDevice.SetAutoControl(OnOff.OFF);
+                this.CoolingFanDevice.TurnOff(CoolingFanCh.SampleRackFan2);
                 this.CoolingFanDevice.TurnOff(CoolingFanCh.CoolingFan7);
             }
         }

@@ -166,7 +166,7 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             get
             {
-                return this.HandlingMachineType != EHandlingMachineType.None;
+                return this.HandlingMachineType != EHandlingMachineType.Nothing;
             }
         }
 
@@ -317,8 +317,8 @@ namespace Welbetor.LS.ICM.Model.Models
             // Containerを初期化（Containerはスケジューラーでも取得する知見が必要なのでこのクラスとContainerInformationを分けている。）
             var cons = ContainersInformation.GenDefault(doCreateDefaultFile, systemContainerFolder, this.Config.HandlingMachineType);
             // System containers load first, then user containers.
-            cons.LoadContaineres(systemContainerFolder, ETargetFolder.SYSTEM);
-            cons.LoadContaineres(userContainerFolder, ETargetFolder.USER);
+            cons.LoadContaineres(systemContainerFolder, ETargetFolder.System);
+            cons.LoadContaineres(userContainerFolder, ETargetFolder.User);
             if (this.Config.HandlingMachineType == EHandlingMachineType.SS2000)
             {
                 // SS2000の専用コンテナをロードする
@@ -326,7 +326,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
                     systemCollectionContainerFolder = FolderUtil.GetSystemConfigurationCollectionContainer();
                 }
-                cons.LoadCollectionContainers(systemCollectionContainerFolder, ETargetFolder.SYSTEM);
+                cons.LoadCollectionContainers(systemCollectionContainerFolder, ETargetFolder.System);
             }
             this.ContainersInformation = cons;
 

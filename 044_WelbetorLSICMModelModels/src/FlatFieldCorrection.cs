@@ -541,7 +541,7 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             var methodName = MethodBase.GetCurrentMethod().Name;
             var clientEx = new FileNotFoundException(string.Format(ML.COMMON_ERR_DoesNotExist, methodName, fInfo.FullName));
-            var ex = new RiseErrorException(AlarmDefines.ERR__7003_AUTOFOCUS_CONV_IMAGE, "", clientEx);
+            var ex = new RiseErrorException(AlarmDefines.FlatFieldCalibrationFileNotFound, "", clientEx);
             ex.MsgArgs = new[] { fInfo.FullName };
             throw ex;
         }
@@ -685,7 +685,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
                     var methodName = MethodBase.GetCurrentMethod().Name;
                     var clientEx = new FileNotFoundException(string.Format(ML.COMMON_ERR_DoesNotExist, methodName, fileInfo.FullName));
-                    var ex = new RiseErrorException(AlarmDefines.ERR__7004_AUTOFOCUS_CONV_DARK, "", clientEx);
+                    var ex = new RiseErrorException(AlarmDefines.DarkFrameImageFileNotFound, "", clientEx);
                     ex.MsgArgs = new[] { fileInfo.FullName };
                     throw ex;
                 }
@@ -817,7 +817,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
                     var methodName = MethodBase.GetCurrentMethod().Name;
                     var clientEx = new FileNotFoundException(string.Format(ML.COMMON_ERR_DoesNotExist, methodName, filePath));
-                    var ex = new RiseErrorException(AlarmDefines.ERR__7003_AUTOFOCUS_CONV_IMAGE, "", clientEx);
+                    var ex = new RiseErrorException(AlarmDefines.FlatFieldCalibrationFileNotFound, "", clientEx);
                     ex.MsgArgs = new[] { filePath };
                     throw ex;
                 }
@@ -830,7 +830,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
                     var methodName = MethodBase.GetCurrentMethod().Name;
                     var clientEx = new Exception(string.Format(ML.COMMON_ERR_LoadError, methodName, filePath));
-                    var ex = new RiseErrorException(AlarmDefines.ERR__1203_DISTORTION_ABERRATION_DATA, "", clientEx);
+                    var ex = new RiseErrorException(AlarmDefines.FlatFieldCorrection_Aborted, "", clientEx);
                     ex.MsgArgs = new string[] { filePath };
                     throw ex;
                 }

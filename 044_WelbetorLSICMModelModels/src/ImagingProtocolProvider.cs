@@ -174,7 +174,7 @@ namespace Welbetor.LS.ICM.Model.Models
 		/// <summary>
 		/// This throws when no protocol is set.
 		/// </summary>
-		public bool IsFastTimelapse => Protocol.TimelapsSetting.TimelapseSelectType == ETimelapseSelectType.FastPhenoLink;
+		public bool IsFastTimelapse => Protocol.TimelapsSetting.TimelapseSelectType == ETimelapseSelectType.Fast;
 
 		public BoolSettingItemBase WaterShortageAlarmEnabled
 		{
@@ -432,7 +432,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			// Machine types not listed here leave EnvironmentProtocol unchanged.
 			default:
 				return;
-			case EMachineType.CellVoyagerBased:
+			case EMachineType.CV1000:
 				EnvironmentProtocol.EnvironmentControlInfo = new EnvironmentControlInfo
 				{
 					CoverType = ECoverType.BlueWhite,
@@ -440,7 +440,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					EnvironmentControlTableType = 1
 				};
 				return;
-			case EMachineType.CQ1:
+			case EMachineType.CQ:
 			case EMachineType.CQV:
 			{
 				// SS2000 handling machines use environment control table 2, and all others use
@@ -464,7 +464,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			// it.
 			int wellsCount = attachment.GetWellsCount(sampleContainer);
 			Protocol.Wells.Clear();
-			if (machineType == EMachineType.CellVoyagerBased)
+			if (machineType == EMachineType.CV1000)
 			{
 				InitilaizeWellsCV1000(sampleContainer, attachment, wellsCount);
 			}
@@ -507,7 +507,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					}
 				}
 			}
-			else if (attachmentProvider.AdditionalAttachment != null && attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.CoverGlass)
+			else if (attachmentProvider.AdditionalAttachment != null && attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.CoverGlassChamber)
 			{
 				CoverGlassChamber coverGlassChamber = sampleContainer as CoverGlassChamber;
 				HolderInfo holderInfo = attachmentProvider.HolderInfoList.First();
@@ -539,7 +539,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					}
 				}
 			}
-			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.OneSite || attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.PetriDish)
+			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.OneSite || attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.Dish)
 			{
 				// One well per holder site, all in row 1 and placed at each holder's centre.
 				// HolderInfoList needs at least wellCount entries.
@@ -556,7 +556,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					Protocol.Wells.Add(well3);
 				}
 			}
-			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList.Contains(HolderItemType.Slide) && attachmentProvider.AdditionalAttachment.HolderInfoList[0].ContainerSites.Count != 0)
+			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList.Contains(HolderItemType.PreparedSlide) && attachmentProvider.AdditionalAttachment.HolderInfoList[0].ContainerSites.Count != 0)
 			{
 				int num4 = 1;
 				PreparedSlide presideSlide = sampleContainer as PreparedSlide;
@@ -594,7 +594,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					}
 				}
 			}
-			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList.Contains(HolderItemType.Slide))
+			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList.Contains(HolderItemType.PreparedSlide))
 			{
 				for (int num7 = 0; num7 < wellCount; num7++)
 				{
@@ -781,11 +781,11 @@ namespace Welbetor.LS.ICM.Model.Models
 			Well well = Protocol.GetWellFromWellIndex(wellIx);
 			Area areaFromFieldIndexOnWell = well.GetAreaFromFieldIndexOnWell(fieldIx);
 			MeasurementSettingSubItem measurementSettingSubItem = null;
-			if (Protocol.SubItemKeyMode == ESubItemKeyMode.PerArea)
+			if (Protocol.SubItemKeyMode == ESubItemKeyMode.Area)
 			{
 				measurementSettingSubItem = Protocol.GetSubItemByArea(areaFromFieldIndexOnWell);
 			}
-			else if (Protocol.SubItemKeyMode == ESubItemKeyMode.PerWell)
+			else if (Protocol.SubItemKeyMode == ESubItemKeyMode.Well)
 			{
 				measurementSettingSubItem = Protocol.GetSubItemByWell(well);
 			}

@@ -32,7 +32,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // restoring it would leave the light stuck. In those cases Off is cached instead.
             if (previousIndicatorParam == null || IsOperateIndicatorByMeasurementSoftware(previousIndicatorParam.Item1))
             {
-                indicatorParamAtFirstTime = new Tuple<IndicatorColor, IndicatorPattern>(IndicatorColor.Off, IndicatorPattern.Off);
+                indicatorParamAtFirstTime = new Tuple<IndicatorColor, IndicatorPattern>(IndicatorColor.None, IndicatorPattern.Off);
             }
             else
             {

@@ -1000,7 +1000,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // A separately supplied output image info takes precedence over the file info stored
             // in the imaging result.
             measurementContext.outputImageInfo = outputImageInfo != null ? outputImageInfo.ImageFileInfo : imagingResult.ImageFileInfo;
-            if (timelapsetype == ETimelapseSelectType.Timelaps)
+            if (timelapsetype == ETimelapseSelectType.Normal)
             {
                 // For timelapse runs that ended abnormally or by exception, the last recorded time
                 // point is taken to be unfinished, so it is stepped back by one.

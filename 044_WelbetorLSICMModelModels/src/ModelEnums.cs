@@ -212,7 +212,10 @@ namespace Welbetor.LS.ICM.Model.Models
         SampleSearch,
         PreRec,
         Rec,
-        PFS_ZStack
+        PFS_ZStack,
+        // On-field Z-priority sample search and the preview of the broad-range preview area (002).
+        OnField_Z_Priority,
+        Preview,
     }
 
     public enum ERecordingStatus

@@ -226,7 +226,7 @@ namespace Welbetor.LS.ICM.Model.Models {
             float opticalSliceTick, Dictionary<string, IndexTiffPlane> indexTiffPlaneDic, ref int omeImageID_, ref int wellSampleID_,
             ref List<OME.Image> omeImageList, Dictionary<int, OME.XMLAnnotation> omeAnnotationList) {
             var specialSetting =
-                mesRes.SpecializedSettingsBy == ESubItemKeyMode.SpecializedWell
+                mesRes.SpecializedSettingsBy == ESubItemKeyMode.Well
                     ? mesRes.GetSubItemByWell(well)
                     : null;
             var areas = mesRes.UsesSameAreaParWell ? mesRes.SameAreaUsingWell.Areas : well.Areas;
@@ -446,7 +446,7 @@ namespace Welbetor.LS.ICM.Model.Models {
             // When settings are specialized per area, this replaces the caller's setting through
             // ref. The replaced value then carries over into the next table entry of the same
             // well.
-            specialSetting = mesRes.SpecializedSettingsBy == ESubItemKeyMode.SpecializedArea ? mesRes.GetSubItemByArea(area) : specialSetting;
+            specialSetting = mesRes.SpecializedSettingsBy == ESubItemKeyMode.Area ? mesRes.GetSubItemByArea(area) : specialSetting;
             var chs = (specialSetting == null ? mesRes.Channels : specialSetting.Channels).Where(ch => ch.IsEnabled);
             var zr = specialSetting == null ? mesRes.ZStackConditions : specialSetting.ZSetting;
             var slices = zr.Slices;

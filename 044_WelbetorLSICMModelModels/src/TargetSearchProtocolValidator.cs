@@ -653,11 +653,11 @@ namespace Welbetor.LS.ICM.Model.Models
 
             var imagingProtocol = item.MeasurementProtocol.ImagingProtocol;
             var timelapseSetting = imagingProtocol.TimelapsSetting;
-            if (timelapseSetting.TimelapseSelectType == Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.FastTimepoint)
+            if (timelapseSetting.TimelapseSelectType == Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.Fast)
             {
                 returnCode = ValidationCode.ProhibitedFastTimepoint_SearchForMeasure;
             }
-            else if(timelapseSetting.TimelapseSelectType == Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.MultiTimepoint)
+            else if(timelapseSetting.TimelapseSelectType == Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.Normal)
             {
                 //繰り返し回数が１複数指定の場合
                 if (timelapseSetting.Iteration > 1)

@@ -32,7 +32,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // The index uses one z-slice unless some enabled channel loads all z-slices, in which
             // case it uses the protocol's slice count.
             int z_Max = 1;
-            if( imgProtocol.Protocol.EnabledChannels.Any(ch => ch.ZParameter.ZStackMode == EChannelZStackMode.LoadAllZSlices) ) {
+            if( imgProtocol.Protocol.EnabledChannels.Any(ch => ch.ZParameter.ZStackMode == EChannelZStackMode.All) ) {
                 z_Max = imgProtocol.Protocol.ZSetting.Slices;
             }
             int t_Max = imgProtocol.Protocol.TimelapsSetting.SelectedIteration;
@@ -85,7 +85,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     chIndex++;
                     // Channels that load all z-slices already have every slice, so they are
                     // skipped.
-                    if (ch.ZParameter.ZStackMode == EChannelZStackMode.LoadAllZSlices)
+                    if (ch.ZParameter.ZStackMode == EChannelZStackMode.All)
                         continue;
                     //get center count of z-stack images
                     cur.ChannelNumber = ch.Number;
@@ -146,7 +146,7 @@ namespace Welbetor.LS.ICM.Model.Models
         public static bool CallDoZ(List<Channel> channels)
         {
             foreach (var ch in channels) {
-                if (ch.ZParameter.ZStackMode == EChannelZStackMode.LoadAllZSlices) {
+                if (ch.ZParameter.ZStackMode == EChannelZStackMode.All) {
                     return true;
                 }
             }

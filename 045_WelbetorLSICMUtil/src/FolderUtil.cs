@@ -132,6 +132,21 @@ namespace Welbetor.LS.ICM.Util
       return path;
     }
 
+    public static string Calibration_Log = "CalibrationLog";
+
+    /// <summary>
+    /// 校正ログのフォルダ (システムログの下、レーザーパワー校正の作業フォルダ) を返す。無ければ作成する。
+    /// </summary>
+    public static string GetCalibrationLogFolder()
+    {
+      string path = Path.Combine(GetSystemLog(), Calibration_Log);
+      if (!Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+      }
+      return path;
+    }
+
     public static string Configuration_Attachment = "Attachment";
     public static string Configuration_CollectionAttachment = "CollectionAttachment";
 
@@ -189,6 +204,19 @@ namespace Welbetor.LS.ICM.Util
     public static string GetTool()
     {
       return Path.Combine(GetSystemFolder(), Engineering_Tool);
+    }
+
+    /// <summary>
+    /// ユーザー設定フォルダの下の EngineeringTool のフォルダ (カメラツールのスナップ保存先) を返す。無ければ作成する。
+    /// </summary>
+    public static string GetUserTool()
+    {
+      string path = Path.Combine(GetUserSettingFolder(), Engineering_Tool);
+      if (!Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+      }
+      return path;
     }
 
     public static string Firmware_Parameter = "FirmwareParameter";

@@ -471,12 +471,8 @@ public enum AlarmDefines
     #endregion
     #region 計測装置モデル・アクションのアラーム
     // The codes the instrument model (044), the action components (001) and the core engine (037)
-    // raise. The ERR__ names carry the code of the alarm they are; the others have no code in any
-    // file here, so they get codes of their own in this range (the alarm definition file gives their
-    // texts; an unknown code shows "Unknown Alarm Code").
-    ERR__1203_DISTORTION_ABERRATION_DATA = FlatFieldCorrection_Aborted,
-    ERR__7003_AUTOFOCUS_CONV_IMAGE = FlatFieldCalibrationFileNotFound,
-    ERR__7004_AUTOFOCUS_CONV_DARK = DarkFrameImageFileNotFound,
+    // raise that have no code in any file here, so they get codes of their own in this range (the
+    // alarm definition file gives their texts; an unknown code shows "Unknown Alarm Code").
     ACCESS_DENIED_EXPFOLDER = 8001,
     EXEC_ENVIRONMENT_CURRENTTEMP_ALARM = 8002,
     EXEC_INTERPRETATION_EXCEPTION_ERROR = 8003,
@@ -495,13 +491,6 @@ public enum AlarmDefines
     // until the numbers are known.
     MTFLOGIC_MTFMEASURE_006 = 8101,
     StageMotorInterlock = 8102,
-    // The names the action components (001) and the start-up (011) use for the alarms of these
-    // codes (the AF warnings carry the code in their names).
-    WARN_AF_ERROR_CANNOT_GET_FOCUS_1206 = AutoFocusCurrentFieldFaild_Nearest,
-    WARN_AF_ERROR_IN1PLUS_1207 = AutoFocusCurrentFieldFaild_Previous,
-    WARN_AF_ERROR_CANNOT_GET_FOCUS_AND_NO_REFERENCE_1208 = AutoFocusCurrentFieldFaild_Teaching,
-    SYSTEM_ERROR_SYSTEM_LOG_OPEN = SYSTEM_LOG_EXCEPTION,
-    SYSTEM_ERROR_MEASUREMENT_LOG = MEASUREMENT_LOG_EXCEPTION,
     // A channel's laser not in the beam model, in alarm, not stable (001 ActionItemCH).
     IMGLIB_COLORMERGEIMAGEALIGNLOGIC_036 = 8014,
     IMGLIB_COLORMERGEIMAGEALIGNPROC_P102 = 8015,

@@ -63,9 +63,6 @@ namespace Welbetor.LS.ICM.FrameWorkService
             /// 受信
             /// </summary>
             RD,
-            // The names the action components (001) use for RD (received).
-            Recv = RD,
-            Receive = RD,
         }
     }
 }

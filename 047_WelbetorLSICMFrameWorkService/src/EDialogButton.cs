@@ -47,7 +47,5 @@ namespace Welbetor.LS.ICM.FrameWorkService
         // Yes / No (001 ActionItemExciterPower: retry / abort).
         YES,
         NO,
-        // The name the action components (001) and the start-up (011) use for OK.
-        Ok = OK,
     }
 }

@@ -1050,5 +1050,11 @@ namespace Welbetor.LS.ICM.LocalizeResource.Properties {
                 return ResourceManager.GetString("Global_NotEnoughDiskFreeToTimeLap", resourceCulture);
             }
         }
+        
+        public static string Global_SystemLog_OpenErrorMSG {
+            get {
+                return ResourceManager.GetString("Global_SystemLog_OpenErrorMSG", resourceCulture);
+            }
+        }
     }
 }

@@ -27,6 +27,20 @@ namespace Welbetor.LS.PFData.MetaData {
     BrightField,
     /// <summary>暗視野</summary>
     DarkField,
+    // Methods the analyzer's views name (021): differential interference contrast, fluorescence
+    // intensity and lifetime, histogram, polarized light, RHO, parallel CD, two-slit, and the
+    // AF568/AF647 real-time epi-fluorescence channels.
+    DIC,
+    FluoIntensity,
+    FluoLifeTime,
+    Histogram,
+    PL,
+    RHO,
+    ParallelCD,
+    TwoSlit,
+    RT_Epi_AF568,
+    RT_Epi_AF647,
+    Luminescence,
   }
 
   /// <summary>液浸タイプ</summary>
@@ -48,6 +62,8 @@ namespace Welbetor.LS.PFData.MetaData {
     Round,
     /// <summary>角形</summary>
     Rectangle,
+    /// <summary>no container shape known</summary>
+    Generic,
   }
 
   /// <summary>計測ブロック種類</summary>
@@ -66,6 +82,10 @@ namespace Welbetor.LS.PFData.MetaData {
     ZT = 6,
     /// <summary>normal block (default protocol creation)</summary>
     Normal = 7,
+    /// <summary>no block (the analyzer's channel view without a measurement block)</summary>
+    Unkown = 0,
+    TimeCourseAction = 8,
+    TimeCourseBehavior = 9,
   }
 
   /// <summary>画像形式</summary>

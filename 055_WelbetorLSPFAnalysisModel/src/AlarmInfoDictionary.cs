@@ -165,6 +165,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             { LogDefineEnum.ANALYSIS_SERVER_ERROR, new HandledException() { Code = 303024, Information = "Server analysis error" } },
             { LogDefineEnum.ANALYSIS_DEEP_IMAGE_RESPONSE_ERROR, new HandledException() { Code = 303025, Information = "There was an error in deep image response" } },
             { LogDefineEnum.ID_OExMetaData, new OperationLog() { Code = 100023, Information = "Open extension metadata", Kind = LogKindEnum.Information } },
+            { LogDefineEnum.CreateImage_Failure, new OperationLog() { Code = 100024, Information = "Create image failure", Kind = LogKindEnum.Warning } },
             { LogDefineEnum.OtherDLLException, new HandledException() { Code = 303027, Information = "Other DLL exception" } },
             { LogDefineEnum.ANALYSIS_DEEP_IMAGE_THRESHOLD_ERROR, new HandledException() { Code = 303026, Information = "There was an error in deep image thresold" } },
 

@@ -52,5 +52,12 @@ namespace Welbetor.LS.PFAnalysis.Model
         DeepCellMask,
         DeepCellMaskD2,
         Threshold3,
+        GateBasedSegmentation,
+        GateBasedImprovedSegmentation,
+        SemanticGateSegmentation,
+        machinelearningbasic,
+        machinelearningbasicdeepareafinder,
+        machinelearningbasicdeepcellfilter,
+        machinelearningbasicdeepdetection,
     }
 }

@@ -11,10 +11,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Auto,
         Manual,
         /// <summary>
-        /// The name the automatic analysis provider uses for Auto.
-        /// </summary>
-        AutoAnalysis = Auto,
-        /// <summary>
         /// No mode given (status change events).
         /// </summary>
         Null = -1

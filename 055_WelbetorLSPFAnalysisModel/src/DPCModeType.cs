@@ -7,6 +7,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         Simple = 1,
         Multi = 2,
-        Single = Simple,
     }
 }

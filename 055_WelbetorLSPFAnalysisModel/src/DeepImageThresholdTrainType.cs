@@ -17,7 +17,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// 細胞／時間系列／投与量／
         /// </summary>
         DoseOnTimePointSeries,
-        Doses = Dose,
-        TimePoints = TimePoint,
     }
 }

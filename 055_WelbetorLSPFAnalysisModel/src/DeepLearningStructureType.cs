@@ -35,6 +35,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         CNN_MultiOut_Regression,
         CGAN,
         PSGAN_ZStack,
+        U_Net,
+        SegNet,
+        PSPNet,
 
     }
 }

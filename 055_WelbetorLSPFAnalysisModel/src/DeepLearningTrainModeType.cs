@@ -22,5 +22,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         ZStacking,
         DeepImageResponse,
         Semantic,
+        SegmentationCell,
     }
 }

@@ -32,8 +32,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         EDF,
         OPCI,
-        FocusMapExtendedDepthFocus = EDF,
-        AsIs = None,
         MIP = MaxIP,
         MaximumIntensity = MaxIP,
     }

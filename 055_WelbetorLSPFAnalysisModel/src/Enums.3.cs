@@ -12,13 +12,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         TiffGray16,
         TiffGray8,
         TiffRGB24,
-        RGB = Color,
     }
 
     public enum PostProcessType
     {
         OutputFeature,
-        Output,
-        FeatureOutput = OutputFeature,
     }
 }

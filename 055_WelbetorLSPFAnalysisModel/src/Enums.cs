@@ -14,6 +14,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         RequireInput = 256,
         ApplyBlurFilterImage = 512,
         ApplySmoothingImage = 1024,
+        LocalReference = 2048,
+        PrevReferenceChannel = 4096,
     }
 
     public enum NodeType
@@ -22,8 +24,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Link,
         Object,
         Node = Single,
-        Detect = Single,
-        LinkedNode = Link,
     }
 
     public enum RelationshipType
@@ -40,7 +40,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         OR,
         Serial,
         Parent,
-        ParentChild = Parent_Child,
+        Link,
+        Include,
     }
 
     public enum SectionType

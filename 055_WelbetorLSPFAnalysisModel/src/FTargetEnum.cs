@@ -10,6 +10,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Adjacent = 2,
         NONE = 3,
         TileID,
-        None = NONE,
     }
 }

@@ -13,7 +13,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// 選択中のフィールド
         /// </summary>
         Selection,
-        ALL = All,
         Is = 2,
         IsInclude,
         WELL,

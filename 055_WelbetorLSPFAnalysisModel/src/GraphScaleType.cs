@@ -10,10 +10,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         Linear,
         Logarithmic,
-        /// <summary>
-        /// The name the gate preview provider uses for Logarithmic.
-        /// </summary>
-        LogarithmicAxis = Logarithmic,
         Log = Logarithmic,
         Linig = Linear,
     }

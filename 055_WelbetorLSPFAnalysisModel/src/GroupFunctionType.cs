@@ -39,6 +39,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Standard_Deviation = StandardDeviation,
         SingleRegion = 10,
         COUNT = Count,
-        Sum = Total,
     }
 }

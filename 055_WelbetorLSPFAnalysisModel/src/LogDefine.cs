@@ -254,6 +254,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         CMN_AGGR_15 = 300029,
         CMN_AGGR_16 = 300030,
         EX_MSG_0012 = 300031,
+        CreateImage_Failure = 100024,
     }
     /// <summary>
     /// Values are explicit, so reordering keeps them; Caution is 6, after DebugInfo, not beside

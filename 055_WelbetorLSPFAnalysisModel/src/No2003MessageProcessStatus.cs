@@ -11,15 +11,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         No2003MsgIdle,
         /// <summary>
-        /// The state UdpController sets when a message arrives and rejects a repeat in
-        /// ("Message Processing"): the processing value under its other name.
+        /// Set by AutoAnalysisProvider when automatic analysis halts.
         /// </summary>
-        Undefined = No2003MsgProcessing,
-        /// <summary>
-        /// The names AutoAnalysisProvider sets: OFF when it goes idle again (the idle value), and
-        /// NotDetection when automatic analysis halts.
-        /// </summary>
-        OFF = No2003MsgIdle,
         NotDetection = 2,
     }
 }

@@ -11,10 +11,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         No4001MsgIdle,
         /// <summary>
-        /// The names AutoAnalysisProvider sets: OFF when it goes idle again (the idle value), and
-        /// NotReceiving when automatic analysis halts.
+        /// Set by AutoAnalysisProvider when automatic analysis halts.
         /// </summary>
-        OFF = No4001MsgIdle,
         NotReceiving = 2,
     }
 }

@@ -16,7 +16,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         training_image_threshold,
         FlatField,
         ThresholdAcquisition,
-        DeepLearning = DeepImageThreshold,
-        DeepLearningImageClassification = DeepLearningTrainOnly,
     }
 }

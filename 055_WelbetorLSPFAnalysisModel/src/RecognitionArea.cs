@@ -24,5 +24,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// Two areas with holes
         /// </summary>
         TwoAreasWithHole,
+        Outside,
     }
 }

@@ -21,5 +21,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         Ellipse,
         Area,
+        Shift,
     }
 }

@@ -10,12 +10,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         Stopped,
         Aborted,
         UnexpectedAbort,
-        Done = Completed,
         None = 5,
         Failed,
         Success,
         Unknown = 8,
         UnknownError,
-        Abortion = Aborted,
     }
 }

@@ -129,8 +129,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         DeleteFile = 0x166,
         Import = 0x167,
 
-        // Operating: Op is the first value of the group, the same as Operating.
-        Op = Operating,
+        // Operating: from Operating (0x200) upward.
         Op_Ready = 0x203,
         BatchPreparation = 0x204,
         Writing = 0x168,
@@ -149,6 +148,15 @@ namespace Welbetor.LS.PFAnalysis.Model
         ViewSetting = 0x16F,
         OnlyZoom = 0x170,
         Runing = 0x171,
+        Captured = 0x24,
+        AnalysisEdit = 0x205,
+        MeasurementProcessing = 0x172,
+        Pausing = 0x173,
+        Stopping = 0x174,
+        IsWaiting = 0x175,
+        DataTabControlling = 0x206,
+        DataTabControlled = 0x207,
+        WindowOpen = 0x208,
     }
 
     /// <summary>
@@ -191,14 +199,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         Initializing,
 
-        // Names the batch job provider uses: the same states as above where the meaning is the
-        // same; WaitForStart (taken out of the queue, about to run) and STOPPED are new.
+        // States the batch job provider uses beyond those above: WaitForStart (taken out of the
+        // queue, about to run), STOPPED and Pausing.
         WaitForStart = 8,
-        WaitForMeasureData = Data_Waiting,
-        Processing = Analyzing,
-        Complete = Completed,
-        Skip = Skipped,
-        StoppedRun = Aborted,
         STOPPED = 9,
         Pausing = 10,
         NotStarted = Waiting,

@@ -7,10 +7,6 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         None,
         Registration,
-        /// <summary>
-        /// Correction is the name the providers use for Registration (IsTReg).
-        /// </summary>
-        Correction = Registration,
         Absolute = 2,
         Tile = 3,
     }

@@ -17,8 +17,11 @@ namespace Welbetor.LS.PFAnalysis.Model
         All,
         FULL,
         SINGLE,
+        Counting,
+        Multiple,
+        Common,
+        Individual,
         NoTimeAnalysis = TimeIndependent,
         TIMEINSAMEREGION = TimeInSameRegion,
-        Timelapse = TimeOrTimelapse,
     }
 }

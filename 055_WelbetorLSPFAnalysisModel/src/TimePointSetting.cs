@@ -10,19 +10,13 @@ namespace Welbetor.LS.PFAnalysis.Model
         Individual,
         Each,
         Total,
-        MergeAndOutputAllTimePoints = Total,
     }
     public enum TimePointTargetType
     {
         All,
         Range,
         Selection,
-        // Names DeepImageResponseProvider uses: the full range, and the listed time points.
-        NORMAL = All,
-        SITUATION2 = Selection,
+        // The name the analyzer's views use for Selection.
         Select = Selection,
-        CustomValues = Selection,
-        PartialRange = Range,
-        WholeRange = All,
     }
 }

@@ -18,14 +18,35 @@ namespace Welbetor.LS.PFAnalysis.Model
 
         public string Caption { get; set; }
 
+        /// <summary>
+        /// Weight of a segmentation class; unset when the setting has a weight map.
+        /// </summary>
+        public decimal? LabelWeight { get; set; }
+
+        /// <summary>
+        /// Colour of a gate image class; unset for other classes.
+        /// </summary>
+        public System.Windows.Media.Color? Color { get; set; }
+
         public static TrainLabel GetInstance(XElement element)
         {
-            return new TrainLabel { Caption = (string)element.Attribute(PFSchemaUtil.NS + "Caption") };
+            var weight = element.Attribute(PFSchemaUtil.NS + "LabelWeight");
+            var color = element.Attribute(PFSchemaUtil.NS + "Color");
+            return new TrainLabel
+            {
+                Caption = (string)element.Attribute(PFSchemaUtil.NS + "Caption"),
+                LabelWeight = weight == null ? (decimal?)null : decimal.Parse(weight.Value, System.Globalization.CultureInfo.InvariantCulture),
+                Color = color == null ? (System.Windows.Media.Color?)null : (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color.Value),
+            };
         }
 
         public XElement GetElement()
         {
-            return new XElement(PFSchemaUtil.NS + Element_Name, new XAttribute(PFSchemaUtil.NS + "Caption", Caption ?? ""));
+            var element = new XElement(PFSchemaUtil.NS + Element_Name, new XAttribute(PFSchemaUtil.NS + "Caption", Caption ?? ""));
+            // SetAttributeValue with null writes nothing, so unset values read back as unset.
+            element.SetAttributeValue(PFSchemaUtil.NS + "LabelWeight", LabelWeight?.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            element.SetAttributeValue(PFSchemaUtil.NS + "Color", Color?.ToString());
+            return element;
         }
 
         public object Clone()

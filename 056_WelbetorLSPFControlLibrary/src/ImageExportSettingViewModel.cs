@@ -32,7 +32,14 @@ namespace Welbetor.LS.PF.ControlLibrary
         public enum ESaveTargetType
         {
             User,
-            Manual
+            Manual,
+            // The names the analyzer's callers use for User (saved into the given folder, the report folder they refresh).
+            Assets = User,
+            CurrentCh = User,
+            ExportFolder = User,
+            File = User,
+            FileSave = User,
+            Folder = User
         }
 
         #region Fields

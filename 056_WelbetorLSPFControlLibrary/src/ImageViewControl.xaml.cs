@@ -100,6 +100,10 @@ namespace Welbetor.LS.PF.ControlLibrary
         /// </remarks>
         public event Action<int, int> ImageArea_MouseMove = delegate { };
 
+        /// <summary>画像上でマウスの左ボタンが押された（画像上の座標）.
+        /// </summary>
+        public event Action<int, int> ImageArea_MouseLeftDown = delegate { };
+
         /// <summary>画像上にマウスドロッグしてから、リリースされたタイミング.
         /// </summary>
         /// <remarks>
@@ -625,6 +629,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             this.downPoint_Image = e.MouseDevice.GetPosition(this.imageArea);
             this.downPoint_Scroll = e.MouseDevice.GetPosition(this.scrollViewer);
             this.downPoint_Scroll_Offset = new System.Windows.Point(this.scrollViewer.HorizontalOffset, this.scrollViewer.VerticalOffset);
+            this.ImageArea_MouseLeftDown((int)this.downPoint_Image.Value.X, (int)this.downPoint_Image.Value.Y);
         }
 
         // 画像上をリリースしたとき
@@ -1061,6 +1066,7 @@ namespace Welbetor.LS.PF.ControlLibrary
                 try
                 {
                     this.ImageArea_MouseMove = null;
+                    this.ImageArea_MouseLeftDown = null;
                     this.ImageArea_DragDrop = null;
                     this.mainPanel.DataContext = null;
                     this.DataContext = null;

@@ -31,15 +31,23 @@ namespace Welbetor.LS.PF.ControlLibrary
             }
             return targetWindow;
         }
+
         /// <summary>
-        /// On the dispatcher thread the delegate runs synchronously whatever isInvoke says. Off it,
-        /// isInvoke blocks until done, otherwise the call is queued. Without an Application the
+        /// The window whose DataContext is this view model (else the main window).
+        /// </summary>
+        public Window GetTargetWindow()
+        {
+            return GetTargetWindow(this);
+        }
+        /// <summary>
+        /// On the dispatcher thread the delegate runs synchronously whatever sync says. Off it,
+        /// sync blocks until done, otherwise the call is queued. Without an Application the
         /// call is dropped. The args must match the delegate's parameters.
         /// </summary>
         public static void ExecInSTAThread(
                                 Delegate act,
-                                object[] args,
-                                bool isInvoke = false
+                                object[] args = null,
+                                bool sync = false
                                 )
         {
             if (Application.Current == null) return;
@@ -48,7 +56,7 @@ namespace Welbetor.LS.PF.ControlLibrary
                 || currentThread.ManagedThreadId != Application.Current.Dispatcher.Thread.ManagedThreadId)
             {
                 // other thread
-                if (isInvoke)
+                if (sync)
                 {
                     Application.Current.Dispatcher.Invoke(act, args);
                 }

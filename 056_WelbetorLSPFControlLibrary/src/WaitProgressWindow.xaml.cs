@@ -337,6 +337,15 @@ namespace Welbetor.LS.PF.ControlLibrary
         }
 
         /// <summary>
+        /// Whether the Cancel button is shown (as the constructor's isShowCancel).
+        /// </summary>
+        public bool HasButton
+        {
+            get { return this.Button_Cancel.Visibility == Visibility.Visible; }
+            set { this.Button_Cancel.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
+        /// <summary>
         /// Starts the work before showing the dialog. The completion callback is posted back to
         /// this thread, so it runs inside the modal loop and closes the window there.
         /// </summary>
@@ -376,7 +385,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             return this.resultTemp;
         }
 
-        public object ShowDialog(Func<object[], object> act, object[] param)
+        public object ShowDialog(Func<object[], object> act, params object[] param)
         {
             this.GetWoker().RunWorkerAsync(new object[2] { act,param});
             this.ShowDialog();

@@ -89,7 +89,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         /// <param name="startFolder">起点とするフォルダ</param>
         /// <param name="showNewFolderButton">新規作成ボタンを表示するか</param>
         /// <returns></returns>
-        public static string OpenFolderDialog(string description, string startFolder, bool showNewFolderButton)
+        public static string OpenFolderDialog(string description, string startFolder = null, bool showNewFolderButton = true)
         {
             FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
 

@@ -454,7 +454,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
             }
             else if (DeviceManager?.Equipment.MachineType == EMachineType.Separate)
             {
-                dbase.Temp1 = DeviceManager.DeviceSystemUtility.GetTemperatureFromJIG(EnvironMeasureJigTempSensor.T1) - mediumOffset;
+                dbase.Temp1 = DeviceManager.DeviceSystemUtility.GetTemperatureFromJIG(EnvironMeasureJigTempSensor.Temperature) - mediumOffset;
             }
             else
             {

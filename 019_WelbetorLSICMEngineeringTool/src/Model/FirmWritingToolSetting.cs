@@ -1,5 +1,3 @@
-using Model;
-using ModelData;
 using System;
 using System.Linq;
 
@@ -10,7 +8,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
     {
         /// <summary>
         /// BOARDNAME is indexed by E_BoardType, so its order must match the enum from BDTYPE_Main
-        /// up to BDTYPE_LAST. An enum member added without a name here makes the constructor throw
+        /// up to BDTYPE_NUM. An enum member added without a name here makes the constructor throw
         /// IndexOutOfRangeException.
         /// </summary>
         private readonly string[] BOARDNAME = new string[] { "Main CPU", "GasMixer CPU", "SUB CPUs" };
@@ -21,10 +19,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
 
         public FirmWritingToolSetting()
         {
-            // BDTYPE_LAST serves as the board count, so it must stay the last enum member, with
+            // BDTYPE_NUM serves as the board count, so it must stay the last enum member, with
             // the values before it running from zero without gaps.
-            board = new BoardData[(int)(E_BoardType.BDTYPE_LAST)];
-            for(E_BoardType boardtype=E_BoardType.BDTYPE_Main;boardtype< E_BoardType.BDTYPE_LAST;boardtype++)
+            board = new BoardData[(int)(E_BoardType.BDTYPE_NUM)];
+            for(E_BoardType boardtype=E_BoardType.BDTYPE_Main;boardtype< E_BoardType.BDTYPE_NUM;boardtype++)
             {
                 board[(int)boardtype] = new BoardData(boardtype, BOARDNAME[(int)boardtype]);
             }
@@ -145,11 +143,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
         }
         public BoardData SubBoard
         {
-            get { return board[(int)E_BoardType.BDTYPE_SUB]; }
-            set { this.board[(int)E_BoardType.BDTYPE_SUB] = value; }
+            get { return board[(int)E_BoardType.BDTYPE_Sub]; }
+            set { this.board[(int)E_BoardType.BDTYPE_Sub] = value; }
         }
         /// <summary>
-        /// Any type other than Main or Gas, including BDTYPE_LAST, maps to SubBoard.
+        /// Any type other than Main or Gas, including BDTYPE_NUM, maps to SubBoard.
         /// </summary>
         public BoardData GetBoardData(E_BoardType boardType)
         {

@@ -1,7 +1,3 @@
-using DeviceInterface;
-using DevicesCommunication;
-using ImageProcessor;
-using Manager;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -10,12 +6,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Welbetor.LS.ICM;
 
-using Welbetor.LS.ICM.ModelData;
-using Welbetor.LS.ICM.ModelData.Calibration;
-using Welbetor.LS.ICM.ModelData.Reference;
-using Welbetor.LS.ICM.ModelData.Test;
 using Welbetor.LS.ICM.Util;
-using ICaptureDevice = DeviceInterface.ICaptureDevice;
 using Welbetor.LS.ICM.EngineeringTool.Control;
 
 namespace Welbetor.LS.ICM.EngineeringTool.Model

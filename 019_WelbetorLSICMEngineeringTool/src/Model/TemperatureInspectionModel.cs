@@ -96,8 +96,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                         TempDataBase d = new TempDataBase();
                         d.Time = sw;
                         float temp1 = 0, temp2 = 0;
-                        int status1 = (int)ThermoSensorStatus.Not_Detected;
-                        int status2 = (int)ThermoSensorStatus.Not_Detected;
+                        int status1 = (int)ThermoSensorStatus.UnKnown;
+                        int status2 = (int)ThermoSensorStatus.UnKnown;
 
                         // If neither machine type matched, the list is empty and this throws,
                         // which the catch below turns into Exception.
@@ -112,7 +112,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
 
                         // The failing sample is stored and written before returning, so the CSV
                         // shows the reading that caused the Error.
-                        if (status1 != (int)ThermoSensorStatus.Success || status2 != (int)ThermoSensorStatus.Success)
+                        if (status1 != (int)ThermoSensorStatus.OK || status2 != (int)ThermoSensorStatus.OK)
                         {
                             Write_FirstStage();
                             return TemperatureInspectionResult.Error;
@@ -152,8 +152,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                         TempDataBase d = new TempDataBase();
                         d.Time = sw;
                         float temp1 = 0, temp2 = 0;
-                        int status1 = (int)ThermoSensorStatus.Not_Detected;
-                        int status2 = (int)ThermoSensorStatus.Not_Detected;
+                        int status1 = (int)ThermoSensorStatus.UnKnown;
+                        int status2 = (int)ThermoSensorStatus.UnKnown;
 
                         temp1 = tempDelegate[0](ref status1);
                         temp2 = tempDelegate[1](ref status2);
@@ -164,7 +164,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                         UpdateChart(d.Time, d.Temp1, d.Temp2);
                         count++;
 
-                        if (status1 != (int)ThermoSensorStatus.Success || status2 != (int)ThermoSensorStatus.Success)
+                        if (status1 != (int)ThermoSensorStatus.OK || status2 != (int)ThermoSensorStatus.OK)
                         {
                             Write_SecondStage();
                             return TemperatureInspectionResult.Error;
@@ -400,7 +400,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
 
         private float CQV_GetCurrentTemp_Chamber(ref int outStatusChamber)
         {
-            var status = ThermoSensorStatus.Not_Detected;
+            var status = ThermoSensorStatus.UnKnown;
             var temp = DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(ThermoSensorID.CAMERA_CHILLER_IN, ref status);
             outStatusChamber = (int)status;
             return temp;
@@ -408,8 +408,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
 
         private float CQV_GetCurrentTemp_Ambient(ref int outStatusAmbient)
         {
-            var status = ThermoSensorStatus.Not_Detected;
-            var temp = DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(ThermoSensorID.AMBIENT, ref status);
+            var status = ThermoSensorStatus.UnKnown;
+            var temp = DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(ThermoSensorID.Ambient, ref status);
             outStatusAmbient = (int)status;
             return temp;
         }

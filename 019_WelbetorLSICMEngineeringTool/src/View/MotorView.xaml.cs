@@ -86,7 +86,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
                 IFilterWheelCH fwChMax = 0;
                 if (checkBoxStatus["chkFW"])
                 {
-                    fwChMax = vm.DeviceManager.DeviceUtility.GetMotorExist(22)==0 ? IFilterWheelCH.Ch1 : IFilterWheelCH.Ch2;
+                    fwChMax = vm.DeviceManager.DeviceUtility.GetMotorExist(22)==0 ? IFilterWheelCH.CH1 : IFilterWheelCH.CH2;
                 }
 
                 args.Result = ExecuteAgingProcess(pdialog, checkBoxStatus, bworker, vm, numAttValue, xPulse, yPulse, fwChMax);

@@ -401,7 +401,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
       }
       handlingDevice.TipRackCamera.UpdateOverlay(this.detectionParameter);
       // LED点灯 プラットフォームLED点灯
-      handlingDevice.Utility.SetLED(OnOff.On);
+      handlingDevice.Utility.SetLED(OnOff.ON);
       // Same LED intensity as the detection preview and template paths, so all of them see the
       // same lighting.
       handlingDevice.Utility.SetLEDIntensity(5);
@@ -417,7 +417,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
       // lighting are left unchanged.
       if (!handlingDevice.TipRackCamera.IsLiveRunning)
       {
-        handlingDevice.Utility.SetLED(OnOff.On);
+        handlingDevice.Utility.SetLED(OnOff.ON);
         handlingDevice.Utility.SetLEDIntensity(5);
         handlingDevice.TipRackCamera.StartLive();
       }
@@ -446,7 +446,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
       if (!handlingDevice.TipRackCamera.IsLiveRunning)
       {
-        handlingDevice.Utility.SetLED(OnOff.On);
+        handlingDevice.Utility.SetLED(OnOff.ON);
         handlingDevice.Utility.SetLEDIntensity(5);
         handlingDevice.TipRackCamera.StartLive();
       }

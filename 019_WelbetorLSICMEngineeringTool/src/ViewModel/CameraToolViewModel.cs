@@ -475,7 +475,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
         }
 
-        private SaveMode saveMode = SaveMode.Tiff;
+        private SaveMode saveMode = SaveMode.tiff;
         public SaveMode SaveMode
         {
             get => this.saveMode;
@@ -1301,7 +1301,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             this.ImageHeight = h;
             // Normal, XYZ and magnification-correction modes share the plain grey display, using
             // the current contrast window.
-            if (this.CameraShowMode == CameraShowMode.Normal || this.cameraShowMode == CameraShowMode.XYZ 
+            if (this.CameraShowMode == CameraShowMode.None || this.cameraShowMode == CameraShowMode.XYZ 
                 || this.CameraShowMode == CameraShowMode.ObjectiveMagnificationCorrection)
             {
                 this.ImageSource = YCVImageWrapper.ToGrayScaledBitmap(img, this.MinContrastValue, this.MaxContrastValue);

@@ -71,6 +71,43 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
         public IExtendedDeviceManageable ExtendedDeviceManager { get; set; }
 
+        /// <summary>
+        /// The wells are drawn in canvas units of 1 mm, which is 10000 pulses at a resolution of
+        /// 0.1 um per pulse: the ratio scales the pulse distances to the stage's own resolution.
+        /// Well 1 (the dish) is a circle of radius 5 mm, wells 2 and 3 (the slides) are 10 x 40 mm,
+        /// as the click offsets of the well shapes give (5, and 5 x 20 from the corner).
+        /// </summary>
+        public CommandServiceViewModel(EquipmentConfiguration equip, IDeviceManageable deviceManager, CommandServiceSetting setting)
+        {
+            this.DeviceManager = deviceManager;
+            this.ExtendedDeviceManager = deviceManager as IExtendedDeviceManageable;
+            this.setting = setting;
+            this.zMoveLimitDic = setting.ZMoveLimits.ToDictionary(limit => limit.LensName ?? string.Empty, limit => limit.Pulse);
+
+            this.isSS2k = equip.HandlingMachineType.IsSS2000();
+            this.isCQV = EnumExtendMethod.IsCQV(equip.MachineType);
+            this.stageX_Direction = Welbetor.LS.ICM.Model.Models.FieldStageWrap.XOffsetDirection;
+            this.stageY_Direction = Welbetor.LS.ICM.Model.Models.FieldStageWrap.YOffsetDirection;
+            this.xyStageResolutionRatio = 0.1M / equip.MotorsSpecification.XYStageResolution;
+            this.dis1 = (int)(50000 * this.xyStageResolutionRatio);
+            this.dis2 = (int)(200000 * this.xyStageResolutionRatio);
+            this.MaxZMotorPulse = (int)(equip.MotorsSpecification.ZMotorLimit * 1000 / equip.MotorsSpecification.ZMotorResolution);
+
+            this.objectiveLensAutomaticDetection = equip.ObjectiveLensAutomaticDetection;
+            this.allObjectiveLensList = equip.ObjectiveLenses;
+            this.ObjectiveLensSources = Enumerable.Range(1, 6).Select(pos => new RadioButtonData
+            {
+                Index = pos,
+                ObjectiveLens = equip.ObjectiveLenses.FirstOrDefault(lens => lens.RevolverPosition == pos),
+            }).ToList();
+            this.LightSources = equip.LightSourceList.Select(item => new LightSourceData { IsLaser = item is Laser, Name = item.Name, Index = item.LightSourceIndex }).ToList();
+            this.FilterSources = equip.EmissionFilters.Where(filter => filter.FilterWheelIndex == 1).Select(filter => new RadioButtonData { Name = filter.Name, Index = filter.FilterWheelPosition }).ToList();
+            this.filterSources2 = equip.EmissionFilters.Where(filter => filter.FilterWheelIndex == 2).Select(filter => new RadioButtonData { Name = filter.Name, Index = filter.FilterWheelPosition }).ToList();
+
+            this.Init();
+            this.DrawLensPosition();
+        }
+
         public int Well1CanvasTop
         {
             get

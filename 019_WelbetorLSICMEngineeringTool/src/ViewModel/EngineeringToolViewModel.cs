@@ -53,6 +53,46 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             set { Set(() => PDCTLauncherViewModel, ref pdctLauncherViewModel, value); }
         }
 
+        private SerialComToolViewModel serialComToolViewModel;
+        /// <summary>
+        /// シリアル通信コンソール
+        /// </summary>
+        public SerialComToolViewModel SerialComToolViewModel
+        {
+            get { return serialComToolViewModel; }
+            set { Set(() => SerialComToolViewModel, ref serialComToolViewModel, value); }
+        }
+
+        private CommandServiceViewModel commandServiceViewModel;
+        /// <summary>
+        /// コマンドサービス
+        /// </summary>
+        public CommandServiceViewModel CommandServiceViewModel
+        {
+            get { return commandServiceViewModel; }
+            set { Set(() => CommandServiceViewModel, ref commandServiceViewModel, value); }
+        }
+
+        private EnvironmentInspectionViewModel environmentInspectionViewModel;
+        /// <summary>
+        /// 環境検査
+        /// </summary>
+        public EnvironmentInspectionViewModel EnvironmentInspectionViewModel
+        {
+            get { return environmentInspectionViewModel; }
+            set { Set(() => EnvironmentInspectionViewModel, ref environmentInspectionViewModel, value); }
+        }
+
+        private LaserPowerMonitorViewModel laserPowerMonitorViewModel;
+        /// <summary>
+        /// レーザーパワーモニタ・校正
+        /// </summary>
+        public LaserPowerMonitorViewModel LaserPowerMonitorViewModel
+        {
+            get { return laserPowerMonitorViewModel; }
+            set { Set(() => LaserPowerMonitorViewModel, ref laserPowerMonitorViewModel, value); }
+        }
+
         private bool isMenuEnabled = true;
 
         /// <summary>

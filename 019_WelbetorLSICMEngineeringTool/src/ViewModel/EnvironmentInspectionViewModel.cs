@@ -134,8 +134,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// </summary>
         private List<CQ1SSR_Ch> cQ1SSRList = new List<CQ1SSR_Ch>() { CQ1SSR_Ch.Top1, CQ1SSR_Ch.Top2, CQ1SSR_Ch.LC, CQ1SSR_Ch.MH1 };
         private CQ1SSR_Ch selectedSSR = CQ1SSR_Ch.Top1;
-        private CQV.AnalogHeaterID selectedAnalogHeater = CQV.AnalogHeaterID.ObjectiveLens_NO1;
-        private CQV.ThermoSensorID selectedSensor = CQV.ThermoSensorID.ObjectiveLens_NO1;
+        private CQV.AnalogHeaterID selectedAnalogHeater = CQV.AnalogHeaterID.ObjLensHeater1;
+        private CQV.ThermoSensorID selectedSensor = CQV.ThermoSensorID.ObjLens1;
         /// <summary>
         /// Screen defaults until UpdateSSRParam loads the values of the selected channel from a CQ1
         /// device.
@@ -200,7 +200,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// </summary>
         private bool isReadSensorParams;
 
-        private CQV.ThermoBoardID selectedThermoBoardID = CQV.ThermoBoardID.ThermoBoard1;
+        private CQV.ThermoBoardID selectedThermoBoardID = CQV.ThermoBoardID.Board1;
         /// <summary>
         /// Gates SetCommonParamCommand in the same way.
         /// </summary>
@@ -481,10 +481,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     // that follow are not acted on, and the pump stops last.
                     if (commandParameter == "0")
                     {
-                        EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetConcentrationAutoCtrlState(OnOff.Off);
+                        EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetConcentrationAutoCtrlState(OnOff.OFF);
                         EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetTargetConcentration(0.0f);
                         EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetTargetFlowRate(0.0f);
-                        EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetCO2Pump(OnOff.Off);
+                        EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetCO2Pump(OnOff.OFF);
                     }
                     else if (commandParameter == "1")
                     {
@@ -514,7 +514,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         // starts with the new targets.
                         EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetTargetConcentration(converteConcentration);
                         EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetTargetFlowRate(this.flow);
-                        EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetConcentrationAutoCtrlState(OnOff.On);
+                        EnvironmentInspectionModel.DeviceManager.DeviceGasMixer.SetConcentrationAutoCtrlState(OnOff.ON);
                     }
                 },(commandParameter) => { return true; }));
             }
@@ -695,7 +695,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 new EnvironmentControllerGetterArgments()
                 {
                     CoverType = ECoverType.CQV,
-                    AttachmentType = (int)EAttachmentType.DefaultHolder,
+                    AttachmentType = (int)EAttachmentType.CQAttachmentEnviroment,
                     EnvironmentControlTableType = 0,
                 };
 
@@ -739,55 +739,55 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             #region AnalogHeaterList
             AnalogHeaterList = new Dictionary<CQV.AnalogHeaterID, string>()
             {
-                {AnalogHeaterID.ObjectiveLens_NO1,  "ObjectiveLens #1"},
-                {AnalogHeaterID.ObjectiveLens_NO2,  "ObjectiveLens #2"},
-                {AnalogHeaterID.ObjectiveLens_NO3,  "ObjectiveLens #3"},
-                {AnalogHeaterID.ObjectiveLens_NO4,  "ObjectiveLens #4"},
-                {AnalogHeaterID.ObjectiveLens_NO5,  "ObjectiveLens #5"},
-                {AnalogHeaterID.ObjectiveLens_NO6,  "ObjectiveLens #6"},
-                {AnalogHeaterID.TopStage_NO1,  "TopStage #1"},
-                {AnalogHeaterID.TopStage_NO2,  "TopStage #2"},
-                {AnalogHeaterID.TopStage_NO3,  "TopStage #3"},
-                {AnalogHeaterID.MiddleStage_NO1,  "MiddleStage #1"},
-                {AnalogHeaterID.MiddleStage_NO2,  "MiddleStage #2"},
-                {AnalogHeaterID.BottomStage_NO1,  "BottomStage #1"},
-                {AnalogHeaterID.BottomStage_NO2,  "BottomStage #2"},
-                {AnalogHeaterID.BottomStage_NO3,  "BottomStage #3"},
-                {AnalogHeaterID.StageBlock,  "HumidificationBlock"},
+                {AnalogHeaterID.ObjLensHeater1,  "ObjectiveLens #1"},
+                {AnalogHeaterID.ObjLensHeater2,  "ObjectiveLens #2"},
+                {AnalogHeaterID.ObjLensHeater3,  "ObjectiveLens #3"},
+                {AnalogHeaterID.ObjLensHeater4,  "ObjectiveLens #4"},
+                {AnalogHeaterID.ObjLensHeater5,  "ObjectiveLens #5"},
+                {AnalogHeaterID.ObjLensHeater6,  "ObjectiveLens #6"},
+                {AnalogHeaterID.TopStageHeater1,  "TopStage #1"},
+                {AnalogHeaterID.TopStageHeater2,  "TopStage #2"},
+                {AnalogHeaterID.TopStageHeater3,  "TopStage #3"},
+                {AnalogHeaterID.MiddleStageHeater1,  "MiddleStage #1"},
+                {AnalogHeaterID.MiddleStageHeater2,  "MiddleStage #2"},
+                {AnalogHeaterID.BottomStageHeater1,  "BottomStage #1"},
+                {AnalogHeaterID.BottomStageHeater2,  "BottomStage #2"},
+                {AnalogHeaterID.BottomStageHeater3,  "BottomStage #3"},
+                {AnalogHeaterID.HumidificationBlockHeater,  "HumidificationBlock"},
             };
             #endregion
             #region TempSensorList
             TempSensorList = new Dictionary<CQV.ThermoSensorID, string>()
             {
-                {ThermoSensorID.ObjectiveLens_NO1,  "ObjectiveLens #1"},
-                {ThermoSensorID.ObjectiveLens_NO2,  "ObjectiveLens #2"},
-                {ThermoSensorID.ObjectiveLens_NO3,  "ObjectiveLens #3"},
-                {ThermoSensorID.ObjectiveLens_NO4,  "ObjectiveLens #4"},
-                {ThermoSensorID.ObjectiveLens_NO5,  "ObjectiveLens #5"},
-                {ThermoSensorID.ObjectiveLens_NO6,  "ObjectiveLens #6"},
-                {ThermoSensorID.TopStage_NO1,  "TopStage #1"},
-                {ThermoSensorID.TopStage_NO2,  "TopStage #2"},
-                {ThermoSensorID.TopStage_NO3,  "TopStage #3"},
-                {ThermoSensorID.ChamberSensor,  "Chamber"},
-                {ThermoSensorID.MiddleStage_NO1,  "MiddleStage #1"},
-                {ThermoSensorID.MiddleStage_NO2,  "MiddleStage #2"},
-                {ThermoSensorID.BottomStage_NO1,  "BottomStage #1"},
-                {ThermoSensorID.BottomStage_NO2,  "BottomStage #2"},
-                {ThermoSensorID.BottomStage_NO3,  "BottomStage #3"},
-                {ThermoSensorID.AmbientSensor,  "Ambient"},
-                {ThermoSensorID.StageBlock,  "HumidificationBlock"},
+                {ThermoSensorID.ObjLens1,  "ObjectiveLens #1"},
+                {ThermoSensorID.ObjLens2,  "ObjectiveLens #2"},
+                {ThermoSensorID.ObjLens3,  "ObjectiveLens #3"},
+                {ThermoSensorID.ObjLens4,  "ObjectiveLens #4"},
+                {ThermoSensorID.ObjLens5,  "ObjectiveLens #5"},
+                {ThermoSensorID.ObjLens6,  "ObjectiveLens #6"},
+                {ThermoSensorID.TopStage1,  "TopStage #1"},
+                {ThermoSensorID.TopStage2,  "TopStage #2"},
+                {ThermoSensorID.TopStage3,  "TopStage #3"},
+                {ThermoSensorID.Chamber,  "Chamber"},
+                {ThermoSensorID.MiddleStage1,  "MiddleStage #1"},
+                {ThermoSensorID.MiddleStage2,  "MiddleStage #2"},
+                {ThermoSensorID.BottomStage1,  "BottomStage #1"},
+                {ThermoSensorID.BottomStage2,  "BottomStage #2"},
+                {ThermoSensorID.BottomStage3,  "BottomStage #3"},
+                {ThermoSensorID.Ambient,  "Ambient"},
+                {ThermoSensorID.HumidificationBlock,  "HumidificationBlock"},
             };
             #endregion
 
             if (isCQV)
             {
-                this.attachmentType = EAttachmentType.DefaultHolder;
+                this.attachmentType = EAttachmentType.CQAttachmentEnviroment;
                 this.coverType = ECoverType.CQV;
                 this.MediumOffsetValue = 2.3f;
             }
             else
             {
-                this.attachmentType = EAttachmentType.CQ1DefaultHolder;
+                this.attachmentType = EAttachmentType.ICMAttachment;
                 this.coverType = ECoverType.CQ1;
             }
         }
@@ -1025,7 +1025,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             CO2InspectionResult = null;
 
             // O2 results are cleared only on CQ1, the only machine with an O2 chart.
-            if (EnvironmentInspectionModel.DeviceManager.Equipment.MachineType == EMachineType.CQ1)
+            if (EnvironmentInspectionModel.DeviceManager.Equipment.MachineType == EMachineType.CQ)
             {
                 O2ThreeSigma = null;
                 O2InspectionResult = null;
@@ -1428,7 +1428,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     return false;
                 }
 
-                return DeviceManager.Equipment.MachineType == EMachineType.CQ1;
+                return DeviceManager.Equipment.MachineType == EMachineType.CQ;
             }
         }
 
@@ -1458,9 +1458,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 // Locking closes the cover, centres the stage and moves Z to 190000, in that
                 // order.
-                if (value != DoorLock.Unlock)
+                if (value != DoorLock.UNLOCK)
                 {
-                    EnvironmentInspectionModel.DeviceManager.DeviceUtility.SetIsDoorLocked(DoorLock.Lock);
+                    EnvironmentInspectionModel.DeviceManager.DeviceUtility.SetIsDoorLocked(DoorLock.LOCK);
                     EnvironmentInspectionModel.DeviceManager.DeviceCoverDoor.SetPos(1, 1);
                     EnvironmentInspectionModel.DeviceManager.DeviceStage.SetPos(0, IStage_Pos.Center);
                     EnvironmentInspectionModel.DeviceManager.DeviceZMotor.SetMove(190000);
@@ -1479,11 +1479,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     else if (coverPos == 1 || coverPos == 0)
                     {
                         // Z returns to origin before the stage slides and the cover opens.
-                        EnvironmentInspectionModel.DeviceManager.DeviceZMotor.SetPos(IZMotor_Pos.Origin);
+                        EnvironmentInspectionModel.DeviceManager.DeviceZMotor.SetPos(IZMotor_Pos.ORIGIN);
                         EnvironmentInspectionModel.DeviceManager.DeviceSampleLifter.SetPosition(1);
                         EnvironmentInspectionModel.DeviceManager.DeviceStage.SetPos(0, IStage_Pos.Slide);
                         EnvironmentInspectionModel.DeviceManager.DeviceCoverDoor.SetPos(1, 2);
-                        EnvironmentInspectionModel.DeviceManager.DeviceUtility.SetIsDoorLocked(DoorLock.Unlock);
+                        EnvironmentInspectionModel.DeviceManager.DeviceUtility.SetIsDoorLocked(DoorLock.UNLOCK);
                     }
                 }
                 RaisePropertyChanged("SYSDoorLock");
@@ -2170,7 +2170,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 this.CurrentPValue = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetParameterP(SelectedAnalogHeater);
                 this.CurrentIValue = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetParameterI(SelectedAnalogHeater);
                 this.CurrentDValue = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetParameterD(SelectedAnalogHeater);
-                this.CurrentAutoCtrl = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetAutoControl(SelectedAnalogHeater) == OnOff.On;
+                this.CurrentAutoCtrl = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetAutoControl(SelectedAnalogHeater) == OnOff.ON;
                 this.CurrentCoefA = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetCoefA(SelectedAnalogHeater);
                 this.CurrentCoefB = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetCoefB(SelectedAnalogHeater);
                 this.CurrentActualTargetTemp = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetActualTargetTemp(SelectedAnalogHeater);
@@ -2219,13 +2219,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 // sent. The value is read back afterwards to show what the device really applied.
                 if (!CurrentAutoCtrl)
                 {
-                    EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.SetAutoControl(SelectedAnalogHeater, OnOff.Off);
+                    EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.SetAutoControl(SelectedAnalogHeater, OnOff.OFF);
                 }
                 else
                 {
-                    EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.SetAutoControl(SelectedAnalogHeater, OnOff.On);
+                    EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.SetAutoControl(SelectedAnalogHeater, OnOff.ON);
                 }
-                this.CurrentAutoCtrl = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetAutoControl(SelectedAnalogHeater) == OnOff.On;
+                this.CurrentAutoCtrl = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlHeater.GetAutoControl(SelectedAnalogHeater) == OnOff.ON;
             }
             catch (Exception ex)
             {
@@ -2241,7 +2241,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 // Initialised because the ref parameter must be assigned before it is passed.
-                ThermoSensorStatus thermoSensorStatus = ThermoSensorStatus.OFF;
+                ThermoSensorStatus thermoSensorStatus = ThermoSensorStatus.UnKnown;
                 CurrentTemp = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(SelectedSensor, ref thermoSensorStatus);
                 CurrentStatus = thermoSensorStatus;
                 CurrentAlarmTemp = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureContorolSensor.GetAlarmTemp(SelectedSensor);

@@ -44,8 +44,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
         #region ・Motor
 
-        private MotorSpeed selectedSpeed = MotorSpeed.High;
-        private MotorCoff selectedCoff = MotorCoff.OFF;
+        private MotorSpeed selectedSpeed = MotorSpeed.Fast;
+        private MotorCoff selectedCoff = MotorCoff.CurrentOff;
 
         #endregion
 
@@ -94,7 +94,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             // Manual controls are enabled only while connected and with excitation OFF; both
             // setters raise IsEnable so bound controls refresh.
-            get { return IsConnected && SelectedCoff == MotorCoff.OFF; }
+            get { return IsConnected && SelectedCoff == MotorCoff.CurrentOff; }
         }
 
         public Dictionary<CoverDoorCh, string> DoorList
@@ -446,7 +446,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             var status = HandlingDeviceManager.Utility.GetDigitalSensorStatus(cmd);
 
             // Only On reads as "Locked"; every other status is shown as "Free".
-            InterlockStatus = (status == OnOff.On ? "Locked" : "Free");
+            InterlockStatus = (status == OnOff.ON ? "Locked" : "Free");
         }
 
         private void GetSensorContinuously()

@@ -89,7 +89,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             // The controls that move the motor need both a successful parameter read and the coil
             // turned ON.
-            get { return IsConnected && SelectedCoff == MotorCoff.ON; }
+            get { return IsConnected && SelectedCoff == MotorCoff.CurrentOn; }
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// 選択中のモータのコイル状態
         /// </summary>
-        private MotorCoff selectedCoff = MotorCoff.OFF;
+        private MotorCoff selectedCoff = MotorCoff.CurrentOff;
         public MotorCoff SelectedCoff
         {
             get { return selectedCoff; }

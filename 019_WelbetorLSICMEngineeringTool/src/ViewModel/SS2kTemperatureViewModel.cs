@@ -2573,7 +2573,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 // The incubator route counts as checked whenever the Ch1 flow is above zero. This
                 // mirrors how SetGmParameter writes it.
                 this.IsCheckedGmRouteIncubator = this.DeviceManagerSS2k.FlowController.GetFlow(GasMixerFlowCh.Ch1) > 0;
-                this.IsCheckedGmRouteCollection = this.DeviceManagerSS2k.SolenoidValve.GetPosition(SolenoidValveCh.Ch1) == OnOff.OFF;
+                this.IsCheckedGmRouteCollection = this.DeviceManagerSS2k.SolenoidValve.GetPosition(SolenoidValveCh.Valve1) == OnOff.OFF;
 
                 this.IsRedGmParams = true;
             }
@@ -2613,7 +2613,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 // solenoid valve setting
                 var pos = IsCheckedGmRouteCollection ? OnOff.OFF : OnOff.ON;
-                DeviceManagerSS2k.SolenoidValve.SetPosition(SolenoidValveCh.Ch1, pos);
+                DeviceManagerSS2k.SolenoidValve.SetPosition(SolenoidValveCh.Valve1, pos);
             }
             catch (Exception e)
             {
@@ -2781,7 +2781,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 // solenoid valve open
                 var pos = ch == WaterSupplyCh.SupplyCh1 ? OnOff.OFF : OnOff.ON;
-                DeviceManagerSS2k.SolenoidValve.SetPosition(SolenoidValveCh.Ch5, pos);
+                DeviceManagerSS2k.SolenoidValve.SetPosition(SolenoidValveCh.Valve5, pos);
 
                 // Auto control is turned off before the pump is switched on. The drain commands
                 // are only enabled while auto control is off.

@@ -299,7 +299,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.UpdateOverlay(param);
 
                         //Turn on Front Light
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLED(OnOff.On);
+                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLED(OnOff.ON);
                         ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLEDIntensity(5);
 
                         //Camera start live
@@ -321,7 +321,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     () => { //execute
                         this.CameraImage = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.GetImage(true);
                         //Turn Off Front Light
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLED(OnOff.Off);
+                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLED(OnOff.OFF);
                     },
                     () => { //can Execute
                         return this.ImagingControl.DeviceValid && this.ImagingControl.LiveVideoRunning; }
@@ -715,7 +715,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
             try
             {
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).BrightField.SetPower(OnOff.Off);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).BrightField.SetPower(OnOff.OFF);
 
                 //Mount tip at A1
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).MountTip(DispenserYPosition.TipRackPos_A1, TipRackPosition.TipSetup);
@@ -763,8 +763,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Up);
 
                 //Turn on sensor power.
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.On);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.Off);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.ON);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.OFF);
 
                 //Load from data module.
                 var param = new LaserSensorParameter(bTip: true);
@@ -856,8 +856,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Up);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.On);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.Off);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.ON);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);
             }
         }
 
@@ -1130,8 +1130,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 var device = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility;
                 // This sensor reads Off when the box is there, so the polarity is reversed
                 // compared with the full sensor on the next line.
-                this.DustBoxExist = device.GetDigitalSensorStatus(DigitalSensorID.Dustbox) == OnOff.Off ? "Exists" : "Not Found";
-                this.DustBoxStatus = device.GetDigitalSensorStatus(DigitalSensorID.DustboxFull) == OnOff.On ? "Full" : "Not full";
+                this.DustBoxExist = device.GetDigitalSensorStatus(DigitalSensorID.Dustbox) == OnOff.OFF ? "Exists" : "Not Found";
+                this.DustBoxStatus = device.GetDigitalSensorStatus(DigitalSensorID.DustboxFull) == OnOff.ON ? "Full" : "Not full";
             }
             catch (Exception ex)
             {
@@ -1268,8 +1268,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 //Turn on sensor power.
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.On);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.Off);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.ON);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.OFF);
 
                 //Load from data module.
                 var tipParam = new TipDetectionParameters();
@@ -1357,8 +1357,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Up);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.On);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.Off);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.ON);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);
             }
         }
 

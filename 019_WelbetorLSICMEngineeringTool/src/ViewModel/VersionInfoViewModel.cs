@@ -376,7 +376,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             // The filter wheel counts as present only when the filter slave board is On and the
             // DIC motor flag is 1. Any other combination reports false.
-            if (ExtendedDeviceManager.DeviceSystemUtility.GetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard) == OnOff.On
+            if (ExtendedDeviceManager.DeviceSystemUtility.GetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard) == OnOff.ON
                      && DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.DIC) == 1)
             {
                 IsFilterWheel = true;
@@ -404,8 +404,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
             // Immersion is reported as present only when all four agree: both boards On and both
             // syringe motors flagged 1.
-            if (wilc == OnOff.On &&
-                ws == OnOff.On &&
+            if (wilc == OnOff.ON &&
+                ws == OnOff.ON &&
                 wss == 1 &&
                 ds == 1)
             {
@@ -438,12 +438,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             if (IsFilterWheel)
             {
                 DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.DIC, 1);
-                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard, OnOff.On);
+                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard, OnOff.ON);
             }
             else
             {
                 DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.DIC, 0);
-                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard, OnOff.Off);
+                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard, OnOff.OFF);
             }
         }
 
@@ -457,15 +457,15 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.WaterSupplySyringe, 1);
                 DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.DrainageSyringe, 1);
-                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WIL, OnOff.On);
-                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WaterSupply, OnOff.On);
+                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WIL, OnOff.ON);
+                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WaterSupply, OnOff.ON);
             }
             else
             {
                 DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.WaterSupplySyringe, 0);
                 DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.DrainageSyringe, 0);
-                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WIL, OnOff.Off);
-                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WaterSupply, OnOff.Off);
+                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WIL, OnOff.OFF);
+                ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.WaterSupply, OnOff.OFF);
             }
         }
 

@@ -23,25 +23,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         BottomStage3,
         Ambient,
         HumidificationBlock,
-        // The names the engineering tool's environment inspection (019) lists the sensors by.
-        ObjectiveLens_NO1 = ObjLens1,
-        ObjectiveLens_NO2 = ObjLens2,
-        ObjectiveLens_NO3 = ObjLens3,
-        ObjectiveLens_NO4 = ObjLens4,
-        ObjectiveLens_NO5 = ObjLens5,
-        ObjectiveLens_NO6 = ObjLens6,
-        TopStage_NO1 = TopStage1,
-        TopStage_NO2 = TopStage2,
-        TopStage_NO3 = TopStage3,
-        ChamberSensor = Chamber,
-        MiddleStage_NO1 = MiddleStage1,
-        MiddleStage_NO2 = MiddleStage2,
-        BottomStage_NO1 = BottomStage1,
-        BottomStage_NO2 = BottomStage2,
-        BottomStage_NO3 = BottomStage3,
-        AmbientSensor = Ambient,
-        AMBIENT = Ambient,
-        StageBlock = HumidificationBlock,
     }
 
     /// <summary>
@@ -54,8 +35,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         Board3,
         Board4,
         Board6 = 6,
-        // The engineering tool's (019) name for Board1.
-        ThermoBoard1 = Board1,
     }
 
     /// <summary>
@@ -86,8 +65,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         Thermistor3,
         Thermistor4,
         Thermistor5,
-        // The engineering tool's (019) name for the jig's first temperature.
-        T1 = Temperature,
     }
 
     /// <summary>
@@ -101,8 +78,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         SampleFrame,
         Disposal,
         Refill,
-        // Clear: the water-immersion lens control off (001 ActionItemWell), as NONE.
-        Clear = NONE,
     }
 
     /// <summary>
@@ -114,8 +89,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         DISABLE,
         READY,
         ENABLE,
-        // LensMounted: the lens is mounted and set up, ready to be filled (001 ActionItemWILControl).
-        LensMounted = READY,
     }
 
     public enum WILState
@@ -235,9 +208,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         Origin,
         ViaDisk,
         BypassDisk,
-        // The names the action components (001) use: the disk in the light path (IN) or bypassed (OUT).
-        IN = ViaDisk,
-        OUT = BypassDisk,
     }
 
     public enum CSUDiskEscapePosition

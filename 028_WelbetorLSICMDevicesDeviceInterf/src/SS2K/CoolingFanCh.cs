@@ -30,8 +30,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         /// 試料ヲあ2
         /// </summary>
         SampleRackFan2 = 6,
-        // The fans the SS2000 environment controller (044) names by channel number.
-        CoolingFan6 = 6,
+        // The fan the SS2000 environment controller (044) names by channel number 7.
         CoolingFan7 = 7,
     }
    

@@ -21,8 +21,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         InterlockDoor2 = 12,
         InterlockDoor3 = 13,
         InterlockMaintenance = 14,
-        // The tip-mount sensor, under the name the handling manager uses.
-        TipOff_UnitAngleB = TipMount,
     }
     
 }

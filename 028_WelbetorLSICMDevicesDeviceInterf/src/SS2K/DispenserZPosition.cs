@@ -20,8 +20,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         Discharge = 8,
         DischargePCR = 9,
         Error = -1,
-        // The raised height the head travels at.
-        UP = Safety,
     }
     
 }

@@ -7,7 +7,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
     {
         CH1 = 1,
         CH2 = 2,
-        ALL = 3,
-        Ch1 = CH1
+        ALL = 3
     }
 }

@@ -21,4 +21,18 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         Line = 21,
         HeatMap = 23,
     }
+
+    /// <summary>
+    /// Chart type numbers that the gate tools and the save commands check ChartType against: the scatter chart (1, where
+    /// the gates are drawn; ECellChartMode.Scatter), the heat map (23; EStatsChartMode.HeatMap) and the two charts whose
+    /// averages get fitted curves (21 and 22; SetCurveFitData).
+    /// </summary>
+    public static class ChartTypes
+    {
+        public const int ScatterChart = 1;
+        public const int ScatterPlot = 1;
+        public const int HeatMap = 23;
+        public const int FitChart = 22;
+        public const int PlotFitChart = 21;
+    }
 }

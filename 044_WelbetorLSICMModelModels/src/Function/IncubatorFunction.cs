@@ -52,9 +52,9 @@ namespace Welbetor.LS.ICM.Model.Models.Function
             //初期位置でインキュベータプレートを動かすと、差し込み部を壊す恐れがあるため、初期位置から離してから動かす
             for (int i = 0; i < CleaningParameter.CleanWipes; i++)
             {
-                Incubator.SetPosition(StageCh.Ch1, StagePosition.DEJEWS1D);
+                Incubator.SetPosition(StageCh.CH1, StagePosition.DEJEWS1D);
                 Thread.Sleep(CleaningParameter.CleanDelay);
-                Incubator.SetPosition(StageCh.Ch1, StagePosition.DEJEWS2D);
+                Incubator.SetPosition(StageCh.CH1, StagePosition.DEJEWS2D);
                 Thread.Sleep(CleaningParameter.CleanDelay);
             }
         }

@@ -1137,7 +1137,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
 
             Func<string> releaseAction = ()=> Resources.ImageAcquisition_ReleaseAction_NoAction;
 
-            if (mode == FastTimeGCMode.NormalGC)
+            if (mode == FastTimeGCMode.NormalCollection)
             {
                 //
                 //  強制的に一般GCとする

@@ -36,7 +36,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
         {
             bool result = methodinfos.Where(a => a.Name == name).Count() > 0;
             string message = $"{MethodBase.GetCurrentMethod().Name} {name} {(result ? OK : ERROR)}";
-            return ReturnValueMaker.MakeReturnValue(result ? ReturnCodes.OK : ReturnCodes.Error, message, TimeSpan.Zero);
+            return ReturnValueMaker.MakeReturnValue(result ? ReturnCodes.Success : ReturnCodes.Error, message, TimeSpan.Zero);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     }
                 }
 
-                result = lst.Count == 1 && lst[0].Item2.returnCode == (int)ReturnCodes.OK;
+                result = lst.Count == 1 && lst[0].Item2.returnCode == (int)ReturnCodes.Success;
 
                 if (!result)
                 {
@@ -78,7 +78,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
 
 
             string m2 = $"{MethodBase.GetCurrentMethod().Name} {message} {(result ? OK : ERROR)}";
-            return ReturnValueMaker.MakeReturnValue(result ? ReturnCodes.OK : ReturnCodes.Error, m2, TimeSpan.Zero);
+            return ReturnValueMaker.MakeReturnValue(result ? ReturnCodes.Success : ReturnCodes.Error, m2, TimeSpan.Zero);
         }
 
 

@@ -9,7 +9,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
     public class ReturnValueMaker
     {
         // The codes the checkers read through ReturnValueMaker (ParamInfoChecker).
-        public const int ReturnCode_OK = (int)ReturnCodes.OK;
+        public const int ReturnCode_OK = (int)ReturnCodes.Success;
         public const int ReturnCode_NG = (int)ReturnCodes.Error;
 
         /// <summary>

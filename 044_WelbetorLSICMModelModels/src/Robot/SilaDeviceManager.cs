@@ -177,7 +177,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 code = lockCode;
             } else if(!CheckRequestID(requestID))
             {
-                code = ReturnCodes.InvalidRequestID;
+                code = ReturnCodes.INVALID_REQUEST_ID;
             }
             else
             {
@@ -977,7 +977,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             EventReceiverServiceClient = new ServiceProxyManager<IEventService>()
             {
                 Address = uri,
-                BindingMode = Util.Service.BindingCreator.BindingMode.HTTP
+                BindingMode = Util.Service.BindingCreator.BindingMode.BasicHttp
             };
             EventReceiverServiceClient.Connect();
             // The sender must get the proxy before AfterAct, since responses go out through

@@ -59,7 +59,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 }
 
                 return mgr.ReturnValueMaker.MakeReturnValue(
-                    (int)IRobotService.ReturnCodes.NOERROR,
+                    (int)IRobotService.ReturnCodes.Success,
                     "Debug_SetValue SendValue",
                     TimeSpan.Zero);
             }
@@ -124,7 +124,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 }
 
                 return mgr.ReturnValueMaker.MakeReturnValue(
-                    (int)IRobotService.ReturnCodes.NOERROR,
+                    (int)IRobotService.ReturnCodes.Success,
                     description,
                     TimeSpan.Zero);
             }
@@ -371,13 +371,13 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(isPassInterlock);
                 });
 
-                if (chkRes.Code == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR)
+                if (chkRes.Code == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
                 {
                     retVal = device.SlaveDevice.CheckMethodName(methodName);
-                    if (retVal.returnCode == (int)IRobotService.ReturnCodes.NOERROR)
+                    if (retVal.returnCode == (int)IRobotService.ReturnCodes.Success)
                     {
                         retVal = device.SlaveDevice.CheckMethodParameter(methodName);
-                        if (retVal.returnCode == (int)IRobotService.ReturnCodes.NOERROR)
+                        if (retVal.returnCode == (int)IRobotService.ReturnCodes.Success)
                         {
                             if (device.CheckNullableInt(priority))
                             {
@@ -456,7 +456,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(false);
                 });
 
-                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR)
+                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
                 {
                     return device.ReturnValueMaker.MakeReturnValue(
                         chkRes.Code,
@@ -501,7 +501,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(false);
                 });
 
-                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR)
+                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
                 {
                     return device.ReturnValueMaker.MakeReturnValue(
                         chkRes.Code,
@@ -546,7 +546,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(false);
                 });
 
-                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR)
+                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
                 {
                     return device.ReturnValueMaker.MakeReturnValue(
                         chkRes.Code,
@@ -570,7 +570,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     else
                     {
                         retVal = device.CheckParameter(mdata);
-                        if (retVal.returnCode == (int)IRobotService.ReturnCodes.NOERROR)
+                        if (retVal.returnCode == (int)IRobotService.ReturnCodes.Success)
                         {
                             retVal = this.RunAnyCommand(reqID, lockID, (slave, snd) =>
                             {
@@ -609,10 +609,10 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 SilaDeviceManager mgr = SilaDeviceProvider.GetDevice();
 
                 IRobotService.ReturnCodes ret = mgr.CheckRequestID(requestID)
-                    ? IRobotService.ReturnCodes.NOERROR
+                    ? IRobotService.ReturnCodes.Success
                     : IRobotService.ReturnCodes.INVALID_REQUEST_ID;
 
-                if (ret == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR)
+                if (ret == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
                 {
                     deviceDescription = mgr.GetDeviceIdentification(requestID);
                 }
@@ -650,10 +650,10 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             {
                 SilaDeviceManager mgr = SilaDeviceProvider.GetDevice();
                 IRobotService.ReturnCodes ret = mgr.CheckRequestID(requestID)
-                    ? IRobotService.ReturnCodes.NOERROR
+                    ? IRobotService.ReturnCodes.Success
                     : IRobotService.ReturnCodes.INVALID_REQUEST_ID;
 
-                if (ret == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR)
+                if (ret == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
                 {
                     deviceId = mgr.DeviceID;
                     locked = mgr.IsLocked;
@@ -726,7 +726,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 device.CurrentEventSender = sender;
 
                 chkRes = device.Check(requestID, lockID, isMandatory, islockIDNullOK, checkact);
-                if (chkRes.Code == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR)
+                if (chkRes.Code == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
                 {
                     if (chkRes.isimmedeateryReturn == false)
                     {
@@ -874,7 +874,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                         TimeSpan.Zero);
                 }
                 return mgr.ReturnValueMaker.MakeReturnValue(
-                        (IRobotService.ReturnCodes)IRobotService.ReturnCodes.NOERROR,
+                        (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success,
                         "uri[" + uri + "] is check ok.",
                         TimeSpan.Zero);
             });
@@ -955,7 +955,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
         {
             return new IRobotService.SiLAReturnValue()
             {
-                returnCode = (int)IRobotService.ReturnCodes.NOERROR
+                returnCode = (int)IRobotService.ReturnCodes.Success
             };
         }
 

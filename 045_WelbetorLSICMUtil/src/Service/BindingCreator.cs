@@ -16,7 +16,6 @@ namespace Welbetor.LS.ICM.Util.Service
             Tcp,
             BasicHttp,
             WSHttp,
-            HTTP = BasicHttp,
         }
 
         public static Binding Create(BindingMode mode)

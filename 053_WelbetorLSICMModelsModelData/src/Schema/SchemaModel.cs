@@ -89,8 +89,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         CSV,
-        // The analysis database of an earlier job (044): the Database source under its name there.
-        EarlierResultDB = Database,
         FishEye = 2,
     }
 
@@ -126,10 +124,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// 画像（Image）およびProjectionに出力。選択オプションによらず出力先は固定でOutputMetadata指定が無視される
         /// </summary>
         ImageAndProjection,
-        // The names the administration tool (005) lists: the measurement folder, and the image (and
-        // projection) folder.
-        MeasurementFolder = Measurement,
-        BuildInFolder = Image,
     }
 
     /// <summary>
@@ -145,8 +139,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Nothing = 0,
         Move,
         Copy,
-        // The name the CVPP post-process controller (044) uses for Move.
-        MoveFile = Move,
         // The action the start-up loader (011) sets in maintenance mode; no file tells more of it, so it
         // is an action of its own and no move or copy (CVPPPostProcess.HasMoveAction).
         DoOnlyYKWoCode = 3,
@@ -165,11 +157,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Resume = 0,
         Suspend = 1,
         ForceNormal = 2,
-        // The states the CVPP post-process controller (044) changes to: busy suspends, free resumes
-        // once and reset resumes all.
-        Busy = Suspend,
-        Free = Resume,
-        Reset = ForceNormal,
     }
 
     /// <remarks/>
@@ -344,10 +331,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         WellPlate_MoveLens = 6101,
         WellPlateEx_MoveLens = 6102,
         WellArea_MoveLens = 6103,
-        // The engineering tool's (019) environment inspection names for the holders whose environment
-        // tables the instrument model (044 EnvironmentControlParameter) keys by 4001 (CQV) and 3000 (CQ1).
-        DefaultHolder = CQAttachmentEnviroment,
-        CQ1DefaultHolder = ICMAttachment,
     }
 
     /// <remarks/>
@@ -381,13 +364,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         CenterNSlices,
         Average,
         None,
-        // The names the action components (001, 002) and the instrument model (044) use for the modes above.
-        ZStack = All,
-        LoadAllZSlices = All,
-        SingleSlice = Center1,
-        SeveralSlice = NSlices,
-        // The administration tool's (005) name for one slice.
-        OneSection = Center1,
     }
 
     /// <remarks/>
@@ -412,20 +388,18 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         ParallelPlate,
         /// <remarks/>
         DRAVIRIA_COBAS8800,
-        // Names the instrument model (044) uses: None is Nothing; the others are the handling units it tells apart.
-        None = Nothing,
+        // The handling units the instrument model (044) tells apart.
         Standard = 100,
         CV1500,
         CVPP,
         MM,
         NoneMM,
         SS_Z,
-        // The administration tool's (005) names: Robot_SS2000 is the SS2000 handler; RobotOnly (no
-        // handler), SmartFeeder2000 and CQ (the CQV's handler) are kinds of their own.
+        // The administration tool's (005) kinds: RobotOnly (no handler), SmartFeeder2000 and CQ (the
+        // CQV's handler).
         RobotOnly = 200,
         SmartFeeder2000,
         CQ,
-        Robot_SS2000 = SS2000,
     }
 
     /// <remarks/>
@@ -502,10 +476,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         CQ = 2,
         // The CQV, which the instrument model (044) and the tools (001, 005, 019) tell apart from CQ.
         CQV = 3,
-        // The names the instrument model (044) and the engineering tool (019) use: CQ1 is the CQ and
-        // CellVoyagerBased the CV1000; CQ2 and Single are machines of their own.
-        CQ1 = CQ,
-        CellVoyagerBased = CV1000,
+        // Machines of their own the instrument model (044) names.
         CQ2 = 4,
         Single = 5,
         // Machine types the engineering tool (019) names: the medium one (SSR heaters) and the separate
@@ -519,7 +490,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Mounter = 10,
         // A machine of its own with its own motor list (019 MotorViewModel).
         IDL = 11,
-        // The CQ1 variant the administration tool (005) names beside CQ1.
+        // The CQ1 (CQ) variant the administration tool (005) names beside it.
         CQ1_2LDDA = 12,
     }
 
@@ -598,9 +569,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         LensTeachPosPulse,
         /// <remarks/>
         LaserThresh,
-        // The names the action components (001) use for the modes above.
-        LensPos = LensTeachPosPulse,
-        Laser = LaserThresh,
     }
 
     /// <remarks/>
@@ -623,11 +591,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Area,
         /// <remarks/>
         None,
-        // The names the instrument model (044) uses for the split and the specialized settings.
-        PerWell = Well,
-        PerArea = Area,
-        SpecializedWell = Well,
-        SpecializedArea = Area,
     }
 
     /// <remarks/>
@@ -650,11 +613,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         HolderCount,
         /// <remarks/>
         ContainerWellCount,
-        // The names the instrument model (044) counts wells by: the holder sites, the container wells
-        // on every site, and one field of view.
-        ByContainerHolderSites = HolderCount,
-        ByContainerTotalSites = ContainerWellCount,
-        ByFOV = Single,
     }
 
     /// <remarks/>
@@ -691,9 +649,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         NormalCollection = 2,
         /// <summary>LOH圧縮ありモードで測定します。</summary>
         LOHCompaction = 3,
-
-        // The name the image acquisition (044) uses for NormalCollection.
-        NormalGC = NormalCollection,
     }
 
 
@@ -723,12 +678,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         CenterWell,
-        // The names the action components (001, 002) use: every well / the well (the well centre), the
-        // area (the area centre); OFF, within the area and before the first field are locations of
-        // their own.
-        EveryWell = CenterWell,
-        WELL = CenterWell,
-        AREA = CenterArea,
+        // Locations of their own the action components (001) name: OFF, within the area and before
+        // the first field.
         OFF = 3,
         WithinTheArea,
         BeforeFirstField,
@@ -745,9 +696,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         MinObject,
-        // The names the analysed-area controller (044) uses for the modes above.
-        Max = MaxField,
-        Min = MinObject,
     }
 
     /// <remarks/>
@@ -799,11 +747,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         SlideChamber,
         /// <remarks/>
         Dish60mm,
-        // The names the instrument model (044) uses: the cover glass chamber, the Petri dish and the
-        // prepared slide; OneSite is a holder of one site.
-        CoverGlass = CoverGlassChamber,
-        PetriDish = Dish,
-        Slide = PreparedSlide,
+        // A holder of one site (044).
         OneSite = 7,
     }
 
@@ -847,15 +791,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Glycerin,
         /// <remarks/>
         Silicone,
-        // WaterImmersion is the name the action components (001) use for Water. NIL (no lens), LIGHT
-        // and Multi_Immersion are the further kinds the instrument model (044) names.
-        WaterImmersion = Water,
+        // NIL (no lens), LIGHT and Multi_Immersion are the further kinds the instrument model (044) names.
         NIL = 5,
         LIGHT,
         Multi_Immersion,
-        // WI is the action components' (001) name for Water; OilAndTank (an oil lens with an oil tank)
-        // and MiddleLayer are kinds of their own.
-        WI = Water,
+        // OilAndTank (an oil lens with an oil tank) and MiddleLayer are kinds of their own (001).
         OilAndTank = 8,
         MiddleLayer,
     }
@@ -960,9 +900,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Lamp,
         /// <remarks/>
         LD,
-        // The names the action components (001) use for the laser and the bright-field lamp.
-        Beam = Laser,
-        BF = Lamp,
     }
 
     /// <remarks/>
@@ -1122,8 +1059,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Round,
         /// <remarks/>
         Rectangle,
-        // The name the instrument model (044) uses for Round.
-        Circle = Round,
     }
 
     /// <remarks/>

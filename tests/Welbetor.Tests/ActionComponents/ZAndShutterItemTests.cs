@@ -135,7 +135,7 @@ namespace Welbetor.Tests
             {
                 var cursor = new FootPrintCursor();
                 var ch = Ch(1, 0);
-                ch.ZParameter.ZStackMode = EChannelZStackMode.SingleSlice;
+                ch.ZParameter.ZStackMode = EChannelZStackMode.Center1;
                 new ActionItemZMove { ZPos = new ZPosition(), ZMotorModel = model, DeviceZMotor = zMotor, FootPrintCursor = cursor }.Exec(0);
                 var probe = new ZProbe { Read = () => zMotor.GetMove().ToString() };
                 var loop = new ActionCompositeZSupressForZPriority

@@ -112,7 +112,7 @@ namespace Welbetor.Tests
             Assert.Contains("Specified user name is invalid. Receive message : 2001,1,MP", lines);
             Assert.Contains("Message number is invalid. Receive message : 9999,1,MP,A," + User, lines);
             // A 2001 message puts its status back to undefined (the processing state).
-            Assert.Equal(No2001MessageProcessStatus.Undefined, controller.AutoAnalysisStatusModel.No2001MsgRcvProcessStatusManager.Status);
+            Assert.Equal(No2001MessageProcessStatus.No2001MsgProcessing, controller.AutoAnalysisStatusModel.No2001MsgRcvProcessStatusManager.Status);
         }
 
         [Theory]

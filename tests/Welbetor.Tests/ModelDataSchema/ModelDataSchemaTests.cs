@@ -99,7 +99,7 @@ namespace Welbetor.Tests
             var cvpp = new CVPPPostProcess()
             {
                 ToAnalysis = true,
-                FileMoveAction = CVPPFileMoveAction.MoveFile,
+                FileMoveAction = CVPPFileMoveAction.Move,
                 DestFolder = @"D:\dest",
                 RemoveSource = true,
             };

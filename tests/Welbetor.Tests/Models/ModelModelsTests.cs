@@ -72,34 +72,34 @@ namespace Welbetor.Tests
         public void RobotCommand_OnlyDeclaredCommandsAndCheckedParametersPass()
         {
             var maker = new ReturnValueMaker();
-            SiLAReturnValue ok = maker.MakeReturnValue(ReturnCodes.OK, "", TimeSpan.Zero);
+            SiLAReturnValue ok = maker.MakeReturnValue(ReturnCodes.Success, "", TimeSpan.Zero);
             var methods = new MethodInfoChecker
             {
                 ReturnValueMaker = maker,
                 Chekers = new Dictionary<string, Func<SiLAReturnValue>> { { "SetGripper", () => ok } },
             };
 
-            Assert.Equal((int)ReturnCodes.OK, methods.CheckMethodName("SetGripper").returnCode);
+            Assert.Equal((int)ReturnCodes.Success, methods.CheckMethodName("SetGripper").returnCode);
             Assert.Equal((int)ReturnCodes.Error, methods.CheckMethodName("MakeCoffee").returnCode);
             // A declared command without a registered checker fails.
             Assert.Equal((int)ReturnCodes.Error, methods.CheckMethodParameter("SetLinear").returnCode);
-            Assert.Equal((int)ReturnCodes.OK, methods.CheckMethodParameter("SetGripper").returnCode);
+            Assert.Equal((int)ReturnCodes.Success, methods.CheckMethodParameter("SetGripper").returnCode);
 
             var parameters = new ParamInfoChecker
             {
                 ReturnValueMaker = maker,
                 Chekers = new Dictionary<string, Func<Parameter, SiLAReturnValue>>
                 {
-                    { "GripperPos", p => maker.MakeReturnValue((string)p.Item == "Open" ? ReturnCodes.OK : ReturnCodes.ParameterError, "bad position", TimeSpan.Zero) },
+                    { "GripperPos", p => maker.MakeReturnValue((string)p.Item == "Open" ? ReturnCodes.Success : ReturnCodes.ParameterError, "bad position", TimeSpan.Zero) },
                 },
             };
             Parameter gripper(string v) => new Parameter { name = "GripperPos", parameterType = AllowedType.String, Item = v };
 
-            Assert.Equal((int)ReturnCodes.OK, parameters.CheckParameter(new ParameterSet { Parameter = new[] { gripper("Open") } }).returnCode);
-            Assert.NotEqual((int)ReturnCodes.OK, parameters.CheckParameter(new ParameterSet { Parameter = new[] { gripper("Sideways") } }).returnCode);
+            Assert.Equal((int)ReturnCodes.Success, parameters.CheckParameter(new ParameterSet { Parameter = new[] { gripper("Open") } }).returnCode);
+            Assert.NotEqual((int)ReturnCodes.Success, parameters.CheckParameter(new ParameterSet { Parameter = new[] { gripper("Sideways") } }).returnCode);
             // A parameter the device does not declare makes the whole set fail.
             var unknown = new Parameter { name = "Colour", parameterType = AllowedType.String, Item = "red" };
-            Assert.NotEqual((int)ReturnCodes.OK, parameters.CheckParameter(new ParameterSet { Parameter = new[] { gripper("Open"), unknown } }).returnCode);
+            Assert.NotEqual((int)ReturnCodes.Success, parameters.CheckParameter(new ParameterSet { Parameter = new[] { gripper("Open"), unknown } }).returnCode);
         }
 
         [Fact]

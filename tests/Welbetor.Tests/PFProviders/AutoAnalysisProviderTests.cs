@@ -59,7 +59,7 @@ namespace Welbetor.Tests
             }
 
             var job = waiting.Single(j => j.MeasurementPath == data);
-            Assert.Equal(AnalysisMode.AutoAnalysis, job.EntryMode);
+            Assert.Equal(AnalysisMode.Auto, job.EntryMode);
             Assert.Equal(protocolName, job.ProtocolName);
             waiting.Remove(job);
             AppProvider.Current.BatchJobProvider.Save(Environment.UserName);

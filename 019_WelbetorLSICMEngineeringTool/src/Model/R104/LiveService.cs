@@ -77,13 +77,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model.R104
             // capture is shown.
             Camera.IProperty.CaptureIdleEvent.WaitOne();
             Camera.IProperty.ImageBuffer.Clear();
-            var modeValue = CameraModeValue.StreamingNormal;
+            var modeValue = ECameraAcquireMode.FreeRunning;
             double? HDRExposureRatio = null;
             // If the parameters are rejected, capture is never started, but the loop still runs
             // until stopped.
-            if (Camera.IFunction.CanSetParameter(param.Exposure_us, param.Gain, param.Binning, modeValue, HDRExposureRatio))
+            if (Camera.IFunction.CanSetParameter(param.Exposure_us, param.Gain, param.Binning, modeValue, HDRExposureRatio, null))
             {
-                Camera.IFunction.SetParameter(param.Exposure_us, param.Gain, param.Binning, modeValue, HDRExposureRatio);
+                Camera.IFunction.SetParameter(param.Exposure_us, param.Gain, param.Binning, modeValue, HDRExposureRatio, null);
                 Camera.IFunction.CaptureStart();
             }
         }
@@ -91,8 +91,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model.R104
 
         public bool CanDoFreeRunning(LiveParameter param)
         {
-            var modeValue = CameraModeValue.StreamingNormal;
-            return Camera.IFunction.CanSetParameter(param.Exposure_us, param.Gain, param.Binning, modeValue);
+            var modeValue = ECameraAcquireMode.FreeRunning;
+            return Camera.IFunction.CanSetParameter(param.Exposure_us, param.Gain, param.Binning, modeValue, null, null);
         }
         public void DoLiveAcquisition(object sender, DoWorkEventArgs e)
         {

@@ -300,7 +300,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 {
                     // Only this Z projection needs the CE Brightfield licence; other projections
                     // are not checked.
-                    if (channel.ZProjection == ProjectionType.FocusMapExtendedDepthFocus)
+                    if (channel.ZProjection == ProjectionType.EDF)
                     {
                         errorMessageHash.Add(channel.ZProjection.ToString());
                     }

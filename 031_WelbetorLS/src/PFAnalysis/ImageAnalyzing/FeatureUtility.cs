@@ -361,7 +361,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
             // Each expanded feature is converted for both Channel and Z_Slice targets, so captions
             // for both forms are collected.
-            var feaInfo = ProtocolConverter.ConvertListFeatureInfo(allFeatureList, ZTargetEnum.Channel);
+            var feaInfo = ProtocolConverter.ConvertListFeatureInfo(allFeatureList, ZTargetEnum.TwoD);
             foreach (var v in feaInfo)
             {
                 // The channel is cleared before the caption is built, so converted captions carry
@@ -370,7 +370,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 captionList.Add(v.ToCaption(null));
             }
 
-            feaInfo = ProtocolConverter.ConvertListFeatureInfo(allFeatureList, ZTargetEnum.Z_Slice);
+            feaInfo = ProtocolConverter.ConvertListFeatureInfo(allFeatureList, ZTargetEnum.Slice);
             foreach (var v in feaInfo)
             {
                 v.TargetChannel = null;

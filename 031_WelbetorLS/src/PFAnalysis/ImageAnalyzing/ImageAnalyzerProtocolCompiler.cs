@@ -329,7 +329,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             // The engine keeps per-z regions only when the Z target is Both. Otherwise all
             // polygons are numbered as one plane.
-            CreateRegionManuallyEngine engine = new CreateRegionManuallyEngine(zTarget == ZTargetEnum.Both);
+            CreateRegionManuallyEngine engine = new CreateRegionManuallyEngine(zTarget == ZTargetEnum.ThreeD);
 
             if (param == null)
             {
@@ -368,7 +368,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
                     // Every z plane gets its own label counter starting at 1, so image labels
                     // restart on each plane.
-                    if (zTarget == ZTargetEnum.Both)
+                    if (zTarget == ZTargetEnum.ThreeD)
                     {
                         foreach (int z in zCoordinateRangeSet)
                         {
@@ -395,7 +395,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                                 {
                                     // Only the label numbering collapses to slot 0 here. The
                                     // polygon list below is still keyed by the real polygon.Z.
-                                    int z = zTarget == ZTargetEnum.Both ? polygon.Z : 0;
+                                    int z = zTarget == ZTargetEnum.ThreeD ? polygon.Z : 0;
 
                                     var regionClassLabelToImageLabelDic = regionClassLabelToImageLabelDicForZCorrdinates[z];
                                     // A class with several polygons on the same plane keeps one

@@ -1591,8 +1591,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             var oldType = method.MethodName;
             // The 2D and 3D maps differ only for the three distance filters. Those map to their 3D
             // variants.
-            var targetNameMap = zTarget == ZTargetEnum.ThreeDimentionalGray ? FilterNameToFeatureName3DMap : FilterNameToFeatureName2DMap;
-            var targetParamMap = zTarget == ZTargetEnum.ThreeDimentionalGray ? FilterNameToArgumentName3DMap : FilterNameToArgumentName2DMap;
+            var targetNameMap = zTarget == ZTargetEnum.ThreeD ? FilterNameToFeatureName3DMap : FilterNameToFeatureName2DMap;
+            var targetParamMap = zTarget == ZTargetEnum.ThreeD ? FilterNameToArgumentName3DMap : FilterNameToArgumentName2DMap;
 
             var paramList = new List<IValueData>();
             paramList.Add(new ValueData<string>()
@@ -1758,7 +1758,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 if (FeatureInfoChangeItemDic.TryGetValue(featureInfo.FeatureType.Value, out listChangeItem))
                 {
                     // Every ZTarget other than the two 2D ones uses the 3D expansion.
-                    if (zTarget == ZTargetEnum.TwoDimentionalGray || zTarget == ZTargetEnum.TwoDimentionalBinary)
+                    if (zTarget == ZTargetEnum.TwoD || zTarget == ZTargetEnum.TwoD)
                     {
                         changeItems = listChangeItem.TwoD;
                     }

@@ -393,7 +393,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 var parameter = gates.First().GateShapeViewModelBase.Sources[0].GraphParameter;
                 this.CellChartViewModel.SettingBase.MinX = (double)parameter.XAxis.Min;
                 this.CellChartViewModel.SettingBase.MaxX = (double)parameter.XAxis.Max;
-                this.CellChartViewModel.SettingBase.IsLogScaleX = parameter.GraphScaleX == GraphScaleType.Log;
+                this.CellChartViewModel.SettingBase.IsLogScaleX = parameter.GraphScaleX == GraphScaleType.Logarithmic;
                 this.CellChartViewModel.SettingBase.IsAutoMinX = false;
                 this.CellChartViewModel.SettingBase.IsAutoMaxX = false;
                 if (parameter.YAxis != null)
@@ -406,7 +406,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 // The Y scale is applied only when the parameter has one.
                 if (parameter.GraphScaleY != null)
                 {
-                    this.CellChartViewModel.SettingBase.IsLogScaleY = parameter.GraphScaleY == GraphScaleType.Log;
+                    this.CellChartViewModel.SettingBase.IsLogScaleY = parameter.GraphScaleY == GraphScaleType.Logarithmic;
                 }
                 this.CellChartViewModel.SettingBase.IsLogScaleXEnable = false;
                 this.CellChartViewModel.SettingBase.IsLogScaleYEnable = false;

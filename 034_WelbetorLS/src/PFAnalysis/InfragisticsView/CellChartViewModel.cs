@@ -208,7 +208,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             if (this.ChartContextMenuMode != EChartContextMenuMode.Gate)
             {
                 var objTable = this.FeatureDataBase.GetTableInfo().Single(table => table.Name == tableInfoSourceName);
-                var objStaTables = this.FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.Annotations_SYSTEM_Objects_STA && table.SourceName == objTable.SourceName);
+                var objStaTables = this.FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.ObjectGateScoreData && table.SourceName == objTable.SourceName);
                 // Object statistics columns are added only when exactly one statistics table
                 // belongs to the same source. With none or several, they are skipped.
                 if (objStaTables != null && objStaTables.Count() == 1)
@@ -241,7 +241,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
             // Only system object tables are offered. The first one becomes the current and the
             // previous selection, so opening the settings does not rebuild them.
-            var tables = FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.Annotations_SYSTEM_Objects).ToList();
+            var tables = FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.ObjectData).ToList();
             TableList = tables;
             this.SelectedTableInfo = TableList.FirstOrDefault();
             this.PreviousSelectedTableInfo = TableList.FirstOrDefault();
@@ -735,7 +735,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
 
             var normalColumns = FeatureDataBase.GetColumnInfo(SelectedTableInfo.Name, false);
-            var staColumns = FeatureDataBase.GetColumnInfo(DBManager.TimeSTAData.Table_Name(SelectedTableInfo.SourceName), true);
+            var staColumns = FeatureDataBase.GetColumnInfo(DBManager.TimeSTAData.Table_Name(SelectedTableInfo.SourceName, null), true);
 
             var idColumn = normalColumns.Single(item => item.Name == "ID");
             // Finds the per-time Count statistic of the object ID column, which is the number of

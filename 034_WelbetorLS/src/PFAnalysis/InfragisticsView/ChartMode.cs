@@ -38,7 +38,12 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// <summary>
         /// Tracking-stats charts stacked vertically (MultiTrackingStatsChartViewModel).
         /// </summary>
-        MultiVertical = 5
+        MultiVertical = 5,
+
+        /// <summary>
+        /// The cell (object) charts as the analyzer's multi-chart window names them (MultiCellChartViewModel).
+        /// </summary>
+        Cell = Object
     }
 
     /// <summary>
@@ -82,6 +87,11 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
         Scattergram,
 
-        Setting
+        Setting,
+
+        /// <summary>
+        /// The cell chart's own menu (CellChartViewModel's default, Object) as the analyzer's multi-chart window names it.
+        /// </summary>
+        Normal = Object
     }
 }

@@ -2512,7 +2512,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
             // Z items exist only when ZTargetEnum is All. Otherwise DataZ stays empty and
             // IsExisitDataZ is false.
-            if (fdbInfo.ZTargetEnum == ZTargetEnum.All)
+            if (fdbInfo.ZTargetEnum == ZTargetEnum.ThreeD)
             {
                 foreach (var item3 in fdbInfo.EnabledZIndexes)
                 {
@@ -2664,8 +2664,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         private void InitializeCheckBox(string currnetObjectDataSourceName, List<TableInfo> tableInfos)
         {
             // The tracking-line option appears only for cell charts whose source has a table of
-            // original type Tracking.
-            bool hasOriginalTrackingStatsTable = tableInfos.Any(item => item.SourceName == currnetObjectDataSourceName && item.OriginalType == EOriginalTableType.Tracking);
+            // original type ObjectTrackingData.
+            bool hasOriginalTrackingStatsTable = tableInfos.Any(item => item.SourceName == currnetObjectDataSourceName && item.OriginalType == EOriginalTableType.ObjectTrackingData);
             this.IsCellTrackingLineVisible = hasOriginalTrackingStatsTable && IsCellChart;
             // It starts ticked only when ChartType is 21.
             this.IsCellTrackingLine = IsCellChart && ChartType == 21 && hasOriginalTrackingStatsTable;

@@ -753,8 +753,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     {
                         // Gate shapes are given the new range and the scale type of each panel, so
                         // they stay aligned with the data after a zoom or pan.
-                        var typeX = (item.ScaleModeX == NumericScaleMode.Log) ? GraphScaleType.Log : GraphScaleType.Linig;
-                        var typeY = (item.ScaleModeY == NumericScaleMode.Log) ? GraphScaleType.Log : GraphScaleType.Linig;
+                        var typeX = (item.ScaleModeX == NumericScaleMode.Log) ? GraphScaleType.Logarithmic : GraphScaleType.Linear;
+                        var typeY = (item.ScaleModeY == NumericScaleMode.Log) ? GraphScaleType.Logarithmic : GraphScaleType.Linear;
                         localItem.SetGraphParameterMinMax((decimal)localMinX, (decimal)localMinY, (decimal)localMaxX, (decimal)localMaxY, typeX, typeY);
                     }
 

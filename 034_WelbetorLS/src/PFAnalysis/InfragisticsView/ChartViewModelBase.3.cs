@@ -599,7 +599,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 isNotFindFeatureInfo = true;
 
                 var tableInfoList = this.WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB.GetTableInfo();
-                var targetTableInfo = tableInfoList.SingleOrDefault(item => item.OriginalType == EOriginalTableType.Object
+                var targetTableInfo = tableInfoList.SingleOrDefault(item => item.OriginalType == EOriginalTableType.ObectLinkData
                                                                && item.SourceName == this.SelectedTableInfo.SourceName);
                 var linkInfoList = this.WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB.GetLinkInfo();
                 // First throws when the table has no link entry; targetTableInfo being null throws
@@ -644,7 +644,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                         // plain node, and the object name is cleared.
                         if (isNotFindFeatureInfo)
                         {
-                            tempFeatureSettingX = new FeatureSetting() { TargetNode = this.SelectedTableInfo.SourceName, TargetNodeType = NodeType.Node };
+                            tempFeatureSettingX = new FeatureSetting() { TargetNode = this.SelectedTableInfo.SourceName, TargetNodeType = NodeType.Single };
 
                             tempFeatureInfo.TargetObjectName = null;
 
@@ -680,7 +680,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
                             if (isNotFindFeatureInfo)
                             {
-                                tempFeatureSettingY = new FeatureSetting() { TargetNode = this.SelectedTableInfo.SourceName, TargetNodeType = NodeType.Node };
+                                tempFeatureSettingY = new FeatureSetting() { TargetNode = this.SelectedTableInfo.SourceName, TargetNodeType = NodeType.Single };
 
                                 tempFeatureInfoY.TargetObjectName = null;
 

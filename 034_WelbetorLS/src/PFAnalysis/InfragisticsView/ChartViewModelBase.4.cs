@@ -330,13 +330,13 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if ((!SelectedYColumnInfo.IsExpression) && item.SourceObject == SelectedYColumnInfo.SourceObject &&
                     item.FeatureType == SelectedYColumnInfo.FeatureType && item.TargetChannel == SelectedYColumnInfo.TargetChannel
-                    && item.GateName == SelectedYColumnInfo.GateName && item.GroupFunction == GroupFunctionType.Standard_Deviation)
+                    && item.GateName == SelectedYColumnInfo.GateName && item.GroupFunction == GroupFunctionType.StandardDeviation)
                 {
                     return true;
                 }
 
                 else if (SelectedYColumnInfo.IsExpression && item.ExpressionName == SelectedYColumnInfo.ExpressionName
-                     && item.GroupFunction == GroupFunctionType.Standard_Deviation)
+                     && item.GroupFunction == GroupFunctionType.StandardDeviation)
                 {
                     return true;
                 }

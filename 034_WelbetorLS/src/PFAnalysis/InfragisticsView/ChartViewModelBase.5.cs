@@ -475,11 +475,11 @@ public abstract partial class ChartViewModelBase : Welbetor.LS.PF.ControlLibrary
                         // Null heat-map values and other control types are dropped, but the
                         // reagent still keeps an empty list.
                         double? value = heatMapViewModel.GetHeatmapValue();
-                        if (value != null && reagentControlType == ControlType.Neg)
+                        if (value != null && reagentControlType == ControlType.Negative)
                         {
                             perReagentRegavValues[reagentName].Add(value.Value);
                         }
-                        else if (value != null && reagentControlType == ControlType.Pos)
+                        else if (value != null && reagentControlType == ControlType.Positive)
                         {
                             perReagentPosValues[reagentName].Add(value.Value);
                         }

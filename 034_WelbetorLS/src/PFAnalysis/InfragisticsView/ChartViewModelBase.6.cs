@@ -348,10 +348,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             var tableInfoList = FeatureDataBase.GetTableInfo();
             var linkInfoList = FeatureDataBase.GetLinkInfo();
-            // A Folder table with the same source name as the selection marks a derived table.
+            // A link-data (ObectLinkData) table with the same source name as the selection marks a derived table.
             // Without one, the selection is treated as the object table itself. SingleOrDefault
-            // throws if more than one such folder matches.
-            var parentTableInfo = tableInfoList.SingleOrDefault(item => item.OriginalType == EOriginalTableType.Folder
+            // throws if more than one such table matches.
+            var parentTableInfo = tableInfoList.SingleOrDefault(item => item.OriginalType == EOriginalTableType.ObectLinkData
                                                                        && item.SourceName == SelectedTableInfo.SourceName);
 
             if (parentTableInfo == null)
@@ -459,7 +459,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 {
                     this.changeMouseToolLinearXCommand =
                     new GalaSoft.MvvmLight.Command.RelayCommand(
-                        () => this.GateAnalysisType = GateAnalysisType.LinearX,
+                        () => this.GateAnalysisType = Model.GateAnalysisType.Linear,
                         () => this.ChartType == ChartTypes.ScatterChart);
                 }
 
@@ -475,7 +475,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 {
                     this.changeMouseToolRectangleCommand =
                     new GalaSoft.MvvmLight.Command.RelayCommand(
-                        () => this.GateAnalysisType = GateAnalysisType.Rectangle,
+                        () => this.GateAnalysisType = Model.GateAnalysisType.Rectangle,
                         () => this.ChartType == ChartTypes.ScatterPlot);
                 }
 
@@ -491,7 +491,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 {
                     this.changeMouseToolPolygonCommand =
                     new GalaSoft.MvvmLight.Command.RelayCommand(
-                        () => this.GateAnalysisType = GateAnalysisType.Polygon,
+                        () => this.GateAnalysisType = Model.GateAnalysisType.Polygon,
                         () => this.ChartType == ChartTypes.ScatterPlot);
                 }
 
@@ -507,7 +507,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 {
                     this.changeMouseToolQuadtreeCommand =
                     new GalaSoft.MvvmLight.Command.RelayCommand(
-                        () => this.GateAnalysisType = GateAnalysisType.QuadTree,
+                        () => this.GateAnalysisType = Model.GateAnalysisType.Quadtree,
                         () => this.ChartType == ChartTypes.ScatterPlot);
                 }
 
@@ -523,7 +523,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 {
                     this.changeMouseToolQuadtreeWithHingeCommand =
                         new GalaSoft.MvvmLight.Command.RelayCommand(
-                            () => this.GateAnalysisType = GateAnalysisType.QuadTreeWithHinge,
+                            () => this.GateAnalysisType = Model.GateAnalysisType.QuadtreeWithHinge,
                             () => this.ChartType == ChartTypes.ScatterPlot);
                 }
 

@@ -28,7 +28,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
                 // Each GateAnalysisType maps to a resource key. The key must be defined where
                 // FindResource can reach it from the container, or FindResource throws.
-                if (selectItem.GateAnalysisType == GateAnalysisType.LinearX)
+                if (selectItem.GateAnalysisType == GateAnalysisType.Linear)
                 {
                     return currentElement.FindResource("LinearXTemplate") as DataTemplate;
                 }

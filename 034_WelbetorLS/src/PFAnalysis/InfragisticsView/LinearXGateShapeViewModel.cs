@@ -21,7 +21,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
         public LinearXGateShapeViewModel()
         {
-            GateAnalysisType = GateAnalysisType.LinearX;
+            GateAnalysisType = GateAnalysisType.Linear;
         }
 
         public Brush Stroke

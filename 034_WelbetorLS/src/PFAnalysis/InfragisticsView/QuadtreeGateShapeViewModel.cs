@@ -68,22 +68,22 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             // Every entry in Sources must be a QuadtreeParameter or the cast throws;
             // SingleOrDefault also throws if two entries share a section, and gives null if none
             // has it.
-            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.Q1); }       
+            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.S1); }       
         }
 
         public IGateParameter SourceS2
         {
-            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.Q2); }
+            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.S2); }
         }
 
         public IGateParameter SourceS3
         {
-            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.Q3); }
+            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.S3); }
         }
 
         public IGateParameter SourceS4
         {
-            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.Q4); }
+            get { return Sources.SingleOrDefault(item => ((QuadtreeParameter)item).Section == SectionType.S4); }
         }
 
         public Brush Stroke1

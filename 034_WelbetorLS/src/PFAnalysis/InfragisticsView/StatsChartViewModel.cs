@@ -260,7 +260,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
             else if (StatsChartMode == EStatsChartMode.Time)
             {
-                List<ColumnInfo> xColumnInfos = FeatureDataBase.GetColumnInfo(tableInfoSourceName).Where(item => item.Name == TimeSTAData.GetTimePointColmunName() || item.Name == TimeSTAData.GetElapsdTimeColmunName()).ToList();
+                List<ColumnInfo> xColumnInfos = FeatureDataBase.GetColumnInfo(tableInfoSourceName, false).Where(item => item.Name == TimeSTAData.GetTimePointColmunName() || item.Name == TimeSTAData.GetElapsdTimeColmunName()).ToList();
                 // First throws when the table has neither the time-point nor the elapsed-time
                 // column. Its TableID selects the extra elapsed-time columns.
                 xColumnInfos.AddRange(TimeSTAData.GetOtherElapsedTimeColumnInfo(xColumnInfos.First().TableID));
@@ -269,10 +269,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
             else if (StatsChartMode == EStatsChartMode.Dose)
             {
-                // Single requires exactly one TSta table in the database. The dose column is taken
+                // Single requires exactly one ReagentInfo table in the database. The dose column is taken
                 // from that table whatever table is selected.
-                string stasTableSourceName = FeatureDataBase.GetTableInfo().Single(item => item.OriginalType == EOriginalTableType.TSta).Name;
-                List<ColumnInfo> columnInfos = FeatureDataBase.GetColumnInfo(stasTableSourceName);
+                string stasTableSourceName = FeatureDataBase.GetTableInfo().Single(item => item.OriginalType == EOriginalTableType.ReagentInfo).Name;
+                List<ColumnInfo> columnInfos = FeatureDataBase.GetColumnInfo(stasTableSourceName, false);
                 XColumnsList = columnInfos.Where(item => item.Name == ReagentInfo.GetDoseColmunName()).ToList();
 
                 List<ReagentInfo> reagentInfos = FeatureDataBase.GetReagent(1);
@@ -299,7 +299,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             else if (StatsChartMode == EStatsChartMode.Bar)
             {
                 // A bar chart's X axis is the well ID column alone.
-                XColumnsList = FeatureDataBase.GetColumnInfo(tableInfoSourceName).Where(item => item.Name == TimeSTAData.GetWellIDColmunName()).ToList();
+                XColumnsList = FeatureDataBase.GetColumnInfo(tableInfoSourceName, false).Where(item => item.Name == TimeSTAData.GetWellIDColmunName()).ToList();
                 YColumnsList = commonColumnInfos;
             }
             else
@@ -325,14 +325,14 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         }
 
         /// <summary>
-        /// Union of the columns of every TEtSta table sharing this source name. When names repeat,
+        /// Union of the columns of every WellTimeDataStatistics table sharing this source name. When names repeat,
         /// the first table's ColumnInfo is kept.
         /// </summary>
         public static List<ColumnInfo> GetCommonColmunInfos(FeatureDB fDB, string tableInfoSourceName)
         {
 
 
-            var cstaTables = fDB.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.TEtSta && table.SourceName == tableInfoSourceName);
+            var cstaTables = fDB.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellTimeDataStatistics && table.SourceName == tableInfoSourceName);
             var cInfoDictionary = new Dictionary<string, ColumnInfo>();
             foreach (var cstaTable in cstaTables)
             {
@@ -348,14 +348,14 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         }
 
         /// <summary>
-        /// Names of TEtSta columns whose STATargetTableID points at a grouping-statistics table.
+        /// Names of WellTimeDataStatistics columns whose STATargetTableID points at an object gate-score (ObjectGateScoreData) table.
         /// With no such tables, the result is empty.
         /// </summary>
         public static List<string> GetStatsGateScoreColmunInfos(FeatureDB fdb)
         {
             var tableInfos = fdb.GetTableInfo();
-            var cstaTables = tableInfos.Where(table => table.OriginalType == EOriginalTableType.TEtSta);
-            var gstTables = tableInfos.Where(table => table.OriginalType == EOriginalTableType.TGroupingSta);
+            var cstaTables = tableInfos.Where(table => table.OriginalType == EOriginalTableType.WellTimeDataStatistics);
+            var gstTables = tableInfos.Where(table => table.OriginalType == EOriginalTableType.ObjectGateScoreData);
             if (gstTables == null)
             {
                 return new List<string>();
@@ -409,7 +409,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
             //jumpé˚ñ@ÇÃïœçXÇ…ÇÊÇËCSTA TableÇÕï˝ãœÇµÇ©ÇŸÇ©ÇÃtableì¡éÍê´à∆ë•ÇµÇ»Ç≠Ç»Ç¡ÇΩÇΩÇﬂÅAStream TableÇ…ÇÕistraTableInfoÇÕã‹éÁä÷ÇÿÇÃÉäÉìÉNÇ∆ÇµÇƒåªéüì_ÇÃÉfÅ[É^åQÇÕéùÇƒÇƒÇ¢ÇƒÇ‡égÇ§å¸â¬ê´ÇÕÇ‹ÇæçÇÇ≠Ç»Ç¢ÇÃÇ≈å©ë±ÇÔèúÇ≈ëŒâû
             //ç°âÒÇÃgateäÓèÄďôÇÃÇ‡ÇÃÇÃÇƒÇÀÇæÇÁÇ¢
-            var tbInfos = FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.GateTable && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
+            var tbInfos = FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
             // Gate tables with no gate name and with data have their group statistics loaded into
             // the chart manager, but they are not offered in TableList.
             foreach (var tbInfo in tbInfos)
@@ -417,8 +417,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 featureDBChartManager.SetGroupTimeSTAData(tbInfo.SourceName, null, new Tuple<string, string>(tbInfo.SourceName, null));
             }
 
-            // Only TEtSta tables with no gate name and with stored data become selectable tables.
-            var copyInfos = FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.TEtSta && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
+            // Only WellTimeDataStatistics tables with no gate name and with stored data become selectable tables.
+            var copyInfos = FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellTimeDataStatistics && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
             foreach (var eventInfo in copyInfos)
             {
                 featureDBChartManager.SetTimeSTAData(eventInfo.SourceName, null, new Tuple<string, string>(eventInfo.SourceName, null));

@@ -126,7 +126,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 return false;
 
             // get only pfa table name
-            List<TableInfo> infos = this.FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.Tracking && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
+            List<TableInfo> infos = this.FeatureDataBase.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.ObjectTrackingData && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
 
             // set the list of TableInfo for combo box's SelectableItems
             this.TableList = infos;

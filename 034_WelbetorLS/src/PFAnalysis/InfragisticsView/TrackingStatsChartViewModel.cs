@@ -171,9 +171,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
             else if (TrackingStatsChartMode == ETrackingStatsChartMode.Dose)
             {
-                // Single requires exactly one STA table in the database. Zero or several such
+                // Single requires exactly one ReagentInfo table in the database. Zero or several such
                 // tables throws InvalidOperationException.
-                var ts = FeatureDataBase.GetTableInfo().Single(item => item.OriginalType == EOriginalTableType.STA).Name;
+                var ts = FeatureDataBase.GetTableInfo().Single(item => item.OriginalType == EOriginalTableType.ReagentInfo).Name;
                 var xCols = FeatureDataBase.GetColumnInfo(ts, false);
                 // STAのUseDoseColumn（Dose(User)列）がチェックされているよ
                 XColumnsList = xCols.Where(item => item.Name == ReagentInfo.GetDoseColmunName()).ToList();
@@ -261,13 +261,13 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
             //Barグラフ縦軸からリストを抜き出す（GroupStaCount != 0）
             foreach (var table in FeatureDataBase.GetTableInfo()
-                .Where(table => table.OriginalType == EOriginalTableType.ReplicateReducedTrackingSTA && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList())
+                .Where(table => table.OriginalType == EOriginalTableType.WellGroupDataStatistics && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList())
             {
                  featureDBChartManager.SetGroupSTAData(table.SourceName);
             }
-            // Only ungated TrackingSTA tables that have data become selectable tables.
+            // Only ungated WellDataStatistics tables that have data become selectable tables.
             var staTableList = FeatureDataBase.GetTableInfo()
-                .Where(table => table.OriginalType == EOriginalTableType.TrackingSTA && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
+                .Where(table => table.OriginalType == EOriginalTableType.WellDataStatistics && table.GateName == null && featureDBChartManager.IsExistData(table.Name)).ToList();
 
             //Lotsを精査
             foreach (var item in staTableList)

@@ -148,7 +148,7 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker.R104
         {
             switch (TimelapseSelectType)
             {
-                case ETimelapseSelectType.Standard:
+                case ETimelapseSelectType.Normal:
                     if (processingStatus == EProcessingStatus.Pause)
                     {
                         Resumed(this, EventArgs.Empty);
@@ -385,7 +385,7 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker.R104
             // stops only Standard mode; PauseForced stops only Fast mode.
             int num = beforeAcuisition == false ? 1 : 0;
             if ((timelapsJobsIndex + num >= TimelapsJobs.Count) ||
-                ((bw.CancellationPending && TimelapseSelectType == ETimelapseSelectType.Standard) || PauseForced() && TimelapseSelectType == ETimelapseSelectType.Fast))
+                ((bw.CancellationPending && TimelapseSelectType == ETimelapseSelectType.Normal) || PauseForced() && TimelapseSelectType == ETimelapseSelectType.Fast))
                 return false;
             return true;
         }
@@ -441,7 +441,7 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker.R104
             job.Begin = DateTime.Now;
 
             // Fast mode has no interval, so the next begin time equals the begin time.
-            job.NextBeginTime = job.Begin + (TimelapseSelectType == ETimelapseSelectType.Standard ? Interval : TimeSpan.Zero);
+            job.NextBeginTime = job.Begin + (TimelapseSelectType == ETimelapseSelectType.Normal ? Interval : TimeSpan.Zero);
             NextBeginTime = job.NextBeginTime;
 
             // Integer percent of jobs finished before this one: job 3 of 8 gives 2*100/8 = 25. A
@@ -482,7 +482,7 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker.R104
             // or pause handling below.
             if (cancelRequired || e.Cancelled)
             {
-                if (TimelapseSelectType == ETimelapseSelectType.Standard)
+                if (TimelapseSelectType == ETimelapseSelectType.Normal)
                 {
                     Provider.Current.WriteLog(new OperationLog()
                     {
@@ -535,7 +535,7 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker.R104
             {
                 //次のjobを待つ状態かを管理する
 
-                if (TimelapseSelectType == ETimelapseSelectType.Standard)
+                if (TimelapseSelectType == ETimelapseSelectType.Normal)
                 {
                     // Standard mode moves past the interrupted job, so the resume list starts at
                     // the next number. Fast mode keeps the indexes, since StartMeasurement resets

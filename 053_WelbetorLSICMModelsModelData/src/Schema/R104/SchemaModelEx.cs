@@ -22,16 +22,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema.R104
     {
         Normal,
         Fast,
-        // The names the core engine (037) and the instrument model (044) use: Standard, Timelaps and
-        // MultiTimepoint are the interval time-lapse (Normal); FastTimepoint, FastPhenoLink and FPS the
-        // fast, frame-rate one (Fast). Array is a kind of its own (one acquisition per time point).
+        // A kind of its own the instrument model (044) names (one acquisition per time point).
         Array = 2,
-        Standard = Normal,
-        Timelaps = Normal,
-        MultiTimepoint = Normal,
-        FastTimepoint = Fast,
-        FastPhenoLink = Fast,
-        FPS = Fast,
     }
     #pragma warning restore 1591
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Threading;
 
 namespace Welbetor.LS.PF.Utility
@@ -14,6 +15,15 @@ namespace Welbetor.LS.PF.Utility
             // Background is below Render and Input, so the frame ends only after those have run.
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(ExitFrame), frame);
             Dispatcher.PushFrame(frame);
+        }
+
+        /// <summary>
+        /// Runs the action after the UI events already queued on the current thread have been processed.
+        /// </summary>
+        public static void ProcessedAlreadyOccurredEvent(Action action)
+        {
+            DoEvents();
+            action();
         }
 
         private static object ExitFrame(object frame)

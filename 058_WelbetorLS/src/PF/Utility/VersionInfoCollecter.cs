@@ -10,8 +10,18 @@ namespace Welbetor.LS.PF.Utility
     /// Version information of the running program, read from the attributes of its entry
     /// assembly.
     /// </summary>
-    public static class VersionInfoCollecter
+    public class VersionInfoCollecter
     {
+        /// <summary>
+        /// Set by the about views: the information is shown for the offline viewer.
+        /// </summary>
+        public bool IsOffLineViewerMode { get; set; }
+
+        /// <summary>
+        /// Set by the about views: the product name shown.
+        /// </summary>
+        public string ProductName { get; set; }
+
         /// <summary>
         /// The entry assembly; when there is none (code hosted by another process), this assembly.
         /// </summary>

@@ -13,9 +13,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         // The targets the settings and providers name (SameFolder..Absolute as in Primitive/Enumerations.cs)
         SameFolder, System, User, Absolute, CommonAppData, Roaming, Both,
         // The targets the instrument model (044) names: the all-users folder, the folder common to
-        // the protocol, and the experiment folder; SYSTEM and USER are its names for System and User.
+        // the protocol, and the experiment folder.
         AllUsers, Common, ExperimentFolder,
-        SYSTEM = System, USER = User,
     }    
 
     /// <summary>

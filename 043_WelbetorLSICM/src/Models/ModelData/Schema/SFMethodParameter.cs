@@ -247,6 +247,16 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             };
         }
 
+        /// <summary>
+        /// The action list maker (002) takes a soft-focus method entry as the acquisition parameter of
+        /// its method (the same fields; the power as a whole number).
+        /// </summary>
+        public static implicit operator AcquisitionMethodParameter(SFMethodParameter parameter)
+        {
+            return parameter == null ? null
+                : new AcquisitionMethodParameter(parameter.Method, parameter.Exposure, (int)parameter.Power, parameter.Gain, parameter.Binning);
+        }
+
         #region ICloneable メンバ
 
 		public object Clone()

@@ -180,6 +180,19 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
 
         /// <summary>
+        /// ICMのデフォルトで、使えるビニングが渡されれば、各ビニングをその中から選ぶ（002 ActionListMaker）。
+        /// </summary>
+        public static SFParameter GenDefault_ICM(int[] availableBinnings)
+        {
+            SFParameter parameter = GenDefault_ICM();
+            foreach (SFMethodParameter item in parameter)
+            {
+                item.Binning = AcquisitionMethodParameterList.GetBinning(item.Binning, availableBinnings);
+            }
+            return parameter;
+        }
+
+        /// <summary>
         /// SS2000用のデフォルト。ICMと同じで、明視野のパワーだけ100（ZSearchParameter.GenDefault_SS2000と同じ）。
         /// 使えるビニングが渡されれば、各ビニングをその中から選ぶ。
         /// </summary>

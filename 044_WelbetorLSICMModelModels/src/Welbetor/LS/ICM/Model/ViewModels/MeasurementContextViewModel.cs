@@ -37,6 +37,8 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         public event EventHandler CollectionAttachmentAttached = delegate { };
         public event EventHandler CollectionSampleContainerSelected = delegate { };
         public event Action<MeasurementContextViewModel, SampleContainer> SampleContainerSelected = delegate { };
+        /// <summary>The incubator door (the SS2000 cover door CoverDoorCh.Incubator) moved: old and new position.</summary>
+        public event Action<Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.CoverDoorPosition, Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.CoverDoorPosition> IncubatorDoorPositionChanged = delegate { };
 
         public MeasurementContextViewModel(MeasurementContext source)
         {
@@ -64,6 +66,24 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         }
 
         public bool IsMaintenanceMode { get; set; }
+
+        /// <summary>The preview spans every well (map preview) rather than one area.</summary>
+        public bool IsMultiWellMapMode { get; set; }
+
+        /// <summary>When set, the action lists are built without field and area autofocus.</summary>
+        public bool SkipsAutoFocus { get; set; }
+
+        /// <summary>The objective lens changed since the last autofocus (its parameters are invalid); cleared after an autofocus.</summary>
+        public bool HasAFObjectiveLensChanged { get; set; }
+
+        /// <summary>The sample container's condition changed since the last autofocus; cleared after an autofocus.</summary>
+        public bool HasAFSampleContainerConditionChanged { get; set; }
+
+        /// <summary>The settings of the running program (AppModel's).</summary>
+        public SettingProvider SettingProvider
+        {
+            get { return AppModel.CurrentInstance?.SettingProvider; }
+        }
 
         public FootPrintCursor FootPrintCursor
         {

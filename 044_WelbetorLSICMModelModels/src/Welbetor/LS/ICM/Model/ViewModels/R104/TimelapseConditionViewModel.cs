@@ -199,7 +199,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
         {
             // Both branches give 10000.
             int val_Max = 10000;
-            if (this.TimelapseSelectType == ETimelapseSelectType.FPS)
+            if (this.TimelapseSelectType == ETimelapseSelectType.Fast)
             {
                 val_Max = 10000;
             }
@@ -212,7 +212,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
             if (this.SourceChannel != null)
             {
                 if (this.SourceChannel.CameraSetting.Camera.IsFastTimelaps
-                    && this.TimelapseSelectType == ETimelapseSelectType.FPS)
+                    && this.TimelapseSelectType == ETimelapseSelectType.Fast)
                 {
                     var deviceFPS = this.GetCanFast100Timelaps() ? max_setting_fast_fps : max_setting_fps;
                     // In fast FPS mode the minimum exposure is derived from the rounded-up maximum
@@ -243,7 +243,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
             maxFPS = this.GetCanFast100Timelaps() ? max_setting_fast_fps : max_setting_fps;
             detailMsg = string.Empty;
 
-            if (this.SourceChannel != null && this.TimelapseSelectType == ETimelapseSelectType.FPS)
+            if (this.SourceChannel != null && this.TimelapseSelectType == ETimelapseSelectType.Fast)
             {
                 if (!this.IsFPSSettingEnabled)
                 {
@@ -377,7 +377,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
 
             {
                 //計算情報
-                if (this.SourceChannel != null && this.TimelapseSelectType == ETimelapseSelectType.FPS)
+                if (this.SourceChannel != null && this.TimelapseSelectType == ETimelapseSelectType.Fast)
                 {
                     bool fpsContrlSwDisabled = false;
                     bool usefpsContrl = false;
@@ -530,7 +530,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
             bool hasError = false;
             // An error exists only in FPS mode with the FPS checkbox off. It is raised when the
             // maximum allowed fps is below 1000/exposure, or when FastIteration is below 1.
-            if (this.TimelapseSelectType == ETimelapseSelectType.FPS && !this.UseFPS)
+            if (this.TimelapseSelectType == ETimelapseSelectType.Fast && !this.UseFPS)
             {
                 if (this.SourceChannel != null)
                 {
@@ -551,7 +551,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
             return this.IsUsingFastTimeLapseEnabled
                 && this.SourceChannel != null
                 && this.SourceChannel.CameraSetting.Camera.IsFastTimelaps
-                && (this.TimelapseSelectType == ETimelapseSelectType.FPS);
+                && (this.TimelapseSelectType == ETimelapseSelectType.Fast);
         }
 
         /// <summary>
@@ -635,7 +635,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
                     this.RaisePropertyChanged("IsDataSizeOverStrage");
 
                     bool exp = !this.isSusppendUpdateExposureTime
-                        && this.TimelapseSelectType == ETimelapseSelectType.FPS
+                        && this.TimelapseSelectType == ETimelapseSelectType.Fast
                         && !this.UseFPS;
                     this.SelectedIterationChanged(exp);
                 }
@@ -824,7 +824,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
                     this.SetFPS(CalcUIFPS(this.Source.UseFPS, (double)nearyFPS));
                     canChangeFPS = true;
                     bool exp = !isSusppendUpdateExposureTime
-                        && TimelapseSelectType == ETimelapseSelectType.FPS
+                        && TimelapseSelectType == ETimelapseSelectType.Fast
                         && !UseFPS;
                     this.SelectedIterationChanged(exp);
                     HasFPSError = CheckFPSError();
@@ -1171,7 +1171,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
                 {
                     // FPS mode cannot be selected without a channel or on HoloMonitor. Other modes
                     // are always allowed.
-                    _TimelapseSwitchCommand = new RelayCommand<ETimelapseSelectType>((p) => { }, (p) => p != ETimelapseSelectType.FPS || (SourceChannel != null && SourceChannel.Method != MethodType.HoloMonitor));
+                    _TimelapseSwitchCommand = new RelayCommand<ETimelapseSelectType>((p) => { }, (p) => p != ETimelapseSelectType.Fast || (SourceChannel != null && SourceChannel.Method != MethodType.HoloMonitor));
                 }
 
                 return _TimelapseSwitchCommand;

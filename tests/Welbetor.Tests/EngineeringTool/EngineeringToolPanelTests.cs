@@ -1,0 +1,58 @@
+using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.EngineeringTool.Model;
+using Welbetor.LS.ICM.EngineeringTool.ViewModel;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The engineering tool's panels on the device emulator: the serial console's link and the command
+    /// service's stage arrows.
+    /// </summary>
+    public class EngineeringToolPanelTests : DeviceManagerSite
+    {
+        /// <summary>
+        /// A line typed in the serial console goes out as it is and its reply comes back whole
+        /// (the console's view model and its script sender name WPF types Mono lacks, so the test
+        /// takes the link call they make for each line).
+        /// </summary>
+        [Fact]
+        public void SerialConsoleLineGetsTheDevicesReply()
+        {
+            var remote = OpenLink();
+            Reply(Emulator(remote), "SYS_STATE,1", "2");
+
+            Assert.Equal("SYS_STATE,1,OK,2", remote.TrySendBaseCommandFromSerialComTool("SYS_STATE,1,?"));
+            Assert.Equal("SYS_MODE,1,OK", remote.TrySendBaseCommandFromSerialComTool("SYS_MODE,1,3"));
+            Assert.Equal("3", Emulator(remote).EmurateParams.CommandDictionary["SYS_MODE,1"].ResStr);
+        }
+
+        [Fact]
+        public void StageArrowStepReachesTheEmulatedStageOnlyInsideAWell()
+        {
+            var eq = Saved(EquipmentConfiguration.GenDefaultCQV());
+            var mgr = new DeviceCQVManager { Equipment = eq };
+            var remote = OpenLink();
+            mgr.CreateDeviceObjects(remote, true);
+            var port = Emulator(remote);
+            Reply(port, "SYS_STATE,1", ((int)Welbetor.LS.ICM.Devices.DeviceInterface.SystemState.Idle).ToString());
+            Reply(port, "ST_MOVE,0", "0,0");
+
+            var panel = new CommandServiceViewModel(eq, mgr, CommandServiceSetting.GenDefaultCQV());
+            Reply(port, "ST_MOVE,0", "1000,0");
+            panel.RatioChangeCommand.Execute("1000");
+            panel.XYMoveCommand.Execute("Right");
+
+            Assert.Equal("1000,0", port.EmurateParams.CommandDictionary["ST_MOVE+,0"].ResStr);
+
+            // The centre slide is 10 mm wide (25000 pulses each side at 0.2 um per pulse): a step
+            // that would leave it is not sent.
+            panel.RatioChangeCommand.Execute("24500");
+            panel.XYMoveCommand.Execute("Right");
+            Assert.Equal("1000,0", port.EmurateParams.CommandDictionary["ST_MOVE+,0"].ResStr);
+            panel.XYMoveCommand.Execute("Left");
+            Assert.Equal("-24500,0", port.EmurateParams.CommandDictionary["ST_MOVE+,0"].ResStr);
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System.IO;
+using Welbetor.LS.ICM.ActionList.ActionListMaker;
+using Welbetor.LS.ICM.Devices.DeviceInterface;
+using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.ImageLib.CaptureDevice;
+using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Model.Models.R104;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.OperationWindowICM.Commands;
+using Welbetor.LS.ICM.OperationWindowICM.ViewModels;
+using Welbetor.LS.ICM.Util;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The instrument program's start behind the licence and the activation (which refuse here):
+    /// LoaderICM.InitializeICM on a settings folder that the test makes. InitializeICM reaches
+    /// WPF's Application and MessageBox in its first lines, which Mono lacks, and the measurement
+    /// protocol holds WPF colours, so its steps from the settings to MainViewModel.Current are
+    /// taken here in its order, with the same classes.
+    /// </summary>
+    public class StartUpLoaderTests : DeviceManagerSite
+    {
+        static readonly object LoggerReady = FrameWorkServiceTests.Fw;
+
+        [Fact]
+        public void FreshSettingsFolder_GivesTheModelsAndDevicesThatMainViewModelHolds()
+        {
+            // The folder as the admin tool leaves it on the first start (equipment configuration and
+            // default sample containers) and a user setting with the dummy camera and serial devices.
+            Saved(EquipmentConfiguration.GenDefaultICM());
+            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationContainer(true));
+            ContainersInformation.GenDefault(FolderUtil.GetSystemConfigurationContainer(true));
+            Directory.CreateDirectory(FolderUtil.GetUserConfigurationContainer());
+            var user = UserSetting.GenDefault();
+            user.DebugParameter.UseDummyCamera = true;
+            user.DebugParameter.UseDummySerialDevices = true;
+            user.UserFolderInfo.RootPath = Path.Combine(FolderUtil.GetUserSettingFolder(), "Experiments");
+            user.Save(Path.Combine(FolderUtil.GetUserSettingFolder(), "UserSetting.xml"));
+
+            var appModel = new AppModel();
+            appModel.LoadSettingFromFile();
+            // Without objective lenses LoadSystemSetteing stops the start.
+            Assert.NotEmpty(appModel.EquipmentProvider.Config.ObjectiveLenses);
+            Assert.Same(appModel.SettingProvider, appModel.MeasurementContextViewModel.SettingProvider);
+            // The dummy camera of the user setting takes every camera port.
+            Assert.All(appModel.EquipmentProvider.Config.CameraPortInfos,
+                port => Assert.Equal(CameraParameterFactory.CreateDummyCameraParameter().Camera.Name, port.CameraParameter.Camera.Name));
+            CameraAssignManager.Current.UseDummyCamera = appModel.SettingProvider.User.DebugParameter.UseDummyCamera;
+            CameraAssignManager.Current.LoadCameraParameterList();
+
+            var folder = Experiment.DependExperimentFolder(appModel.SettingProvider.User.UserFolderInfo.RootPath);
+            appModel.CreateDefaultExperiment(folder);
+            Assert.True(Directory.Exists(folder));
+
+            var deviceManager = DeviceManagerFactory.Create(appModel.EquipmentProvider);
+            deviceManager.InitDeviceModelObjects(appModel.EquipmentProvider.Config);
+            deviceManager.InitDeviceModelStage(appModel.EquipmentProvider.Config, appModel.SettingProvider.System.AutoFocusRetryParameter);
+            Assert.IsType<DeviceICMManager>(deviceManager);
+            var connectionManager = new ConnectionManager(deviceManager, HandlingDeviceManagerFactory.Create(appModel.EquipmentProvider), deviceManager as IExtendedDeviceManageable);
+
+            var main = MainViewModel.Current;
+            main.ConnectionManagerViewModel.Source = connectionManager;
+            main.InitializeHandlingDeviceAccessor(appModel.EquipmentProvider, connectionManager);
+            main.DeviceManager = deviceManager;
+            main.AppModel = appModel;
+            main.MainCommands.ImageAcquisition = new ImageAcquisition(appModel.MeasurementContextViewModel, appModel.Experiment, appModel.SettingProvider, appModel.EquipmentProvider);
+            main.AnalysisListMaker = new AnalysisListMaker() { CurrentMeasurement = appModel.Experiment.CurrentMeasurement };
+
+            // An ICM without the handling robot has no handling manager and no indicator light.
+            Assert.Null(main.HandlingDeviceManager);
+            Assert.Null(main.GetIndicatorController(appModel.EquipmentProvider));
+            Assert.Same(appModel.MeasurementContextViewModel, main.MeasurementContextViewModel);
+
+            // CheckMaintenanceMode: the maintenance menu follows the maintenance mode, and analysis
+            // is enabled by the deploy setting or in maintenance mode.
+            bool visible = false, analysis = false;
+            appModel.MeasurementContextViewModel.IsMaintenanceMode = true;
+            SwitchMaintenanceMenuVisibilityCommand.SetAnalysisDeploySetting(ref visible, ref analysis);
+            Assert.True(visible && analysis);
+        }
+    }
+}
