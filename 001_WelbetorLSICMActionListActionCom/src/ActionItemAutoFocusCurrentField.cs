@@ -477,7 +477,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
             // Glass thickness is computed only for a successful AF that did not target the bottom
             // surface.
-            if (!isAFSucceeded || !this.MeasureWithGlassThick || resultShape.TergetSurface == ESurface.BottomSurface) {
+            if (!isAFSucceeded || !this.MeasureWithGlassThick || resultShape.TergetSurface == ESurface.GlassLower) {
                 thick_mm = null;
             } else {
                 //ログ出ししないバージョン

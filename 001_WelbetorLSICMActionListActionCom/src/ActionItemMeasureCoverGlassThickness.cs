@@ -201,9 +201,9 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 {
                     Sample = ESampleKindAs.ByLens,
                     LensImmersion = ImmersionType.Dry,
-                    Surface = ESurface.Botm,
+                    Surface = ESurface.GlassLower,
                     PeakN = 2,
-                    PeakDetectionMode = EPeakDetectionMode.TwoPeaks,
+                    PeakDetectionMode = EPeakDetectionMode.Double,
                 };
 
                 var proc = new AFSurfaceDetectionProcess();

@@ -108,7 +108,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             }
 
             RunAutoFocus();
-            if (AppModel.CurrentInstance.MeasurementContextViewModel.MeasurementStatus.Status != EMeasurementStatus.Measuring
+            if (AppModel.CurrentInstance.MeasurementContextViewModel.MeasurementStatus.Status != EMeasurementStatus.Recording
                 && AppModel.CurrentInstance.MeasurementContextViewModel.MeasurementStatus.Status != EMeasurementStatus.PauseWaiting)
             {
                 // Both Measuring and PauseWaiting count as still running; any other status, such
@@ -185,7 +185,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             // an area.
             foreach (var predictionWell in predictionWells.GetZigzagWells())
             {
-                if (AppModel.CurrentInstance.MeasurementContextViewModel.MeasurementStatus.Status == EMeasurementStatus.Aborting)
+                if (AppModel.CurrentInstance.MeasurementContextViewModel.MeasurementStatus.Status == EMeasurementStatus.StopWaiting)
                     break;
 
                 if (!predictionWell.IsEnabled)
@@ -257,7 +257,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 case EMeasurementStatus.PauseWaiting:
                     statusName = "Pause Waiting";
                     break;
-                case EMeasurementStatus.Aborting:
+                case EMeasurementStatus.StopWaiting:
                     statusName = "Stop Waiting";
                     break;
             }
@@ -617,7 +617,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 isAfLaserOperationRequired = false;
 
                 // Unlike RunAutoFocus, a pause also stops this debug run.
-                if (AppModel.CurrentInstance.MeasurementContextViewModel.MeasurementStatus.Status != EMeasurementStatus.Measuring)
+                if (AppModel.CurrentInstance.MeasurementContextViewModel.MeasurementStatus.Status != EMeasurementStatus.Recording)
                 {
                     return false;
                 }

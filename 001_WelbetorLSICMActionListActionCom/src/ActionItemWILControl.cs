@@ -29,7 +29,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             // Requires a current lens with a WaterImmersionLensIndex; if the index has no value,
             // reading .Value throws.
             var lens = (WIL)revolverModel.CurrentObjectiveLens.WaterImmersionLensIndex.Value;
-            if (decive.DeviceWaterImmersionLens.GetState(lens) == WILState.Inactive)
+            if (decive.DeviceWaterImmersionLens.GetState(lens) == WILState.UNFILLED)
             {
                 ExecWaterLensControl(decive, lens, WILActionMode.Insert, context);
             }
@@ -62,7 +62,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             if (action == WILActionMode.Drain)
             {
                 // Draining an inactive lens is skipped.
-                if (decive.DeviceWaterImmersionLens.GetState(lens) == WILState.Inactive)
+                if (decive.DeviceWaterImmersionLens.GetState(lens) == WILState.UNFILLED)
                 {
                     return;
                 }

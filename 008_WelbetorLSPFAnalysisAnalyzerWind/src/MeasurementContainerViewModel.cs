@@ -20,6 +20,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private List<PointInt> _cacheSelectedWellList;
         private MeasurementContainerControl.WellData[,] _welldata;
 
+        /// <summary>
+        /// The minimum contrast range of the wells' auto contrast (minRange of AdjustmentOfContrast.GetContrastValueU16;
+        /// 1, as the image views pass). Written for the build: RangeFieldsEachWellViewModel reads it.
+        /// </summary>
+        public const int AutoContrastAdjustParameter = 1;
+
         public static WellNameConvertor.ConvertMode GetWellCaptionMode(SampleContainer container)
         {
             // The caption mode depends only on the total row count across holders; a null

@@ -924,7 +924,7 @@ namespace Welbetor.LS.ICM.StartUpView
 
             // When the status was Ready, the error is still logged and the measurement stopped,
             // but no alarm dialog is raised.
-            if (mst != EMeasurementStatus.Ready)// Readyでないなら非表示では無い。
+            if (mst != EMeasurementStatus.Idle)// Readyでないなら非表示では無い。
             {
                 Provider.Current.RaiseError(
                     AlarmDefines.MEASUREMENT_LOG_EXCEPTION

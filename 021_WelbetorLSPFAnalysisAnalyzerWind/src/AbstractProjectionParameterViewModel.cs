@@ -479,7 +479,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     return false;
                 }
-                if (ap.ChannelSetting.ZTarget == ZTargetType.ALL)
+                if (ap.ChannelSetting.ZTarget == ZTargetEnum.ThreeD)
                 {
                     return true;
                 }

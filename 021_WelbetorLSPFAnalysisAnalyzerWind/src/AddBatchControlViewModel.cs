@@ -192,6 +192,18 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
         }
 
+        /// <summary>
+        /// Shows the add-batch window on this view model, owned by the window of the given view model;
+        /// the window's dialog result (true when the batch is to be added).
+        /// </summary>
+        public bool? ShowDialog(object ownerViewModel)
+        {
+            var window = new AddBatchWindow();
+            window.ViewModel = this;
+            window.Owner = GetTargetWindow(ownerViewModel);
+            return window.ShowDialog();
+        }
+
         private void ChangeLastestSelectFolder(string folder)
         {
             this.selectedFolder = folder;

@@ -76,13 +76,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     adv.SetIndexParams(
                         sampleContainer: sampleContainer,
-                        measBlock: measurementBlock,
-                        analysisRangeSetting: analysisRangeSetting,
-                        selectedWell: imageViewer.SelectWell,
-                        tCurrent: imageViewer.T_Current,
-                        fCurrent: imageViewer.F_Current,
-                        zCurrent: imageViewer.Z_Current,
-                        ztargetSetting: ztargetSetting);
+                        block: measurementBlock,
+                        rangeSetting: analysisRangeSetting,
+                        well: imageViewer.SelectWell,
+                        t: imageViewer.T_Current,
+                        f: imageViewer.F_Current,
+                        z: imageViewer.Z_Current,
+                        zTarget: ztargetSetting);
                 }
                 adv.ImageScale_Changed += ImageScale_Changed;
 
@@ -147,7 +147,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             set
             {
                 isPreviewEnabled = value;
-                RaisePropertyChanging("IsPreviewEnabled");
+                RaisePropertyChanged("IsPreviewEnabled");
             }
         }
 

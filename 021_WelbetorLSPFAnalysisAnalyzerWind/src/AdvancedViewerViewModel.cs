@@ -1826,7 +1826,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // The per-well field ranges are rebuilt from the analysis field setting before the
             // ignore list for the selected well is read.
-            ImageLocationControl.ImageLocationControl.UpdateCanSelectFieldEachWell(this.RangeSetting.AnalysisFields, this.containerInfo, ref this.fieldIndexOfAnalysisRange);
+            ImageLocationControl.UpdateCanSelectFieldEachWell(this.RangeSetting.AnalysisFields, this.containerInfo, ref this.fieldIndexOfAnalysisRange);
 
             var ignoreIndex = this.fieldIndexOfAnalysisRange != null && this.fieldIndexOfAnalysisRange.ContainsKey(this.SelectWell) ? this.fieldIndexOfAnalysisRange[this.SelectWell].IgnoreList : null;
             this.FieldMapViewModel.Initialize(measurement, this.SelectWell, ignoreIndex, this.FIndex, FieldMapViewModel.EMode.Single, this.ChangeField);

@@ -441,7 +441,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Protocol
             Exception protocolException = null;
-            Protocol = ProtocolProvider.Load(System.IO.Path.Combine(path, AnalysisResultViewModel.Result.ResultInfo.ProtocolPath.Value), out protocolException, isForLibrarySaveCheck: false);
+            Protocol = ProtocolProvider.Load(System.IO.Path.Combine(path, AnalysisResultViewModel.Result.ResultInfo.ProtocolPath.Value), out protocolException);
             // A protocol failure does not stop the method, so the well list is still read. A later
             // RegionDB error replaces this message.
             if (Protocol is null || protocolException != null)

@@ -34,8 +34,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // With no dimension the label is null, so nothing is displayed.
                 if (this.AnalysisDimension == null) return null;
-                // All maps to "3D" and FirstFrame to "2D"; every other value is shown as "Slice".
-                return this.AnalysisDimension == ZTargetEnum.All ? "3D" : (this.AnalysisDimension == ZTargetEnum.FirstFrame ? "2D" : "Slice");
+                // ThreeD maps to "3D" and TwoD to "2D"; every other value is shown as "Slice".
+                return this.AnalysisDimension == ZTargetEnum.ThreeD ? "3D" : (this.AnalysisDimension == ZTargetEnum.TwoD ? "2D" : "Slice");
             }
         }
 

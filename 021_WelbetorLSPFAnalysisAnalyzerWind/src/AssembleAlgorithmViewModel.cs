@@ -828,7 +828,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                 var arangeSet = GetAnalysisRangeSetting(job);
                                 WindowItemProvider.EditProtocol.SetAnalysisRangeSetting(arangeSet);
 
-                                var vm = new AnalyzeSingleViewModel()
+                                var singleVM = new AnalyzeSingleViewModel()
                                 {
                                     ProgressVisibility = false,
                                     RemainingTimeVisibility = false,
@@ -836,15 +836,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                                 var w = new AnalyzeSingleWindow();
                                 w.Owner = ViewModelBase.GetTargetWindow(this);
-                                w.DataContext = vm;
+                                w.DataContext = singleVM;
 
                                 //start analysis single
-                                vm.StartPreviewAnalysis(jobNo.ToString(), true, callback);
+                                singleVM.StartPreviewAnalysis(jobNo.ToString(), true, callback);
 
                                 //open analysis single window (it is closed when analysis single finished)
                                 w.ShowDialog(); // analysis single window popped. and Waiting.
 
-                                vm.Dispose();
+                                singleVM.Dispose();
                             }
                             else
                             {

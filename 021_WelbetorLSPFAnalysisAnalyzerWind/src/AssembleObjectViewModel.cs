@@ -201,9 +201,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     item,
                     index: this.Source.IndexOf(item),
                     isLinkData: this.linkedObjectNameList.Contains(item.Name),
-                    canUseChannelList: this.canUseChannelList,
+                    selectableChannelList: this.canUseChannelList,
                     classifierTypeList: this.classifierTypeList,
-                    updateCaptionAction: ValidateCaption);
+                    validateCaption: ValidateCaption);
                 this.objectList.Add(viewModel);
             }
 
@@ -244,13 +244,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // The caption set spans object detections, groups and merges, but leaves out NT
             // categories and display-only outputs. Only those kinds count as clashes in the first
             // pass.
-            HashSet<string> hashset = Provider.ProtocolProvider.GetCaptionList(
-                this.nameCheckingAnalysisProtocol,
-                isIncludeObjectDetect: true,
-                isIncludeNTCategory: false,
-                isIncludeGroup: true,
-                isIncludeMerge: true,
-                isIncludeDisplayOnlyOutput: false);
+            HashSet<string> hashset = Provider.ProtocolProvider.GetCaptionList(this.nameCheckingAnalysisProtocol);
 
             // IsCaptionErrorをすべてリセットする。
             foreach (AssembleObjectItemViewModel item in this.objectList)
@@ -406,9 +400,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 item,
                 index: this.objectList.Count,
                 isLinkData: false,
-                canUseChannelList: this.canUseChannelList,
+                selectableChannelList: this.canUseChannelList,
                 classifierTypeList: this.classifierTypeList,
-                updateCaptionAction: ValidateCaption);
+                validateCaption: ValidateCaption);
             this.objectList.Add(viewModel);
 
             this.ValidateCaption();
@@ -432,9 +426,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 copyItem,
                 index: this.objectList.Count,
                 isLinkData: false,
-                canUseChannelList: this.canUseChannelList,
+                selectableChannelList: this.canUseChannelList,
                 classifierTypeList: this.classifierTypeList,
-                updateCaptionAction: ValidateCaption);
+                validateCaption: ValidateCaption);
             // The copy takes the selected item's starting Mode and ClassifierName, not the values
             // in its own cloned Source. It then shares the original's baseline.
             viewModel.SourceAtStarted.ImagingAlgorithm.Mode = this.selectedObject.SourceAtStarted.ImagingAlgorithm.Mode;
@@ -564,7 +558,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // The list is built in display order, and the loop index becomes each setting's
                 // index.
                 list.Add(isUpdateClassifier
-                    ? item.GetObjectDetectSetting(refObject, zTaget, classifier, index: i)
+                    ? item.GetObjectDetectSetting(refObject, zTaget, classifier, currentIndex: i)
                     : item.Source);
 
                 // refObjectをシフトさせる

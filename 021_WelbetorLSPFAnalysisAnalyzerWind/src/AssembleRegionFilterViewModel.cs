@@ -416,7 +416,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // The backing fields are set directly, so no change notification is raised for Is2D or
             // IsSameObject.
             is2D = false;
-            if (protocol.ChannelSetting.ZTarget == ZTarget.Z)
+            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD)
             {
                 is2D = true;
             }

@@ -81,7 +81,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             List<IImage> baseImgList = new List<IImage>();
             var setting = WindowItemProvider.ViewMeasurement.Protocol.Source.ChannelSetting;
             var metaData = WindowItemProvider.ViewMeasurement.MeasurementBlock;
-            foreach (var view in WindowItemProvider.ViewMeasurement.ViewSetting.GetViewChSettingList(setting, metaData, visibleOnly: false))
+            foreach (var view in WindowItemProvider.ViewMeasurement.ViewSetting.GetViewChSettingList(setting, metaData))
             {
                 // Channels without an image in the dictionary, or hidden in the view, are skipped,
                 // so the merge may receive fewer layers than there are channels.

@@ -190,7 +190,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // The well list must be loaded before MakeBitmap, which looks up each group's well
             // here with Single().
-            wellInfos = fDB.GetWellInfoList(LoadState.Meta);
+            wellInfos = fDB.GetWellInfoList(1);
 
             SetTreeNameAndNodeName();
         }

@@ -145,7 +145,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             FeatureDB featureDB = this.WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB;
             if(featureDB != null)
             {
-                List<WellInfo> wellInfos = featureDB.GetWellInfoList((int)ImageTypeDict.ImageTypeEnum.Objecet);
+                List<WellInfo> wellInfos = featureDB.GetWellInfoList(1);
                 foreach (WellInfo wellInfo in wellInfos)
                 {
                     this.wellDic.Add(wellInfo.ID, wellInfo.Caption);

@@ -99,7 +99,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <param name="target">表示範囲を同期するImageViewControl</param>
         /// <param name="scrollViewerArea">ビューポートエリア</param>
         /// <param name="imageArea">画像エリア</param>
-        private void UpdatePreviewAreaFromSource(ImageViewControl target, System.Windows.Rect? scrollViewerArea, System.Windows.Rect? imageArea)
+        private void UpdatePreviewAreaFromSource(Welbetor.LS.PF.ControlLibrary.ImageViewControl target, System.Windows.Rect? scrollViewerArea, System.Windows.Rect? imageArea)
         {
             // A null viewport leaves the other views where they are; only the viewport's X and Y
             // are passed on.

@@ -352,7 +352,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // index passed when updating.
             ChannelSetting setting = new ChannelSetting()
             {
-                ZTarget = Model.ZTargetEnum.All,
+                ZTarget = Model.ZTargetEnum.ThreeD,
                 FTarget = chSetting.FTarget,
                 TTarget = chSetting.TTarget
             };
@@ -373,7 +373,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             ChannelSetting _setting = new ChannelSetting()
             {
-                ZTarget = Model.ZTargetEnum.All,
+                ZTarget = Model.ZTargetEnum.ThreeD,
                 FTarget = chSetting.FTarget,
                 TTarget = chSetting.TTarget
             };

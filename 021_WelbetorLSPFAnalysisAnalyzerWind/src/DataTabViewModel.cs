@@ -834,7 +834,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// idle status stay disabled. It is restored before the rescan.
 			SoftwareStatus status = StatusProvider.Status;
 			StatusProvider.Status = SoftwareStatus.Batch;
-			bool? flag = new MainWindow
+			bool? flag = new ManualConvertWindow
 			{
 				Owner = Application.Current.MainWindow,
 				ViewModel = 

@@ -222,11 +222,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var posiWellIDs = new HashSet<Tuple<int, int>>();
             foreach (var well in measuredWells)
             {
-                if (well.ControlType == ControlType.NegativeControl)
+                if (well.ControlType == ControlType.Negative)
                 {
                     negaWellIDs.Add(new Tuple<int, int>(well.Row, well.Column));
                 }
-                else if (well.ControlType == ControlType.PositiveControl )
+                else if (well.ControlType == ControlType.Positive )
                 {
                     posiWellIDs.Add(new Tuple<int, int>(well.Row, well.Column));
                 }

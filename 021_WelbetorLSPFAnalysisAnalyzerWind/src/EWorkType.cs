@@ -11,5 +11,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         LostReference = 8,
         NotSpecified = 16,
         ReferenceNone = 32,
+        // Mask images of other detect settings (ImagingMethodViewModel counts them among the valid inputs).
+        MaskImage = 64,
     }
 }

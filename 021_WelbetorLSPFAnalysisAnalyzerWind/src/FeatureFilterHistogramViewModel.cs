@@ -202,7 +202,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 this.ImagingMethodViewModel.Parameters
                 .Where(param => param is RangeValueDataDecimalViewModel)
                 .Select(param => param as RangeValueDataDecimalViewModel)
-                .First().Clone();
+                .First().Clone() as RangeValueDataDecimalViewModel;
         }
 
         /// <summary>

@@ -266,7 +266,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 
 			foreach (var grouplist in featureGroupList) {
 				// All three groups always contribute, each applying the same selected functions.
-				list.AddRange(grouplist.Value.GetFeatureInfo(this.DetectName, selectedFuncList, isMultiple: true, singleValueOnly: false));
+				list.AddRange(grouplist.Value.GetFeatureInfo(this.DetectName, selectedFuncList, true, false));
 			}
 			return list;
 		}

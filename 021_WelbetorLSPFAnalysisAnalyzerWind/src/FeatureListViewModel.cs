@@ -12,7 +12,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// <summary>
     /// フィーチャリストのViewModel
     /// </summary>
-    public class FeatureListViewModel : PF.ControlLibrary.ViewModelBase
+    public class FeatureListViewModel : ViewModelBase
     {
         #region メンバー(プロパティ)
 

@@ -12,7 +12,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// <summary>
     /// 詳細設定リストのViewModel
     /// </summary>
-    public class GateSettingViewModel : PF.ControlLibrary.ViewModelBase
+    public class GateSettingViewModel : ViewModelBase
     {
         #region メンバー(プロパティ)
 

@@ -1823,7 +1823,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
             }
 
-            ScreenImageManager.SetImageData(dst, images, contrastParam.Item1);
+            ScreenImageManager.SetImageData(dst, images, contrastParam.Item1, ScreenImageManager.OutputFormat.BGRA);
         }
 
         private Tuple<List<IScreenImageParameter>, List<int>> GetContrastParameter(Dictionary<int, PFAnalysis.Model.ImageData> imageDic)

@@ -16,6 +16,7 @@ using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFData.MetaData;
 using Welbetor.LS.PFImage;
+using RelationshipType = Welbetor.LS.PFAnalysis.Region.RelationshipType;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

@@ -79,8 +79,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				this.RaisePropertyChanged("ViewImageSourceDic");
 				// The size is read again after every change to the image or the dictionary, so
 				// ImageWidth and ImageHeight follow whichever of the two was set last.
-				ImageWidth = GetImageWidth(this.viewImage, this.viewImageSourceDic);
-				ImageHeight = GetImageHeight(this.viewImage, this.viewImageSourceDic);
+				ImageWidth = ImageViewBaseViewModel.GetImageWidth(this.viewImage, this.viewImageSourceDic);
+				ImageHeight = ImageViewBaseViewModel.GetImageHeight(this.viewImage, this.viewImageSourceDic);
 			}
 		}
 
@@ -94,8 +94,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			{
 				this.viewImage = value;
 				this.RaisePropertyChanged("ViewImage");
-				ImageWidth = GetImageWidth(this.viewImage, this.viewImageSourceDic);
-				ImageHeight = GetImageHeight(this.viewImage, this.viewImageSourceDic);
+				ImageWidth = ImageViewBaseViewModel.GetImageWidth(this.viewImage, this.viewImageSourceDic);
+				ImageHeight = ImageViewBaseViewModel.GetImageHeight(this.viewImage, this.viewImageSourceDic);
 			}
 		}
 

@@ -252,7 +252,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             switch (protocol.ChannelSetting.ZTarget)
             {
-                case AnalysisZTargetType.SingleZPlane:
+                case ZTargetEnum.TwoD:
                     // Fixing the protocol Z maximum at 1 overrides the block's ZMax through the
                     // ZMax property.
                     ZMax_protocol = 1;
@@ -274,7 +274,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             IEnumerable<int> zList;
             // With a single Z plane the selector offers only plane 1, whatever the block's Z
             // range.
-            if (protocol.ChannelSetting.ZTarget == AnalysisZTargetType.SingleZPlane)
+            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD)
             {
                 List<int> index = new List<int> { 1 };
                 zList = index;

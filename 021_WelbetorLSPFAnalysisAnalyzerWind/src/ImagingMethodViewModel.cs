@@ -665,7 +665,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var condition = Tuple.Create(WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget, MethodName);
                 bool disableCondition = DisabledFeatureFilterSet.Contains(condition);
 
-                if ((AnalysisMethodType == AnalysisMethodType.MLFilter && !disableCondition) || MethodName == AnalysisMethodName.Nuclear || MethodName == AnalysisMethodName.Spot
+                if ((AnalysisMethodType == AnalysisMethodType.MLMethod && !disableCondition) || MethodName == AnalysisMethodName.Nuclear || MethodName == AnalysisMethodName.Spot
                      || MethodName == AnalysisMethodName.Dot || MethodName == AnalysisMethodName.Line || MethodName == AnalysisMethodName.Plane
                      )
                 {

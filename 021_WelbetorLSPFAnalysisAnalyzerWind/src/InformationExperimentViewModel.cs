@@ -93,7 +93,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 		internal object[] KEY_REAGENTNAME       = new object[] { PROPERTYNAME_REAGENTNAME,      TYPE_STRINGVALUE,           INIT_STRINGVALUE };
 		internal object[] KEY_DOSEAMOUNT        = new object[] { PROPERTYNAME_DOSEAMOUNT,       TYPE_DOUBLEVALUE,           0.0 };
 		internal object[] KEY_GRAPHSERIES       = new object[] { PROPERTYNAME_GRAPHSERIES,      TYPE_INTVALUE,              0 };
-		internal object[] KEY_CONTROLTYPE       = new object[] { PROPERTYNAME_CONTROLTYPE,      TYPE_CONTROLTYPEVALUE,      ControlType.TEST.ToString() };
+		internal object[] KEY_CONTROLTYPE       = new object[] { PROPERTYNAME_CONTROLTYPE,      TYPE_CONTROLTYPEVALUE,      ControlType.Test.ToString() };
 		internal object[] KEY_CELLNAME          = new object[] { PROPERTYNAME_CELLNAME,         TYPE_STRINGVALUE,           INIT_STRINGVALUE };
 		internal object[] KEY_SAMPLEVOLUME      = new object[] { PROPERTYNAME_SAMPLEVOLUME,     TYPE_DOUBLEVALUE,           0.0 };
 		internal object[] KEY_REAGENTVOLUME     = new object[] { PROPERTYNAME_REAGENTVOLUME,    TYPE_DOUBLEVALUE,           0.0 };
@@ -309,7 +309,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 		}
 
 		internal Dictionary<String, ControlType> ControlTypeDic = new Dictionary<string, ControlType>( ) {
-			{"test", ControlType.TEST }, { "none", ControlType.TEST }, { "negative", ControlType.NEGATIVE }, { "positive", ControlType.POSITIVE }
+			{"test", ControlType.Test }, { "none", ControlType.Test }, { "negative", ControlType.Negative }, { "positive", ControlType.Positive }
 		 };
 
 		internal bool Save() {
@@ -334,7 +334,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 							case PROPERTYNAME_CONTROLTYPE:
 								// Matching ignores case. "none" and any unknown text both become
 								// TEST.
-								getWell.First().ControlType = ControlTypeDic.ContainsKey( DataSet.Tables[(string)( (object[])fix )[0]].Rows[rCnt].ItemArray[cCnt].ToString().ToLower() )? ControlTypeDic[ DataSet.Tables[(string)( (object[])fix )[0]].Rows[rCnt].ItemArray[cCnt].ToString().ToLower()] : ControlType.TEST;
+								getWell.First().ControlType = ControlTypeDic.ContainsKey( DataSet.Tables[(string)( (object[])fix )[0]].Rows[rCnt].ItemArray[cCnt].ToString().ToLower() )? ControlTypeDic[ DataSet.Tables[(string)( (object[])fix )[0]].Rows[rCnt].ItemArray[cCnt].ToString().ToLower()] : ControlType.Test;
 								break;
 							case PROPERTYNAME_CELLNAME:
 								getWell.First().CellName = DataSet.Tables[(string)( (object[])fix )[0]].Rows[rCnt].ItemArray[cCnt].ToString();

@@ -390,7 +390,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // Re-selecting the current block refreshes its scale line after the well lists are
             // cleared.
             if (MetaDataViewModel.SelectedBlockViewModel != null)
-            { MetaDataViewModel.ChangeSelectedBlock(MetaDataViewModel.SelectedBlockViewModel.Block); }
+            { MetaDataViewModel.ChangeSelectedBlock(MetaDataViewModel.SelectedBlockViewModel.Block, true); }
 
             // Analysis情報のリセット
             analysisViewModel.Reset();

@@ -223,7 +223,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 SelectWell, null, FIndex, FieldMapViewModel.EMode.Single, ChangeField);
 
             ZIndexSelecterViewModel.Initialize(WindowItemProvider.ViewMeasurement,
-                ZTargetEnum.Z, null, ZIndex, ZIndexSelecterViewModel.EMode.Single,
+                ZTargetEnum.ThreeD, null, ZIndex, ZIndexSelecterViewModel.EMode.Single,
                 ChangeZ);
         }
 

@@ -227,9 +227,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 return new Tuple<bool, string>(false, "Name is too long. Max length is 50.");
             }
-            if (Utility.FileUtil.CheckInvalidCharInFileName(this.name) == false)
+            if (PF.Utility.FileUtil.CheckInvalidCharInFileName(this.name) == false)
             {
-                return new Tuple<bool, string>(false, Utility.FileUtil.Error_InvalidChar_Message);
+                return new Tuple<bool, string>(false, PF.Utility.FileUtil.Error_InvalidChar_Message);
             }
             return new Tuple<bool, string>(true, null);
         }

@@ -20,7 +20,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             All,
             Range,
-            Selection
+            Selection,
+            // The modes the range view models also name (RangeTimeViewModel, ReportMultiItemViewModel); this view offers the three above.
+            Select,
+            Clipping
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
             get {
                 // With NoZ every class counts as a single slice, shown as "1" whatever the
                 // polygons hold.
-                if (zTarget == ZTargetEnum.NoZ) {
+                if (zTarget == ZTargetEnum.TwoD) {
                     return "1";
                 }
                 else {
@@ -135,7 +135,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 
         public string Z_Tooltip {
             get {
-                if (zTarget == ZTargetEnum.NoZ) {
+                if (zTarget == ZTargetEnum.TwoD) {
                     return "1";
                 }
                 else {

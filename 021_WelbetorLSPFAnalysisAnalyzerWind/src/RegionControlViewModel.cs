@@ -6,6 +6,7 @@ using System.Windows.Media;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Region;
+using RelationshipType = Welbetor.LS.PFAnalysis.Region.RelationshipType;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

@@ -18,6 +18,7 @@ using System.Threading;
 using System.Collections.ObjectModel;
 using Welbetor.LS.PFAnalysis.Region;
 using PFUtility;
+using RelationshipType = Welbetor.LS.PFAnalysis.Region.RelationshipType;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>

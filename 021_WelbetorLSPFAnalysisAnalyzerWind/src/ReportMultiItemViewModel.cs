@@ -15,6 +15,7 @@ using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFAnalysis.Region;
 using Welbetor.LS.PFData.MetaData;
 using Channel = Welbetor.LS.PFData.MetaData.Channel;
+using RelationshipType = Welbetor.LS.PFAnalysis.Model.RelationshipType;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -692,7 +693,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     infoList.Add(new LinkInfoViewModel()
                     {
                         Source = subLinkSetting,
-                        IsOutput = subLinkSetting.Relationship == RelationshipType.Or, // For Or relationship.
+                        IsOutput = subLinkSetting.Relationship == RelationshipType.OR, // For Or relationship.
                         LabelVal = (byte)(i+2),
                     });
                     infoList.Add(LinkInfoViewModel.CreateBoundaryInfo());
@@ -768,7 +769,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             ChannelSetting analysisSetting = (ChannelSetting)WindowItemProvider.ViewMeasurement.Protocol.Source.ChannelSetting.Clone();
 
-            this.Is3D = analysisSetting.ZTarget != ZTargetType.Off; 
+            this.Is3D = analysisSetting.ZTarget != ZTargetEnum.NONE; 
             
 
             int channelCount = contrastSettingViewModel.ChannelImagePresentationParams.Count;

@@ -1837,7 +1837,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                             SoftwareStatus prev = StatusProvider.Status;
                             StatusProvider.Status = SoftwareStatus.Busy;
 
-                            CommonWindowViewModel.OpenTrainWindowBase(true, true, true, false, this.SettingProvider.SystemSetting.PythonSetting, this.SettingProvider.DeepLearningEngineSetting, owner: GetTargetWindow(this));
+                            CommonWindowViewModel.OpenTrainWindowBase(true, true, true, false, this.SettingProvider.SystemSetting.PythonSetting, this.SettingProvider.DeepLearningEngineSetting, null, null, null, owner: GetTargetWindow(this));
 
                             StatusProvider.Status = prev;
                         },
@@ -2878,7 +2878,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             StatusProvider.Status = SoftwareStatus.Busy | SoftwareStatus.WindowOpen;
 
             var vm = new RangeWellsViewModel();
-            vm.Initialize(WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.AnalysisWells, isUiEnable: true);
+            vm.Initialize(WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.AnalysisWells);
 
             var window = new RangeWellsWindow { Owner = GetTargetWindow(this), DataContext = vm };
             bool? result = window.ShowDialog();
@@ -2900,7 +2900,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             StatusProvider.Status = SoftwareStatus.Busy | SoftwareStatus.WindowOpen;
 
             var vm = new RangeTimeViewModel();
-            vm.Initialize(WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.AnalysisTimePoints, isUiEnable: true);
+            vm.Initialize(WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.AnalysisTimePoints);
 
             var window = new RangeTimeWindow { Owner = GetTargetWindow(this), DataContext = vm };
             bool? result = window.ShowDialog();
@@ -2929,7 +2929,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var analysisFields = this.WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.AnalysisFields;
             var analysisWells = this.WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.AnalysisWells;
             var channelSetting = this.WindowItemProvider.EditProtocol.Source.ChannelSetting;
-            vm.Initialize(measurement, analysisFields, analysisWells, channelSetting, isUiEnable: true);
+            vm.Initialize(measurement, analysisFields, analysisWells, channelSetting);
 
             var window = new RangeFieldsWindow { Owner = GetTargetWindow(this), DataContext = vm };
             bool? result = window.ShowDialog();
@@ -2953,8 +2953,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var targetEnum = this.WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget;
             vm.Initialize(
                 WindowItemProvider.EditProtocol.Source.AnalysisRangeSetting.AnalysisZStack,
-                targetEnum, 
-                isUiEnable: true);
+                targetEnum);
 
             var window = new RangeZWindow { Owner = GetTargetWindow(this), DataContext = vm };
             bool? result = window.ShowDialog();
@@ -3795,7 +3794,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // opened.
             if (reOpenObj.Item2.AnalysisFolder == "")
             {
-                this.DataTabViewModel.OpenMeasurement(measurementFolderPath, reOpenObj.Item2.BlockID);
+                this.DataTabViewModel.OpenMeasurement(measurementFolderPath, reOpenObj.Item2.BlockID, null, (int)DataTabViewModel.OpenMode.Protocol);
 
                 // Channel設定
                 this.SetChannelSettingForDeepLearningReOpen(reOpenObj);
@@ -3859,7 +3858,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var srcExInfo = this.WindowItemProvider.ViewMeasurement.ExSource;
                 var metaBlock = this.WindowItemProvider.ViewMeasurement.GetMeasurementBlock(newChannelSetting);
 
-                var protocolResult = ProtocolProvider.ConvertProtocol(newProtocol, srcInfo, srcExInfo, this.AccountProvider.Account.UserName);
+                var protocolResult = ProtocolProvider.ConvertProtocol(newProtocol, srcInfo, srcExInfo, this.AccountProvider.Account.UserName, true);
                 this.WindowItemProvider.EditProtocol.SetProtocol(protocolResult.Item1,false);
                 this.SetProtocolToViewer(true, true, PropertyViewerViewModel.TabName.Protocol); // プロトコルビューワ向けに毎回設定
             }

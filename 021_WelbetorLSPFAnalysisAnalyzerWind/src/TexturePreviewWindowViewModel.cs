@@ -890,7 +890,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             RangeSetting = protocol.AnalysisRangeSetting;
 
-            ImageLocationControl.ImageLocationControl.UpdateCanSelectFieldEachWell(RangeSetting.AnalysisFields, containerInfo, ref fieldIndexOfAnalysisRange);
+            ImageLocationControl.UpdateCanSelectFieldEachWell(RangeSetting.AnalysisFields, containerInfo, ref fieldIndexOfAnalysisRange);
             // The null check on SelectWell comes before ContainsKey, since a Dictionary key lookup
             // with null throws.
             var ignoreList = fieldIndexOfAnalysisRange != null && fieldIndexOfAnalysisRange.ContainsKey(SelectWell) ?

@@ -361,7 +361,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         }
         
         //リアル解析結果をバッチ解析をするときは、ロックを入れる。
-        public void AddAnalysisJob(ProtocolProvider editProtocol, string protocolName, string suffix, string measurementPath, NetworkNode networkNode)
+        public void AddAnalysisJob(ProtocolProvider editProtocol, string protocolName, string suffix, string measurementPath, NetworkNode networkNode = null)
         {
             lock (this.lockObject)
             {

@@ -254,7 +254,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // gives 1.0 µm.
             return MeasurementDataAccesor.GetPixelSizePerMicro(block) * binningFactor;
         }
-        public static System.Collections.Generic.List<ImageInfo> GetImageInfoListFromMeasurementBlock(MeasurementBlock block, ChannelSetting chSetting, int col, int row, int? field, int? time, int? z, int? ch, string projection, int paramKey = 1)
+        public static System.Collections.Generic.List<ImageInfo> GetImageInfoListFromMeasurementBlock(MeasurementBlock block, ChannelSetting chSetting, int col, int row, int? field, int? time, int? z, int? ch = null, string projection = "NotSpecified", int paramKey = 1)
         {
             // Extended blocks pick their image list from the channel setting. Tile plus absolute
             // time gives tile images for paramKey. Tile with another time target gives correction

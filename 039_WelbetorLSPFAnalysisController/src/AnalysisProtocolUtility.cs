@@ -747,7 +747,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // Cloned so the caller's range setting is not altered.
             var analysisRangeSetting = (AnalysisRangeSetting)targetProtocol.AnalysisRangeSetting.Clone();
 
-            if (targetProtocol.ChannelSetting.ZTarget == ZTargetEnum.Z)
+            if (targetProtocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD)
             {
                 // Z-target analysis needs at least two slices in range. With fewer, the Z range
                 // falls back to the whole stack with step 1.
@@ -1024,7 +1024,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     // the stack size.
                     zSetting.Step = RoundValue(importProtocol.AnalysisRangeSetting.AnalysisZStack.Step, 1, block.ZMax - block.ZMin + 1);
                 }
-                else if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.Z)
+                else if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD)
                 {
                     MinMax<int> zRange = importProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackRange;
                     // For the Z target, min and max are kept at least one slice apart at the block
@@ -1170,9 +1170,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
             }
 
-            if (ch.ProjectionParameterDic.ContainsKey(ParameterTarget.ZProjection))
+            if (ch.ProjectionParameterDic.ContainsKey(ParameterTarget.Z))
             {
-                var parameter = ch.ProjectionParameterDic[ParameterTarget.ZProjection];
+                var parameter = ch.ProjectionParameterDic[ParameterTarget.Z];
                 // A file-priority projection stays file-priority only if the meta channel holds a
                 // projection of the same type.
                 if (parameter.IsPriorityToFile)
@@ -1231,7 +1231,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 {
                     ch.ZProjection = GetDefaultProjectionType(metaCh);
                 }
-                else if (setting.ZTarget == ZTargetEnum.Z || setting.ZTarget == ZTargetEnum.MIP)
+                else if (setting.ZTarget == ZTargetEnum.ThreeD || setting.ZTarget == ZTargetEnum.MIP)
                 {
                     ch.ZProjection = ProjectionType.None;
                 }
@@ -1268,17 +1268,17 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 Tuple<AnalysisZStack, IProjectionParameter> zParameter = DefaultProtocolCreator.GetZProjectionParameter(ch, metaCh);
                 ch.AnalysisZStack = zParameter.Item1;
-                ch.ProjectionParameterDic.Remove(ParameterTarget.ZProjection);
+                ch.ProjectionParameterDic.Remove(ParameterTarget.Z);
                 if (zParameter.Item2 != null)
                 {
-                    ch.ProjectionParameterDic.Add(ParameterTarget.ZProjection, zParameter.Item2);
+                    ch.ProjectionParameterDic.Add(ParameterTarget.Z, zParameter.Item2);
                 }
             }
         }
 
         private static ProjectionType GetDefaultProjectionType(Channel metaCh)
         {
-            ProjectionType result = ProjectionType.MaximumIntensity;
+            ProjectionType result = ProjectionType.MaxIP;
             if (metaCh.ProjectionList.Count > 0)
             {
                 // Enum.Parse throws if the file's projection name is not a ProjectionType member.
@@ -1802,7 +1802,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             // Under the Z target, features are converted to 3D; otherwise to 2D. A false return
             // means the feature cannot be converted, and the caller drops it.
-            bool isChange = ztarget == ZTargetEnum.Z ? FeatureUtility.ChangeFeatureInfo2DTo3D(feature) : FeatureUtility.ChangeFeatureInfo3DTo2D(feature);
+            bool isChange = ztarget == ZTargetEnum.ThreeD ? FeatureUtility.ChangeFeatureInfo2DTo3D(feature) : FeatureUtility.ChangeFeatureInfo3DTo2D(feature);
 
             if (isChange)
             {
@@ -2048,7 +2048,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private static void CheckLogicGate(GateSetting setting, ref List<GateInfo> removeList)
         {
             // Delete a logic gate that includes a parent node that does not exist in the list of nodes.
-            List<GateInfo> logicList = setting.GateInfoList.Where(item => item.GateAnalysis == GateAnalysisType.Logic && item.LogicGateParameter.CalcNode != null).ToList();
+            List<GateInfo> logicList = setting.GateInfoList.Where(item => item.GateAnalysis == GateAnalysisType.LogicGate && item.LogicGateParameter.CalcNode != null).ToList();
             HashSet<GateInfo> alreadySet = new HashSet<GateInfo>();
             bool isChanged;
             // Repeats until no new logic gate is added, so chains of logic gates depending on

@@ -175,7 +175,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
     {
       // A single slice (or zero) has nothing to project, so the default is MIP only when the stack
       // is deeper than one slice.
-      var proType = zMax > 1 ? ProjectionType.MIP : ProjectionType.None;
+      var proType = zMax > 1 ? ProjectionType.MaxIP : ProjectionType.None;
       // On a Normal block that analyses slices or layers, a channel with original data is never
       // projected, and the file's projection list is ignored.
       if (blockType == MeasurementBlockType.Normal

@@ -131,13 +131,7 @@ namespace Welbetor.LS.ICM.Model.Models
         LoaderOpen,
         AnalyzingOnly,
         TipRackReading,
-        Sampling,
-        // Names the action items use for states above: Measuring is Recording (their
-        // status text reads "Recording"), Aborting is StopWaiting (shown as "Stop Waiting").
-        Measuring = Recording,
-        Aborting = StopWaiting,
-        // No measurement running (the loader hides its notice only then).
-        Ready = Idle
+        Sampling
     }
 
     public enum EOperationMode
@@ -165,9 +159,7 @@ namespace Welbetor.LS.ICM.Model.Models
     public enum EPeakDetectionMode
     {
         Single,
-        Double,
-        // The name the cover-glass measurement uses: detection with two peaks.
-        TwoPeaks = Double
+        Double
     }
 
     /// <summary>
@@ -260,10 +252,7 @@ namespace Welbetor.LS.ICM.Model.Models
         GlassLower,
         GlassUpper,
         Medium_Air,
-        Air_Immersion,
-        // Names the action items use for the cover glass's bottom (lower) surface.
-        Botm = GlassLower,
-        BottomSurface = GlassLower
+        Air_Immersion
     }
 
     public enum ETubePumpType

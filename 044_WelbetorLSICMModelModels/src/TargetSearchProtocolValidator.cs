@@ -581,7 +581,7 @@ namespace Welbetor.LS.ICM.Model.Models
             bool isCenterOk = true;
             // Center is required only when imaging has more than one Z slice, the analysis Z
             // target is Slectable, and the method is CenterTexture.
-            if (imaging.ZSetting.Slices > 1 && measure.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slectable &&
+            if (imaging.ZSetting.Slices > 1 && measure.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slice &&
                 analyzedAreaParameter.AreaDeterminationMethod == AreaDeterminationMethod.CenterTexture)
             {
                 isCenterOk = features.HasCenterFeature;
@@ -698,7 +698,7 @@ namespace Welbetor.LS.ICM.Model.Models
             var analysisProtocol = item.AnalysisProtocol;
             if (imagingProtocol.ZSetting.Slices > 1 &&
                 imagingProtocol.FocusSetting.IsSoftFocusEnabled &&
-                analysisProtocol.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slectable
+                analysisProtocol.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slice
                 )
             {
                 returnCode = ValidationCode.ProhibitedImageAF_SearchForMeasure;
@@ -735,7 +735,7 @@ namespace Welbetor.LS.ICM.Model.Models
             var imagingProtocol = item.MeasurementProtocol.ImagingProtocol;
             var analysisProtocol = item.AnalysisProtocol;
             if (imagingProtocol.ZSetting.Slices > 1 &&
-                analysisProtocol.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slectable &&
+                analysisProtocol.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slice &&
                 analysisProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackTarget != ZStackTargetType.Average)
             {
                 returnCode = ValidationCode.Prohibited3DRangeAnalysis_SearchForMeasure;

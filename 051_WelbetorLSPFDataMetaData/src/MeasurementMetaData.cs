@@ -368,7 +368,7 @@ namespace Welbetor.LS.PFData.MetaData
         /// <param name="col">ウェル列番号</param>
         /// <param name="row">ウェル行番号</param>
         /// <returns></returns>
-        public List<MeasurementLog> GetMeasurementLogList(string type, int? col, int? row)
+        public List<MeasurementLog> GetMeasurementLogList(string type = null, int? col = null, int? row = null)
         {
             List<int> wellIDList = null;
 

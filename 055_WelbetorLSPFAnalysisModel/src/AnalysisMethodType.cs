@@ -100,5 +100,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         DetectionFilter,
         ShadingReduction,
         ShadingReductionBK,
+        PreAssemble,
     }
 }

@@ -5,7 +5,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Z,
         Field,
         Timepoint,
-        ZProjection = Z,
     }
 
     /// <summary>
@@ -32,7 +31,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         EDF,
         OPCI,
-        MIP = MaxIP,
-        MaximumIntensity = MaxIP,
     }
 }

@@ -23,7 +23,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Single,
         Link,
         Object,
-        Node = Single,
     }
 
     public enum RelationshipType
@@ -48,9 +47,5 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         S1 = 1,
         S2, S3, S4,
-        Q1 = S1,
-        Q2 = S2,
-        Q3 = S3,
-        Q4 = S4, 
     }
 }

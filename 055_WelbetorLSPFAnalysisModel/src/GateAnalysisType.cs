@@ -51,13 +51,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Multi_linear,
         AssemblyGate,
         ObjectSorting,
-        LinearGate = Linear,
-        LinearX = Linear,
-        LogicAnalysis = LogicGate,
-        QuadTree = Quadtree,
-        QuadTreeWithHinge = QuadtreeWithHinge,
-        Joining = MLFeature,
-        DeepLearning = DeepImage,
-        Logic = LogicGate,
     }
 }

@@ -10,7 +10,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         Linear,
         Logarithmic,
-        Log = Logarithmic,
-        Linig = Linear,
     }
 }

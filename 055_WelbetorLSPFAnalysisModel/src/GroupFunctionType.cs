@@ -36,7 +36,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Region,
         Plus,
         CountNotNull,
-        Standard_Deviation = StandardDeviation,
         SingleRegion = 10,
         COUNT = Count,
     }

@@ -99,7 +99,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             }
         }
 
-        public void SetT(int t, bool canEvent)
+        public void SetT(int t, bool canEvent = true)
         {
             this.T = t;
             if (canEvent)

@@ -16,7 +16,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         All,
         Range,
         Selection,
-        // The name the analyzer's views use for Selection.
-        Select = Selection,
     }
 }

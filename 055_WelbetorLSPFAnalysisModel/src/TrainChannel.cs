@@ -100,6 +100,8 @@ namespace Welbetor.LS.PFAnalysis.Model
 
         public ZTargetEnum ZTarget { get; set; }
 
+        public TTargetEnum TTarget { get; set; }
+
         public static TrainChannelList GetInstance(XElement element)
         {
             XNamespace ns = PFSchemaUtil.NS;
@@ -114,6 +116,11 @@ namespace Welbetor.LS.PFAnalysis.Model
             {
                 result.ZTarget = (ZTargetEnum)Enum.Parse(typeof(ZTargetEnum), zTarget.Value);
             }
+            var tTarget = element.Attribute(ns + "TTarget");
+            if (tTarget != null)
+            {
+                result.TTarget = (TTargetEnum)Enum.Parse(typeof(TTargetEnum), tTarget.Value);
+            }
             foreach (var item in element.Elements(ns + TrainChannel.Element_Name))
             {
                 result.Add(TrainChannel.GetInstance(item));
@@ -127,6 +134,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             var result = new XElement(ns + Element_Name);
             result.SetAttributeValue(ns + "FTarget", FTarget);
             result.SetAttributeValue(ns + "ZTarget", ZTarget);
+            result.SetAttributeValue(ns + "TTarget", TTarget);
             foreach (var item in this)
             {
                 result.Add(item.GetElement());
@@ -136,7 +144,7 @@ namespace Welbetor.LS.PFAnalysis.Model
 
         public object Clone()
         {
-            var ret = new TrainChannelList { FTarget = FTarget, ZTarget = ZTarget };
+            var ret = new TrainChannelList { FTarget = FTarget, ZTarget = ZTarget, TTarget = TTarget };
             ret.AddRange(this.Select(item => item.Clone() as TrainChannel));
             return ret;
         }

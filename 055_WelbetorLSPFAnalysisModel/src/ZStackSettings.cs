@@ -6,7 +6,7 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         All,
         Range,
-        // Names DeepImageResponseProvider uses: all slices, and a range with a step.
+        // Further targets: the average of the slices, one layer, and the view's stack.
         Average = 2,
         SingleLayer = 3,
         View = 4,
@@ -22,12 +22,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Slice,
         Abusolute = 3,
         MIP,
-        // Names other parts use for the same targets.
-        FirstFrame = TwoD,
-        NoZ = TwoD,
-        Z = ThreeD,
-        All = ThreeD,
-        Slectable = Slice,
         Active = 5,
         Static,
         ZSelect,

@@ -621,6 +621,16 @@ namespace Welbetor.LS.PF.ControlLibrary
             ScrollChanged(scrollViewerRect, imageViewerRect);
         }
 
+        /// <summary>
+        /// Scrolls to the given offsets (those ScrollChanged reports in its first rectangle), so another view can
+        /// follow this one.
+        /// </summary>
+        public void ChangeViewLocation(double horizontalOffset, double verticalOffset)
+        {
+            this.scrollViewer.ScrollToHorizontalOffset(horizontalOffset);
+            this.scrollViewer.ScrollToVerticalOffset(verticalOffset);
+        }
+
         // 画像上をクリックしたとき
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {

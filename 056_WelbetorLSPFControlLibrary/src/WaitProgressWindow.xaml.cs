@@ -336,6 +336,55 @@ namespace Welbetor.LS.PF.ControlLibrary
             this.SubProgress.Visibility = isShowSecondProgress ? Visibility.Visible : Visibility.Collapsed;
         }
 
+        private int progressValue;
+        private int progressMaximum;
+
+        /// <summary>
+        /// Count of the work done; with ProgressMaximum it sets Percentage.
+        /// </summary>
+        public int ProgressValue
+        {
+            get { return progressValue; }
+            set { progressValue = value; this.UpdatePercentageFromProgress(); }
+        }
+
+        /// <summary>
+        /// Count of the whole work; with ProgressValue it sets Percentage.
+        /// </summary>
+        public int ProgressMaximum
+        {
+            get { return progressMaximum; }
+            set { progressMaximum = value; this.UpdatePercentageFromProgress(); }
+        }
+
+        /// <summary>
+        /// Set by the caller when it has changed ProgressValue.
+        /// </summary>
+        public bool ProgressValuechanged { get; set; }
+
+        /// <summary>
+        /// The progress bar shows the done share (the opposite of IndeterminateProgress).
+        /// </summary>
+        public bool DefiniteProgress
+        {
+            get { return !this.MainProgress.IsIndeterminate; }
+            set { this.MainProgress.IsIndeterminate = !value; }
+        }
+
+        /// <summary>
+        /// The progress bar runs without a known share.
+        /// </summary>
+        public bool IndeterminateProgress
+        {
+            get { return this.MainProgress.IsIndeterminate; }
+            set { this.MainProgress.IsIndeterminate = value; }
+        }
+
+        private void UpdatePercentageFromProgress()
+        {
+            this.Percentage = this.progressMaximum > 0 ? this.progressValue * 100 / this.progressMaximum : 0;
+        }
+
         /// <summary>
         /// Whether the Cancel button is shown (as the constructor's isShowCancel).
         /// </summary>
@@ -370,6 +419,14 @@ namespace Welbetor.LS.PF.ControlLibrary
             return this.resultTemp;
         }
 
+
+        /// <summary>
+        /// Runs the work while the dialog is shown (as ShowDialog(Func&lt;object&gt;)); the work's result.
+        /// </summary>
+        public object Main(Func<object> act)
+        {
+            return this.ShowDialog(act);
+        }
 
         private Action cancelAction = () => { };
         /// <summary>

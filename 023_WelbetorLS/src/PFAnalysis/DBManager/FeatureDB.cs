@@ -577,7 +577,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager {
 		/// </summary>
 		/// <param name="field">オブジェクトが含まれるフィールド数</param>
 		/// <returns></returns>
-		public List<ObjectData> SelectObjectInField( string objName, int measurementID, int column, int row, int field, int timepoint, int? z, bool getLink = false ) {
+		public List<ObjectData> SelectObjectInField( string objName, int measurementID, int column, int row, int field, int timepoint, int? z = null, bool getLink = false ) {
 			if( this.featureDataBase == null )
 				return new List<ObjectData>();
 

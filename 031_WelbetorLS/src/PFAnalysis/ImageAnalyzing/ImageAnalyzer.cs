@@ -328,7 +328,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
             // Timepoints run in parallel only when three things hold: tracking is Trajectory, the
             // Z target is not Z, and the OS is 64-bit. Every other combination runs timepoints one
             // after another on a single shared objectDic.
-            if (trackType == TimeAnalysisType.Trajectory && zType != ZTargetEnum.Z && Environment.Is64BitOperatingSystem) {
+            if (trackType == TimeAnalysisType.Trajectory && zType != ZTargetEnum.ThreeD && Environment.Is64BitOperatingSystem) {
                 this.analysisImageObjectCoreTimeRange = this.AnalysisImageObjectCoreInParalell;
             } else {
                 this.analysisImageObjectCoreTimeRange = this.AnalysisImageObjectCoreInSeries;
