@@ -298,7 +298,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var measurementBlock = WindowItemProvider.ViewMeasurement.MeasurementBlock;
                 var analysisZStack = WindowItemProvider.ViewMeasurement.AnalysisData.Protocol.AnalysisRangeSetting.AnalysisZStack;
                 var zTarget = WindowItemProvider.ViewMeasurement.AnalysisData.Protocol.ChannelSetting.ZTarget;
-                var currentZList = TrainSettingProvider.GetZList(measurementBlock, analysisZStack, zTarget, ref stepZ);
+                var currentZList = TrainSettingProvider.GetZList(measurementBlock, analysisZStack, zTarget, out stepZ);
                 // Packs the first Z, the last Z and the step that GetZList set through ref.
                 var scaleZAndZIndexAndStepZ = new Tuple<int, int, int>(currentZList.First(), currentZList.Last(), stepZ);
                 

@@ -1911,12 +1911,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       Timepoint,
       Field,
       Z,
-      // The names the view models use for Init (the whole location is set: well, time point, field and Z).
-      All = Init,
-      Begin = Init,
-      Both = Init,
-      None = Init,
-      ChangeButtonState = Init
+      // Named by the view models (other versions' change types); this control raises none of them.
+      All,
+      Begin,
+      Both,
+      None,
+      ChangeButtonState
     }
     #endregion
   }

@@ -55,5 +55,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // run off it.
             Application.Current.Dispatcher.Invoke(action, null);
         }
+
+        /// <summary>
+        /// Written for the build (the base made it abstract): this gate shows its preview in PreviewGate, which
+        /// computes the labels itself; no single-preview analysis reports to it, so there is nothing to show here.
+        /// </summary>
+        public override void ShowSinglePreviewResult(object sender, EventArgs e)
+        {
+        }
     }
 }

@@ -591,7 +591,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // When the Z target type is O, only Z=1 is offered, matching the single-item zList
             // built below.
-            if (m.ChannelSetting.ZTarget == ChannelTargetType.O)
+            if (m.ChannelSetting.ZTarget == ZTargetEnum.TwoD)
             {
                 this.ZMax_protocol = 1;
             }
@@ -645,7 +645,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             IEnumerable<int> zList;
 
-            if (m.ChannelSetting.ZTarget == ChannelTargetType.O)
+            if (m.ChannelSetting.ZTarget == ZTargetEnum.TwoD)
             {
                 zList = new List<int>() { 1 };
             }

@@ -253,6 +253,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         Thumbnail,
         PastMap,
         Measurement,
+        // ImageViewerViewModel's fallback when no tab is selected.
+        RegionManager,
     }
 
     /// <summary>

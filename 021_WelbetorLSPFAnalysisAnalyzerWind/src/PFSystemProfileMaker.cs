@@ -5,6 +5,8 @@ using System.IO;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.AnalyzerWindows;
+using Welbetor.LS.ICM.Util;
+using VersionInfoCollecter = Welbetor.LS.PF.Utility.VersionInfoCollecter;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

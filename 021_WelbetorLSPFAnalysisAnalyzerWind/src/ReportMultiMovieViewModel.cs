@@ -26,7 +26,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <summary>
         /// 表示するprojectionList
         /// </summary>
-        private List<ProjectionType> projectionList = new List<ProjectionType>() { ProjectionType.MaxIP, ProjectionType.AveIP, ProjectionType.MinIP, ProjectionType.MaxIP };
+        private List<ProjectionType> projectionList = new List<ProjectionType>() { ProjectionType.MaxIP, ProjectionType.AveIP, ProjectionType.MinIP };
 
         /// <summary>
         /// Colony Finderで選択する投影法

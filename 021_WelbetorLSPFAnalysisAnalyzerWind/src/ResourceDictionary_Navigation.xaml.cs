@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Linq;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -28,7 +29,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // The last argument is zero here, unlike removal, which passes the view model's
                 // minimum selected count.
-                RangeSettingControl.ExcahngeIndex(listBox.SelectedItems, viewModel.UnselectedValueList, viewModel.SelectedValueList, 0);
+                RangeSettingControl.ExcahngeIndex(listBox.SelectedItems.Cast<int>(), viewModel.UnselectedValueList, viewModel.SelectedValueList, 0);
 
                 // Update SelectMode.
                 viewModel.UpdateSelectMode();
@@ -46,7 +47,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             if (listBox != null && viewModel != null)
             {
-                RangeSettingControl.ExcahngeIndex(listBox.SelectedItems, viewModel.SelectedValueList, viewModel.UnselectedValueList, viewModel.MinimumSelectedCount);
+                RangeSettingControl.ExcahngeIndex(listBox.SelectedItems.Cast<int>(), viewModel.SelectedValueList, viewModel.UnselectedValueList, viewModel.MinimumSelectedCount);
 
                 // Update SelectMode.
                 viewModel.UpdateSelectMode();                

@@ -1724,7 +1724,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 return;
             }
-            if (AppProvider.Current.StatusProvider.Status == STATUS.EDITOR_RUNNING)
+            if (AppProvider.Current.StatusProvider.Status == SoftwareStatus.EditingProtocol)
             {
                 return;
             }

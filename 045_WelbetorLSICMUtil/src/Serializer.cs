@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Text;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace Welbetor.LS.ICM.Util
@@ -21,6 +23,11 @@ namespace Welbetor.LS.ICM.Util
     /// 保存・読み込み先のフォルダ (型ごとに共有)
     /// </summary>
     public static string DefaultPath { get; set; }
+
+    /// <summary>
+    /// 保存する XML の先頭にスタイルシート (型名.xslt) の定義を入れるか (021 PFSystemProfileMaker は入れない)
+    /// </summary>
+    public bool IsStylesheetDefineInserted { get; set; } = true;
 
     /// <summary>
     /// DefaultPath の下の既定ファイル
@@ -84,7 +91,7 @@ namespace Welbetor.LS.ICM.Util
       Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
       using (var stream = File.Create(fileName))
       {
-        new XmlSerializer(typeof(T)).Serialize(stream, instance);
+        Write(stream);
       }
     }
 
@@ -96,8 +103,22 @@ namespace Welbetor.LS.ICM.Util
       Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(DefaultFileName)));
       using (var stream = File.Create(DefaultFileName))
       {
-        new XmlSerializer(typeof(T)).Serialize(stream, instance);
+        Write(stream);
       }
+    }
+
+    private void Write(Stream stream)
+    {
+      if (!IsStylesheetDefineInserted)
+      {
+        new XmlSerializer(typeof(T)).Serialize(stream, instance);
+        return;
+      }
+      var writer = new XmlTextWriter(stream, Encoding.UTF8) { Formatting = Formatting.Indented };
+      writer.WriteStartDocument();
+      writer.WriteProcessingInstruction("xml-stylesheet", "type=\"text/xsl\" href=\"" + typeof(T).Name + ".xslt\"");
+      new XmlSerializer(typeof(T)).Serialize(writer, instance);
+      writer.Flush();
     }
   }
 }
