@@ -312,11 +312,10 @@ namespace Welbetor.LS.PFAnalysis.Model
                 foreach (var item in TrainObjectInfoList)
                 {
                     double minWH = item.MaxX - item.MinX;
-                    double maxWH = item.MaxX - item.MinX;
+                    double maxWH = item.MaxY - item.MinY;
                     averageObjectSize += (minWH + maxWH) / 2;
                 }
-                // For example, objects with MaxX - MinX of 10 and 15 each add 10 and 15, giving 25
-                // / 2 = 12.5. The int cast then stores 12.
+                // Each object adds the mean of its width and height.
                 averageObjectSize /= TrainObjectInfoList.Count;
                 // The int cast truncates toward zero, so the stored size is always a whole number
                 // even though the property is decimal.

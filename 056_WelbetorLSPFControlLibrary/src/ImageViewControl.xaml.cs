@@ -815,6 +815,29 @@ namespace Welbetor.LS.PF.ControlLibrary
             this.InsertRectangle(0, name, x, y, width, height, color);
         }
 
+        /// <summary>四角形（塗り、枠線あり・なし）を設置する。
+        /// </summary>
+        /// <param name="name">矩形の名前.</param>
+        /// <param name="x">x座標（左）.</param>
+        /// <param name="y">y座標（上）.</param>
+        /// <param name="width">横幅.</param>
+        /// <param name="height">縦幅.</param>
+        /// <param name="fillColor">塗りの色.</param>
+        /// <param name="isBorder">枠線を付けるか否か.</param>
+        /// <param name="thickness">枠線の太さ.</param>
+        /// <param name="borderColor">枠線の色.</param>
+        public void AddRectangle(string name, double x, double y, double width, double height,
+            System.Windows.Media.Color fillColor, bool isBorder, double thickness, System.Windows.Media.Color borderColor)
+        {
+            this.InsertRectangle(0, name, x, y, width, height, fillColor);
+            if (isBorder)
+            {
+                System.Windows.Shapes.Rectangle rectangle = (System.Windows.Shapes.Rectangle)this.canvasElementDic[name];
+                rectangle.Stroke = new System.Windows.Media.SolidColorBrush(borderColor);
+                rectangle.StrokeThickness = thickness;
+            }
+        }
+
         /// <summary>ビューに四角形（ベタ塗り）を設置する
         /// </summary>
         /// <remarks>CS_InsertImageRectangle_ImageViewControl_V1</remarks>
@@ -942,6 +965,20 @@ namespace Welbetor.LS.PF.ControlLibrary
             }
             // An unknown name gives null rather than an exception.
             return null;
+        }
+
+        /// <summary>ビューコントロールのキー項目を、指定した座標（左上）へ移動する。
+        /// </summary>
+        /// <param name="name">移動する項目名.</param>
+        /// <param name="x">x座標（左）.</param>
+        /// <param name="y">y座標（上）.</param>
+        public void MoveCanvasItems(string name, double x, double y)
+        {
+            if (this.canvasElementDic.ContainsKey(name))
+            {
+                System.Windows.Controls.Canvas.SetLeft(this.canvasElementDic[name], x);
+                System.Windows.Controls.Canvas.SetTop(this.canvasElementDic[name], y);
+            }
         }
 
         /// <summary>ビューコントロールのキー項目を廃棄する。

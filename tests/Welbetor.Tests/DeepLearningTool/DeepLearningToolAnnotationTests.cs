@@ -23,7 +23,10 @@ namespace Welbetor.Tests
             {
                 var path = Path.Combine(folder, "annotation", "a.xml");
                 var annotation = new Annotation { PixelWidth = 64, PixelHeight = 32 };
+                annotation.TrainObjectInfoList.Add(new TrainObjectInfo { ID = 1, MinX = 0, MaxX = 10, MinY = 0, MaxY = 30 });
                 annotation.Save(path, true);
+                // The average object size is the mean of width and height.
+                Assert.Equal(20, (int)annotation.AverageObjectPixelSize);
 
                 var root = ManualAnnotationConverterViewModel.LoadXML(path);
                 Assert.Equal(Annotation.Element_Name, root.Name.LocalName);
