@@ -76,7 +76,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             EditItemDic.Add(EMachineType.CQV, cqvInfo);
 
             // This entry still reports MachineType ICM but is stored by handler type, so it is
-            // reached only when CurrentHandlingMachineType is Robot_SS2000.
+            // reached only when CurrentHandlingMachineType is SS2000.
             TargetEquipmentInfo info = new TargetEquipmentInfo
             {
                 MachineType = EMachineType.ICM,

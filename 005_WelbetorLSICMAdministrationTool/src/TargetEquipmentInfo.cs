@@ -516,8 +516,8 @@ namespace Welbetor.LS.ICM.AdministrationTool
 		/// <summary>
 		/// Lookup order for per-model methods, most specific first. For "GenDefault_" on an SS2000
 		/// handling type, the order is "GenDefault_" plus the handling type name, then
-		/// "GenDefault_CQ1", then plain "GenDefault_". For any other handling type the first name
-		/// uses the machine type instead. The CQ1 variant is the shared fallback before the
+		/// "GenDefault_CQ", then plain "GenDefault_". For any other handling type the first name
+		/// uses the machine type instead. The CQ variant is the shared fallback before the
 		/// unsuffixed name.
 		/// </summary>
 		protected virtual IEnumerable<string> GetExpectedMethodNames(string templateMethodName)

@@ -29,9 +29,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         /// フレームスキップ状態です。
         /// </summary>
         FRAMESKIP,
-        // Names of the model side (044): the same states as OK and FRAMESKIP, and three more.
-        Idle = OK,
-        FrameSkip = FRAMESKIP,
+        // States the model side (044) names.
         Busy,
         FrameCleaning,
         IncorrectSetting,

@@ -330,7 +330,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
 
                 var camera = ch.CameraSetting.Camera;
 
-                if (camera.IFunction.GetStatus() != ECameraStatus.Idle)
+                if (camera.IFunction.GetStatus() != ECameraStatus.OK)
                 {
                     if (!this.IsAcquisitionExit)
                         throw new ImageAcquisitionException(Resources.EXEC_ImageAcquisition_CameraStatus + this.acqPrmSetter.Status.ToString());
@@ -348,7 +348,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
                 // Recovery reruns the set-up only when the setter itself did not leave the camera
                 // idle, and not after an exit request. The nested EndSetCameraParameter can
                 // recurse into this path again.
-                if (this.acqPrmSetter.Status != ECameraStatus.Idle)
+                if (this.acqPrmSetter.Status != ECameraStatus.OK)
                 {
                     if (!this.IsAcquisitionExit)
                     {
@@ -813,7 +813,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
                     {
                         // A skipped frame on any live camera throws. The error is retryable until
                         // FASTTIME_RETRY_COUNT (3) retries have been made.
-                        if (chs.Exists((ch) => { return ch.CameraSetting.Camera.IFunction.GetStatus() == ECameraStatus.FrameSkip; }))
+                        if (chs.Exists((ch) => { return ch.CameraSetting.Camera.IFunction.GetStatus() == ECameraStatus.FRAMESKIP; }))
                         {
                             bool retry = retryCount < FASTTIME_RETRY_COUNT;
                             throw new ImageAcquisitionException(Resources.EXEC_ImageAcquisition_FRAMESKIP, retry, retryCount);
@@ -1778,7 +1778,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
                 try
                 {
                     status = camera.IFunction.GetStatus();
-                    if (status != ECameraStatus.Idle)
+                    if (status != ECameraStatus.OK)
                     {
                         throw new ImageAcquisitionException(Resources.EXEC_ImageAcquisition_CameraStatus + status.ToString());
                     }
