@@ -405,7 +405,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 if (this.addChartGateWindowCommand == null)
                 {
                     this.addChartGateWindowCommand = new RelayCommand(() =>
-                        AddChartGateWindowCommand_Exec(ECellChartMode.ScatterPlot),
+                        AddChartGateWindowCommand_Exec(ECellChartMode.Scatter),
                         () => CanExcuteAddGateBase());
                 }
                 return this.addChartGateWindowCommand;
@@ -676,7 +676,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Any type not handled above opens the chart editor, as a scatter plot unless it is a
             // histogram gate.
-            ECellChartMode mode = gateAnalysisType == GateAnalysisType.Linear ? ECellChartMode.Histogram : ECellChartMode.ScatterPlot;
+            ECellChartMode mode = gateAnalysisType == GateAnalysisType.Linear ? ECellChartMode.Histogram : ECellChartMode.Scatter;
             ChartGateWindowCommand_Exec(gateNodeViewModel.Name, gateNodeViewModel.Children.First().Source.GraphName, mode);
         }
 

@@ -273,7 +273,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     return;
                 }
 
-                if (vm.SelectedSeries == TimeAnalysisType.TIMEINSAMEREGION)
+                if (vm.SelectedSeries == TimeAnalysisType.TimeInSameRegion)
                 {
                     count++;
                 }

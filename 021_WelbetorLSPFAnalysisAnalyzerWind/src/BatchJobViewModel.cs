@@ -376,7 +376,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // A new job starts as not started, and its entry time is taken at construction, not at
             // the moment it is queued.
-            jobStatus = StatusMember.NotStarted;
+            jobStatus = StatusMember.Waiting;
             // The local offset is kept with the time, so times from different zones can be
             // compared.
             entryTime = DateTimeOffset.Now;

@@ -579,7 +579,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // The report folder listing is refreshed only when the export succeeded
                         // and went to a folder, since only then does a new file appear under
                         // Reports.
-                        if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.Folder)
+                        if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.User)
                         {
                             //report写真はReportフォルダ以下に生成するので更新
                             WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();

@@ -8,7 +8,5 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         S1 = 0,
         S5 = 1,
         S10 = 2,
-        // ScaleBarControlViewModel's name for position 0 (resolution 1).
-        Auto = S1,
     }
 }

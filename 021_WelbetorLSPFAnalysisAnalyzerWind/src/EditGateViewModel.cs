@@ -118,7 +118,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // A new chart is built for the tree's target node in thumbnail mode with the chart
                 // filter context menu.
-                this.ChartSetting = new CellChartSettingViewModel(Source.TargetNode, featureDB, ECellChartMode.Thumbnail, EChartContextMenuMode.ChartFilter , true);                
+                this.ChartSetting = new CellChartSettingViewModel(Source.TargetNode, featureDB, ECellChartMode.Scatter, EChartContextMenuMode.ChartFilter , true);                
             }
             // Both gate collections are emptied every time, including on a reused chart setting,
             // so gates from an earlier session do not carry over.

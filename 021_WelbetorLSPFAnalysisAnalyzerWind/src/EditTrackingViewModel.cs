@@ -19,7 +19,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private List<TimeAnalysisType> seriesList = new List<TimeAnalysisType>
         {
-            TimeAnalysisType.NoTimeAnalysis,
+            TimeAnalysisType.TimeIndependent,
             TimeAnalysisType.TimeInSameRegion,
             TimeAnalysisType.Tracking
         };
@@ -416,7 +416,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             this.LinkSetting = linkSetting;
             this.ValidateRangeAction = ValidateRangeAction;
             // Source may be null here, but the lines that follow read Source members directly.
-            this.SelectedSeries = this.Source?.TTarget ?? TimeAnalysisType.NoTimeAnalysis;// ObjectTrackingSettingが無い場合は"なし"
+            this.SelectedSeries = this.Source?.TTarget ?? TimeAnalysisType.TimeIndependent;// ObjectTrackingSettingが無い場合は"なし"
             var trackingList = new List<string>();
             var dic = new Dictionary<string, string>();
             // The root is always the first candidate, so First() below falls back to the root when

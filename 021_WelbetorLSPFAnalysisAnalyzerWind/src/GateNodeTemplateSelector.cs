@@ -53,15 +53,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // Logic gates choose a template by operator. An operator other than AND, OR or SUB
                 // falls through to the final null. Source and LogicGateParameter are read without
                 // null checks.
-                if (viewmodel.Source.LogicGateParameter.LogicalFormula == LogicOperator.AND)
+                if (viewmodel.Source.LogicGateParameter.LogicalFormula == LogicOperator.And)
                 {
                     return ((FrameworkElement)container).TryFindResource("logicANDTemplate") as DataTemplate;
                 }
-                else if (viewmodel.Source.LogicGateParameter.LogicalFormula == LogicOperator.OR)
+                else if (viewmodel.Source.LogicGateParameter.LogicalFormula == LogicOperator.Or)
                 {
                     return ((FrameworkElement)container).TryFindResource("logicORTemplate") as DataTemplate;
                 }
-                else if (viewmodel.Source.LogicGateParameter.LogicalFormula == LogicOperator.SUB)
+                else if (viewmodel.Source.LogicGateParameter.LogicalFormula == LogicOperator.Sub)
                 {
                     return ((FrameworkElement)container).TryFindResource("logicSUBTemplate") as DataTemplate;
                 }

@@ -29,11 +29,6 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// ディープ正常細胞のみ
         /// </summary>
         DeepImageThreshold,
-
-        /// <summary>
-        /// RibbonViewModel の呼び名 (通常: 前処理なし)
-        /// </summary>
-        None = Normal,
     }
 
     /// <summary>

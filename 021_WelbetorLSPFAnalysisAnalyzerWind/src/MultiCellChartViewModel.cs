@@ -13,12 +13,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public JumpMonitor JumpMonitor { get; set; }
         public MultiCellChartViewModel()
         {
-            ChartMode = EChartMode.Cell;
+            ChartMode = EChartMode.Object;
 
             for (int i = 0; i < ChartVM_MaxCount; i++)
             {
                 // Charts are created with the normal context menu and a one-based Number.
-                var vm = new CellChartViewModel(ChangeViewModel, EChartContextMenuMode.Normal) { Number = (i + 1) };
+                var vm = new CellChartViewModel(ChangeViewModel, EChartContextMenuMode.Object) { Number = (i + 1) };
 
                 ChartVMs.Add(vm);
             }

@@ -142,7 +142,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             get
             {
                 // Movie export is offered for cell and statistics charts only, never for tracking.
-                if (ChartMode == EChartMode.Cell || ChartMode == EChartMode.Stats)
+                if (ChartMode == EChartMode.Object || ChartMode == EChartMode.Stats)
                     return Visibility.Visible;
 
                 return Visibility.Collapsed;
@@ -406,7 +406,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // refreshed only when a file was written.
                         if (resultSnap.Item1)
                         {
-                            if (resultSnap.Item2 == ImageExportSettingViewModel.ESaveTargetType.File)
+                            if (resultSnap.Item2 == ImageExportSettingViewModel.ESaveTargetType.User)
                             {
                                 WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
                             }
@@ -447,7 +447,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                         if (resultMovie.Item1)
                         {
-                            if (resultMovie.Item2 == ImageExportSettingViewModel.ESaveTargetType.File)
+                            if (resultMovie.Item2 == ImageExportSettingViewModel.ESaveTargetType.User)
                             {
                                 WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
                             }

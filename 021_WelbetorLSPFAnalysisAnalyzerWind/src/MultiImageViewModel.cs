@@ -530,7 +530,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // The export result is a pair. The report folder is refreshed only when
                         // the export succeeded and the target is Assets.
                         var tuple = ImageExportSettingVM.Execute_ScreenShot(GetImage, imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports);
-                        if (tuple.Item1 && tuple.Item2 == ExportSettingViewModel.ESaveTargetType.Assets)
+                        if (tuple.Item1 && tuple.Item2 == ExportSettingViewModel.ESaveTargetType.User)
                         {
                             WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
                         }
@@ -619,7 +619,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // callback, which moves all four panes to each frame time.
             int time = WindowItemProvider.MainWindowCursor.T;
             var tuple = ImageExportSettingVM.Execute_Movie(GetImage, imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports, update, time);
-            if (tuple.Item1 && tuple.Item2 == ExportSettingViewModel.ESaveTargetType.Assets)
+            if (tuple.Item1 && tuple.Item2 == ExportSettingViewModel.ESaveTargetType.User)
             {
                 WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
             }

@@ -1583,7 +1583,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         var tuple = ImageExportSettingVM.Execute_ScreenShot(GetImage, this.imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports);
                         // The report folder is refreshed only after a successful save to the
                         // current-channel target.
-                        if (tuple.Item1 && tuple.Item2 == ImageExportSettingViewModel.ESaveTargetType.CurrentCh)
+                        if (tuple.Item1 && tuple.Item2 == ImageExportSettingViewModel.ESaveTargetType.User)
                         {
                             WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
                         }

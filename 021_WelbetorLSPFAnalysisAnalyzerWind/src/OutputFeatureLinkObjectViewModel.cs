@@ -445,12 +445,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 ? groupFuncAndOutputList.Where(func => func.IsOutput).Select(func => func.Func).ToList()
                 : new List<GroupFunctionType>();
 
-            if (funcList.Contains(GroupFunctionType.COUNT))
+            if (funcList.Contains(GroupFunctionType.Count))
             {
                 var outputCount = new FeatureInfo()
                 {
                     TargetObjectName = DetectName,
-                    GroupFunction = GroupFunctionType.COUNT, // 個数固定なのでDictionaryのkeyにはない
+                    GroupFunction = GroupFunctionType.Count, // 個数固定なのでDictionaryのkeyにはない
                     DataType = typeof(Int32).FullName,
                     Caption = ""
                 };
@@ -475,14 +475,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                      : new List<SelectGroupFuncItem>();
             var funcTypeList = funcList.Select(item => item.Func).ToList();
 
-            if (funcTypeList.Contains(GroupFunctionType.COUNT))
+            if (funcTypeList.Contains(GroupFunctionType.Count))
             {
                 // Single assumes exactly one COUNT item. Duplicates would throw.
-                SelectGroupFuncItem countItem = funcList.Single(item => item.Func == GroupFunctionType.COUNT);
+                SelectGroupFuncItem countItem = funcList.Single(item => item.Func == GroupFunctionType.Count);
                 var outputCount = new OutputFeatureInfo()
                 {
                     TargetObjectName = DetectName,
-                    GroupFunction = GroupFunctionType.COUNT, // 個数固定なのでDictionaryのkeyにはない
+                    GroupFunction = GroupFunctionType.Count, // 個数固定なのでDictionaryのkeyにはない
                     IsOutput = countItem.IsOutput
                 };
                 outputList.Add(outputCount);
@@ -526,7 +526,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             List<ExpressionFeatureInfo> expList = new List<ExpressionFeatureInfo> { baseInfo.Clone() as ExpressionFeatureInfo };
 
             var funcList = isEnableGroupFunction
-                ? groupFuncAndOutputList.Where(func => func.IsOutput && func.Func != GroupFunctionType.COUNT) // Count以外
+                ? groupFuncAndOutputList.Where(func => func.IsOutput && func.Func != GroupFunctionType.Count) // Count以外
                                          .Select(func => func.Func)
                 : new List<GroupFunctionType>();
 

@@ -331,7 +331,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             StatusProvider.Status = SoftwareStatus.AnalysisEdit;
 
             var result = ImageExportSettingVM.Execute_ScreenShot(GetImage, imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports);
-            if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.FileSave)
+            if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.User)
             {
                 WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
             }

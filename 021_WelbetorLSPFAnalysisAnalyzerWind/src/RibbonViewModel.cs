@@ -2136,7 +2136,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                             StatusProvider.Status = SoftwareStatus.Busy;
 
                             var result = ImageExportSettingVM.Execute_ScreenShot(GetImage, imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports);
-                            if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.ExportFolder)
+                            if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.User)
                             {
                                 WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
                             }
@@ -2172,7 +2172,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                             var currentTime = WindowItemProvider.MainWindowCursor.T;
 
                             var result = ImageExportSettingVM.Execute_Movie(GetImage, imageExportSetting, "Report", WindowItemProvider.ViewMeasurement.Folders.Reports, Update, currentTime);
-                            if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.ExportFolder)
+                            if (result.Item1 && result.Item2 == ImageExportSettingViewModel.ESaveTargetType.User)
                             {
                                 WindowItemProvider.ViewMeasurement.OnUpdateReportFolder();
                             }
@@ -2526,7 +2526,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // With the Welbetor server enabled, deep preprocess types also take the normal
                 // analysis path.
-                if(type == InfomationPreprocessType.None || this.SettingProvider.ActivateOptionSetting.EnableWelbetorServer)
+                if(type == InfomationPreprocessType.Normal || this.SettingProvider.ActivateOptionSetting.EnableWelbetorServer)
                 {
                     this.StartSingleAnalyzeBase(prefixWindow);
                 }

@@ -673,7 +673,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void ChangeResolution()
         {
-            if (EScaleStep.Auto == scaleStep)
+            if (EScaleStep.S1 == scaleStep)
             {//Auto選択時
                 Resolution = 1;
             }

@@ -145,7 +145,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     StatusProvider.Status = SoftwareStatus.Opening_Completed_Analysis;
 
                     //OperationLog
-                    var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ID_OAnalysisData);
+                    var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_ANALYSIS);
                     (alarmItem as OperationLog).Information += ":" + path;
                     Logger.Write(this, alarmItem);
 
@@ -159,7 +159,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             catch (Exception e)
             {
                 //OperationLog
-                var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ID_HOAnalysis, e);
+                var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_ANALYSIS_DATA_ERROR, e);
                 (alarmItem as HandledException).Information += ":" + path;
                 Logger.Write(this, alarmItem);
 
@@ -203,7 +203,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     catch (Exception e)
                     {
                         //OperationLog
-                        var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ID_HOAnalysisResult, e);
+                        var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_RESULT_LOAD_ERROR, e);
                         (alarmItem as HandledException).Information += ":" + Path.Combine(path, analysisResultPath);
                         Logger.Write(this, alarmItem);
                         isLoaded = false;
@@ -243,7 +243,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             catch(Exception e)
             {
                 //OperationLog
-                var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ID_HOExMetaData, e);
+                var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_EXTENSIONMETADATA_ERROR, e);
                 (alarmItem as HandledException).Information += ":" + path;
                 Logger.Write(this, alarmItem);
             }
@@ -299,7 +299,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             catch (Exception e)
             {
                 //OperationLog
-                var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ID_HOCloseAnalysis, e);
+                var alarmItem = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CLOSE_ANALYSIS_DATA_ERROR, e);
                 (alarmItem as HandledException).Information += ":" + currentAnalysisFolder;
                 Logger.Write(this, alarmItem);
 

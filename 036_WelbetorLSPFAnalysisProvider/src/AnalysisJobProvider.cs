@@ -227,7 +227,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 // Every failure, including tile conversion and opening the measurement, is logged
                 // under the protocol-load error code. A measurement that was opened before a later
                 // step failed is not closed here.
-                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.ERROR_PROTOCOL_LOAD_303015, e));
+                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_JOB_INITIALIZE_ERROR, e));
             }
             return new Tuple<bool, MeasurementDataProvider, AnalysisProtocol>(flag, null, null);
         }
@@ -272,7 +272,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             // A batch run writes under the measurement's own analysis folder and records an
             // operation log.
-            AnalysisController.AnalysisFolderMode mode = AnalysisController.AnalysisFolderMode.Suffix;
+            AnalysisController.AnalysisFolderMode mode = AnalysisController.AnalysisFolderMode.Auto;
             string parentFolder = measurementData.Folders.PFAnalysis;
             this.StartAnalysis(mode, parentFolder, analysisFolderSuffix, true);
         }
@@ -282,7 +282,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         /// </summary>
         public virtual void StartPreviewAnalysis(string analysisFolderName, bool simpleAnalysis = false, Action<object, EventArgs> oneFieldCompletedEvent = null)
         {
-            AnalysisController.AnalysisFolderMode mode = AnalysisController.AnalysisFolderMode.Suffix;
+            AnalysisController.AnalysisFolderMode mode = AnalysisController.AnalysisFolderMode.Auto;
             // A preview writes under the user work folder and records trace logs only, so
             // measurement results and operation logs are left untouched.
             string parentFolder = FolderUtil.UserWork;
@@ -344,7 +344,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 ILogObject logObject;
                 if (isOutputOperationLog)
                 {
-                    logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.INFO_BATCHANALYSIS_START_103003, null);
+                    logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.CHECK_ANALYSIS, null);
                     var operationLog = logObject as OperationLog;
                     operationLog.Information += ":" + parentFolder + ", " + analysisStr;
                 }
@@ -458,7 +458,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 // into it, and it is closed in analysisController_Complete.
                 measurementData.OpenLog(analysisFolderName + "_", "_" + this.AccountProvider.Account.UserName + "_" + Environment.MachineName);
 
-                logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.INFO_BATCHANALYSIS_START_100011, null);
+                logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.START_ANALYSIS, null);
                 var operationLog = logObject as OperationLog;
                 operationLog.Information += ":" + parentFolderName + ", " + analysisFolderName;
                 // Goes through the information handler so the start entry is written to both the
@@ -490,7 +490,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 }
                 catch (Exception e)
                 {
-                    var logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.ERROR_ANALYSISDATA_OUTPUT_300018, e);
+                    var logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.CSV_OUTPUT_ERROR, e);
                     (logObject as HandledException).Information += MeasurementData.Folders.Reports;
                     this.Logger.Write(this, logObject);
                 }
@@ -548,7 +548,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 if (isOutputOperationLog)
                 {
                     //close Logfile
-                    var logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.INFO_BATCHANALYSIS_COMPLETED_100012, null);
+                    var logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.EXIT_ANALYSIS, null);
                     var operationLog = logObject as OperationLog;
                     operationLog.Information += ":" + message + ", " + measurementData.Folders.AnalysisFolder;
 
@@ -565,7 +565,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             }
             catch (Exception ex)
             {
-                var logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.ERROR_PROTOCOLCHANGE_303013, ex);
+                var logObject = AlarmInfoDictionary.GetLogObject(Model.LogDefineEnum.ANALYSIS_RESULT_SAVE_ERROR, ex);
                 (logObject as HandledException).Information += ":Completed Process Error, " + measurementData.Folders.AnalysisFolder;
                 this.analysisController_OccurredInformation(logObject);
             }

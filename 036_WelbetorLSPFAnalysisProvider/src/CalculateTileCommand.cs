@@ -45,7 +45,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.exitCallBack = exitCallBack;
             PFCommands.StatusProvider.Status = SoftwareStatus.Convert;
 
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E1010_START_IMAGE_MAP);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.TILE_CALCULATE_START);
             ((OperationLog)log).Information = "Image Alignment:" + paramList.Count + " measurement data";
             PFCommands.Logger.Write(this, log);
 
@@ -74,7 +74,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // still fires.
             if (skipLog == false)
             {
-                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.I1011_COUNT_IMAGE_MAP);
+                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.TILE_CALCULATING);
                 ((OperationLog)log).Information = message;
                 PFCommands.Logger.Write(this, log);
 
@@ -95,7 +95,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
         private void Exit(bool isComplete, Dictionary<string, List<Exception>> errorList)
         {
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E1011_END_IMAGE_MAP);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.TILE_CALCULATE_EXIT);
             ((OperationLog)log).Information = "Image Alignment " + (isComplete ? "Completed" : "Cancelled");
             PFCommands.Logger.Write(this, log);
 

@@ -37,7 +37,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.exitCallBack = exitCallBack;
             PFCommands.StatusProvider.Status = SoftwareStatus.Convert;
 
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E1006_START_CONVERT);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CONVERT_DATA_START);
             ((OperationLog)log).Information = "Convert:" + paramList.Count + " measurement data";
             PFCommands.Logger.Write(this, log);
 
@@ -67,7 +67,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // invoked.
             if (skipLog == false)
             {
-                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.I1009_COUNT_CONVERT);
+                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.DATA_CONVERTING);
                 ((OperationLog)log).Information = message;
                 PFCommands.Logger.Write(this, log);
 
@@ -88,7 +88,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
         private void Exit(bool isComplete, Dictionary<string, List<Exception>> errorList)
         {
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E1007_END_CONVERT);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CONVERT_DATA_EXIT);
             ((OperationLog)log).Information = "Convert Data " + (isComplete ? "Completed" : "Cancelled");
             PFCommands.Logger.Write(this, log);
 

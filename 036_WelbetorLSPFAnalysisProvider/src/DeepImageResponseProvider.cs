@@ -741,7 +741,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void DeepImageGateTrainDataProvider_ErrorOccured(DeepImageResponseTrainDataProvider provider, string msg)
         {
             Exception ex = new Exception("DeepImageResponse - Create Training Data Error:" + msg);
-            HandledException logObj = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.DeepImageResponse_CANT_CREATE_TRAIN_DATA, ex);
+            HandledException logObj = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_DEEP_IMAGE_RESPONSE_ERROR, ex);
             Logger.Write(this, logObj);
             CreationDataErrorOccured?.Invoke(provider, msg);
         }
@@ -815,7 +815,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void DeepLearningTrainProvider_ErrorOccured(DeepLearningTrainProvider sender, string msg)
         {
             Exception ex = new Exception("DeepImageResponse - Training Error:" + msg);
-            HandledException logObj = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.DeepImageResponse_CANT_CREATE_TRAIN_DATA, ex);
+            HandledException logObj = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_DEEP_IMAGE_RESPONSE_ERROR, ex);
             Logger.Write(this, logObj);
             TrainErrorOccured?.Invoke(sender, msg);
             // Only the status is reset here. The outer Complete is raised from the training

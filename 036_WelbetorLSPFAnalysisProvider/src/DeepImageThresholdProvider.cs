@@ -321,7 +321,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
             Exception ex = new Exception("DeepImageThreshold - Create Training Data Error:" + msg);
 
-            var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.Error_PFAnalysis_303026, ex);
+            var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_DEEP_IMAGE_THRESHOLD_ERROR, ex);
 
             Logger.Write(this, log);
         }
@@ -399,7 +399,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             Exception ex = new Exception("DeepImageThreshold - Training Error:" + msg);
 
-            var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.Error_PFAnalysis_303026, ex);
+            var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_DEEP_IMAGE_THRESHOLD_ERROR, ex);
 
             Logger.Write(this, log);
             if (TrainErrorOccured != null) TrainErrorOccured(this, msg);

@@ -31,7 +31,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.exitCallBack = exitCallBack;
             PFCommands.StatusProvider.Status = SoftwareStatus.DeleteFile;
 
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E3006_START_DELETE);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENT_DELETE_START);
             ((OperationLog)log).Information = "Delete " + this.targetStr + " Starting";
             PFCommands.Logger.Write(this, log);
 
@@ -58,7 +58,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // skipLog skips only logging; the caller is still told about progress and exceptions.
             if (skipLog == false)
             {
-                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.D3002_COUNT_DELETE);
+                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENT_DELETING);
                 ((OperationLog)log).Information = message;
                 PFCommands.Logger.Write(this, log);
 
@@ -79,7 +79,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
         private void Exit(bool isComplete, List<Tuple<string, Exception>> errorList)
         {
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E3002_END_DELETE);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENT_DELETE_EXIT);
             ((OperationLog)log).Information = "Delete " + this.targetStr + " " + (isComplete ? "Completed" : "Cancelled");
             PFCommands.Logger.Write(this, log);
 

@@ -35,7 +35,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.exitCallBack = exitCallBack;
             PFCommands.StatusProvider.Status = SoftwareStatus.Import;
 
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.S3001_START_EXPORT);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENT_EXPORT_START);
             ((OperationLog)log).Information = "Export " + this.targetStr + " Starting";
             PFCommands.Logger.Write(this, log);
 
@@ -61,7 +61,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // A skipped log entry still forwards progress, including any exception, to the caller.
             if (skipLog == false)
             {
-                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.D3001_COUNT_EXPORT);
+                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENT_EXPORTING);
                 ((OperationLog)log).Information = message;
                 PFCommands.Logger.Write(this, log);
 
@@ -82,7 +82,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
         private void Exit(bool isComplete, List<Tuple<string, Exception>> errorList)
         {
-            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.E3001_END_EXPORT);
+            var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENT_EXPORT_EXIT);
             ((OperationLog)log).Information = "Export " + this.targetStr + " " + (isComplete ? "Completed" : "Cancelled");
             PFCommands.Logger.Write(this, log);
 

@@ -43,7 +43,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 this.suppressesTraceLog = value;
                 if (changed)
                 {
-                    var info = AlarmInfoDictionary.GetLogObject(LogDefineEnum.SuppressesTraceLogSetting);
+                    var info = AlarmInfoDictionary.GetLogObject(LogDefineEnum.SUPPRESSES_TRACELOG);
                     var log = (OperationLog)info;
                     // The cast assumes this alarm entry is always an OperationLog.
                     log.Information += " = " + value.ToString();

@@ -215,14 +215,14 @@ namespace Welbetor.LS.PFAnalysis.Provider
             string fileName = string.Format("Description_{0}.xml", now.ToString("yyyyMMdd_HHmmss"));
             string path = Path.Combine(folder, fileName);
 
-            var log = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.L_ANL_00013);
+            var log = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.SAVE_MEASUREMENT_DESCRIPTION);
             log.Information += " :" + path;
             AppProvider.Current.Logger.Write(null, log);
 
             var saveResult = MeasurementDataAccesor.SaveMeasurementDescription(path, user, text);
             if (!saveResult.Item1)
             {
-                var errorLog = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_00008, saveResult.Item2);
+                var errorLog = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.MEASUREMENT_DESCRIPTION_SAVE_ERROR, saveResult.Item2);
                 errorLog.Information += ":" + path;
                 AppProvider.Current.Logger.Write(null, errorLog);
             }
@@ -378,7 +378,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             if (isOutLog)
             {
-                var log = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.L_ANL_00018);
+                var log = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.START_CONVERT_MEASUREMENT);
                 log.Information += ":" + path;
                 this.Logger.Write(this, log);
             }
@@ -392,19 +392,19 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 // operation rather than a warning.
                 if (ret.Exception is StopException)
                 {
-                    var log = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.L_ANL_00001);
+                    var log = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.CONVERT_METADATA_CANCELED);
                     log.Information += ":" + path;
                     this.Logger.Write(this, log);
                 }
                 else if (ret.Exception != null)
                 {
-                    var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_00001, ret.Exception);
+                    var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.CONVERT_METADATA_ERROR, ret.Exception);
                     log.Information += ":" + path;
                     this.Logger.Write(this, log);
                 }
                 else
                 {
-                    this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.L_ANL_00019));
+                    this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.EXIT_CONVERT_MEASUREMENT));
                 }
             }
             return ret;
@@ -504,7 +504,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     // Assigning Source disposes the previous metadata and raises ChangeSource.
                     Source = source;
                     result = true;
-                    var log2 = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.L_ANL_00014);
+                    var log2 = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_MEASUREMENT);
                     log2.Information += ":" + path;
                     this.Logger.Write(this, log2);
 
@@ -521,7 +521,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             }
             catch (Exception ex)
             {
-                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_00002, ex);
+                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_MEASUREMENT_ERROR, ex);
                 log.Information += ":" + Path.Combine(MeasurementFolderUtil.GetMetadataFolder(path), metaDataFileName);
                 this.Logger.Write(this, log);
                 //error
@@ -539,7 +539,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             }
             catch (Exception ex)
             {
-                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_03018, ex);
+                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_EXTENSIONMETADATA_ERROR, ex);
                 log.Information += ":" + Path.Combine(MeasurementFolderUtil.GetExMetadataFolder(path), fileName);
                 this.Logger.Write(this, log);
                 //error
@@ -586,7 +586,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             catch (Exception ex)
             {
                 // maybe this exception is not occur.
-                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_00003, ex);
+                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.CLOSE_MEASUREMENT_ERROR, ex);
                 log.Information += ":" + MetaDataFullPath;
                 this.Logger.Write(this, log);
                 ret = false;
@@ -832,7 +832,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             
             if (!ret)
             {
-                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_03009, ex);
+                var log = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.VIEW_SETTING_SAVE_ERROR, ex);
                 log.Information += ":" + path;
                 this.Logger.Write(this, log);
             }
@@ -864,7 +864,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             catch (Exception ex)
             {
                 this.Logger.Write(this, new TraceLog("Load experiment info error:" + fullPath));
-                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_03012, ex));
+                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.EXPERIMENTINFO_LOAD_ERROR, ex));
             }
             return ret;
         }
@@ -893,7 +893,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             catch (Exception ex)
             {
                 this.Logger.Write(this, new TraceLog("Load experiment info error:" + fullPath));
-                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.W_ANL_03012, ex));
+                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.EXPERIMENTINFO_LOAD_ERROR, ex));
             }
             return fullPath;
         }

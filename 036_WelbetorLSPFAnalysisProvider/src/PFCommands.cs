@@ -58,7 +58,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             Logger.Write(null, new TraceLog("LoginWindowsUser::" + cmdResult.ToString()));
             if (cmdResult.Result)
             {
-                Logger.Write(null, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MenuLoginSuccess));
+                Logger.Write(null, AlarmInfoDictionary.GetLogObject(LogDefineEnum.LOGIN_SOFTWARE));
                 AccountProvider.OnLoginEvent();
             }
             return cmdResult;
@@ -72,7 +72,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
             if (cmdResult.Result)
             {
-                Logger.Write(null, AlarmInfoDictionary.GetLogObject(LogDefineEnum.MenuLogoutSuccess));
+                Logger.Write(null, AlarmInfoDictionary.GetLogObject(LogDefineEnum.LOGOUT_SOFTWARE));
             }
             return cmdResult;
         }

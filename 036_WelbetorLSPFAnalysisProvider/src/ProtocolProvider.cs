@@ -169,7 +169,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 // The file path is appended to the logged exception information, so the log entry
                 // identifies which protocol file failed. The exception is not rethrown; the caller
                 // sees null plus ex.
-                var sender = AlarmInfoDictionary.GetLogObject(LogDefineEnum.NormalException, e);
+                var sender = AlarmInfoDictionary.GetLogObject(LogDefineEnum.PROTOCOL_LOAD_ERROR, e);
                 ((HandledException)sender).Information += path;
                 var app = AppProvider.Current;
                 app.Logger.Write(null, sender);
@@ -260,7 +260,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 ex = e;
                 ret = false;
 
-                var sender = AlarmInfoDictionary.GetLogObject(LogDefineEnum.ErrorUpdatingProtocolFile, e);
+                var sender = AlarmInfoDictionary.GetLogObject(LogDefineEnum.PROTOCOL_SAVE_ERROR, e);
                 ((HandledException)sender).Information += path;
                 var app = AppProvider.Current;
                 app.Logger.Write(null, sender);

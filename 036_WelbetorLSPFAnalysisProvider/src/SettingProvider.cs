@@ -152,14 +152,14 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 }
                 catch (Exception ex)
                 {
-                    WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.LoadFileFailure, ex));
+                    WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SYSTEM_SETTING_LOAD_ERROR, ex));
                     // A failed load leaves the previous system setting in place if there was one;
                     // defaults are generated only when nothing was loaded yet, and they are not
                     // written to disk.
                     if (this.SystemSetting == null)
                     {
                         this.systemSetting = SystemSetting.GenDefault();
-                        WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.CreateDefaultFile_SystemSetting));
+                        WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SET_DEFAULT_SYSTEM_SETTING));
                     }
                 }
             }
@@ -209,7 +209,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             }
             catch (Exception ex)
             {
-                WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SaveFileFailure, ex));
+                WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SYSTEM_SETTING_SAVE_ERROR, ex));
                 // Rethrown wrapped so callers see a save failure after it has been logged.
                 throw new Exception("Failed save system setting.", ex);
             }
@@ -229,13 +229,13 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 }
                 catch (Exception ex)
                 {
-                    WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.LoadFileFailure_UserSetting, ex));
+                    WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.USER_SETTING_LOAD_ERROR, ex));
                     // As with the system setting, an already loaded user setting is kept on
                     // failure and defaults are created only when none exists, without saving them.
                     if (this.userSetting == null)
                     {
                         this.userSetting = UserSetting.GenDefault(null);
-                        WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.CreateDefaultFile_UserSetting));
+                        WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SET_DEFAULT_USER_SETTING));
                     }
                 }
             }
@@ -299,7 +299,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             }
             catch (Exception ex)
             {
-                WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SaveFileFailure_UserSetting, ex));
+                WriteLog(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.USER_SETTING_SAVE_ERROR, ex));
                 // Rethrown unchanged after logging, unlike the system-setting save, which wraps
                 // the exception.
                 throw;

@@ -83,7 +83,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 					// result is always true at this point, because every failure throws before
 					// reaching it.
 					StatusProvider.Status = SoftwareStatus.解析データ開放済み;
-					var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.OpenAnalysisData);
+					var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_ANALYSIS);
 					var log = (OperationLog)logObj;
 					log.Information += ":" + path;
 					Logger.Write(this, logObj);
@@ -93,7 +93,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 			{
 				// The log object is cast to HandledException. That holds only if GetLogObject
 				// returns that type for this define.
-				var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CanNotOpenAnalysis, ex);
+				var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_ANALYSIS_DATA_ERROR, ex);
 				var log = (HandledException)logObj;
 				log.Information += ":" + path;
 				Logger.Write(this, logObj);
@@ -132,7 +132,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
 			}
 			catch (Exception ex)
 			{
-				var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CanNotCloseAnalysis, ex);
+				var logObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CLOSE_ANALYSIS_DATA_ERROR, ex);
 				var log = (HandledException)logObj;
 				log.Information += ":" + analysisFolder;
 				Logger.Write(this, logObj);

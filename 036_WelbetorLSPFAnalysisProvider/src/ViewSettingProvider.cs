@@ -282,7 +282,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             catch (Exception e)
             {
                 this.Logger.Write(this, new TraceLog("Load analysis view setting error:" + path));
-                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.InitializeFileLoadFailed, e));
+                this.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.VIEW_SETTING_LOAD_ERROR, e));
             }
         }
 

@@ -834,9 +834,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         public enum AnalysisFolderMode
         {
             Fix = 0,
-            Auto = 1,
-            // AnalysisJobProvider's name: the folder gets the date and time and then the suffix.
-            Suffix = Auto
+            Auto = 1
         }
 
         private class StartAnalysisParam

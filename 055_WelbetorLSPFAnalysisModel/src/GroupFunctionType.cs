@@ -37,6 +37,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Plus,
         CountNotNull,
         SingleRegion = 10,
-        COUNT = Count,
     }
 }

@@ -174,74 +174,17 @@ namespace Welbetor.LS.PFAnalysis.Model
         // Names the providers use
         //////////////////////////////
         #region Provider names
-        // The same codes as above where the name means the same entry (the number in the name, or
-        // the same operation); only ID_OExMetaData and OtherDLLException have codes of their own.
-        MenuLoginSuccess = LOGIN_SOFTWARE,
-        MenuLogoutSuccess = LOGOUT_SOFTWARE,
-        SuppressesTraceLogSetting = SUPPRESSES_TRACELOG,
-        CreateDefaultFile_SystemSetting = SET_DEFAULT_SYSTEM_SETTING,
-        CreateDefaultFile_UserSetting = SET_DEFAULT_USER_SETTING,
-        LoadFileFailure = SYSTEM_SETTING_LOAD_ERROR,
-        SaveFileFailure = SYSTEM_SETTING_SAVE_ERROR,
-        LoadFileFailure_UserSetting = USER_SETTING_LOAD_ERROR,
-        SaveFileFailure_UserSetting = USER_SETTING_SAVE_ERROR,
-        InitializeFileLoadFailed = VIEW_SETTING_LOAD_ERROR,
-
-        S3001_START_EXPORT = MEASUREMENT_EXPORT_START,
-        D3001_COUNT_EXPORT = MEASUREMENT_EXPORTING,
-        E3001_END_EXPORT = MEASUREMENT_EXPORT_EXIT,
-        E3006_START_DELETE = MEASUREMENT_DELETE_START,
-        D3002_COUNT_DELETE = MEASUREMENT_DELETING,
-        E3002_END_DELETE = MEASUREMENT_DELETE_EXIT,
-        E1006_START_CONVERT = CONVERT_DATA_START,
-        I1009_COUNT_CONVERT = DATA_CONVERTING,
-        E1007_END_CONVERT = CONVERT_DATA_EXIT,
-        E1010_START_IMAGE_MAP = TILE_CALCULATE_START,
-        I1011_COUNT_IMAGE_MAP = TILE_CALCULATING,
-        E1011_END_IMAGE_MAP = TILE_CALCULATE_EXIT,
-
-        OpenAnalysisData = OPEN_ANALYSIS,
-        CanNotOpenAnalysis = OPEN_ANALYSIS_DATA_ERROR,
-        CanNotCloseAnalysis = CLOSE_ANALYSIS_DATA_ERROR,
-        ID_OAnalysisData = OPEN_ANALYSIS,
-        ID_HOAnalysis = OPEN_ANALYSIS_DATA_ERROR,
-        ID_HOCloseAnalysis = CLOSE_ANALYSIS_DATA_ERROR,
-        ID_HOAnalysisResult = ANALYSIS_RESULT_LOAD_ERROR,
-        ID_HOExMetaData = OPEN_EXTENSIONMETADATA_ERROR,
+        // Where a provider's name meant an entry above, the provider names that entry; these two
+        // have codes of their own.
         ID_OExMetaData = 100023,
 
-        NormalException = PROTOCOL_LOAD_ERROR,
-        ErrorUpdatingProtocolFile = PROTOCOL_SAVE_ERROR,
         OtherDLLException = 303027,
-        DeepImageResponse_CANT_CREATE_TRAIN_DATA = ANALYSIS_DEEP_IMAGE_RESPONSE_ERROR,
-        Error_PFAnalysis_303026 = 303026,
-        ERROR_ANALYSISDATA_OUTPUT_300018 = 300018,
-        ERROR_PROTOCOLCHANGE_303013 = 303013,
-        ERROR_PROTOCOL_LOAD_303015 = 303015,
-        INFO_BATCHANALYSIS_START_100011 = 100011,
-        INFO_BATCHANALYSIS_COMPLETED_100012 = 100012,
-        INFO_BATCHANALYSIS_START_103003 = 103003,
-
-        // Measurement data: L_ANL_nnnnn is 1nnnnn (2nnnnn for the caution 00001), W_ANL_nnnnn is 3nnnnn.
-        L_ANL_00001 = 200001,
-        L_ANL_00013 = 100013,
-        L_ANL_00014 = 100014,
-        L_ANL_00018 = 100018,
-        L_ANL_00019 = 100019,
-        W_ANL_00001 = 300001,
-        W_ANL_00002 = 300002,
-        W_ANL_00003 = 300003,
-        W_ANL_00008 = 300008,
-        W_ANL_03009 = 303009,
-        W_ANL_03012 = 303012,
-        W_ANL_03018 = 303018,
         #endregion
 
         //////////////////////////////
         // Undefined
         //////////////////////////////
         UNDEFINED = 999999,
-        LogID300018 = CSV_OUTPUT_ERROR,
         AnalysisResultOpenError = 300020,
         RegionDBLoadError = 300021,
         UserDeleteError = 300022,

@@ -8,8 +8,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         And = 1,
         Or = 2,
         Sub = 3,
-        AND = And,
-        OR = Or,
-        SUB = Sub,
     }
 }

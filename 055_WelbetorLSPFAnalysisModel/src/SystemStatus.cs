@@ -204,6 +204,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         WaitForStart = 8,
         STOPPED = 9,
         Pausing = 10,
-        NotStarted = Waiting,
     }
 }

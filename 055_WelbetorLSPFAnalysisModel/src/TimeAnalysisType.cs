@@ -21,7 +21,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Multiple,
         Common,
         Individual,
-        NoTimeAnalysis = TimeIndependent,
-        TIMEINSAMEREGION = TimeInSameRegion,
     }
 }

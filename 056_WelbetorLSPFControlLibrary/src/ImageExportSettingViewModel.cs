@@ -32,14 +32,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         public enum ESaveTargetType
         {
             User,
-            Manual,
-            // The names the analyzer's callers use for User (saved into the given folder, the report folder they refresh).
-            Assets = User,
-            CurrentCh = User,
-            ExportFolder = User,
-            File = User,
-            FileSave = User,
-            Folder = User
+            Manual
         }
 
         #region Fields

@@ -26,11 +26,6 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         TrackingStats,
 
         /// <summary>
-        /// The object-feature chart (CellChartViewModel, which sets Object); the chart code names it Feature.
-        /// </summary>
-        Feature = Object,
-
-        /// <summary>
         /// Mode in which a gate's feature settings give the X/Y settings of the charts.
         /// </summary>
         BC = 4,
@@ -38,12 +33,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// <summary>
         /// Tracking-stats charts stacked vertically (MultiTrackingStatsChartViewModel).
         /// </summary>
-        MultiVertical = 5,
-
-        /// <summary>
-        /// The cell (object) charts as the analyzer's multi-chart window names them (MultiCellChartViewModel).
-        /// </summary>
-        Cell = Object
+        MultiVertical = 5
     }
 
     /// <summary>
@@ -87,11 +77,6 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
         Scattergram,
 
-        Setting,
-
-        /// <summary>
-        /// The cell chart's own menu (CellChartViewModel's default, Object) as the analyzer's multi-chart window names it.
-        /// </summary>
-        Normal = Object
+        Setting
     }
 }

@@ -396,9 +396,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
                 // Normal and both stack modes give one panel per tile. Every other mode shows the
                 // single merged panel.
-                var flagTile = (SettingBase.ShowMode == ShowMode.Normal || SettingBase.ShowMode == ShowMode.HorizontalStack || SettingBase.ShowMode == ShowMode.VerticalStack);
+                var flagTile = (SettingBase.ShowMode == ShowMode.Lattice || SettingBase.ShowMode == ShowMode.HorizontalStack || SettingBase.ShowMode == ShowMode.VerticalStack);
 
-                if (ChartMode == EChartMode.Feature)
+                if (ChartMode == EChartMode.Object)
                 {
                     // Object data is loaded for every well ID and time point of the common key.
                     // Gate data is also restricted by the key's gate names.
@@ -507,10 +507,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             // Feature mode casts this instance to CellChartViewModel. Any other subclass throws
             // here, and FeatureDBAccess reports that as an error.
-            if (ChartMode == EChartMode.Feature || ChartMode == EChartMode.Tracking)
+            if (ChartMode == EChartMode.Object || ChartMode == EChartMode.Tracking)
             {
                 //FeatureからのID絞込み
-                if (ChartMode == EChartMode.Feature)
+                if (ChartMode == EChartMode.Object)
                 {
                     //CellChartViewModelの場合
                     CellChartViewModel vm = (CellChartViewModel)(object)this;
@@ -596,7 +596,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         public object PostProcess()
         {
             // Filters set in PreProcess stay on featureDBChartManager until they are cleared here.
-            if (ChartMode == EChartMode.Feature || ChartMode == EChartMode.Tracking)
+            if (ChartMode == EChartMode.Object || ChartMode == EChartMode.Tracking)
             {
                 featureDBChartManager.UnsetSelectdObjectID();
                 featureDBChartManager.UnsetSelectdTrackingID();
@@ -1290,7 +1290,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         private void SetIChartData_ReMake_LineMerge_GatePriority_TableGate()
         {
             //グラフデータ統合のケアである
-            if (ChartMode == EChartMode.Feature)
+            if (ChartMode == EChartMode.Object)
             {
                 // In Feature mode the merged panel shows only the first tile's lines. Other modes
                 // gather the lines of every tile.

@@ -788,7 +788,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                             {
                                 // A failed save is logged with the analysis folder appended, not
                                 // rethrown. Because of that, the status restore below always runs.
-                                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.LogID300018, ex) as HandledException;
+                                var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CSV_OUTPUT_ERROR, ex) as HandledException;
                                 log.Information += WindowItemProvider.ViewMeasurement.AnalysisData.AnalysisFolder;
                                 this.Logger.Write(this, log);
                             }

@@ -20,15 +20,6 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// <summary>
         /// Time mode 
         /// </summary>
-        Time = 21,
-        /// <summary>
-        /// Scatter mode as the gate chart window names it (AnalyzerWindows AssembleGateViewModel)
-        /// </summary>
-        ScatterPlot = Scatter,
-        /// <summary>
-        /// The gate-edit window's chart setting (AnalyzerWindows EditGateViewModel), from which the gate charts are cloned
-        /// as scatter or histogram; a scatter chart until then, as the gate chart window opens one by default
-        /// </summary>
-        Thumbnail = Scatter
+        Time = 21
     }
 }

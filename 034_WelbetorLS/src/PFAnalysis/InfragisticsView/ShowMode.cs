@@ -21,11 +21,6 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         VerticalStack,
 
         /// <summary> Mode : Margeing display. </summary>
-        Marge,
-
-        /// <summary>
-        /// One panel per tile, as the lattice; the chart code names it Normal.
-        /// </summary>
-        Normal = Lattice,
+        Marge
     }
 }
