@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFData.MetaData;
+using static Welbetor.LS.PFAnalysis.AnalyzerWindows.ImageLocationControl;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -54,7 +55,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // survive.
             fieldIndexItemDic.Clear();
 
-            if (setting.FieldTarget == Welbetor.LS.PFAnalysis.Model.FieldTargetType.SelectField_All)
+            if (setting.FieldTarget == Welbetor.LS.PFAnalysis.Model.FieldTargetType.All)
             {
                 foreach (var item in containerInfo.Item2)
                 {
