@@ -33,24 +33,13 @@ namespace Welbetor.Tests
         /// </summary>
         private FeatureDB CreateCellDB()
         {
-            Directory.CreateDirectory(folder);
             var imaging = new ImagingAnalysisProtocol();
             imaging.ObjectDetectSettingList.Add(new ObjectDetectSetting { Name = "Cell", Caption = "Cell", ReferenceChannel = 1 });
             var featureSetting = new FeatureSetting { TargetNode = "Cell", TargetNodeType = NodeType.Single };
             featureSetting.FeatureInfoList.Add(new FeatureInfo { FeatureType = AnalysisFeatureType.Area, Caption = "Area", DataType = typeof(double).FullName, DecimalPlace = 1, TargetChannel = 1 });
             imaging.FeatureSettingList.Add(featureSetting);
 
-            var created = FeatureDB.Create(Path.Combine(folder, "Feature.fdb"));
-            FeatureDataBase fdb = created.FeatureDataBase;
-            void Step(string name, params object[] args) => typeof(FeatureDataBase).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(fdb, args);
-            var tables = new VariableTableStructManager().GetTablesAndFeatures(imaging.FeatureSettingList, imaging.ObjectLinkSettingList, imaging.ObjectDetectSettingList);
-            fdb.BeginTransaction();
-            Step("CreateDefaultTables");
-            Step("AddDefaultTableInfo");
-            Step("AddDefaultColumnInfo");
-            Step("CreateAndAddObjectDataTables", tables);
-            fdb.Commit();
-            return created;
+            return FeatureDBObjectTables.Create(folder, imaging);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Welbetor.LS.PFAnalysis.Controller;
 using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.Model;
@@ -27,8 +26,7 @@ namespace Welbetor.Tests
         }
 
         /// <summary>
-        /// Object "Cell" with the feature Area, its tables made as FeatureDataBase.Initialize makes
-        /// them (without the gate tables, whose GateInfo Mono cannot load).
+        /// Object "Cell" with the features Area and Perimeter.
         /// </summary>
         private static ImagingAnalysisProtocol CellProtocol()
         {
@@ -39,23 +37,6 @@ namespace Welbetor.Tests
             featureSetting.FeatureInfoList.Add(new FeatureInfo { FeatureType = AnalysisFeatureType.Perimeter, Caption = "Perimeter", DataType = typeof(double).FullName, DecimalPlace = 1, TargetChannel = 1 });
             imaging.FeatureSettingList.Add(featureSetting);
             return imaging;
-        }
-
-        private FeatureDB CreateCellDB(ImagingAnalysisProtocol imaging)
-        {
-            var tables = new VariableTableStructManager().GetTablesAndFeatures(imaging.FeatureSettingList, imaging.ObjectLinkSettingList, imaging.ObjectDetectSettingList);
-
-            Directory.CreateDirectory(folder);
-            var created = FeatureDB.Create(Path.Combine(folder, "Feature.fdb"));
-            FeatureDataBase fdb = created.FeatureDataBase;
-            void Step(string name, params object[] args) => typeof(FeatureDataBase).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(fdb, args);
-            fdb.BeginTransaction();
-            Step("CreateDefaultTables");
-            Step("AddDefaultTableInfo");
-            Step("AddDefaultColumnInfo");
-            Step("CreateAndAddObjectDataTables", tables);
-            fdb.Commit();
-            return created;
         }
 
         private void InsertThreeCells()
@@ -75,7 +56,7 @@ namespace Welbetor.Tests
         [Fact]
         public void ChosenObjectsAreWrittenWithTheirWellAndFeatures()
         {
-            db = CreateCellDB(CellProtocol());
+            db = FeatureDBObjectTables.Create(folder, CellProtocol());
             InsertThreeCells();
             var cells = db.SelectObjectInWell("Cell", null, 1, 1, 1, 1, null);
             var chosen = cells.Where(c => Convert.ToDouble(c.DataDic["AreaCH1"]) != 20.0).Select(c => c.ID).ToList();
@@ -103,7 +84,7 @@ namespace Welbetor.Tests
         public void AnalysisOutputKeepsOnlyTheFeaturesChosenForOutput()
         {
             var imaging = CellProtocol();
-            db = CreateCellDB(imaging);
+            db = FeatureDBObjectTables.Create(folder, imaging);
             InsertThreeCells();
             var output = new OutputFeatureSetting { TargetNode = "Cell", TargetNodeType = NodeType.Single };
             output.OutputFeatureInfoList.Add(new OutputFeatureInfo { TargetObjectName = "Cell", Name = "Area", TargetChannel = 1, IsOutput = true });
