@@ -141,6 +141,20 @@ namespace Welbetor.LS.ICM.Devices.DeviceCV1k
         }
 
         /// <summary>
+        /// arg1 chooses the first or second item of the SENSOR reply ("name:value"), as the CQV and
+        /// ICM stages read it; any other arg1 gives -1.
+        /// </summary>
+        public int GetSensor(int ch, int arg1)
+        {
+            var arg = GetParameterStringList("SENSOR", ch);
+            if (arg1 != 0 && arg1 != 1)
+            {
+                return -1;
+            }
+            return int.Parse(arg[arg1].Split(':')[1]);
+        }
+
+        /// <summary>
         /// The parameter name is spelled "TEHCHINGPOS" in every use, so both methods use the same
         /// wire name.
         /// </summary>

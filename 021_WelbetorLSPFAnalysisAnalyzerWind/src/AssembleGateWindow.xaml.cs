@@ -34,5 +34,17 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             DialogResult = false;
             this.Close();
         }
+
+        /// <summary>
+        /// The node selected in a gate tree is the parent the add-gate commands use.
+        /// </summary>
+        private void GateTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            var viewModel = (sender as FrameworkElement).DataContext as EditGateViewModel;
+            if (viewModel != null)
+            {
+                viewModel.GateSettingViewModel.SelectedItem = e.NewValue as IGateNodeViewModel;
+            }
+        }
     }
 }

@@ -70,7 +70,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var image = sender as Image;
+            var image = sender as System.Windows.Controls.Image;
             var imageViewModel = (image.DataContext as CellInfoImgObjectViewModel.ImageViewModel);
             if (!IsCtrlOrShiftKeyPressed)
             {

@@ -79,8 +79,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // instead of descriptions. The modifier state is read through Windows Forms at the
             // moment of the click.
             var mode = System.Windows.Forms.Control.ModifierKeys.HasFlag(System.Windows.Forms.Keys.Control) ?
-                ExpressionEditorWindowViewModel.FeatureSelectMode.UseShortName :
-                ExpressionEditorWindowViewModel.FeatureSelectMode.UseDescription;
+                ExpressionEditorWindowViewModel.FeatureSelectMode.Combobox :
+                ExpressionEditorWindowViewModel.FeatureSelectMode.Button;
 
             Window parent = Window.GetWindow(this);
             this.ViewModel.ShowAddExpressionWindow(parent, mode);
@@ -89,8 +89,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private void ExpressionEditButton_Click(object sender, RoutedEventArgs e)
         {
             var mode = System.Windows.Forms.Control.ModifierKeys.HasFlag(System.Windows.Forms.Keys.Control) ?
-                ExpressionEditorWindowViewModel.FeatureSelectMode.UseShortName :
-                ExpressionEditorWindowViewModel.FeatureSelectMode.UseDescription;
+                ExpressionEditorWindowViewModel.FeatureSelectMode.Combobox :
+                ExpressionEditorWindowViewModel.FeatureSelectMode.Button;
 
             Window parent = Window.GetWindow(this);
             this.ViewModel.ShowEditExpressionWindow(parent, mode);
@@ -105,8 +105,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // A double-click on an item follows the same Ctrl rule as the Edit button.
             var mode = System.Windows.Forms.Control.ModifierKeys.HasFlag(System.Windows.Forms.Keys.Control) ?
-                ExpressionEditorWindowViewModel.FeatureSelectMode.UseShortName : 
-                ExpressionEditorWindowViewModel.FeatureSelectMode.UseDescription;
+                ExpressionEditorWindowViewModel.FeatureSelectMode.Combobox : 
+                ExpressionEditorWindowViewModel.FeatureSelectMode.Button;
 
             Window parent = Window.GetWindow(this);
             this.ViewModel.ShowEditExpressionWindow(parent, mode);

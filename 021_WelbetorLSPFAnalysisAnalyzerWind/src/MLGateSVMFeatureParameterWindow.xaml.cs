@@ -25,6 +25,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
+            (DataContext as MLGateSVMFeatureParameterViewModel).OK();
             DialogResult = true;
             this.Close();
         }

@@ -200,3 +200,6 @@ namespace Welbetor.LS.PF.UIStyle { }
 namespace Welbetor.LS.PFAnalysis.Model.Setting { }
 namespace Welbetor.LS.PFModelCommon { }
 namespace Welbetor.LS.PFModelCommon.InterFace { }
+namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.TracePointItem { }
+namespace Welbetor.LS.PFAnalysis.CommonModel.Summary { }
+namespace Welbetor.LS.PFAnalysis.Misc { }

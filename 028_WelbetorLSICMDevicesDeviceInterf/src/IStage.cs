@@ -10,6 +10,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         int GetCoff(int ch);
         List<int> GetMove(int ch);
         IStage_Pos GetPos(int ch);
+        int GetSensor(int ch, int arg1);
         int GetSpeed(int ch);
         void SetCoff(int ch, int param);
         void SetMove(int ch, int param);

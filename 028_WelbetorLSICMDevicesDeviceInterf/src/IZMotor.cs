@@ -42,12 +42,24 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         BottomStop = 27,
         Lo = 28,
         Change = 29,
-        // Positions the engineering tool (019) names, of their own; no Z motor device maps them yet.
+        // Positions the engineering tool (019) names, of their own; no Z motor device maps them yet
+        // (LENS and Cleaning: no file gives their numbers).
         VIEW = 30,
         MOUSE = 31,
         ESCAPE = 32,
         INSTRUMENT = 33,
         Obj = 34,
+        LENS,
+        Cleaning,
+    }
+
+    /// <summary>
+    /// Revolver device index of the first lens position (the engineering tool, 019, counts lens
+    /// positions from it).
+    /// </summary>
+    public enum IMSRevolver_DeviceIndex
+    {
+        LENS1,
     }
 
     public interface IZMotor

@@ -274,9 +274,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             {
                 // Keeps the CQ1 converter's static default time mode in step with the current user
                 // setting; this runs even when the event is suppressed.
-#if CQ1_FORMAT
                 CQ1MetaDataConvertor.DefaultTimeMode = UserSetting.ConvertParameter.CQ1ConvertParameter.DefaultImagingTimeMode;
-#endif
             }
 
             if (!suspendEvent)

@@ -86,7 +86,9 @@ namespace Welbetor.LS.ICM.Model.Models
     public enum EHandlingProtocolStatus
     {
         Nothing,
-        SingleCell
+        SingleCell,
+        // The handling protocol may be edited (034's extraction tool).
+        Editable
     }
 
     public enum EImageSavingFormat
@@ -131,7 +133,9 @@ namespace Welbetor.LS.ICM.Model.Models
         LoaderOpen,
         AnalyzingOnly,
         TipRackReading,
-        Sampling
+        Sampling,
+        // The measurement has finished (034's extraction tool).
+        MeasurementCompleted
     }
 
     public enum EOperationMode
@@ -191,7 +195,9 @@ namespace Welbetor.LS.ICM.Model.Models
     {
         CQ,
         HDD,
-        ResetMeasurementStatus
+        ResetMeasurementStatus,
+        // The protocol may be edited (034's extraction tool).
+        Editable
     }
 
     public enum ERecordingMode

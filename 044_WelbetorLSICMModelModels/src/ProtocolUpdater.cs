@@ -1,4 +1,3 @@
-using Welbetor.LS.ICM.Analysis.ImageAnalyzing;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 

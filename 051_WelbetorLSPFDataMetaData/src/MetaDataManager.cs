@@ -283,13 +283,11 @@ namespace Welbetor.LS.PFData.MetaData
         {
             // Each convertor is added in its own try, so one whose constructor throws is left out
             // without failing the static initializer, which would make MetaDataManager unusable.
-#if CQ1_FORMAT
             try
             {
                 convertorList.Add(new CQ1MetaDataConvertor());
             }
             catch { }
-#endif
 
             try
             {

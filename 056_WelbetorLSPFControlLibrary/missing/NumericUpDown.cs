@@ -13,10 +13,17 @@ namespace Welbetor.LS.PF.ControlLibrary
     /// </summary>
     public class NumericUpDown : UserControl
     {
-        private readonly TextBox textBox = new TextBox { MinWidth = 40, VerticalContentAlignment = VerticalAlignment.Center };
+        private readonly NumericUpDownTextBox textBox;
+
+        /// <summary>入力欄 (its Text is bound to Value; callers push a typed value with UpdateSource)</summary>
+        public NumericUpDownTextBox NumericText
+        {
+            get { return this.textBox; }
+        }
 
         public NumericUpDown()
         {
+            this.textBox = new NumericUpDownTextBox(this) { MinWidth = 40, VerticalContentAlignment = VerticalAlignment.Center };
             var up = new RepeatButton { Content = "\u25B2", FontSize = 6, Padding = new Thickness(2, 0, 2, 0) };
             var down = new RepeatButton { Content = "\u25BC", FontSize = 6, Padding = new Thickness(2, 0, 2, 0) };
             up.Click += (s, e) => this.Value += 1;
@@ -92,6 +99,33 @@ namespace Welbetor.LS.PF.ControlLibrary
         {
             var control = (NumericUpDown)d;
             control.ValueChanged?.Invoke(control, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// NumericUpDown の入力欄 (NumericUpDown.NumericText): Min/Max are the range its up-down accepts.
+    /// </summary>
+    public class NumericUpDownTextBox : TextBox
+    {
+        private readonly NumericUpDown owner;
+
+        public NumericUpDownTextBox(NumericUpDown owner)
+        {
+            this.owner = owner;
+        }
+
+        /// <summary>最小値</summary>
+        public decimal Min
+        {
+            get { return this.owner.Minimum; }
+            set { this.owner.Minimum = value; }
+        }
+
+        /// <summary>最大値</summary>
+        public decimal Max
+        {
+            get { return this.owner.Maximum; }
+            set { this.owner.Maximum = value; }
         }
     }
 }

@@ -401,7 +401,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
         private float CQV_GetCurrentTemp_Chamber(ref int outStatusChamber)
         {
             var status = ThermoSensorStatus.UnKnown;
-            var temp = DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(ThermoSensorID.CAMERA_CHILLER_IN, ref status);
+            var temp = DeviceManager.DeviceTemperatureContorolSensor.GetCurrentTemp(ThermoSensorID.Chamber, ref status);
             outStatusChamber = (int)status;
             return temp;
         }

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
 using GalaSoft.MvvmLight;
+using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 
 namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
@@ -91,6 +95,146 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             get { return laserPowerMonitorViewModel; }
             set { Set(() => LaserPowerMonitorViewModel, ref laserPowerMonitorViewModel, value); }
+        }
+
+        private VersionInfoViewModel versionInfoViewModel;
+        /// <summary>
+        /// バージョン情報
+        /// </summary>
+        public VersionInfoViewModel VersionInfoViewModel
+        {
+            get { return versionInfoViewModel; }
+            set { Set(() => VersionInfoViewModel, ref versionInfoViewModel, value); }
+        }
+
+        private TemperatureInspectionViewModel temperatureInspectionViewModel;
+        /// <summary>
+        /// 温度検査
+        /// </summary>
+        public TemperatureInspectionViewModel TemperatureInspectionViewModel
+        {
+            get { return temperatureInspectionViewModel; }
+            set { Set(() => TemperatureInspectionViewModel, ref temperatureInspectionViewModel, value); }
+        }
+
+        private CameraViewModel cameraViewModel;
+        /// <summary>
+        /// カメラ
+        /// </summary>
+        public CameraViewModel CameraViewModel
+        {
+            get { return cameraViewModel; }
+            set { Set(() => CameraViewModel, ref cameraViewModel, value); }
+        }
+
+        private List<string> menuListItem = new List<string>();
+        /// <summary>
+        /// メニュー項目
+        /// </summary>
+        public List<string> MenuListItem
+        {
+            get { return menuListItem; }
+            private set { Set(() => MenuListItem, ref menuListItem, value); }
+        }
+
+        private string selectedMenuItem;
+        /// <summary>
+        /// 選択中のメニュー項目。選択すると、その画面を表示します。
+        /// </summary>
+        public string SelectedMenuItem
+        {
+            get { return selectedMenuItem; }
+            set
+            {
+                if (Set(() => SelectedMenuItem, ref selectedMenuItem, value))
+                {
+                    CurrentContent = SelectNextContent(value);
+                }
+            }
+        }
+
+        private object currentContent;
+        /// <summary>
+        /// 表示中の画面のViewModel
+        /// </summary>
+        public object CurrentContent
+        {
+            get { return currentContent; }
+            private set { Set(() => CurrentContent, ref currentContent, value); }
+        }
+
+        /// <summary>
+        /// デバイスを初期化します。false で終了時の後始末(通信を閉じる)をします。
+        /// </summary>
+        public void InitializeDevice(IDeviceManageable deviceManager, EquipmentProvider equipmentProvider, bool isInitialize)
+        {
+            if (isInitialize)
+            {
+                deviceManager.InitDeviceModelObjects(equipmentProvider.Config);
+            }
+            else if (deviceManager.RemoteDevice != null && deviceManager.RemoteDevice.IsOpened)
+            {
+                deviceManager.RemoteDevice.Close();
+            }
+        }
+
+        /// <summary>
+        /// 生成済みの画面からメニューを作り、先頭の画面を表示します。
+        /// 装置の画面はシリアル通信が開けた時だけ、温度検査はTORREVIKモードの時だけ並びます。
+        /// </summary>
+        public void InitializeContent(bool isTORREVIKMode, bool isSerialOpen)
+        {
+            var items = new List<string>();
+            if (isSerialOpen)
+            {
+                items.Add("SerialComTool");
+                items.Add("VersionInfo");
+                items.Add("CommandService");
+                items.Add("LaserPowerMonitor");
+                items.Add("CameraAdjust");
+                items.Add("EnvironmentInspection");
+                if (isTORREVIKMode)
+                {
+                    items.Add("TemperatureInspection");
+                }
+                items.Add("Motor");
+                items.Add("WaterSupply");
+                items.Add("PDCTLauncher");
+            }
+            items.Add("Camera");
+            items.Add("FirmWritingTool");
+
+            MenuListItem = items.Where(o => SelectNextContent(o) != null).ToList();
+            SelectedMenuItem = MenuListItem.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 表示中の画面のデバイス処理を中止します。
+        /// </summary>
+        public void AbortDeviceOfCurrentContent()
+        {
+            (CurrentContent as EnvironmentInspectionViewModel)?.AbortDevice();
+        }
+
+        /// <summary>
+        /// メニュー項目の画面のViewModelを返します。該当がなければnull。
+        /// </summary>
+        private object SelectNextContent(string value)
+        {
+            switch (value)
+            {
+                case "SerialComTool": return SerialComToolViewModel;
+                case "VersionInfo": return VersionInfoViewModel;
+                case "CommandService": return CommandServiceViewModel;
+                case "LaserPowerMonitor": return LaserPowerMonitorViewModel;
+                case "CameraAdjust": return CameraAdjustViewModel;
+                case "EnvironmentInspection": return EnvironmentInspectionViewModel;
+                case "TemperatureInspection": return TemperatureInspectionViewModel;
+                case "PDCTLauncher": return PDCTLauncherViewModel;
+                case "Camera": return CameraViewModel;
+                case "FirmWritingTool": return FirmWritingToolViewModel;
+                default: return null;
+            }
         }
 
         private bool isMenuEnabled = true;

@@ -23,7 +23,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // setting, so the Clean commands always act on these two instances.
             var selecter = new IncubatorFunctionSelector(DeviceManagerSS2k.StageIncubator, DeviceManagerSS2k.SampleRackUnit, setting);
 
-            StageIncubator = selecter.Get(IncubatorType.StageIncubator);
+            StageIncubator = selecter.Get(IncubatorType.StageIncubatorSS2K);
             SampleRack = selecter.Get(IncubatorType.SampleRack);
 
             Provider = provider;
@@ -161,7 +161,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 // The incubator cover is the centre door channel; this is also the channel
                 // labelled "Incubator Loader" on the door screen.
-                DeviceManagerSS2k.Utility.OpenDoor(CoverDoorCh.Center);
+                DeviceManagerSS2k.Utility.OpenDoor(CoverDoorCh.Incubator);
             }
             catch (Exception ex)
             {
@@ -176,7 +176,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 // The sample rack cover is the right door channel, labelled "Collection Loader" on
                 // the door screen.
-                DeviceManagerSS2k.Utility.OpenDoor(CoverDoorCh.Right);
+                DeviceManagerSS2k.Utility.OpenDoor(CoverDoorCh.SampleRack);
             }
             catch (Exception ex)
             {

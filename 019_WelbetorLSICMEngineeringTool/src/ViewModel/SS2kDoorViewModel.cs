@@ -25,7 +25,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         #region ・Zone
 
         private Dictionary<CoverDoorCh, string> doorList;
-        private CoverDoorCh selectedDoor = CoverDoorCh.Left;
+        private CoverDoorCh selectedDoor = CoverDoorCh.TipRack;
         private Dictionary<int, string> positionList;
 
         #endregion
@@ -71,9 +71,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
             var labelList = new Dictionary<CoverDoorCh, string>()
 	        {
-                {CoverDoorCh.Left, "Left \t: Tip Loader" },
-                {CoverDoorCh.Center, "Center \t: Incubator Loader"},
-                {CoverDoorCh.Right, "Right \t: Collection Loader" },
+                {CoverDoorCh.TipRack, "Left \t: Tip Loader" },
+                {CoverDoorCh.Incubator, "Center \t: Incubator Loader"},
+                {CoverDoorCh.SampleRack, "Right \t: Collection Loader" },
 	        };
             DoorList = labelList;
             InitPositionList();
@@ -288,11 +288,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     .ToDictionary(key => (int)key, value => $"{value}");
             // The origin position is removed from the choices because SearchOrigin moves there on
             // its own command.
-            PositionList.Remove((int)CoverDoorPosition.LeftClamp_RightClose);
+            PositionList.Remove((int)CoverDoorPosition.Origin);
             // Unknown may not exist as a distinct key, so it is removed only when present.
-            if (PositionList.ContainsKey((int)CoverDoorPosition.Unknown))
+            if (PositionList.ContainsKey((int)CoverDoorPosition.Error))
             {
-                PositionList.Remove((int)CoverDoorPosition.Unknown);
+                PositionList.Remove((int)CoverDoorPosition.Error);
             }
         }
 
@@ -300,7 +300,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             // Origin search is a move to the LeftClamp_RightClose position, with the same refresh
             // of pulse, sensor and interlock as any other position move.
-            SetPosition((int)CoverDoorPosition.LeftClamp_RightClose);
+            SetPosition((int)CoverDoorPosition.Origin);
         }
 
         private void GetCurrentPulse()
@@ -439,9 +439,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             // Each door channel maps to its own interlock sensor; an unmapped channel falls back
             // to None.
-            var cmd = SelectedDoor == CoverDoorCh.Center ? DigitalSensorID.InterlockCenter
-                              : SelectedDoor == CoverDoorCh.Left ? DigitalSensorID.InterlockLeft
-                              : SelectedDoor == CoverDoorCh.Right ? DigitalSensorID.InterlockRight
+            var cmd = SelectedDoor == CoverDoorCh.Incubator ? DigitalSensorID.InterlockCenter
+                              : SelectedDoor == CoverDoorCh.TipRack ? DigitalSensorID.InterlockLeft
+                              : SelectedDoor == CoverDoorCh.SampleRack ? DigitalSensorID.InterlockRight
                               : DigitalSensorID.None;
             var status = HandlingDeviceManager.Utility.GetDigitalSensorStatus(cmd);
 

@@ -17,7 +17,6 @@ using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
-using Welbetor.LS.ICM.WpfControlLibrary.Command;
 
 #endregion
 
@@ -308,7 +307,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// currentStatus
         /// </summary>
-        private ThermoSensorStatus currentStatus = ThermoSensorStatus.NoError;
+        private ThermoSensorStatus currentStatus = ThermoSensorStatus.OK;
 
         /// <summary>
         /// GetSensorParamCommand
@@ -775,7 +774,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 if (_environmentCalibration == null)
                 {
-                    var config = EnvironmentCalibration.GenDefault(EHandlingMachineType.SS2k);
+                    var config = EnvironmentCalibration.GenDefault(EHandlingMachineType.SS2000);
                     if (File.Exists(config.GetFilePath()))
                     {
                         config.Load();
@@ -1982,7 +1981,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                DeviceManagerSS2k.Utility.OpenDoor(CoverDoorCh.Sample);
+                DeviceManagerSS2k.Utility.OpenDoor(CoverDoorCh.SampleRack);
             }
             catch (Exception e)
             {
@@ -2002,8 +2001,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // The list is rebuilt in this order: the two checker-board port names first, then the
             // system serial ports, then "Dummy" if it is not already present.
             this.ComList?.Clear();
-            this.ComList.Add(checker.GetComPortName(CheckerBoardType.Inc));
-            this.ComList.Add(checker.GetComPortName(CheckerBoardType.Sample));
+            this.ComList.Add(checker.GetComPortName(CheckerBoardType.Incubator));
+            this.ComList.Add(checker.GetComPortName(CheckerBoardType.SampleRack));
             var list = new List<string>();
             // Collects the names of all Plug and Play devices via WMI. The list is filled here but
             // is not read anywhere below.
@@ -2224,7 +2223,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 ITemperatureControl Temp = DeviceManagerSS2k.TempController;
-                var status = ThermoSensorStatus.NoError;
+                var status = ThermoSensorStatus.OK;
 
                 this.CurrentTemp = Temp.GetCurrentTemp(this.SelectedSensor, ref status);
                 this.CurrentStatus = status;
@@ -2455,7 +2454,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                this.AirFlowText = DeviceManagerSS2k.Utility.GetAnalogSensorStatus(AnalogSensorID.AirFlow).ToString();
+                this.AirFlowText = DeviceManagerSS2k.Utility.GetAnalogSensorStatus(AnalogSensorID.Airflow).ToString();
             }
             catch (Exception e)
             {
@@ -2473,13 +2472,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 // Fan channels 5 and 6 are always switched together. Exceptions here are not
                 // caught in this method.
-                DeviceManagerSS2k.CoolingFan.TurnOn(CoolingFanCh.Ch5);
-                DeviceManagerSS2k.CoolingFan.TurnOn(CoolingFanCh.Ch6);
+                DeviceManagerSS2k.CoolingFan.TurnOn(CoolingFanCh.SampleRackFan1);
+                DeviceManagerSS2k.CoolingFan.TurnOn(CoolingFanCh.SampleRackFan2);
             }
             else
             {
-                DeviceManagerSS2k.CoolingFan.TurnOff(CoolingFanCh.Ch5);
-                DeviceManagerSS2k.CoolingFan.TurnOff(CoolingFanCh.Ch6);
+                DeviceManagerSS2k.CoolingFan.TurnOff(CoolingFanCh.SampleRackFan1);
+                DeviceManagerSS2k.CoolingFan.TurnOff(CoolingFanCh.SampleRackFan2);
             }
         }
 
@@ -2494,7 +2493,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // differs from the one already in use.
             if (this.SelectedIncCom == DummyPortName)
             {
-                DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.Inc, TestSiteEmulatedSerialPort.SS2K_JigName);
+                DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.Incubator, TestSiteEmulatedSerialPort.SS2K_JigName);
             }
             else
             {
@@ -2502,7 +2501,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 {
                     try
                     {
-                        DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.Inc, this.SelectedIncCom);
+                        DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.Incubator, this.SelectedIncCom);
                     }
                     catch (Exception e)
                     {
@@ -2527,7 +2526,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // differs from the one already in use.
             if (this.SelectedSampleCom == DummyPortName)
             {
-                DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.Sample, TestSiteEmulatedSerialPort.SS2K_JigName);
+                DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.SampleRack, TestSiteEmulatedSerialPort.SS2K_JigName);
             }
             else
             {
@@ -2535,7 +2534,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 {
                     try
                     {
-                        DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.Sample, this.SelectedSampleCom);
+                        DeviceManagerSS2k.CheckerBoard.ReConnectSerialDevice(CheckerBoardType.SampleRack, this.SelectedSampleCom);
                     }
                     catch (Exception e)
                     {
@@ -2806,9 +2805,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 ISystemUtility utility = DeviceManagerSS2k.Utility;
-                this.AirBubbleText1 = utility.GetDigitalSensorStatus(DigitalSensorID.AirBubble1) == OnOff.ON ? "Exist" : "Not Found";
-                this.AirBubbleText2 = utility.GetDigitalSensorStatus(DigitalSensorID.AirBubble2) == OnOff.ON ? "Exist" : "Not Found";
-                this.LeakText = utility.GetDigitalSensorStatus(DigitalSensorID.Leak) == OnOff.ON ? "Leak" : "Not Found";
+                this.AirBubbleText1 = utility.GetDigitalSensorStatus(DigitalSensorID.IncubatorAirBubble1) == OnOff.ON ? "Exist" : "Not Found";
+                this.AirBubbleText2 = utility.GetDigitalSensorStatus(DigitalSensorID.IncubatorAirBubble2) == OnOff.ON ? "Exist" : "Not Found";
+                this.LeakText = utility.GetDigitalSensorStatus(DigitalSensorID.IncubatorLeakCheck) == OnOff.ON ? "Leak" : "Not Found";
             }
             catch (Exception e)
             {
@@ -2838,7 +2837,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 {
                     try
                     {
-                        var status = ThermoSensorStatus.NoError;
+                        var status = ThermoSensorStatus.OK;
                         var series = this.TempCh1Series;
                         series.Add(new TempChartValue
                         {
@@ -2944,7 +2943,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                             var humSeries = this.IncubatorHumSeries;
                             humSeries.Add(new TempChartValue
                             {
-                                Humidity = board.GetRelativeHumidity(CheckerBoardType.Inc),
+                                Humidity = board.GetRelativeHumidity(CheckerBoardType.Incubator),
                                 Minute = i
                             });
                             this.IncubatorHumSeries = new List<TempChartValue>(humSeries);
@@ -2952,7 +2951,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                             var co2Series = this.IncubatorCO2Series;
                             co2Series.Add(new TempChartValue
                             {
-                                Concentration = board.GetCO2(CheckerBoardType.Inc),
+                                Concentration = board.GetCO2(CheckerBoardType.Incubator),
                                 Minute = i
                             });
                             this.IncubatorCO2Series = new List<TempChartValue>(co2Series);
@@ -2962,7 +2961,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                             var humSeries = this.SampleHumSeries;
                             humSeries.Add(new TempChartValue
                             {
-                                Humidity = board.GetRelativeHumidity(CheckerBoardType.Sample),
+                                Humidity = board.GetRelativeHumidity(CheckerBoardType.SampleRack),
                                 Minute = i
                             });
                             this.SampleHumSeries = new List<TempChartValue>(humSeries);
@@ -2970,7 +2969,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                             var co2Series = this.SampleCO2Series;
                             co2Series.Add(new TempChartValue
                             {
-                                Concentration = board.GetCO2(CheckerBoardType.Sample),
+                                Concentration = board.GetCO2(CheckerBoardType.SampleRack),
                                 Minute = i
                             });
                             this.SampleCO2Series = new List<TempChartValue>(co2Series);

@@ -324,7 +324,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
             // The DIC board's version is read only when that motor is flagged as present (1).
             // Otherwise MotorControlCPU4 keeps the empty value set by Clear.
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.DIC) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.FilterWheelSecond) == 1)
             {
                 MotorControlCPU4 = ExtendedDeviceManager.DeviceMtFilterWheelSecond.GetVersion();
             }
@@ -359,11 +359,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             // There is no version read for a sixth entry's counterpart TemperatureControlCPU5;
             // only these five boards are shown.
-            TemperatureControlCPU1 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.ObjectiveLens);
-            TemperatureControlCPU2 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.LDLaser1);
-            TemperatureControlCPU3 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.LDLaser2);
-            TemperatureControlCPU4 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.LDLaser3);
-            TemperatureControlCPU6 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.SyringeTank);
+            TemperatureControlCPU1 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.Board1);
+            TemperatureControlCPU2 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.Board2);
+            TemperatureControlCPU3 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.Board3);
+            TemperatureControlCPU4 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.Board4);
+            TemperatureControlCPU6 = ExtendedDeviceManager.DeviceTemperatureControlBoard.GetVersion(ThermoBoardID.Board6);
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // The filter wheel counts as present only when the filter slave board is On and the
             // DIC motor flag is 1. Any other combination reports false.
             if (ExtendedDeviceManager.DeviceSystemUtility.GetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard) == OnOff.ON
-                     && DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.DIC) == 1)
+                     && DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.FilterWheelSecond) == 1)
             {
                 IsFilterWheel = true;
             }
@@ -437,12 +437,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             if (IsFilterWheel)
             {
-                DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.DIC, 1);
+                DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.FilterWheelSecond, 1);
                 ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard, OnOff.ON);
             }
             else
             {
-                DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.DIC, 0);
+                DeviceManager.DeviceUtility.SetMotorExist((int)MotorID.FilterWheelSecond, 0);
                 ExtendedDeviceManager.DeviceSystemUtility.SetSubsystemControlBoardConnectionState(SubsystemBoardID.FilterSlaveBoard, OnOff.OFF);
             }
         }
@@ -579,8 +579,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // Each entry's numeric id is the one written to the file.
             foreach (var motorId in new[]
                      {
-                         MotorID.X, MotorID.Y, MotorID.Z, MotorID.Nosepiece, MotorID.SampleDoor, MotorID.DoorOpenClose, MotorID.Lifter,
-                         MotorID.SlaveUpDown, MotorID.DIC, MotorID.WaterSupplySyringe, MotorID.DrainageSyringe
+                         MotorID.StageX, MotorID.StageY, MotorID.Z, MotorID.LensChanger, MotorID.SampleDoor, MotorID.FilterWheelFirst, MotorID.SampleLifter,
+                         MotorID.CSUDiskRefuge, MotorID.FilterWheelSecond, MotorID.WaterSupplySyringe, MotorID.DrainageSyringe
                      })
             {
                 var id = (int)motorId;
@@ -605,7 +605,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     var pos = DeviceManager.DeviceUtility.GetMotorPosPulse(motorId, index + 1);
                     // int.MinValue ends the list, except at position 3 of X or Y. There the value
                     // is written out as int.MinValue and the scan continues to position 4.
-                    if (int.MinValue == pos && !((motorId == (int)MotorID.X || motorId == (int)MotorID.Y) && index + 1 == 3))
+                    if (int.MinValue == pos && !((motorId == (int)MotorID.StageX || motorId == (int)MotorID.StageY) && index + 1 == 3))
                     {
                         break;
                     }
@@ -656,7 +656,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             informationList.Add("\n//Board Information");
 
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.X) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.StageX) == 1)
             {
                 // Backlash is written as an integer, while backlash pulse and response delay are
                 // written as returned.
@@ -672,14 +672,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 informationList.Add($"MT_RESDLY,1,2,{ExtendedDeviceManager.DeviceMtSampleDoor.GetResponseDelay()}");
             }
 
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.Y) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.StageY) == 1)
             {
                 informationList.Add($"MT_BACKLASH,2,1,{(int)ExtendedDeviceManager.DeviceMtStageY.GetBacklash()}");
                 informationList.Add($"MT_BACKLASHPLS,2,1,{ExtendedDeviceManager.DeviceMtStageY.GetBacklashPlus()}");
                 informationList.Add($"MT_RESDLY,2,1,{ExtendedDeviceManager.DeviceMtStageY.GetResponseDelay()}");
             }
 
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.Lifter) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.SampleLifter) == 1)
             {
                 informationList.Add($"MT_BACKLASH,2,2,{(int)ExtendedDeviceManager.DeviceSampleLifter.GetBacklash()}");
                 informationList.Add($"MT_BACKLASHPLS,2,2,{ExtendedDeviceManager.DeviceSampleLifter.GetBacklashPlus()}");
@@ -693,14 +693,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 informationList.Add($"MT_RESDLY,3,1,{ExtendedDeviceManager.DeviceMtMicroscope.GetResponseDelay()}");
             }
 
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.Nosepiece) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.LensChanger) == 1)
             {
                 informationList.Add($"MT_BACKLASH,3,2,{(int)ExtendedDeviceManager.DeviceMtLensChanger.GetBacklash()}");
                 informationList.Add($"MT_BACKLASHPLS,3,2,{ExtendedDeviceManager.DeviceMtLensChanger.GetBacklashPlus()}");
                 informationList.Add($"MT_RESDLY,3,2,{ExtendedDeviceManager.DeviceMtLensChanger.GetResponseDelay()}");
             }
 
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.DIC) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.FilterWheelSecond) == 1)
             {
                 informationList.Add($"MT_BACKLASH,4,1,{(int)ExtendedDeviceManager.DeviceMtFilterWheelSecond.GetBacklash()}");
                 informationList.Add($"MT_BACKLASHPLS,4,1,{ExtendedDeviceManager.DeviceMtFilterWheelSecond.GetBacklashPlus()}");
@@ -721,14 +721,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 informationList.Add($"MT_RESDLY,6,1,{ExtendedDeviceManager.DeviceMtDrainageSyringe.GetResponseDelay()}");
             }
 
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.DoorOpenClose) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.FilterWheelFirst) == 1)
             {
                 informationList.Add($"MT_BACKLASH,7,1,{(int)ExtendedDeviceManager.DeviceMtFilterWheelFirst.GetBacklash()}");
                 informationList.Add($"MT_BACKLASHPLS,7,1,{ExtendedDeviceManager.DeviceMtFilterWheelFirst.GetBacklashPlus()}");
                 informationList.Add($"MT_RESDLY,7,1,{ExtendedDeviceManager.DeviceMtFilterWheelFirst.GetResponseDelay()}");
             }
 
-            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.SlaveUpDown) == 1)
+            if (DeviceManager.DeviceUtility.GetMotorExist((int)MotorID.CSUDiskRefuge) == 1)
             {
                 informationList.Add($"MT_BACKLASH,7,2,{(int)ExtendedDeviceManager.DeviceDiskRefuge.GetBacklash()}");
                 informationList.Add($"MT_BACKLASHPLS,7,2,{ExtendedDeviceManager.DeviceDiskRefuge.GetBacklashPlus()}");
@@ -751,8 +751,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             const int CHANNEL2 = 2;
             // Channel 1 carries the water-supply syringe threshold and channel 2 the drainage one.
             informationList.Add($"WIL_SYRRSTTHRESH,{CHANNEL1}," +
-                       $"{ExtendedDeviceManager.DeviceWaterImmersionLens.GetPositionResetThreshold(Syringe.WaterSupply)}");
-            informationList.Add($"WIL_SYRRSTTHRESH,{CHANNEL2},{ExtendedDeviceManager.DeviceWaterImmersionLens.GetPositionResetThreshold(Syringe.Drainage)}");
+                       $"{ExtendedDeviceManager.DeviceWaterImmersionLens.GetPositionResetThreshold(Syringe.SupplySide)}");
+            informationList.Add($"WIL_SYRRSTTHRESH,{CHANNEL2},{ExtendedDeviceManager.DeviceWaterImmersionLens.GetPositionResetThreshold(Syringe.DrainageSide)}");
             foreach (WILMgnification magnification in Enum.GetValues(typeof(WILMgnification)))
             {
                 informationList.Add($"WIL_FILLINTVL,{(int)magnification},{ExtendedDeviceManager.DeviceWaterImmersionLens.GetWateringTimeInterval(magnification)}");

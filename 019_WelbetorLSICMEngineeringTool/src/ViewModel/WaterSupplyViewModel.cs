@@ -77,16 +77,16 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         private Dictionary<WILSyringeActionMode, string> _modelList =
            new Dictionary<WILSyringeActionMode, string>
            {
-                { WILSyringeActionMode.PrepareWaterImmersionUnit, "Preparing for water immersion unit" },
-                { WILSyringeActionMode.PrepareWaterImmersionLens, "Preparing for water immersion lens" },
+                { WILSyringeActionMode.MechanismReady, "Preparing for water immersion unit" },
+                { WILSyringeActionMode.LensReady, "Preparing for water immersion lens" },
 
-                { WILSyringeActionMode.WaterFillingNormal, "Water filling on lens (Normal)" },
-                { WILSyringeActionMode.WaterFillingSampleFrame, "Water filling on lens (Sample frame)" },
-                { WILSyringeActionMode.WaterFillingPeriodically, "Water filling on lens periodically" },
-                { WILSyringeActionMode.WaterDrainage, "Drain water on lens" },
+                { WILSyringeActionMode.Normal, "Water filling on lens (Normal)" },
+                { WILSyringeActionMode.SampleFrame, "Water filling on lens (Sample frame)" },
+                { WILSyringeActionMode.Refill, "Water filling on lens periodically" },
+                { WILSyringeActionMode.Disposal, "Drain water on lens" },
 
-                { WILSyringeActionMode.CleanUpLens, "Clean up water on water immersion lens" },
-                { WILSyringeActionMode.CleanUpUnit, "Clean up water on water immersion unit" },
+                { WILSyringeActionMode.LensCleanUp, "Clean up water on water immersion lens" },
+                { WILSyringeActionMode.MechanismCleanUp, "Clean up water on water immersion unit" },
            };
         public Dictionary<WILSyringeActionMode, string> ModelList
         {
@@ -94,7 +94,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             set { _modelList = value; RaisePropertyChanged("ModelList"); }
         }
 
-        WILSyringeActionMode selectedMode = WILSyringeActionMode.PrepareWaterImmersionUnit;
+        WILSyringeActionMode selectedMode = WILSyringeActionMode.MechanismReady;
         public WILSyringeActionMode SelectedMode
         {
             get { return selectedMode;}
@@ -203,18 +203,18 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     // is requested directly from those states.
                     bool resume = true;
                     WILCondition setupState = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSetupState();
-                    if (setupState == WILCondition.Suspended || setupState == WILCondition.Undefined)
+                    if (setupState == WILCondition.SUSPENDED || setupState == WILCondition.Undefined)
                     {
                         resume = DoWaterSetupSuspended(setupState);
                     }
-                    else if (setupState == WILCondition.Enable)
+                    else if (setupState == WILCondition.ENABLE)
                     {
                         // Setup is already active, so no state change is sent.
                         return;
                     }
                     if (resume)
                     {
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSetupState(WILCondition.Enable);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSetupState(WILCondition.ENABLE);
                     }
                 }), new Func<bool>(() =>
                 {
@@ -234,13 +234,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 {
                     bool resume = true;
                     WILCondition setupState = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSetupState();
-                    if (setupState == WILCondition.Suspended || setupState == WILCondition.Undefined)
+                    if (setupState == WILCondition.SUSPENDED || setupState == WILCondition.Undefined)
                     {
                         resume = DoWaterSetupSuspended(setupState);
                     }
                     if (resume)
                     {
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSetupState(WILCondition.Disable);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSetupState(WILCondition.DISABLE);
                     }
                 }), new Func<bool>(() =>
                 {
@@ -295,20 +295,20 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 {
                     // Lens 5 wins when both flags are set; with neither set, .Value throws
                     // InvalidOperationException, so a lens must be selected first.
-                    WIL wil = (IsObjectLens5Select ? WIL.obj5 : (IsObjectLens6Select ? WIL.obj6 : (WIL?)null)).Value;
+                    WIL wil = (IsObjectLens5Select ? WIL.WaterImmersionLens1 : (IsObjectLens6Select ? WIL.WaterImmersionLens2 : (WIL?)null)).Value;
                     // Parameter "0" stops, "1" drains and "2" fills; any other value sends
                     // nothing.
                     if (commandParameter == "0")
                     {
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetActionMode(wil, WILActionMode.Stop);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetActionMode(wil, WILActionMode.NONE);
                     }
                     else if (commandParameter == "1")
                     {
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetActionMode(wil, WILActionMode.Drainage);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetActionMode(wil, WILActionMode.Drain);
                     }
                     else if (commandParameter == "2")
                     {
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetActionMode(wil, WILActionMode.FillWater);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetActionMode(wil, WILActionMode.Insert);
                     }
                 }), new Func<string, bool>((commandParameter) =>
                 {
@@ -328,7 +328,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     {
                         // Any state other than lens 5 selected, including no selection, routes
                         // channel 7 to port 2.
-                        SolenoidValvePort port = IsObjectLens5Select ? SolenoidValvePort.Port_1 : /*if objLens6 selected*/ SolenoidValvePort.Port_2;
+                        SolenoidValvePort port = IsObjectLens5Select ? SolenoidValvePort.PortA : /*if objLens6 selected*/ SolenoidValvePort.PortB;
                         // The valve is switched before the ejector is turned on, so that ejection
                         // goes through the port of the selected lens.
                         ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_7, port);
@@ -358,7 +358,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     int lensType = (int)ExtendedDeviceManager.DeviceMSRevolverExtended.GetObjType(currentPos);
 
                     WILMgnification lens = GetLens(lensType);
-                    if (lens != WILMgnification.None)
+                    if (lens != default(WILMgnification))
                     {
                         int waterFillingInterval = ExtendedDeviceManager.DeviceWaterImmersionLens.GetWateringTimeInterval(lens);
                         // The device stores these three intervals in milliseconds and the UI shows
@@ -373,11 +373,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                         // Syringe values are read for the mode currently chosen in SelectedMode,
                         // per lens type.
-                        WaterSupplySyringeVol = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeMovement(Syringe.WaterSupply, lens, selectedMode);
-                        DrainageSyringeVol = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeMovement(Syringe.DrainageSyringe, lens, selectedMode);
+                        WaterSupplySyringeVol = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeMovement(Syringe.SupplySide, lens, selectedMode);
+                        DrainageSyringeVol = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeMovement(Syringe.DrainageSide, lens, selectedMode);
 
-                        WaterSupplySelectedSyringeSpeed = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeSpeed(Syringe.WaterSupply, lens, selectedMode);
-                        DrainageSelectedSyringeSpeed = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeSpeed(Syringe.DrainageSyringe, lens, selectedMode);
+                        WaterSupplySelectedSyringeSpeed = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeSpeed(Syringe.SupplySide, lens, selectedMode);
+                        DrainageSelectedSyringeSpeed = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSyringeSpeed(Syringe.DrainageSide, lens, selectedMode);
 
                         CtrlLoop = ExtendedDeviceManager.DeviceWaterImmersionLens.GetLoopCount(lens, selectedMode);
                         LoopInterval = ExtendedDeviceManager.DeviceWaterImmersionLens.GetLoopTimeInterval(lens, selectedMode);
@@ -406,7 +406,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     int lensType = (int)ExtendedDeviceManager.DeviceMSRevolverExtended.GetObjType(currentPos);
 
                     WILMgnification lens = GetLens(lensType);
-                    if (lens != WILMgnification.None)
+                    if (lens != default(WILMgnification))
                     {
                         // Seconds are converted back to milliseconds, so a value read as 2 from
                         // 2500 is written back as 2000.
@@ -416,11 +416,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                         // Syringe values are written for the mode currently chosen in
                         // SelectedMode.
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeMovement(Syringe.WaterSupply, lens, selectedMode, WaterSupplySyringeVol);
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeMovement(Syringe.DrainageSyringe, lens, selectedMode, DrainageSyringeVol);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeMovement(Syringe.SupplySide, lens, selectedMode, WaterSupplySyringeVol);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeMovement(Syringe.DrainageSide, lens, selectedMode, DrainageSyringeVol);
 
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeSpeed(Syringe.WaterSupply, lens, selectedMode, WaterSupplySelectedSyringeSpeed);
-                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeSpeed(Syringe.DrainageSyringe, lens, selectedMode, DrainageSelectedSyringeSpeed);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeSpeed(Syringe.SupplySide, lens, selectedMode, WaterSupplySelectedSyringeSpeed);
+                        ExtendedDeviceManager.DeviceWaterImmersionLens.SetSyringeSpeed(Syringe.DrainageSide, lens, selectedMode, DrainageSelectedSyringeSpeed);
 
                         ExtendedDeviceManager.DeviceWaterImmersionLens.SetLoopCount(lens, selectedMode, CtrlLoop);
                         ExtendedDeviceManager.DeviceWaterImmersionLens.SetLoopTimeInterval(lens, selectedMode, LoopInterval);
@@ -452,7 +452,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     crdialog.RunWorkerThread(new DoWorkEventHandler((worker, args) =>
                     {
                         BackgroundWorker backgroundWorker = (BackgroundWorker)worker;
-                        ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_17, SolenoidValvePort.Port_1);
+                        ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_17, SolenoidValvePort.PortA);
                         ExtendedDeviceManager.DeviceWaterSupply.SetWaterPump(OnOff.ON);
                         int finishStatisfiedCount = 0;
                         int endTimeSec = 0;
@@ -520,7 +520,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     crdialog.Owner = Application.Current.MainWindow;
                     crdialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-                    crdialog.UpdateTitle("Cleaning up in progress. (" + SolenoidValvePort.Port_1.ToString() + ")");
+                    crdialog.UpdateTitle("Cleaning up in progress. (" + SolenoidValvePort.PortA.ToString() + ")");
 
                     crdialog.RunWorkerThread(new DoWorkEventHandler((worker, args) =>
                     {
@@ -528,7 +528,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                         // Cleanup runs port 1 for HumidificationCleanupTimeSec, then port 2 until
                         // twice that time, 120 s and 240 s with the default value.
-                        SolenoidValvePort valve = SolenoidValvePort.Port_1;
+                        SolenoidValvePort valve = SolenoidValvePort.PortA;
 
                         ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_17, valve);
                         ExtendedDeviceManager.DeviceWaterSupply.SetWaterPump(OnOff.ON);
@@ -544,17 +544,17 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                             // Each valve switch is done with the pump off, followed by a 1 s
                             // pause, before the pump restarts on port 2.
-                            if (valve == SolenoidValvePort.Port_1 && elapsedTime.TotalSeconds >= HumidificationCleanupTimeSec)
+                            if (valve == SolenoidValvePort.PortA && elapsedTime.TotalSeconds >= HumidificationCleanupTimeSec)
                             {
                                 ExtendedDeviceManager.DeviceWaterSupply.SetWaterPump(OnOff.OFF);
                                 Thread.Sleep(1000);
-                                valve = SolenoidValvePort.Port_2;
+                                valve = SolenoidValvePort.PortB;
                                 crdialog.UpdateTitle("Cleaning up in progress. (" + valve.ToString() + ")");
                                 ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_17, valve);
                                 ExtendedDeviceManager.DeviceWaterSupply.SetWaterPump(OnOff.ON);
                             }
 
-                            if (valve == SolenoidValvePort.Port_2 && elapsedTime.TotalSeconds >= HumidificationCleanupTimeSec * 2)
+                            if (valve == SolenoidValvePort.PortB && elapsedTime.TotalSeconds >= HumidificationCleanupTimeSec * 2)
                             {
                                 break;
                             }
@@ -565,9 +565,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         // Whether the loop ended normally or by cancel, the pump is stopped and
                         // channel 17 is left on port 1.
                         ExtendedDeviceManager.DeviceWaterSupply.SetWaterPump(OnOff.OFF);
-                        if (valve == SolenoidValvePort.Port_2)
+                        if (valve == SolenoidValvePort.PortB)
                         {
-                            ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_17, SolenoidValvePort.Port_1);
+                            ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_17, SolenoidValvePort.PortA);
                         }
                     }));
                 }), new Func<bool>(() =>
@@ -626,21 +626,22 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// </summary>
         private WILMgnification GetLens(int lenstype)
         {
-            WILMgnification wilMgnification = WILMgnification.None;
+            // default(WILMgnification) (0) is no water-immersion lens: the lens kinds start at 1.
+            WILMgnification wilMgnification = default(WILMgnification);
 
             switch (lenstype)
             {
                 case 17:
-                    wilMgnification = WILMgnification.LensType1;
+                    wilMgnification = WILMgnification.WIL20xW;
                     break;
                 case 18:
-                    wilMgnification = WILMgnification.LensType2;
+                    wilMgnification = WILMgnification.WIL40xW;
                     break;
                 case 19:
-                    wilMgnification = WILMgnification.LensType3;
+                    wilMgnification = WILMgnification.WIL60xW;
                     break;
                 default:
-                    wilMgnification = WILMgnification.None;
+                    wilMgnification = default(WILMgnification);
                     break;
             }
 
@@ -654,7 +655,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         private bool DoWaterSetupSuspended(WILCondition setupState)
         {
             int retryCount = 0;
-            if(setupState == WILCondition.Suspended)
+            if(setupState == WILCondition.SUSPENDED)
             {
                 // A Suspended lens is first forced to Undefined and then polled until it reports
                 // Disable; an Undefined lens is only polled.
@@ -665,7 +666,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             while (retryCount < 20)
             {
                 setupState = ExtendedDeviceManager.DeviceWaterImmersionLens.GetSetupState();
-                if (setupState == WILCondition.Disable)
+                if (setupState == WILCondition.DISABLE)
                 {
                     break;
                 }

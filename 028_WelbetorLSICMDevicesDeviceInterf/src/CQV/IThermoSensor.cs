@@ -54,7 +54,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         TemperatureControl3,
         TemperatureControl4,
         TemperatureControl5,
-        TemperatureControl6
+        TemperatureControl6,
+        // Sub-boards the engineering tool (019) reads the connection state of; no file gives their numbers.
+        FilterSlaveBoard,
+        WIL,
+        WaterSupply,
     }
 
     public enum EnvironMeasureJigTempSensor
@@ -78,6 +82,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         SampleFrame,
         Disposal,
         Refill,
+        // The water-lens actions the action items send; no file gives their device codes.
+        Insert,
+        ReInsert,
+        Drain,
+        Dry,
+        RequestFill,
     }
 
     /// <summary>
@@ -89,6 +99,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         DISABLE,
         READY,
         ENABLE,
+        // Setup state not yet defined, as the engineering tool (019) reads it; no file gives its code.
+        Undefined,
     }
 
     public enum WILState

@@ -51,5 +51,52 @@ namespace Welbetor.LS.ICM.Model.Models.Function
         /// </summary>
         public bool IsStart { get; set; }
         #endregion
+
+        /// <summary>
+        /// 全光源の初期化：シャッタを閉じ強度0にする。IsStartならレーザー電源をON(2)、そうでなければOFF
+        /// （レガシーレーザーは露光ごとに電源を切り替えるのでOFFのまま）。未搭載のレーザーは飛ばす。
+        /// </summary>
+        public void InitializeAllLightSource()
+        {
+            if (this.LightSourceList == null)
+            {
+                return;
+            }
+
+            foreach (ILightSource lightSource in this.LightSourceList)
+            {
+                if (lightSource is Laser)
+                {
+                    // 落射蛍光（レーザー）
+                    int index = lightSource.LightSourceIndex;
+                    int laserType = this.DeviceUtility.GetLaserType(index);
+                    if (this.DeviceUtility.IsLaserNone(laserType))
+                    {
+                        continue;
+                    }
+                    this.DeviceBeam.SetSH(index, 0);
+                    this.DeviceBeam.SetIntensity(index, 0);
+                    if (this.IsStart && !this.DeviceUtility.IsLegacyTypeLaser(laserType))
+                    {
+                        this.DeviceBeam.SetPower(index, 2);
+                    }
+                    else if (this.DeviceBeam.CanSetPowerOFF())
+                    {
+                        this.DeviceBeam.SetPower(index, 0);
+                    }
+                }
+                else if (lightSource is Lamp)
+                {
+                    // 明視野（透過光ランプ）
+                    this.DeviceBF.SetPower(0);
+                    this.DeviceBF.SetIntensity(0);
+                }
+            }
+
+            if (this.HasLaserEnhancement)
+            {
+                this.DeviceBeam.SetLaserEnhancement(0);
+            }
+        }
     }
 }

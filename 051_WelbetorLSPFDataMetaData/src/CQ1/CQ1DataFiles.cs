@@ -81,8 +81,8 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             set { additionalAttachment = value; }
         }
 
-        private SampleContainer sampleContainer;
-        public SampleContainer SampleContainer
+        private Welbetor.LS.ICM.Models.ModelData.Schema.SampleContainer sampleContainer;
+        public Welbetor.LS.ICM.Models.ModelData.Schema.SampleContainer SampleContainer
         {
             get { return sampleContainer; }
             set { sampleContainer = value; }
@@ -186,7 +186,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             }
             // Only enabled channels are filled in. Channels that already have an entry are left
             // untouched, so no duplicates are added.
-            foreach (Channel ch in measurementProtocol.ImagingProtocol.EnabledChannels)
+            foreach (Welbetor.LS.ICM.Models.ModelData.Schema.Channel ch in measurementProtocol.ImagingProtocol.EnabledChannels)
             {
                 if (ImagingResult.ChannelInfoList.Where(item => item.Ch == ch.Number).Count() == 0)
                 {
@@ -236,30 +236,30 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             ZTargetType zTargetType = MeasurementProtocol.AnalysisProtocol.AnalysisSequenceSetting.ZTarget;
             // A target that the saved images can provide is kept as is. Any other value falls
             // through to the fallback below.
-            if (zTargetType == ZTargetType.slice || zTargetType == ZTargetType.optimized_slice)
+            if (zTargetType == ZTargetType.AllData || zTargetType == ZTargetType.CenterOne)
             {
                 if (imageFileInfo.ExistsSlice)
                     return;
             }
-            else if (zTargetType == ZTargetType.mip)
+            else if (zTargetType == ZTargetType.MIP)
             {
                 if (imageFileInfo.ExistsMIP)
                     return;
             }
-            else if (zTargetType == ZTargetType.sum)
+            else if (zTargetType == ZTargetType.Sum)
             {
                 if (imageFileInfo.ExistsSUM)
                     return;
             }
             // Fallback order is slice, then MIP, then SUM. If the output has none of the three,
             // the target still becomes slice.
-            ZTargetType newType = ZTargetType.slice;
+            ZTargetType newType = ZTargetType.AllData;
             if (!imageFileInfo.ExistsSlice)
             {
                 if (imageFileInfo.ExistsMIP)
-                    newType = ZTargetType.mip;
+                    newType = ZTargetType.MIP;
                 else if (imageFileInfo.ExistsSUM)
-                    newType = ZTargetType.sum;
+                    newType = ZTargetType.Sum;
             }
             MeasurementProtocol.AnalysisProtocol.AnalysisSequenceSetting.ZTarget = newType;
         }
@@ -278,7 +278,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             }
 
             var cams = new Dictionary<string, CameraBaseParameter>();
-            foreach (Channel ch in MeasurementProtocol.ImagingProtocol.ChannelList)
+            foreach (Welbetor.LS.ICM.Models.ModelData.Schema.Channel ch in MeasurementProtocol.ImagingProtocol.ChannelList)
             {
                 // Single throws when no aperture result, or more than one, matches the camera
                 // number. The same applies to the port lookup below with its key.
@@ -357,12 +357,12 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             return Attachment.Load(file.FullName);
         }
 
-        public SampleContainer ReadSampleContainer(string path,string fileName)
+        public Welbetor.LS.ICM.Models.ModelData.Schema.SampleContainer ReadSampleContainer(string path,string fileName)
         {
             var file = new FileInfo(Path.Combine(path, fileName));
             if (!file.Exists)
                 throw new FileNotFoundException("Sample container isn't found");
-            var container = SampleContainer.Load(file.FullName);
+            var container = Welbetor.LS.ICM.Models.ModelData.Schema.SampleContainer.Load(file.FullName);
             // The container's target folder is always reset to None after loading.
             container.TargetFolder = ETargetFolder.None;
             return container;

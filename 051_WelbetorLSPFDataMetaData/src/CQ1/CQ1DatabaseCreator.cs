@@ -295,16 +295,16 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             var holderInfoList = additionalAttachment == null ? attachment.HolderInfoList : additionalAttachment.HolderInfoList;
             switch (type)
             {
-                case Welbetor.LS.ICM.Models.ModelData.Schema.EWellCountMethod.AllWellCount:
+                case Welbetor.LS.ICM.Models.ModelData.Schema.EWellCountMethod.HolderCount:
                     wellCount = holderInfoList.Count;
                     break;
-                case Welbetor.LS.ICM.Models.ModelData.Schema.EWellCountMethod.CountFromWellInfo:
+                case Welbetor.LS.ICM.Models.ModelData.Schema.EWellCountMethod.ContainerWellCount:
                     // Wells per container times the container sites on the first holder. Example:
                     // 96 wells and 4 sites give 384. Containers without well handling fall back to
                     // the holder count.
                     wellCount = sampleContainer is Welbetor.LS.ICM.Models.ModelData.Schema.IWellHandling ? ((sampleContainer as Welbetor.LS.ICM.Models.ModelData.Schema.IWellHandling).WellCount * holderInfoList[0].ContainerSites.Count) : holderInfoList.Count;
                     break;
-                case Welbetor.LS.ICM.Models.ModelData.Schema.EWellCountMethod.OneWell:
+                case Welbetor.LS.ICM.Models.ModelData.Schema.EWellCountMethod.Single:
                     wellCount = 1;
                     break;
             }
@@ -337,7 +337,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
                 var newContainer = sampleContainer as Welbetor.LS.ICM.Models.ModelData.Schema.IWellHandling;
                 width = (double)newContainer.WellBottomWidth_mm;
                 height = (double)newContainer.WellBottomHeight_mm;
-                shape = newContainer.WellShape == Welbetor.LS.ICM.Models.ModelData.Schema.ShapeType.Square ? ShapeType.Square : ShapeType.Round;
+                shape = newContainer.WellShape == Welbetor.LS.ICM.Models.ModelData.Schema.ShapeType.Rectangle ? ShapeType.Rectangle : ShapeType.Round;
             }
             else if(sampleContainer is Welbetor.LS.ICM.Models.ModelData.Schema.Dish)
             {
@@ -356,7 +356,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             {
                 if (additionalAttachment == null)
                 {
-                    string type = attachment.AttachmentType == Welbetor.LS.ICM.Models.ModelData.Schema.AttachmentType.ChamberType ? " Chambered Type" : " All Wells Imaging Type";
+                    string type = (attachment.AttachmentType == Welbetor.LS.ICM.Models.ModelData.Schema.EAttachmentType.ChamberedSlide || attachment.AttachmentType == Welbetor.LS.ICM.Models.ModelData.Schema.EAttachmentType.ChamberedMicroplate) ? " Chambered Type" : " All Wells Imaging Type";
                     return attachment.ToString() + type;
                 }
                 else
@@ -534,7 +534,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
                 TMax = this.GetLastTimePoint(data.MeasurementProtocol.ImagingProtocol, data.ImagingResult),
                 ZMin = 1, ZMax = data.ImagingResult.ImageDataInfo.DimensionsInfo.Z.Max,
                 CMin = 1, CMax = data.ImagingResult.ImageDataInfo.DimensionsInfo.C.Max,
-                IsHighSpeedLive = data.MeasurementProtocol.ImagingProtocol.TimelapsSetting.TimelapseSelectType == Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.StitchDisplay,
+                IsHighSpeedLive = data.MeasurementProtocol.ImagingProtocol.TimelapsSetting.TimelapseSelectType == Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.Fast,
                 OverlapPixelX = overlap[0], OverlapPixelY = overlap[1], IsVariableOverlapPixel = true,
                 IsSameField = data.MeasurementProtocol.ImagingProtocol.Wells.UsesSameSettingParWell,
             };
@@ -649,13 +649,13 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
         {
             switch (ch.Method)
             {
-                case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.Confocal:
+                case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.ConfocalFluorescence:
                     return OpticalMethodType.ConfocalFluorescence;
-                case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.BF:
+                case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.BrightField:
                     return OpticalMethodType.BrightField;
                 case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.PhaseContrast:
                     return OpticalMethodType.PhaseContrast;
-                case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.WideField:
+                case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.EpiFluorescence:
                     return OpticalMethodType.EpiFluorescence;
                 case Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.DIC:
                     return OpticalMethodType.PhaseContrast;
@@ -679,7 +679,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
 
         string GetMinOrMaxProjectionType(Welbetor.LS.ICM.Models.ModelData.Schema.Channel ch)
         {
-            if (ch.Method == Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.BF || ch.Method == Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.PhaseContrast)
+            if (ch.Method == Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.BrightField || ch.Method == Welbetor.LS.ICM.Models.ModelData.Schema.MethodType.PhaseContrast)
                 return ProjectionType.MinIP.ToString();
             else
                 return ProjectionType.MaxIP.ToString();

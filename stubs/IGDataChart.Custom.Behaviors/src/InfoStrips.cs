@@ -1,7 +1,11 @@
 // Stand-in for the data-chart info-strip behaviours library, written for this project:
 // a strip (a shaded X/Y range) and the behaviour that redraws the strips of a chart; nothing is drawn.
+using System.Collections.ObjectModel;
 using System.Windows;
+using System.Windows.Interactivity;
+using System.Windows.Markup;
 using System.Windows.Media;
+using Infragistics.Controls.Charts;
 
 namespace IGDataChart.Custom.Behaviors
 {
@@ -24,9 +28,12 @@ namespace IGDataChart.Custom.Behaviors
         public Brush Fill { get => (Brush)GetValue(FillProperty); set => SetValue(FillProperty, value); }
     }
 
-    /// <summary>Draws the info strips of a chart.</summary>
-    public class ChartInfoStripsBehavior : DependencyObject
+    /// <summary>Draws the info strips of a chart (attached to it through Interaction.Behaviors).</summary>
+    [ContentProperty(nameof(InfoStrips))]
+    public class ChartInfoStripsBehavior : Behavior<XamDataChart>
     {
+        public ObservableCollection<InfoStrip> InfoStrips { get; } = new ObservableCollection<InfoStrip>();
+
         /// <summary>Redraws the strips after their ranges or fills changed (nothing to draw here).</summary>
         public void RefreshStrips()
         {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Welbetor.LS.BTS.Measurement.Data;
 using Welbetor.LS.PFData.MetaData;
+using Welbetor.LS.PFData.MetaData.CQ1;
 using Welbetor.LS.PFData.MetaData.CV7_8k;
 using Xunit;
 
@@ -43,6 +44,20 @@ namespace Welbetor.Tests
             // A folder that already holds a measurement result is not a CV7000/CV8000 folder.
             File.WriteAllText(Path.Combine(dir, "MeasurementResult.xml"), "<MeasurementResult/>");
             Assert.Null(MetaDataManager.GetConvertor(dir));
+        }
+
+        [Fact]
+        public void GetConvertor_FolderWithImagingResult_GetsCQ1_WhichReportsAnUnreadableResult()
+        {
+            File.WriteAllText(Path.Combine(dir, "ImagingResult.xml"), "<ImagingResult/>");
+
+            var convertor = MetaDataManager.GetConvertor(dir);
+            Assert.IsType<CQ1MetaDataConvertor>(convertor);
+
+            var result = convertor.Convert(dir, convertor.CreateParameter("user", "127.0.0.1", null));
+            Assert.False(result.Result);
+            Assert.NotNull(result.Exception);
+            Assert.Empty(Directory.GetFiles(dir, "*" + MetaDataManager.MetaDataExtension, SearchOption.AllDirectories));
         }
 
         [Fact]

@@ -42,6 +42,20 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void AFeatureSwitchesToItsOtherFormOrIsRefusedWhenItHasNone()
+        {
+            // The switch tables read the feature change items when FeatureUtility loads; a form
+            // they name without an item stopped the type (and the protocol name manager with it).
+            var zInt = new FeatureInfo { FeatureType = AnalysisFeatureType.ZInt3D, Caption = "ZInt", TargetChannel = 2 };
+            var volume = new FeatureInfo { FeatureType = AnalysisFeatureType.Volume };
+
+            Assert.True(FeatureUtility.ChangeFeatureInfo3DTo2D(zInt));
+            Assert.Equal(AnalysisFeatureType.ZInt2D, zInt.FeatureType);
+            Assert.False(FeatureUtility.ChangeFeatureInfo3DTo2D(volume));
+            Assert.Equal(AnalysisFeatureType.Volume, volume.FeatureType);
+        }
+
+        [Fact]
         public void SegmentRegionSizesAreRoundedToThePlacesTheirValueInfoDeclares()
         {
             var method = ClassifierInformation.GetSegmentRegionInfo(10.6, 3.26, "Nucleus", "src", 0, 0);

@@ -1,13 +1,16 @@
 using System.IO;
+using System.Reflection;
 using Welbetor.LS.ICM.ActionList.ActionListMaker;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Models.R104;
+using Welbetor.LS.ICM.Model.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.OperationWindowICM.Commands;
 using Welbetor.LS.ICM.OperationWindowICM.ViewModels;
+using Welbetor.LS.ICM.StartUpView;
 using Welbetor.LS.ICM.Util;
 using Xunit;
 
@@ -18,11 +21,17 @@ namespace Welbetor.Tests
     /// LoaderICM.InitializeICM on a settings folder that the test makes. InitializeICM reaches
     /// WPF's Application and MessageBox in its first lines, which Mono lacks, and the measurement
     /// protocol holds WPF colours, so its steps from the settings to MainViewModel.Current are
-    /// taken here in its order, with the same classes.
+    /// taken here in its order, with the same classes; the loader's own steps that need no WPF
+    /// (the settings-update check and the arguments) are called on LoaderICM itself.
     /// </summary>
     public class StartUpLoaderTests : DeviceManagerSite
     {
         static readonly object LoggerReady = FrameWorkServiceTests.Fw;
+
+        static MethodInfo Loader(string name)
+        {
+            return typeof(LoaderICM).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static);
+        }
 
         [Fact]
         public void FreshSettingsFolder_GivesTheModelsAndDevicesThatMainViewModelHolds()
@@ -39,8 +48,15 @@ namespace Welbetor.Tests
             user.UserFolderInfo.RootPath = Path.Combine(FolderUtil.GetUserSettingFolder(), "Experiments");
             user.Save(Path.Combine(FolderUtil.GetUserSettingFolder(), "UserSetting.xml"));
 
+            // Templates and containers are in place, so the admin tool is not started for an update.
+            Assert.False((bool)Loader("CheckUpdateSettingFiles").Invoke(null, null));
+
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();
+            // The arguments override the loaded settings: the serial port and the maintenance mode.
+            Loader("SetArgumentValue").Invoke(null, new object[] { CQ1ArgumentsManagerCreator.Create().ReadArguments(new[] { "/COM", "COM7", "/M" }), appModel });
+            Assert.Equal("COM7", appModel.SettingProvider.System.SerialCommunication.SerialPort);
+            Assert.True(appModel.SettingProvider.User.OtherUserParameters.AsMaintenanceMode);
             // Without objective lenses LoadSystemSetteing stops the start.
             Assert.NotEmpty(appModel.EquipmentProvider.Config.ObjectiveLenses);
             Assert.Same(appModel.SettingProvider, appModel.MeasurementContextViewModel.SettingProvider);
@@ -66,17 +82,22 @@ namespace Welbetor.Tests
             main.DeviceManager = deviceManager;
             main.AppModel = appModel;
             main.MainCommands.ImageAcquisition = new ImageAcquisition(appModel.MeasurementContextViewModel, appModel.Experiment, appModel.SettingProvider, appModel.EquipmentProvider);
+            var channelAlias = new AliasObject<Channel>() { TargetObjectProvider = deviceManager.SelectedChannelModel };
+            main.ActionListMaker = new ActionListMaker(deviceManager, new AliasObject<ProtocolProvider>() { TargetObjectProvider = appModel }, appModel.Experiment, channelAlias,
+                appModel.SettingProvider, appModel.MeasurementContextViewModel, appModel.EquipmentProvider) { ImageAquisition = main.MainCommands.ImageAcquisition };
             main.AnalysisListMaker = new AnalysisListMaker() { CurrentMeasurement = appModel.Experiment.CurrentMeasurement };
+            // The list maker reaches the protocol of the experiment through the app model.
+            Assert.Same(appModel.Experiment.CurrentProtocol, main.ActionListMaker.MeasurementSettingAlias.Target);
 
             // An ICM without the handling robot has no handling manager and no indicator light.
             Assert.Null(main.HandlingDeviceManager);
             Assert.Null(main.GetIndicatorController(appModel.EquipmentProvider));
             Assert.Same(appModel.MeasurementContextViewModel, main.MeasurementContextViewModel);
 
-            // CheckMaintenanceMode: the maintenance menu follows the maintenance mode, and analysis
-            // is enabled by the deploy setting or in maintenance mode.
+            // CheckMaintenanceMode: the maintenance menu follows the maintenance mode (from /M), and
+            // analysis is enabled by the deploy setting or in maintenance mode.
             bool visible = false, analysis = false;
-            appModel.MeasurementContextViewModel.IsMaintenanceMode = true;
+            appModel.MeasurementContextViewModel.IsMaintenanceMode = appModel.SettingProvider.User.OtherUserParameters.AsMaintenanceMode;
             SwitchMaintenanceMenuVisibilityCommand.SetAnalysisDeploySetting(ref visible, ref analysis);
             Assert.True(visible && analysis);
         }

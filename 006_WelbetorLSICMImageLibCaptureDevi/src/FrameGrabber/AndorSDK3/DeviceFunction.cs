@@ -2,7 +2,6 @@ using System;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Zyla;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.Common;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice.Model;
-using Model = Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice.Model;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.NativeDLLWrapper;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Common;
@@ -10,6 +9,8 @@ using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
 
 namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
 {
+    // Inside the namespace, so that it wins over the namespace Welbetor.LS.ICM.Model of the referenced model assemblies.
+    using Model = Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberDevice.Model;
     internal class DeviceFunction
     {
         #region Device System Functions

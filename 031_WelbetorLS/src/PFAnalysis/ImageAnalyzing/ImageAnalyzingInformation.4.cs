@@ -63,6 +63,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         }
 
         /// <summary>
+        /// Whether classifierInformationDic holds the classifier.
+        /// </summary>
+        internal static bool HasClassifierInformation(ClassifierType classifierName)
+        {
+            return classifierInformationDic.ContainsKey(classifierName);
+        }
+
+        /// <summary>
         /// 指定Classifierに必要な最低の参照領域数を取得する
         /// </summary>
         /// <param name="classifierName"></param>

@@ -180,6 +180,13 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 {AnalysisFeatureType.MeanValley,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.MeanValley, Unit=null, Suffix="",Caption="MeanValley" } },
                 {AnalysisFeatureType.MeanEdge,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.MeanEdge, Unit=null, Suffix="",Caption="MeanEdge" } },
                 {AnalysisFeatureType.MeanSaddle,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.MeanSaddle, Unit=null, Suffix="",Caption="MeanSaddle" } },
+                // The 2D and 3D forms FeatureUtility switches between (feature3DTo2DDic, feature2DTo3DDic).
+                {AnalysisFeatureType.ZInt2D,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.ZInt2D, Unit=null, Suffix="" } },
+                {AnalysisFeatureType.ZInt3D,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.ZInt3D, Unit=null, Suffix="" } },
+                {AnalysisFeatureType.InRange2D,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.InRange2D, Unit=null, Suffix="" } },
+                {AnalysisFeatureType.InRange3D,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.InRange3D, Unit=null, Suffix="" } },
+                {AnalysisFeatureType.Perimeter2D,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.Perimeter2D, Unit="um", Suffix="" } },
+                {AnalysisFeatureType.Perimeter3D,new FeatureInfoChangeItem(){FeatureType=AnalysisFeatureType.Perimeter3D, Unit="um", Suffix="" } },
             };
 
         internal class FeatureInfoChangeItem
@@ -1456,6 +1463,12 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             // 解析区分ごとに変換
             foreach (ClassifierType classifierType in Enum.GetValues(typeof(ClassifierType)))
             {
+                // UserDefined_2D/3D, LSTM_L2 and Value are named by callers, but no classifier
+                // information stands for them in this build.
+                if (!ImageAnalyzingInformation.HasClassifierInformation(classifierType))
+                {
+                    continue;
+                }
                 outputNameMap.Clear();
 
                 foreach (ObjectDetectSetting objDtl in copyListObjectDetectSetting)

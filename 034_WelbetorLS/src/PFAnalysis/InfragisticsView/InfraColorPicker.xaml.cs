@@ -68,6 +68,13 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         }
 
         #endregion
+
+        /// <summary>
+        /// Whether the last pick of any picker gave another colour than it held (the region views ask it when their
+        /// settings change).
+        /// </summary>
+        public static bool isColorChanged;
+
         /// <summary>
         /// ColorPickerのSelectedColorプロパティ
         /// </summary>
@@ -77,6 +84,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             // This copies the user's pick outward so that two-way bindings on SelectedColor see
             // it.
+            isColorChanged = this.SelectedColor != (sender as XamColorPicker).SelectedColor;
             this.SelectedColor = (sender as XamColorPicker).SelectedColor;
         }
     }

@@ -15,6 +15,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         // The targets the instrument model (044) names: the all-users folder, the folder common to
         // the protocol, and the experiment folder.
         AllUsers, Common, ExperimentFolder,
+        // The target 051's CQ1 reader gives a container read from a measurement folder: no settings folder.
+        None,
     }    
 
     /// <summary>

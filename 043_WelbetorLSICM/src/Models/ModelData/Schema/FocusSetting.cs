@@ -126,6 +126,24 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
 
         /// <summary>
+        /// Field AF keeps the cached AF position of a field whose coordinate differs from the last AF position.
+        /// </summary>
+        private bool isPreferCache = false;
+        public bool IsPreferCache
+        {
+            get { return isPreferCache; }
+            set { isPreferCache = value; }
+        }
+
+        /// <summary>
+        /// The prefer-cache setting the field AF steps take.
+        /// </summary>
+        public bool GetPreferCacheParameter()
+        {
+            return this.IsPreferCache;
+        }
+
+        /// <summary>
         /// Get instance from XElement
         /// </summary>
         /// <param name="element">XElement to use</param>
@@ -152,6 +170,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             element.SetAttributeValue(ns + "ImageFocusSlices", this.ImageFocusSlices);
             element.SetAttributeValue(ns + "IsSoftFocusRunEveryTimepoint", this.IsSoftFocusRunEveryTimepoint);
             element.SetAttributeValue(ns + "LaserAFType", this.LaserAFType);
+            element.SetAttributeValue(ns + "IsPreferCache", this.IsPreferCache);
             // SFParameter must not be null here or this throws; GetInstance and the GenDefault
             // methods always set it.
             element.Add(this.SFParameter.GetElement());
@@ -199,6 +218,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             if (xAttr != null)
             {
                 this.LaserAFType = (LaserAFType)Enum.Parse(typeof(LaserAFType), xAttr.Value);
+            }
+            xAttr = element.Attribute(ns + "IsPreferCache");
+            if (xAttr != null)
+            {
+                this.IsPreferCache = (bool)xAttr;
             }
             // A missing SFParameter child passes null to SFParameter.GetInstance, which fails when
             // it reads attributes.

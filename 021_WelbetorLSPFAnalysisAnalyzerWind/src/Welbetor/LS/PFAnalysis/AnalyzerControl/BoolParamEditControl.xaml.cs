@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using Welbetor.LS.PFAnalysis.AnalyzerWindows;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerControl
 {

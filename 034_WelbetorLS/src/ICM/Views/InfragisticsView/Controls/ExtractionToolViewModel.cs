@@ -96,13 +96,13 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Controls
             extractionToolConditions = new ExtractionToolCondition[]
             {
                 new ExtractionToolCondition() {
-                    Text = "Top N %", Method = ExtractionMethod.Percent, Order = ExtractionOrder.Top, 
+                    Text = "Top N %", Method = ExtractionMethod.Ratio, Order = ExtractionOrder.Top, 
                     Unit = "%", Min = 0.1m, Max = 100, DecimalPlaces = 1 },
                 new ExtractionToolCondition() {
-                    Text = "Mean N %", Method = ExtractionMethod.Percent, Order = ExtractionOrder.Mean, 
+                    Text = "Mean N %", Method = ExtractionMethod.Ratio, Order = ExtractionOrder.Mean, 
                     Unit = "%", Min = 0.1m, Max = 100, DecimalPlaces = 1 },
                 new ExtractionToolCondition() {
-                    Text = "Bottom N %", Method = ExtractionMethod.Percent, Order = ExtractionOrder.Bottom, 
+                    Text = "Bottom N %", Method = ExtractionMethod.Ratio, Order = ExtractionOrder.Bottom, 
                     Unit = "%", Min = 0.1m, Max = 100, DecimalPlaces = 1 },
                 new ExtractionToolCondition() {
                     Text = "Top N objects", Method = ExtractionMethod.Number, Order = ExtractionOrder.Top, 
@@ -534,10 +534,10 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Controls
         /// <returns>試料の追加可能か</returns>
         public bool CanAddExtractObjectFromScatter()
         {
-            // Requires BiVariated mode and at least one selected point.
+            // Requires Scatter mode and at least one selected point.
             var ret = this.ThumbnailChartViewModel != null
                 && this.ChartThumbnailVM != null
-                && this.ThumbnailChartViewModel.ThumbnailMode == Chart.ThumbnailMode.BiVariated
+                && this.ThumbnailChartViewModel.ThumbnailMode == Chart.ThumbnailMode.Scatter
                 && this.ChartThumbnailVM.SelectedObjectData != null && this.ChartThumbnailVM.SelectedObjectData.Count > 0
                 && this.noSamplingTargetRemoveCommand != null
                 ;
@@ -550,10 +550,10 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Controls
 
         private void UpdateControlTypeFromChart()
         {
-            // Exactly one panel is visible in Histogram or BiVariated mode. In any other mode both
+            // Exactly one panel is visible in Histogram or Scatter mode. In any other mode both
             // are collapsed.
             this.VisibleHistogramControl = this.ThumbnailChartViewModel.ThumbnailMode == Chart.ThumbnailMode.Histogram ? Visibility.Visible : Visibility.Collapsed;
-            this.VisibleScatterControl = this.ThumbnailChartViewModel.ThumbnailMode == Chart.ThumbnailMode.BiVariated ? Visibility.Visible : Visibility.Collapsed;
+            this.VisibleScatterControl = this.ThumbnailChartViewModel.ThumbnailMode == Chart.ThumbnailMode.Scatter ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>
@@ -578,7 +578,7 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Controls
             int extractionNumberOfData = 0;
             switch (this.SelectedExtractionToolCondition.Method)
             {
-                case ExtractionMethod.Percent:
+                case ExtractionMethod.Ratio:
                     // 入力を補正する
                     targetValue = (targetValue > 100.0) ? 100.0 : (targetValue < 0.0) ? 0.0 : targetValue;
                     // The percentage is clamped to 0..100 and the count is truncated toward zero.

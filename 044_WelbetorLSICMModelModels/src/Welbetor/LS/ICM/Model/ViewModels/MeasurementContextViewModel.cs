@@ -25,6 +25,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         private StatusManager<WILCondition> waterImmersionLensStatus = new StatusManager<WILCondition>();
         private StatusManager<SystemState> equipmentSystemState = new StatusManager<SystemState>();
         private StatusManager<EProtocolStatus> protocolStatus = new StatusManager<EProtocolStatus>();
+        private StatusManager<EHandlingProtocolStatus> handlingProtocolStatus = new StatusManager<EHandlingProtocolStatus>();
         private EquipmentStatusMonitor equipmentStatusMonitor = new EquipmentStatusMonitor();
         private EquipmentStatusMonitor handlingEquipmentStatusMonitor = new EquipmentStatusMonitor();
         private AFPeaks afErrorPeaks;
@@ -144,6 +145,11 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         public StatusManager<EProtocolStatus> ProtocolStatus
         {
             get { return protocolStatus; }
+        }
+
+        public StatusManager<EHandlingProtocolStatus> HandlingProtocolStatus
+        {
+            get { return handlingProtocolStatus; }
         }
 
         /// <summary>Option units of the instrument that the equipment status shows.</summary>

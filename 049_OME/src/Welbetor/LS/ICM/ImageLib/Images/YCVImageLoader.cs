@@ -298,7 +298,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
         /// ExifFormatから こちら側が必要な情報（CV1200ので定義した情報）ImageDescriptionに再格納する。
         /// </summary>
         /// <param name="tiffMetadata"></param>
-        static ImageDescription GetImageDescription(BitmapMetadata tiffMetadata) {
+        public static ImageDescription GetImageDescription(BitmapMetadata tiffMetadata) {
             var makerNote = (string)tiffMetadata.GetQuery(Exif.MakerNote.ToString());
             // MakerNote metadata takes precedence over tag 270. A file without a decodable
             // description throws FileFormatException.

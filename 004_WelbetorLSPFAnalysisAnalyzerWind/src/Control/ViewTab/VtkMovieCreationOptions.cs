@@ -1,0 +1,33 @@
+using Welbetor.LS.PF.Utility;
+
+namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
+{
+    /// <summary>
+    /// What a 3D movie is recorded with: name, folder, file format, frame rate and frame size.
+    /// Written for the build (no part holds it): the members the movie makers and MovieHelper read.
+    /// </summary>
+    public class VtkMovieCreationOptions
+    {
+        public string Name { get; set; }
+
+        public string FolderLocation { get; set; }
+
+        public MovieFileFormat FileFormat { get; set; }
+
+        public int FramesPerSecond { get; set; }
+
+        public int MovieFrameWidth { get; set; }
+
+        public int MovieFrameHeight { get; set; }
+    }
+
+    /// <summary>
+    /// Options of a movie that rotates the camera by itself; Speed is a key of the rotation's
+    /// speed-to-interval table (VtkMovieWithAutoRotation).
+    /// Written for the build (no part holds it).
+    /// </summary>
+    public class AutoRotationMovieOption : VtkMovieCreationOptions
+    {
+        public int Speed { get; set; }
+    }
+}
