@@ -73,6 +73,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             ANDOR10,
             ZMotorControlFeatureComputeCamera,
             ZMotorControlOrcaVirtual,
+            // The engineering tool's dummy camera (019 App: its parameters are read from "iSightReadDummy.xml").
+            iSightReadDummy,
         }
 
         /// <summary>

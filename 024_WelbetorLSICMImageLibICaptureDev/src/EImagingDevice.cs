@@ -18,6 +18,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         FITStar,
         PIVCamera,
         Unknown,
+        // The colour camera's device (019 App finds it in the camera's information text).
+        TIS,
     }
     
 }

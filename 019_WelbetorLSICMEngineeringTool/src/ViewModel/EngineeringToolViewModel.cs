@@ -117,6 +117,16 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             set { Set(() => TemperatureInspectionViewModel, ref temperatureInspectionViewModel, value); }
         }
 
+        private WaterSupplyViewModel waterSupplyViewModel;
+        /// <summary>
+        /// 水浸(給水)
+        /// </summary>
+        public WaterSupplyViewModel WaterSupplyViewModel
+        {
+            get { return waterSupplyViewModel; }
+            set { Set(() => WaterSupplyViewModel, ref waterSupplyViewModel, value); }
+        }
+
         private CameraViewModel cameraViewModel;
         /// <summary>
         /// カメラ
@@ -230,6 +240,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 case "CameraAdjust": return CameraAdjustViewModel;
                 case "EnvironmentInspection": return EnvironmentInspectionViewModel;
                 case "TemperatureInspection": return TemperatureInspectionViewModel;
+                case "WaterSupply": return WaterSupplyViewModel;
                 case "PDCTLauncher": return PDCTLauncherViewModel;
                 case "Camera": return CameraViewModel;
                 case "FirmWritingTool": return FirmWritingToolViewModel;

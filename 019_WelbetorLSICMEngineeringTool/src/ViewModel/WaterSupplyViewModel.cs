@@ -331,7 +331,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         SolenoidValvePort port = IsObjectLens5Select ? SolenoidValvePort.PortA : /*if objLens6 selected*/ SolenoidValvePort.PortB;
                         // The valve is switched before the ejector is turned on, so that ejection
                         // goes through the port of the selected lens.
-                        ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Ch_7, port);
+                        ExtendedDeviceManager.DeviceSolenoidValve.SetPos(SolenoidValveCh.Humidification, port);
                         ExtendedDeviceManager.DeviceWaterImmersionLens.SetEjectorState(OnOff.ON);
                     }
                     else if (commandParameter == "1")

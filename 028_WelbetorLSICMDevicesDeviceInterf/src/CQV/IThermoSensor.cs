@@ -276,6 +276,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.CQV
         DrainageSyringe2,
         Ejector,
         Humidification,
+        // The water-supply panel's channel 17 (019 WaterSupplyViewModel).
+        Ch_17 = 17,
         // A value outside the valve list (019 CommandServiceViewModel leaves it out).
         Unknown = 0,
     }
