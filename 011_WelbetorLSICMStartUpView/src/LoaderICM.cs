@@ -427,6 +427,14 @@ namespace Welbetor.LS.ICM.StartUpView
             deviceManager.InitDeviceModelObjects(appModel.EquipmentProvider.Config);
             deviceManager.InitDeviceModelStage(appModel.EquipmentProvider.Config, appModel.SettingProvider.System.AutoFocusRetryParameter);
 
+            // The lens on the revolver is the one the Z positions and the autofocus use; a new lens
+            // makes the autofocus parameters sent before invalid.
+            deviceManager.MSRevolverModel.CurrentObjectiveLensChanged += (sender, arg) =>
+            {
+                ZPositionMotorWrap.CurrentObjectiveLensDevice = deviceManager.MSRevolverModel.CurrentObjectiveLens;
+                appModel.MeasurementContextViewModel.HasAFObjectiveLensChanged = true;
+            };
+
             // Each of these events makes the stored stage position invalid, so the position is
             // reloaded before the next move; opening the lid also clears the sample door history.
             appModel.MeasurementContextViewModel.EcquipmentStatus.GetStatusObject(EEcquipmentStatus.LidOpen).Entry += (sender, arg) =>

@@ -7,7 +7,10 @@ using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Model.Primitive;
 using Welbetor.LS.ICM.Model.ViewModels;
+using Welbetor.LS.ICM.Model.ViewModels.R104;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.OperationWindowICM.Commands;
 using Welbetor.LS.ICM.OperationWindowICM.Views;
 
@@ -27,7 +30,20 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             this.MenuCommands = new MenuCommands();
         }
 
-        public AppModel AppModel { get; set; }
+        private AppModel appModel;
+
+        /// <summary>
+        /// The app model; the time-lapse condition reads the current imaging protocol through it.
+        /// </summary>
+        public AppModel AppModel
+        {
+            get { return this.appModel; }
+            set
+            {
+                this.appModel = value;
+                this.TimelapsConditionViewModel.MeasurementSettingAlias = new AliasObject<ImagingProtocol>() { TargetObjectProvider = value };
+            }
+        }
 
         public MeasurementContextViewModel MeasurementContextViewModel
         {
@@ -53,10 +69,9 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         public ViewerViewModel ViewerViewModel { get; } = new ViewerViewModel();
 
         /// <summary>
-        /// The time-lapse condition shown in the status bar. Typed ViewModelBase while 044's
-        /// TimelapseConditionViewModel stays out of its build (its estimates are not written); null until then.
+        /// The time-lapse condition shown in the status bar.
         /// </summary>
-        public ViewModelBase TimelapsConditionViewModel { get; set; }
+        public TimelapseConditionViewModel TimelapsConditionViewModel { get; } = new TimelapseConditionViewModel();
 
         public AnalysisListMaker AnalysisListMaker { get; set; }
 

@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.ViewModels;
+using Welbetor.LS.ICM.Model.ViewModels.R104;
 using Welbetor.LS.ICM.OperationWindowICM.Commands;
 
 namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
@@ -15,9 +16,9 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         public MeasurementContextViewModel MeasurementContextViewModel { get; set; }
 
         /// <summary>
-        /// MainViewModel.TimelapsConditionViewModel (typed ViewModelBase as there).
+        /// MainViewModel.TimelapsConditionViewModel.
         /// </summary>
-        public ViewModelBase TimelapseConditionViewModel { get; set; }
+        public TimelapseConditionViewModel TimelapseConditionViewModel { get; set; }
 
         public ProgressControlViewModel ProgressControlViewModel { get; } = new ProgressControlViewModel();
 

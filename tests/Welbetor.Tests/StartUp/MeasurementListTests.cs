@@ -45,14 +45,7 @@ namespace Welbetor.Tests
         public void TwoWellsTwoChannelsThreeSlices_TheMakersListMovesAndCapturesEveryStep()
         {
             Saved(EquipmentConfiguration.GenDefaultCQV());
-            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationContainer(true));
-            ContainersInformation.GenDefault(FolderUtil.GetSystemConfigurationContainer(true));
-            Directory.CreateDirectory(FolderUtil.GetUserConfigurationContainer());
-            var user = UserSetting.GenDefault();
-            user.DebugParameter.UseDummyCamera = true;
-            user.DebugParameter.UseDummySerialDevices = true;
-            user.UserFolderInfo.RootPath = Path.Combine(FolderUtil.GetUserSettingFolder(), "Experiments");
-            user.Save(Path.Combine(FolderUtil.GetUserSettingFolder(), "UserSetting.xml"));
+            StartUpLoaderTests.WriteFirstStartFolder();
 
             // The settings put the CQ's stage directions and resolutions into the wrappers' statics;
             // they are put back for the other tests.

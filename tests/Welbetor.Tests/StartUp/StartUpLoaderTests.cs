@@ -33,12 +33,11 @@ namespace Welbetor.Tests
             return typeof(LoaderICM).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static);
         }
 
-        [Fact]
-        public void FreshSettingsFolder_GivesTheModelsAndDevicesThatMainViewModelHolds()
+        /// <summary>
+        /// The default sample containers and a user setting with the dummy camera and serial devices.
+        /// </summary>
+        internal static void WriteFirstStartFolder()
         {
-            // The folder as the admin tool leaves it on the first start (equipment configuration and
-            // default sample containers) and a user setting with the dummy camera and serial devices.
-            Saved(EquipmentConfiguration.GenDefaultICM());
             Directory.CreateDirectory(FolderUtil.GetSystemConfigurationContainer(true));
             ContainersInformation.GenDefault(FolderUtil.GetSystemConfigurationContainer(true));
             Directory.CreateDirectory(FolderUtil.GetUserConfigurationContainer());
@@ -47,6 +46,15 @@ namespace Welbetor.Tests
             user.DebugParameter.UseDummySerialDevices = true;
             user.UserFolderInfo.RootPath = Path.Combine(FolderUtil.GetUserSettingFolder(), "Experiments");
             user.Save(Path.Combine(FolderUtil.GetUserSettingFolder(), "UserSetting.xml"));
+        }
+
+        [Fact]
+        public void FreshSettingsFolder_GivesTheModelsAndDevicesThatMainViewModelHolds()
+        {
+            // The folder as the admin tool leaves it on the first start (equipment configuration and
+            // default sample containers) and a user setting with the dummy camera and serial devices.
+            Saved(EquipmentConfiguration.GenDefaultICM());
+            WriteFirstStartFolder();
 
             // Templates and containers are in place, so the admin tool is not started for an update.
             Assert.False((bool)Loader("CheckUpdateSettingFiles").Invoke(null, null));

@@ -44,6 +44,8 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         public MeasurementContextViewModel(MeasurementContext source)
         {
             this.source = source;
+            // The holder and its adapter are attached together (AttachmentProvider.SetAttachment).
+            source.LoadedAttachment.AttachedAttachmentAndAddtionalAttachment += () => { AttachmentAttached(this, EventArgs.Empty); AdditionalAttachmentAttached(this, EventArgs.Empty); };
         }
 
         public MeasurementContext Source
