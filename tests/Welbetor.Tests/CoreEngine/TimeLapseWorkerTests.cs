@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading;
+using System.Windows.Threading;
 using Welbetor.LS.ICM.CoreEngine.ThreadWorker;
 using Xunit;
 
@@ -9,27 +11,58 @@ namespace Welbetor.Tests
 {
     public class TimeLapseWorkerTests
     {
-        static Job MakeJob(Func<bool> execNext, List<string> trace)
+        static Job MakeJob(Func<bool> execNext, List<string> trace, string name = "T0001")
         {
-            var job = new Job { JobName = "T0001", ActCount = 2, ExecNext = execNext };
+            var job = new Job { JobName = name, ActCount = 2, ExecNext = execNext };
             job.Preprocess = () => trace.Add("pre");
             job.OnJobBegin.Add(() => trace.Add("begin"));
             job.AfterActs.Add(j => trace.Add("after " + j.JobName));
             return job;
         }
 
-        static void Run(TimeLapseWorker worker, Job job)
+        /// <summary>
+        /// As on the program's window thread, the worker's timer ticks and its job completions
+        /// run on the thread that started it, which runs a dispatcher loop until the worker
+        /// completes (Mono's DispatcherSynchronizationContext cannot be made).
+        /// </summary>
+        static void Run(TimeLapseWorker worker, params Job[] jobs)
         {
-            var done = new ManualResetEventSlim();
-            worker.Completed += (s, e) => done.Set();
-            worker.TimelapsJobs = new List<Job> { job };
-            worker.Interval = TimeSpan.FromHours(1);
-            worker.StartMeasurement();
-            Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "Completed was not raised");
+            var dispatcher = Dispatcher.CurrentDispatcher;
+            var frame = new DispatcherFrame();
+            Action end = () => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false));
+            bool done = false;
+            worker.Completed += (s, e) => { done = true; end(); };
+            worker.TimelapsJobs = new List<Job>(jobs);
+            worker.Interval = jobs.Length > 1 ? TimeSpan.Zero : TimeSpan.FromHours(1);
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new DispatcherContext(dispatcher));
+            try
+            {
+                using (new Timer(_ => end(), null, 20000, Timeout.Infinite))
+                {
+                    worker.StartMeasurement();
+                    Dispatcher.PushFrame(frame);
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+            Assert.True(done, "Completed was not raised");
+        }
+
+        class DispatcherContext : SynchronizationContext
+        {
+            readonly Dispatcher dispatcher;
+            public DispatcherContext(Dispatcher dispatcher) { this.dispatcher = dispatcher; }
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                this.dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => d(state)));
+            }
         }
 
         [Fact]
-        public void OneTimePointRunsItsActsThenCompletesAt100()
+        public void TwoTimePointsRunTheirActsInTurnThenCompleteAt100()
         {
             var trace = new List<string>();
             int acts = 0;
@@ -37,9 +70,12 @@ namespace Welbetor.Tests
             var progress = new List<int>();
             worker.ProgressChanged += (s, e) => { lock (progress) progress.Add(e.ProgressPercentage); };
 
-            Run(worker, MakeJob(() => { trace.Add("act"); return ++acts <= 2; }, trace));
+            // Each time point runs two acts (the third call ends it).
+            Func<bool> execNext = () => { trace.Add("act"); return ++acts % 3 != 0; };
+            Run(worker, MakeJob(execNext, trace, "T0001"), MakeJob(execNext, trace, "T0002"));
 
-            Assert.Equal(new[] { "pre", "begin", "act", "act", "act", "after T0001" }, trace);
+            var one = new[] { "pre", "begin", "act", "act", "act" };
+            Assert.Equal(one.Concat(new[] { "after T0001" }).Concat(one).Concat(new[] { "after T0002" }), trace);
             Assert.Equal(100, progress[progress.Count - 1]);
             Assert.Equal(EProcessingStatus.Idle, worker.ProcessingStatus);
         }

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.FrameWorkService;
+using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Model.Models.ECParam;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Util;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The environment controller on a CQV, as the provider picks it from the temperature tables
+    /// of its working folder, driving the temperature units of the CQV device manager on the
+    /// device emulator.
+    /// </summary>
+    public class EnvironmentControllerTests : DeviceManagerSite
+    {
+        TestSiteEmulatedSerialPort port;
+
+        EnvironmentControllerAsCQV Controller()
+        {
+            var eq = Saved(EquipmentConfiguration.GenDefaultCQV());
+            var prevApp = AppModel.CurrentInstance;
+            new AppModel { EquipmentProvider = new EquipmentProvider { Config = eq } };
+            this.Cleanup.Add(() => AppModel.CurrentInstance = prevApp);
+            var mgr = new DeviceCQVManager { Equipment = eq };
+            var remote = OpenLink();
+            mgr.CreateDeviceObjects(remote, true);
+            this.port = Emulator(remote);
+
+            // One table of a CQV board (analog heaters only): heater 1 runs 0.5 degree above the
+            // setting and is switched on; the sample temperature is estimated from sensor 1.
+            var param = EnvironmentControlParameter.GenDefault();
+            var table = param.TemperatureTableList.Single();
+            table.TemperatureControllerBoard.PIDControllers.RemoveAll(p => p.DeviceType == EPIDControlDeviceType.SSR);
+            table.TemperatureControllerBoard.PIDControllers.First(p => p.DeviceType == EPIDControlDeviceType.DA && p.Ch == 1).ControlOn = 1;
+            var calc = new TargetTemperatureCalculator { DeviceType = EPIDControlDeviceType.DA, Ch = 1 };
+            calc.TemperatureFormulaList.Add(new TemperatureFormula { TemperatureRangeLow_degree = 0, TemperatureRangeHigh_degree = 100, Expression = "x => x + 0.5" });
+            table.TargetTemperatureCalculatorList.Add(calc);
+            table.SampleTemperatureEstimatorList.Add(new SampleTemperatureEstimator { DeviceType = EPIDControlDeviceType.DA, Ch = 1, Expression = "(s, c) => s + c" });
+            var folder = Path.Combine(FolderUtil.GetUserSettingFolder(), "EnvironmentController");
+            EnvironmentControlParameterIO.Save(param, Path.Combine(folder, "Table.xml"));
+            EnvironmentControllerProvidor.Instace.WorkingDirectory = new DirectoryInfo(folder);
+            this.Cleanup.Add(() => EnvironmentControllerProvidor.Instace.WorkingDirectory = null);
+
+            var result = EnvironmentControllerProvidor.Instace.GetController(new EnvironmentControllerGetterArgments
+            {
+                CoverType = param.CoverType, AttachmentType = param.AttachmentType, EnvironmentControlTableType = param.EnvironmentControlTableType,
+            });
+            Assert.False(result.HasError || result.HasWarning, result.Message);
+            var controller = Assert.IsType<EnvironmentControllerAsCQV>(result.Controller);
+            controller.TemperatureControlHeater = mgr.DeviceTemperatureControlHeater;
+            controller.TemperatureControlBoard = mgr.DeviceTemperatureControlBoard;
+            controller.TemperatureContorolSensor = mgr.DeviceTemperatureContorolSensor;
+            controller.UtilityDevice = mgr.DeviceUtility;
+            return controller;
+        }
+
+        [Fact]
+        public void SetTemperatureSendsTheTableTargetToTheHeaterBeforeSwitchingItOn()
+        {
+            var controller = Controller();
+            var writes = new List<string>();
+            foreach (var key in new[] { "TC_HTRTRGTTEMP,1", "TC_HTRCTRLON,1" })
+            {
+                this.port.EmurateParams.CommandDictionary[key] = new CmdResAct(key, (values, command) => { lock (writes) writes.Add(key + "=" + values[2]); return true; });
+            }
+            Reply(this.port, "TC_OFFSETTEMP,1", "1.5");
+
+            controller.SetTemperature(37f);
+
+            Assert.Equal(new[] { "TC_HTRTRGTTEMP,1=37.5", "TC_HTRCTRLON,1=1" }, writes);
+            // Heaters without a formula are switched off and get no target.
+            Assert.Equal("0", this.port.EmurateParams.CommandDictionary["TC_HTRCTRLON,2"].ResStr);
+            Assert.False(this.port.EmurateParams.CommandDictionary.ContainsKey("TC_HTRTRGTTEMP,2"));
+            // The board offset read on the way is what the sample estimate adds.
+            Assert.Equal(1.5f, controller.TemperatureOffset);
+        }
+
+        [Fact]
+        public void ASensorInAlarmStopsTheSampleTemperatureReading()
+        {
+            var controller = Controller();
+            var sensors = controller.Parameter.SelectedTemperatureTable.TemperatureControllerBoard.TemperatureSensors;
+            sensors.ForEach(s => Reply(this.port, "TC_CURRTEMP," + s.Ch, "37,0"));
+            Assert.Equal(37m, controller.CurrentSampleEstimationTemperature_degree);
+
+            Reply(this.port, "TC_CURRTEMP," + sensors.Last().Ch, "37,-4");
+            Assert.Throws<RiseErrorException>(() => controller.CurrentSampleEstimationTemperature_degree);
+        }
+    }
+}
