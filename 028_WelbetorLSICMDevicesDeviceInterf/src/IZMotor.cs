@@ -51,6 +51,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         Obj = 34,
         LENS,
         Cleaning,
+        // Near the bottom of the 10x lens (the tip-rack panel's key teaching, 019).
+        ObjectiveN2,
     }
 
     /// <summary>

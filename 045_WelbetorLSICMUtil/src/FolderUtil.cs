@@ -219,6 +219,21 @@ namespace Welbetor.LS.ICM.Util
       return path;
     }
 
+    public static string Buffer_Template = "BufferTemplate";
+
+    /// <summary>
+    /// ユーザー設定フォルダの下のバッファ検出用テンプレート画像のフォルダを返す。無ければ作成する。
+    /// </summary>
+    public static string GetUserBufferTemplateFolder()
+    {
+      string path = Path.Combine(GetUserSettingFolder(), Buffer_Template);
+      if (!Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+      }
+      return path;
+    }
+
     public static string Firmware_Parameter = "FirmwareParameter";
 
     /// <summary>

@@ -10,6 +10,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
         public EngineeringToolView()
         {
             InitializeComponent();
+            // The selector looks the panels' templates up in this window's resources.
+            ((EngineeringToolTemplateSelector)FindResource("TemplateSelector")).ThisControl = this;
         }
     }
 }

@@ -3,13 +3,13 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 
-using Welbetor.LS.ICM.EngineeringTool.Properties;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 
 using System.Windows;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Analysis;
+using TipImageAnalyzer = Welbetor.LS.ICM.Analysis.TipImageAnalyzer;
 using System.Threading;
 
 namespace Welbetor.LS.ICM.EngineeringTool.ViewModel

@@ -137,6 +137,21 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             set { Set(() => CameraViewModel, ref cameraViewModel, value); }
         }
 
+        private MotorViewModel motorViewModel;
+        /// <summary>
+        /// モーター
+        /// </summary>
+        public MotorViewModel MotorViewModel
+        {
+            get { return motorViewModel; }
+            set { Set(() => MotorViewModel, ref motorViewModel, value); }
+        }
+
+        /// <summary>
+        /// SS2000の画面群(SS2000ハンドリングの時だけ)
+        /// </summary>
+        public EngineeringToolSS2kViewModel SS2kViewModel { get; set; }
+
         private List<string> menuListItem = new List<string>();
         /// <summary>
         /// メニュー項目
@@ -213,6 +228,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
             items.Add("Camera");
             items.Add("FirmWritingTool");
+            if (Configration != null)
+            {
+                EngineeringToolSS2kViewModel.RefreshMenuItemSS2000(items, Configration);
+            }
 
             MenuListItem = items.Where(o => SelectNextContent(o) != null).ToList();
             SelectedMenuItem = MenuListItem.FirstOrDefault();
@@ -224,6 +243,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         public void AbortDeviceOfCurrentContent()
         {
             (CurrentContent as EnvironmentInspectionViewModel)?.AbortDevice();
+            (CurrentContent as MotorViewModel)?.AbortDevice();
         }
 
         /// <summary>
@@ -240,11 +260,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 case "CameraAdjust": return CameraAdjustViewModel;
                 case "EnvironmentInspection": return EnvironmentInspectionViewModel;
                 case "TemperatureInspection": return TemperatureInspectionViewModel;
+                case "Motor": return MotorViewModel;
                 case "WaterSupply": return WaterSupplyViewModel;
                 case "PDCTLauncher": return PDCTLauncherViewModel;
                 case "Camera": return CameraViewModel;
                 case "FirmWritingTool": return FirmWritingToolViewModel;
-                default: return null;
+                default: return SS2kViewModel?.SelectNextContentSS2k(value);
             }
         }
 

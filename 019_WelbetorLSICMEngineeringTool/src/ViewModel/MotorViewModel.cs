@@ -1155,16 +1155,17 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     break;
                 }
             }
-            // AF parameters for this lens use sensitivity 1, retry mode off and no container.
+            // AF parameters for this lens: the sensitivity type 1 is the single-peak set, no bottom
+            // detection and no container.
             var lens = this.ObjectiveLenses[lensIndex];
 
             // AFパラメータ取得
             var param = this.EquipmentProvider.GetAutoFocusParameterOfLens(
                 lens: lens,
-                sensitivity: SensitivityType,
-                isLongLens: lens.IsLongLens,
-                isRetryMode: false,
-                container: null);
+                peakNum: SensitivityType,
+                isLongRange: lens.IsLongLens,
+                isBottomDetect: false,
+                sampleContainer: null);
 
             this.DeviceManager.DeviceAF.AFGain = gain;
             this.DeviceManager.DeviceAF.RECTHRESH = param.RECTHRESH;

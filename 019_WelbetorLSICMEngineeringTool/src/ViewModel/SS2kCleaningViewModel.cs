@@ -185,7 +185,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         }
         private bool HasIncubatorCleaningAttatcment()
         {
-            var value = DeviceManagerSS2k.Attchment.GetAttachnmentType(AttachmentCh.Left);
+            // The cleaning attachment is one of the additional attachments, read on their channel.
+            var value = DeviceManagerSS2k.Attchment.GetAttachnmentType(AttachmentCh.AdditionalAttchment);
 
             // The raw type value is zero-padded to six digits before comparing with the cleaning
             // ID string, e.g. 12 becomes "000012".

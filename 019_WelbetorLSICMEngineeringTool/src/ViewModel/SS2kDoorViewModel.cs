@@ -437,12 +437,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         }
         private void GetInterlock()
         {
-            // Each door channel maps to its own interlock sensor; an unmapped channel falls back
-            // to None.
-            var cmd = SelectedDoor == CoverDoorCh.Incubator ? DigitalSensorID.InterlockCenter
-                              : SelectedDoor == CoverDoorCh.TipRack ? DigitalSensorID.InterlockLeft
-                              : SelectedDoor == CoverDoorCh.SampleRack ? DigitalSensorID.InterlockRight
-                              : DigitalSensorID.None;
+            // Each door channel maps to the interlock sensor of its own number (centre door 1,
+            // left door 2, right door 3); an unmapped channel falls back to no sensor (0).
+            var cmd = SelectedDoor == CoverDoorCh.Incubator ? DigitalSensorID.InterlockDoor1
+                              : SelectedDoor == CoverDoorCh.TipRack ? DigitalSensorID.InterlockDoor2
+                              : SelectedDoor == CoverDoorCh.SampleRack ? DigitalSensorID.InterlockDoor3
+                              : default(DigitalSensorID);
             var status = HandlingDeviceManager.Utility.GetDigitalSensorStatus(cmd);
 
             // Only On reads as "Locked"; every other status is shown as "Free".

@@ -718,7 +718,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).BrightField.SetPower(OnOff.OFF);
 
                 //Mount tip at A1
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).MountTip(DispenserYPosition.TipRackPos_A1, TipRackPosition.TipSetup);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).MountTip(DispenserYPosition.TipRowA, TipRackPosition.TipSetup);
 
                 //Initialize laser sensor
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.InitializeSensor();
@@ -760,14 +760,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 //Move Dispenser Z up
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Up);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
 
                 //Turn on sensor power.
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.ON);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.OFF);
 
                 //Load from data module.
-                var param = new LaserSensorParameter(bTip: true);
+                var param = new LaserSensorParameter(isLoadSetting: true);
                 // SearchRange is passed on as the pulse budget for the first descent, not as a
                 // direction.
                 int direction = param.SearchRange;
@@ -854,7 +854,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
             finally
             {
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Up);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.ON);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);
@@ -919,7 +919,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 //Release Tip at A1
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).ReleaseTipAtRack(DispenserYPosition.TipRackPos_A1, TipRackPosition.TipSetup);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).ReleaseTipAtRack(DispenserYPosition.TipRowA, TipRackPosition.TipSetup);
 
                 //TSH Shutter Up
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TSHShuter.SetPosition(TSHShutterPosition.Up);
@@ -970,7 +970,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 this.DeviceManager.DeviceZMotor.SetMove(offset);
 
                 //Pool TIP
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Up);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.SetPosition(DispenserYPosition.PosOpenDoor);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionTip);
@@ -1093,7 +1093,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetTeachPos(DispenserXPosition.PositionTip);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.SetTeachPos(DispenserYPosition.PosOpenDoor);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SaveMemory(MemoryCh.Chanel0);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SaveMemory(MemoryCh.MaterAndSlave);
 
             }
             catch (Exception ex)
@@ -1130,8 +1130,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 var device = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility;
                 // This sensor reads Off when the box is there, so the polarity is reversed
                 // compared with the full sensor on the next line.
-                this.DustBoxExist = device.GetDigitalSensorStatus(DigitalSensorID.Dustbox) == OnOff.OFF ? "Exists" : "Not Found";
-                this.DustBoxStatus = device.GetDigitalSensorStatus(DigitalSensorID.DustboxFull) == OnOff.ON ? "Full" : "Not full";
+                this.DustBoxExist = device.GetDigitalSensorStatus(DigitalSensorID.DustBoxExist) == OnOff.OFF ? "Exists" : "Not Found";
+                this.DustBoxStatus = device.GetDigitalSensorStatus(DigitalSensorID.DustBoxLineOver) == OnOff.ON ? "Full" : "Not full";
             }
             catch (Exception ex)
             {
@@ -1273,13 +1273,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 //Load from data module.
                 var tipParam = new TipDetectionParameters();
-                tipParam.SwitchParameter(SamplingTipType.LTS);
+                tipParam.SwitchParameter(SamplingTipType.Type01);
                 int offset = 1000;
 
                 // The number of 1000-pulse coarse steps. For example, a LaserRange of 30000 gives
                 // 30 steps.
                 int searchRange = tipParam.LaserRange / offset;
-                var param = new LaserSensorParameter(bTip: true);
+                var param = new LaserSensorParameter(isLoadSetting: true);
 
                 // move sensor spot location to tip.
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
@@ -1355,7 +1355,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
             finally
             {
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Up);
+                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.ON);
                 ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);

@@ -13,6 +13,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         Observation = 4,
         RackPosition,
         DispenserPosition,
+        // The X stop where the laser sensor reads the tip (the engineering tool's tip-rack panel, 019).
+        PositionSensorX,
+        // The X stop of the tip over the 10x lens, taught by the tip-rack panel's key teaching (019).
+        PositionTip,
     }
     
 }

@@ -28,6 +28,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         DustBoxLeft = 18,
         DustBoxRight = 19,
         Observation = 20,
+        // The Y stop of the tip's key teaching, taught by the tip-rack panel (019).
+        PosOpenDoor,
         Error = -1,
     }
     

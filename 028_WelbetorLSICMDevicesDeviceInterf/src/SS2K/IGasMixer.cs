@@ -48,5 +48,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         /// </summary>
         /// <returns>COM_No</returns>
         string GetComPortName();
+        /// <summary>
+        /// The serial link the device talks over (the engineering tool lists it in its serial console).
+        /// </summary>
+        object GetDevice();
     }
 }

@@ -14,6 +14,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         bool IsAvailable { get; }
         void SetMeasurementMode(LaserSensorMeasurementMode mode);
         void SetDirection(LaserSensorDirection direction);
+        /// <summary>
+        /// The serial link the device talks over (the engineering tool lists it in its serial console).
+        /// </summary>
+        object GetDevice();
     }
  
 }

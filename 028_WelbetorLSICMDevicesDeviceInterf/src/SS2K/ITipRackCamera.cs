@@ -13,6 +13,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface.SS2K
         bool IsLiveRunning { get; }
         void InitDevice();
         void SelectDevice();
+        /// <summary>
+        /// The camera's imaging control, for a view to host.
+        /// </summary>
+        object GetDevice();
         void StartLive();
         void StopLive();
         void LivePrepare();

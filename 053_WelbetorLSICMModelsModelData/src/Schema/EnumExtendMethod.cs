@@ -86,5 +86,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 			return (SamplingTipInfo.Tip_Diameter_Dic.ContainsKey(value)) ? (Double)SamplingTipInfo.Tip_Diameter_Dic[value].Item1 : 0D;
 		}
 
+		/// <summary>
+		/// File name of a buffer template image in the user's buffer template folder, e.g. QRA.png.
+		/// </summary>
+		public static string GetFileName(this TemplateImage template)
+			=> template.ToString() + ".png";
+
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GalaSoft.MvvmLight;
 
 namespace Welbetor.LS.ICM.Utility.WpfControlLibrary.ViewModels
@@ -15,6 +16,29 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary.ViewModels
         public static BufferControlViewModel GetCurrentInstance()
         {
             return currentInstance ?? (currentInstance = new BufferControlViewModel());
+        }
+
+        private List<SS2kBufferInfo> bufferMap = new List<SS2kBufferInfo>();
+
+        /// <summary>
+        /// The buffers as the last buffer detection reported them.
+        /// </summary>
+        public List<SS2kBufferInfo> BufferMap
+        {
+            get { return bufferMap; }
+            private set
+            {
+                bufferMap = value;
+                RaisePropertyChanged(nameof(BufferMap));
+            }
+        }
+
+        /// <summary>
+        /// Shows the buffers of a detection result.
+        /// </summary>
+        public void UpdateControl(List<SS2kBufferInfo> map)
+        {
+            BufferMap = map;
         }
     }
 }

@@ -121,6 +121,9 @@ namespace TIS.Imaging
 
         public event EventHandler<DeviceLostEventArgs> DeviceLost;
 
+        /// <summary>Raised when live video is about to start; never, since no camera is present.</summary>
+        public event EventHandler LivePrepared;
+
         /// <summary>No camera is connected.</summary>
         public Device[] Devices { get; } = new Device[0];
 

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+
+using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
+
+namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
+{
+    public partial class SS2kTipRackViewModel
+    {
+        // ver 1.2.0
+        #region " Laser sensor ranage check "
+
+        /// <summary>
+        /// Scans the range around the current dispenser position in which the laser sensor sees the
+        /// tip: X is stepped by offsetX to the minus side and then to the plus side (each side up to
+        /// loopCountX steps, until the sensor no longer sees the tip), and Y likewise. The dispenser
+        /// goes back to its start position after each side, and waits waitTime ms after every step
+        /// before the sensor is read. Item1 holds the X samples, Item2 the Y samples.
+        /// </summary>
+        private Tuple<List<SensorRangeCheckResult>, List<SensorRangeCheckResult>> TestTipSearchRangeXY(int loopCountX, int loopCountY, int offsetX, int offsetY, int waitTime)
+        {
+            var dispenserX = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX;
+            var dispenserY = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY;
+            int startX = dispenserX.GetMove();
+            int startY = dispenserY.GetMove();
+
+            Action<int> moveX = (pulse) =>
+            {
+                dispenserX.SetMovePlus(pulse);
+                System.Threading.Thread.Sleep(waitTime);
+            };
+            Action<int> moveY = (pulse) =>
+            {
+                dispenserY.SetMovePlus(pulse);
+                System.Threading.Thread.Sleep(waitTime);
+            };
+
+            // X range
+            var resultX = this.TestTipSearchRange(loopCountX, -offsetX, moveX);
+            dispenserX.SetMove(startX);
+            resultX.AddRange(this.TestTipSearchRange(loopCountX, offsetX, moveX));
+            dispenserX.SetMove(startX);
+
+            // Y range
+            var resultY = this.TestTipSearchRange(loopCountY, -offsetY, moveY);
+            dispenserY.SetMove(startY);
+            resultY.AddRange(this.TestTipSearchRange(loopCountY, offsetY, moveY));
+            dispenserY.SetMove(startY);
+
+            return new Tuple<List<SensorRangeCheckResult>, List<SensorRangeCheckResult>>(resultX, resultY);
+        }
+
+        #endregion
+    }
+}
