@@ -63,6 +63,23 @@ namespace Welbetor.Tests
             return remote;
         }
 
+        /// <summary>The SS2K handling manager on its emulated link.</summary>
+        protected SS2kDeviceManager OpenHandlingManager(out RemoteDeviceSerial remote)
+        {
+            var ss = new SS2kDeviceManager();
+            remote = OpenLink(TestSiteEmulatedSerialPort.SS2K_MiscDeviceName);
+            try
+            {
+                ss.CreateDeviceObjects(remote);
+            }
+            catch (FileNotFoundException)
+            {
+                // Under Mono the tip-rack camera, built last, cannot be made: its constructor
+                // names the WPF dispatcher. The units on the link are built before it.
+            }
+            return ss;
+        }
+
         protected static TestSiteEmulatedSerialPort Emulator(RemoteDeviceSerial remote)
         {
             return (TestSiteEmulatedSerialPort)remote.SerialClient.PortObj;
@@ -105,17 +122,7 @@ namespace Welbetor.Tests
         [Fact]
         public void HandlingManagerSetsUpTheLinkAndRefusesToMountASecondTip()
         {
-            var ss = new SS2kDeviceManager();
-            var remote = OpenLink(TestSiteEmulatedSerialPort.SS2K_MiscDeviceName);
-            try
-            {
-                ss.CreateDeviceObjects(remote);
-            }
-            catch (FileNotFoundException)
-            {
-                // Under Mono the tip-rack camera, built last, cannot be made: its constructor
-                // names the WPF dispatcher. The units on the link are built before it.
-            }
+            var ss = OpenHandlingManager(out var remote);
             Assert.Equal("SS2K", remote.SerialClient.Peer);
             Assert.Equal(0, remote.CommandNameIndex);
             Assert.Equal(2, remote.ResultIndex);
