@@ -228,10 +228,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
             items.Add("Camera");
             items.Add("FirmWritingTool");
-            if (Configration != null)
-            {
-                EngineeringToolSS2kViewModel.RefreshMenuItemSS2000(items, Configration);
-            }
+            EngineeringToolSS2kViewModel.RefreshMenuItemSS2000(items, Configration);
 
             MenuListItem = items.Where(o => SelectNextContent(o) != null).ToList();
             SelectedMenuItem = MenuListItem.FirstOrDefault();
