@@ -7,7 +7,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
     /// </summary>
     public partial class MainWindow : Window
     {
-        private readonly string targetDirectory;
+        private string targetDirectory;
         private readonly bool isDebug;
 
         public MainWindow(string targetDirectory, bool isDebug)

@@ -1,4 +1,4 @@
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -846,7 +846,11 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 System.IO.Directory.CreateDirectory(resultPath);
             }
 
-            var parameter = new DeepLearningTrainParameter(pythonSetting, engineSetting, resultPath, null, "best");
+            var parameter = new DeepLearningTrainParameter(pythonSetting, engineSetting, datasetPath, null, "best");
+            if (resultPath != null)
+            {
+                parameter.ResultFolder = resultPath;
+            }
             TrainWindow window = new TrainWindow();
             TrainWindowViewModel viewModel = new TrainWindowViewModel(parameter, isGate, isSSD, isSegmentation, isFolderGate: false, isDebug: isDebug);
             window.Owner = owner;

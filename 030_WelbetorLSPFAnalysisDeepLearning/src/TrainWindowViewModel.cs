@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PF.ControlLibrary;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Windows;
 using Welbetor.LS.PF.Utility;
 using System.Collections.ObjectModel;

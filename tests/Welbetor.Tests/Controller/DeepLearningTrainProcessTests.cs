@@ -37,7 +37,10 @@ namespace Welbetor.Tests
             Directory.Delete(root, true);
         }
 
-        private DeepLearningTrainParameter MakeParameter(string preTrainModel)
+        /// <summary>
+        /// A parameter on root/dataset whose engine runs the train stand-in on no GPU.
+        /// </summary>
+        internal static DeepLearningTrainParameter MakeParameter(string root, string preTrainModel)
         {
             var engine = new DeepLearningEngineSetting
             {
@@ -60,7 +63,7 @@ namespace Welbetor.Tests
             File.WriteAllText(model, "weights");
             oldPath = PythonStubs.PutInterpreterOnPath(root, "/bin/sh");
             var process = new DeepLearningTrainProcess();
-            process.Initialize(MakeParameter(model));
+            process.Initialize(MakeParameter(root, model));
             var lines = new List<string>();
             using (var firstLine = new ManualResetEvent(false))
             {
@@ -77,14 +80,14 @@ namespace Welbetor.Tests
             Assert.True(process.Stop(true));
             Assert.False(process.IsRunning);
             Assert.True(File.Exists(Path.Combine(process.ResultFolder, "stop.txt")));
-            Assert.Equal("epoch,1", lines[0]);
+            Assert.Equal("1 iter, 1 epoch / 200 iterations", lines[0]);
         }
 
         [Fact]
         public void Run_RefusesToStartWithoutThePreTrainModel()
         {
             var process = new DeepLearningTrainProcess();
-            process.Initialize(MakeParameter(Path.Combine(root, "missing.model")));
+            process.Initialize(MakeParameter(root, Path.Combine(root, "missing.model")));
 
             Exception ex;
             Assert.False(process.Run(out ex));
