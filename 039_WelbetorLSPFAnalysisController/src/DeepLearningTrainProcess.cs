@@ -1,4 +1,4 @@
-using Welbetor.LS.PF.Utility;
+﻿using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Model;
 using System;
 using System.Diagnostics;
@@ -118,8 +118,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
                     Process.OutputDataReceived += DataReceived;
                     Process.ErrorDataReceived += ErrorDataReceived;
-                    // Exited is only raised when EnableRaisingEvents is true, which is not set
-                    // here.
+                    Process.EnableRaisingEvents = true;
                     Process.Exited += Process_Exited;
 
                     // Reading must start asynchronously; an unread redirected pipe can fill and

@@ -65,6 +65,9 @@ namespace Welbetor.Tests
             var process = new DeepLearningTrainProcess();
             process.Initialize(MakeParameter(root, model));
             var lines = new List<string>();
+            bool? stopped = null;
+            var completed = new ManualResetEvent(false);
+            process.Completed += isStopped => { stopped = isStopped; completed.Set(); };
             using (var firstLine = new ManualResetEvent(false))
             {
                 process.StandardOutput += line => { lock (lines) lines.Add(line); firstLine.Set(); };
@@ -80,6 +83,9 @@ namespace Welbetor.Tests
             Assert.True(process.Stop(true));
             Assert.False(process.IsRunning);
             Assert.True(File.Exists(Path.Combine(process.ResultFolder, "stop.txt")));
+            // A stop asked as a normal finish reports completion, not a user stop.
+            Assert.True(completed.WaitOne(10000), "the end of the train program was not reported");
+            Assert.False(stopped);
             Assert.Equal("1 iter, 1 epoch / 200 iterations", lines[0]);
         }
 
