@@ -754,8 +754,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             Welbetor.LS.PFAnalysis.Image.AdjustmentOfContrast.Mode mode;
 
-            if (this.Ch.OpticalMethod == OpticalMethodType.FluoIntensity
-                || this.Ch.OpticalMethod == OpticalMethodType.FluoLifeTime)
+            if (this.Ch.OpticalMethod == OpticalMethodType.ConfocalFluorescence
+                || this.Ch.OpticalMethod == OpticalMethodType.EpiFluorescence)
             {
                 mode = Welbetor.LS.PFAnalysis.Image.AdjustmentOfContrast.Mode.Otsu;
             }

@@ -456,7 +456,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             get
             {
-                if (this.rangeSetting != null && this.rangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.View)
+                if (this.rangeSetting != null && this.rangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.Range)
                 {
                     var rangeMin = this.rangeSetting.AnalysisZStack.ZStackRange.Min;
                     // The selectable minimum is the larger of the block minimum and the view range
@@ -475,7 +475,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             get
             {
-                if (this.rangeSetting != null && this.rangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.View)
+                if (this.rangeSetting != null && this.rangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.Range)
                 {
                     var rangeMax = this.rangeSetting.AnalysisZStack.ZStackRange.Max;
                     // The maximum is the smaller of the block maximum and the view range maximum,
@@ -494,9 +494,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             get
             {
-                // The range settings restrict z only when the target type is View. Otherwise the
+                // The range settings restrict z only when the target type is Range. Otherwise the
                 // full block range applies with step 1.
-                if (this.rangeSetting != null && this.rangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.View)
+                if (this.rangeSetting != null && this.rangeSetting.AnalysisZStack.ZStackTarget == ZStackTargetType.Range)
                 {
                     return this.rangeSetting.AnalysisZStack.Step;
                 }
@@ -1804,8 +1804,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             this.TIndexMin_Block = block.TMin;
             this.TIndexMax_Block = block.TMax;
             this.ZIndexMin_Block = block.ZMin;
-            // In Whole mode only one z-slice exists for display, so the maximum is fixed at 1.
-            this.ZIndexMax_Block = (zTarget == ZTargetEnum.Whole) ? 1 : block.ZMax;
+            // For a 2D target only one z-slice exists for display, so the maximum is fixed at 1.
+            this.ZIndexMax_Block = (zTarget == ZTargetEnum.TwoD) ? 1 : block.ZMax;
             // AnalysisLiveModelがわを更新することで影響範囲を小さくする。
             this.ZTarget = zTarget;
 
@@ -1839,7 +1839,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // In Whole mode the selector offers only slice 1. Otherwise the list comes from the
             // z-stack range setting within the block limits.
-            var zList = (this.zTarget == ZTargetEnum.Whole) ? new List<int>() { 1 } as IEnumerable<int> : this.RangeSetting.AnalysisZStack.GetZList(this.Block.ZMin, this.block.ZMax);
+            var zList = (this.zTarget == ZTargetEnum.TwoD) ? new List<int>() { 1 } as IEnumerable<int> : this.RangeSetting.AnalysisZStack.GetZList(this.Block.ZMin, this.block.ZMax);
             this.ZIndexSelecterViewModel.Initialize(measurement, this.zTarget, zList, this.ZIndex, ZIndexSelecterViewModel.EMode.Single, this.ChangeZ);
         }
 
@@ -2121,7 +2121,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     int stride = this.ProcessedImageSource.Stride;
                     // Fluorescence and luminescence channels use the fluorescence contrast mode.
                     // All other optical methods use Mode.Skip.
-                    var mode = this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.EpiFluorescence || this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.Luminescence
+                    var mode = this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.EpiFluorescence || this.SelectedChannel.MetaCh.OpticalMethod == OpticalMethodType.ConfocalFluorescence
                         ? AdjustmentOfContrast.Mode.Otsu : AdjustmentOfContrast.Mode.Skip;
                     var contrastValue = AdjustmentOfContrast.GetContrastValueU16(inputArray, width, height, stride, System.Windows.Media.Colors.Gray, 1, mode);
                     this.ChannelImagePresentationParams.First().UpdateContrast(new double[] { contrastValue[0], contrastValue[1] });

@@ -185,9 +185,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             isStop = false;
 
-            // The list is cleared in both branches, so a status other than Captured leaves it
-            // empty.
-            if (StatusProvider.Status != SoftwareStatus.Captured)
+            // The list is cleared in both branches, so a busy or operating program leaves it
+            // empty; the log is read once the analysis data is idle on screen.
+            if (!StatusProvider.IsIdle)
             {
                 ClearLog();
                 return;

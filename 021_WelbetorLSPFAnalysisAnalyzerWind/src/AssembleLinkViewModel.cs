@@ -270,9 +270,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 useTarget.Add(setting.RootLinkSetting.TrgetNode);
                 foreach (var subSetting in setting.SubLinkSettingList)
                 {
-                    // Only CHILD sub-links count as a used target. Other relationships leave their
+                    // Only one-to-many (child) sub-links count as a used target. Other relationships leave their
                     // target free for a new root.
-                    if (subSetting.Relationship == RelationshipType.Child)
+                    if (subSetting.Relationship == RelationshipType.OneToMany)
                     {
                         useTarget.Add(subSetting.TrgetNode);
                     }

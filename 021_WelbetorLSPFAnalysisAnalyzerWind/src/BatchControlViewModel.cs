@@ -180,12 +180,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     {
                         // Only the first selected item decides; later selections are not checked,
                         // so a mixed selection is enabled whenever the first selected job is
-                        // waiting or pausing.
+                        // waiting, or waiting for its measurement data.
                         foreach (BatchJobViewModel vm in this.batchJobViewModelList)
                         {
                             if (vm.IsSelected)
                             {
-                                return vm.JobStatus == StatusMember.Waiting || vm.JobStatus == StatusMember.Pausing;
+                                return vm.JobStatus == StatusMember.Waiting || vm.JobStatus == StatusMember.Data_Waiting;
                             }
                         }
                         return false;
@@ -209,11 +209,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         if (MessageBox.Show(ViewModelBase.GetTargetWindow(this), sb.ToString(), AppProvider.Current.SoftwareName, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             bool[] isDelet = new bool[2]; // 処理リストならif (isDelet[0] == true), 解析リストならif (isDelet[1])
-                           // Only waiting or pausing jobs are removed, so an analyzing job stays
+                           // Only jobs waiting (or waiting for data) are removed, so an analyzing job stays
                            // in the list.
                            foreach (BatchJobViewModel vm in this.batchJobViewModelList.ToList())
                             {
-                                if (vm.JobStatus == StatusMember.Waiting || vm.JobStatus == StatusMember.Pausing)
+                                if (vm.JobStatus == StatusMember.Waiting || vm.JobStatus == StatusMember.Data_Waiting)
                                 {
                                     if (BatchJobProvider.RemoveAnalysisJob(vm.ProtocolPath))
                                     {

@@ -93,7 +93,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     // Fluorescence and histogram channels take Replace mode; every other optical
                     // method takes Exclusion.
-                    AdjustmentOfContrast.Mode mode = metaCh.OpticalMethod == OpticalMethodType.EpiFluorescence || metaCh.OpticalMethod == OpticalMethodType.Histogram ? AdjustmentOfContrast.Mode.Otsu : AdjustmentOfContrast.Mode.Skip;
+                    AdjustmentOfContrast.Mode mode = metaCh.OpticalMethod == OpticalMethodType.EpiFluorescence || metaCh.OpticalMethod == OpticalMethodType.ConfocalFluorescence ? AdjustmentOfContrast.Mode.Otsu : AdjustmentOfContrast.Mode.Skip;
                     // The first two array entries are used as the minimum and maximum contrast.
                     var contrastArray = AdjustmentOfContrast.GetContrastValueU16(img.Data.ImageData, img.Data.Width, img.Data.Height, img.Data.Stride, Colors.Gray, 1, mode);
 

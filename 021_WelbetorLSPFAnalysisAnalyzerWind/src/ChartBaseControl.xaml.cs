@@ -150,7 +150,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         /// <summary>
         /// The gate update always runs first. The exclusive rule below applies only to a stats
-        /// chart in Center mode.
+        /// chart in heat-map mode, which shows one data item at a time.
         /// </summary>
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
@@ -159,7 +159,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (ViewModel.SettingBase is StatsChartSettingViewModel)
             {
                 var statsSettingVM = (StatsChartSettingViewModel)ViewModel.SettingBase;
-                if (statsSettingVM != null && statsSettingVM.StatsChartMode == EStatsChartMode.Center)
+                if (statsSettingVM != null && statsSettingVM.StatsChartMode == EStatsChartMode.HeatMap)
                 {
                     // Requires the sender to be a CheckBox whose DataContext is a CheckViewModel.
                     var checkViewModel = (sender as CheckBox).DataContext as CheckViewModel;

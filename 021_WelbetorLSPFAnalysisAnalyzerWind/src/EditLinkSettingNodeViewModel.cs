@@ -283,7 +283,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 
         private void ValidateCaption() {
             // Root links are never checked against used names or the length limit.
-            if (this.Relationship == RelationshipType.Root) {
+            if (this.source is RootLinkSetting) {
                 this.IsCaptionError = false;
                 this.CaptionErrorMessage = null;
                 return;

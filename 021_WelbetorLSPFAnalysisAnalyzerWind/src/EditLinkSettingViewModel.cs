@@ -428,10 +428,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // throws if the edited clone's Name matches no sibling, so the clone has to keep the
             // original node's Name.
             LinkSettingNodeViewModel selectedlinkSettingNode = this.editLinkNodeViewModel.Parent.Children.Where (child => child.Name == source.Name).First();
-            // Changing a node's relationship to Child is the only case that discards its subtree,
+            // Changing a node's relationship to one-to-many (child) is the only case that discards its subtree,
             // and only when it has children. The user must confirm before anything changes.
             // Cancelling the prompt leaves both the tree and the settings untouched.
-            bool doReomoveChildren = source.Relationship == RelationshipType.Child && selectedlinkSettingNode.Children.Count > 0;
+            bool doReomoveChildren = source.Relationship == RelationshipType.OneToMany && selectedlinkSettingNode.Children.Count > 0;
             bool doUpdate = true;
             if (doReomoveChildren)
                 doUpdate = MessageBox.Show (ViewModelBase.GetTargetWindow (this), "The " + " child node will be deleted. Is it OK?", AppProvider.Current.SoftwareName, MessageBoxButton.OKCancel, MessageBoxImage.Warning) == MessageBoxResult.OK;

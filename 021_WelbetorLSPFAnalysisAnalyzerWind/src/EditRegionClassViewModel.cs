@@ -555,7 +555,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // ポリゴンが存在しない
                         // Z考慮しない、
                         // Zが一致するもの
-                        if (item.PolygonInfoList.Count == 0 || this.zTarget != ZTargetEnum.ZSelect || item.ZList.Contains(t.Item5))
+                        if (item.PolygonInfoList.Count == 0 || this.zTarget != ZTargetEnum.Slice || item.ZList.Contains(t.Item5))
                         {
                             flg = true;
                             break;

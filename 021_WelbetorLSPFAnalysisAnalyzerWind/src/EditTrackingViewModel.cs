@@ -426,7 +426,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             foreach (var sub in linkSetting.SubLinkSettingList)
             {
                 // 直列Treeの場合にListに追加
-                if (sub.Relationship == RelationshipType.Serial)
+                if (sub.Relationship == RelationshipType.OneToOne)
                 {
                     trackingList.Add(sub.Caption);
                     // Add throws on a repeated caption, so two serial sub-links with the same

@@ -140,7 +140,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 			InitializeChList(TextureFeatureList, chSetting, selectedFeatureList);
 
 			//グループ関数リスト選択
-			var isManyNode = linkList.Count > 0 ? linkList.First().Relationship == RelationshipType.Many : false;
+			var isManyNode = linkList.Count > 0 ? linkList.First().Relationship == RelationshipType.OneToMany : false;
 			InitializeGroupFuncList(isManyNode, ProtocolProvider.CalculateGroupFunctionOfFeatureList, selectedFeatureList);
 
 			// This runs last, after the texture feature and channel items exist.

@@ -133,7 +133,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var linkNameToCaptioDic = ProtocolProvider.GetLinkNameToCaptionDic(leafNode);
             foreach (var item in leafNode.GetNodeList())
             {
-                if (item.Relationship == RelationshipType.Root)
+                if (item is RootLinkSetting)
                 {
                     // Root nodes are captioned with the leaf link's caption.
                     linkNameToCaptioDic[item.Name] = leafNode.Caption;
@@ -145,20 +145,20 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // First pass: root nodes get ungrouped features and other nodes get grouped ones.
                 // The expression pass follows, so plain features precede expression features.
-                bool isStatictics = item.Relationship != RelationshipType.Root ? true : false;
+                bool isStatictics = !(item is RootLinkSetting);
                 AddLinkFeatureItems(item, metaChannelList, targetNamesToCaptionDic, objectToCaption, isStatictics);
             }
             // 拡張特徴量
             foreach (var item in leafNode.GetNodeList())
             {
-                bool isStatictics = item.Relationship != RelationshipType.Root ? true : false;
+                bool isStatictics = !(item is RootLinkSetting);
                 AddLinkExpressionFeatureItems(item, linkNameToCaptioDic, objectToCaption, isStatictics);
             }
-            // Last, Statistics nodes get their ungrouped features and expressions, appended after
+            // Last, one-to-many (statistics) nodes get their ungrouped features and expressions, appended after
             // all grouped items.
             foreach (var item in leafNode.GetNodeList())
             {
-                if (item.Relationship == RelationshipType.Statistics)
+                if (item.Relationship == RelationshipType.OneToMany)
                 {
                     AddLinkFeatureItems(item, metaChannelList, targetNamesToCaptionDic, objectToCaption, false);
                     AddLinkExpressionFeatureItems(item, linkNameToCaptioDic, objectToCaption, false);

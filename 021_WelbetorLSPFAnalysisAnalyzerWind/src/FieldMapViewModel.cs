@@ -778,7 +778,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // For a Z-stack block, plane 1 is requested so each field appears once for display.
             // Other block types pass null.
-            int? zStackBase = Block.Type == MeasurementBlockType.Z ? 1 : default(Nullable<int>);
+            int? zStackBase = (Block.Type == MeasurementBlockType.ThreeD_Same_Z || Block.Type == MeasurementBlockType.ThreeD_Each_Z) ? 1 : default(Nullable<int>);
 
             List<ImageInfo> imageInfoList = MeasurementDataProvider.GetImageInfoListFromMeasurementBlock(block, channelSetting, selectWell.Well.Column, selectWell.Well.Row, null, 1, zStackBase);
 

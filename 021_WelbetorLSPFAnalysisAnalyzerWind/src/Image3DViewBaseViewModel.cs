@@ -2346,7 +2346,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             switch (this.ViewZImageType)
             {
-                case ZTargetEnum.COMPOSITEZ_LAYER:
+                case ZTargetEnum.TwoD:
                     Z_Min = 1;
                     Z_Max = 1;
                     break;

@@ -1284,7 +1284,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 jumpInfo.TreeName = vm.LinkTreesSource.TreeInfo.Name;
                 
                 //レイヤーの場合
-                if (vm.LinkNode.Relationship == RelationshipType.Layer)
+                if (vm.LinkNode.Relationship == RelationshipType.OneToMany)
                 {
                     INode parentNode = vm.LinkNode;
                     int index = parentNode.ObjectIndices.IndexOf((int)vm.SourceObject.ObjectID);

@@ -379,10 +379,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             ObjectTrackingSetting tset = WindowItemProvider.EditProtocol.Source.ImagingAnalysisProtocol.ObjectTrackingSettingList.First();
-            // With Multiple time analysis the cloned time range is kept whole, since tracking
+            // With tracking the cloned time range is kept whole, since tracking
             // needs more than one time point. Otherwise the range shrinks to the current time
             // point only, e.g. tIndex 3 gives Min 3, Max 3, step 1.
-            if (tset.TTarget != TimeAnalysisType.Multiple)
+            if (tset.TTarget != TimeAnalysisType.Tracking)
             {
                 analysisRangeSetting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.Range;
                 analysisRangeSetting.AnalysisTimePoints.Step = 1;

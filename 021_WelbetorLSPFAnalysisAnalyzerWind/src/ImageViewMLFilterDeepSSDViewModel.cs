@@ -151,7 +151,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // reload.
                 if (Regions == null) return;
 
-                if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.ByMethodPreview)
+                if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Slice)
                 {
                     ResetRegionSource();
                     ResetResult();

@@ -225,9 +225,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (Regions != null)
             {
                 UpdateImage();
-                if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Middle)
+                if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Slice)
                 {
-                    // With a middle Z target the preview depends on the Z chosen, so it is run
+                    // With a slice Z target the preview depends on the Z chosen, so it is run
                     // again.
                     On_ImageViewPreview_Completed(this);
                 }

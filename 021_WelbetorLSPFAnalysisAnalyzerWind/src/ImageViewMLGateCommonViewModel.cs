@@ -155,7 +155,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     {
                         // With one result per Z plane the objects differ per plane, so a Z move
                         // must still rebuild the preview.
-                        if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.EachZ)
+                        if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Slice)
                         {
                             this.ResetResult();
                             this.PreviewBeforeGate();

@@ -62,8 +62,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public GatePreviewSetting CreateGatePreviewSetting(IGateParameter paramter)
         {
             var deepParameter = paramter as DeepImageParameter;
-            // A Z index is passed only when the Z target is Fixed; otherwise it is null.
-            int? fixedZ = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.ZSelect ? (int?)ZIndex : null;
+            // A Z index is passed only when the Z target is Slice; otherwise it is null.
+            int? fixedZ = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Slice ? (int?)ZIndex : null;
 
             var idLong = new long[parentFeatureDataList.Count];
             var idName = ObjectData.GetIDColumnName();

@@ -336,12 +336,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
-        /// When ZTarget is On, the range collapses to the current slice, so Z cannot be moved.
+        /// When ZTarget is TwoD, the range collapses to the current slice, so Z cannot be moved.
         /// Otherwise the range follows the block's Z limits once a well is selected.
         /// </summary>
         private void SetZRange()
         {
-            if (ViewZImageType == ZTargetEnum.On)
+            if (ViewZImageType == ZTargetEnum.TwoD)
             {
                 Z_Max = z_Current;
                 Z_Min = z_Current;

@@ -191,17 +191,17 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         BitmapSource GetIcon(LogKindEnum level)
         {
             // Any kind not listed below returns null, so such an entry shows no icon.
-            if (level == LogKindEnum.Information || level == LogKindEnum.OperationHistory)
+            if (level == LogKindEnum.Information || level == LogKindEnum.Message)
             {
                 // Info
                 return SystemIconWrapper.Instance.Information;
             }
-            else if (level == LogKindEnum.Warning || level == LogKindEnum.Require)
+            else if (level == LogKindEnum.Warning || level == LogKindEnum.Caution)
             {
                 // Warning
                 return SystemIconWrapper.Instance.Warning;
             }
-            else if (level == LogKindEnum.Exception || level == LogKindEnum.Error || level == LogKindEnum.FatalError)
+            else if (level == LogKindEnum.SoftwareException || level == LogKindEnum.Error || level == LogKindEnum.NonHandledException)
             {
                 // Error
                 return SystemIconWrapper.Instance.Error;

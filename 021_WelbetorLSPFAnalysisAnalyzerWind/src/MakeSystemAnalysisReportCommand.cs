@@ -19,18 +19,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
     /// Command that collects logs, settings, a system profile, captures and measurement data into
-    /// one zip report on the desktop. It is enabled only while the application status is in ables.
+    /// one zip report on the desktop. It is enabled only while the application is idle.
     /// </summary>
     public class MakeSystemAnalysisReportCommand : ViewModelBase, System.Windows.Input.ICommand
     {
         #region private member
-
-        /// <summary>
-        /// Statuses in which the report may be started. EXECUTED_OTHER, which is set while the
-        /// report runs, is not in this list, so CanExecute returns false during a run.
-        /// </summary>
-        private List<SoftwareStatus> ables = new List<SoftwareStatus>()
-                 {SoftwareStatus.NON, SoftwareStatus.STANDBY, SoftwareStatus.EXECUTED_Analysis, SoftwareStatus.EXECUTED_MS, SoftwareStatus.EXECUTED_MS_DL};
 
         /// <summary>
         /// Maps a file extension to a media type for PackContent. The match is case-insensitive and
@@ -83,9 +76,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         #region public method
 
+        /// <summary>
+        /// The report may be started while the program is idle (nothing loaded, data shown, a job
+        /// finished), except in EXECUTED_OTHER, which the report itself sets, so CanExecute
+        /// returns false during a run.
+        /// </summary>
         public bool CanExecute(object parameter)
         {
-            return ables.Any(stat => stat == AppProvider.Current.StatusProvider.Status);
+            var status = AppProvider.Current.StatusProvider;
+            return status.IsIdle && status.Status != SoftwareStatus.EXECUTED_OTHER;
         }
 
         public void RaiseCanExecuteChanged()

@@ -156,7 +156,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             InitializeChList(TextureFeatureList, chSetting, selectedFeatureList);
 
             // リンク先の条件がAnd以外、グループ化の定義の設定
-            bool isManyNode = linkList.Count > 0 && linkList.First().Relationship == RelationshipType.OR;
+            bool isManyNode = linkList.Count > 0 && linkList.First().Relationship == RelationshipType.OneToMany;
             InitializeGroupFuncList(isManyNode, ProtocolProvider.CalculateGroupFunctionOfFeatureList, selectedFeatureList);
             // Texture parameters are restored last, after the channel list for texture has been
             // rebuilt.

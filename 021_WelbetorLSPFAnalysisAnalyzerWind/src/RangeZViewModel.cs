@@ -91,12 +91,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             Block = WindowItemProvider.ViewMeasurement.MeasurementBlock;
 
             ZTarget = zTarget;
-            // A Z-stack needs at least two slices to be valid, and other targets need one.
-            MinimunSelectCount = (ZTarget == ZTargetEnum.Z_Stack) ? 2 : 1;
+            // A 3D target needs at least two slices to be valid, and other targets need one.
+            MinimunSelectCount = (ZTarget == ZTargetEnum.ThreeD) ? 2 : 1;
 
-            if (zTarget == ZTargetEnum.Static)
+            if (zTarget == ZTargetEnum.TwoD)
             {
-                // A Static target is fixed to a single slice with index 1.
+                // A 2D target is fixed to a single slice with index 1.
                 MinValue = 1;
                 MaxValue = 1;
                 StepValue = 1;

@@ -758,7 +758,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var result = false;
                 // This assumes every region has a LinkTreesSource. It is only called when the
                 // selected target is not "Objects", so the list holds tree outlines.
-                if (region.LinkTreesSource.TreeInfo.Name == treeName && region.LinkNode.Relationship == RelationshipType.LINKTREE)
+                if (region.LinkTreesSource.TreeInfo.Name == treeName && region.LinkNode.Relationship == RelationshipType.OneToOne)
                 {
                     result = indices.Contains(region.LinkTreeSource.FeatureDataID);
                 }

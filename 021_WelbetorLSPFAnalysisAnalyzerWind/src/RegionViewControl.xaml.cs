@@ -1135,10 +1135,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     WriteHighlightImage(imagePointer_byte, newRegion, width, height, bitmap.BackBufferStride, 2);
                     WriteHighlightThickness(imagePointer_byte, newRegion, width, height, bitmap.BackBufferStride);
                 }
-                // The track is highlighted only for a Connect link node whose tree has lines at
+                // The track is highlighted only for a one-to-one link node whose tree has lines at
                 // the current time point.
                 if (newRegion.LinkTreeSource != null && trackLineViewModelDic.ContainsKey(newRegion.LinkTreeSource)
-                    && newRegion.LinkNode.Relationship == RelationshipType.Connect)
+                    && newRegion.LinkNode.Relationship == RelationshipType.OneToOne)
                 {
                     WriteHighlightTrackLine(trackLineViewModelDic[newRegion.LinkTreeSource], imagePointer_byte, width, height, bitmap.BackBufferStride);
                 }
@@ -1364,7 +1364,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // 当該オブジェクトのトラック線の外角も領域として追加。
             if (region.LinkTreeSource != null && trackLineViewModelDic.ContainsKey(region.LinkTreeSource)
-                && region.LinkNode.Relationship == RelationshipType.Connect)
+                && region.LinkNode.Relationship == RelationshipType.OneToOne)
             {
                 var lines = trackLineViewModelDic[region.LinkTreeSource];
                 foreach (var line in lines)

@@ -693,7 +693,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     infoList.Add(new LinkInfoViewModel()
                     {
                         Source = subLinkSetting,
-                        IsOutput = subLinkSetting.Relationship == RelationshipType.OR, // For Or relationship.
+                        IsOutput = subLinkSetting.Relationship == RelationshipType.OneToMany, // For a one-to-many relationship.
                         LabelVal = (byte)(i+2),
                     });
                     infoList.Add(LinkInfoViewModel.CreateBoundaryInfo());
@@ -769,7 +769,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             ChannelSetting analysisSetting = (ChannelSetting)WindowItemProvider.ViewMeasurement.Protocol.Source.ChannelSetting.Clone();
 
-            this.Is3D = analysisSetting.ZTarget != ZTargetEnum.NONE; 
+            this.Is3D = analysisSetting.ZTarget != ZTargetEnum.TwoD; 
             
 
             int channelCount = contrastSettingViewModel.ChannelImagePresentationParams.Count;

@@ -274,7 +274,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     projType = selectedProjectionCF;
                 }
-                else if (curCh.OpticalMethod.Equals(OpticalMethodType.ParallelCD) || curCh.OpticalMethod.Equals(OpticalMethodType.TwoSlit))
+                else if (curCh.OpticalMethod.Equals(OpticalMethodType.PhaseContrast))
                 {
                     projType = selectedProjectionBF;
                 }

@@ -1103,11 +1103,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         {
                             if (!this.BatchJobProvider.IsRunning && !this.BatchJobProvider.IsStopProcessing && this.BatchJobProvider.AnalysisMode != AnalysisMode.Auto && this.BatchJobProvider.BatchAnalysisSetting != null)
                             {
-                                // Enabled only when the first waiting manual job is not in the
-                                // Ready state.
+                                // Enabled only when the first waiting manual job is not
+                                // already about to start (WaitForStart).
                                 if (this.BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(job => job.EntryMode == AnalysisMode.Manual).Count != 0)
                                 {
-                                    return this.BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(job => job.EntryMode == AnalysisMode.Manual)[0].Status != StatusMember.Waiting;
+                                    return this.BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(job => job.EntryMode == AnalysisMode.Manual)[0].Status != StatusMember.WaitForStart;
                                 }
                             }
 
@@ -2347,19 +2347,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             this.UpdateViewSettingButtons();
 
-            // && binds tighter than ||. Manual mode allows the listed idle-like states. Auto mode
-            // allows those states except DataTabControlling, or any state once no auto job is
-            // waiting.
+            // && binds tighter than ||. Manual mode allows an idle program, a waiting automatic
+            // analysis or a data-tab capture. Auto mode allows the idle and waiting states, or any
+            // state once no auto job is waiting.
             this.IsModeChange = (this.BatchJobProvider.AnalysisMode == AnalysisMode.Manual && 
-                                    (this.StatusProvider.Status == SoftwareStatus.Idle ||
-                                     this.StatusProvider.Status == SoftwareStatus.Pausing ||
-                                     this.StatusProvider.Status == SoftwareStatus.Stopping || 
-                                     this.StatusProvider.Status == SoftwareStatus.DataTabControlled || 
+                                    (this.StatusProvider.IsIdle ||
+                                     this.StatusProvider.Status == SoftwareStatus.BatchPreparation ||
                                      this.StatusProvider.Status == SoftwareStatus.DataTabControlling)) || this.BatchJobProvider.AnalysisMode == AnalysisMode.Auto 
-                                      && (this.StatusProvider.Status == SoftwareStatus.Idle ||
-                                          this.StatusProvider.Status == SoftwareStatus.Pausing ||
-                                          this.StatusProvider.Status == SoftwareStatus.Stopping||
-                                          this.StatusProvider.Status == SoftwareStatus.DataTabControlled ||
+                                      && (this.StatusProvider.IsIdle ||
+                                          this.StatusProvider.Status == SoftwareStatus.BatchPreparation ||
                                           this.BatchJobProvider.BatchAnalysisSetting.WaitingJobList.FindAll(x => x.EntryMode == AnalysisMode.Auto).Count == 0);
             //standby時と追加されたJobが全部どっかに行っちゃった時
 
@@ -3349,9 +3345,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             foreach (var m in oldProtocol.ImagingAnalysisProtocol.ObjectTrackingSettingList)
             {
-                // Common tracking is switched to Individual, and gates and features are emptied,
-                // so recognition only detects objects.
-                if (m.TTarget == TimeAnalysisType.Common) { m.TTarget = TimeAnalysisType.Individual; }
+                // Regions shared over time are switched to independent time points, and gates and
+                // features are emptied, so recognition only detects objects.
+                if (m.TTarget == TimeAnalysisType.TimeInSameRegion) { m.TTarget = TimeAnalysisType.TimeIndependent; }
             }
             foreach (var m in oldProtocol.ImagingAnalysisProtocol.GateSettingList)
             {

@@ -451,10 +451,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // That would otherwise throw, or stack group functions on clones.
                 foreach (var mini in list.ToArray())
                 {
-                    // SingleRegion is skipped because the base entries already stand for the
-                    // single-region output. For example, 4 entries with [SingleRegion, A, B] end
+                    // Region is skipped because the base entries already stand for the
+                    // single-region output. For example, 4 entries with [Region, A, B] end
                     // up as 12.
-                    foreach(GroupFunctionType funcType in func.Where(val => val != GroupFunctionType.SingleRegion))
+                    foreach(GroupFunctionType funcType in func.Where(val => val != GroupFunctionType.Region))
                     {
                         FeatureInfo feature = mini.Clone() as FeatureInfo;
                         feature.GroupFunction = funcType;

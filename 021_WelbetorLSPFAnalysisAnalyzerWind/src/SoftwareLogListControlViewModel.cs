@@ -71,9 +71,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                 AddLog(log);
 
-                // Only Error and FatalError trigger a capture; Exception and the other kinds do
-                // not.
-                if (log.Level == LogKindEnum.Error || log.Level == LogKindEnum.FatalError)
+                // Only Error and NonHandledException trigger a capture; SoftwareException and the
+                // other kinds do not.
+                if (log.Level == LogKindEnum.Error || log.Level == LogKindEnum.NonHandledException)
                 {
                     // エラー発生時はスクリーンキャプチャを行う
                     ScreenCapture();

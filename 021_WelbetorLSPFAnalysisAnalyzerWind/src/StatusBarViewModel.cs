@@ -77,7 +77,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             Status = StatusProvider.StatusType.ToString();
             // Starting a new analysis or measurement clears the previous result and refreshes free
             // space before data is written.
-            if (current == SoftwareStatus.RunningMain || current == SoftwareStatus.MeasurementProcessing)
+            if (current == SoftwareStatus.RunningMain || current == SoftwareStatus.Convert)
             {
                 AnalysisResult = null;
                 UpdateDriveInfo(WindowItem.ViewMeasurement.OpenFolder);

@@ -885,8 +885,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     ZMax_protocol = protocol.AnalysisRangeSetting.AnalysisZStack.ZStackRange.Max;
                 }
             }
-            IsSplitRegionsOfZ = protocol.ChannelSetting.ZTarget == ZTargetEnum.StackEach ||
-                (Block.Type == MeasurementBlockType.ThreeD_Same_Z && protocol.ChannelSetting.ZTarget == ZTargetEnum.ChannelGroup);
+            IsSplitRegionsOfZ = protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice ||
+                (Block.Type == MeasurementBlockType.ThreeD_Same_Z && protocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD);
 
             RangeSetting = protocol.AnalysisRangeSetting;
 
@@ -1612,7 +1612,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             // タイムポイント情報
-            if (WindowItemProvider.EditProtocol.Source.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget != TimeAnalysisType.Counting)
+            if (WindowItemProvider.EditProtocol.Source.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget != TimeAnalysisType.Tracking)
             {
                 setting.AnalysisTimePoints.TimePointTarget = TimePointTargetType.Range;
                 setting.AnalysisTimePoints.Step = 1;

@@ -61,7 +61,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var linkList = new Dictionary<string, string>() { { linkSetting.RootLinkSetting.TrgetNode, linkSetting.RootLinkSetting.Caption } };
                 foreach (var l in linkSetting.SubLinkSettingList)
                 {
-                    if (l.Relationship == RelationshipType.Child)
+                    if (l.Relationship == RelationshipType.OneToMany)
                     {
                         linkList.Add(l.TrgetNode, l.Caption);
                     }

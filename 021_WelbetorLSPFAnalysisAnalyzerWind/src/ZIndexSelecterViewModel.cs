@@ -321,10 +321,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return;
             }
 
-            // Active mode always shows a single plane with index 1. Otherwise the block's full Z
+            // A 2D target always shows a single plane with index 1. Otherwise the block's full Z
             // range is used, inclusive.
-            int zMin = zTarget == ZTargetEnum.Active ? 1 : Block.ZMin;
-            int zMax = zTarget == ZTargetEnum.Active ? 1 : Block.ZMax;
+            int zMin = zTarget == ZTargetEnum.TwoD ? 1 : Block.ZMin;
+            int zMax = zTarget == ZTargetEnum.TwoD ? 1 : Block.ZMax;
 
             var tmpList = new List<ZIndexSelecterItemViewModel>();
 

@@ -611,7 +611,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void SelectRunningProvider(AnalysisJob job)
         {
             // The protocol's pre-processing chooses the analyzer. Only valid entries count, and
-            // CommentFilter wins over PeakRemoval when both are present.
+            // a response step wins over a threshold step when both are present.
             PreProcessList preProcessList = AnalysisProtocol.Load(job.ProtocolPath, null, false).PreProcessList;
             //演算前処理がない場合
             if (preProcessList == null || preProcessList.Count == 0)
@@ -619,12 +619,12 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 this.runningProvider = this.analysisJobProvider;
             }
             //演算前処理に、コメントフィルターがある場合
-            else if (preProcessList.Any(pre => (pre.IsValid && pre.ProcessType == PreProcessType.CommentFilter)))
+            else if (preProcessList.Any(pre => (pre.IsValid && pre.ProcessType == PreProcessType.DeepImageResponse)))
             {
                 this.runningProvider = this.deepImageResponseProvider;
             }
             //演算前処理に、ピーク除去がある場合
-            else if (preProcessList.Any(pre => (pre.IsValid && pre.ProcessType == PreProcessType.PeakRemoval)))
+            else if (preProcessList.Any(pre => (pre.IsValid && pre.ProcessType == PreProcessType.DeepImageThreshold)))
             {
                 this.runningProvider = this.deepImageThresholdProvider;
             }

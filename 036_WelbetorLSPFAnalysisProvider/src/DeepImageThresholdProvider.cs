@@ -43,10 +43,10 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             get
             {
-                // Single throws unless exactly one valid training_image_threshold pre-process
+                // Single throws unless exactly one valid DeepImageThreshold pre-process
                 // exists. Every read, including the one in DeleteTrainData, depends on the
                 // protocol keeping that rule.
-                return Protocol.PreProcessList.Single(p => p.IsValid && p.ProcessType == PreProcessType.training_image_threshold).DeepImageThresholdSetting;
+                return Protocol.PreProcessList.Single(p => p.IsValid && p.ProcessType == PreProcessType.DeepImageThreshold).DeepImageThresholdSetting;
             }
         }
 

@@ -123,7 +123,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             this.trainDataPath = trainDataPath;
 
             // must use training protocol  
-            if (protocol.PreProcessList.SingleOrDefault(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepLearningTrain) == null)
+            if (protocol.PreProcessList.SingleOrDefault(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepLearningTrainOnly) == null)
             {
                 throw new Exception("This protocol is not fomatted with deep learning train only");
             }

@@ -321,9 +321,9 @@ namespace Welbetor.LS.PFAnalysis.Provider
         }
         public static double GetZPosition(MeasurementBlock block, ChannelSetting chSetting, int col, int row, int? field, int? time, int? z)
         {
-            // When the z target is absolute and any channel has more than one z slice, no images
-            // are queried and the result is 0.0.
-            var zips = (chSetting.ZTarget == ZTargetEnum.Abusolute && block.ChannelList.Max(i => i.ZScliceCount) > 1) ? null : MeasurementDataProvider.GetImageInfoListFromMeasurementBlock(block, chSetting, col, row, field, time, z, null, "NotSpecified");
+            // A 2D analysis of a stack (any channel has more than one z slice) works on one
+            // projected plane, which has no z position: no images are queried and the result is 0.0.
+            var zips = (chSetting.ZTarget == ZTargetEnum.TwoD && block.ChannelList.Max(i => i.ZScliceCount) > 1) ? null : MeasurementDataProvider.GetImageInfoListFromMeasurementBlock(block, chSetting, col, row, field, time, z, null, "NotSpecified");
             double ret;
             if (zips != null && zips.Count > 0)
             {

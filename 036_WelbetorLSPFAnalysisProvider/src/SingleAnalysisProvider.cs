@@ -257,15 +257,15 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 this.runningProvider = this.analysisJobProvider;
             }
             /// DeepLearning Response
-            else if (preProcessList.Any(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepLearningOutResponse))
+            else if (preProcessList.Any(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepImageResponse))
                 this.runningProvider = this.deepImageResponseProvider;
 
             /// DeepLearning ThresholdImage
-            else if (preProcessList.Any(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepLearningOutThreshold))
+            else if (preProcessList.Any(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepImageThreshold))
                 this.runningProvider = this.deepImageThresholdProvider;
 
             /// DeepLearning Train
-            else if (preProcessList.Any(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepLearningTrain))
+            else if (preProcessList.Any(pre => pre.IsValid && pre.ProcessType == PreProcessType.DeepLearningTrainOnly))
                 this.runningProvider = this.deepLearningTrainProvider;
             
             else

@@ -432,10 +432,10 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     gateColorFromProtocol);
 
                 // display all visiblity channel if no visible channel are remain.
-                var mStatus = this.StatusProvider.Status;
-                // Only in view states: if an update leaves no visible channels, all channels are
-                // made visible again. The 2D and 3D lists are handled separately.
-                if (mStatus == SoftwareStatus.VIEW || mStatus == SoftwareStatus.VIEW_MEASURE)
+                // Only while data is viewed (the idle states): if an update leaves no visible
+                // channels, all channels are made visible again. The 2D and 3D lists are handled
+                // separately.
+                if (this.StatusProvider.IsIdle)
                 {
                     if (!this.analysisViewSetting.ChannelViewSettingList.Any(item => item.IsVisible))
                     {

@@ -646,8 +646,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             // The table queries are lazy Where sequences. They call GetTableInfo again each time
             // the nested loops below enumerate them.
-            var groupTimeSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.GroupTimeStatistics);
-            var groupSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.GroupStatistics);
+            var groupTimeSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics);
+            var groupSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupDataStatistics);
 
             // この測定ファイルのタイムポイント一覧取得
             var timepointList = protocol.AnalysisRangeSetting.AnalysisTimePoints.GetTimePointList(block.TMin, block.TMax).ToList();
@@ -667,8 +667,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private void DeleteWellGroupTable(FeatureDB fdb)
         {
-            var groupTimeSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.GroupTimeStatistics);
-            var groupSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.GroupStatistics);
+            var groupTimeSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics);
+            var groupSTATableIE = fdb.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupDataStatistics);
 
             Func<object[], ResultObj> deleteTimeSTAMethod = (object[] arg) => fdb.DeleteGroupTimeSTAData((string)arg[0], (string)arg[1]);
             // The delete calls use only source and gate. The three-slot array only fills the fixed

@@ -402,9 +402,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 dic.Add(node.Name, node.Caption);
 
-                // Child nodes also expose their target detect name. Its caption is left null
+                // One-to-many (child) nodes also expose their target detect name. Its caption is left null
                 // unless a node of that name supplies one.
-                if (node.Relationship == RelationshipType.Child && !dic.ContainsKey(node.TrgetNode))
+                if (node.Relationship == RelationshipType.OneToMany && !dic.ContainsKey(node.TrgetNode))
                 {
                     dic.Add(node.TrgetNode, null);
                 }
@@ -1112,7 +1112,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private static ZTargetEnum GetUpdatedZTarget(AnalysisProtocol newProtocol, MeasurementBlock measurementBlock)
         {
-            if (measurementBlock.Type == MeasurementBlockType.Z)
+            if (measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z || measurementBlock.Type == MeasurementBlockType.ThreeD_Each_Z)
             {
                 return newProtocol.ChannelSetting.ZTarget;
             }
@@ -1223,7 +1223,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private static void CheckChInProjection(ModelChannel ch, Channel metaCh, ChannelSetting setting, MeasurementBlock measurementBlock)
         {
             ProjectionType beforeType = ch.ZProjection;
-            if (measurementBlock.Type == MeasurementBlockType.Z)
+            if (measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z || measurementBlock.Type == MeasurementBlockType.ThreeD_Each_Z)
             {
                 // Z blocks analyzed per time need a projection; Z and Z-projection targets use
                 // slices as they are.
@@ -1644,7 +1644,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 {
                     setting.FeatureInfoList.Remove(featureInfo);
                 }
-                else if (featureInfo.GroupFunction.HasValue && nameRelationDic[featureInfo.TargetObjectName] != RelationshipType.Child)
+                else if (featureInfo.GroupFunction.HasValue && nameRelationDic[featureInfo.TargetObjectName] != RelationshipType.OneToMany)
                 {
                     setting.FeatureInfoList.Remove(featureInfo);
                 }
@@ -1657,7 +1657,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 {
                     setting.ExpressionFeatureInfoList.Remove(expression);
                 }
-                else if (expression.GroupFunction.HasValue && nameRelationDic[expression.TargetObjectName] != RelationshipType.Child)
+                else if (expression.GroupFunction.HasValue && nameRelationDic[expression.TargetObjectName] != RelationshipType.OneToMany)
                 {
                     setting.ExpressionFeatureInfoList.Remove(expression);
                 }
@@ -1665,7 +1665,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 {
                     setting.ExpressionFeatureInfoList.Remove(expression);
                 }
-                else if (nameRelationDic[expression.TargetObjectName] == RelationshipType.Child && expression.TargetObjectName == rootName)
+                else if (nameRelationDic[expression.TargetObjectName] == RelationshipType.OneToMany && expression.TargetObjectName == rootName)
                 {
                     setting.ExpressionFeatureInfoList.Remove(expression);
                 }

@@ -217,9 +217,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             ObjectTrackingSetting osetting = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.FirstOrDefault();
 
-            // Source images are not kept for simple analysis or when tracking runs over the full
-            // time series; with no tracking setting they are kept.
-            bool isUseSourceOfVirtualChannelCreator = simpleAnalysis ||(osetting!=null? osetting.TTarget == TimeAnalysisType.FULL: false);// simpleAnalysisの時も、Fullの時も非効率的と感情してソース画像は保持しない。
+            // The image buffer is used for simple analysis and when the regions are found once for
+            // the whole time series (TimeInSameRegion), which reads every time point twice.
+            bool isUseSourceOfVirtualChannelCreator = simpleAnalysis ||(osetting!=null? osetting.TTarget == TimeAnalysisType.TimeInSameRegion: false);// simpleAnalysisの時も、Fullの時も非効率的と感情してソース画像は保持しない。
 
             this.imageCreator = new VirtualChannelCreator(isUseSourceOfVirtualChannelCreator);
             this.imageCreator.OccurredLog = this.OccurredVirtualChannelCreatorLog;
@@ -540,7 +540,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // First throws when the protocol has no tracking setting.
             TimeAnalysisType tType = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget;
             ZTargetEnum zTarget = protocol.ChannelSetting.ZTarget;
-            if (tType == TimeAnalysisType.SINGLE &&
+            if (tType == TimeAnalysisType.TimeIndependent &&
                 zTarget != ZTargetEnum.BEST &&
                 Environment.Is64BitOperatingSystem)
             {
@@ -942,10 +942,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // 目的がZMAXの時は、取得対象のＺは、ZMAX, ZMIN, ZStepにできないが、
                 // ＵＡのみで、Full ＡかつTTargetで実行する時だけ、ZMAX, ZMIN, ZStepにしている。
                 int zmin, zmax, zstep;
-                // With a ZMAX target and a given zIndex only that single plane is stacked,
+                // With a Slice target and a given zIndex only that single plane is stacked,
                 // matching how the single-timepoint GetImage loaded it; otherwise the full zRange
                 // is walked with its step.
-                if (this.protocol.ChannelSetting.ZTarget != ZTargetEnum.ZMAX || zIndex == null)
+                if (this.protocol.ChannelSetting.ZTarget != ZTargetEnum.Slice || zIndex == null)
                 {
                     zmin = zRange.Item1;
                     zmax = zRange.Item2;
@@ -1061,7 +1061,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 list.Add(channel.Number, imgS);
             }
 
-            if (this.protocol.ChannelSetting.ZTarget != ZTargetEnum.ZMAX || zIndex == null)
+            if (this.protocol.ChannelSetting.ZTarget != ZTargetEnum.Slice || zIndex == null)
             {
                 // Loading stops at the first plane that fails, and the partial stack is released
                 // below, so Item1 false always means no images are held.

@@ -179,7 +179,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
       // On a Normal block that analyses slices or layers, a channel with original data is never
       // projected, and the file's projection list is ignored.
       if (blockType == MeasurementBlockType.Normal
-        && (target == ZTargetEnum.SlicesOnly || target == ZTargetEnum.Layers)
+        && (target == ZTargetEnum.SlicesOnly || target == ZTargetEnum.ThreeD)
         && ch.HasOriginalData)
       {
         proType = ProjectionType.None;

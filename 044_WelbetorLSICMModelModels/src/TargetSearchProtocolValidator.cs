@@ -736,7 +736,7 @@ namespace Welbetor.LS.ICM.Model.Models
             var analysisProtocol = item.AnalysisProtocol;
             if (imagingProtocol.ZSetting.Slices > 1 &&
                 analysisProtocol.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slice &&
-                analysisProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackTarget != ZStackTargetType.Average)
+                analysisProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackTarget != ZStackTargetType.All)
             {
                 returnCode = ValidationCode.Prohibited3DRangeAnalysis_SearchForMeasure;
             }

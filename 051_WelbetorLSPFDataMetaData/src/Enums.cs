@@ -27,20 +27,13 @@ namespace Welbetor.LS.PFData.MetaData {
     BrightField,
     /// <summary>暗視野</summary>
     DarkField,
-    // Methods the analyzer's views name (021): differential interference contrast, fluorescence
-    // intensity and lifetime, histogram, polarized light, RHO, parallel CD, two-slit, and the
-    // AF568/AF647 real-time epi-fluorescence channels.
+    // Methods the analyzer's views name (021): differential interference contrast, polarized
+    // light, RHO, and the AF568/AF647 real-time epi-fluorescence channels.
     DIC,
-    FluoIntensity,
-    FluoLifeTime,
-    Histogram,
     PL,
     RHO,
-    ParallelCD,
-    TwoSlit,
     RT_Epi_AF568,
     RT_Epi_AF647,
-    Luminescence,
   }
 
   /// <summary>液浸タイプ</summary>
@@ -74,8 +67,6 @@ namespace Welbetor.LS.PFData.MetaData {
     ThreeD_Each_Z = 2,
     /// <summary>2次元</summary>
     TwoD = 3,
-    /// <summary>Z block (used by the analysis controller's protocol utility)</summary>
-    Z = 4,
     /// <summary>time-lapse block</summary>
     T = 5,
     /// <summary>Z and time-lapse block</summary>

@@ -29,18 +29,10 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         OneToOne,
         OneToMany,
-        an_individual,
-        Parent_Child,
-        Tree,
-        Child,
-        Root,
-        Statistics,
-        Many,
-        OR,
-        Serial,
-        Parent,
-        Link,
-        Include,
+        Parent_Child = 3,
+        Parent = 11,
+        Link = 12,
+        Include = 13,
     }
 
     public enum SectionType

@@ -46,10 +46,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         DeepImage = 10,
         DeepImageResponse = 11,
-        Plane = 12,
-        Triangle,
-        Multi_linear,
-        AssemblyGate,
-        ObjectSorting,
+        ObjectSorting = 16,
     }
 }

@@ -36,6 +36,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Region,
         Plus,
         CountNotNull,
-        SingleRegion = 10,
     }
 }

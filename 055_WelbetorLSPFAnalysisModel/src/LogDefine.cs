@@ -212,10 +212,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         NonHandledException = 4,
         DebugInfo = 5,        // Verbose
         Caution = 6,
-        OperationHistory,
-        Require,
-        Exception,
-        FatalError,
-        Message,
+        Message = 11,
     }
 }

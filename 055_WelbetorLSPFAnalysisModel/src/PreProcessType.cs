@@ -8,13 +8,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         DeepImageResponse,
         DeepImageThreshold,
         DeepLearningTrainOnly,
-        CommentFilter,
-        PeakRemoval,
-        DeepLearningOutResponse,
-        DeepLearningOutThreshold,
-        DeepLearningTrain,
-        training_image_threshold,
-        FlatField,
-        ThresholdAcquisition,
     }
 }

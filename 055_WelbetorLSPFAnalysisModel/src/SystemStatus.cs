@@ -115,8 +115,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Opening_Completed_Analysis = 0x18,
         Opening_Completed_Measurement = 0x19,
         解析データ開放済み = 0x1A,
-        VIEW = 0x1B,
-        VIEW_MEASURE = 0x1C,
         SplitPage = 0x1D,
 
         // Busy: a job or a file operation is running.
@@ -133,11 +131,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Op_Ready = 0x203,
         BatchPreparation = 0x204,
         Writing = 0x168,
-        NON = 0x1E,
-        STANDBY = 0x1F,
-        EXECUTED_Analysis = 0x20,
-        EXECUTED_MS = 0x21,
-        EXECUTED_MS_DL = 0x22,
         EXECUTED_OTHER = 0x23,
         LoadingCore = 0x169,
         Processing = 0x16A,
@@ -148,14 +141,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         ViewSetting = 0x16F,
         OnlyZoom = 0x170,
         Runing = 0x171,
-        Captured = 0x24,
         AnalysisEdit = 0x205,
-        MeasurementProcessing = 0x172,
-        Pausing = 0x173,
-        Stopping = 0x174,
         IsWaiting = 0x175,
         DataTabControlling = 0x206,
-        DataTabControlled = 0x207,
         WindowOpen = 0x208,
     }
 
@@ -200,9 +188,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         Initializing,
 
         // States the batch job provider uses beyond those above: WaitForStart (taken out of the
-        // queue, about to run), STOPPED and Pausing.
+        // queue, about to run) and STOPPED.
         WaitForStart = 8,
         STOPPED = 9,
-        Pausing = 10,
     }
 }

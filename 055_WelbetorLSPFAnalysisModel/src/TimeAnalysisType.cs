@@ -10,16 +10,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         ObjectRegionTracking,
         TimeOrTimelapse,
         Tracking,
-        Trajectory,
-        Mip,
         Time,
-        XYZ,
         All,
-        FULL,
-        SINGLE,
-        Counting,
-        Multiple,
-        Common,
-        Individual,
     }
 }

@@ -15,10 +15,5 @@ namespace Welbetor.LS.PFAnalysis.Region
     {
         OneToOne = 0x0,
         OneToMany = 0x1,
-        // The link-tree views (021) tell apart a link-tree outline, a layer and a connect (track)
-        // node; no node of this assembly reports them, so they have values of their own.
-        LINKTREE = 0x2,
-        Layer = 0x3,
-        Connect = 0x4,
     }
 }

@@ -1026,8 +1026,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         OneToOne,
         /// <remarks/>
         OneToMany,
-        NoLink,
-        Parent,
+        Parent = 3,
     }
 
     /// <remarks/>

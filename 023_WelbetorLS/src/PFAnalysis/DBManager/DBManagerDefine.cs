@@ -51,7 +51,5 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         TrackRootGateBoundaryStats,
         DoseTrackRootGateBoundaryStats,
         ProcessingGroupInfo,
-        GroupStatistics,
-        GroupTimeStatistics,
     }
 }

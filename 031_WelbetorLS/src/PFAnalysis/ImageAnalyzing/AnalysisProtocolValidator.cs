@@ -515,9 +515,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 return;
             }
 
-            // SingleOrDefault throws if more than one flat-field step is configured. When one
+            // SingleOrDefault throws if more than one response step is configured. When one
             // exists, its DeepImageResponseSetting must be set.
-            PreProcess paramResponse = protocol.PreProcessList.SingleOrDefault(pre => pre.ProcessType == PreProcessType.FlatField); // 単一レスポンス補正
+            PreProcess paramResponse = protocol.PreProcessList.SingleOrDefault(pre => pre.ProcessType == PreProcessType.DeepImageResponse); // 単一レスポンス補正
             if (paramResponse != null)
             {
                 foreach (int num in paramResponse.DeepImageResponseSetting.InputChannelList)
@@ -526,8 +526,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 }
             }
 
-            // Same rule as above, for a single threshold-acquisition step.
-            PreProcess paramThreshold = protocol.PreProcessList.SingleOrDefault(pre => pre.ProcessType == PreProcessType.ThresholdAcquisition); //閾値取得
+            // Same rule as above, for a single threshold step.
+            PreProcess paramThreshold = protocol.PreProcessList.SingleOrDefault(pre => pre.ProcessType == PreProcessType.DeepImageThreshold); //閾値取得
             if (paramThreshold != null)
             {
                 foreach (int num in paramThreshold.DeepImageThresholdSetting.InputChannelList)
@@ -801,9 +801,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
             foreach (var infoNode in linkList)
             {   // 全体リンク
-                // Any relationship other than an_individual is a whole 1:many link. Such a node
+                // Any relationship other than OneToOne is a whole 1:many link. Such a node
                 // may not be the ParentNode of any sub-link in the same tree.
-                if (infoNode.Relationship != RelationshipType.an_individual)
+                if (infoNode.Relationship != RelationshipType.OneToOne)
                 {
                     foreach (var subNode in linkList)
                     {
@@ -927,9 +927,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                     isSingleRelation = tmpRelationList.Count() == 1;
 
                     var tmpRelation = 
-                        tmpRelationList.Where(items => items.Key == RelationshipType.an_individual)
+                        tmpRelationList.Where(items => items.Key == RelationshipType.OneToOne)
                             .SingleOrDefault();
-                    // False only when two or more an_individual (1:1) links share the target.
+                    // False only when two or more OneToOne (1:1) links share the target.
                     // Example: two 1:1 links plus one 1:many give IsSingleRelation false and
                     // IsSingleOneToOne false.
                     isSingleOneToOne = tmpRelation == null || tmpRelation.Count() == 1;

@@ -325,10 +325,10 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
         protected void SetAnalysisImageObjectCoreTimeRange() {
             var trackType = this.analysisProtocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget;
             var zType = this.analysisProtocol.ChannelSetting.ZTarget;
-            // Timepoints run in parallel only when three things hold: tracking is Trajectory, the
-            // Z target is not Z, and the OS is 64-bit. Every other combination runs timepoints one
+            // Timepoints run in parallel only when three things hold: the time points are
+            // independent (no tracking), the Z target is not 3D, and the OS is 64-bit. Every other combination runs timepoints one
             // after another on a single shared objectDic.
-            if (trackType == TimeAnalysisType.Trajectory && zType != ZTargetEnum.ThreeD && Environment.Is64BitOperatingSystem) {
+            if (trackType == TimeAnalysisType.TimeIndependent && zType != ZTargetEnum.ThreeD && Environment.Is64BitOperatingSystem) {
                 this.analysisImageObjectCoreTimeRange = this.AnalysisImageObjectCoreInParalell;
             } else {
                 this.analysisImageObjectCoreTimeRange = this.AnalysisImageObjectCoreInSeries;
@@ -478,9 +478,10 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                         trackingParamNameList.Add(param);
                     }
                     this.SetNoDeletedKeyList();
-                    // Time-MIP mode swaps in the projection detection. The other modes install the
+                    // Regions shared over time (TimeInSameRegion) are found once on the time MIP, so
+                    // that mode swaps in the projection detection. The other modes install the
                     // per-timepoint detection and link delegates, which otherwise stay no-ops.
-                    if (this.analysisProtocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget == TimeAnalysisType.Mip) {
+                    if (this.analysisProtocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget == TimeAnalysisType.TimeInSameRegion) {
                         this.objectDetectionOfTimeMIP = this.GenerateObjectDetectionOfTimeMIP;
                     } else {
                         executeObjectDetection = ExecuteObjectDetection;
@@ -595,7 +596,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
             // them once per slice and each timepoint adds to them.
             this.noDeletedKeyList = new List<string>(this.trackingParamNameList);
             // Gereneric; Timemipの時はオブジェクトに関連するものをすべて登録する
-            if (this.analysisProtocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget == TimeAnalysisType.Mip) {
+            if (this.analysisProtocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget == TimeAnalysisType.TimeInSameRegion) {
                 HashSet<string> keyHash = new HashSet<string>();
                 foreach (var item in this.analysisProtocol.ImagingAnalysisProtocol.ObjectDetectSettingList) {
                     keyHash.Add(item.Name);

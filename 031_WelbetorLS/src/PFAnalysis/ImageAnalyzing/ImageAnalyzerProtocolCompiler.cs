@@ -1553,7 +1553,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 string rootName = linkSetting.RootLinkSetting.Name;
                 ImageProcessor imageProcessor = new ImageProcessor();
 
-                if (trackSetting.TTarget == TimeAnalysisType.XYZ)
+                if (trackSetting.TTarget == TimeAnalysisType.Tracking)
                 {
                     // If the number of nodes other than the root contributes to tracking, count only the objects registered in tracking setting
                     ObjectDetectSetting center = protocol.ImagingAnalysisProtocol.ObjectDetectSettingList.Find(x => x.Name == trackParam.TargetObjectName);

@@ -1728,7 +1728,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
         /// <summary>
         /// The root is never grouped. A target reached by several sub-links is grouped if any of
-        /// them is a Tree link, since false never overwrites true.
+        /// them is a one-to-many (tree) link, since false never overwrites true.
         /// </summary>
         private static Dictionary<string, bool> GetFeatureConvertParameterOfLinkSetting(ObjectLinkSetting linkSetting)
         {
@@ -1738,7 +1738,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
             foreach (var sublinkSetting in linkSetting.SubLinkSettingList)
             {
-                bool isTree = sublinkSetting.Relationship == RelationshipType.Tree;
+                bool isTree = sublinkSetting.Relationship == RelationshipType.OneToMany;
                 if (!ParameterDictionary.ContainsKey(sublinkSetting.TrgetNode))
                 {
                     ParameterDictionary.Add(sublinkSetting.TrgetNode, isTree);

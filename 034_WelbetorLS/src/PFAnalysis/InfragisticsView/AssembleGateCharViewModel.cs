@@ -568,10 +568,11 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             get
             {
-                // EditGate runs only for a non-null gate whose type is not AssemblyGate.
+                // EditGate runs only for a non-null gate whose type is not Polygon, the one drawn
+                // gate that has no range dialog.
                 return editGateCommand ?? (editGateCommand = new RelayCommand<AssembleGateChartInfoViewModel>(SelectedItem => EditGate(SelectedItem)
                                                                                                             , SelectedItem => SelectedItem != null
-                                                                                                                              && SelectedItem.GateAnalysisType != GateAnalysisType.AssemblyGate.ToString()));
+                                                                                                                              && SelectedItem.GateAnalysisType != GateAnalysisType.Polygon.ToString()));
             }
         }
         #endregion
@@ -707,7 +708,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 editChartRangeViewModel = new EditRectangleRangeViewModel(gateName, rectangleXMin, rectangleXMax, rectangleYMin, rectangleYMax, xMin, xMax, yMin, yMax, iFeatureInfoX, iFeatureInfoY, UpdateRectangleGate, rectangle.Clone() as RectangleParameter);
                 UpdateRectangleGate(editChartRangeViewModel);
             }
-            else if (vm.GateShapeViewModelBase.GateAnalysisType == GateAnalysisType.Plane)
+            else if (vm.GateShapeViewModelBase.GateAnalysisType == GateAnalysisType.Quadtree)
             {
                 var quadtree = (vm.GateShapeViewModelBase.Sources.First()) as QuadtreeParameter;
                 var iFeatureInfoY = this.CellChartViewModel.FeatureSettingY.GetIFeatureInfoForGate();
@@ -716,7 +717,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 editChartRangeViewModel = new EditQuadtreeRangeViewModel(xMin, xMax, yMin, yMax, quadtreeXCenter, quadtreeYCenter, iFeatureInfoX, iFeatureInfoY, UpdateQuadtreeGate, quadtree.Clone() as QuadtreeParameter);
                 UpdateQuadtreeGate(editChartRangeViewModel);
             }
-            else if (vm.GateShapeViewModelBase.GateAnalysisType == GateAnalysisType.Triangle)
+            else if (vm.GateShapeViewModelBase.GateAnalysisType == GateAnalysisType.QuadtreeWithHinge)
             {
                 var hinge = vm.GateShapeViewModelBase as QuadtreeWithHingeGateShapeViewModel;
                 var quadtree = (vm.GateShapeViewModelBase.Sources.First()) as QuadtreeWithHingeParameter;
@@ -807,7 +808,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             EditGateCollection.Remove(vm);
             GateList.Remove(vm);
 
-            if (vm.GateAnalysisType == GateAnalysisType.Plane.ToString())
+            if (vm.GateAnalysisType == GateAnalysisType.Quadtree.ToString())
             {
                 // This query runs only when enumerated in the loop below, after vm has been
                 // removed from EditGateCollection. The gates it yields are the ones still sharing
@@ -826,15 +827,15 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     item.GateShapeViewModelBase.Strokes.RemoveAt(index);
                 }
                 // The chart shape is dropped once the quadtree has nothing left to draw. Single
-                // throws if the chart holds no Plane shape, or more than one.
+                // throws if the chart holds no Quadtree shape, or more than one.
                 if (gateShape.CanRemove())
                 {
-                    var tempgateShape = this.CellChartViewModel.GateShapeViewModels.Single(item => item.GateAnalysisType == GateAnalysisType.Plane);
+                    var tempgateShape = this.CellChartViewModel.GateShapeViewModels.Single(item => item.GateAnalysisType == GateAnalysisType.Quadtree);
                     this.CellChartViewModel.GateShapeViewModels.Remove(tempgateShape);
                 }
                 gateShape.UpdateProperty();
             }
-            else if (vm.GateAnalysisType == GateAnalysisType.Triangle.ToString())
+            else if (vm.GateAnalysisType == GateAnalysisType.QuadtreeWithHinge.ToString())
             {
                 var items = EditGateCollection.Where(item => item.GateShapeViewModelBase.Sources.Contains(vm.Source));
                 var gateShape = (QuadtreeWithHingeGateShapeViewModel)vm.GateShapeViewModelBase;
@@ -847,10 +848,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     item.GateShapeViewModelBase.Sources.RemoveAt(index);
                     item.GateShapeViewModelBase.Strokes.RemoveAt(index);
                 }
-                // The same rule applies to the hinge shape, which is looked up by Triangle type.
+                // The same rule applies to the hinge shape, which is looked up by QuadtreeWithHinge type.
                 if (gateShape.CanRemove())
                 {
-                    var tempgateShape = this.CellChartViewModel.GateShapeViewModels.Single(item => item.GateAnalysisType == GateAnalysisType.Triangle);
+                    var tempgateShape = this.CellChartViewModel.GateShapeViewModels.Single(item => item.GateAnalysisType == GateAnalysisType.QuadtreeWithHinge);
                     this.CellChartViewModel.GateShapeViewModels.Remove(tempgateShape);
                 }
                 gateShape.UpdateProperty();

@@ -100,12 +100,12 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 this.GateShapeViewModelBase.Sources.Add(gateInfo.GateParamter );
             }
             else if (gateInfo.GateAnalysis == Model.GateAnalysisType.Quadtree ||
-                gateInfo.GateAnalysis == Model.GateAnalysisType.Multi_linear)
+                gateInfo.GateAnalysis == Model.GateAnalysisType.QuadtreeWithHinge)
             {
                 //GateInfoからQuadtreeとパネルの一致するもののみ取得
                 var dupGateInfo = gateInfos.Where(item => item.GateAnalysis == gateInfo.GateAnalysis &&
                                                         item.GraphName == gateInfo.GraphName).ToList();
-                // Quadtree and Multi_linear gates on the same graph share one shape, so every
+                // Quadtree and hinge gates on the same graph share one shape, so every
                 // matching parameter is added. This includes this gate's own if gateInfos holds
                 // it. An empty match adds nothing.
                 if (dupGateInfo != null && dupGateInfo.Count > 0)
@@ -157,7 +157,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 return new QuadtreeGateShapeViewModel();
             }
-            else if (type == Model.GateAnalysisType.Multi_linear)
+            else if (type == Model.GateAnalysisType.QuadtreeWithHinge)
             {
                 return new QuadtreeWithHingeGateShapeViewModel();
             }

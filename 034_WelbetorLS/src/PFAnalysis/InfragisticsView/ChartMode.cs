@@ -26,11 +26,6 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         TrackingStats,
 
         /// <summary>
-        /// Mode in which a gate's feature settings give the X/Y settings of the charts.
-        /// </summary>
-        BC = 4,
-
-        /// <summary>
         /// Tracking-stats charts stacked vertically (MultiTrackingStatsChartViewModel).
         /// </summary>
         MultiVertical = 5
@@ -70,8 +65,6 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// The Cell Info Mode.
         /// </summary>
         CellInfo,
-
-        ShowLine,
 
         ChartFilter,
 

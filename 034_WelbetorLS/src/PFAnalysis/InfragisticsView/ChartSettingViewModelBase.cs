@@ -1746,9 +1746,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             get
             {
                 // Field choice is offered only when fields exist, and only for tracking charts or
-                // cell charts in ShowLine mode.
+                // cell charts of the cell-info windows (time lines of one object).
                 return (DataField.Count > 0)
-                    && ((IsCellChart && (ChartContextMenuMode == EChartContextMenuMode.ShowLine)) || IsTrackingChart);
+                    && ((IsCellChart && (ChartContextMenuMode == EChartContextMenuMode.CellInfo)) || IsTrackingChart);
             }
         }
 
@@ -1762,7 +1762,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             get
             {
                 return (DataZ.Count > 0)
-                    && ((IsCellChart && (ChartContextMenuMode == EChartContextMenuMode.ShowLine)) || IsTrackingChart);
+                    && ((IsCellChart && (ChartContextMenuMode == EChartContextMenuMode.CellInfo)) || IsTrackingChart);
             }
         }
 

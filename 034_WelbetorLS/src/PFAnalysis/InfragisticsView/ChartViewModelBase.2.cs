@@ -1210,7 +1210,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 if (!isGatePriorityLendegends)
                 {
                     //Setting Mode＋Onlyと Setting Mode＋Onlyの優先度があり、後者が優先される
-                    if (colorMode != ColorMode.None)
+                    if (colorMode != ColorMode.Data)
                     {
                         SetIChartData_ReMake_Tile_NotColorData();
                     }

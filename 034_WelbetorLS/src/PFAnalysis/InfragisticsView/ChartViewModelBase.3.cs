@@ -613,10 +613,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
             FeatureSetting tempFeatureSettingX = null;
             FeatureSetting tempFeatureSettingY = null;
-            // X/Y settings are built only in BC mode. Otherwise both stay null and are still
+            // X/Y settings are built only for object (cell) charts, which carry the gates. Otherwise both stay null and are still
             // pushed to every chart below, clearing any earlier gate settings.
             if (temmFetureSetting != null
-                && this.ChartMode == EChartMode.BC)
+                && this.ChartMode == EChartMode.Object)
             {
                 #region --- 散布図　ヒストグラム
                 // The feature X setting is built for chart types 1 and 2; Y only for type 1,

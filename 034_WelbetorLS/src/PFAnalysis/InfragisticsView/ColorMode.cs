@@ -10,9 +10,5 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         TableCol = 2,
         Table = 3,
         Same = 4,
-        /// <summary>
-        /// No colour grouping.
-        /// </summary>
-        None = -1,
     }
 }

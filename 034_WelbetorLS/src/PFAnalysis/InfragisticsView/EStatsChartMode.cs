@@ -28,13 +28,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// <summary>
         /// Bar mode
         /// </summary>
-        Bar = 24,
-
-        /// <summary>
-        /// Mode in which checking one data item clears the others (AnalyzerWindows ChartBaseControl); no stats chart
-        /// of this assembly is made in it
-        /// </summary>
-        Center = 25
+        Bar = 24
 
     }
 

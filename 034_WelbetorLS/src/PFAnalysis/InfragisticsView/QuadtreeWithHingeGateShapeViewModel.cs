@@ -211,7 +211,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
         public QuadtreeWithHingeGateShapeViewModel()
         {
-            GateAnalysisType = GateAnalysisType.Quadtree;
+            GateAnalysisType = GateAnalysisType.QuadtreeWithHinge;
         }
 
         /// <summary>

@@ -466,7 +466,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
         }
 
         /// <summary>
-        /// Any node whose relationship is not NoLink may not be the parent of a sub link.
+        /// Any node whose relationship is not OneToOne may not be the parent of a sub link.
         /// </summary>
         private static bool CheckManyNodeChildren(HashSet<ITargetNode> linkList, out string message)
         {
@@ -474,7 +474,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             message = null;
             foreach ( ITargetNode setting in linkList )
             {
-                if ( RelationshipType.NoLink != setting.Relationship )
+                if ( RelationshipType.OneToOne != setting.Relationship )
                 {
                     foreach ( ITargetNode child in linkList )
                     {
@@ -569,7 +569,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
                     linkTypeOK = 1 == grouping.Count();
 
                     //NoLinkのものはu1で紐づけられた数が1つ
-                    var no1_1 = grouping.Where(items => items.Key == RelationshipType.NoLink).SingleOrDefault();
+                    var no1_1 = grouping.Where(items => items.Key == RelationshipType.OneToOne).SingleOrDefault();
                     numDataOK = no1_1 == null || no1_1.Count() == 1;
                 }
 
