@@ -366,7 +366,7 @@ namespace Welbetor.LS.ICM.EngineeringTool
                 // FirmWritingToolViewModel gets no extended device manager. It also yields null if
                 // the manager does not implement IExtendedDeviceManageable.
                 engineeringToolViewModel.FirmWritingToolViewModel =
-                    new FirmWritingToolViewModel(handlingDeviceManager,
+                    new FirmWritingToolViewModelFTD(handlingDeviceManager,
                     this.deviceManager as IExtendedDeviceManageable,
                     EnumExtendMethod.IsSS2000(EquipmentProvider.HandlingMachineType) && !isConnectCQV, isConnectCQV, isTORREVIKMode);
 

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
@@ -11,6 +12,8 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
         public NumericUpDown()
         {
             InitializeComponent();
+            this.textBox1.LostFocus += this.TextBox1_LostFocus;
+            this.ShowValue();
         }
 
         /// <summary>
@@ -29,23 +32,38 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
         public int DecimalPlaces { get; set; }
 
         /// <summary>
-        /// 値(入力欄に表示している数値。Min～Maxの範囲に収める。範囲未設定(Min >= Max)ならそのまま)
+        /// 値(入力欄に表示している数値。Min～Maxの範囲に収める。範囲未設定(Min >= Max)ならそのまま)。
+        /// 画面から束縛できるよう依存関係プロパティで、入力欄の編集はフォーカスを離れた時に反映する
         /// </summary>
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            "Value", typeof(decimal), typeof(NumericUpDown),
+            new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => ((NumericUpDown)d).ShowValue(), (d, value) => ((NumericUpDown)d).Clamp((decimal)value)));
+
         public decimal Value
         {
-            get
+            get { return (decimal)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        private decimal Clamp(decimal value)
+        {
+            return this.Min < this.Max ? System.Math.Max(this.Min, System.Math.Min(this.Max, value)) : value;
+        }
+
+        private void ShowValue()
+        {
+            this.textBox1.Text = this.DecimalPlaces > 0 ? this.Value.ToString("F" + this.DecimalPlaces) : this.Value.ToString();
+        }
+
+        private void TextBox1_LostFocus(object sender, RoutedEventArgs e)
+        {
+            decimal value;
+            if (decimal.TryParse(this.textBox1.Text, out value))
             {
-                decimal value;
-                return decimal.TryParse(this.textBox1.Text, out value) ? value : this.Min;
+                this.SetCurrentValue(ValueProperty, value);
             }
-            set
-            {
-                if (this.Min < this.Max)
-                {
-                    value = System.Math.Max(this.Min, System.Math.Min(this.Max, value));
-                }
-                this.textBox1.Text = value.ToString("F" + this.DecimalPlaces);
-            }
+            this.ShowValue();
         }
     }
 }

@@ -53,6 +53,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
 		}
 
         /// <summary>
+        /// 検査用の通信ポートを選ぶ(PortSettingView が選んだポートを SetComInfo に渡す)
+        /// </summary>
+        private void PortButton_Click(object sender, RoutedEventArgs e)
+        {
+            new PortSettingView(1, null, 115200, null) { DataContext = this.DataContext, Owner = Window.GetWindow(this) }.ShowDialog();
+        }
+
+        /// <summary>
         /// InitChart メソッド
         /// </summary>
         public void InitChart()

@@ -673,6 +673,17 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 () => { return true; }));
             }
         }
+
+        private RelayCommand<decimal> setTargetTempCommand;
+
+        /// <summary>SetTargetTempCommand_Execute / _CanExecute の温度設定コマンド(値は TargetTemp)</summary>
+        public RelayCommand<decimal> SetTargetTempCommand
+        {
+            get
+            {
+                return setTargetTempCommand ?? (setTargetTempCommand = new RelayCommand<decimal>(SetTargetTempCommand_Execute, SetTargetTempCommand_CanExecute));
+            }
+        }
         #endregion
         #endregion
 
