@@ -5,6 +5,7 @@ using System.Linq;
 using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.OperationWindowICM.ViewModels;
 using Welbetor.LS.ICM.Util;
 
 namespace Welbetor.LS.ICM.CQ1DataExporter
@@ -53,6 +54,7 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
             {
                 Config = EquipmentProvider.LoadEquipmentConfigurationFromMeasurementData(inDir)
             };
+            CopyImages(model, equipmentProvider.Config.ProductInformation.Model);
             var setting = new SettingProvider()
             {
                 System = SystemSetting.CurrentSetting,
@@ -88,12 +90,49 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
         }
 
         /// <summary>
+        /// Puts the image files of the kinds to export (slices, MIP, SUM) into /OUTDIR, in the
+        /// measurement's folder layout, with their ImageIndex.xml: the OME writer reads the planes
+        /// from the index in the folder it writes to, names each file by the index's path relative
+        /// to it, and deletes the index at the end. The instrument program deletes the
+        /// measurement's own index once it has written its OME files, so each entry is made from
+        /// the description the image file carries.
+        /// </summary>
+        private static void CopyImages(DataExporterArgumentModel model, string machineModel)
+        {
+            // An index left by a failed export is not appended to.
+            new MeasurementResultMaker().DeleteImageIndex(model.OutputFolder);
+            var database = new ImageDatabase(model.OutputFolder, machineModel);
+            database.Open();
+            try
+            {
+                foreach (var folder in new[] { ImageUtility.ImageFolderName, ImageUtility.ProjectionFolderName }.Select(f => Path.Combine(model.InputFolder, f)).Where(Directory.Exists))
+                {
+                    foreach (var file in Directory.GetFiles(folder, "*.tif", SearchOption.AllDirectories))
+                    {
+                        var description = YCVImageLoader.GetImageDescription(file);
+                        if (description.Sum ? model.RemoveSum : description.Mip ? model.RemoveMip : model.RemoveSlice)
+                        {
+                            description.FileNameRelativePath = FileUtil.GetRelativePath(model.InputFolder, file);
+                            FileUtil.CopyFileSourceToTestDir(model.InputFolder, model.OutputFolder, Path.GetDirectoryName(description.FileNameRelativePath), Path.GetFileName(file));
+                            database.AddImageIndex(description);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                database.Close();
+            }
+        }
+
+        /// <summary>
         /// Joins the fields of each area into one image per well, area, time point, Z and channel
         /// (TileMaker; the loader crops each field through its Stitcher). /TILE lays the fields
         /// side by side; /STITCH first measures the shift of each field on the target channel
         /// with an overlap of OverlapPixel pixels (0 when not given) and places every channel by
-        /// those shifts. The images go to Tile or Stitch under /OUTDIR, named like the fields with
-        /// the area number in place of the field number.
+        /// those shifts: measured on each slice, or, with the third /STITCH value, once per time
+        /// point on the target channel's MIP or SUM. The images go to Tile or Stitch under
+        /// /OUTDIR, named like the fields with the area number in place of the field number.
         /// </summary>
         private static void ExportTiles(DataExporterArgumentModel model, ImagingProtocol ip, ImagingResult imagingResult)
         {
@@ -104,6 +143,7 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
             string destFolder = Path.Combine(model.OutputFolder, model.IsStitch ? "Stitch" : "Tile");
             Directory.CreateDirectory(destFolder);
             int lastTimePoint = imagingResult.ImageDataInfo.LastTimePoint;
+            bool isSum = model.TargetImage == TargetImageOfXYTille.TargetImage2;
 
             foreach (var well in ip.Wells.Where(w => w.IsEnabled))
             {
@@ -118,25 +158,31 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
                     firstField += areas[a].Fields.Count;
                     for (int t = 1; t <= lastTimePoint; t++)
                     {
+                        // Z 0 is the projection of the time point (Projection folder).
+                        Func<int, int, List<string>> sources = (c, z) => fields.Select(f => Path.Combine(model.InputFolder,
+                            ImageUtility.CreateCVFolderName(well.Number, f, t, z, c, z == 0, dividing), ImageUtility.CreateCVFileName(well.Number, f, t, z, c, z == 0 && !isSum, z == 0 && isSum))).ToList();
+                        List<int> momentX = null;
+                        List<int> momentY = null;
                         for (int z = 1; z <= ip.ZSetting.Slices; z++)
                         {
-                            Func<int, List<string>> sources = c => fields.Select(f => Path.Combine(model.InputFolder,
-                                ImageUtility.CreateCVFolderName(well.Number, f, t, z, c, false, dividing), ImageUtility.CreateCVFileName(well.Number, f, t, z, c, false, false))).ToList();
-                            var momentX = new List<int>();
-                            var momentY = new List<int>();
-                            if (model.IsStitch)
+                            if (momentX == null || model.TargetImage == null)
                             {
-                                int targetCh = model.TargetCh ?? ip.EnabledChannels.First().Number;
-                                tileMaker.CalcMontageImage(sources(targetCh), null, col, row, a + 1, 0, para, momentX, momentY);
-                            }
-                            if (momentX.Count == 0)
-                            {
-                                momentX.AddRange(fields.Select(f => 0));
-                                momentY.AddRange(fields.Select(f => 0));
+                                momentX = new List<int>();
+                                momentY = new List<int>();
+                                if (model.IsStitch)
+                                {
+                                    int targetCh = model.TargetCh ?? ip.EnabledChannels.First().Number;
+                                    tileMaker.CalcMontageImage(sources(targetCh, model.TargetImage == null ? z : 0), null, col, row, a + 1, 0, para, momentX, momentY);
+                                }
+                                if (momentX.Count == 0)
+                                {
+                                    momentX.AddRange(fields.Select(f => 0));
+                                    momentY.AddRange(fields.Select(f => 0));
+                                }
                             }
                             foreach (var ch in ip.EnabledChannels)
                             {
-                                var files = sources(ch.Number);
+                                var files = sources(ch.Number, z);
                                 if (!files.TrueForAll(File.Exists))
                                 {
                                     continue;

@@ -1,13 +1,17 @@
 using System;
 using System.IO;
+using System.Xml.Linq;
 using Welbetor.LS.ICM.CQ1DataExporter;
+using Welbetor.LS.ICM.ImageLib.Images;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Xunit;
 
 namespace Welbetor.Tests
 {
     // The exporter's start (Program.Main): argument errors end it with 1 before anything is read,
     // a measurement folder it cannot read ends it with 2; both are reported on the console.
-    // Writing the OME files needs WPF's TIFF encoder, so that part runs on Windows only.
+    // The image descriptions and the OME files go through WPF's TIFF codec, so the export runs on
+    // Windows only.
     public class DataExporterProgramTests
     {
         private static int Run(out string console, params string[] args)
@@ -41,6 +45,49 @@ namespace Welbetor.Tests
 
                 Assert.Equal(2, Run(out console, "/INDIR", inDir, "/OUTDIR", Path.Combine(dir, "out")));
                 Assert.Contains(Path.Combine(inDir, "EquipmentConfiguration.xml"), console);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Main_FirstPutsTheImagesAndTheirIndexIntoOutDir_WhereWpfStopsIt()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "exp-" + Guid.NewGuid().ToString("N"));
+            var inDir = Path.Combine(dir, "M1");
+            var outDir = Path.Combine(dir, "out");
+            Directory.CreateDirectory(outDir);
+            try
+            {
+                // The measurement's equipment as the instrument program saves it, and a slice, its
+                // MIP and its SUM where its image writer puts them (ImageUtility's folders; the
+                // TIFF content is WPF's, so the files only stand in for it).
+                Directory.CreateDirectory(inDir);
+                EquipmentConfiguration.GenDefaultCQV().Save(Path.Combine(inDir, "EquipmentConfiguration.xml"));
+                foreach (var file in new[]
+                {
+                    Path.Combine(ImageUtility.ImageFolderName, "W0001F0001T0001Z001C1.tif"),
+                    Path.Combine(ImageUtility.ProjectionFolderName, "W0001F0001T0001Z000C1.tif"),
+                    Path.Combine(ImageUtility.ProjectionFolderName, "W0001F0001T0001ZSUMC1.tif"),
+                })
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(inDir, file)));
+                    File.WriteAllBytes(Path.Combine(inDir, file), new byte[] { 0x49, 0x49, 0x2A, 0x00 });
+                }
+                // An index a failed export left behind.
+                File.WriteAllText(Path.Combine(outDir, ImageDatabase.FILE_NAME), "<ImageIndex><MeasurementRecord>old.tif</MeasurementRecord></ImageIndex>");
+
+                // The copy step opens a new index in /OUTDIR, then reads the description each image
+                // file carries (the kind: slice, MIP or SUM) through WPF's TIFF decoder, where Mono
+                // stops it at the first file: the index is closed empty and nothing is copied. On
+                // Windows each kind not removed (/RMSUM) is copied under its folder and indexed,
+                // then the protocol is read and the OME writer reads that index.
+                Assert.Equal(2, Run(out var console, "/INDIR", inDir, "/OUTDIR", outDir, "/RMSUM"));
+                Assert.Contains("PresentationCore", console);
+                Assert.Empty(XElement.Load(Path.Combine(outDir, ImageDatabase.FILE_NAME)).Elements());
+                Assert.False(Directory.Exists(Path.Combine(outDir, ImageUtility.ImageFolderName)));
             }
             finally
             {
