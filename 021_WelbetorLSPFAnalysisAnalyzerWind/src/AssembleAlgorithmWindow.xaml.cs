@@ -171,6 +171,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             DialogResult = true;
             Close();
         }
+        /// <summary>
+        /// WPF raises Click before it runs the button's command (OKClickCommand, which commits the edited settings), so
+        /// DialogResult true set here closes the window without the discard confirmation and rollback of Window_Closing.
+        /// </summary>
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // The confirmation is needed unless DialogResult is true; as written, this means false

@@ -1,4 +1,6 @@
+using System;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
@@ -7,6 +9,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// </summary>
     public partial class MeasurementDataListControl_FolderMode : UserControl
     {
+        /// <summary>
+        /// Raised with the measurement of the row that was double-clicked.
+        /// </summary>
+        public event Action<MeasurementDataListItemViewModel> ItemDoubleClick = item => { };
+
         public MeasurementDataListControl_FolderMode()
         {
             InitializeComponent();
@@ -18,6 +25,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public void RemoveColumn(DataGridColumn column)
         {
             this.grid.Columns.Remove(column);
+        }
+
+        private void Row_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            ItemDoubleClick(((DataGridRow)sender).Item as MeasurementDataListItemViewModel);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
@@ -8,6 +9,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// </summary>
     public partial class RibbonControl : UserControl
     {
+        /// <summary>
+        /// The Data tab's SetProtocolToViewer button applies the edited protocol as the assemble windows do on OK:
+        /// the images are updated, the analysis data is closed when the protocol differs, and the protocol tab is shown.
+        /// </summary>
+        public static readonly Tuple<bool, bool, PropertyViewerViewModel.TabName> SetProtocolToViewerParameter =
+            Tuple.Create(true, true, PropertyViewerViewModel.TabName.Protocol);
+
         public RibbonControl()
         {
             InitializeComponent();
