@@ -42,6 +42,17 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             ViewModel.ChangeWindowSize = new Action(ChangeWindowSize);
         }
 
+        /// <summary>
+        /// OK follows CanCommit, which changes as gates are drawn, removed and renamed; OkCommand then returns the gates.
+        /// </summary>
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel.OkCommand.CanExecute(this))
+            {
+                ViewModel.OkCommand.Execute(this);
+            }
+        }
+
         private void ListBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (ViewModel != null && sender is ListView)
