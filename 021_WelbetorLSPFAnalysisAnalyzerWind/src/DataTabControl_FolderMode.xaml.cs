@@ -105,6 +105,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
+        /// A double-click on a row of the analysis list opens that analysis.
+        /// </summary>
+        private void AnalysisRow_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            AnalysisData_ItemDoubleClick(((DataGridRow)sender).Item as AnalysisListItemViewModel);
+        }
+
+        /// <summary>
         /// 検索ボタンのクリックイベント
         /// </summary>
         /// <param name="sender"></param>
