@@ -30,6 +30,24 @@ namespace Welbetor.Tests
             }
         }
 
+        // The exporter started as its own process (mono <exe>): where WPF stops it, Mono marks the
+        // image types it reached as unloadable for the rest of the process.
+        private static int RunProcess(out string console, params string[] args)
+        {
+            var exe = typeof(DataExporterArgumentModel).Assembly.Location;
+            var info = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" \"" + string.Join("\" \"", args) + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            using (var process = System.Diagnostics.Process.Start(info))
+            {
+                console = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
         [Fact]
         public void Main_ReportsArgumentErrors_AndAFolderWithoutAMeasurement()
         {
@@ -84,7 +102,7 @@ namespace Welbetor.Tests
                 // stops it at the first file: the index is closed empty and nothing is copied. On
                 // Windows each kind not removed (/RMSUM) is copied under its folder and indexed,
                 // then the protocol is read and the OME writer reads that index.
-                Assert.Equal(2, Run(out var console, "/INDIR", inDir, "/OUTDIR", outDir, "/RMSUM"));
+                Assert.Equal(2, RunProcess(out var console, "/INDIR", inDir, "/OUTDIR", outDir, "/RMSUM"));
                 Assert.Contains("PresentationCore", console);
                 Assert.Empty(XElement.Load(Path.Combine(outDir, ImageDatabase.FILE_NAME)).Elements());
                 Assert.False(Directory.Exists(Path.Combine(outDir, ImageUtility.ImageFolderName)));
