@@ -85,6 +85,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
                 Config = EquipmentProvider.GenDefaultEquipmentConfigurationSS2000(),
                 MachineData = MachineDataDefine.ICM,
                 SerialCommunication = SerialCommunication.GenDefaultSS2000(),
+                GasMixerParameter = GasMixerParameter.GenDefaultICM(),
                 ExternalControlSetting = ExternalControlSetting.GenDefaultSS2000(),
                 CVMetadataSystemParameter = CV8kMetadataSystemParameter.GenDefault(),
                 LaserCalibrationDic = new Dictionary<CameraName, LaserCalibrationList>()

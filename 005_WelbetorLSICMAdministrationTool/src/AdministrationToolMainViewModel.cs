@@ -261,7 +261,9 @@ namespace Welbetor.LS.ICM.AdministrationTool
                 var serialLists = this.EquipmentConfigurationViewModel.ComPortSettingViewModel.ComPortList;
                 var optionLists = this.OptionUnitSettingViewModel.ComPortSettingViewModel.ComPortList;
                 // The serial and option port lists are checked against each other, and each list's
-                // change event rechecks it first.
+                // change event (its Update button) rechecks it first.
+                this.EquipmentConfigurationViewModel.ComPortSettingViewModel.UpdateComPortList();
+                this.OptionUnitSettingViewModel.ComPortSettingViewModel.UpdateComPortList();
                 CheckCOMPortCaptionOfCQV(serialLists, optionLists);
                 EquipmentConfigurationViewModel.ComPortSettingViewModel.UpdatedComPortList += () =>
                 {
@@ -1210,15 +1212,15 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
         /// <summary>
         /// When a gas mixer is mounted and was found connected, its return format is queried. If it
-        /// is not 0, it is set to 0 and saved to the device memory. comPortCheckerLists is set only
-        /// in the CQV branch of Initialize, so on other paths this would be null.
+        /// is not 0, it is set to 0 and saved to the device memory. Only the CQV branch of
+        /// Initialize checks the ports; elsewhere there is no result and nothing is sent.
         /// </summary>
         private void OkCommandSystemSendCommand()
         {
             if (optionUnitSettingViewModel.IsGasMixerMounted)
             {
                 var gasMixerPortSetting = OptionUnitSettingViewModel.ComPortSettingViewModel.SelectComPort;
-                var gasMixerConnectedResult = comPortCheckerLists.FirstOrDefault(item => item.TargetCaption == gasMixerPortSetting.Caption);
+                var gasMixerConnectedResult = comPortCheckerLists?.FirstOrDefault(item => item.TargetCaption == gasMixerPortSetting.Caption);
                 if (gasMixerConnectedResult != null && gasMixerConnectedResult.IsSerialComConnected)
                 {
                     var checker = new COMPortCheckerViewModel();

@@ -32,6 +32,20 @@ namespace Welbetor.LS.ICM.AdministrationTool
         }
 
         /// <summary>
+        /// Probes the ports for the units of the COM port check tab; the tab shows the port each
+        /// unit answered on.
+        /// </summary>
+        private void CheckCOMPortButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.ViewModel.COMPortCheckerViewModel.ShowCheckCOMPortDialog();
+        }
+
+        private void DeviceManagerButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.ViewModel.COMPortCheckerViewModel.ShowDeviceManager();
+        }
+
+        /// <summary>
         /// 閉じる
         /// </summary>
         /// <param name="result"></param>

@@ -20,7 +20,6 @@ namespace Welbetor.LS.ICM.AdministrationTool
 	{
 		private const string no_connected_srt = "----";
 		private bool isStop;
-		private WaitProgressWindow progressWindow;
 
 		/// <summary>
 		/// 接続デバイスリスト
@@ -124,7 +123,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
 		/// </summary>
 		public void ShowCheckCOMPortDialog()
 		{
-			progressWindow = new WaitProgressWindow(true)
+			var progressWindow = new WaitProgressWindow(true)
 			{
 				Owner = Application.Current.MainWindow,
 				Title = "Progress",
@@ -161,10 +160,9 @@ namespace Welbetor.LS.ICM.AdministrationTool
 					//全ポートチェック
 					CheckAllItemCOMPort(progressChangeAct);
 				});
-			// The handler is taken off and the window is dropped once the modal call returns, so a
-			// later dialog starts with no leftover subscription.
+			// The handler is taken off once the modal call returns, so a later dialog starts with no
+			// leftover subscription.
 			progressWindow.CanceldClick -= CanceldClick;
-			progressWindow = null;
 		}
 		/// <summary>
 		/// デバイスマネージャーを開く

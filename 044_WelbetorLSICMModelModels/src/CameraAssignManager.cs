@@ -41,12 +41,14 @@ namespace Welbetor.LS.ICM.Model.Models
 
         /// <summary>
         /// Takes the camera parameters of the camera ports of the equipment configuration of
-        /// AppModel; throws when there is none. The flag of the administration tool's call is not
-        /// used here.
+        /// AppModel; throws when there is none. The administration tool, which holds no AppModel,
+        /// asks with isTemporary and gets those of the saved equipment configuration.
         /// </summary>
         public void LoadCameraParameterList(bool isTemporary = false)
         {
-            var ports = AppModel.CurrentInstance.EquipmentProvider.Config.CameraPortInfos;
+            var ports = isTemporary
+                ? EquipmentConfiguration.Load(System.IO.Path.Combine(Util.FolderUtil.GetSystemSettingFolder(true), "EquipmentConfiguration.xml")).CameraPortInfos
+                : AppModel.CurrentInstance.EquipmentProvider.Config.CameraPortInfos;
             this.cameraParameters.Clear();
             foreach (var port in ports)
             {

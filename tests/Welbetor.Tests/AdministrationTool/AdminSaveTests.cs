@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Welbetor.LS.ICM.AdministrationTool;
+using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Util;
+using Welbetor.LS.ICM.Utility.WpfControlLibrary;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The administration tool's OK (and /S) steps beneath its window: the model is initialized as
+    /// App does for the machine, the main view model gets the option-unit settings as SetConfig
+    /// gives them (the equipment page's SetSource opens the camera-check dialog, WPF), and the
+    /// private steps of the OK command run in its order. Save itself is not run: its validation
+    /// names MessageBox.
+    /// </summary>
+    public class AdminSaveTests : DeviceManagerSite
+    {
+        public AdminSaveTests()
+        {
+            // What the installation leaves beside the equipment configuration the model writes.
+            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationAttachment());
+            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationCollectionAttachment());
+            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationCollectionContainer());
+            StartUpLoaderTests.WriteFirstStartFolder();
+        }
+
+        static AdministrationToolMainViewModel MainViewModel(EMachineType machine, EHandlingMachineType handler)
+        {
+            var model = new AdministrationModel { IsSilentMode = true };
+            model.Initialize(machine, handler);
+            var vm = new AdministrationToolMainViewModel();
+            typeof(AdministrationToolMainViewModel).GetField("source", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, model);
+            vm.OptionUnitSettingViewModel.Source = model.CurrentEquipmentInfo;
+            vm.OptionUnitSettingViewModel.SourceDeploy = model.CurrentDeploySetting;
+            return vm;
+        }
+
+        static object Run(AdministrationToolMainViewModel vm, string name, params object[] args)
+        {
+            try
+            {
+                return typeof(AdministrationToolMainViewModel).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        [Fact]
+        public void SS2000WithGasMixer_OkStepsWriteTheGasMixerSetting()
+        {
+            // "/S /Machine SS2000": no COM check runs on the SS2000, so the gas-mixer step has no
+            // result to act on and the save goes on.
+            var vm = MainViewModel(EMachineType.ICM, EHandlingMachineType.SS2000);
+            Assert.True(vm.OptionUnitSettingViewModel.IsGasMixerMounted);
+            vm.OptionUnitSettingViewModel.ComPortSettingViewModel.SelectComPort = new COMPort { Name = "COM9", Caption = "COM9" };
+
+            Run(vm, "OkCommandSystemSendCommand");
+            vm.UpdateConfig();
+            Run(vm, "SaveSystemSetting");
+
+            var saved = SystemSetting.Load(SystemSetting.FilePath);
+            Assert.Equal("COM9", saved.GasMixerParameter.SerialCommunication.SerialPort);
+            Assert.True(vm.Source.CurrentEquipmentInfo.Config.OptionUnitsICM.IsGasMixer);
+        }
+
+        [Fact]
+        public void ComCheck_GivesTheGasMixerStepThePortThatAnswered()
+        {
+            // The CQ1 takes the check of the editable COM ports; the emulated unit answers both the
+            // main unit's and the gas mixer's version query.
+            var vm = MainViewModel(EMachineType.ICM, EHandlingMachineType.Nothing);
+            vm.OptionUnitSettingViewModel.IsGasMixerMounted = true;
+            var port = TestSiteEmulatedSerialPort.SS2K_MiscDeviceName;
+            var serialList = new ObservableCollection<COMPort> { new COMPort { Name = "COM_NONE", Caption = "COM_NONE" }, new COMPort { Name = port, Caption = port } };
+            var gasMixerPorts = vm.OptionUnitSettingViewModel.ComPortSettingViewModel.ComPortList;
+            gasMixerPorts.Add(new COMPort { Name = "COM_NONE", Caption = "COM_NONE" });
+            gasMixerPorts.Add(new COMPort { Name = port, Caption = port });
+
+            Run(vm, "CheckCOMPortCaptionOfCQV", serialList, gasMixerPorts);
+
+            // The option page's port that answered is shown as the gas mixer; choosing it is what
+            // the OK step matches the check's result with.
+            var chosen = gasMixerPorts.Single(item => item.Caption == "Gas Mixer");
+            Assert.Equal(port, chosen.Name);
+            vm.OptionUnitSettingViewModel.ComPortSettingViewModel.SelectComPort = chosen;
+            var results = (List<COMPortCheckerViewModel.CheckPortItem>)typeof(AdministrationToolMainViewModel)
+                .GetField("comPortCheckerLists", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm);
+            var gasMixer = results.Single(item => item.TargetCaption == chosen.Caption);
+            Assert.True(gasMixer.IsSerialComConnected);
+            Assert.Equal(port, gasMixer.ConnectedCOMPort);
+
+            // The step asks that port for its return format (the emulator's is already 0).
+            Run(vm, "OkCommandSystemSendCommand");
+        }
+    }
+}
