@@ -409,9 +409,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             bool doneRetry = false;
 
             SampleContainer selectedSampleContainer = this.MeasurementContextViewModel.SelectedSampleContainer;
-            // AF is skipped for plate-type laser detection or when AF is not used. A
+            // AF is skipped when the container's laser AF detects nothing (the device's focus value
+            // stands) or when AF is not used. A
             // MissingReferenceLog result then stands in, and the teaching position is reported.
-            bool isAFExecuted = selectedSampleContainer.LaserAFDetectType != LaserAFDetectType.Plate && this.FocusSetting.IsUseAF;
+            bool isAFExecuted = selectedSampleContainer.LaserAFDetectType != LaserAFDetectType.Nothing && this.FocusSetting.IsUseAF;
             if (isAFExecuted && this.MSRevolverModel.CurrentObjectiveLens.Immersion == ImmersionType.Water && this.MSRevolverModel.CurrentObjectiveLens.IsCorrectWIL) {
                 // AF前の水充填はスペーサ上でせないと実際の測定でやることになる
                 // 充填エラー発生時、WILControl中で警告メッセージが上がり、実行の可否が操作者にゆだねられるので、ロギングだけしてやすりをかけてない。

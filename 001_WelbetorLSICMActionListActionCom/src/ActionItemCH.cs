@@ -205,12 +205,12 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 // priority mode leaves the previous offset unchanged.
                 switch (this.PriorityMode)
                 {
-                    case EPriorityMode.FocusOnDepth:
+                    case EPriorityMode.ZStakingPriority:
                         // Only the first channel's offset is used, and First throws if the
                         // acquisition list is empty.
                         ZPositionMotorWrap.CurrentChannelZOffset_um = acquisitionList.First().ZParameter.ZOffset;
                         break;
-                    case EPriorityMode.TIRF:
+                    case EPriorityMode.ChannelPriority:
                         ZPositionMotorWrap.CurrentChannelZOffset_um = 0;
                         break;
                     default:

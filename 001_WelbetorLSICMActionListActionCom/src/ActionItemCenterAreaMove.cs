@@ -200,11 +200,11 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 }
 
                 FocusSetting fsSetting = WAFSiManage.MeasurementSetting.FocusSetting;
-                // The AF zero is updated only when AF or soft focus is set to run within the area;
+                // The AF zero is updated only when AF or soft focus is set to run at the area centre;
                 // otherwise the earlier value stays.
-                if (fsSetting.AFFocusLocation == FocusLocationType.WithinTheArea
+                if (fsSetting.AFFocusLocation == FocusLocationType.CenterArea
                     || (fsSetting.IsSoftFocusEnabled
-                        && fsSetting.SFParameter.SFFocusLocation == FocusLocationType.WithinTheArea))
+                        && fsSetting.SFParameter.SFFocusLocation == FocusLocationType.CenterArea))
                 {
                     // 画像ベースAFを使用し、かつ Z原点を保存する
                     if (WAFSiManage.MeasurementSetting.FocusSetting.IsUseAF == true)

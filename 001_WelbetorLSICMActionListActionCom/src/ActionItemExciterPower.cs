@@ -265,8 +265,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             ExecResult result = ExecResult.OK;
             if (code == (int)AlarmDefines.MTFLOGIC_MTFMEASURE_006)
             {
-                // Only a YES button is offered, so the NO branch that aborts is reached only if
-                // the dialog reports NO by another route; an unlisted answer leaves the result as
+                // YES retries and Cancel aborts the sequence; an unlisted answer leaves the result as
                 // OK.
                 Provider.Current.RaiseAlarm((AlarmDefines)code, true
                     , new EDialogButton[] { EDialogButton.YES }
@@ -280,7 +279,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                                     Result = EResult.ExecRetry
                                 };
                                 break;
-                            case EDialogButton.NO:
+                            case EDialogButton.Cancel:
                                 result = new ExecResult()
                                 {
                                     Result = EResult.AbortSequence

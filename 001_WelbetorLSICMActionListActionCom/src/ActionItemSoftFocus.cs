@@ -318,10 +318,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     ZPositionMotorWrap.CurrentFieldsZBottomOffset_um =
                             StageModel.CurrentField.BottomOffset.Value_um;
 
-                    // Results are cached only in PFS_ZStack mode, which is also the only mode in
+                    // Results are cached only while recording, which is also the only mode in
                     // which CheckZBottomCache reads the cache.
                     if(MeasurementContextViewModel.RecordingMode.Status
-                                        == ERecordingMode.PFS_ZStack)
+                                        == ERecordingMode.Rec)
                     {
                         StageModel.CoordSoftFocusOffsetDic[stageKey]
                             = imageAFStartPosition;
@@ -407,9 +407,9 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             Coord<int> stageKey)
         {
             // The cache is used only if soft focus is limited to the first timepoint, the mode is
-            // PFS_ZStack and this stage position already holds an offset.
+            // recording and this stage position already holds an offset.
             return (!isSoftFocusRunEveryTimepoint
-                                            && recordingMode == ERecordingMode.PFS_ZStack
+                                            && recordingMode == ERecordingMode.Rec
                                             && stageModel.CoordSoftFocusOffsetDic.ContainsKey(stageKey));
         }
 

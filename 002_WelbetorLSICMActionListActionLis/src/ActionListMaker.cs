@@ -547,7 +547,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
                 //Live,OnField-Zの場合
                 actFields = this.makeActionItemOneArea(this.ImagingProtocol.OneArea);
             }
-            else if (recordingMode == ERecordingMode.Preview)
+            else if (recordingMode == ERecordingMode.Map || recordingMode == ERecordingMode.CurrentArea)
             {
                 // Map preview repeats the preview area over every well; single-area preview uses
                 // only the current well.
@@ -888,7 +888,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             // Well-centre AF runs for map preview when an AF unit is present and a peak can be
             // detected, or for record modes set to every-well AF. The record branch does not check
             // the AF unit or the peak flag.
-            if ((recordingMode == ERecordingMode.Preview && this.MeasurementContextViewModel.IsMultiWellMapMode && this.EquipmentProvider.OptionUnits.IsAutoFocusUnit && !canNotDetectAFPeek) ||
+            if (((recordingMode == ERecordingMode.Map || recordingMode == ERecordingMode.CurrentArea) && this.MeasurementContextViewModel.IsMultiWellMapMode && this.EquipmentProvider.OptionUnits.IsAutoFocusUnit && !canNotDetectAFPeek) ||
                 ((recordingMode == ERecordingMode.Rec) &&
                  mes.FocusSetting.AFFocusLocation == FocusLocationType.CenterWell))
             {

@@ -120,17 +120,17 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
 
             // Narrowing happens after the converters are built, because the converters depend only
             // on imaging channels and not on the object list.
-            if (mode == EAnalysisMode.AnalysisForTargetObjectOnly || mode == EAnalysisMode.AnalysisForLinkMapOfTargetObject)
+            if (mode == EAnalysisMode.SingleObjectMethodPreview || mode == EAnalysisMode.SingleObjectAnalyze)
             {
                 prot = ChangeAnalysisProtocolToSingleObject(prot, objName);
             }
 
-            // Extraction is on for AnalyzeOnly and link-map analysis. Target-only mode runs as a
-            // preview instead.
-            bool extractFlag = mode == EAnalysisMode.AnalyzeOnly ||
-                mode == EAnalysisMode.AnalysisForLinkMapOfTargetObject;
+            // Extraction is on for the analysis of a past measurement and for the single-object
+            // analysis. The single-object method preview runs as a preview instead.
+            bool extractFlag = mode == EAnalysisMode.PastAnalyze ||
+                mode == EAnalysisMode.SingleObjectAnalyze;
 
-            bool isPreview = mode == EAnalysisMode.AnalysisForTargetObjectOnly;
+            bool isPreview = mode == EAnalysisMode.SingleObjectMethodPreview;
             ImageAnalyzer analyzer = new ImageAnalyzer(
               prot
               , featureDataBase

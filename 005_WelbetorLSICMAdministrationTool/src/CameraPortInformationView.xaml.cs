@@ -65,7 +65,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
                     isUseCameraFunc = isUseCameraICM;
                     isUseGrabberFunc = isUseGrabberICM;
                 }
-                else if (machineType == EMachineType.Inspection && handlingMachineType == EHandlingMachineType.SmartFeeder2000)
+                else if (machineType == EMachineType.Inspection && handlingMachineType == EHandlingMachineType.SS2000)
                 {
                     isUseCameraFunc = isUseCameraSS2000;
                     isUseGrabberFunc = isUseGrabberSS2000;

@@ -631,7 +631,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             // A null ResourceSet throws here.
             foreach (var resorce in ResourceSet)
             {
-                if (resorce.Name.Equals(EResourceFeature.AlarmDefineData.ToString()))
+                if (resorce.Name.Equals(EResourceFeature.AlmDef.ToString()))
                 {
                     Provider.AlarmDefineFile = resorce.FileName;
                     return;
@@ -684,7 +684,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             // saved.
             foreach (var resorce in ResourceSet)
             {
-                if (resorce.Name.Equals(EResourceFeature.AlarmDefineData.ToString()))
+                if (resorce.Name.Equals(EResourceFeature.AlmDef.ToString()))
                 {
                     Provider.AlarmDefineFile  = resorce.FileName;
                     return;

@@ -245,7 +245,7 @@ namespace Correction
         /// <summary>
         /// アルゴリズム(0：位置のみ、1：位置・方向・倍率補正)
         /// </summary>
-        private AffineAlgorithm algorithm;
+        private AffineAlgorithm algorithm = AffineAlgorithm.v1;
 
         /// <summary>
         /// アルゴリズム(0：位置のみ、1：位置・方向・倍率補正)

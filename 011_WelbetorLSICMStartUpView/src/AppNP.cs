@@ -185,15 +185,15 @@ namespace Welbetor.LS.ICM.StartUpView
 
                 foreach (var r in setting.ResourceSet)
                 {
-                    if (r.Name == EResourceFeature.WindowIcon.ToString())
+                    if (r.Name == EResourceFeature.Icon.ToString())
                     {
                         LicenseAgreementViewModel.IconName = r.FileName;
                     }
-                    if (r.Name == EResourceFeature.SplashImage.ToString())
+                    if (r.Name == EResourceFeature.LiPict.ToString())
                     {
                         LicenseAgreementViewModel.PictName = r.FileName;
                     }
-                    if (r.Name == EResourceFeature.LicenceText.ToString())
+                    if (r.Name == EResourceFeature.RTF.ToString())
                     {
                         RtfFileName = r.FileName;
                     }

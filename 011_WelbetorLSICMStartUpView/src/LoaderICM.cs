@@ -793,7 +793,7 @@ namespace Welbetor.LS.ICM.StartUpView
                     var deploySetting = rDeploySetting.ResourceSet;
                     foreach (var setting in deploySetting)
                     {
-                        if (setting.Name.Equals(EResourceFeature.AlarmInfo.ToString()))
+                        if (setting.Name.Equals(EResourceFeature.AlmDef.ToString()))
                         {
                             FrameWorkService.Provider.AlarmDefineFile = setting.FileName;
                             break;

@@ -451,8 +451,6 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             Index,
             // Appended (ModelData names it); appending keeps the numeric values of the others.
             Select,
-            Value,
-            ConverterType,
             Low,
             Standard,
             LowLight,

@@ -178,7 +178,7 @@ namespace Welbetor.LS.ICM.Model.Models
                         // match the parameter is left unchanged.
                         var info = methodInfo.ParamValueAndInfos.SingleOrDefault((item) => { return item.ParametaName == param.Name; });
                         if (info != null && info.ValueInfo is AnalysisObjectValueInfo
-                             && (info.ValueInfo as AnalysisObjectValueInfo).ObjectType == EAnalysisObjectType.Channel)
+                             && (info.ValueInfo as AnalysisObjectValueInfo).ObjectType == EAnalysisObjectType.Image)
                         {
                             // The cast assumes a channel-typed parameter is stored as
                             // ValueData<string>; any other type gives null here.

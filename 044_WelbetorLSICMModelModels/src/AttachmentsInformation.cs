@@ -162,13 +162,14 @@ namespace Welbetor.LS.ICM.Model.Models
         public bool IsCollectionAttchmentEmpty(decimal height, CollectionAttachmentType position)
         {
             // An empty stage reads a height inside a fixed window, bounds included. For example,
-            // -10.5 is empty on the MicroPlateStage, and -7.0 is empty on the DirectMSStage. Any
+            // -10.5 is empty on the MicroPlateStage, and -7.0 is empty on the DirectMS stage
+            // (SS2000CollectionOption, GenDefault_DirectMS's type). Any
             // other position throws.
             if (position == CollectionAttachmentType.MicroPlateStage)
             {
                 return -11.8m <= height && height <= -9.8m;
             }
-            else if (position == CollectionAttachmentType.DirectMSStage)
+            else if (position == CollectionAttachmentType.SS2000CollectionOption)
             {
                 return -8.7m <= height && height <= -6.7m;
             }
@@ -726,9 +727,10 @@ namespace Welbetor.LS.ICM.Model.Models
                 retInfo.CheckAndCreate(checkPath, item, doCreateDefaultFile);
             }
 
-            // Collection attachments exist only for a CVPP handling unit. They go to their own
+            // Collection attachments exist only for the SS2000 handling unit (EquipmentProvider loads
+            // them for it). They go to their own
             // configuration folder rather than to checkPath.
-            if (hmtype == EHandlingMachineType.CVPP)
+            if (hmtype == EHandlingMachineType.SS2000)
             {
                 List<CollectionAttachment> conllectionAtts = new List<CollectionAttachment>();
                 conllectionAtts.Add(CollectionAttachment.GenDefault_Microplate(CollectionAttachmentType.MicroPlateStage, EHandlingSampleContainerType.MicroplateZBottom));

@@ -243,7 +243,7 @@ namespace Welbetor.LS.ICM.Model.Models
             if (pathData.Target == ETargetFolder.System)
             {
                 // System paths are resolved against the system setting folder, User paths against
-                // the user folder, and Common paths against the protocol's own folder.
+                // the user folder, and SameFolder paths against the protocol's own folder.
                 string path = Path.Combine(FolderUtil.GetSystemSettingFolder(true), pathData.Value);
                 container = GetSampleContainer_SystemAndUser(pathData, path, ETargetFolder.System);
                 // When the System file is missing or its hash no longer matches, the already
@@ -259,10 +259,10 @@ namespace Welbetor.LS.ICM.Model.Models
                 string path = Path.Combine(FolderUtil.GetUserSettingFolder(), pathData.Value);
                 container = GetSampleContainer_SystemAndUser(pathData, path, ETargetFolder.User);
             }
-            else if (pathData.Target == ETargetFolder.Common)
-            { // Common
+            else if (pathData.Target == ETargetFolder.SameFolder)
+            {
                 string path = Path.Combine(protocolFolder, pathData.Value);
-                // A Common file next to the protocol is preferred, but an equal entry already in
+                // A file next to the protocol is preferred, but an equal entry already in
                 // the lists is returned instead of the newly loaded copy.
                 if (File.Exists(path))
                 {
@@ -421,7 +421,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 path = Path.Combine(FolderUtil.GetSystemSettingFolder(true), pathData.Value);
             else if (pathData.Target == ETargetFolder.User)
                 path = Path.Combine(FolderUtil.GetUserSettingFolder(), pathData.Value);
-            else if (pathData.Target == ETargetFolder.Common)
+            else if (pathData.Target == ETargetFolder.SameFolder)
                 path = Path.Combine(protocolFolder, pathData.Value);
             if (File.Exists(path))
             {
@@ -517,9 +517,9 @@ namespace Welbetor.LS.ICM.Model.Models
                 info.CheckAndCreate(checkPath, item, doCreateDefaultFile);
             }
 
-            // Handling containers are generated only for the CV1500 model. For any other model the
-            // handling list stays empty.
-            if (machineType == EHandlingMachineType.CV1500)
+            // Handling containers are generated only for the SS2000 handler (EquipmentProvider loads
+            // them for it). For any other handler the handling list stays empty.
+            if (machineType == EHandlingMachineType.SS2000)
             {
                 var folder = FolderUtil.GetSystemConfigurationCollectionContainer();
                 var collection = new List<HandlingSampleContainer>();

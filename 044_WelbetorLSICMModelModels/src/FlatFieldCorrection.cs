@@ -231,7 +231,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // ones GetDarkImage uses, so the cache keys built from this name agree with it.
             Channel dch = (Channel)ch.Clone();
             dch.LightSource.Exposure = dch.CameraSetting.Camera.IProperty.ExposureTimeForDarkFrameAcquisition_ms;
-            if (dch.CameraSetting.Gain.Type == ECameraGainType.ConverterType)
+            if (dch.CameraSetting.Gain.Type == ECameraGainType.Percent)
             {
                 dch.CameraSetting.Gain.Value = GetHalfAdjustedGain(dch);
             }
@@ -595,7 +595,7 @@ namespace Welbetor.LS.ICM.Model.Models
             Channel darkCh = (Channel)ch.Clone();
             darkCh.LightSource.Exposure = darkCh.CameraSetting.Camera.IProperty.ExposureTimeForDarkFrameAcquisition_ms;
 
-            if (darkCh.CameraSetting.Gain.Type == ECameraGainType.ConverterType)
+            if (darkCh.CameraSetting.Gain.Type == ECameraGainType.Percent)
             {
                 darkCh.CameraSetting.Gain.Value = GetHalfAdjustedGain(darkCh);
             }
@@ -880,7 +880,7 @@ namespace Welbetor.LS.ICM.Model.Models
                                                                          ch.CameraSetting.Binning,
                                                                          GetImageShiftX,
                                                                          GetImageShiftY),
-                    PixelInterpolation = (flatFieldSetting.PixelInterpolation == PixelInterpolationType.None) ? ImageAffineConvertor.PixelInterpolationEnum.NearestNeighbor : ImageAffineConvertor.PixelInterpolationEnum.Bilinear
+                    PixelInterpolation = (flatFieldSetting.PixelInterpolation == PixelInterpolationType.NearestNeighbor) ? ImageAffineConvertor.PixelInterpolationEnum.NearestNeighbor : ImageAffineConvertor.PixelInterpolationEnum.Bilinear
                 };
                 SetAffineParameter(key, parameter);
             }

@@ -539,7 +539,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					}
 				}
 			}
-			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.OneSite || attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.Dish)
+			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.Dish60mm || attachmentProvider.AdditionalAttachment.UsableContainerTypeList[0] == HolderItemType.Dish)
 			{
 				// One well per holder site, all in row 1 and placed at each holder's centre.
 				// HolderInfoList needs at least wellCount entries.
@@ -824,11 +824,11 @@ namespace Welbetor.LS.ICM.Model.Models
 			{
 				MeasurementSettingSubItem currentSubItem = Protocol.GetCurrentSubItem();
 				int[] result;
-				if (stackMode == StackMode.All)
+				if (stackMode == StackMode.Snap)
 				{
-					// The preview stack mode is applied inverted: StackMode.All yields only the
-					// focus slice, and every other mode yields every slice. The channel's own Z
-					// stack mode is only checked for support and is not used.
+					// A snap preview takes only the focus slice, and a Z-stack preview every
+					// slice. The channel's own Z stack mode is only checked for support and is not
+					// used.
 					result = GetChannelZIndexesDic[EChannelZStackMode.Center1](ch, currentSubItem?.ZSetting ?? Protocol.ZSetting);
 				}
 				else

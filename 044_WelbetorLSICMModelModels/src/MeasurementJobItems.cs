@@ -104,12 +104,12 @@ namespace Welbetor.LS.ICM.Model.Models
             // Flags are combined. A job that follows a pre-measurement job and also precedes one
             // carries both MeasureOfDetectedObject and DetectingObject on top of Single.
             var measurementPurpose = TargetSearchProtocolValidator.MeasurementPurpose.Single;
-            if (this.Setting.UpdateProtocolOption.Mode == ProtocolUpdateMode.PreMeasurement)
+            if (this.Setting.UpdateProtocolOption.Mode == ProtocolUpdateMode.AnalyzedArea)
             {
                 measurementPurpose |= TargetSearchProtocolValidator.MeasurementPurpose.MeasureOfDetectedObject;
             }
 
-            if (this.NextMeasurementJobItems != null && this.NextMeasurementJobItems.Setting.UpdateProtocolOption.Mode == ProtocolUpdateMode.PreMeasurement)
+            if (this.NextMeasurementJobItems != null && this.NextMeasurementJobItems.Setting.UpdateProtocolOption.Mode == ProtocolUpdateMode.AnalyzedArea)
             {
                 measurementPurpose |= TargetSearchProtocolValidator.MeasurementPurpose.DetectingObject;
             }

@@ -34,10 +34,7 @@ namespace Welbetor.LS.ICM.Model.Models
         SingleObjectAnalyze,
         OneFieldAnalyze,
         PreRecAnalyze,
-        PastAnalyze,
-        AnalysisForTargetObjectOnly,
-        AnalysisForLinkMapOfTargetObject,
-        AnalyzeOnly
+        PastAnalyze
     }
 
     public enum ECaptureRange
@@ -133,9 +130,7 @@ namespace Welbetor.LS.ICM.Model.Models
         LoaderOpen,
         AnalyzingOnly,
         TipRackReading,
-        Sampling,
-        // The measurement has finished (034's extraction tool).
-        MeasurementCompleted
+        Sampling
     }
 
     public enum EOperationMode
@@ -210,10 +205,8 @@ namespace Welbetor.LS.ICM.Model.Models
         SampleSearch,
         PreRec,
         Rec,
-        PFS_ZStack,
-        // On-field Z-priority sample search and the preview of the broad-range preview area (002).
+        // On-field Z-priority sample search (002).
         OnField_Z_Priority,
-        Preview,
     }
 
     public enum ERecordingStatus

@@ -249,13 +249,13 @@ namespace Welbetor.LS.ICM.Model.Models
         }
 
         /// <summary>
-        /// Keeps the selected Z target only when matching images exist. Raw and Slice both need
-        /// slice images. Otherwise it falls back to MIP, then Sum, then Raw. If none of these
+        /// Keeps the selected Z target only when matching images exist. AllData and CenterOne both
+        /// need slice images. Otherwise it falls back to MIP, then Sum, then AllData. If none of these
         /// images exist it still returns MIP.
         /// </summary>
         public static ZTargetType GetAnalysisZTarget(ZTargetType selectedZTarget, SaveImageFileInfo imageInfo)
         {
-            if (!((selectedZTarget == ZTargetType.Raw || selectedZTarget == ZTargetType.Slice) && imageInfo.ExistsSlice
+            if (!((selectedZTarget == ZTargetType.AllData || selectedZTarget == ZTargetType.CenterOne) && imageInfo.ExistsSlice
                 || selectedZTarget == ZTargetType.MIP && imageInfo.ExistsMIP
                 || selectedZTarget == ZTargetType.Sum && imageInfo.ExistsSUM))
             {
@@ -265,7 +265,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     if (imageInfo.ExistsSUM)
                         result = ZTargetType.Sum;
                     else if (imageInfo.ExistsSlice)
-                        result = ZTargetType.Raw;
+                        result = ZTargetType.AllData;
                 }
                 return result;
             }
@@ -328,8 +328,8 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             switch (val)
             {
-                case ZTargetType.Raw:
-                case ZTargetType.Slice:
+                case ZTargetType.AllData:
+                case ZTargetType.CenterOne:
                     return "Slice";
 
                 default:

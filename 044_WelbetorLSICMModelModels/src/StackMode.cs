@@ -6,7 +6,6 @@ namespace Welbetor.LS.ICM.Model.Models
     public enum StackMode
     {
         Snap,
-        ZStack,
-        All
+        ZStack
     }
 }

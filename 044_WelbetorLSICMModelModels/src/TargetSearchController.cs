@@ -218,7 +218,7 @@ namespace Welbetor.LS.ICM.Model.Models
         private bool RunJob(MeasurementJobItems job)
         {
             job.RecordingItems.Reset();
-            var protocol = job.PreviousMeasurementJobItems != null && job.Setting.UpdateProtocolOption.Mode == ProtocolUpdateMode.PreMeasurement
+            var protocol = job.PreviousMeasurementJobItems != null && job.Setting.UpdateProtocolOption.Mode == ProtocolUpdateMode.AnalyzedArea
                 ? this.locationController.UpdateAcquisitionSetting(job)
                 : job.MeasurementProtocol;
 

@@ -571,18 +571,18 @@ namespace Welbetor.LS.ICM.Model.Models
             bool isCenterWellOk = features.HasSizeFeature && features.HasCenterWellFeature;
             //ただし大物フラグだったら限定
             bool isMinMaxAreaOk = true;
-            if (analyzedAreaParameter.AreaDeterminationMethod == AreaDeterminationMethod.CenterTexture)
+            if (analyzedAreaParameter.AreaDeterminationMethod == AreaDeterminationMethod.ObjectCenter)
             {
-                // MinMaxArea is required only for CenterTexture with the large-objects flag set.
+                // MinMaxArea is required only for object-centre areas with the large-objects flag set.
                 isMinMaxAreaOk = analyzedAreaParameter.ObjectCenterParameter.IsLargeObjects ? features.HasMinMaxAreaFeature : true;
             }
             //ただし計測が3D、かつSingleZで計測することがある場合限定
             //ただし重心ズレ補正が無効限定
             bool isCenterOk = true;
             // Center is required only when imaging has more than one Z slice, the analysis Z
-            // target is Slectable, and the method is CenterTexture.
+            // target is Slice, and the method is ObjectCenter.
             if (imaging.ZSetting.Slices > 1 && measure.ChannelSetting.ZTarget == Welbetor.LS.PFAnalysis.Model.ZTargetEnum.Slice &&
-                analyzedAreaParameter.AreaDeterminationMethod == AreaDeterminationMethod.CenterTexture)
+                analyzedAreaParameter.AreaDeterminationMethod == AreaDeterminationMethod.ObjectCenter)
             {
                 isCenterOk = features.HasCenterFeature;
             }

@@ -44,8 +44,7 @@ namespace Welbetor.LS.ICM.FrameWorkService
         /// 停止
         /// </summary>
         Stop,
-        // Yes / No (001 ActionItemExciterPower: retry / abort).
+        // Yes (001 ActionItemExciterPower offers it to retry).
         YES,
-        NO,
     }
 }

@@ -86,7 +86,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
             string appIcon = "CQAppIcon.ico";
             foreach (var item in system.DeploySetting.ResourceSet)
             {
-                if (item.Name == EResourceFeature.ICMApp.ToString())
+                if (item.Name == EResourceFeature.Icon.ToString())
                 {
                     appIcon = item.FileName;
                 }

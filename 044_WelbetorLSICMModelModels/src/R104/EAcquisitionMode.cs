@@ -7,7 +7,6 @@ namespace Welbetor.LS.ICM.Model.Models.R104
     {
         Snap,
         SnapLoop,
-        Live,
-        FramePart
+        Live
     }
 }

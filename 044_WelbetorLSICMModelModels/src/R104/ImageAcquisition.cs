@@ -240,7 +240,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
             switch (acqMode)
             {
                 case EAcquisitionMode.Snap:
-                case EAcquisitionMode.FramePart:
+                case EAcquisitionMode.SnapLoop:
                     camAcqMode = ECameraAcquireMode.FramePart;
                     break;
                 case EAcquisitionMode.Live:
@@ -293,7 +293,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
             {
                 case EAcquisitionMode.Snap:
                     return new SingleAcquisition(parent, mode);
-                case EAcquisitionMode.FramePart:
+                case EAcquisitionMode.SnapLoop:
                 case EAcquisitionMode.Live:
                     return new SequentialAcquisition(parent, mode);
                 default:
@@ -372,7 +372,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
                 switch (mode)
                 {
                     case EAcquisitionMode.Snap:
-                    case EAcquisitionMode.FramePart:
+                    case EAcquisitionMode.SnapLoop:
                         camera.IFunction.CaptureStart(1);
                         break;
                     case EAcquisitionMode.Live:
@@ -1793,7 +1793,7 @@ namespace Welbetor.LS.ICM.Model.Models.R104
                     uint exposureTime_us = (uint)(this.channel.LightSource.Exposure * 1000);
 
                     int gainValue = int.MinValue;
-                    if (this.channel.CameraSetting.Gain.Type == ECameraGainType.Value)
+                    if (this.channel.CameraSetting.Gain.Type == ECameraGainType.Percent)
                     {
                         gainValue = this.channel.CameraSetting.Gain.Value;
                     }

@@ -22,7 +22,5 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
         Binary = 0x10, Region = 0x20, DependencyResult = 0x40, IImageData = 0x80,
         BinaryImage = 0x100,
         ObjectAndObjectList = 0x200,
-        // A channel (image) parameter (044 analysis protocol).
-        Channel = 0x400,
     }
 }

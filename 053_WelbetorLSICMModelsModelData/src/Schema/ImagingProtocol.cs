@@ -1044,12 +1044,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// </summary>
         public ESubItemKeyMode SubItemKeyMode
         {
-            // None is never stored; it is replaced by Area. The getter therefore only yields Area,
-            // Well or another non-None value.
+            // DontSplit is never stored; it is replaced by Area. The getter therefore only yields Area
+            // or Well.
             get { return this.subItemKeyMode; }
             set
             {
-                if (value == ESubItemKeyMode.None)
+                if (value == ESubItemKeyMode.DontSplit)
                 {
                     this.subItemKeyMode = ESubItemKeyMode.Area;
                 }

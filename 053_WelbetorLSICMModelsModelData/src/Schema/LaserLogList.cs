@@ -168,7 +168,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             // is skipped.
             foreach (ILightSource lightSource in equipmentConfiguration.LightSourceList)
             {
-                if (lightSource.ToLightSourceParameter().Type == LightSourceType.LD)
+                if (lightSource.ToLightSourceParameter().Type == LightSourceType.Laser)
                 {
                     resObj.Add(LaserLog.GenDefault(lightSource.LightSourceIndex, lightSource.Name));
                 }

@@ -101,8 +101,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         GridPattern,
-        // Objects found by their centre texture (044 target search).
-        CenterTexture,
     }
 
     /// <summary>
@@ -213,10 +211,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         SS2000CollectionOption,
         /// <remarks/>
         SS2000CollectionBlock,
-        // The stage positions of the CVPP handler that the instrument model (044) tells apart
-        // (each has its own empty-stage height window).
+        // The microplate stage of the SS2000 collection handler (044 sets it on its Z-bottom
+        // microplate attachment).
         MicroPlateStage,
-        DirectMSStage,
     }
 
     /// <summary>
@@ -390,16 +387,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         DRAVIRIA_COBAS8800,
         // The handling units the instrument model (044) tells apart.
         Standard = 100,
-        CV1500,
-        CVPP,
-        MM,
+        MM = 103,
         NoneMM,
         SS_Z,
-        // The administration tool's (005) kinds: RobotOnly (no handler), SmartFeeder2000 and CQ (the
-        // CQV's handler).
+        // The administration tool's (005) kinds: RobotOnly (no handler) and CQ (the CQV's handler).
         RobotOnly = 200,
-        SmartFeeder2000,
-        CQ,
+        CQ = 202,
     }
 
     /// <remarks/>
@@ -514,9 +507,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         ZStakingPriority,
         /// <remarks/>
         ChannelPriority,
-        // Focus on depth (channel Z offsets applied before capture) and TIRF (channel Z offset 0), 001.
-        FocusOnDepth,
-        TIRF,
     }
 
     /// <remarks/>
@@ -534,15 +524,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         AbtPict,
         /// <remarks/>
         LiPict,
-        // The application icon resource (019 SerialComToolWindow looks it up by this name).
-        ICMApp,
-        // Resources the start-up (011) and the administration tool (005) look up by name (ToString), so
-        // they are names of their own, not other names of the resources above.
-        AlarmInfo,
-        WindowIcon,
-        SplashImage,
-        LicenceText,
-        AlarmDefineData,
     }
 
     /// <remarks/>
@@ -589,8 +570,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Well,
         /// <remarks/>
         Area,
-        /// <remarks/>
-        None,
     }
 
     /// <remarks/>
@@ -678,11 +657,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         CenterWell,
-        // Locations of their own the action components (001) name: OFF, within the area and before
-        // the first field.
+        // Locations of their own the action components (001) name: OFF and before the first field.
         OFF = 3,
-        WithinTheArea,
-        BeforeFirstField,
+        BeforeFirstField = 5,
     }
 
     /// <remarks/>
@@ -747,8 +724,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         SlideChamber,
         /// <remarks/>
         Dish60mm,
-        // A holder of one site (044).
-        OneSite = 7,
     }
 
         /// <remarks/>
@@ -830,8 +805,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// 常にデバイス補正値を焦点とする
         /// </summary>
         Nothing,
-        // A container whose AF detects the plate (001: AF is not run).
-        Plate,
     }
 
 
@@ -898,8 +871,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         Lamp,
-        /// <remarks/>
-        LD,
     }
 
     /// <remarks/>
@@ -935,7 +906,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         // with (Enum.ToString picks among equal values).
         FL,
         Fluorescence,
-        Fluorescent,
         DIC,
         HoloMonitor,
     }
@@ -966,8 +936,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <remarks/>
         Bilinear,
-        // No interpolation (044 flat-field correction).
-        None,
     }
 
     /// <remarks/>
@@ -987,8 +955,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         FixedArea,
         AnalyzedArea,
         InheritArea,
-        // The area is taken from a pre-measurement: the previous job's analysis (044 target search).
-        PreMeasurement,
     }
 
     /// <remarks/>
@@ -1142,15 +1108,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Sum,
         /// <remarks/>
         SUM = Sum,
-        ZStackImage, EachZImage, MIPImage, SumImage,
+        ZStackImage, MIPImage = 6, SumImage,
         ExistZSeries = 8,
         ForceToZ0 = 9,
         None = 10,
         SkipUsingScaleBarConfig = 11,
         TargetZ = 12,
-        // The raw slices and one slice (044 protocol provider; both shown as "Slice").
-        Raw = 13,
-        Slice = 14,
     }
 
     #region IGrainParamater

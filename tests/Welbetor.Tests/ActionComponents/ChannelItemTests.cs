@@ -27,10 +27,11 @@ namespace Welbetor.Tests
                 CameraSetting = new CameraSetting { Number = 1 },
                 LightSource = new LightSourceParameter { Type = LightSourceType.Laser, LightSourceIndex = laser, Power = 40, Target = new Laser { LightSourceIndex = laser, Name = "L" + laser } },
                 Emission = new EmissionFilterSetting { FilterWheelIndex = 1, FilterWheelPosition = wheelPosition },
+                ZParameter = new ZParameter(),
             };
         }
 
-        static void WithItem(System.Action<ActionItemCH, Cqv.DeviceFWExtended, FootPrintCursor> test)
+        internal static void WithItem(System.Action<ActionItemCH, Cqv.DeviceFWExtended, FootPrintCursor> test)
         {
             var remote = DeviceEmulatorSite.Open(out var port);
             try

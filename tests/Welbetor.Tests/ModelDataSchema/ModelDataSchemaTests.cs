@@ -51,7 +51,7 @@ namespace Welbetor.Tests
             {
                 ProtocolPath = new PathData() { Target = ETargetFolder.Absolute, Value = Path.Combine(dir, "M.xml") },
             };
-            job.UpdateProtocolOption.Mode = ProtocolUpdateMode.PreMeasurement;
+            job.UpdateProtocolOption.Mode = ProtocolUpdateMode.AnalyzedArea;
             job.UpdateProtocolOption.AnalyzedAreaParameter.AreaDeterminationMethod = AreaDeterminationMethod.GridPattern;
             job.SaveMeasurementDataParameter.PlateName = "Plate1";
             protocol.MeasurementJobSettingList.Add(job);
@@ -64,7 +64,7 @@ namespace Welbetor.Tests
             Assert.Equal(2, loaded.MeasurementJobSettingList.Count);
             var first = loaded.MeasurementJobSettingList[0];
             Assert.Equal(Path.Combine(dir, "M.xml"), MeasurementJobSetting.GetPath(first.ProtocolPath));
-            Assert.Equal(ProtocolUpdateMode.PreMeasurement, first.UpdateProtocolOption.Mode);
+            Assert.Equal(ProtocolUpdateMode.AnalyzedArea, first.UpdateProtocolOption.Mode);
             Assert.Equal(AreaDeterminationMethod.GridPattern, first.UpdateProtocolOption.AnalyzedAreaParameter.AreaDeterminationMethod);
             Assert.Equal("Plate1", first.SaveMeasurementDataParameter.PlateName);
             // A job without a protocol has no path, and its plate name is empty.

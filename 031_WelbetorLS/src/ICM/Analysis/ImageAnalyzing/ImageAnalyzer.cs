@@ -201,8 +201,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             ZTargetType zTarget = this.measurementProtocol.AnalysisProtocol.AnalysisSequenceSetting.ZTarget;
             switch (zTarget)
             {
-                case ZTargetType.EachZImage:
-                    // In each-Z mode the description comes from Z index 1. If that slice is
+                case ZTargetType.AllData:
+                    // For all Z slices the description comes from Z index 1. If that slice is
                     // missing, yCVImage stays null and the method throws below.
                     chYCVImg[measuredChannel].TryGetValue(1, out yCVImage);
                     // zCount is the number of Z slices the channel check requires. For MIP and sum

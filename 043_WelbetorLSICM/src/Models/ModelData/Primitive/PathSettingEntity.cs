@@ -12,9 +12,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Client, Server,
         // The targets the settings and providers name (SameFolder..Absolute as in Primitive/Enumerations.cs)
         SameFolder, System, User, Absolute, CommonAppData, Roaming, Both,
-        // The targets the instrument model (044) names: the all-users folder, the folder common to
-        // the protocol, and the experiment folder.
-        AllUsers, Common, ExperimentFolder,
+        // The targets the instrument model (044) names: the all-users folder and the experiment folder.
+        AllUsers, ExperimentFolder,
         // The target 051's CQ1 reader gives a container read from a measurement folder: no settings folder.
         None,
     }    

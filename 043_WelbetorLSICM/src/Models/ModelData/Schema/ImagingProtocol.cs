@@ -918,9 +918,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             }
             set
             {
-                // None is never stored; it maps to Area. Since the field starts as Area and is
-                // only written here, the key mode is always Area or another non-None value.
-                if (value == ESubItemKeyMode.None)
+                // DontSplit is never stored; it maps to Area. Since the field starts as Area and is
+                // only written here, the key mode is always Area or Well.
+                if (value == ESubItemKeyMode.DontSplit)
                 {
                     subItemKeyMode = ESubItemKeyMode.Area;
                 }

@@ -497,7 +497,7 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Controls
             bool isWritable = (this.ThumbnailChartViewModel != null && MeasurementContextViewModel.ProtocolStatus.Status == EProtocolStatus.Editable && MeasurementContextViewModel.HandlingProtocolStatus.Status == EHandlingProtocolStatus.Editable);
             // This also requires isWritable, so the method's result is true only when every
             // condition holds.
-            bool isMesuringWritable = (isWritable && MeasurementContextViewModel.MeasurementStatus.Status == EMeasurementStatus.MeasurementCompleted
+            bool isMesuringWritable = (isWritable && MeasurementContextViewModel.MeasurementStatus.Status == EMeasurementStatus.Idle
                 && this.ThumbnailChartViewModel.ThumbnailMode == Chart.ThumbnailMode.Histogram
                 && this.ThumbnailChartViewModel.FeatureDataBase is FeatureDBWithCPf
                 && this.ThumbnailChartViewModel.SelectedXColumnInfo != null
