@@ -109,7 +109,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 { ClassifierType.Filament, new FilamentClassifierInformation()},
                 { ClassifierType.PseudoCell, new PseudoCellInformation()},
                 { ClassifierType.PseudoMembrane, new PseudoMembraneInformation()},
-                { ClassifierType.Grid, new GridClassifierInformation()}
+                { ClassifierType.Grid, new GridClassifierInformation()},
+                { ClassifierType.Value, new ValueClassifierInformation()}
             };
 
         /// <summary>

@@ -1463,7 +1463,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             // 解析区分ごとに変換
             foreach (ClassifierType classifierType in Enum.GetValues(typeof(ClassifierType)))
             {
-                // UserDefined_2D/3D, LSTM_L2 and Value are named by callers, but no classifier
+                // UserDefined_2D/3D and LSTM_L2 are named by callers, but no classifier
                 // information stands for them in this build.
                 if (!ImageAnalyzingInformation.HasClassifierInformation(classifierType))
                 {
