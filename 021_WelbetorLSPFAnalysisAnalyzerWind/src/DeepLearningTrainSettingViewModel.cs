@@ -144,8 +144,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 this.StructureVibility = Visibility.Collapsed;
             }
 
-            // Single throws unless optimizerDic has exactly one AdaDelta entry.
-            SelectedOptimizerMenu = this.optimizerMenuList.Single(item => item.OptimizerType == DeepLearningOptimizerType.AdaDelta);
+            // Single throws unless optimizerDic has exactly one Stable entry.
+            SelectedOptimizerMenu = this.optimizerMenuList.Single(item => item.OptimizerType == DeepLearningOptimizerType.Stable);
 
             // Set after the menus, through the property, so it is rounded and kept at least as
             // large as the default saveTrigger of 500.

@@ -765,7 +765,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private bool HasInsideRecognitionArea()
         {
-            return (IsIntensity && IntensityArea != RecognitionArea.Outside) || (IsMorophology && MorophologyArea != RecognitionArea.Outside);
+            return (IsIntensity && IntensityArea != RecognitionArea.OneArea) || (IsMorophology && MorophologyArea != RecognitionArea.OneArea);
         }
 
         public unsafe void ClipImage(int x, int y, out YImage obj)

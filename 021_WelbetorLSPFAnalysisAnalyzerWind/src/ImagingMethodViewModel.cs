@@ -1374,8 +1374,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Grid, Pseudo and PseudoH are compared by their names against Info.MethodName.
             IsPseudoOrGrid = (Info.MethodName == AnalysisMethodName.Grid.ToString()
-                              || Info.MethodName == AnalysisMethodName.Pseudo.ToString()
-                              || Info.MethodName == AnalysisMethodName.PseudoH.ToString());
+                              || Info.MethodName == AnalysisMethodName.PseudoCell.ToString()
+                              || Info.MethodName == AnalysisMethodName.PseudoMembrane.ToString());
 
             foreach (var vm in sParam)
             {

@@ -195,8 +195,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 get
                 {
-                    // Weight maps are shown only for Train mode. Every other mode collapses them.
-                    if (this.trainSetting.DeepLearningTrainMode != DeepLearningTrainModeType.Train)
+                    // Weight maps are shown only for Segmentation mode. Every other mode collapses them.
+                    if (this.trainSetting.DeepLearningTrainMode != DeepLearningTrainModeType.Segmentation)
                     {
                         return Visibility.Collapsed;
                     }

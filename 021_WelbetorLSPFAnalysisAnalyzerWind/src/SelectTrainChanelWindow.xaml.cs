@@ -133,7 +133,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private static int GetMaxInputChannelNumber(DeepLearningTrainModeType type)
         {
             // Every mode currently returns 3.
-            if (type == DeepLearningTrainModeType.Train)
+            if (type == DeepLearningTrainModeType.Segmentation)
             {// train のときは chanel 数=3 固定（現処理では必要無い）
                 return 3;
             }

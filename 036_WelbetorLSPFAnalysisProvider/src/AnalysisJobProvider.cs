@@ -436,7 +436,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 // Only a result marked Done is reused; an interrupted or failed result always
                 // causes a full rerun.
                 if (metaDataFlag && mbFlag &&
-                    ResultType.Completed == measurementData.AnalysisData.Result.ResultInfo.Result)
+                    ResultType.Success == measurementData.AnalysisData.Result.ResultInfo.Result)
                 {
                     reuseAnalysisFolder = measurementData.AnalysisData.AnalysisFolder;
                 }
@@ -636,10 +636,10 @@ namespace Welbetor.LS.PFAnalysis.Provider
             bool isExeConvert = false;
             if (protocol.ChannelSetting != null)
             {
-                // Conversion runs if either the F target or the T target uses tiles. A protocol
+                // Conversion runs if the F target uses tiles or the T target registers. A protocol
                 // without a channel setting never converts.
                 if (FTargetEnum.Tile == protocol.ChannelSetting.FTarget ||
-                    TTargetEnum.Tile == protocol.ChannelSetting.TTarget)
+                    TTargetEnum.Registration == protocol.ChannelSetting.TTarget)
                 {
                     isExeConvert = true;
                 }

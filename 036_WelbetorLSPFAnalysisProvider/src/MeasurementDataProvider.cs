@@ -256,8 +256,8 @@ namespace Welbetor.LS.PFAnalysis.Provider
         }
         public static System.Collections.Generic.List<ImageInfo> GetImageInfoListFromMeasurementBlock(MeasurementBlock block, ChannelSetting chSetting, int col, int row, int? field, int? time, int? z, int? ch = null, string projection = "NotSpecified", int paramKey = 1)
         {
-            // Extended blocks pick their image list from the channel setting. Tile plus absolute
-            // time gives tile images for paramKey. Tile with another time target gives correction
+            // Extended blocks pick their image list from the channel setting. Tile with no time
+            // registration gives tile images for paramKey. Tile with registration gives correction
             // images for paramKey. Any other field target gives correction images with no
             // parameter key. Plain blocks ignore chSetting and paramKey.
             if (block is ExMeasurementBlock)
@@ -265,7 +265,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 ExMeasurementBlock exBlock = block as ExMeasurementBlock;
                 if (chSetting.FTarget == FTargetEnum.Tile)
                 {
-                    if (chSetting.TTarget == TTargetEnum.Absolute)
+                    if (chSetting.TTarget == TTargetEnum.None)
                     {
                         return new List<ImageInfo>(exBlock.GetTileImageInfoList(paramKey, col, row, field, time, z, ch, false));
                     }
@@ -617,9 +617,9 @@ namespace Welbetor.LS.PFAnalysis.Provider
             if (blockIndex > -1 && blockIndex < MeasurementBlockList.Count)
             {
                 // Uses the plain metadata block when resetting the protocol, when the setting is
-                // adjacent fields with absolute time, or when no extended metadata is open.
+                // single fields with no time registration, or when no extended metadata is open.
                 // Otherwise the extended block at the same index is used.
-                if (isResetProtocol || (chSetting.FTarget == FTargetEnum.Adjacent && chSetting.TTarget == TTargetEnum.Absolute)
+                if (isResetProtocol || (chSetting.FTarget == FTargetEnum.Single && chSetting.TTarget == TTargetEnum.None)
                     || ExSource == null)
                 {
                     ret = MeasurementBlockList[blockIndex];

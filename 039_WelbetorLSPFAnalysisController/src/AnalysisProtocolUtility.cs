@@ -1443,7 +1443,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         var detail = info.ParamValueAndInfos.SingleOrDefault(item => item.ParametaName == param.Name);
                         if (detail != null && detail.ValueInfo is AnalysisObjectValueInfo)
                         {
-                            if ((detail.ValueInfo as AnalysisObjectValueInfo).ObjectType == AnalysisObjectType.ImageSet)
+                            if ((detail.ValueInfo as AnalysisObjectValueInfo).ObjectType == AnalysisObjectType.Image)
                             {
                                 var valueParam = param as ValueData<string>;
                                 // Only image-set parameters that name a source channel by the

@@ -433,12 +433,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
         }
 
         /// <summary>
-        /// Field numbers are 1-based; in non-WELL mode a field is dropped if it is in the shared
+        /// Field numbers are 1-based; unless all fields are the target, a field is dropped if it is in the shared
         /// ignore list or in this well's own ignore list.
         /// </summary>
         internal static IEnumerable<int> GetFieldList(MeasurementWell well, AnalysisFields setting)
         {
-            if (setting.FieldTarget == FieldTargetType.WELL)
+            if (setting.FieldTarget == FieldTargetType.All)
             {
                 for (int i = 1; i <= well.FieldCount; i++)
                 {
@@ -597,7 +597,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     int imageCount = 0;
                     // Machine-learning methods hold a fixed image count set by the enabled feature
                     // groups; other methods hold three images per Z plane.
-                    if (name == AnalysisMethodName.MACHINE_LEARNING_ALG)
+                    if (name == AnalysisMethodName.MachineLearning)
                     {
                         MLParameter param = method.MLParameter;
                         if (param.IsMorophology)

@@ -53,7 +53,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 // A tile-analysis protocol is rejected when fields are chosen manually. However,
                 // the checks below reassign result with &&, and they overwrite message through
                 // their out parameters.
-                if(!parameter.MeasureParameter.IsAutoField && analysisProtocol.ChannelSetting.FTarget == FTargetEnum.TileID)
+                if(!parameter.MeasureParameter.IsAutoField && analysisProtocol.ChannelSetting.FTarget == FTargetEnum.Tile)
                 {
                     result = false;
                     message = error_tile_analysis_with_manual;
@@ -94,7 +94,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     if (nodeList.Contains(info.TargetObjectName))
                     {
                         // 領域特徴情報の場合
-                        if (info.FeatureType == AnalysisFeatureType.Region && info.GroupFunction is null)
+                        if (info.FeatureType == AnalysisFeatureType.CoordinateInWell && info.GroupFunction is null)
                         {
                             // 1ターゲットに1オブジェクトで領域座標の出力ありの場合
                             result = true;
@@ -126,7 +126,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 {
                     // For a one-to-one object, any feature except the region feature counts. For
                     // other objects, only grouped features count.
-                    if (nodeList.Contains(item.TargetObjectName)) { return item.FeatureType != AnalysisFeatureType.Region; }
+                    if (nodeList.Contains(item.TargetObjectName)) { return item.FeatureType != AnalysisFeatureType.CoordinateInWell; }
                     return item.GroupFunction.HasValue;
                 });
             }

@@ -678,7 +678,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         DeepLearningBox,
         DeepLearningTool,
         SelectOnRef,
-        MACHINE_LEARNING_ALG,
         ParentChildComponentData,
         TextureEnergyNTA,
         TextureEnergyMTA,
@@ -695,7 +694,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         PlotData,
         PlotRegion,
         PreAssemble,
-        Pseudo,
-        PseudoH,
     }
 }

@@ -25,6 +25,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         ImageBinaryWithRegion = Image + Binary + Region,
         Original = 1024,
         BackgroundCorrected = 2048,
-        ImageSet = 4096,
     }
 }

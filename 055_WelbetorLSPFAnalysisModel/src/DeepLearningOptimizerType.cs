@@ -15,6 +15,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         AdaGrad,
         Stable,
         VeryFast,
-        AdaDelta,
     }
 }

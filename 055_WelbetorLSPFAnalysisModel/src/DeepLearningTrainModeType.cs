@@ -17,7 +17,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// 検出(オブジェクト検出)
         /// </summary>
         Detection,
-        Train,
         QualityManagement,
         ZStacking,
         DeepImageResponse,

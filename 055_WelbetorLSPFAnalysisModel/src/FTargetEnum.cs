@@ -7,8 +7,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         Single = 0,
         Tile,
-        Adjacent = 2,
         NONE = 3,
-        TileID,
     }
 }

@@ -15,6 +15,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Selection,
         Is = 2,
         IsInclude,
-        WELL,
     }
 }

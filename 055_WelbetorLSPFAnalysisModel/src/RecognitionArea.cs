@@ -24,6 +24,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// Two areas with holes
         /// </summary>
         TwoAreasWithHole,
-        Outside,
     }
 }

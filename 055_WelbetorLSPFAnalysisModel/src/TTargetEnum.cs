@@ -7,7 +7,5 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         None,
         Registration,
-        Absolute = 2,
-        Tile = 3,
     }
 }

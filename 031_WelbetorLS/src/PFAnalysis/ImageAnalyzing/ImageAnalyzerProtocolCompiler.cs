@@ -1416,12 +1416,12 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             }
             else
             {
-                // Statistics-level columns use the gate name in place of the channel.
-                if (columnInfo.FeatureType == AnalysisFeatureType.StatisticsLevel && columnInfo.GroupFunction == null)
+                // Gate score columns use the gate name in place of the channel.
+                if (columnInfo.FeatureType == AnalysisFeatureType.GateScore && columnInfo.GroupFunction == null)
                 {
                     return columnInfo.SourceObject + columnInfo.FeatureType + columnInfo.GateName.ToString();
                 }
-                else if (columnInfo.FeatureType == AnalysisFeatureType.StatisticsLevel)
+                else if (columnInfo.FeatureType == AnalysisFeatureType.GateScore)
                 {
                     return columnInfo.SourceObject + columnInfo.FeatureType + columnInfo.GateName.ToString() + columnInfo.GroupFunction.ToString();
                 }
