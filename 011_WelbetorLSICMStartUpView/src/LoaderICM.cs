@@ -491,7 +491,10 @@ namespace Welbetor.LS.ICM.StartUpView
 
             MainViewModel.Current.ActionListMaker = al;
 
-            var analysisListMaker = new AnalysisListMaker() { CurrentMeasurement = appModel.Experiment.CurrentMeasurement };
+            // The live images reach the viewer through the preview data, which the analysis also reads.
+            var previewData = appModel.MeasurementContextViewModel.MeasurementPrevirewData;
+            previewData.LiveImageUpdated += MainViewModel.Current.ViewerViewModel.OnLiveImageUpdated;
+            var analysisListMaker = new AnalysisListMaker() { CurrentMeasurement = appModel.Experiment.CurrentMeasurement, PreviewData = previewData };
             MainViewModel.Current.AnalysisListMaker = analysisListMaker;
 
             // Startup stops before the main window is created when the display scaling check is
@@ -837,6 +840,8 @@ namespace Welbetor.LS.ICM.StartUpView
             var isAnalysisEnabled = false;      //Analysis項目が有効かどうか
 
             SwitchMaintenanceMenuVisibilityCommand.SetAnalysisDeploySetting(ref isMaintenanceVisible, ref isAnalysisEnabled);
+            MainViewModel.Current.MenuCommands.IsMaintenanceMenuVisible = isMaintenanceVisible;
+            MainViewModel.Current.MenuCommands.IsAnalysisEnabled = isAnalysisEnabled;
 
             //メニューを表示
             foreach (var regionAdjustView in MainViewModel.Current.ViewerViewModel.RegionAdjustViewModel.RegionItems)

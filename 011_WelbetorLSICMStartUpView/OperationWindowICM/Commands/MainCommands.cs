@@ -19,7 +19,8 @@ namespace Welbetor.LS.ICM.OperationWindowICM.Commands
         public ImageAcquisition ImageAcquisition { get; set; }
 
         /// <summary>
-        /// Ends the measurement's recording state: the measurement status returns to Idle.
+        /// Ends the measurement's recording state: the measurement status returns to Idle and the
+        /// protocol status tells of the reset (the stage position is read again before the next move).
         /// </summary>
         public RelayCommand<object> ResetMeasurementStatusCommand { get; }
 
@@ -36,6 +37,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.Commands
             if (context != null)
             {
                 context.MeasurementStatus.Status = EMeasurementStatus.Idle;
+                context.ProtocolStatus.Status = EProtocolStatus.ResetMeasurementStatus;
             }
         }
     }

@@ -42,6 +42,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             {
                 this.appModel = value;
                 this.TimelapsConditionViewModel.MeasurementSettingAlias = new AliasObject<ImagingProtocol>() { TargetObjectProvider = value };
+                this.InitializeZLimits(value.MeasurementContextViewModel);
             }
         }
 
@@ -139,6 +140,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         /// </summary>
         public void TerminateProcess()
         {
+            this.RobotServiceHost?.Close();
             this.ConnectionManagerViewModel.Source?.PortClose();
             if (Application.Current != null)
             {
@@ -147,11 +149,26 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         }
 
         /// <summary>
-        /// Brings the main window, shown just before, to the front.
+        /// Brings the main window, shown just before, to the front and, unless the program is a
+        /// viewer only (/OFF), connects to the devices and starts the external control. A failed
+        /// connection is logged; the connect command tries again.
         /// </summary>
         public void ShowInitialWindow()
         {
             WindowManager.Current.MainWindow?.Activate();
+            if (this.IsOffLineViewerMode)
+            {
+                return;
+            }
+            try
+            {
+                this.Connect();
+            }
+            catch (Exception ex)
+            {
+                Provider.Current.WriteLog(new HandledException() { Information = "Failed to connect to the devices.", InnerException = ex });
+            }
+            this.StartExternalControl();
         }
     }
 }

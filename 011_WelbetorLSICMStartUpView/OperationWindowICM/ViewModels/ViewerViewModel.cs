@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight;
+using Welbetor.LS.ICM.Model.Models;
 
 namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
 {
@@ -8,7 +9,27 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
     /// </summary>
     public class ViewerViewModel : ViewModelBase
     {
+        private object liveImage;
+
         public RegionAdjustViewModel RegionAdjustViewModel { get; } = new RegionAdjustViewModel();
+
+        /// <summary>The latest image the acquisition handed on (a frozen bitmap, shown by the view).</summary>
+        public object LiveImage
+        {
+            get { return this.liveImage; }
+            private set { this.liveImage = value; this.RaisePropertyChanged(nameof(LiveImage)); }
+        }
+
+        /// <summary>
+        /// The preview data's live images (MeasurementPrevirewData.LiveImageUpdated) arrive here, on
+        /// the deliverer's worker thread, and are shown in grey scale with the contrast of their channel.
+        /// </summary>
+        public void OnLiveImageUpdated(object sender, ImageUpdateEventArg e)
+        {
+            var bitmap = e.Image.ToGrayScaledBitmap();
+            bitmap.Freeze();
+            this.LiveImage = bitmap;
+        }
     }
 
     public class RegionAdjustViewModel : ViewModelBase

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using Welbetor.LS.ICM.Util;
 using System.ServiceModel.Description;
 using Welbetor.LS.ICM.Util.IPC;
+using Welbetor.LS.ICM.Util.Service;
 
 namespace Welbetor.LS.ICM.Model.Models.Robot
 {
@@ -31,9 +32,11 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             // With no address given, a GUID path keeps each instance's pipe separate.
             this.PipeAddress = string.IsNullOrEmpty(internalAddr) ? "net.pipe://localhost/" + Guid.NewGuid().ToString() : internalAddr;
             this.host = new ServiceHost(typeof(SilaInternalDeviceService));
+            // The binding follows the address, as the external controller's link to this host
+            // picks it (net.pipe here; net.tcp where no named pipes are served).
             this.host.AddServiceEndpoint(
                 typeof(IInternalCommandService),
-                new NetNamedPipeBinding(NetNamedPipeSecurityMode.None),
+                BindingCreator.Create(this.PipeAddress.StartsWith("net.pipe:") ? BindingCreator.BindingMode.NetNamedPipe : BindingCreator.BindingMode.Tcp),
                 this.PipeAddress);
         }
 

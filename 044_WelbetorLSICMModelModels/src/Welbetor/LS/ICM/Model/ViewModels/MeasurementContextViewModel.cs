@@ -46,6 +46,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels
             this.source = source;
             // The holder and its adapter are attached together (AttachmentProvider.SetAttachment).
             source.LoadedAttachment.AttachedAttachmentAndAddtionalAttachment += () => { AttachmentAttached(this, EventArgs.Empty); AdditionalAttachmentAttached(this, EventArgs.Empty); };
+            source.LoadedCollectionAttachment.SelectedAttachmentChanged += (sender, e) => CollectionAttachmentAttached(this, EventArgs.Empty);
         }
 
         public MeasurementContext Source
@@ -112,14 +113,45 @@ namespace Welbetor.LS.ICM.Model.ViewModels
             get { return source.LoadedCollectionAttachment; }
         }
 
+        /// <summary>The sample container on the stage; a new one invalidates the autofocus parameters.</summary>
         public SampleContainer SelectedSampleContainer
         {
             get { return source.SelectedSampleContainer; }
+            set
+            {
+                source.SelectedSampleContainer = value;
+                HasAFSampleContainerConditionChanged = true;
+                SampleContainerSelected(this, value);
+                RaisePropertyChanged(nameof(SelectedSampleContainer));
+            }
         }
 
         public HandlingSampleContainer SelectedCollectionSampleContainer
         {
             get { return source.SelectedCollectionSampleContainer; }
+            set
+            {
+                source.SelectedCollectionSampleContainer = value;
+                CollectionSampleContainerSelected(this, EventArgs.Empty);
+                RaisePropertyChanged(nameof(SelectedCollectionSampleContainer));
+            }
+        }
+
+        private Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.CoverDoorPosition incubatorDoorPosition;
+
+        /// <summary>Position of the incubator door (SS2000) as last read from the device.</summary>
+        public Welbetor.LS.ICM.Devices.DeviceInterface.SS2K.CoverDoorPosition IncubatorDoorPosition
+        {
+            get { return incubatorDoorPosition; }
+            set
+            {
+                var old = incubatorDoorPosition;
+                incubatorDoorPosition = value;
+                if (old != value)
+                {
+                    IncubatorDoorPositionChanged(old, value);
+                }
+            }
         }
 
         public EGasketType CoverGlassChamberGasketType { get; set; }

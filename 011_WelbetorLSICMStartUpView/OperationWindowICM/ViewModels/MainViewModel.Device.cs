@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalaSoft.MvvmLight.CommandWpf;
+using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
+using Welbetor.LS.ICM.FrameWorkService;
+using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Models.ModelData.Primitive;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+
+namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
+{
+    /// <summary>
+    /// The device jobs of the main window: the connection to the device set, the environment
+    /// control, the sample container and attachment on the stage, and the Z limits they give.
+    /// </summary>
+    public partial class MainViewModel
+    {
+        private RelayCommand connectCommand;
+        private RelayCommand setEnvironmentCommand;
+
+        /// <summary>Viewer only (/OFF): the program does not connect to the devices.</summary>
+        public bool IsOffLineViewerMode
+        {
+            get { return this.AppModel?.SettingProvider.User.OtherUserParameters.IsOffLineViewerMode ?? false; }
+        }
+
+        public bool IsConnected
+        {
+            get { return this.MeasurementContextViewModel?.EcquipmentStatus.Status == EEcquipmentStatus.Connected; }
+        }
+
+        /// <summary>
+        /// Connects to the device set on the serial port of the system setting (/COM overrides it; the
+        /// user setting's dummy devices take the emulated port), initializes the devices and gives the
+        /// channels their cameras.
+        /// </summary>
+        public RelayCommand ConnectCommand
+        {
+            get
+            {
+                return this.connectCommand ?? (this.connectCommand = new RelayCommand(this.Connect, () => !this.IsOffLineViewerMode && !this.IsConnected));
+            }
+        }
+
+        private void Connect()
+        {
+            var settings = this.AppModel.SettingProvider;
+            var equipment = this.AppModel.EquipmentProvider;
+            var serial = settings.System.SerialCommunication;
+            this.ConnectionManagerViewModel.Source.InitSerialDevice(settings.User.DebugParameter.UseDummySerialDevices, serial.SerialPort, serial.BaudRate, equipment);
+            this.ActionListMaker.MakeInitializeDevice(equipment, equipment.OptionUnits.IsTemperatureControlUnit, false).Exec();
+
+            var context = this.MeasurementContextViewModel;
+            context.EcquipmentStatus.Status = EEcquipmentStatus.Connected;
+            var state = this.ConnectionManagerViewModel.Source.GetSystemStatus();
+            if (state.HasValue)
+            {
+                context.EquipmentSystemState.Status = state.Value;
+            }
+            if (this.HandlingDeviceManager != null)
+            {
+                context.IncubatorDoorPosition = this.HandlingDeviceManager.CoverDoor.GetPosition(CoverDoorCh.Incubator);
+            }
+            CameraAssignManager.Current.AssignCameraToEachChannel(null);
+        }
+
+        /// <summary>The environment controller of the protocol's cover, attachment and table, on the connected devices.</summary>
+        public IEnvironmentController EnvironmentController { get; private set; }
+
+        /// <summary>
+        /// Sets the temperature and the CO2 of the current protocol's environment setting on the
+        /// devices (on the open link).
+        /// </summary>
+        public RelayCommand SetEnvironmentCommand
+        {
+            get
+            {
+                return this.setEnvironmentCommand ?? (this.setEnvironmentCommand = new RelayCommand(this.SetEnvironment, () => this.ConnectionManagerViewModel.Source?.IsOpened == true));
+            }
+        }
+
+        private void SetEnvironment()
+        {
+            var controller = this.GetEnvironmentController();
+            var environment = this.ProtocolProvider.MeasurementProtocol.MeasurementTarget.EnvironmentSetting;
+            var temperature = environment.TemperatureControlParameter;
+            if (temperature.DoControl)
+            {
+                controller.SetTemperature((float)temperature.TargetValue);
+            }
+            this.ActionListMaker.MakeActionListTemperature(temperature.DoControl).Exec();
+
+            var co2 = environment.Co2ControlParameter;
+            if (co2 != null && co2.DoCo2Control)
+            {
+                var concentration = controller.GetControlConcentration_pct((int)co2.GasflowValue, (double)co2.TargetCO2Value);
+                this.ActionListMaker.MakeSetCO2Gasflow((int)co2.GasflowValue, (float)concentration).Exec();
+            }
+        }
+
+        private IEnvironmentController GetEnvironmentController()
+        {
+            if (this.EnvironmentController != null)
+            {
+                return this.EnvironmentController;
+            }
+            var info = this.ProtocolProvider.Imaging.EnvironmentProtocol.EnvironmentControlInfo;
+            var result = EnvironmentControllerProvidor.Instace.GetController(new EnvironmentControllerGetterArgments
+            {
+                CoverType = info.CoverType,
+                AttachmentType = info.AttachmentType,
+                EnvironmentControlTableType = info.EnvironmentControlTableType,
+            });
+            if (result.HasError || result.HasWarning)
+            {
+                Provider.Current.WriteLog(new OperationLog { Information = result.Message });
+            }
+            var controller = result.Controller;
+            controller.TemperatureControllerDevice = this.DeviceManager.DeviceTemperatureControl2;
+            controller.UtilityDevice = this.DeviceManager.DeviceUtility;
+            if (this.ExtendedDeviceManager != null)
+            {
+                controller.TemperatureControlHeater = this.ExtendedDeviceManager.DeviceTemperatureControlHeater;
+                controller.TemperatureControlBoard = this.ExtendedDeviceManager.DeviceTemperatureControlBoard;
+                controller.TemperatureContorolSensor = this.ExtendedDeviceManager.DeviceTemperatureContorolSensor;
+            }
+            return this.EnvironmentController = controller;
+        }
+
+        /// <summary>The sample containers of the system and the user, for the choice on the stage.</summary>
+        public IEnumerable<SampleContainer> SampleContainers
+        {
+            get
+            {
+                var containers = this.AppModel.EquipmentProvider.ContainersInformation;
+                return containers.WellPlates.Cast<SampleContainer>().Concat(containers.Dishes).Concat(containers.Dish60mms)
+                    .Concat(containers.PreparedSlides).Concat(containers.CoverGlassChambers);
+            }
+        }
+
+        /// <summary>The holder on the stage; the attachment provider tells the context, which tells the protocol.</summary>
+        public Attachment SelectedAttachment
+        {
+            get { return this.MeasurementContextViewModel?.AttachmentProvider.Attachment; }
+            set { this.MeasurementContextViewModel.AttachmentProvider.SetAttachment(value, null); }
+        }
+
+        /// <summary>
+        /// The Z limits of the measurement for the lens on the revolver, the attachment and the sample
+        /// container, within the Z motor's top limit for them.
+        /// </summary>
+        private void InitializeZLimits(Model.ViewModels.MeasurementContextViewModel context)
+        {
+            Func<LensMovingRangeCalculator> calculator = () => new LensMovingRangeCalculator
+            {
+                ZMotorTopLimitOnAF = this.AppModel.EquipmentProvider.GetZMotorTopLimitOnAF(context.AttachmentProvider, context.SelectedSampleContainer),
+            };
+            Func<ObjectiveLens> lens = () => this.DeviceManager.MSRevolverModel.CurrentObjectiveLens;
+            Position range, minimumOffset;
+            context.GetZ0PosMOrg = () => calculator().GetBottomMOrg(lens(), context.AttachmentProvider, context.SelectedSampleContainer);
+            context.GetAfSerchTopLimitMOrg = () => calculator().GetAFTopLimMOrg(lens(), context.AttachmentProvider, context.SelectedSampleContainer, out range, out minimumOffset);
+            context.GetLensTopLimitMOrg = () => calculator().GetTopMOrg(lens(), context.AttachmentProvider, context.SelectedSampleContainer, out range, null);
+        }
+    }
+}

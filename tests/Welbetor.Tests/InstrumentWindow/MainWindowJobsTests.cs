@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Welbetor.LS.ICM.ActionList.ActionListMaker;
+using Welbetor.LS.ICM.Devices.DeviceInterface;
+using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.IRobotService;
+using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Model.Models.ECParam;
+using Welbetor.LS.ICM.Model.Models.R104;
+using Welbetor.LS.ICM.Model.Models.Robot;
+using Welbetor.LS.ICM.Model.Primitive;
+using Welbetor.LS.ICM.Models.ModelData.Primitive;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.OperationWindowICM.ViewModels;
+using Welbetor.LS.ICM.StartUpView;
+using Welbetor.LS.ICM.Util;
+using Welbetor.LS.ICM.Util.Service;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The instrument program's main window starts its jobs through MainViewModel's commands, joined
+    /// as LoaderICM joins them, on the emulated serial port and the dummy camera. Mono has no WPF:
+    /// the connect stops where the device list maker (its message box) and the status manager (its
+    /// dispatcher) begin, so what the link and the devices do before that is checked; the live view,
+    /// the snap and the measurement set statuses and load the preview data and image descriptions,
+    /// which hold WPF types, so they run on Windows only.
+    /// </summary>
+    public class MainWindowJobsTests : DeviceManagerSite
+    {
+        static readonly object LoggerReady = FrameWorkServiceTests.Fw;
+
+        /// <summary>The start's joins from the settings folder to MainViewModel.Current, with the arguments given.</summary>
+        MainViewModel Start(EquipmentConfiguration config, params string[] args)
+        {
+            Saved(config);
+            StartUpLoaderTests.WriteFirstStartFolder();
+            var appModel = new AppModel();
+            appModel.LoadSettingFromFile();
+            typeof(LoaderICM).GetMethod("SetArgumentValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { CQ1ArgumentsManagerCreator.Create().ReadArguments(args), appModel });
+            CameraAssignManager.Current.UseDummyCamera = true;
+            CameraAssignManager.Current.LoadCameraParameterList();
+            CameraAssignManager.Current.GetCurrentMeasurementSettingDelig = () => appModel.Experiment.CurrentImagingProtocol;
+            appModel.CreateDefaultExperiment(Experiment.DependExperimentFolder(appModel.SettingProvider.User.UserFolderInfo.RootPath));
+            // The default protocol, with a channel made here: the default channels' view settings
+            // hold WPF colours.
+            var imaging = new ImagingProtocol { ChannelList = new ChannelList() };
+            imaging.ChannelList.Add(new Channel
+            {
+                Number = 1, IsEnabled = true, Method = MethodType.EpiFluorescence, CameraSetting = new CameraSetting { Number = 1 },
+                LightSource = new LightSourceParameter { Type = LightSourceType.Laser, LightSourceIndex = 1, Power = 40, Target = new Laser { LightSourceIndex = 1, Name = "L1" } },
+                Emission = new EmissionFilterSetting { FilterWheelIndex = 1, FilterWheelPosition = 2 }, ZParameter = new ZParameter(),
+            });
+            imaging.AcquisitionSetting = new AcquisitionSetting(AcquisitionMode.ContinuousImaging, imaging.ChannelList, config.CameraPortInfos.Count);
+            imaging.ObjectiveList.Add(config.ObjectiveLenses.First());
+            // AppModel.OnMeasurementSettingUpdated's ProtocolProvider.SetProtocol, but for the
+            // default analysis protocol (WPF colours): the imaging side takes the protocol.
+            var protocol = new MeasurementProtocol
+            {
+                MeasurementTarget = new MeasurementTarget
+                {
+                    EnvironmentSetting = new EnvironmentSetting
+                    {
+                        XYStageControlParameter = new XYStageControlParameter { MoveMode = 3 },
+                        TemperatureControlParameter = new TemperatureControlParameter { DoControl = true, TargetValue = 37 },
+                    },
+                },
+                ImagingProtocol = imaging, PostProcessList = new PostProcessList(), IsValid = true,
+            };
+            appModel.Experiment.CurrentProtocol.MeasurementProtocol = protocol;
+            appModel.Experiment.CurrentProtocol.Imaging.SetProtocol(protocol, config);
+            appModel.Experiment.CurrentMeasurement.MeasurementContext = appModel.MeasurementContextViewModel.Source;
+
+            var deviceManager = DeviceManagerFactory.Create(appModel.EquipmentProvider);
+            deviceManager.InitDeviceModelObjects(appModel.EquipmentProvider.Config);
+            deviceManager.InitDeviceModelStage(appModel.EquipmentProvider.Config, appModel.SettingProvider.System.AutoFocusRetryParameter);
+            var connectionManager = new ConnectionManager(deviceManager, HandlingDeviceManagerFactory.Create(appModel.EquipmentProvider), deviceManager as IExtendedDeviceManageable);
+            this.Cleanup.Add(() => { connectionManager.DisconnectOtherDevices(); connectionManager.PortClose(); });
+
+            var main = MainViewModel.Current;
+            main.ConnectionManagerViewModel.Source = connectionManager;
+            main.InitializeHandlingDeviceAccessor(appModel.EquipmentProvider, connectionManager);
+            main.DeviceManager = deviceManager;
+            main.ExtendedDeviceManager = deviceManager as IExtendedDeviceManageable;
+            main.AppModel = appModel;
+            main.MainCommands.ImageAcquisition = new ImageAcquisition(appModel.MeasurementContextViewModel, appModel.Experiment, appModel.SettingProvider, appModel.EquipmentProvider);
+            this.Cleanup.Insert(0, main.MainCommands.ImageAcquisition.Dispose);
+            main.ActionListMaker = new ActionListMaker(deviceManager, new AliasObject<ProtocolProvider>() { TargetObjectProvider = appModel }, appModel.Experiment,
+                new AliasObject<Channel>() { TargetObjectProvider = deviceManager.SelectedChannelModel },
+                appModel.SettingProvider, appModel.MeasurementContextViewModel, appModel.EquipmentProvider) { ImageAquisition = main.MainCommands.ImageAcquisition };
+            main.AnalysisListMaker = new AnalysisListMaker() { CurrentMeasurement = appModel.Experiment.CurrentMeasurement };
+            return main;
+        }
+
+        [Fact]
+        public void Connect_OpensTheLinkOnTheSettingsPortAndBuildsTheDevices_AndOffLineDoesNot()
+        {
+            var offline = Start(EquipmentConfiguration.GenDefaultICM(), "/OFF");
+            Assert.True(offline.IsOffLineViewerMode);
+            Assert.False(offline.ConnectCommand.CanExecute(null));
+
+            var main = Start(EquipmentConfiguration.GenDefaultICM(), "/COM", "COM7");
+            Assert.True(main.ConnectCommand.CanExecute(null));
+            // (Mono: the device initialization list's maker names WPF's message box.)
+            Record.Exception(() => main.ConnectCommand.Execute(null));
+
+            // The user setting's dummy devices put the emulated port in place of /COM's.
+            var link = main.DeviceManager.RemoteDevice;
+            Assert.True(main.ConnectionManagerViewModel.Source.IsOpened);
+            Assert.IsType<TestSiteEmulatedSerialPort>(link.SerialClient.PortObj);
+            Assert.Equal("CQ1", link.SerialClient.Peer);
+            Assert.NotNull(main.DeviceManager.DeviceStage);
+        }
+
+        [Fact]
+        public void SetEnvironment_SendsTheProtocolsTemperatureToTheEmulatedHeater()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultCQV());
+            // The temperature table of the protocol's cover, attachment and table type: heater 1
+            // runs 0.5 degree above the setting.
+            var info = main.ProtocolProvider.Imaging.EnvironmentProtocol.EnvironmentControlInfo;
+            var param = EnvironmentControlParameter.GenDefault();
+            param.CoverType = info.CoverType;
+            param.AttachmentType = info.AttachmentType;
+            param.EnvironmentControlTableType = info.EnvironmentControlTableType;
+            var table = param.TemperatureTableList.Single();
+            table.TemperatureControllerBoard.PIDControllers.RemoveAll(p => p.DeviceType == EPIDControlDeviceType.SSR);
+            table.TemperatureControllerBoard.PIDControllers.First(p => p.DeviceType == EPIDControlDeviceType.DA && p.Ch == 1).ControlOn = 1;
+            var calc = new TargetTemperatureCalculator { DeviceType = EPIDControlDeviceType.DA, Ch = 1 };
+            calc.TemperatureFormulaList.Add(new TemperatureFormula { TemperatureRangeLow_degree = 0, TemperatureRangeHigh_degree = 100, Expression = "x => x + 0.5" });
+            table.TargetTemperatureCalculatorList.Add(calc);
+            table.SampleTemperatureEstimatorList.Add(new SampleTemperatureEstimator { DeviceType = EPIDControlDeviceType.DA, Ch = 1, Expression = "(s, c) => s + c" });
+            var folder = Path.Combine(FolderUtil.GetUserSettingFolder(), "EnvironmentController");
+            EnvironmentControlParameterIO.Save(param, Path.Combine(folder, "Table.xml"));
+            EnvironmentControllerProvidor.Instace.WorkingDirectory = new DirectoryInfo(folder);
+            this.Cleanup.Add(() => EnvironmentControllerProvidor.Instace.WorkingDirectory = null);
+
+            Assert.False(main.SetEnvironmentCommand.CanExecute(null));
+            Record.Exception(() => main.ConnectCommand.Execute(null));
+            var port = Emulator(main.DeviceManager.RemoteDevice);
+            var writes = new List<string>();
+            foreach (var key in new[] { "TC_HTRTRGTTEMP,1", "TC_HTRCTRLON,1" })
+            {
+                port.EmurateParams.CommandDictionary[key] = new CmdResAct(key, (values, command) => { lock (writes) writes.Add(key + "=" + values[2]); return true; });
+            }
+            Reply(port, "TC_OFFSETTEMP,1", "1.5");
+
+            main.SetEnvironmentCommand.Execute(null);
+
+            Assert.Equal(new[] { "TC_HTRTRGTTEMP,1=37.5", "TC_HTRCTRLON,1=1" }, writes);
+        }
+
+        [Fact]
+        public void ExternalControl_HostsTheInternalRobotServiceAtTheAddressOfExtCtrl()
+        {
+            // The external controller restarts the program with its process id and the address of
+            // its link (here a process of the test's own, and net.tcp: Mono's WCF has no pipes).
+            var previousMain = VersionInfoCollecter.MainAssembly;
+            VersionInfoCollecter.MainAssembly = typeof(LoaderICM).Assembly;
+            this.Cleanup.Add(() => VersionInfoCollecter.MainAssembly = previousMain);
+            using (var controller = Process.Start(new ProcessStartInfo("sleep", "60") { UseShellExecute = false }))
+            {
+                var id = controller.Id;
+                this.Cleanup.Add(() => { try { Process.GetProcessById(id).Kill(); } catch (ArgumentException) { } });
+                const string address = "net.tcp://127.0.0.1:18795/Internal";
+                var main = Start(EquipmentConfiguration.GenDefaultICM(), "/EXTCTRL", controller.Id.ToString(), address);
+                var setting = main.AppModel.SettingProvider.System.ExternalControlSetting;
+                setting.ServiceURI = "http://127.0.0.1:18796/SiLA";
+
+                GrabberServiceLinkTests.OnOwnThread(() =>
+                {
+                    main.StartExternalControl();
+                    try
+                    {
+                        Exception error = null;
+                        using (var proxy = new ServiceProxyManager<IInternalCommandService> { Address = address, BindingMode = BindingCreator.BindingMode.Tcp, ErrorAct = e => error = e })
+                        {
+                            proxy.Connect();
+                            var answer = proxy.ServiceProxy.GetStatus(1, out var deviceId, out var state, out var subStates, out var locked, out var pmsId, out var time);
+                            Assert.Null(error);
+                            Assert.Equal((int)ReturnCodes.Success, answer.returnCode);
+                            proxy.AbortServiceProxy();
+                        }
+                    }
+                    finally
+                    {
+                        main.RobotServiceHost.Close();
+                    }
+                });
+                // Closing the host ends the external controller it joined.
+                Assert.True(controller.WaitForExit(5000));
+            }
+        }
+
+        [Fact]
+        public void ContainerAndAttachmentChoices_AreToldByTheContext()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultICM());
+            var context = main.MeasurementContextViewModel;
+            var told = new List<string>();
+            context.AttachmentAttached += (s, e) => told.Add("attachment " + context.AttachmentProvider.Attachment.ProductInformation.Name);
+            context.SampleContainerSelected += (s, container) => told.Add("container " + container.FileInformation.Name);
+            context.CollectionAttachmentAttached += (s, e) => told.Add("collection attachment");
+            context.CollectionSampleContainerSelected += (s, e) => told.Add("collection container");
+            context.IncubatorDoorPositionChanged += (from, to) => told.Add("door " + from + ">" + to);
+
+            var holder = Attachment.GenDefault_MicroplateR1();
+            main.SelectedAttachment = holder;
+            var plate = main.SampleContainers.OfType<Microplate>().First();
+            context.HasAFSampleContainerConditionChanged = false;
+            context.SelectedSampleContainer = plate;
+            context.CollectionAttachmentProvider.SelectedAttachment = null;
+            context.SelectedCollectionSampleContainer = null;
+            var door = context.IncubatorDoorPosition;
+            context.IncubatorDoorPosition = door;
+            context.IncubatorDoorPosition = door + 1;
+
+            Assert.Equal(new[]
+            {
+                "attachment " + holder.ProductInformation.Name, "container " + plate.FileInformation.Name,
+                "collection attachment", "collection container", "door " + door + ">" + (door + 1),
+            }, told);
+            Assert.Same(plate, context.Source.SelectedSampleContainer);
+            // A new container makes the autofocus parameters sent before invalid.
+            Assert.True(context.HasAFSampleContainerConditionChanged);
+        }
+    }
+}
