@@ -178,11 +178,35 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 ? this.ActionListMaker.MakeSequenceCHFirstPriority(ERecordingMode.Rec, recorder.IsStopActionCompositeFunc)
                 : this.ActionListMaker.MakeSequenceZFirstPriority(ERecordingMode.Rec, true, false, null, recorder.IsStopActionCompositeFunc);
 
-            var cursor = context.FootPrintCursor;
-            cursor.InitToFirst();
-            cursor.T_Count = timelapse.SelectedIteration;
             recorder.Interval = timelapse.Interval;
-            recorder.TimelapsJobs = Enumerable.Range(1, timelapse.SelectedIteration).Select(t =>
+            recorder.TimelapsJobs = this.MakeTimePointJobs(list, timelapse.SelectedIteration);
+
+            bool failed = false;
+            recorder.JobFailed += (sender, e) =>
+            {
+                failed = true;
+                Provider.Current.WriteLog(new HandledException { Information = "The measurement failed.", InnerException = e.InternalException });
+                this.StopRecording();
+            };
+            recorder.Completed += (sender, e) => this.EndMeasurement(!failed, failed, analysis);
+            recorder.StopCompleted += (sender, e) => this.EndMeasurement(false, failed, analysis);
+            this.Recorder = recorder;
+            recorder.StartMeasurement();
+        }
+
+        /// <summary>
+        /// One job per time point: it counts the time point on the foot print cursor and in the
+        /// measurement context, runs the list from its first well, one well at a time, and waits for
+        /// the images to be handed on.
+        /// </summary>
+        public List<Job> MakeTimePointJobs(ActionComposite list, int timePoints)
+        {
+            var cursor = this.MeasurementContextViewModel.FootPrintCursor;
+            var record = this.AppModel.Experiment.CurrentMeasurement.MeasurementContext;
+            var acquisition = this.ImageAcquisition;
+            cursor.InitToFirst();
+            cursor.T_Count = timePoints;
+            return Enumerable.Range(1, timePoints).Select(t =>
             {
                 var job = new Job
                 {
@@ -199,18 +223,6 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 job.AfterActs.Add(j => acquisition.WaitTaskCompletion());
                 return job;
             }).ToList();
-
-            bool failed = false;
-            recorder.JobFailed += (sender, e) =>
-            {
-                failed = true;
-                Provider.Current.WriteLog(new HandledException { Information = "The measurement failed.", InnerException = e.InternalException });
-                this.StopRecording();
-            };
-            recorder.Completed += (sender, e) => this.EndMeasurement(!failed, failed, analysis);
-            recorder.StopCompleted += (sender, e) => this.EndMeasurement(false, failed, analysis);
-            this.Recorder = recorder;
-            recorder.StartMeasurement();
         }
 
         private void EndMeasurement(bool completed, bool failed, Action<Action> analysis)

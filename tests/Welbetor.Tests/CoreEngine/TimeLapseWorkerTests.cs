@@ -25,7 +25,7 @@ namespace Welbetor.Tests
         /// run on the thread that started it, which runs a dispatcher loop until the worker
         /// completes (Mono's DispatcherSynchronizationContext cannot be made).
         /// </summary>
-        static void Run(TimeLapseWorker worker, params Job[] jobs)
+        internal static void Run(TimeLapseWorker worker, params Job[] jobs)
         {
             var dispatcher = Dispatcher.CurrentDispatcher;
             var frame = new DispatcherFrame();

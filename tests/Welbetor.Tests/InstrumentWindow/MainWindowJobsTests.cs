@@ -6,6 +6,7 @@ using System.Linq;
 using Welbetor.LS.ICM.ActionList.ActionListMaker;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.IRobotService;
 using Welbetor.LS.ICM.Model.Models;
@@ -28,8 +29,9 @@ namespace Welbetor.Tests
     /// as LoaderICM joins them, on the emulated serial port and the dummy camera. Mono has no WPF:
     /// the connect stops where the device list maker (its message box) and the status manager (its
     /// dispatcher) begin, so what the link and the devices do before that is checked; the live view,
-    /// the snap and the measurement set statuses and load the preview data and image descriptions,
-    /// which hold WPF types, so they run on Windows only.
+    /// the snap and the measurement's start and end set statuses and load the preview data and image
+    /// descriptions, which hold WPF types, so they run on Windows only: the measurement's time points
+    /// are run here on the time-lapse worker.
     /// </summary>
     public class MainWindowJobsTests : DeviceManagerSite
     {
@@ -40,6 +42,17 @@ namespace Welbetor.Tests
         {
             Saved(config);
             StartUpLoaderTests.WriteFirstStartFolder();
+            // The settings put the stage directions and resolutions into the wrappers' statics.
+            bool reverseX = FieldStageWrap.IsReverseXOffset, reverseY = FieldStageWrap.IsReverseYOffset;
+            decimal xyResolution = FieldStageWrap.MicronParPulse, zResolution = ZPositionMotorWrap.MicronParPulse;
+            this.Cleanup.Add(() =>
+            {
+                FieldStageWrap.IsReverseXOffset = reverseX;
+                FieldStageWrap.IsReverseYOffset = reverseY;
+                FieldStageWrap.MicronParPulse = xyResolution;
+                ZPositionMotorWrap.MicronParPulse = zResolution;
+                ZPositionMotorWrap.CurrentObjectiveLensDevice = null;
+            });
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();
             typeof(LoaderICM).GetMethod("SetArgumentValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
@@ -116,6 +129,44 @@ namespace Welbetor.Tests
             Assert.IsType<TestSiteEmulatedSerialPort>(link.SerialClient.PortObj);
             Assert.Equal("CQ1", link.SerialClient.Peer);
             Assert.NotNull(main.DeviceManager.DeviceStage);
+        }
+
+        [Fact]
+        public void TwoTimePoints_EachRunTheWellsFromTheFirstAndCountTheTimePoint()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultCQV());
+            Record.Exception(() => main.ConnectCommand.Execute(null));
+            // The emulated machine has the CSU disk refuge (board 7, axis 2), which every exposure sets.
+            ((ICMEmurateParamsViewModel)Emulator(main.DeviceManager.RemoteDevice).EmurateParams).CQVEnumParams.MotorCommandDic[Tuple.Create(MotorBoardID.Board7, AxisNum.Axis2)]
+                = new Welbetor.LS.ICM.Devices.DevicesCommunication.CQV.MotorCommandEmulator();
+            var context = main.MeasurementContextViewModel;
+            main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
+            context.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First();
+            // The revolver holds the protocol's objective (its setter raises its event on the WPF dispatcher).
+            var protocol = main.ActionListMaker.ImagingProtocol;
+            ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
+            typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
+            CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
+            // Wells A1 and A2, one field each, one slice, no autofocus.
+            var area = new Area();
+            area.Fields.Add(new Field { X = 0, Y = 0 });
+            protocol.Wells.UsesSameSettingParWell = true;
+            protocol.Wells.SameSetting = new Well { Areas = new List<Area> { area } };
+            for (int column = 1; column <= 2; column++)
+            {
+                protocol.Wells.Add(new Well { Number = column, Row = 1, Column = column, IsEnabled = true, CenterCoord = new Coord { X = 10 * column, Y = 5 }, Areas = new List<Area>() });
+            }
+            protocol.ZSetting.Slices = 1;
+            context.SkipsAutoFocus = true;
+
+            var worker = new Welbetor.LS.ICM.CoreEngine.ThreadWorker.TimeLapseWorker();
+            var list = main.ActionListMaker.MakeSequenceCHFirstPriority(ERecordingMode.Rec, worker.IsStopActionCompositeFunc);
+            var shots = new List<string>();
+            main.MainCommands.ImageAcquisition.SetFootPrintCursor = cursor => shots.Add("T" + cursor.T + " W" + cursor.W);
+            TimeLapseWorkerTests.Run(worker, main.MakeTimePointJobs(list, 2).ToArray());
+
+            Assert.Equal(new[] { "T1 W1", "T1 W2", "T2 W1", "T2 W2" }, shots);
+            Assert.Equal(2, main.AppModel.Experiment.CurrentMeasurement.MeasurementContext.LastTimePoint);
         }
 
         [Fact]
