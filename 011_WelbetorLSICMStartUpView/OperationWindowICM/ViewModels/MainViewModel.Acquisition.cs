@@ -287,7 +287,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 deliverer.AddImageIndexForImageWriterRec -= collect;
                 var worker = new AnalysisWorker
                 {
-                    AnalysisField = this.AnalysisListMaker.MakeSequenceAnalysisField(false, EAnalysisMode.AnalyzeOnly),
+                    AnalysisField = this.AnalysisListMaker.MakeSequenceAnalysisField(false, EAnalysisMode.PastAnalyze),
                     JobsAnalysisOneField = fields,
                     ActCount = Math.Max(fields.Count, 1),
                 };
