@@ -8,7 +8,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
   using CommonLib;
 
   using GalaSoft.MvvmLight;
-  using GalaSoft.MvvmLight.Command;
+  using GalaSoft.MvvmLight.CommandWpf;
 
   using Kitware.VTK;
 

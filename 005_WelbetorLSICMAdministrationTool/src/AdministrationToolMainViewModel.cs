@@ -53,13 +53,13 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
         private COMPortCheckerViewModel comPortCheckerViewModel;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand changeMaintenanceModeCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand changeMaintenanceModeCommand;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand msCodeCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand msCodeCommand;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand okCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand okCommand;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand cancelCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand cancelCommand;
 
         private static StringBuilder databufSb = new StringBuilder();
 
@@ -1265,7 +1265,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             {
                 if (this.changeMaintenanceModeCommand is null)
                 {
-                    this.changeMaintenanceModeCommand = new GalaSoft.MvvmLight.Command.RelayCommand(() =>
+                    this.changeMaintenanceModeCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(() =>
                     {
                         bool result = true;
                         // A password is asked only when entering maintenance mode and one is set;
@@ -1301,7 +1301,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             {
                 if (this.msCodeCommand is null)
                 {
-                    this.msCodeCommand = new GalaSoft.MvvmLight.Command.RelayCommand
+                    this.msCodeCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand
                         (() =>
                         {
                             ShowMsCode();
@@ -1319,7 +1319,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
         {
             get
             {
-                return this.okCommand ?? (this.okCommand = new GalaSoft.MvvmLight.Command.RelayCommand
+                return this.okCommand ?? (this.okCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand
                      (() =>
                      {
                          // The gas mixer command is sent before validation and saving, so it
@@ -1344,7 +1344,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
         {
             get
             {
-                return this.cancelCommand ?? (this.cancelCommand = new GalaSoft.MvvmLight.Command.RelayCommand
+                return this.cancelCommand ?? (this.cancelCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand
                     (() =>
                     {
                         this.CloseAction(false);

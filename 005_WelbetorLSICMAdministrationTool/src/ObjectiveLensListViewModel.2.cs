@@ -1,7 +1,7 @@
 namespace Welbetor.LS.ICM.AdministrationTool
 {
     using GalaSoft.MvvmLight;
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
     using Welbetor.LS.ICM.Models.ModelData.Schema;
 
     public delegate void ChangeSelectedItemHandler(object selectedItem);

@@ -3,7 +3,7 @@
  * @brief This file contains option and connection setting for CQ system (hardware)
  */
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 using PFAProvider = Welbetor.LS.PFAnalysis.Provider;
 using ZTarget = Welbetor.LS.PFAnalysis.Model.ZTargetEnum;
@@ -61,7 +61,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public System.Windows.Input.ICommand AssembleChannelCommand => WindowItemProvider.ViewCommands.AssembleChannelCommand;
 
-        public GalaSoft.MvvmLight.Command.RelayCommand<Tuple<bool, bool, PFAnalysis.AnalyzerWindows.PropertyViewerViewModel.TabName>> SetProtocolToViewerCommand => WindowItemProvider.ViewCommands.SetProtocolToViewerCommand as RelayCommand<Tuple<bool, bool, PropertyViewerViewModel.TabName>>;
+        public GalaSoft.MvvmLight.CommandWpf.RelayCommand<Tuple<bool, bool, PFAnalysis.AnalyzerWindows.PropertyViewerViewModel.TabName>> SetProtocolToViewerCommand => WindowItemProvider.ViewCommands.SetProtocolToViewerCommand as RelayCommand<Tuple<bool, bool, PropertyViewerViewModel.TabName>>;
 
         /// <summary>
         /// Provider of Software status

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Model;

@@ -1,7 +1,7 @@
 using CommonLib.Classes;
 using DeepLearningTool;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using Model.Common;
 using PFControlLibrary;

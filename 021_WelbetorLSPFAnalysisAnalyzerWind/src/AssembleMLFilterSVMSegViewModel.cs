@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.ControlLibrary;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

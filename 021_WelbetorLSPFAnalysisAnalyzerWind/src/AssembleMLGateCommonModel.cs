@@ -10,7 +10,7 @@ using Welbetor.LS.PFAnalysis.Region;
 using System.Windows.Media;
 using MeasurementMetaDataManager;
 using System.Windows;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using CellPathfinderMetadataCreator;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows

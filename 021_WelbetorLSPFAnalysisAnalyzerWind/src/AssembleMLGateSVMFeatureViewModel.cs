@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Infragistics.Windows.DataPresenter;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.InfragisticsView;

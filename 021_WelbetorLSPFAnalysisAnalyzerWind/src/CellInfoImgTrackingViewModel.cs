@@ -342,7 +342,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 if (reportSnapShotCommand == null)
                 {
-                    reportSnapShotCommand = new GalaSoft.MvvmLight.Command.RelayCommand(() =>
+                    reportSnapShotCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(() =>
                     {
                         var status = StatusProvider.Status;
                         // The previous status is saved and put back afterwards. While Util is set,
@@ -376,7 +376,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 if (reportMultiSnapShotCommand == null)
                 {
-                    reportMultiSnapShotCommand = new GalaSoft.MvvmLight.Command.RelayCommand(() =>
+                    reportMultiSnapShotCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(() =>
                     {
                         var status = StatusProvider.Status;
                         StatusProvider.Status = SoftwareStatus.Util;
@@ -411,7 +411,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 if (reportMovieCommand == null)
                 {
-                    reportMovieCommand = new GalaSoft.MvvmLight.Command.RelayCommand(() =>
+                    reportMovieCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(() =>
                     {
                         var status = StatusProvider.Status;
                         StatusProvider.Status = SoftwareStatus.Util;

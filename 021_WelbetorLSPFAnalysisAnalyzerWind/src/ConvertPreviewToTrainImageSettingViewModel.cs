@@ -1,5 +1,5 @@
 using Welbetor.LS.PF.ControlLibrary;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;

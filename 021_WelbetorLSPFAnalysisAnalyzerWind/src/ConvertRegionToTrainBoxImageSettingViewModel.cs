@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PF.ControlLibrary;
 using System.Collections.ObjectModel;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Welbetor.LS.PFAnalysis.Model;
 using System.ComponentModel;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Xml.Linq;
 using System.Runtime.CompilerServices;
 using ModelCommon;

@@ -5,7 +5,7 @@ using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFAnalysis.DeepLearningTool;
 using System.Windows;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.Utility;
 using System.IO;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.Model;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.InfragisticsView;
 using Welbetor.LS.PFAnalysis.Model;

@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
 using Welbetor.LS.PFAnalysis.Region;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PFAnalysis.Model;
 using Prov = Welbetor.LS.PFAnalysis.Provider;
 

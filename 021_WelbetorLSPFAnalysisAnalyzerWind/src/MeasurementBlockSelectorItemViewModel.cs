@@ -9,7 +9,7 @@ using System.Windows.Interop;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using Welbetor.LS.Controls;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {

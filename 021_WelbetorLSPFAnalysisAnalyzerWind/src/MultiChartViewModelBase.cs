@@ -1,5 +1,5 @@
 using Welbetor.LS.PFAnalysis.InfragisticsView;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
 using Welbetor.LS.PF.ControlLibrary;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PFAnalysis.Provider;
 using GalaSoft.MvvmLight;
 

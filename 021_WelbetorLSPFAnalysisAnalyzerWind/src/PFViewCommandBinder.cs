@@ -1,4 +1,4 @@
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PFData.MetaData.CQ1;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PF.ControlLibrary;

@@ -1,6 +1,6 @@
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

@@ -298,7 +298,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
         }
 
-        private GalaSoft.MvvmLight.Command.RelayCommand rangeWellsCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand rangeWellsCommand;
         public System.Windows.Input.ICommand RangeWellsCommand
         {
             get
@@ -307,7 +307,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     // The command is created on first access and cached; it can always execute,
                     // because its predicate always returns true.
-                    rangeWellsCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    rangeWellsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         ShowRangeWellsWindow,
                         () => { return true; });
                 }
@@ -315,14 +315,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return rangeWellsCommand;
             }
         }
-        private GalaSoft.MvvmLight.Command.RelayCommand rangeTimeCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand rangeTimeCommand;
         public System.Windows.Input.ICommand RangeTimeCommand
         {
             get
             {
                 if (rangeTimeCommand == null)
                 {
-                    rangeTimeCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    rangeTimeCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         ShowRangeTimepointWindow,
                         () => { return true; });
                 }
@@ -330,14 +330,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return rangeTimeCommand;
             }
         }
-        private GalaSoft.MvvmLight.Command.RelayCommand rangeFieldsCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand rangeFieldsCommand;
         public System.Windows.Input.ICommand RangeFieldsCommand
         {
             get
             {
                 if (rangeFieldsCommand == null)
                 {
-                    rangeFieldsCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    rangeFieldsCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         ShowRangeFieldsWindow,
                         () => { return true; });
                 }
@@ -346,14 +346,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
         }
 
-        private GalaSoft.MvvmLight.Command.RelayCommand rangeZCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand rangeZCommand;
         public System.Windows.Input.ICommand RangeZCommand
         {
             get
             {
                 if (rangeZCommand == null)
                 {
-                    rangeZCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    rangeZCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         ShowRangeZWindow,
                         () => { return true; });
                 }

@@ -1,7 +1,7 @@
 #region using
 
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.AnalyzerWindows.Resource;

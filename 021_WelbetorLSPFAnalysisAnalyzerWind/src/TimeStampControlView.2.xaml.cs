@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Welbetor.LS.PF.ControlLibrary;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 using System.Windows.Media;
 using Welbetor.LS.PFAnalysis.Provider;

@@ -1,6 +1,6 @@
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
-	using GalaSoft.MvvmLight.Command;
+	using GalaSoft.MvvmLight.CommandWpf;
 	using Microsoft.Win32;
 	using System;
 	using System.Collections.Generic;

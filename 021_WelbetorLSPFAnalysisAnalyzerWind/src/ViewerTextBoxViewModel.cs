@@ -7,7 +7,7 @@ using Welbetor.LS.PF.ControlLibrary;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using PFSubWindow;
 using Welbetor.LS.PFAnalysis.Provider;
 

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PF.Utility;
 using Welbetor.LS.PFAnalysis.AnalyzerWindows;

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Xml.Serialization;
 
 namespace Welbetor.LS.ICM.EngineeringTool.ViewModel

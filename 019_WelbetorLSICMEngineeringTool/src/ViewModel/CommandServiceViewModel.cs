@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.ICM.EngineeringTool.Model;
 using Welbetor.LS.ICM.EngineeringTool.View;
 using Welbetor.LS.ICM.Models.ModelData.Schema;

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.Windows;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.EngineeringTool.Model;
 using Welbetor.LS.ICM.Model.Models;

@@ -1287,13 +1287,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [X軸ティーチング処理]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _FindXPosSensorCenter;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _FindXPosSensorCenter;
         public System.Windows.Input.ICommand FindXPosSensorCenter
         {
             get
             {
                 return _FindXPosSensorCenter ??
-                    (_FindXPosSensorCenter = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_FindXPosSensorCenter = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         async () =>
                         {
                             // The menu and start buttons stay locked while the scan runs on a
@@ -1336,13 +1336,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [システムメモリ保存]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _SysSavemem;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _SysSavemem;
         public System.Windows.Input.ICommand SysSavemem
         {
             get
             {
                 return _SysSavemem ??
-                    (_SysSavemem = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_SysSavemem = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             this.DeviceManager.DeviceUtility.SaveMemory();
@@ -1357,13 +1357,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [更新]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _UpdateXstageInfo;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _UpdateXstageInfo;
         public System.Windows.Input.ICommand UpdateXstageInfo
         {
             get
             {
                 return _UpdateXstageInfo ??
-                    (_UpdateXstageInfo = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_UpdateXstageInfo = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             // CurrentPosX is the position state from GetPos cast to int, and
@@ -1381,13 +1381,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [移動情報登録]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _TeachPosX;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _TeachPosX;
         public System.Windows.Input.ICommand TeachPosX
         {
             get
             {
                 return _TeachPosX ??
-                    (_TeachPosX = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_TeachPosX = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             // Writes PulseX into slot PosX of the X axis. SaveMemory is not called
@@ -1404,13 +1404,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [Y軸ティーチング処理]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _FindYPosSensorCenter;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _FindYPosSensorCenter;
         public System.Windows.Input.ICommand FindYPosSensorCenter
         {
             get
             {
                 return _FindYPosSensorCenter ??
-                    (_FindYPosSensorCenter = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_FindYPosSensorCenter = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         async () =>
                         {
                             EngineeringToolViewModel.Current.LockMenuItem();
@@ -1449,13 +1449,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [更新]コマンド
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _UpdateYstageInfo;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _UpdateYstageInfo;
         public System.Windows.Input.ICommand UpdateYstageInfo
         {
             get
             {
                 return _UpdateYstageInfo ??
-                    (_UpdateYstageInfo = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_UpdateYstageInfo = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             this.CurrentPosY = (int)this.DeviceManager.DeviceStage.GetPos((int)IStage_DeviceCH.Y);
@@ -1471,13 +1471,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [移動情報登録]コマンド
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _TeachPosY;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _TeachPosY;
         public System.Windows.Input.ICommand TeachPosY
         {
             get
             {
                 return _TeachPosY ??
-                    (_TeachPosY = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_TeachPosY = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             this.DeviceManager.DeviceUtility.SetMotorPosPulse((int)IStage_DeviceCH.Y, this.PosY, this.PulseY);
@@ -1492,13 +1492,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [IN/OUTティーチング]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _DoConfigureBitPos;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _DoConfigureBitPos;
         public System.Windows.Input.ICommand DoConfigureBitPos
         {
             get
             {
                 return _DoConfigureBitPos ??
-                    (_DoConfigureBitPos = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_DoConfigureBitPos = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         async () =>
                         {
                             EngineeringToolViewModel.Current.LockMenuItem();
@@ -1551,13 +1551,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [位置情報登録]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _TeachATBitPos;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _TeachATBitPos;
         public System.Windows.Input.ICommand TeachATBitPos
         {
             get
             {
                 return _TeachATBitPos ??
-                    (_TeachATBitPos = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_TeachATBitPos = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             // Same machine order as DoConfigureBitPos: SS2000 first, then CQ1,
@@ -1586,13 +1586,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [ドアオープン処理]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand _OpenDoor;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand _OpenDoor;
         public System.Windows.Input.ICommand OpenDoor
         {
             get
             {
                 return _OpenDoor ??
-                    (_OpenDoor = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (_OpenDoor = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         async () =>
                         {
                             EngineeringToolViewModel.Current.LockMenuItem();
@@ -1623,13 +1623,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <summary>
         /// [たわみ計測開始]処理
         /// </summary>
-        private GalaSoft.MvvmLight.Command.RelayCommand getStageFlatness;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand getStageFlatness;
         public System.Windows.Input.ICommand GetStageFlatness
         {
             get
             {
                 return getStageFlatness ??
-                    (getStageFlatness = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    (getStageFlatness = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         async () =>
                         {
                             EngineeringToolViewModel.Current.LockMenuItem();
@@ -1655,14 +1655,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
         }
 
-        private GalaSoft.MvvmLight.Command.RelayCommand setPulseCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand setPulseCommand;
         public System.Windows.Input.ICommand SetPulseCommand
         {
             get
             {
                 if (this.setPulseCommand == null)
                 {
-                    this.setPulseCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    this.setPulseCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             var isWriteMemory = false;
@@ -1698,14 +1698,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
         }
 
-        private GalaSoft.MvvmLight.Command.RelayCommand detectTeachingPosCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand detectTeachingPosCommand;
         public System.Windows.Input.ICommand DetectTeachingPosCommand
         {
             get
             {
                 if (this.detectTeachingPosCommand == null)
                 {
-                    this.detectTeachingPosCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    this.detectTeachingPosCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             for (var i = 0; i < isTargetLenss.Count; i++)

@@ -1,6 +1,6 @@
 using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Linq;
 using Welbetor.LS.ICM.Devices.DeviceInterface;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Media.Imaging;
 
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Threading;
 
 using Welbetor.LS.ICM.Analysis.TipImageAnalyzer;

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Threading.Tasks;
 
 using Welbetor.LS.ICM.EngineeringTool.Model;

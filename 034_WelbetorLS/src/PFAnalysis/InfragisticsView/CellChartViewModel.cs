@@ -1,4 +1,4 @@
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.DBManager;

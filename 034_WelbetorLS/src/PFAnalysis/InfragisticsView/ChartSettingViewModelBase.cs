@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PF.ControlLibrary;
 using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.Model;
@@ -310,15 +310,15 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// </remarks>
         public bool showModeVisible = true;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand<Window> applyCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand<Window> applyCommand;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand<Window> okCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand<Window> okCommand;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand<Window> cancelCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand<Window> cancelCommand;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand<MyColorViewModel> colorAddCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand<MyColorViewModel> colorAddCommand;
 
-        private GalaSoft.MvvmLight.Command.RelayCommand colorDeleteCommand;
+        private GalaSoft.MvvmLight.CommandWpf.RelayCommand colorDeleteCommand;
 
         #endregion
 

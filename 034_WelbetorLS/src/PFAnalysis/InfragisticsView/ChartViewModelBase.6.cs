@@ -442,7 +442,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 if (this.changeMouseToolUnknownShotCommand == null)
                 {
                     this.changeMouseToolUnknownShotCommand =
-                    new GalaSoft.MvvmLight.Command.RelayCommand(
+                    new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = null,
                         () => true);
                 }
@@ -458,7 +458,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 if (this.changeMouseToolLinearXCommand == null)
                 {
                     this.changeMouseToolLinearXCommand =
-                    new GalaSoft.MvvmLight.Command.RelayCommand(
+                    new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Linear,
                         () => this.ChartType == ChartTypes.ScatterChart);
                 }
@@ -474,7 +474,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 if (this.changeMouseToolRectangleCommand == null)
                 {
                     this.changeMouseToolRectangleCommand =
-                    new GalaSoft.MvvmLight.Command.RelayCommand(
+                    new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Rectangle,
                         () => this.ChartType == ChartTypes.ScatterPlot);
                 }
@@ -490,7 +490,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 if (this.changeMouseToolPolygonCommand == null)
                 {
                     this.changeMouseToolPolygonCommand =
-                    new GalaSoft.MvvmLight.Command.RelayCommand(
+                    new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Polygon,
                         () => this.ChartType == ChartTypes.ScatterPlot);
                 }
@@ -506,7 +506,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 if (this.changeMouseToolQuadtreeCommand == null)
                 {
                     this.changeMouseToolQuadtreeCommand =
-                    new GalaSoft.MvvmLight.Command.RelayCommand(
+                    new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Quadtree,
                         () => this.ChartType == ChartTypes.ScatterPlot);
                 }
@@ -522,7 +522,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 if (this.changeMouseToolQuadtreeWithHingeCommand == null)
                 {
                     this.changeMouseToolQuadtreeWithHingeCommand =
-                        new GalaSoft.MvvmLight.Command.RelayCommand(
+                        new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                             () => this.GateAnalysisType = Model.GateAnalysisType.QuadtreeWithHinge,
                             () => this.ChartType == ChartTypes.ScatterPlot);
                 }
@@ -544,7 +544,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     // With a CloneChartToAnotherTab handler, the clone goes to the tab whose
                     // number comes from the command parameter, parsed as an int. Otherwise the
                     // clone gets its own chart built and is shown in a new standalone window.
-                    this.copyToAnotherChartCommand = new GalaSoft.MvvmLight.Command.RelayCommand<object>(
+                    this.copyToAnotherChartCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<object>(
                         (para) =>
                         {
                             var enableTabVm = Clone() as ChartViewModelBase;
@@ -587,7 +587,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.copyUnderMouserChartTorAnotherChartCommand1 == null)
                 {
-                    this.copyUnderMouserChartTorAnotherChartCommand1 = new GalaSoft.MvvmLight.Command.RelayCommand<object>(
+                    this.copyUnderMouserChartTorAnotherChartCommand1 = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<object>(
                         (para) =>
                         {
                             CopyUnderMouseChartToAnotherChartBase(para, 1);
@@ -611,7 +611,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.copyUnderMouserChartTorAnotherChartCommand2 == null)
                 {
-                    this.copyUnderMouserChartTorAnotherChartCommand2 = new GalaSoft.MvvmLight.Command.RelayCommand<object>(
+                    this.copyUnderMouserChartTorAnotherChartCommand2 = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<object>(
                         (para) =>
                         {
                             CopyUnderMouseChartToAnotherChartBase(para, 2);
@@ -635,7 +635,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.copyUnderMouserChartTorAnotherChartCommand3 == null)
                 {
-                    this.copyUnderMouserChartTorAnotherChartCommand3 = new GalaSoft.MvvmLight.Command.RelayCommand<object>(
+                    this.copyUnderMouserChartTorAnotherChartCommand3 = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<object>(
                         (para) =>
                         {
                             CopyUnderMouseChartToAnotherChartBase(para, 3);
@@ -659,7 +659,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.copyUnderMouserChartTorAnotherChartCommand4 == null)
                 {
-                    this.copyUnderMouserChartTorAnotherChartCommand4 = new GalaSoft.MvvmLight.Command.RelayCommand<object>(
+                    this.copyUnderMouserChartTorAnotherChartCommand4 = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<object>(
                         (para) =>
                         {
                             CopyUnderMouseChartToAnotherChartBase(para, 4);
@@ -715,7 +715,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.jumpClipedAreaUnderMouserChartCommand == null)
                 {
-                    this.jumpClipedAreaUnderMouserChartCommand = new GalaSoft.MvvmLight.Command.RelayCommand<object>(
+                    this.jumpClipedAreaUnderMouserChartCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<object>(
                         (para) =>
                         {
                             JumpClipedAreaUnderMouserChartCommand_Exec(this);
@@ -740,7 +740,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.clearChartRegionCommand == null)
                 {
-                    this.clearChartRegionCommand = new GalaSoft.MvvmLight.Command.RelayCommand<object>(
+                    this.clearChartRegionCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<object>(
                         (para) =>
                         {
                             // Clears the gates on every axes view model, not only the one under
@@ -770,7 +770,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.saveCSVCommand == null)
                 {
-                    this.saveCSVCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    this.saveCSVCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
 #region UpdateSoftwareStatus
@@ -819,7 +819,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.saveHeatmapCommand == null)
                 {
-                    this.saveHeatmapCommand = new GalaSoft.MvvmLight.Command.RelayCommand(
+                    this.saveHeatmapCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () =>
                         {
                             #region UpdateSoftwareStatus
@@ -930,7 +930,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 if (this.saveFitPointDataCommand == null)
                 {
-                    this.saveFitPointDataCommand = new GalaSoft.MvvmLight.Command.RelayCommand<string>(
+                    this.saveFitPointDataCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand<string>(
                         (param) =>
                         {
                             #region UpdateSoftwareStatus

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.InfragisticsView.Analysis;
 using Welbetor.LS.PFAnalysis.InfragisticsView.Utility;

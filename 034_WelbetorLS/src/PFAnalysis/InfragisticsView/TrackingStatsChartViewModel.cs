@@ -1,6 +1,6 @@
 using DBManager;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Infragistics.Windows.DockManager;
 using PFAnalysis.ViewModel;
 using PFAProvider;

@@ -15,7 +15,7 @@ namespace Welbetor.LS.ICM.Model.CellSamplerToolInterface
         IHandlingDeviceAccessor IHandlingAccessor { get; set; }
         StatusManager<EHandlingProtocolStatus> HandlingProtocolStatus { get; set; }
         Func<bool> IsAvailableAllChannel { get; set; }
-        GalaSoft.MvvmLight.Command.RelayCommand NoSamplingTargetRemoveCommand { get; }
+        GalaSoft.MvvmLight.CommandWpf.RelayCommand NoSamplingTargetRemoveCommand { get; }
         StatusManager<EProtocolStatus> ProtocolStatus { get; set; }
         StatusManager<ERecordingMode> RecordingMode { get; set; }
         CellSamplingMode SamplingMode { get; }
@@ -33,8 +33,8 @@ namespace Welbetor.LS.ICM.Model.CellSamplerToolInterface
         /// </summary>
         Action<int, int, int, decimal, decimal, decimal, bool, bool, PositionCorrectMode> TargetPreviewColorAndCorrection { get; set; }
         Action<int, int, decimal, decimal, decimal> TargetPreviewWithoutZMove { get; set; }
-        GalaSoft.MvvmLight.Command.RelayCommand TargetRemoveAllCommand { get; }
-        GalaSoft.MvvmLight.Command.RelayCommand TargetRemoveCommand { get; }
+        GalaSoft.MvvmLight.CommandWpf.RelayCommand TargetRemoveAllCommand { get; }
+        GalaSoft.MvvmLight.CommandWpf.RelayCommand TargetRemoveCommand { get; }
         System.Windows.Input.ICommand TargetUpdateCommand { get; }
         int? TargetWellID { get; set; }
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace Welbetor.LS.ICM.Model.CellSamplerToolInterface

@@ -1,5 +1,5 @@
 using System;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 
 namespace Welbetor.LS.ICM.Model.CellSamplerToolInterface

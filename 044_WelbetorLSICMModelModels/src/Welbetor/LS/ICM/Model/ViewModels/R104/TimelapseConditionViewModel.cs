@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
 using Welbetor.LS.ICM.FrameWorkService;
 using System.Windows;
