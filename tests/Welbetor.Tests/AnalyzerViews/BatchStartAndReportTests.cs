@@ -34,13 +34,7 @@ namespace Welbetor.Tests
         [Fact]
         public void NewManualJob_EnablesBatchStart()
         {
-            AppProvider.Current.AccountProvider = new AccountProvider((s, l) => { });
-            Assert.True(AppProvider.Current.AccountProvider.Login());
-            AppProvider.Current.StatusProvider = new SoftwareStatusProvider((s, l) => { });
-            string protocolPath = Path.Combine(dir, "Cells.ptl");
-            new AnalysisProtocol { ProtocolInformation = new FileInformation() }.Save(protocolPath);
-            var batch = new BatchJobProvider((s, l) => { });
-            batch.Initialize();
+            var batch = BatchJobProviderTests.NewBatch(dir, out string protocolPath);
             string plate = Path.Combine(dir, "Plate1");
             batch.AddAnalysisJob(protocolPath, null, plate, null, false, AnalysisMode.Manual);
 

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.LocalizeResource.Properties;
+using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Model.Models.ECParam;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
 using Xunit;
@@ -54,6 +57,46 @@ namespace Welbetor.Tests
         {
             config.Save(Path.Combine(FolderUtil.GetSystemSettingFolder(true), "EquipmentConfiguration.xml"));
             return config;
+        }
+
+        /// <summary>
+        /// The settings put the stage directions and resolutions into the wrappers' statics; they
+        /// are put back for the other tests.
+        /// </summary>
+        protected void KeepStageStatics()
+        {
+            bool reverseX = FieldStageWrap.IsReverseXOffset, reverseY = FieldStageWrap.IsReverseYOffset;
+            decimal xyResolution = FieldStageWrap.MicronParPulse, zResolution = ZPositionMotorWrap.MicronParPulse;
+            var wellCenter = FieldStageWrap.WellCenterOffset_mm;
+            this.Cleanup.Add(() =>
+            {
+                FieldStageWrap.IsReverseXOffset = reverseX;
+                FieldStageWrap.IsReverseYOffset = reverseY;
+                FieldStageWrap.MicronParPulse = xyResolution;
+                ZPositionMotorWrap.MicronParPulse = zResolution;
+                FieldStageWrap.WellCenterOffset_mm = wellCenter;
+                ZPositionMotorWrap.CurrentObjectiveLensDevice = null;
+            });
+        }
+
+        /// <summary>
+        /// One table of a CQV board (analog heaters only), saved in the folder the environment
+        /// controller provider reads: heater 1 runs 0.5 degree above the setting and is switched
+        /// on; the sample temperature is estimated from sensor 1.
+        /// </summary>
+        protected void SaveAnalogHeaterTable(EnvironmentControlParameter param)
+        {
+            var table = param.TemperatureTableList.Single();
+            table.TemperatureControllerBoard.PIDControllers.RemoveAll(p => p.DeviceType == EPIDControlDeviceType.SSR);
+            table.TemperatureControllerBoard.PIDControllers.First(p => p.DeviceType == EPIDControlDeviceType.DA && p.Ch == 1).ControlOn = 1;
+            var calc = new TargetTemperatureCalculator { DeviceType = EPIDControlDeviceType.DA, Ch = 1 };
+            calc.TemperatureFormulaList.Add(new TemperatureFormula { TemperatureRangeLow_degree = 0, TemperatureRangeHigh_degree = 100, Expression = "x => x + 0.5" });
+            table.TargetTemperatureCalculatorList.Add(calc);
+            table.SampleTemperatureEstimatorList.Add(new SampleTemperatureEstimator { DeviceType = EPIDControlDeviceType.DA, Ch = 1, Expression = "(s, c) => s + c" });
+            var folder = Path.Combine(FolderUtil.GetUserSettingFolder(), "EnvironmentController");
+            EnvironmentControlParameterIO.Save(param, Path.Combine(folder, "Table.xml"));
+            EnvironmentControllerProvidor.Instace.WorkingDirectory = new DirectoryInfo(folder);
+            this.Cleanup.Add(() => EnvironmentControllerProvidor.Instace.WorkingDirectory = null);
         }
 
         protected RemoteDeviceSerial OpenLink(string portName = null)

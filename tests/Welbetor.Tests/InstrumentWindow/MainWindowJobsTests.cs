@@ -42,17 +42,7 @@ namespace Welbetor.Tests
         {
             Saved(config);
             StartUpLoaderTests.WriteFirstStartFolder();
-            // The settings put the stage directions and resolutions into the wrappers' statics.
-            bool reverseX = FieldStageWrap.IsReverseXOffset, reverseY = FieldStageWrap.IsReverseYOffset;
-            decimal xyResolution = FieldStageWrap.MicronParPulse, zResolution = ZPositionMotorWrap.MicronParPulse;
-            this.Cleanup.Add(() =>
-            {
-                FieldStageWrap.IsReverseXOffset = reverseX;
-                FieldStageWrap.IsReverseYOffset = reverseY;
-                FieldStageWrap.MicronParPulse = xyResolution;
-                ZPositionMotorWrap.MicronParPulse = zResolution;
-                ZPositionMotorWrap.CurrentObjectiveLensDevice = null;
-            });
+            KeepStageStatics();
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();
             typeof(LoaderICM).GetMethod("SetArgumentValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
@@ -180,17 +170,7 @@ namespace Welbetor.Tests
             param.CoverType = info.CoverType;
             param.AttachmentType = info.AttachmentType;
             param.EnvironmentControlTableType = info.EnvironmentControlTableType;
-            var table = param.TemperatureTableList.Single();
-            table.TemperatureControllerBoard.PIDControllers.RemoveAll(p => p.DeviceType == EPIDControlDeviceType.SSR);
-            table.TemperatureControllerBoard.PIDControllers.First(p => p.DeviceType == EPIDControlDeviceType.DA && p.Ch == 1).ControlOn = 1;
-            var calc = new TargetTemperatureCalculator { DeviceType = EPIDControlDeviceType.DA, Ch = 1 };
-            calc.TemperatureFormulaList.Add(new TemperatureFormula { TemperatureRangeLow_degree = 0, TemperatureRangeHigh_degree = 100, Expression = "x => x + 0.5" });
-            table.TargetTemperatureCalculatorList.Add(calc);
-            table.SampleTemperatureEstimatorList.Add(new SampleTemperatureEstimator { DeviceType = EPIDControlDeviceType.DA, Ch = 1, Expression = "(s, c) => s + c" });
-            var folder = Path.Combine(FolderUtil.GetUserSettingFolder(), "EnvironmentController");
-            EnvironmentControlParameterIO.Save(param, Path.Combine(folder, "Table.xml"));
-            EnvironmentControllerProvidor.Instace.WorkingDirectory = new DirectoryInfo(folder);
-            this.Cleanup.Add(() => EnvironmentControllerProvidor.Instace.WorkingDirectory = null);
+            SaveAnalogHeaterTable(param);
 
             Assert.False(main.SetEnvironmentCommand.CanExecute(null));
             Record.Exception(() => main.ConnectCommand.Execute(null));

@@ -33,20 +33,8 @@ namespace Welbetor.Tests
             mgr.CreateDeviceObjects(remote, true);
             this.port = Emulator(remote);
 
-            // One table of a CQV board (analog heaters only): heater 1 runs 0.5 degree above the
-            // setting and is switched on; the sample temperature is estimated from sensor 1.
             var param = EnvironmentControlParameter.GenDefault();
-            var table = param.TemperatureTableList.Single();
-            table.TemperatureControllerBoard.PIDControllers.RemoveAll(p => p.DeviceType == EPIDControlDeviceType.SSR);
-            table.TemperatureControllerBoard.PIDControllers.First(p => p.DeviceType == EPIDControlDeviceType.DA && p.Ch == 1).ControlOn = 1;
-            var calc = new TargetTemperatureCalculator { DeviceType = EPIDControlDeviceType.DA, Ch = 1 };
-            calc.TemperatureFormulaList.Add(new TemperatureFormula { TemperatureRangeLow_degree = 0, TemperatureRangeHigh_degree = 100, Expression = "x => x + 0.5" });
-            table.TargetTemperatureCalculatorList.Add(calc);
-            table.SampleTemperatureEstimatorList.Add(new SampleTemperatureEstimator { DeviceType = EPIDControlDeviceType.DA, Ch = 1, Expression = "(s, c) => s + c" });
-            var folder = Path.Combine(FolderUtil.GetUserSettingFolder(), "EnvironmentController");
-            EnvironmentControlParameterIO.Save(param, Path.Combine(folder, "Table.xml"));
-            EnvironmentControllerProvidor.Instace.WorkingDirectory = new DirectoryInfo(folder);
-            this.Cleanup.Add(() => EnvironmentControllerProvidor.Instace.WorkingDirectory = null);
+            SaveAnalogHeaterTable(param);
 
             var result = EnvironmentControllerProvidor.Instace.GetController(new EnvironmentControllerGetterArgments
             {

@@ -26,16 +26,25 @@ namespace Welbetor.Tests
             Directory.Delete(dir, true);
         }
 
-        [Fact]
-        public void TwoJobsAddedAreSavedAndLoadedBack()
+        /// <summary>
+        /// The batch of a logged-in user, and a protocol saved in dir for its jobs.
+        /// </summary>
+        internal static BatchJobProvider NewBatch(string dir, out string protocolPath)
         {
             AppProvider.Current.AccountProvider = new AccountProvider((s, l) => { });
             Assert.True(AppProvider.Current.AccountProvider.Login());
             AppProvider.Current.StatusProvider = new SoftwareStatusProvider((s, l) => { });
-            string protocolPath = Path.Combine(dir, "Cells.ptl");
+            protocolPath = Path.Combine(dir, "Cells.ptl");
             new AnalysisProtocol { ProtocolInformation = new FileInformation() }.Save(protocolPath);
             var batch = new BatchJobProvider((s, l) => { });
             batch.Initialize();
+            return batch;
+        }
+
+        [Fact]
+        public void TwoJobsAddedAreSavedAndLoadedBack()
+        {
+            var batch = NewBatch(dir, out string protocolPath);
             int before = batch.BatchAnalysisSetting.WaitingJobList.Count;
 
             batch.AddAnalysisJob(protocolPath, null, Path.Combine(dir, "Plate1"), null, false, AnalysisMode.Manual);

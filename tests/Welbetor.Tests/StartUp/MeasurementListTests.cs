@@ -47,20 +47,7 @@ namespace Welbetor.Tests
             Saved(EquipmentConfiguration.GenDefaultCQV());
             StartUpLoaderTests.WriteFirstStartFolder();
 
-            // The settings put the CQ's stage directions and resolutions into the wrappers' statics;
-            // they are put back for the other tests.
-            bool reverseX = FieldStageWrap.IsReverseXOffset, reverseY = FieldStageWrap.IsReverseYOffset;
-            decimal xyResolution = FieldStageWrap.MicronParPulse, zResolution = ZPositionMotorWrap.MicronParPulse;
-            var wellCenter = FieldStageWrap.WellCenterOffset_mm;
-            this.Cleanup.Add(() =>
-            {
-                FieldStageWrap.IsReverseXOffset = reverseX;
-                FieldStageWrap.IsReverseYOffset = reverseY;
-                FieldStageWrap.MicronParPulse = xyResolution;
-                ZPositionMotorWrap.MicronParPulse = zResolution;
-                FieldStageWrap.WellCenterOffset_mm = wellCenter;
-                ZPositionMotorWrap.CurrentObjectiveLensDevice = null;
-            });
+            KeepStageStatics();
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();
             CameraAssignManager.Current.UseDummyCamera = true;
