@@ -30,6 +30,11 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
         {
             this.InitializeComponent();
             this.DataContext = new BoxWindowViewModel(targetDirctory);
+            // The answer overlay (the window's resource) lies on the image view's canvas, so it
+            // scrolls and zooms with the image; the highlight rectangle is added above it.
+            var answerImage = (System.Windows.Controls.Image)this.FindResource("answerImage");
+            answerImage.DataContext = this.DataContext;
+            this.imageViewControl1.AddImage("AnswerImage", 0, 0, this.BoxWindowViewModel.ImageWidth, this.BoxWindowViewModel.ImageHeight, ref answerImage);
             this.isDebug = isDebug;
             // The Debug submenu (Save Merge Image) is shown only when the window was opened in
             // debug mode; the flag is also passed on to the training window.

@@ -31,6 +31,11 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
         {
             this.InitializeComponent();
             this.DataContext = new PaintWindowViewModel(targetDirctory);
+            // The answer overlay (the window's resource) lies on the image view's canvas, so it
+            // scrolls and zooms with the image; the cursor square is added above it.
+            var answerImage = (System.Windows.Controls.Image)this.FindResource("answerImage");
+            answerImage.DataContext = this.DataContext;
+            this.imageControlView.AddImage("AnswerImage", 0, 0, this.PaintWindowViewModel.ImageWidth, this.PaintWindowViewModel.ImageHeight, ref answerImage);
 
             this.isDebug = isDebug;
             this.debugMenu1.Visibility = isDebug ? Visibility.Visible : Visibility.Collapsed;
