@@ -308,13 +308,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 this.CellChartViewModel.IsShowOnlySelectedObjectIDs = true;
                 this.CellChartViewModel.IsShowOnlySelectedTrackingIDs = true;
-                this.CellChartViewModel.ChangeTimeLineCommand.Execute( EChartContextMenuMode.Setting );
+                this.CellChartViewModel.ChangeTimeLineCommand.Execute( (int)ECellChartMode.Time );
             }
             else
             {
                 this.CellChartViewModel.IsShowOnlySelectedObjectIDs = true;
                 this.CellChartViewModel.IsShowOnlySelectedTrackingIDs = false;
-                this.CellChartViewModel.ChangeScatterCommand.Execute( EChartContextMenuMode.Scattergram );
+                this.CellChartViewModel.ChangeScatterCommand.Execute( (int)ECellChartMode.Scatter );
             }
 
 
