@@ -4,7 +4,7 @@ using System.Windows.Input;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Deep Learning Segmentation dialog, opened modally by its caller with its view model as DataContext; OK and Cancel give the DialogResult.
+    /// Deep Learning Segmentation dialog, opened modally by its caller with its view model as DataContext; its view model's OK and Cancel give the DialogResult.
     /// </summary>
     public partial class AssembleMLFilterDeepSegWindow : Window
     {
@@ -21,18 +21,6 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 this.Close();
                 e.Handled = true;
             }
-        }
-
-        private void OKButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = true;
-            this.Close();
-        }
-
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
-            this.Close();
         }
     }
 }
