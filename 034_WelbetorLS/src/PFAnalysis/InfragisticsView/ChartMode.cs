@@ -67,9 +67,5 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         CellInfo,
 
         ChartFilter,
-
-        Scattergram,
-
-        Setting
     }
 }
