@@ -138,14 +138,7 @@ namespace Welbetor.Tests
             typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
             CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
             // Wells A1 and A2, one field each, one slice, no autofocus.
-            var area = new Area();
-            area.Fields.Add(new Field { X = 0, Y = 0 });
-            protocol.Wells.UsesSameSettingParWell = true;
-            protocol.Wells.SameSetting = new Well { Areas = new List<Area> { area } };
-            for (int column = 1; column <= 2; column++)
-            {
-                protocol.Wells.Add(new Well { Number = column, Row = 1, Column = column, IsEnabled = true, CenterCoord = new Coord { X = 10 * column, Y = 5 }, Areas = new List<Area>() });
-            }
+            MeasurementListTests.TwoWellsOfOneField(protocol);
             protocol.ZSetting.Slices = 1;
             context.SkipsAutoFocus = true;
 

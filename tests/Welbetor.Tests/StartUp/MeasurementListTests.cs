@@ -41,6 +41,19 @@ namespace Welbetor.Tests
             };
         }
 
+        /// <summary>Wells A1 and A2, the same setting for each: one area of one field.</summary>
+        internal static void TwoWellsOfOneField(ImagingProtocol protocol)
+        {
+            var area = new Area();
+            area.Fields.Add(new Field { X = 0, Y = 0 });
+            protocol.Wells.UsesSameSettingParWell = true;
+            protocol.Wells.SameSetting = new Well { Areas = new List<Area> { area } };
+            for (int column = 1; column <= 2; column++)
+            {
+                protocol.Wells.Add(new Well { Number = column, Row = 1, Column = column, IsEnabled = true, CenterCoord = new Coord { X = 10 * column, Y = 5 }, Areas = new List<Area>() });
+            }
+        }
+
         [Fact]
         public void TwoWellsTwoChannelsThreeSlices_TheMakersListMovesAndCapturesEveryStep()
         {
@@ -96,14 +109,7 @@ namespace Welbetor.Tests
             // The protocol: wells A1 and A2, the same setting for each (one area of one field),
             // the two channels and 3 Z slices.
             var protocol = maker.ImagingProtocol;
-            var area = new Area();
-            area.Fields.Add(new Field { X = 0, Y = 0 });
-            protocol.Wells.UsesSameSettingParWell = true;
-            protocol.Wells.SameSetting = new Well { Areas = new List<Area> { area } };
-            for (int column = 1; column <= 2; column++)
-            {
-                protocol.Wells.Add(new Well { Number = column, Row = 1, Column = column, IsEnabled = true, CenterCoord = new Coord { X = 10 * column, Y = 5 }, Areas = new List<Area>() });
-            }
+            TwoWellsOfOneField(protocol);
             protocol.ZSetting.Slices = 3;
             protocol.ZSetting.Range = 2;
             CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
