@@ -116,7 +116,7 @@ namespace Welbetor.Tests
 
             // No autofocus in this protocol: the focus is the Z origin.
             appModel.MeasurementContextViewModel.SkipsAutoFocus = true;
-            // The Z origin of the sample (the shell's Z control gives it; no part holds that code).
+            // The Z origin of the sample (in the program the shell gives it from LensMovingRangeCalculator).
             appModel.MeasurementContextViewModel.GetZ0PosMOrg = () => new Position { Milli = 2 };
             // The revolver holds the protocol's objective. (The lens change item would set it
             // through MSRevolverModel.CurrentObjectiveLens, whose setter raises its event on the
