@@ -263,6 +263,30 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             this.VM.IsOutMouseYAxisGrid = true;
         }
 
+        /// <summary>
+        /// Hooks the click of the chart an item template holds to Scatter_Click, Histogram_Click or Pie_Click. An item
+        /// loads again when it is shown again, so each handler is removed before it is added and is hooked once.
+        /// </summary>
+        private void ChartItem_Loaded(object sender, RoutedEventArgs e)
+        {
+            object chart = (sender as ContentControl).Content;
+            if (chart is ScatterChart scatter)
+            {
+                scatter.PointClick -= this.Scatter_Click;
+                scatter.PointClick += this.Scatter_Click;
+            }
+            else if (chart is HistogramChart histogram)
+            {
+                histogram.binClick -= this.Histogram_Click;
+                histogram.binClick += this.Histogram_Click;
+            }
+            else if (chart is PieChart pie)
+            {
+                pie.SliceClick -= this.Pie_Click;
+                pie.SliceClick += this.Pie_Click;
+            }
+        }
+
         public void Scatter_Click(ScatterChartViewModel vm, IFeatureData p)
         {
             // Only cell and tracking view models react. Every component must be a
