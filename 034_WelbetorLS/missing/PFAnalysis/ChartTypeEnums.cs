@@ -23,14 +23,11 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
     }
 
     /// <summary>
-    /// Chart type numbers that the gate tools and the save commands check ChartType against: the scatter chart (1, where
-    /// the gates are drawn; ECellChartMode.Scatter), the heat map (23; EStatsChartMode.HeatMap) and the two charts whose
-    /// averages get fitted curves (21 and 22; SetCurveFitData).
+    /// Chart type numbers that the save commands check ChartType against: the heat map (23; EStatsChartMode.HeatMap) and
+    /// the two charts whose averages get fitted curves (21 and 22; SetCurveFitData).
     /// </summary>
     public static class ChartTypes
     {
-        public const int ScatterChart = 1;
-        public const int ScatterPlot = 1;
         public const int HeatMap = 23;
         public const int FitChart = 22;
         public const int PlotFitChart = 21;

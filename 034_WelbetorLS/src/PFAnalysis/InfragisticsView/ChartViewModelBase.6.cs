@@ -460,7 +460,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     this.changeMouseToolLinearXCommand =
                     new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Linear,
-                        () => this.ChartType == ChartTypes.ScatterChart);
+                        () => this.ChartType == (int)ECellChartMode.Histogram);
                 }
 
                 return this.changeMouseToolLinearXCommand;
@@ -476,7 +476,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     this.changeMouseToolRectangleCommand =
                     new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Rectangle,
-                        () => this.ChartType == ChartTypes.ScatterPlot);
+                        () => this.ChartType == (int)ECellChartMode.Scatter);
                 }
 
                 return this.changeMouseToolRectangleCommand;
@@ -492,7 +492,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     this.changeMouseToolPolygonCommand =
                     new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Polygon,
-                        () => this.ChartType == ChartTypes.ScatterPlot);
+                        () => this.ChartType == (int)ECellChartMode.Scatter);
                 }
 
                 return this.changeMouseToolPolygonCommand;
@@ -508,7 +508,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     this.changeMouseToolQuadtreeCommand =
                     new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                         () => this.GateAnalysisType = Model.GateAnalysisType.Quadtree,
-                        () => this.ChartType == ChartTypes.ScatterPlot);
+                        () => this.ChartType == (int)ECellChartMode.Scatter);
                 }
 
                 return this.changeMouseToolQuadtreeCommand;
@@ -524,7 +524,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     this.changeMouseToolQuadtreeWithHingeCommand =
                         new GalaSoft.MvvmLight.CommandWpf.RelayCommand(
                             () => this.GateAnalysisType = Model.GateAnalysisType.QuadtreeWithHinge,
-                            () => this.ChartType == ChartTypes.ScatterPlot);
+                            () => this.ChartType == (int)ECellChartMode.Scatter);
                 }
 
                 return this.changeMouseToolQuadtreeWithHingeCommand;
