@@ -15,6 +15,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
         public CommonToolControl()
         {
             this.InitializeComponent();
+            this.contrastControl.ContrastChanged += this.ContrastControl_ContrastChanged;
         }
 
         public CommonWindowViewModel CommonWindowViewModel

@@ -27,6 +27,17 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
         }
 
         /// <summary>
+        /// Subscribes the row's ContrastChanged, which a handler set on the row inside the template
+        /// would not hook; removing first keeps one subscription when the row is loaded again.
+        /// </summary>
+        private void ContrastItemHost_Loaded(object sender, RoutedEventArgs e)
+        {
+            var item = (ContrastItemControl)((ContentControl)sender).Content;
+            item.ContrastChanged -= this.ContrastItemControl_ContrastChanged;
+            item.ContrastChanged += this.ContrastItemControl_ContrastChanged;
+        }
+
+        /// <summary>
         /// Relays the inner item's change outward to this control's subscribers.
         /// </summary>
         private void ContrastItemControl_ContrastChanged()
