@@ -852,7 +852,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 parameter.ResultFolder = resultPath;
             }
             TrainWindow window = new TrainWindow();
-            TrainWindowViewModel viewModel = new TrainWindowViewModel(parameter, isGate, isSSD, isSegmentation, isFolderGate: false, isDebug: isDebug);
+            TrainWindowViewModel viewModel = new TrainWindowViewModel(parameter, isGate, isSSD, isSegmentation, isFolderGate: false, isEasyToolMode: true, isDebug: isDebug);
             window.Owner = owner;
             window.DataContext = viewModel;
             var dialogResult = window.ShowDialog();
