@@ -384,7 +384,8 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 var annotation = this.GetAnnotation(f);
                 var name = f.Name.Replace(f.Extension, "");
                 string originalPath = Path.Combine(folder, name + ".jpg");
-                WriteableBitmap originalImage = null;
+                var bitmaps = TrainImageUtil.GetWritableBitmap(this.GetSourcePaths(annotation));
+                var originalImage = this.GetMergedContrastedBitmapSource(bitmaps) as WriteableBitmap;
                 // OnLoad caching reads the label file fully, so the file is not held open after
                 // the call.
                 var answerImage = new WriteableBitmap(new PngBitmapDecoder(new Uri(this.GetSegmentationPath(annotation)), BitmapCreateOptions.None, BitmapCacheOption.OnLoad).Frames[0]);
