@@ -187,9 +187,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             deepLearningTrainParameter = param;
 
-            // The header is set without settings, thumbnail or object size before the result
-            // folder is created and written.
-            param.SetBinaryHeader(null, null, null);
+            // The caller has set the header (the train window's output-channel captions); it is
+            // written into the new result folder as it stands.
             param.CreateResultFolder();
             param.WriteBinaryHeader();
 

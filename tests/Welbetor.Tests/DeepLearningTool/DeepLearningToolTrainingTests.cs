@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
@@ -49,6 +50,8 @@ namespace Welbetor.Tests
             var param = DeepLearningTrainProcessTests.MakeParameter(root, model);
             param.ResultFolder = Path.Combine(param.Dataset, "result", "run1");
             param.StopTrigger = 20000;
+            var captions = new byte[] { 1, 0, 0, 0, 1, 0, 0, 0, 65 };
+            param.SetBinaryHeader(null, captions, null, null, null);
 
             var provider = new DeepLearningTrainProvider();
             var started = false;
@@ -73,6 +76,8 @@ namespace Welbetor.Tests
             Assert.Equal(new[] { 1, 20000, 1 }, progress);
             Assert.Same(param, provider.DeepLearningTrainParameter);
             Assert.True(File.Exists(param.SavedCellPathfinderHeaderPath));
+            var header = File.ReadAllBytes(param.SavedCellPathfinderHeaderPath);
+            Assert.Equal(captions, header.Skip(4).Take(captions.Length).ToArray());
         }
     }
 }
