@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using Welbetor.LS.ICM.Model.ViewModels;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.Model.Primitive;
 
@@ -14,7 +15,7 @@ namespace Welbetor.LS.ICM.Model.Models
     /// Application-wide state holder. Each constructor call makes the new instance the one returned
     /// by CurrentInstance.
     /// </summary>
-    public class AppModel : ITargetObjectProvider<ProtocolProvider>, ITargetObjectProvider<ImagingProtocol>
+    public class AppModel : ITargetObjectProvider<ProtocolProvider>, ITargetObjectProvider<ImagingProtocol>, ITargetObjectProvider<TimelapsSetting>
     {
         private MeasurementContextViewModel measurementContextViewModel = new MeasurementContextViewModel(new MeasurementContext());
 
@@ -79,6 +80,11 @@ namespace Welbetor.LS.ICM.Model.Models
         public ImagingProtocol GetObject(ImagingProtocol type, object indicator)
         {
             return Experiment.CurrentProtocol.Imaging.Protocol;
+        }
+
+        public TimelapsSetting GetObject(TimelapsSetting type, object indicator)
+        {
+            return Experiment.CurrentProtocol.Imaging.Protocol.TimelapsSetting;
         }
         #endregion
 

@@ -302,6 +302,7 @@ namespace Welbetor.LS.ICM.Model.Models
 
             var description = imageForWriter.Image.Description;
             SetCursorToDescription(cursor, description);
+            description.WellNumber = this.GetWellNumber(cursor);
             string relativePath;
             string fullPath = measurement.IsRecordingData
                 ? recordingItems.ImageFileNameCreator.CreateFilePathRec(measurement.ExperimentFolderPath, recordingItems.FolderName, description, cursor.F_Count, out relativePath)
@@ -355,6 +356,16 @@ namespace Welbetor.LS.ICM.Model.Models
         private void OnRollbackImageIndex()
         {
             this.RollbackImageIndexForImageWriterRec();
+        }
+
+        /// <summary>
+        /// The number of the current protocol's well at the cursor's row and column (the file
+        /// names take it); 0 when no well lies there.
+        /// </summary>
+        public int GetWellNumber(FootPrintCursor cursor)
+        {
+            var well = this.experiment.CurrentImagingProtocol.Wells.FirstOrDefault(w => w.Row == cursor.Row && w.Column == cursor.Col);
+            return well?.Number ?? 0;
         }
 
         /// <summary>

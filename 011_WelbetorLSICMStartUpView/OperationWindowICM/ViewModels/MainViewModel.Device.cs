@@ -65,7 +65,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             CameraAssignManager.Current.AssignCameraToEachChannel(null);
         }
 
-        /// <summary>The environment controller of the protocol's cover, attachment and table, on the connected devices.</summary>
+        /// <summary>The environment controller of the protocol's cover and table and the attachment on the stage, on the connected devices.</summary>
         public IEnvironmentController EnvironmentController { get; private set; }
 
         /// <summary>
@@ -99,17 +99,26 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             }
         }
 
+        /// <summary>The attachment type whose table the environment controller holds.</summary>
+        private int environmentControllerAttachmentType;
+
+        /// <summary>
+        /// The controller of the attachment on the stage (the protocol's attachment type until one
+        /// is chosen); another attachment takes its own table.
+        /// </summary>
         private IEnvironmentController GetEnvironmentController()
         {
-            if (this.EnvironmentController != null)
+            var info = this.ProtocolProvider.Imaging.EnvironmentProtocol.EnvironmentControlInfo;
+            var attachment = this.MeasurementContextViewModel.AttachmentProvider.Attachment;
+            var attachmentType = attachment != null ? (int)attachment.AttachmentType : info.AttachmentType;
+            if (this.EnvironmentController != null && this.environmentControllerAttachmentType == attachmentType)
             {
                 return this.EnvironmentController;
             }
-            var info = this.ProtocolProvider.Imaging.EnvironmentProtocol.EnvironmentControlInfo;
             var result = EnvironmentControllerProvidor.Instace.GetController(new EnvironmentControllerGetterArgments
             {
                 CoverType = info.CoverType,
-                AttachmentType = info.AttachmentType,
+                AttachmentType = attachmentType,
                 EnvironmentControlTableType = info.EnvironmentControlTableType,
             });
             if (result.HasError || result.HasWarning)
@@ -125,6 +134,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 controller.TemperatureControlBoard = this.ExtendedDeviceManager.DeviceTemperatureControlBoard;
                 controller.TemperatureContorolSensor = this.ExtendedDeviceManager.DeviceTemperatureContorolSensor;
             }
+            this.environmentControllerAttachmentType = attachmentType;
             return this.EnvironmentController = controller;
         }
 
@@ -137,6 +147,53 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 return containers.WellPlates.Cast<SampleContainer>().Concat(containers.Dishes).Concat(containers.Dish60mms)
                     .Concat(containers.PreparedSlides).Concat(containers.CoverGlassChambers);
             }
+        }
+
+        private List<Well> wells = new List<Well>();
+
+        /// <summary>
+        /// The wells of the container on the stage, made for the attachment and the machine type when
+        /// the container is chosen; the user enables those to measure.
+        /// </summary>
+        public List<Well> Wells
+        {
+            get { return this.wells; }
+            private set { this.wells = value; this.RaisePropertyChanged(nameof(Wells)); }
+        }
+
+        /// <summary>
+        /// The well that Snap and Live take: the protocol's current well (the list's deselection,
+        /// when its wells are made again, keeps it).
+        /// </summary>
+        public Well CurrentWell
+        {
+            get { return this.ProtocolProvider?.Imaging.Protocol.CurrentWell; }
+            set
+            {
+                if (value != null)
+                {
+                    this.ProtocolProvider.Imaging.Protocol.CurrentWell = value;
+                }
+                this.RaisePropertyChanged(nameof(CurrentWell));
+            }
+        }
+
+        /// <summary>
+        /// Makes the protocol's wells for the chosen container, none enabled. The wells share the
+        /// protocol's same-setting well, which takes the protocol's area for no area chosen (its one
+        /// field, at the well's centre) when it has none.
+        /// </summary>
+        private void InitializeWells(SampleContainer container)
+        {
+            var imaging = this.ProtocolProvider.Imaging;
+            imaging.InitializeWells(container, this.MeasurementContextViewModel.AttachmentProvider, this.AppModel.EquipmentProvider.MachineType);
+            var sameSetting = imaging.Protocol.Wells.SameSetting;
+            if (sameSetting.Areas.Count == 0)
+            {
+                sameSetting.Areas.Add((Area)imaging.Protocol.OneArea.Clone());
+            }
+            this.Wells = imaging.Protocol.Wells.ToList();
+            this.RaisePropertyChanged(nameof(CurrentWell));
         }
 
         /// <summary>The holder on the stage; the attachment provider tells the context, which tells the protocol.</summary>

@@ -11,6 +11,7 @@ using Welbetor.LS.ICM.Model.Primitive;
 using Welbetor.LS.ICM.Model.ViewModels;
 using Welbetor.LS.ICM.Model.ViewModels.R104;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
 using Welbetor.LS.ICM.OperationWindowICM.Commands;
 using Welbetor.LS.ICM.OperationWindowICM.Views;
 
@@ -33,7 +34,8 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         private AppModel appModel;
 
         /// <summary>
-        /// The app model; the time-lapse condition reads the current imaging protocol through it.
+        /// The app model; the time-lapse condition reads the current imaging protocol, its time-lapse
+        /// setting and its selected channel through it. A container choice makes the protocol's wells.
         /// </summary>
         public AppModel AppModel
         {
@@ -42,7 +44,15 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             {
                 this.appModel = value;
                 this.TimelapsConditionViewModel.MeasurementSettingAlias = new AliasObject<ImagingProtocol>() { TargetObjectProvider = value };
+                this.TimelapsConditionViewModel.TimelapsConditionAlias = new AliasObject<TimelapsSetting>() { TargetObjectProvider = value };
+                this.TimelapsConditionViewModel.SourceChannelDelg = () => this.ProtocolProvider.Imaging.SelectedChannel;
+                this.TimelapsConditionViewModel.Initialize();
                 this.InitializeZLimits(value.MeasurementContextViewModel);
+                value.MeasurementContextViewModel.SampleContainerSelected += (context, container) => this.InitializeWells(container);
+                if (value.MeasurementContextViewModel.SelectedSampleContainer != null)
+                {
+                    this.InitializeWells(value.MeasurementContextViewModel.SelectedSampleContainer);
+                }
             }
         }
 

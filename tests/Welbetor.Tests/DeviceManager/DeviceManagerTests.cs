@@ -81,20 +81,21 @@ namespace Welbetor.Tests
 
         /// <summary>
         /// One table of a CQV board (analog heaters only), saved in the folder the environment
-        /// controller provider reads: heater 1 runs 0.5 degree above the setting and is switched
-        /// on; the sample temperature is estimated from sensor 1.
+        /// controller provider reads (one file per attachment type): heater 1 runs the offset
+        /// (0.5 degree) above the setting and is switched on; the sample temperature is estimated
+        /// from sensor 1.
         /// </summary>
-        protected void SaveAnalogHeaterTable(EnvironmentControlParameter param)
+        protected void SaveAnalogHeaterTable(EnvironmentControlParameter param, string offset = "0.5")
         {
             var table = param.TemperatureTableList.Single();
             table.TemperatureControllerBoard.PIDControllers.RemoveAll(p => p.DeviceType == EPIDControlDeviceType.SSR);
             table.TemperatureControllerBoard.PIDControllers.First(p => p.DeviceType == EPIDControlDeviceType.DA && p.Ch == 1).ControlOn = 1;
             var calc = new TargetTemperatureCalculator { DeviceType = EPIDControlDeviceType.DA, Ch = 1 };
-            calc.TemperatureFormulaList.Add(new TemperatureFormula { TemperatureRangeLow_degree = 0, TemperatureRangeHigh_degree = 100, Expression = "x => x + 0.5" });
+            calc.TemperatureFormulaList.Add(new TemperatureFormula { TemperatureRangeLow_degree = 0, TemperatureRangeHigh_degree = 100, Expression = "x => x + " + offset });
             table.TargetTemperatureCalculatorList.Add(calc);
             table.SampleTemperatureEstimatorList.Add(new SampleTemperatureEstimator { DeviceType = EPIDControlDeviceType.DA, Ch = 1, Expression = "(s, c) => s + c" });
             var folder = Path.Combine(FolderUtil.GetUserSettingFolder(), "EnvironmentController");
-            EnvironmentControlParameterIO.Save(param, Path.Combine(folder, "Table.xml"));
+            EnvironmentControlParameterIO.Save(param, Path.Combine(folder, "Table" + param.AttachmentType + ".xml"));
             EnvironmentControllerProvidor.Instace.WorkingDirectory = new DirectoryInfo(folder);
             this.Cleanup.Add(() => EnvironmentControllerProvidor.Instace.WorkingDirectory = null);
         }

@@ -16,6 +16,7 @@ using Welbetor.LS.ICM.Model.Models.Robot;
 using Welbetor.LS.ICM.Model.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Models.ModelData.Schema.R104;
 using Welbetor.LS.ICM.OperationWindowICM.ViewModels;
 using Welbetor.LS.ICM.StartUpView;
 using Welbetor.LS.ICM.Util;
@@ -122,7 +123,7 @@ namespace Welbetor.Tests
         }
 
         [Fact]
-        public void TwoTimePoints_EachRunTheWellsFromTheFirstAndCountTheTimePoint()
+        public void TwoTimePoints_EachRunTheCheckedWellsOfTheChosenPlateUnderTheirOwnNumbers()
         {
             var main = Start(EquipmentConfiguration.GenDefaultCQV());
             Record.Exception(() => main.ConnectCommand.Execute(null));
@@ -131,39 +132,64 @@ namespace Welbetor.Tests
                 = new Welbetor.LS.ICM.Devices.DevicesCommunication.CQV.MotorCommandEmulator();
             var context = main.MeasurementContextViewModel;
             main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
-            context.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First();
+            context.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First(plate => plate.WellCount == 96);
             // The revolver holds the protocol's objective (its setter raises its event on the WPF dispatcher).
             var protocol = main.ActionListMaker.ImagingProtocol;
             ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
             typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
             CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
-            // Wells A1 and A2, one field each, one slice, no autofocus.
-            MeasurementListTests.TwoWellsOfOneField(protocol);
+            // The plate's wells 1 (A1) and 14 (B2) are checked in the window's list; each takes the
+            // protocol's one field. One slice, no autofocus.
+            main.Wells[0].IsEnabled = main.Wells[13].IsEnabled = true;
             protocol.ZSetting.Slices = 1;
             context.SkipsAutoFocus = true;
 
             var worker = new Welbetor.LS.ICM.CoreEngine.ThreadWorker.TimeLapseWorker();
             var list = main.ActionListMaker.MakeSequenceCHFirstPriority(ERecordingMode.Rec, worker.IsStopActionCompositeFunc);
             var shots = new List<string>();
-            main.MainCommands.ImageAcquisition.SetFootPrintCursor = cursor => shots.Add("T" + cursor.T + " W" + cursor.W);
+            // Each image's cursor and the well number its file name takes.
+            var deliverer = main.MainCommands.ImageAcquisition.Deliverer;
+            main.MainCommands.ImageAcquisition.SetFootPrintCursor = cursor => shots.Add("T" + cursor.T + " W" + cursor.W + " F" + cursor.F + "/" + cursor.F_Count + " #" + deliverer.GetWellNumber(cursor));
             TimeLapseWorkerTests.Run(worker, main.MakeTimePointJobs(list, 2).ToArray());
 
-            Assert.Equal(new[] { "T1 W1", "T1 W2", "T2 W1", "T2 W2" }, shots);
+            Assert.Equal(new[] { "T1 W1 F1/1 #1", "T1 W2 F1/1 #14", "T2 W1 F1/1 #1", "T2 W2 F1/1 #14" }, shots);
             Assert.Equal(2, main.AppModel.Experiment.CurrentMeasurement.MeasurementContext.LastTimePoint);
         }
 
         [Fact]
-        public void SetEnvironment_SendsTheProtocolsTemperatureToTheEmulatedHeater()
+        public void TimelapseSettings_ReadTheProtocolsSettingAndSwitchToFastWithItsChannel()
         {
             var main = Start(EquipmentConfiguration.GenDefaultCQV());
-            // The temperature table of the protocol's cover, attachment and table type: heater 1
-            // runs 0.5 degree above the setting.
+            var setting = main.ProtocolProvider.Imaging.Protocol.TimelapsSetting;
+            var timelapse = main.TimelapsConditionViewModel;
+            timelapse.Interval = TimeSpan.FromMinutes(5);
+            timelapse.Iteration = 3;
+            timelapse.UpdateEstimateIndexesCommand.Execute(null);
+            Assert.Equal(TimeSpan.FromMinutes(5), setting.Interval);
+            Assert.Equal(TimeSpan.FromMinutes(15), timelapse.DurationSpan);
+
+            // The fast time-lapse takes the protocol's selected channel.
+            main.ProtocolProvider.Imaging.SelectedChannel.LightSource.Exposure = 50;
+            Assert.True(timelapse.TimelapseSwitchCommand.CanExecute(ETimelapseSelectType.Fast));
+            timelapse.TimelapseSwitchCommand.Execute(ETimelapseSelectType.Fast);
+            Assert.Equal(ETimelapseSelectType.Fast, setting.TimelapseSelectType);
+        }
+
+        [Fact]
+        public void SetEnvironment_SendsTheTemperatureOfTheChosenAttachmentsTableToTheEmulatedHeater()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultCQV());
+            // The temperature tables of the protocol's cover and table type for two holders: heater
+            // 1 runs 1 degree above the setting with the dish holder, 0.5 with the microplate holder.
             var info = main.ProtocolProvider.Imaging.EnvironmentProtocol.EnvironmentControlInfo;
-            var param = EnvironmentControlParameter.GenDefault();
-            param.CoverType = info.CoverType;
-            param.AttachmentType = info.AttachmentType;
-            param.EnvironmentControlTableType = info.EnvironmentControlTableType;
-            SaveAnalogHeaterTable(param);
+            foreach (var holder in new[] { Tuple.Create(EAttachmentType.Dish1, "1"), Tuple.Create(EAttachmentType.Microplate, "0.5") })
+            {
+                var param = EnvironmentControlParameter.GenDefault();
+                param.CoverType = info.CoverType;
+                param.AttachmentType = (int)holder.Item1;
+                param.EnvironmentControlTableType = info.EnvironmentControlTableType;
+                SaveAnalogHeaterTable(param, holder.Item2);
+            }
 
             Assert.False(main.SetEnvironmentCommand.CanExecute(null));
             Record.Exception(() => main.ConnectCommand.Execute(null));
@@ -175,9 +201,12 @@ namespace Welbetor.Tests
             }
             Reply(port, "TC_OFFSETTEMP,1", "1.5");
 
+            main.SelectedAttachment = Attachment.GenDefault_1Dish();
+            main.SetEnvironmentCommand.Execute(null);
+            main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
             main.SetEnvironmentCommand.Execute(null);
 
-            Assert.Equal(new[] { "TC_HTRTRGTTEMP,1=37.5", "TC_HTRCTRLON,1=1" }, writes);
+            Assert.Equal(new[] { "TC_HTRTRGTTEMP,1=38", "TC_HTRCTRLON,1=1", "TC_HTRTRGTTEMP,1=37.5", "TC_HTRCTRLON,1=1" }, writes);
         }
 
         [Fact]
@@ -251,6 +280,11 @@ namespace Welbetor.Tests
                 "collection attachment", "collection container", "door " + door + ">" + (door + 1),
             }, told);
             Assert.Same(plate, context.Source.SelectedSampleContainer);
+            // The plate's wells, none checked; the one selected is the protocol's current well (Snap, Live).
+            Assert.Equal(Enumerable.Range(1, plate.RowCount * plate.ColumnCount), main.Wells.Select(w => w.Number));
+            Assert.DoesNotContain(main.Wells, w => w.IsEnabled);
+            main.CurrentWell = main.Wells.Last();
+            Assert.Equal(main.Wells.Count, main.ProtocolProvider.Imaging.Protocol.CurrentWell.Number);
             // A new container makes the autofocus parameters sent before invalid.
             Assert.True(context.HasAFSampleContainerConditionChanged);
         }

@@ -13,6 +13,7 @@ using Welbetor.LS.ICM.Model.Models.R104;
 using Welbetor.LS.ICM.Model.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.OperationWindowICM.ViewModels;
 using Welbetor.LS.ICM.Util;
 using Xunit;
 
@@ -39,19 +40,6 @@ namespace Welbetor.Tests
                 Emission = new EmissionFilterSetting { FilterWheelIndex = 1, FilterWheelPosition = wheelPosition },
                 ZParameter = new ZParameter(),
             };
-        }
-
-        /// <summary>Wells A1 and A2, the same setting for each: one area of one field.</summary>
-        internal static void TwoWellsOfOneField(ImagingProtocol protocol)
-        {
-            var area = new Area();
-            area.Fields.Add(new Field { X = 0, Y = 0 });
-            protocol.Wells.UsesSameSettingParWell = true;
-            protocol.Wells.SameSetting = new Well { Areas = new List<Area> { area } };
-            for (int column = 1; column <= 2; column++)
-            {
-                protocol.Wells.Add(new Well { Number = column, Row = 1, Column = column, IsEnabled = true, CenterCoord = new Coord { X = 10 * column, Y = 5 }, Areas = new List<Area>() });
-            }
         }
 
         [Fact]
@@ -96,9 +84,11 @@ namespace Welbetor.Tests
             // The emulated machine has the CSU disk refuge (board 7, axis 2), which every exposure
             // sets; the emulator leaves that axis out by default.
             ((ICMEmurateParamsViewModel)port.EmurateParams).CQVEnumParams.MotorCommandDic[Tuple.Create(MotorBoardID.Board7, AxisNum.Axis2)] = new Welbetor.LS.ICM.Devices.DevicesCommunication.CQV.MotorCommandEmulator();
-            // A well plate in the microplate holder is on the stage.
-            appModel.MeasurementContextViewModel.AttachmentProvider.SetAttachment(Attachment.GenDefault_MicroplateR1(), null);
-            appModel.MeasurementContextViewModel.Source.SelectedSampleContainer = ContainersInformation.GenDefault().WellPlates.First();
+            // A well plate in the microplate holder is chosen in the main window, which makes its wells.
+            var main = MainViewModel.Current;
+            main.AppModel = appModel;
+            main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
+            appModel.MeasurementContextViewModel.SelectedSampleContainer = ContainersInformation.GenDefault().WellPlates.First();
 
             var maker = new ActionListMaker(deviceManager, new AliasObject<ProtocolProvider>() { TargetObjectProvider = appModel }, appModel.Experiment,
                 new AliasObject<Channel>() { TargetObjectProvider = deviceManager.SelectedChannelModel },
@@ -106,10 +96,10 @@ namespace Welbetor.Tests
             maker.ImageAquisition = new ImageAcquisition(appModel.MeasurementContextViewModel, appModel.Experiment, appModel.SettingProvider, appModel.EquipmentProvider);
             this.Cleanup.Insert(0, maker.ImageAquisition.Dispose);
 
-            // The protocol: wells A1 and A2, the same setting for each (one area of one field),
-            // the two channels and 3 Z slices.
+            // The protocol: wells A1 and A2 checked (the protocol's one field each), the two
+            // channels and 3 Z slices.
             var protocol = maker.ImagingProtocol;
-            TwoWellsOfOneField(protocol);
+            main.Wells[0].IsEnabled = main.Wells[1].IsEnabled = true;
             protocol.ZSetting.Slices = 3;
             protocol.ZSetting.Range = 2;
             CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
@@ -139,13 +129,13 @@ namespace Welbetor.Tests
             maker.ImageAquisition.SetFootPrintCursor = cursor => shots.Add(string.Format("W{0} Z{1} C{2} x{3} z{4} fw{5}",
                 cursor.W, cursor.Z, cursor.C, deviceManager.DeviceStage.GetMove(0)[0], deviceManager.DeviceZMotor.GetMove(), extended.DeviceFWExtended.GetPos(IFilterWheelCH.CH1)));
             list.Exec();
-            // Per well (10 mm apart on the stage), per slice (1 um steps of 10 pulses from the
-            // bottom), per channel (its emission filter): one image each.
+            // Per well (at its centre: -5000 pulses per mm, rounded), per slice (1 um steps of 10
+            // pulses from the bottom), per channel (its emission filter): one image each.
             var expected = new List<string>();
             for (int w = 1; w <= 2; w++)
                 for (int z = 1; z <= 3; z++)
                     for (int c = 1; c <= 2; c++)
-                        expected.Add(string.Format("W{0} Z{1} C{2} x{3} z{4} fw{5}", w, z, c, 1 - 50000 * w, 10 * (z - 1), c == 1 ? 2 : 5));
+                        expected.Add(string.Format("W{0} Z{1} C{2} x{3} z{4} fw{5}", w, z, c, (int)(0.5m - 5000 * main.Wells[w - 1].CenterCoord.X), 10 * (z - 1), c == 1 ? 2 : 5));
             Assert.Equal(expected, shots);
         }
     }

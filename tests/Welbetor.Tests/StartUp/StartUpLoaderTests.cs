@@ -77,6 +77,9 @@ namespace Welbetor.Tests
             var folder = Experiment.DependExperimentFolder(appModel.SettingProvider.User.UserFolderInfo.RootPath);
             appModel.CreateDefaultExperiment(folder);
             Assert.True(Directory.Exists(folder));
+            // LoadMeasurementProtocol's protocol, without channels (the default ones hold WPF colours).
+            var protocol = new MeasurementProtocol { ImagingProtocol = new ImagingProtocol { ChannelList = new ChannelList() } };
+            appModel.Experiment.CurrentProtocol.Imaging.SetProtocol(protocol, appModel.EquipmentProvider.Config);
 
             var deviceManager = DeviceManagerFactory.Create(appModel.EquipmentProvider);
             deviceManager.InitDeviceModelObjects(appModel.EquipmentProvider.Config);

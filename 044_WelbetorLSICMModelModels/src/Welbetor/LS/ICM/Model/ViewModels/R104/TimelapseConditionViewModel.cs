@@ -1171,7 +1171,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels.R104
                 {
                     // FPS mode cannot be selected without a channel or on HoloMonitor. Other modes
                     // are always allowed.
-                    _TimelapseSwitchCommand = new RelayCommand<ETimelapseSelectType>((p) => { }, (p) => p != ETimelapseSelectType.Fast || (SourceChannel != null && SourceChannel.Method != MethodType.HoloMonitor));
+                    _TimelapseSwitchCommand = new RelayCommand<ETimelapseSelectType>((p) => this.TimelapseSelectType = p, (p) => p != ETimelapseSelectType.Fast || (SourceChannel != null && SourceChannel.Method != MethodType.HoloMonitor));
                 }
 
                 return _TimelapseSwitchCommand;
