@@ -102,7 +102,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
             //reclen
             //For CQV
-            if (EquipmentProvider.Config.MachineType == EMachineType.CQV)
+            if (EquipmentProvider.Config.MachineType == EMachineType.CQ)
             {
                 CalculateRECLENforCQV(sampleContainer, lens, isBottomDetect, afprm, refractiveIndex, lensafparam, af);
             }

@@ -235,7 +235,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
                 case EMachineType.ICM:
                     actComposite.Add(this.makeActionItemICMRomSave(saveMode, tempertureControlMounted));
                     break;
-                case EMachineType.CQV:
+                case EMachineType.CQ:
                     actComposite.Add(this.makeActionItemCQVRomSave(saveMode, tempertureControlMounted));
                     break;
             }

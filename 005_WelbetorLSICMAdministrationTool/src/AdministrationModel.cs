@@ -73,7 +73,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             TargetEquipmentInfoCQV cqvInfo = new TargetEquipmentInfoCQV();
             // CQV builds its own defaults through a dedicated subclass instead of the initializer
             // used for the other models.
-            EditItemDic.Add(EMachineType.CQV, cqvInfo);
+            EditItemDic.Add(EMachineType.CQ, cqvInfo);
 
             // This entry still reports MachineType ICM but is stored by handler type, so it is
             // reached only when CurrentHandlingMachineType is SS2000.

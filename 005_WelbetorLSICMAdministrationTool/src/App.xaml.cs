@@ -134,7 +134,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             }
             else if (argsModel.MachineType == "CQ")
             {
-                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.Nothing);
+                administrationToolModel.Initialize(ModelData_MachineType.CQ, ModelData_HandlingMachineType.Nothing);
                 exeFileName = cqvexe;
             }
             else if (argsModel.MachineType == "CV1000")
@@ -152,7 +152,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             }
             else if (exeFileName == cqvexe)
             {
-                administrationToolModel.Initialize(ModelData_MachineType.CQV, ModelData_HandlingMachineType.Nothing);
+                administrationToolModel.Initialize(ModelData_MachineType.CQ, ModelData_HandlingMachineType.Nothing);
             }
             else if (exeFileName == ss2000exe)
             {

@@ -10,7 +10,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
 {
     public class TargetEquipmentInfoCQV : TargetEquipmentInfo
     {
-        public TargetEquipmentInfoCQV() : base(EMachineType.CQV, EHandlingMachineType.CQ)
+        public TargetEquipmentInfoCQV() : base(EMachineType.CQ, EHandlingMachineType.CQ)
         {
 
         }
@@ -27,7 +27,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             GetDeafultEmissionFiltersList = EmissionFilterList.GetAllFilterCQ;
 
             // Copy CQV
-            MachineType = EMachineType.CQV;
+            MachineType = EMachineType.CQ;
             GetDefaultConfig = GetDefaultEquipmentConfiguration;
             GetDeafultObjectiveLensList = EquipmentConfiguration.GetAllObjectiveLensesCQV;
             GetDefaultExternalControlSetting = ExternalControlSetting.GenDefaultCQV;

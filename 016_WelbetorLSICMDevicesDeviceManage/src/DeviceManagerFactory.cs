@@ -17,7 +17,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             {
                 retval = CreateCV1000();
             }
-            else if (provider.MachineType == EMachineType.CQ || provider.MachineType == EMachineType.CQV)
+            else if (provider.MachineType == EMachineType.CQ)
             {
                 retval = CreateCQV(provider);
             }

@@ -54,7 +54,7 @@ namespace Welbetor.LS.ICM.Model.Models
         public Attachment GetAttachmentFromID(string id)
         {
             // Each machine type sees only its own attachment kinds. ICM excludes the CQ and HM
-            // kinds, CQV sees only HMAttachment, and every other type sees only the CQ kinds.
+            // kinds, and every other type (CQ among them) sees only the CQ kinds.
             // SingleOrDefault throws if two visible entries share an ID.
             if (FilterMode == EMachineType.ICM)
             {
@@ -62,12 +62,6 @@ namespace Welbetor.LS.ICM.Model.Models
                     item => item.AttachmentType != EAttachmentType.CQAttachment
                          && item.AttachmentType != EAttachmentType.CQAttachmentEnviroment
                          && item.AttachmentType != EAttachmentType.HMAttachment
-                         && item.ID == id);
-            }
-            else if (FilterMode == EMachineType.CQV)
-            {
-                return AttachmentList.SingleOrDefault(
-                    item => item.AttachmentType == EAttachmentType.HMAttachment
                          && item.ID == id);
             }
             else

@@ -441,7 +441,6 @@ namespace Welbetor.LS.ICM.Model.Models
 				};
 				return;
 			case EMachineType.CQ:
-			case EMachineType.CQV:
 			{
 				// SS2000 handling machines use environment control table 2, and all others use
 				// table 1.

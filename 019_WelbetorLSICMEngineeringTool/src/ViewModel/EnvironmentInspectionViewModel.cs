@@ -1439,7 +1439,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     return false;
                 }
 
-                return DeviceManager.Equipment.MachineType == EMachineType.CQ;
+                return DeviceManager.Equipment.MachineType == EMachineType.ICM;
             }
         }
 
@@ -1452,7 +1452,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     return false;
                 }
 
-                return DeviceManager.Equipment.MachineType == EMachineType.CQV;
+                return DeviceManager.Equipment.MachineType == EMachineType.CQ;
             }
         }
 

@@ -467,8 +467,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         ICM = 1,
         /// <remarks/>
         CQ = 2,
-        // The CQV, which the instrument model (044) and the tools (001, 005, 019) tell apart from CQ.
-        CQV = 3,
         // Machines of their own the instrument model (044) names.
         CQ2 = 4,
         Single = 5,

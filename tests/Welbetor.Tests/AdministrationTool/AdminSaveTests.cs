@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Welbetor.LS.ICM.AdministrationTool;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.Utility.WpfControlLibrary;
@@ -69,6 +70,24 @@ namespace Welbetor.Tests
             var saved = SystemSetting.Load(SystemSetting.FilePath);
             Assert.Equal("COM9", saved.GasMixerParameter.SerialCommunication.SerialPort);
             Assert.True(vm.Source.CurrentEquipmentInfo.Config.OptionUnitsICM.IsGasMixer);
+        }
+
+        [Fact]
+        public void SavedCQConfiguration_StartsTheToolAndIsSavedBack()
+        {
+            // A CQ machine's equipment configuration reads back as CQ; "/Machine CQ" starts the
+            // model on it, and OK writes it and the system setting with the CQ entry's defaults.
+            Saved(EquipmentProvider.GenDefaultEquipmentConfigurationCQV());
+            var vm = MainViewModel(EMachineType.CQ, EHandlingMachineType.Nothing);
+            Assert.IsType<TargetEquipmentInfoCQV>(vm.Source.CurrentEquipmentInfo);
+
+            Run(vm, "OkCommandSystemSendCommand");
+            vm.UpdateConfig();
+            vm.Source.CurrentEquipmentInfo.Config.Save(vm.Source.EquipmentConfigPath);
+            Run(vm, "SaveSystemSetting");
+
+            Assert.Equal(EMachineType.CQ, EquipmentConfiguration.Load(vm.Source.EquipmentConfigPath).MachineType);
+            Assert.Equal(Welbetor.LS.ICM.Models.ModelData.Schema.SerialCommunication.GenDefaultCQ().SerialPort, SystemSetting.Load(SystemSetting.FilePath).SerialCommunication.SerialPort);
         }
 
         [Fact]

@@ -44,14 +44,9 @@ namespace Welbetor.Tests
             var cq = Provider(EquipmentConfiguration.GenDefaultCQV());
             var icm = Provider(EquipmentConfiguration.GenDefaultICM());
             var ss2000 = Provider(EquipmentConfiguration.GenDefaultSS2000());
-            var cqvConfig = EquipmentConfiguration.GenDefaultCQV();
-            cqvConfig.ProductInformation.Model = "CQV";
-            var cqv = Provider(cqvConfig);
 
             Assert.IsType<DeviceManager>(DeviceManagerFactory.Create(cv1000));
             Assert.Same(cq.Config, Assert.IsType<DeviceCQVManager>(DeviceManagerFactory.Create(cq)).Equipment);
-            // The CQV is a machine type of its own, served by the same manager as the CQ.
-            Assert.Same(cqv.Config, Assert.IsType<DeviceCQVManager>(DeviceManagerFactory.Create(cqv)).Equipment);
 
             var plain = Assert.IsType<DeviceICMManager>(DeviceManagerFactory.Create(icm));
             Assert.Equal(TestSiteEmulatedSerialPort.ICM_SpecialPortName, plain.TestSitePortName);
