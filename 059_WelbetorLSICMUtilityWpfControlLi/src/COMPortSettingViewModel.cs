@@ -58,11 +58,15 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
         /// </summary>
         public void UpdateComPortList()
         {
+            // Clear makes the combo box (SelectedItem, TwoWay) write null into SelectComPort: the
+            // chosen port is kept as the new list's item of the same name, or as it was.
+            var chosen = this.SelectComPort;
             this.ComPortList.Clear();
             foreach (var port in GetComPortList())
             {
                 this.ComPortList.Add(port);
             }
+            this.SelectComPort = this.ComPortList.FirstOrDefault(port => port.Name == chosen?.Name) ?? chosen;
             UpdatedComPortList?.Invoke();
         }
     }

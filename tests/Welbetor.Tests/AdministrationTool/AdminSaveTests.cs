@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -88,6 +89,29 @@ namespace Welbetor.Tests
 
             Assert.Equal(EMachineType.CQ, EquipmentConfiguration.Load(vm.Source.EquipmentConfigPath).MachineType);
             Assert.Equal(Welbetor.LS.ICM.Models.ModelData.Schema.SerialCommunication.GenDefaultCQ().SerialPort, SystemSetting.Load(SystemSetting.FilePath).SerialCommunication.SerialPort);
+        }
+
+        [Fact]
+        public void UpdateOfTheComList_KeepsTheChosenPort_AndOkSavesIt()
+        {
+            // The option page's Update refills the list; its combo box writes null into the
+            // chosen port when Clear empties the list, as WPF's selector does.
+            var vm = MainViewModel(EMachineType.ICM, EHandlingMachineType.Nothing);
+            vm.OptionUnitSettingViewModel.IsGasMixerMounted = true;
+            var ports = vm.OptionUnitSettingViewModel.ComPortSettingViewModel;
+            var name = COMPortSettingViewModel.GetComPortList().Select(port => port.Name).FirstOrDefault() ?? "COM9";
+            var chosen = new COMPort { Name = name, Caption = name };
+            ports.ComPortList.Add(chosen);
+            ports.SelectComPort = chosen;
+            ports.ComPortList.CollectionChanged += (sender, e) => { if (e.Action == NotifyCollectionChangedAction.Reset) ports.SelectComPort = null; };
+
+            ports.UpdateComPortList();
+
+            Assert.Equal(name, ports.SelectComPort.Name);
+            Run(vm, "OkCommandSystemSendCommand");
+            vm.UpdateConfig();
+            Run(vm, "SaveSystemSetting");
+            Assert.Equal(name, SystemSetting.Load(SystemSetting.FilePath).GasMixerParameter.SerialCommunication.SerialPort);
         }
 
         [Fact]
