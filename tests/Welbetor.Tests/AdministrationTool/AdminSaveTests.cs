@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Welbetor.LS.ICM.AdministrationTool;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
 using Welbetor.LS.ICM.Utility.WpfControlLibrary;
@@ -69,6 +71,47 @@ namespace Welbetor.Tests
             var saved = SystemSetting.Load(SystemSetting.FilePath);
             Assert.Equal("COM9", saved.GasMixerParameter.SerialCommunication.SerialPort);
             Assert.True(vm.Source.CurrentEquipmentInfo.Config.OptionUnitsICM.IsGasMixer);
+        }
+
+        [Fact]
+        public void SavedCQConfiguration_StartsTheToolAndIsSavedBack()
+        {
+            // A CQ machine's equipment configuration reads back as CQ; "/Machine CQ" starts the
+            // model on it, and OK writes it and the system setting with the CQ entry's defaults.
+            Saved(EquipmentProvider.GenDefaultEquipmentConfigurationCQV());
+            var vm = MainViewModel(EMachineType.CQ, EHandlingMachineType.Nothing);
+            Assert.IsType<TargetEquipmentInfoCQV>(vm.Source.CurrentEquipmentInfo);
+
+            Run(vm, "OkCommandSystemSendCommand");
+            vm.UpdateConfig();
+            vm.Source.CurrentEquipmentInfo.Config.Save(vm.Source.EquipmentConfigPath);
+            Run(vm, "SaveSystemSetting");
+
+            Assert.Equal(EMachineType.CQ, EquipmentConfiguration.Load(vm.Source.EquipmentConfigPath).MachineType);
+            Assert.Equal(Welbetor.LS.ICM.Models.ModelData.Schema.SerialCommunication.GenDefaultCQ().SerialPort, SystemSetting.Load(SystemSetting.FilePath).SerialCommunication.SerialPort);
+        }
+
+        [Fact]
+        public void UpdateOfTheComList_KeepsTheChosenPort_AndOkSavesIt()
+        {
+            // The option page's Update refills the list; its combo box writes null into the
+            // chosen port when Clear empties the list, as WPF's selector does.
+            var vm = MainViewModel(EMachineType.ICM, EHandlingMachineType.Nothing);
+            vm.OptionUnitSettingViewModel.IsGasMixerMounted = true;
+            var ports = vm.OptionUnitSettingViewModel.ComPortSettingViewModel;
+            var name = COMPortSettingViewModel.GetComPortList().Select(port => port.Name).FirstOrDefault() ?? "COM9";
+            var chosen = new COMPort { Name = name, Caption = name };
+            ports.ComPortList.Add(chosen);
+            ports.SelectComPort = chosen;
+            ports.ComPortList.CollectionChanged += (sender, e) => { if (e.Action == NotifyCollectionChangedAction.Reset) ports.SelectComPort = null; };
+
+            ports.UpdateComPortList();
+
+            Assert.Equal(name, ports.SelectComPort.Name);
+            Run(vm, "OkCommandSystemSendCommand");
+            vm.UpdateConfig();
+            Run(vm, "SaveSystemSetting");
+            Assert.Equal(name, SystemSetting.Load(SystemSetting.FilePath).GasMixerParameter.SerialCommunication.SerialPort);
         }
 
         [Fact]
