@@ -223,12 +223,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 var prePtotocol = AnalysisProtocol.Load(Path.Combine(preAnalysisFolder, "AnalysisProtocol.ptl"), null, false);
                 var isProtocolChange = AnalysisProtocolUtility.CheckProtocols(prePtotocol, protocol);
                 var fdb = FeatureDB.Open(Path.Combine(preAnalysisFolder, "Feature.fdb"));
-                // Single throws when the earlier feature DB has no ProcessingGroupInfo table, or
-                // has more than one. GetOptionalStartAnalysisParam does not catch that exception,
-                // so it escapes worker_DoWork instead of being reported through OccurredError.
-                var isPostAnalysis = fdb.GetTableInfo().Single(table => table.OriginalType == EOriginalTableType.ProcessingGroupInfo).Version == "1.0";
-                // The DB is disposed only on the success path. If GetTableInfo or Single throws,
-                // this line is skipped.
+                // A feature DB without a ProcessingGroupInfo table is not a post-analysis one.
+                var isPostAnalysis = fdb.GetTableInfo().Any(table => table.OriginalType == EOriginalTableType.ProcessingGroupInfo && table.Version == "1.0");
+                // The DB is disposed only on the success path. If GetTableInfo throws, this line
+                // is skipped.
                 fdb.Dispose();
 
                 // Results can only be reused when none of the first six protocol-change flags is
