@@ -548,8 +548,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return;
             }
 
-            // Only a re-analysis keeps the current image viewers. For example, mode ReAnalysis
-            // gives updateImage false, and any other mode that reaches here gives true.
+            // Only a protocol update that leaves the images (ProtocolChangeOnly) keeps the current
+            // image viewers; any other mode that reaches here gives updateImage true.
             var updateImage = (mode != AnalysisJobProvider.Mode.ProtocolChangeOnly) ? true : false;
 
             ExecInSTAThread(new Action(() =>

@@ -267,8 +267,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void Analyzer_Complete(AnalysisJobProvider sender, bool arg1, AnalysisJobProvider.Mode mode, string arg2)
         {
-            // Only non-preprocessing completions reach the refresh below.
-            if (mode == AnalysisJobProvider.Mode.Preprocessing)
+            // A train-only job (the protocol's pre-process step) leaves the analysis as it was;
+            // every other completion reaches the refresh below.
+            if (mode == AnalysisJobProvider.Mode.DeepLearningTrainOnly)
             {
                 // 倍率・前処理ジョブの場合、解析画面の更新は不要
                 return;

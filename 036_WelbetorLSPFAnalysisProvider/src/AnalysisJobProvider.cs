@@ -772,21 +772,16 @@ namespace Welbetor.LS.PFAnalysis.Provider
             /// left for other job providers.
             /// </summary>
             SimpleAnalysis,
+            /// <summary>
+            /// Protocol-only updates reported by SingleAnalysisProvider.SetMeasurementProtocolOnly:
+            /// ProtocolChange when the images are updated too, ProtocolChangeOnly when they are not.
+            /// </summary>
             ProtocolChange,
             ProtocolChangeOnly,
             //Deep Learning Train
             DeepLearningTrainOnly,
             //Preview Gate
             GatePreview,
-            /// <summary>
-            /// Protocol-only updates reported by SingleAnalysisProvider.SetMeasurementProtocolOnly.
-            /// </summary>
-            FullUpdate,
-            HeaderUpdate,
-            /// <summary>
-            /// A magnification or pre-processing job, after which the analysis views need no refresh.
-            /// </summary>
-            Preprocessing,
         }
     }
 }

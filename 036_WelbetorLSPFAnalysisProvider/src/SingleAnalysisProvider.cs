@@ -396,7 +396,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             StatusProvider.Status = SoftwareStatus.PreviewReady;
 
             /// Mode設定 -> 解析Grid Update変数
-            var mode = (updateImage != null && (bool)updateImage || isHasAnalysisData) ? AnalysisJobProvider.Mode.FullUpdate : AnalysisJobProvider.Mode.HeaderUpdate;
+            var mode = (updateImage != null && (bool)updateImage || isHasAnalysisData) ? AnalysisJobProvider.Mode.ProtocolChange : AnalysisJobProvider.Mode.ProtocolChangeOnly;
             // runningProvider may be null here, for example after a completed job, so listeners
             // can receive a null sender.
             OnCompleteEvent(new object[] { runningProvider, true/*結果は成功*/, mode, "Update Protocol." });
