@@ -490,8 +490,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 					}
 					// The measurement is remembered for OpenDataFromCacheCommand only after a
 					// successful open. The mode is stored as an int and turned back into OpenMode
-					// by the int overload.
-					WindowItemProvider.LastOpenMeasurementInfo.Update(measurementPath, WindowItemProvider.ViewMeasurement.MeasurementBlock.ID, subDataPath, (int)mode);
+					// by the int overload, which takes the block's index in the block list (block IDs
+					// start at 1).
+					WindowItemProvider.LastOpenMeasurementInfo.Update(measurementPath, WindowItemProvider.ViewMeasurement.GetMeasurementBlockIndex(WindowItemProvider.ViewMeasurement.MeasurementBlock), subDataPath, (int)mode);
 				}
 				catch (Exception ex)
 				{
