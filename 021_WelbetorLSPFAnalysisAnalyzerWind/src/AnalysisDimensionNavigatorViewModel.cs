@@ -272,7 +272,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // Must run after InitializeCh, because it reads the dimension selected there.
             bool isSingleDimension = this.selectedAnalysisDimension?.AnalysisDimension == ZTarget.TwoD ? true : false;
-            bool isEnableProjection = (measurement.MeasurementBlock?.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.ZT) ? true : false;
+            bool isEnableProjection = (measurement.MeasurementBlock?.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.ThreeD_Each_Z) ? true : false;
             // Projection is editable only for a single-plane analysis of an XYZT block; otherwise
             // the list stays empty and SelectedProjection keeps its previous value.
             CanEditProjection = isSingleDimension && isEnableProjection;

@@ -407,9 +407,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             this.ProjectionList = projectionList;
 
             // 解析次元Waveごとの射影をキャッシュする(userの射影候補は解析次元を問わない)
-            this.SetDefaultProjectionCache(ZTargetEnum.Wave);
-            this.SetDefaultProjectionCache(ZTargetEnum.Condition);
-            this.SetDefaultProjectionCache(ZTargetEnum.User);
+            this.SetDefaultProjectionCache(ZTargetEnum.TwoD);
+            this.SetDefaultProjectionCache(ZTargetEnum.ThreeD);
+            this.SetDefaultProjectionCache(ZTargetEnum.Slice);
 
             // 指定の射影方法をSelectedProjectionにする
             var selectedProjection = projectionList.SingleOrDefault(item => item.Source == ch.ZProjection);

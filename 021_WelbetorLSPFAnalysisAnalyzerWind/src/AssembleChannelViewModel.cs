@@ -443,10 +443,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             //メタデータから数値リストとコンボボックス構成を初期化する
             var mesurementBlock = WindowItemProvider.ViewMeasurement.MeasurementBlock;
-            // Depth-based dimensions are offered only for a Normal measurement block; with no
-            // block both are off.
-            IsEnableAnalysisDimension_3D = (mesurementBlock == null) ? false : mesurementBlock.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.Normal;
-            IsEnableAnalysisDimension_Slice = (mesurementBlock == null) ? false : mesurementBlock.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.Normal;
+            // Depth-based dimensions are offered only for a 3D block of one Z range for all its
+            // images (ThreeD_Same_Z); with no block both are off.
+            IsEnableAnalysisDimension_3D = (mesurementBlock == null) ? false : mesurementBlock.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.ThreeD_Same_Z;
+            IsEnableAnalysisDimension_Slice = (mesurementBlock == null) ? false : mesurementBlock.Type == Welbetor.LS.PFData.MetaData.MeasurementBlockType.ThreeD_Same_Z;
 
             //タイル積分の有無が　可能 か
             IsEnableField_Tile = WindowItemProvider.ViewMeasurement.HasExMetadata;

@@ -476,9 +476,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public static ProjectionDefine projectionNone = new ProjectionDefine(ProjectionType.None, ch => null, (temp, min, max) => null, null, new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.T,new UseProjectionWithDimension(true,false,true) },
-            { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
-            { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,false,false) }
+            { MeasurementBlockType.ThreeD_Same_Z,new UseProjectionWithDimension(true,false,true) },
+            { MeasurementBlockType.TwoD,new UseProjectionWithDimension(false,null,false) },
+            { MeasurementBlockType.ThreeD_Each_Z,new UseProjectionWithDimension(false,false,false) }
         });
 
         /// <summary>
@@ -486,9 +486,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public static ProjectionDefine projectionMaxIP = new ProjectionDefine(ProjectionType.MaxIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.MaxIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
-            { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
-            { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
+            { MeasurementBlockType.ThreeD_Same_Z,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.TwoD,new UseProjectionWithDimension(false,null,false) },
+            { MeasurementBlockType.ThreeD_Each_Z,new UseProjectionWithDimension(false,true,false) }
         });
 
         /// <summary>
@@ -496,9 +496,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public static ProjectionDefine projectionMinIP = new ProjectionDefine(ProjectionType.MinIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.MinIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
-            { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
-            { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
+            { MeasurementBlockType.ThreeD_Same_Z,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.TwoD,new UseProjectionWithDimension(false,null,false) },
+            { MeasurementBlockType.ThreeD_Each_Z,new UseProjectionWithDimension(false,true,false) }
         });
 
         /// <summary>
@@ -506,9 +506,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public static ProjectionDefine projectionAveIP = new ProjectionDefine(ProjectionType.AveIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.AveIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
-            { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
-            { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
+            { MeasurementBlockType.ThreeD_Same_Z,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.TwoD,new UseProjectionWithDimension(false,null,false) },
+            { MeasurementBlockType.ThreeD_Each_Z,new UseProjectionWithDimension(false,true,false) }
         });
 
         /// <summary>
@@ -516,9 +516,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public static ProjectionDefine projectionSumIP = new ProjectionDefine(ProjectionType.SumIP, ch => new ProjectionParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.SumIP.ToString()) != null }, (tmp, min, max) => tmp, "ShowProjectionParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
-            { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
-            { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
+            { MeasurementBlockType.ThreeD_Same_Z,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.TwoD,new UseProjectionWithDimension(false,null,false) },
+            { MeasurementBlockType.ThreeD_Each_Z,new UseProjectionWithDimension(false,true,false) }
         });
 
         /// <summary>
@@ -526,9 +526,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public static ProjectionDefine projectionDPC = new ProjectionDefine(ProjectionType.DPC, ch => new DPCParameter() { IsPriorityToFile = ch.ProjectionList.SingleOrDefault(item => item.ProjectionType == ProjectionType.DPC.ToString()) != null }, (tmp, min, max) => new AnalysisZStack() { ZStackTarget = ZStackTargetType.Range, ZStackRange = new MinMax<int>() { Min = min, Max = max } }, "ShowDPCParameterWindow", new Dictionary<MeasurementBlockType, UseProjectionWithDimension>()
         {
-            { MeasurementBlockType.T,new UseProjectionWithDimension(false,true,false) },
-            { MeasurementBlockType.TimeCourseAction,new UseProjectionWithDimension(false,null,false) },
-            { MeasurementBlockType.TimeCourseBehavior,new UseProjectionWithDimension(false,true,false) }
+            { MeasurementBlockType.ThreeD_Same_Z,new UseProjectionWithDimension(false,true,false) },
+            { MeasurementBlockType.TwoD,new UseProjectionWithDimension(false,null,false) },
+            { MeasurementBlockType.ThreeD_Each_Z,new UseProjectionWithDimension(false,true,false) }
         });
 
         /// <summary>
@@ -649,9 +649,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             /// </summary>
             public UseProjectionWithDimension(bool? canUseTreeD, bool? canUseTwoD, bool? canUseSlice)
             {
-                // All three keys are always present, so lookups by any of these values never
-                // throw. A null value means availability is decided at run time by
-                // GetEffectiveProjection.
+                // The keys are the three analysis dimensions the channel step offers; a lookup by
+                // any other ZTargetEnum value throws. A null value means availability is decided
+                // at run time by GetEffectiveProjection.
                 this[ZTargetEnum.ThreeD] = canUseTreeD;
                 this[ZTargetEnum.TwoD] = canUseTwoD;
                 this[ZTargetEnum.Slice] = canUseSlice;

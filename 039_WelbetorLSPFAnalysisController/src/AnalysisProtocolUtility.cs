@@ -520,7 +520,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // not with the updated one. They drive the field, Z and preprocess resets that follow.
             bool isChangeFTarget = newProtocol.ChannelSetting != null && newProtocol.ChannelSetting.FTarget != oldProtocol.ChannelSetting.FTarget;
             // Runs after UpdateChannelSetting because it reads the updated ZTarget, which is
-            // forced to T for non-Z blocks.
+            // forced to 2D for non-Z blocks.
             updatedProtocol.AnalysisRangeSetting = UpdateAnalysisRangeSettingFromChannel(updatedProtocol, metaData, measurementBlock, isChangeFTarget);
 
             // update imaging analysis
@@ -758,9 +758,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     analysisRangeSetting.AnalysisZStack.ZStackRange = null;
                 }
             }
-            else if (targetProtocol.ChannelSetting.ZTarget == ZTargetEnum.T)
+            else if (targetProtocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD)
             {
-                // Under the T target, Z range selection is ignored, so it is reset to the whole
+                // Under the 2D target, Z range selection is ignored, so it is reset to the whole
                 // range.
                 analysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.All;
                 analysisRangeSetting.AnalysisZStack.Step = 1;
@@ -1009,8 +1009,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
             zSetting.ZStackTarget = importProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackTarget;
             if (zSetting.ZStackTarget == ZStackTargetType.Range)
             {
-                // A single-slice block or the T target cannot use a partial Z range.
-                if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.T || block.ZMin == block.ZMax)
+                // A single-slice block or the 2D target cannot use a partial Z range.
+                if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD || block.ZMin == block.ZMax)
                 {
                     zSetting.ZStackTarget = ZStackTargetType.All;
                 }
@@ -1058,7 +1058,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             if (newProtocol.ChannelSetting != null)
             {
                 chSetting = (ChannelSetting)newProtocol.ChannelSetting.Clone();
-                // Only a Z block keeps the user's Z target; any other block type forces T.
+                // Only a Z block keeps the user's Z target; any other block type forces 2D.
                 chSetting.ZTarget = GetUpdatedZTarget(newProtocol, measurementBlock);
 
                 Dictionary<int, Channel> metaChDic = new Dictionary<int, Channel>();
@@ -1112,12 +1112,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private static ZTargetEnum GetUpdatedZTarget(AnalysisProtocol newProtocol, MeasurementBlock measurementBlock)
         {
-            if (measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z || measurementBlock.Type == MeasurementBlockType.ThreeD_Each_Z)
+            if (measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z)
             {
                 return newProtocol.ChannelSetting.ZTarget;
             }
 
-            return ZTargetEnum.T;
+            return ZTargetEnum.TwoD;
         }
 
         private static FTargetEnum GetUpdatedFTarget(AnalysisProtocol newProtocol, ExMeasurementMetaData exMetaData)
@@ -1223,11 +1223,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private static void CheckChInProjection(ModelChannel ch, Channel metaCh, ChannelSetting setting, MeasurementBlock measurementBlock)
         {
             ProjectionType beforeType = ch.ZProjection;
-            if (measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z || measurementBlock.Type == MeasurementBlockType.ThreeD_Each_Z)
+            if (measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z)
             {
                 // Z blocks analyzed per time need a projection; Z and Z-projection targets use
                 // slices as they are.
-                if (setting.ZTarget == ZTargetEnum.T && ch.ZProjection == ProjectionType.None)
+                if (setting.ZTarget == ZTargetEnum.TwoD && ch.ZProjection == ProjectionType.None)
                 {
                     ch.ZProjection = GetDefaultProjectionType(metaCh);
                 }
@@ -1236,9 +1236,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     ch.ZProjection = ProjectionType.None;
                 }
             }
-            else if (measurementBlock.Type == MeasurementBlockType.T)
+            else if (measurementBlock.Type == MeasurementBlockType.TwoD)
             {
-                // For T blocks, a projection is needed only when there are several slices with
+                // For 2D blocks, a projection is needed only when there are several slices with
                 // original data. Otherwise a single slice is used as is, or the file projection
                 // when there is no original data.
                 if (metaCh.ZScliceCount > 1 && metaCh.HasOriginalData)
@@ -1253,9 +1253,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                     ch.ZProjection = metaCh.HasOriginalData ? ProjectionType.None : GetDefaultProjectionType(metaCh);
                 }
             }
-            else if (measurementBlock.Type == MeasurementBlockType.ZT)
+            else if (measurementBlock.Type == MeasurementBlockType.ThreeD_Each_Z)
             {
-                // ZT blocks always need a projection.
+                // Blocks of channels with their own Z ranges always need a projection.
                 if (ch.ZProjection == ProjectionType.None)
                 {
                     ch.ZProjection = GetDefaultProjectionType(metaCh);

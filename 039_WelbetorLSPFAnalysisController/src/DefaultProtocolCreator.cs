@@ -91,12 +91,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
     public static ChannelSetting GenDefaultChannelSetting(MeasurementBlock measurementBlock)
     {
-      // A Normal block defaults to analysing slices only; any other block type keeps the original
-      // images.
+      // A 3D block of one Z range defaults to analysing slices; any other block type is analysed
+      // in 2D.
       var channelSetting = new ChannelSetting
       {
         StructVersion = "2.0",
-        ZTarget = measurementBlock.Type == MeasurementBlockType.Normal ? ZTargetEnum.SlicesOnly : ZTargetEnum.Original
+        ZTarget = measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z ? ZTargetEnum.Slice : ZTargetEnum.TwoD
       };
       foreach (var ch in measurementBlock.ChannelList)
       {
@@ -176,10 +176,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
       // A single slice (or zero) has nothing to project, so the default is MIP only when the stack
       // is deeper than one slice.
       var proType = zMax > 1 ? ProjectionType.MaxIP : ProjectionType.None;
-      // On a Normal block that analyses slices or layers, a channel with original data is never
-      // projected, and the file's projection list is ignored.
-      if (blockType == MeasurementBlockType.Normal
-        && (target == ZTargetEnum.SlicesOnly || target == ZTargetEnum.ThreeD)
+      // On a 3D block of one Z range analysed in slices or in 3D, a channel with original data is
+      // never projected, and the file's projection list is ignored.
+      if (blockType == MeasurementBlockType.ThreeD_Same_Z
+        && (target == ZTargetEnum.Slice || target == ZTargetEnum.ThreeD)
         && ch.HasOriginalData)
       {
         proType = ProjectionType.None;

@@ -67,16 +67,8 @@ namespace Welbetor.LS.PFData.MetaData {
     ThreeD_Each_Z = 2,
     /// <summary>2次元</summary>
     TwoD = 3,
-    /// <summary>time-lapse block</summary>
-    T = 5,
-    /// <summary>Z and time-lapse block</summary>
-    ZT = 6,
-    /// <summary>normal block (default protocol creation)</summary>
-    Normal = 7,
     /// <summary>no block (the analyzer's channel view without a measurement block)</summary>
     Unkown = 0,
-    TimeCourseAction = 8,
-    TimeCourseBehavior = 9,
   }
 
   /// <summary>画像形式</summary>
