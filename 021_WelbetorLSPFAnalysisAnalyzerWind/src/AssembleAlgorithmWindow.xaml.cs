@@ -172,6 +172,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             Close();
         }
         /// <summary>
+        /// The method under the pointer becomes its group's selected one, after which the group's Add inserts.
+        /// </summary>
+        private void Method_MouseEnter(object sender, MouseEventArgs e)
+        {
+            ImagingMethodViewModel im = (sender as FrameworkElement).DataContext as ImagingMethodViewModel;
+            im.NotifyOnSelected(im);
+        }
+
+        /// <summary>
         /// WPF raises Click before it runs the button's command (OKClickCommand, which commits the edited settings), so
         /// DialogResult true set here closes the window without the discard confirmation and rollback of Window_Closing.
         /// </summary>

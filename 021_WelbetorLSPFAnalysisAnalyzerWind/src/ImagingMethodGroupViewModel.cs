@@ -196,9 +196,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     this.OnPropertyChanged(new PropertyChangedEventArgs("AnalysisMethodTypeTypeNameAndCount"));
                 }, (vm) =>
                 {
-                    // MaxOccurs is Infinity (-1) for unlimited groups. This test is then always
-                    // false, so adding stays disabled for those groups.
-                    return this.Count < this.groupingRule.MaxOccurs;
+                    // MaxOccurs is Infinity (-1) for unlimited groups, which always take one more.
+                    return this.groupingRule.MaxOccurs == GroupingRule.Infinity || this.Count < this.groupingRule.MaxOccurs;
                 }));
             }
         }
