@@ -68,6 +68,17 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
+        /// The well plate lies in the tab's template, where the build hooks no event of this assembly's own controls:
+        /// its holder, loaded before the plate builds its wells, subscribes InitializedWell once.
+        /// </summary>
+        private void WellPlate_Loaded(object sender, RoutedEventArgs e)
+        {
+            var plate = (MeasurementContainerControl)((Border)sender).Child;
+            plate.InitializedWell -= InitializedWell;
+            plate.InitializedWell += InitializedWell;
+        }
+
+        /// <summary>
         /// CSVファイル一覧の行選択
         /// </summary>
         /// <param name="sender"></param>
