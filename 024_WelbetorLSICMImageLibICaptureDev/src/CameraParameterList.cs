@@ -449,7 +449,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         {
             Percent = 0,
             Index,
-            // Appended (ModelData names it); appending keeps the numeric values of the others.
+            // Appended (006 gives it for the Zyla's specification); appending keeps the numeric
+            // values of the others.
             Select,
             Low,
             Standard,

@@ -99,9 +99,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             return this.MemberwiseClone();
         }
 
+        /// <summary>
+        /// The gain is chosen by its Index, which the camera takes as the gain value.
+        /// </summary>
         public CameraParameter.ECameraGainType Type
         {
-            get { return CameraParameter.ECameraGainType.Select; }
+            get { return CameraParameter.ECameraGainType.Index; }
         }
 
         public string Unit

@@ -125,18 +125,24 @@ namespace Welbetor.Tests
         }
 
         /// <summary>
-        /// Before an exposure the acquisition sets the camera to the channel's exposure, value
-        /// gain and binning.
+        /// Before an exposure the acquisition sets the camera to the channel's exposure, gain (a
+        /// value gain's value, a select gain's index: the default channels' gain) and binning.
         /// </summary>
-        [Fact]
-        public void Acquisition_SetsTheChannelsValueGainOnTheCamera()
+        [Theory]
+        [InlineData(false, 30)]
+        [InlineData(true, 2)]
+        public void Acquisition_SetsTheChannelsGainOnTheCamera(bool selected, int gain)
         {
             CameraAccessor camera = CameraFactory.CreateInstance(CameraParameterFactory.CreateDummyCameraParameter(), () => true);
             camera.IFunction.Open();
             this.Cleanup.Add(camera.IFunction.Close);
             var channel = new Channel
             {
-                CameraSetting = new CameraSetting { Camera = camera, Gain = new GainValueParameter { Value = 30 }, Binning = 2 },
+                CameraSetting = new CameraSetting
+                {
+                    Camera = camera, Binning = 2,
+                    Gain = selected ? (IGainParameter)new GainSelectParameter { Index = gain } : new GainValueParameter { Value = gain },
+                },
                 LightSource = new LightSourceParameter { Exposure = 50 },
             };
             var setterType = typeof(ImageAcquisition).GetNestedType("AcquisitionParamSetter", BindingFlags.NonPublic);
@@ -146,7 +152,7 @@ namespace Welbetor.Tests
             setterType.GetMethod("ThreadPoolCallback").Invoke(setter, new object[] { null });
 
             Assert.True(done.WaitOne(0));
-            Assert.Equal(30, camera.IProperty.Gain);
+            Assert.Equal(gain, camera.IProperty.Gain);
             Assert.Equal(2, camera.IProperty.Binning);
             Assert.Equal(50000u, camera.IProperty.ExposureTime_us);
         }
