@@ -59,14 +59,14 @@ namespace Welbetor.LS.ICM.ActionList.AnalysisComponent
         /// <param name="f">필드 인덱스.</param>
         public void ExecAnalysisOneField(int t, int wIndex, int wNumber, int f)
         {
-            // Keyed by channel number; channels whose Z stack mode is not None are skipped and get
-            // no entry.
+            // Keyed by channel number; only channels that take every slice of the Z setting (All),
+            // the stack the Z series and the analyser's slice count expect, get an entry.
             var imageInfo = new ChannelImageStack<YCVImage>();
 
             //채널수만큼 반복한다.
             foreach (var ch in MeasurementProtocol.ImagingProtocol.EnabledChannels)
             {
-                if (ch.ZParameter.ZStackMode == EChannelZStackMode.None)
+                if (ch.ZParameter.ZStackMode == EChannelZStackMode.All)
                 {
                     //이미지 커서를 생성함.
                     var cursor = new ImageCursor() { TimePointIndex = t, FieldIndex = f, WellIndex = wIndex, WellNumber = wNumber, ChannelIndex = ch.Number };

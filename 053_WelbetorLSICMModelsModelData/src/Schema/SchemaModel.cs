@@ -360,7 +360,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <remarks/>
         CenterNSlices,
         Average,
-        None,
     }
 
     /// <remarks/>

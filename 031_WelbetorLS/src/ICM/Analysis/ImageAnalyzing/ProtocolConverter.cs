@@ -1189,7 +1189,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				if (featureInfo.TargetChannel == null)
 				{
 					// Channel expansion: the list built above becomes the template. Each template
-					// item is copied once per enabled channel whose ZStackMode is None, with
+					// item is copied once per enabled channel whose ZStackMode is All, with
 					// TargetChannel set to that channel's number. With 5 intensity columns and 2
 					// such channels the result is 10 features. If no channel qualifies, the result
 					// is empty.
@@ -1197,7 +1197,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 					replaceList.Clear();
 					foreach (var item in enbChannels)
 					{
-						if (item.ZParameter.ZStackMode == ISCASProto.EChannelZStackMode.None)
+						if (item.ZParameter.ZStackMode == ISCASProto.EChannelZStackMode.All)
 						{
 							foreach (var item2 in copyList)
 							{
