@@ -28,7 +28,10 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             var host = new RobotServiceHost(setting.PipeAddress);
             host.Open();
             this.RobotServiceHost = host;
-            host.CreateFep(new Uri(setting.ServiceURI), setting.ProcessID, setting.CrlSerialNumberOfEventReceiver, string.Empty);
+            // /EXTCTRL may come with the setting's empty service URI: the controller runs already,
+            // and the device manager takes no URI.
+            var serviceUri = string.IsNullOrEmpty(setting.ServiceURI) ? null : new Uri(setting.ServiceURI);
+            host.CreateFep(serviceUri, setting.ProcessID, setting.CrlSerialNumberOfEventReceiver, string.Empty);
             // No part holds the instrument's own slave device, so the service's commands are
             // answered by the simulator.
             host.SetDelig(new Simulator());

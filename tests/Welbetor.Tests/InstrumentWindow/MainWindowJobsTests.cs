@@ -193,9 +193,8 @@ namespace Welbetor.Tests
                 var id = controller.Id;
                 this.Cleanup.Add(() => { try { Process.GetProcessById(id).Kill(); } catch (ArgumentException) { } });
                 const string address = "net.tcp://127.0.0.1:18795/Internal";
+                // The setting's service URI stays empty (its default): the controller runs already.
                 var main = Start(EquipmentConfiguration.GenDefaultICM(), "/EXTCTRL", controller.Id.ToString(), address);
-                var setting = main.AppModel.SettingProvider.System.ExternalControlSetting;
-                setting.ServiceURI = "http://127.0.0.1:18796/SiLA";
 
                 GrabberServiceLinkTests.OnOwnThread(() =>
                 {
