@@ -128,13 +128,18 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
 
         /// <summary>
         /// The time-lapse worker ends at its stop (at once between time points); the immediate stop
-        /// cancels the action in progress, which ends the live recording worker.
+        /// cancels the action in progress. The live recording worker's camera runs on until the
+        /// acquisition's exit, which its PauseForced reads.
         /// </summary>
         private void StopRecording()
         {
             if (this.Recorder is TimeLapseWorker)
             {
                 this.Recorder.StopMeasurement();
+            }
+            else
+            {
+                this.ImageAcquisition.AcquisitionExit();
             }
             this.Recorder.StopMeasurementImmediately();
         }
@@ -159,11 +164,24 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
 
             acquisition.ResetSequentialAcquisitionSetting();
             var analysis = this.StartOnlineAnalysis(measurement);
+            this.StartRecording(imaging, (completed, failed) => this.EndMeasurement(completed, failed, analysis));
+        }
+
+        /// <summary>
+        /// Runs the protocol's time points on the worker of its time-lapse type; the end is told
+        /// whether the run completed and whether it failed.
+        /// </summary>
+        public void StartRecording(ImagingProtocol imaging, Action<bool, bool> end)
+        {
+            var acquisition = this.ImageAcquisition;
+            var timelapse = imaging.TimelapsSetting;
             IRecordable recorder;
             if (timelapse.TimelapseSelectType == ETimelapseSelectType.Fast)
             {
                 // The camera runs live; each frame moves the recording on to the next time point.
                 var live = new LiveRecordingWorker { TimelapseSelectType = ETimelapseSelectType.Fast };
+                // A stop (the acquisition's exit) ends the frames and the actions left.
+                live.PauseForced = live.CancelRequestEnabled = () => acquisition.IsAcquisitionExit;
                 acquisition.AcquisitionMode = EAcquisitionMode.Live;
                 acquisition.CanNextAcquisitionExecuteFunc = live.CanNextTimeLapExecute;
                 acquisition.IsEnoughToAcquireed = live.IsEnoughToAcquireed;
@@ -188,8 +206,9 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 Provider.Current.WriteLog(new HandledException { Information = "The measurement failed.", InnerException = e.InternalException });
                 this.StopRecording();
             };
-            recorder.Completed += (sender, e) => this.EndMeasurement(!failed, failed, analysis);
-            recorder.StopCompleted += (sender, e) => this.EndMeasurement(false, failed, analysis);
+            // The live recording worker ends a stopped run with Completed too.
+            recorder.Completed += (sender, e) => end(!failed && !acquisition.IsAcquisitionExit, failed);
+            recorder.StopCompleted += (sender, e) => end(false, failed);
             this.Recorder = recorder;
             recorder.StartMeasurement();
         }

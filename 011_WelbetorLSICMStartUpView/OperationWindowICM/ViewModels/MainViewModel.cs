@@ -103,7 +103,8 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         }
 
         /// <summary>
-        /// Stops the image acquisition at once; a failure is handed back, not thrown.
+        /// Stops the image acquisition at once, and the running measurement; a failure is handed
+        /// back, not thrown.
         /// </summary>
         public void StopMeasurementImmediately(out Exception exception)
         {
@@ -111,6 +112,10 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             try
             {
                 this.MainCommands.ImageAcquisition?.AcquisitionExit();
+                if (this.Recorder != null)
+                {
+                    this.StopRecording();
+                }
             }
             catch (Exception ex)
             {

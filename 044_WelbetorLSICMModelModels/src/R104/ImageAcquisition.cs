@@ -169,12 +169,15 @@ namespace Welbetor.LS.ICM.Model.Models.R104
         public void AcquisitionExit() { this.isAcquisitionExit = true; }
 
         /// <summary>
-        /// Restores the defaults for single acquisition. The next-acquisition check goes back to
-        /// false, and DPC frames still waiting in the stack are discarded.
+        /// Restores the defaults for single acquisition. The next-acquisition and buffer checks go
+        /// back to false, the exit flag is cleared, and DPC frames still waiting in the stack are
+        /// discarded.
         /// </summary>
         public void ResetSequentialAcquisitionSetting()
         {
             this.CanNextAcquisitionExecuteFunc = (a) => false;
+            this.IsEnoughToAcquireed = (a) => false;
+            this.isAcquisitionExit = false;
             this.ExecuteNextAcquisition = (a, b) => { };
             this.BeginAcqireFieldImage = () => { };
             this.EndAcquireFieldImage = () => { };

@@ -221,6 +221,57 @@ namespace Welbetor.Tests
             }
         }
 
+        /// <summary>
+        /// Stop during a fast time-lapse ends the live camera's frames (the acquisition's check
+        /// after each frame) and skips the list's actions left, so the run ends, stopped; the next
+        /// Live's reset gives back the single acquisition's checks. (Mono takes no live frame, the
+        /// channel's view setting holding a WPF colour: the run is stopped during its first well
+        /// move, before its exposure.)
+        /// </summary>
+        [Fact]
+        public void Stop_EndsAFastTimeLapse_AndTheNextLiveIsNotCutShort()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultCQV());
+            Record.Exception(() => main.ConnectCommand.Execute(null));
+            var context = main.MeasurementContextViewModel;
+            main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
+            context.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First();
+            var protocol = main.ActionListMaker.ImagingProtocol;
+            ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
+            typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
+            CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
+            MeasurementListTests.TwoWellsOfOneField(protocol);
+            context.SkipsAutoFocus = true;
+            protocol.TimelapsSetting.TimelapseSelectType = Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.Fast;
+            // The channel-first list, as the time points above run it (Mono loads the Z-first
+            // one's preview data, which holds WPF types).
+            protocol.ImagingOption.PriorityMode = EPriorityMode.ChannelPriority;
+            var moving = new System.Threading.ManualResetEventSlim();
+            var moved = new System.Threading.ManualResetEventSlim();
+            Emulator(main.DeviceManager.RemoteDevice).EmurateParams.CommandDictionary["XYZ_MOVE,1"] = new CmdResAct("XYZ_MOVE,1", (values, command) => { moving.Set(); return moved.Wait(20000); });
+            var acquisition = main.MainCommands.ImageAcquisition;
+            var ended = new List<string>();
+            var end = new System.Threading.ManualResetEventSlim();
+
+            main.StartRecording(protocol, (completed, failed) => { ended.Add("completed " + completed + ", failed " + failed); end.Set(); });
+            Assert.True(moving.Wait(20000));
+            Assert.True(acquisition.CanNextAcquisitionExecute());
+            main.StopMeasurementCommand.Execute(null);
+            Assert.False(acquisition.CanNextAcquisitionExecute());
+            moved.Set();
+
+            Assert.True(end.Wait(20000));
+            Assert.Equal(new[] { "completed False, failed False" }, ended);
+            Assert.Equal(1, main.AppModel.Experiment.CurrentMeasurement.MeasurementContext.LastTimePoint);
+            // The next Live begins with the reset: no stop left over, and the run's buffer check
+            // (enough once its time points left are buffered) is gone.
+            var timePoints = protocol.TimelapsSetting.SelectedIteration;
+            Assert.True(acquisition.IsEnoughToAcquireed(timePoints));
+            acquisition.ResetSequentialAcquisitionSetting();
+            Assert.False(acquisition.IsAcquisitionExit);
+            Assert.False(acquisition.IsEnoughToAcquireed(timePoints));
+        }
+
         [Fact]
         public void ContainerAndAttachmentChoices_AreToldByTheContext()
         {
