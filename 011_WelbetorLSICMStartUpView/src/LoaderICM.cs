@@ -543,6 +543,7 @@ namespace Welbetor.LS.ICM.StartUpView
 
             // WindowをまとめてCloseするために別途保持。WindowのActive状態とは独立。
             WindowManager.Current.MainWindow = window;
+            MainViewModel.Current.ShowAlarmsBy(window.ShowAlarm);
 
             // Pending UI messages are processed so the main window is drawn before the initial
             // window opens.

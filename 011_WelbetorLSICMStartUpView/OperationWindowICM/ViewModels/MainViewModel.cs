@@ -123,6 +123,27 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             }
         }
 
+        private Action<AlarmBase, Action<EDialogButton>> showAlarm;
+
+        /// <summary>
+        /// Alarms raised anywhere (Provider.AlarmOccurred, there to tell the GUI) are shown by the
+        /// given action, the main window's, which hands on the button chosen.
+        /// </summary>
+        public void ShowAlarmsBy(Action<AlarmBase, Action<EDialogButton>> show)
+        {
+            this.showAlarm = show;
+            Provider.Current.AlarmOccurred -= this.OnAlarmOccurred;
+            Provider.Current.AlarmOccurred += this.OnAlarmOccurred;
+        }
+
+        /// <summary>
+        /// The alarm is shown; its callback gets the button chosen.
+        /// </summary>
+        public void OnAlarmOccurred(object sender, AlarmBase alarm)
+        {
+            this.showAlarm(alarm, alarm.DialogResultCallback ?? (button => { }));
+        }
+
         /// <summary>
         /// The main window is closing: a running measurement is stopped first.
         /// </summary>

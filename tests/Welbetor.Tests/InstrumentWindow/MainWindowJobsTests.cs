@@ -272,6 +272,29 @@ namespace Welbetor.Tests
             Assert.False(acquisition.IsEnoughToAcquireed(timePoints));
         }
 
+        /// <summary>
+        /// An alarm raised while the window shows (the exciter's shutter interlock, which offers
+        /// YES to retry) reaches the window's alarm dialog, and the button chosen its callback.
+        /// </summary>
+        [Fact]
+        public void Alarm_ReachesTheWindow_AndTheChosenButtonItsCallback()
+        {
+            var main = MainViewModel.Current;
+            var shown = new List<string>();
+            main.ShowAlarmsBy((alarm, answer) =>
+            {
+                shown.Add(alarm.Info.Code + ": " + string.Join(", ", alarm.DialogButtons));
+                answer(alarm.DialogButtons[0]);
+            });
+            this.Cleanup.Add(() => Welbetor.LS.ICM.FrameWorkService.Provider.Current.AlarmOccurred -= main.OnAlarmOccurred);
+            const int interlock = (int)AlarmDefines.MTFLOGIC_MTFMEASURE_006;
+
+            var result = new Welbetor.LS.ICM.ActionList.ActionComponents.ActionItemExciterPower().ErrExec(interlock);
+
+            Assert.Equal(new[] { interlock + ": YES" }, shown);
+            Assert.Equal(Welbetor.LS.ICM.ActionList.ActionComponents.EResult.ExecRetry, result.Result);
+        }
+
         [Fact]
         public void ContainerAndAttachmentChoices_AreToldByTheContext()
         {
