@@ -113,7 +113,8 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         }
 
         /// <summary>
-        /// Stops the image acquisition at once; a failure is handed back, not thrown.
+        /// Stops the image acquisition at once, and the running measurement; a failure is handed
+        /// back, not thrown.
         /// </summary>
         public void StopMeasurementImmediately(out Exception exception)
         {
@@ -121,11 +122,36 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             try
             {
                 this.MainCommands.ImageAcquisition?.AcquisitionExit();
+                if (this.Recorder != null)
+                {
+                    this.StopRecording();
+                }
             }
             catch (Exception ex)
             {
                 exception = ex;
             }
+        }
+
+        private Action<AlarmBase, Action<EDialogButton>> showAlarm;
+
+        /// <summary>
+        /// Alarms raised anywhere (Provider.AlarmOccurred, there to tell the GUI) are shown by the
+        /// given action, the main window's, which hands on the button chosen.
+        /// </summary>
+        public void ShowAlarmsBy(Action<AlarmBase, Action<EDialogButton>> show)
+        {
+            this.showAlarm = show;
+            Provider.Current.AlarmOccurred -= this.OnAlarmOccurred;
+            Provider.Current.AlarmOccurred += this.OnAlarmOccurred;
+        }
+
+        /// <summary>
+        /// The alarm is shown; its callback gets the button chosen.
+        /// </summary>
+        public void OnAlarmOccurred(object sender, AlarmBase alarm)
+        {
+            this.showAlarm(alarm, alarm.DialogResultCallback ?? (button => { }));
         }
 
         /// <summary>
