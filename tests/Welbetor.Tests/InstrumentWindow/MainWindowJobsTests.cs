@@ -269,7 +269,8 @@ namespace Welbetor.Tests
             ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
             typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
             CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
-            MeasurementListTests.TwoWellsOfOneField(protocol);
+            // Two of the plate's wells are checked in the window's list, each with the protocol's one field.
+            main.Wells[0].IsEnabled = main.Wells[1].IsEnabled = true;
             context.SkipsAutoFocus = true;
             protocol.TimelapsSetting.TimelapseSelectType = Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.Fast;
             // The channel-first list, as the time points above run it (Mono loads the Z-first
