@@ -24,28 +24,23 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             int startX = dispenserX.GetMove();
             int startY = dispenserY.GetMove();
 
-            Action<int> moveX = (pulse) =>
+            // One axis: to the minus side, back to the start, to the plus side, back to the start.
+            Func<IMotorDriver, int, int, int, List<SensorRangeCheckResult>> scanAxis = (axis, start, loopCount, offset) =>
             {
-                dispenserX.SetMovePlus(pulse);
-                System.Threading.Thread.Sleep(waitTime);
-            };
-            Action<int> moveY = (pulse) =>
-            {
-                dispenserY.SetMovePlus(pulse);
-                System.Threading.Thread.Sleep(waitTime);
+                Action<int> move = (pulse) =>
+                {
+                    axis.SetMovePlus(pulse);
+                    System.Threading.Thread.Sleep(waitTime);
+                };
+                var result = this.TestTipSearchRange(loopCount, -offset, move);
+                axis.SetMove(start);
+                result.AddRange(this.TestTipSearchRange(loopCount, offset, move));
+                axis.SetMove(start);
+                return result;
             };
 
-            // X range
-            var resultX = this.TestTipSearchRange(loopCountX, -offsetX, moveX);
-            dispenserX.SetMove(startX);
-            resultX.AddRange(this.TestTipSearchRange(loopCountX, offsetX, moveX));
-            dispenserX.SetMove(startX);
-
-            // Y range
-            var resultY = this.TestTipSearchRange(loopCountY, -offsetY, moveY);
-            dispenserY.SetMove(startY);
-            resultY.AddRange(this.TestTipSearchRange(loopCountY, offsetY, moveY));
-            dispenserY.SetMove(startY);
+            var resultX = scanAxis(dispenserX, startX, loopCountX, offsetX);
+            var resultY = scanAxis(dispenserY, startY, loopCountY, offsetY);
 
             return new Tuple<List<SensorRangeCheckResult>, List<SensorRangeCheckResult>>(resultX, resultY);
         }

@@ -350,9 +350,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 shape.Strokes.Add(new SolidColorBrush(Colors.Black));
             }
-            // A linear gate's parameter has no Y axis (SetGraphParameterMinMax leaves it), nor need its chart know a Y range.
+            // A linear gate's parameter has no Y axis: SetGraphParameterMinMax leaves it.
             var range = Range();
-            shape.SetGraphParameterMinMax((decimal)range.Left, linear ? 0 : (decimal)range.Top, (decimal)range.Right, linear ? 0 : (decimal)range.Bottom,
+            shape.SetGraphParameterMinMax((decimal)range.Left, (decimal)range.Top, (decimal)range.Right, (decimal)range.Bottom,
                 IsLogX ? GraphScaleType.Logarithmic : GraphScaleType.Linear, IsLogY ? GraphScaleType.Logarithmic : GraphScaleType.Linear);
             if (!vm.CanSetttingMultiGate)
             {

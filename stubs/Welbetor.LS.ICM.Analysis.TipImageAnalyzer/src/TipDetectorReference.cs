@@ -16,11 +16,9 @@ namespace Welbetor.LS.ICM.Analysis.TipImageAnalyzer
         /// <summary>Size of the tip-rack camera image that the analyser takes.</summary>
         private static readonly Size ValidImageSize = new Size(1280, 960);
 
-        private DetectionParameters parameter;
-
+        /// <summary>Nothing is detected here, so the detection settings are not kept.</summary>
         public void SetParameter(DetectionParameters param)
         {
-            this.parameter = param;
         }
 
         public TipDetectionResult AnalyzeTipImage(IntPtr hIcon, ShowedKind showedKind, int tipOffset, int blackOffset)
