@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PFAnalysis.Controller;
-using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.Model;
 using Xunit;
 
@@ -31,11 +30,9 @@ namespace Welbetor.Tests
             Directory.CreateDirectory(folder);
             var protocol = new AnalysisProtocol { ProtocolInformation = new FileInformation(), ImagingAnalysisProtocol = new ImagingAnalysisProtocol() };
             protocol.Save(Path.Combine(folder, "AnalysisProtocol.ptl"));
-            // The feature DB's default tables, as its Initialize writes them first.
-            using (var fdb = FeatureDB.Create(Path.Combine(folder, "Feature.fdb")))
+            // The feature DB's tables, as its Initialize writes them.
+            using (FeatureDBObjectTables.Create(folder, protocol.ImagingAnalysisProtocol))
             {
-                foreach (var step in new[] { "CreateDefaultTables", "AddDefaultTableInfo" })
-                    typeof(FeatureDataBase).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(fdb.FeatureDataBase, null);
             }
 
             object optional = typeof(AnalysisController).GetMethod("GetOptionalStartAnalysisParam", BindingFlags.Instance | BindingFlags.NonPublic)

@@ -133,6 +133,21 @@ namespace Welbetor.Tests
         {
             port.EmurateParams.CommandDictionary[key] = new CmdResAct { MatchStr = key, ResStr = value };
         }
+
+        /// <summary>
+        /// Heater 1's target and switch-on commands, each as "command=value", in the order sent;
+        /// the board's offset reads 1.5.
+        /// </summary>
+        protected static List<string> RecordHeater1Writes(TestSiteEmulatedSerialPort port)
+        {
+            var writes = new List<string>();
+            foreach (var key in new[] { "TC_HTRTRGTTEMP,1", "TC_HTRCTRLON,1" })
+            {
+                port.EmurateParams.CommandDictionary[key] = new CmdResAct(key, (values, command) => { lock (writes) writes.Add(key + "=" + values[2]); return true; });
+            }
+            Reply(port, "TC_OFFSETTEMP,1", "1.5");
+            return writes;
+        }
     }
 
     public class DeviceManagerTests : DeviceManagerSite

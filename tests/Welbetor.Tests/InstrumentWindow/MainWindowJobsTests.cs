@@ -38,16 +38,20 @@ namespace Welbetor.Tests
     {
         static readonly object LoggerReady = FrameWorkServiceTests.Fw;
 
+        /// <summary>The stage statics before the test's first start, which are put back after it.</summary>
+        public MainWindowJobsTests()
+        {
+            KeepStageStatics();
+        }
+
         /// <summary>The start's joins from the settings folder to MainViewModel.Current, with the arguments given.</summary>
         MainViewModel Start(EquipmentConfiguration config, params string[] args)
         {
             Saved(config);
             StartUpLoaderTests.WriteFirstStartFolder();
-            KeepStageStatics();
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();
-            typeof(LoaderICM).GetMethod("SetArgumentValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .Invoke(null, new object[] { CQ1ArgumentsManagerCreator.Create().ReadArguments(args), appModel });
+            StartUpLoaderTests.Loader("SetArgumentValue").Invoke(null, new object[] { CQ1ArgumentsManagerCreator.Create().ReadArguments(args), appModel });
             CameraAssignManager.Current.UseDummyCamera = true;
             CameraAssignManager.Current.LoadCameraParameterList();
             CameraAssignManager.Current.GetCurrentMeasurementSettingDelig = () => appModel.Experiment.CurrentImagingProtocol;
@@ -55,12 +59,7 @@ namespace Welbetor.Tests
             // The default protocol, with a channel made here: the default channels' view settings
             // hold WPF colours.
             var imaging = new ImagingProtocol { ChannelList = new ChannelList() };
-            imaging.ChannelList.Add(new Channel
-            {
-                Number = 1, IsEnabled = true, Method = MethodType.EpiFluorescence, CameraSetting = new CameraSetting { Number = 1 },
-                LightSource = new LightSourceParameter { Type = LightSourceType.Laser, LightSourceIndex = 1, Power = 40, Target = new Laser { LightSourceIndex = 1, Name = "L1" } },
-                Emission = new EmissionFilterSetting { FilterWheelIndex = 1, FilterWheelPosition = 2 }, ZParameter = new ZParameter(),
-            });
+            imaging.ChannelList.Add(MeasurementListTests.LaserChannel(1, 1, 2));
             imaging.AcquisitionSetting = new AcquisitionSetting(AcquisitionMode.ContinuousImaging, imaging.ChannelList, config.CameraPortInfos.Count);
             imaging.ObjectiveList.Add(config.ObjectiveLenses.First());
             // AppModel.OnMeasurementSettingUpdated's ProtocolProvider.SetProtocol, but for the
@@ -102,6 +101,27 @@ namespace Welbetor.Tests
             return main;
         }
 
+        /// <summary>
+        /// Connected, with the microplate holder and a plate the choice takes on the stage, the
+        /// protocol's objective on the revolver (its setter raises its event on the WPF dispatcher)
+        /// and the channels' cameras; the plate's well 1 and the other well numbered are checked in
+        /// the window's list, each taking the protocol's one field; no autofocus.
+        /// </summary>
+        static ImagingProtocol PlateReady(MainViewModel main, Func<Microplate, bool> plate, int otherWell)
+        {
+            Record.Exception(() => main.ConnectCommand.Execute(null));
+            var context = main.MeasurementContextViewModel;
+            main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
+            context.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First(plate);
+            var protocol = main.ActionListMaker.ImagingProtocol;
+            ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
+            typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
+            CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
+            main.Wells[0].IsEnabled = main.Wells[otherWell - 1].IsEnabled = true;
+            context.SkipsAutoFocus = true;
+            return protocol;
+        }
+
         [Fact]
         public void Connect_OpensTheLinkOnTheSettingsPortAndBuildsTheDevices_AndOffLineDoesNot()
         {
@@ -126,23 +146,13 @@ namespace Welbetor.Tests
         public void TwoTimePoints_EachRunTheCheckedWellsOfTheChosenPlateUnderTheirOwnNumbers()
         {
             var main = Start(EquipmentConfiguration.GenDefaultCQV());
-            Record.Exception(() => main.ConnectCommand.Execute(null));
+            // The plate's wells 1 (A1) and 14 (B2).
+            var protocol = PlateReady(main, plate => plate.WellCount == 96, 14);
             // The emulated machine has the CSU disk refuge (board 7, axis 2), which every exposure sets.
             ((ICMEmurateParamsViewModel)Emulator(main.DeviceManager.RemoteDevice).EmurateParams).CQVEnumParams.MotorCommandDic[Tuple.Create(MotorBoardID.Board7, AxisNum.Axis2)]
                 = new Welbetor.LS.ICM.Devices.DevicesCommunication.CQV.MotorCommandEmulator();
-            var context = main.MeasurementContextViewModel;
-            main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
-            context.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First(plate => plate.WellCount == 96);
-            // The revolver holds the protocol's objective (its setter raises its event on the WPF dispatcher).
-            var protocol = main.ActionListMaker.ImagingProtocol;
-            ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
-            typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
-            CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
-            // The plate's wells 1 (A1) and 14 (B2) are checked in the window's list; each takes the
-            // protocol's one field. One slice, no autofocus.
-            main.Wells[0].IsEnabled = main.Wells[13].IsEnabled = true;
+            // One slice.
             protocol.ZSetting.Slices = 1;
-            context.SkipsAutoFocus = true;
 
             var worker = new Welbetor.LS.ICM.CoreEngine.ThreadWorker.TimeLapseWorker();
             var list = main.ActionListMaker.MakeSequenceCHFirstPriority(ERecordingMode.Rec, worker.IsStopActionCompositeFunc);
@@ -193,13 +203,7 @@ namespace Welbetor.Tests
 
             Assert.False(main.SetEnvironmentCommand.CanExecute(null));
             Record.Exception(() => main.ConnectCommand.Execute(null));
-            var port = Emulator(main.DeviceManager.RemoteDevice);
-            var writes = new List<string>();
-            foreach (var key in new[] { "TC_HTRTRGTTEMP,1", "TC_HTRCTRLON,1" })
-            {
-                port.EmurateParams.CommandDictionary[key] = new CmdResAct(key, (values, command) => { lock (writes) writes.Add(key + "=" + values[2]); return true; });
-            }
-            Reply(port, "TC_OFFSETTEMP,1", "1.5");
+            var writes = RecordHeater1Writes(Emulator(main.DeviceManager.RemoteDevice));
 
             main.SelectedAttachment = Attachment.GenDefault_1Dish();
             main.SetEnvironmentCommand.Execute(null);
@@ -261,17 +265,7 @@ namespace Welbetor.Tests
         public void Stop_EndsAFastTimeLapse_AndTheNextLiveIsNotCutShort()
         {
             var main = Start(EquipmentConfiguration.GenDefaultCQV());
-            Record.Exception(() => main.ConnectCommand.Execute(null));
-            var context = main.MeasurementContextViewModel;
-            main.SelectedAttachment = Attachment.GenDefault_MicroplateR1();
-            context.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First();
-            var protocol = main.ActionListMaker.ImagingProtocol;
-            ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
-            typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
-            CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
-            // Two of the plate's wells are checked in the window's list, each with the protocol's one field.
-            main.Wells[0].IsEnabled = main.Wells[1].IsEnabled = true;
-            context.SkipsAutoFocus = true;
+            var protocol = PlateReady(main, plate => true, 2);
             protocol.TimelapsSetting.TimelapseSelectType = Welbetor.LS.ICM.Models.ModelData.Schema.R104.ETimelapseSelectType.Fast;
             // The channel-first list, as the time points above run it (Mono loads the Z-first
             // one's preview data, which holds WPF types).

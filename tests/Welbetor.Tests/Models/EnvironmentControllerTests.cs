@@ -53,12 +53,7 @@ namespace Welbetor.Tests
         public void SetTemperatureSendsTheTableTargetToTheHeaterBeforeSwitchingItOn()
         {
             var controller = Controller();
-            var writes = new List<string>();
-            foreach (var key in new[] { "TC_HTRTRGTTEMP,1", "TC_HTRCTRLON,1" })
-            {
-                this.port.EmurateParams.CommandDictionary[key] = new CmdResAct(key, (values, command) => { lock (writes) writes.Add(key + "=" + values[2]); return true; });
-            }
-            Reply(this.port, "TC_OFFSETTEMP,1", "1.5");
+            var writes = RecordHeater1Writes(this.port);
 
             controller.SetTemperature(37f);
 

@@ -30,7 +30,7 @@ namespace Welbetor.Tests
     {
         static readonly object LoggerReady = FrameWorkServiceTests.Fw;
 
-        static Channel LaserChannel(int number, int laser, int wheelPosition)
+        internal static Channel LaserChannel(int number, int laser, int wheelPosition)
         {
             return new Channel
             {

@@ -28,7 +28,7 @@ namespace Welbetor.Tests
     {
         static readonly object LoggerReady = FrameWorkServiceTests.Fw;
 
-        static MethodInfo Loader(string name)
+        internal static MethodInfo Loader(string name)
         {
             return typeof(LoaderICM).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static);
         }
