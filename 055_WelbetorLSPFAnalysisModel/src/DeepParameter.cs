@@ -20,6 +20,8 @@ namespace Welbetor.LS.PFAnalysis.Model
             { AnalysisMethodName.DeepAreaFinder, new HashSet<DeepLearningStructureType> { DeepLearningStructureType.FCN} },
             { AnalysisMethodName.DeepCellDetector, new HashSet<DeepLearningStructureType> { DeepLearningStructureType.YSD} },
             { AnalysisMethodName.DeepSegmentRegion, new HashSet<DeepLearningStructureType> { DeepLearningStructureType.FCN} },
+            { AnalysisMethodName.DeepLearningTool, new HashSet<DeepLearningStructureType> { DeepLearningStructureType.Segmentation} },
+            { AnalysisMethodName.DeepLearningBox, new HashSet<DeepLearningStructureType> { DeepLearningStructureType.BoundingBoxSingleImage, DeepLearningStructureType.BoundingBoxSequenceImage} },
         };
         /// <summary>
         /// 解析メソッド名に対応した構造名の候補の定義、Basic&DeepParameterのみ
