@@ -430,6 +430,9 @@ namespace Welbetor.LS.ICM.Model.Models
             CurrentMeasurement.MeasurementContext.MeasurementStartedTime = measurementStartedTime;
             CurrentMeasurement.MeasurementContext.MeasurementEndTime = measurementStartedTime;
             CurrentMeasurement.MeasurementContext.ResetAnalysisInfo();
+            // The analysis converts sizes with the calibrated magnification of the lens in use.
+            ObjectiveLens lens = CurrentProtocol.Imaging.SelectedObjectiveLens;
+            CurrentMeasurement.MeasurementContext.CurrentMagnificationRatio = AppModel.CurrentInstance.EquipmentProvider.ObjectiveLensCalibrationList.GetMagnificationRatio(lens.ID, lens.ProductInformation.Name);
 
             if (deliveryMode == ERecordingMode.Rec)
                 MakeRecordingItems_Rec(measurementStartedTime, folderName, folderFullPath);

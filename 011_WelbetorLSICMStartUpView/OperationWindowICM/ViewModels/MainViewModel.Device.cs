@@ -153,7 +153,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
 
         /// <summary>
         /// The wells of the container on the stage, made for the attachment and the machine type when
-        /// the container is chosen; the user enables those to measure.
+        /// either is chosen; the user enables those to measure.
         /// </summary>
         public List<Well> Wells
         {
@@ -179,14 +179,21 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
         }
 
         /// <summary>
-        /// Makes the protocol's wells for the chosen container, none enabled. The wells share the
+        /// Makes the protocol's wells for the chosen container on the chosen attachment and its
+        /// adapter, none enabled; until both are chosen there are none. The wells share the
         /// protocol's same-setting well, which takes the protocol's area for no area chosen (its one
         /// field, at the well's centre) when it has none.
         /// </summary>
-        private void InitializeWells(SampleContainer container)
+        private void InitializeWells()
         {
+            var context = this.MeasurementContextViewModel;
+            if (context.SelectedSampleContainer == null || context.AttachmentProvider.Attachment == null)
+            {
+                this.Wells = new List<Well>();
+                return;
+            }
             var imaging = this.ProtocolProvider.Imaging;
-            imaging.InitializeWells(container, this.MeasurementContextViewModel.AttachmentProvider, this.AppModel.EquipmentProvider.MachineType);
+            imaging.InitializeWells(context.SelectedSampleContainer, context.AttachmentProvider, this.AppModel.EquipmentProvider.MachineType);
             var sameSetting = imaging.Protocol.Wells.SameSetting;
             if (sameSetting.Areas.Count == 0)
             {
@@ -196,11 +203,24 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             this.RaisePropertyChanged(nameof(CurrentWell));
         }
 
-        /// <summary>The holder on the stage; the attachment provider tells the context, which tells the protocol.</summary>
+        /// <summary>The holder on the stage, with the adapter chosen; the attachment provider tells the context, which tells the protocol.</summary>
         public Attachment SelectedAttachment
         {
             get { return this.MeasurementContextViewModel?.AttachmentProvider.Attachment; }
-            set { this.MeasurementContextViewModel.AttachmentProvider.SetAttachment(value, null); }
+            set { this.MeasurementContextViewModel.AttachmentProvider.SetAttachment(value, this.SelectedAdditionalAttachment); }
+        }
+
+        /// <summary>The adapters for dishes, slides and chambers on the holder, after none (a plate).</summary>
+        public IEnumerable<AdditionalAttachment> AdditionalAttachments
+        {
+            get { return new AdditionalAttachment[] { null }.Concat(this.AppModel.EquipmentProvider.AttachmentsInformation.AdditionalAttachmentList); }
+        }
+
+        /// <summary>The adapter on the holder (none for a plate), attached with the holder.</summary>
+        public AdditionalAttachment SelectedAdditionalAttachment
+        {
+            get { return this.MeasurementContextViewModel?.AttachmentProvider.AdditionalAttachment; }
+            set { this.MeasurementContextViewModel.AttachmentProvider.SetAttachment(this.SelectedAttachment, value); }
         }
 
         /// <summary>

@@ -35,7 +35,8 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
 
         /// <summary>
         /// The app model; the time-lapse condition reads the current imaging protocol, its time-lapse
-        /// setting and its selected channel through it. A container choice makes the protocol's wells.
+        /// setting and its selected channel through it. A container or attachment choice makes the
+        /// protocol's wells.
         /// </summary>
         public AppModel AppModel
         {
@@ -48,11 +49,9 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 this.TimelapsConditionViewModel.SourceChannelDelg = () => this.ProtocolProvider.Imaging.SelectedChannel;
                 this.TimelapsConditionViewModel.Initialize();
                 this.InitializeZLimits(value.MeasurementContextViewModel);
-                value.MeasurementContextViewModel.SampleContainerSelected += (context, container) => this.InitializeWells(container);
-                if (value.MeasurementContextViewModel.SelectedSampleContainer != null)
-                {
-                    this.InitializeWells(value.MeasurementContextViewModel.SelectedSampleContainer);
-                }
+                value.MeasurementContextViewModel.SampleContainerSelected += (context, container) => this.InitializeWells();
+                value.MeasurementContextViewModel.AttachmentAttached += (context, e) => this.InitializeWells();
+                this.InitializeWells();
             }
         }
 

@@ -356,5 +356,55 @@ namespace Welbetor.Tests
             // A new container makes the autofocus parameters sent before invalid.
             Assert.True(context.HasAFSampleContainerConditionChanged);
         }
+
+        /// <summary>
+        /// A container chosen before the attachment gives no wells until the attachment comes, then
+        /// that pair's wells; another attachment makes them again at its own place.
+        /// </summary>
+        [Fact]
+        public void Wells_ComeWithTheContainerAndTheAttachmentInEitherOrder()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultICM());
+            var holders = main.AppModel.EquipmentProvider.AttachmentsInformation.AttachmentList;
+            main.MeasurementContextViewModel.SelectedSampleContainer = main.SampleContainers.OfType<Microplate>().First(plate => plate.WellCount == 96);
+            Assert.Empty(main.Wells);
+
+            main.SelectedAttachment = holders.Single(a => a.AttachmentType == EAttachmentType.ICMAttachment);
+            Assert.Equal(96, main.Wells.Count);
+            var a1 = main.Wells[0].CenterCoord.Y;
+            main.SelectedAttachment = holders.Single(a => a.AttachmentType == EAttachmentType.ICMAttachmentEnviroment);
+            Assert.Equal(96, main.Wells.Count);
+            Assert.NotEqual(a1, main.Wells[0].CenterCoord.Y);
+        }
+
+        /// <summary>An adapter chosen before the holder goes on with it: a dish on the three-dish adapter has a well at each dish place.</summary>
+        [Fact]
+        public void ADishOnItsAdapter_GivesOneWellAtEachDishPlace()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultICM());
+            var adapter = main.AdditionalAttachments.Single(a => a != null && AdditionalAttachment.Is3DishID(a.ID));
+            main.SelectedAdditionalAttachment = adapter;
+            main.SelectedAttachment = main.AppModel.EquipmentProvider.AttachmentsInformation.AttachmentList.Single(a => a.AttachmentType == EAttachmentType.ICMAttachment);
+            main.MeasurementContextViewModel.SelectedSampleContainer = main.SampleContainers.OfType<Dish>().First();
+
+            Assert.Equal(adapter.HolderInfoList.Select(h => Tuple.Create(h.Center.X, h.Center.Y)), main.Wells.Select(w => Tuple.Create(w.CenterCoord.X, w.CenterCoord.Y)));
+        }
+
+        /// <summary>
+        /// The measurement's start gives the live context, which the analysis list maker reads, the
+        /// calibrated magnification of the protocol's lens. (Mono makes no analysis protocol, whose
+        /// view setting holds WPF colours: the analysis itself runs on Windows only.)
+        /// </summary>
+        [Fact]
+        public void MeasurementStart_GivesTheAnalysisTheCalibratedMagnificationOfTheLensInUse()
+        {
+            var main = Start(EquipmentConfiguration.GenDefaultICM());
+            var lens = main.ProtocolProvider.Imaging.SelectedObjectiveLens;
+            main.AppModel.EquipmentProvider.ObjectiveLensCalibrationList.UpdateMagnificationRatio(lens.ID, lens.ProductInformation.Name, 1.02m);
+
+            main.AppModel.Experiment.MakeRecordingItems(ERecordingMode.Rec);
+
+            Assert.Equal(1.02m, main.AnalysisListMaker.CurrentMeasurement.MeasurementContext.CurrentMagnificationRatio.Coefficient);
+        }
     }
 }
