@@ -242,9 +242,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             #region 新しいゲートのGateFDListとFeatureDataListとParentNodeにあるFeatureDataListを作る
 
             List<ObjectData> objectList = null;
-            // With a maximum-intensity projection the objects are read without a Z index;
-            // otherwise only the current Z plane is read.
-            if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.MIP)
+            // 3D objects span the stack, so they are read without a Z index; otherwise only the
+            // current Z plane is read.
+            if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.ThreeD)
             {
                 objectList = WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB.SelectObjectInField(TargetNode, 1, SelectWell.Well.Column, SelectWell.Well.Row, FIndex, TIndex);
             }

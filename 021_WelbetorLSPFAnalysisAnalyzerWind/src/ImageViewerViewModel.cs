@@ -268,7 +268,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public int WellColumns { get { return wellColumns; } set { wellColumns = value; RaisePropertyChanged("WellColumns"); } }
 
-        ZTargetEnum viewZImageType = ZTargetEnum.MIP;
+        ZTargetEnum viewZImageType = ZTargetEnum.Slice;
         public ZTargetEnum ViewZImageType { get { return viewZImageType; } set { viewZImageType = value; } }
 
         /// <summary>

@@ -2957,9 +2957,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 WindowItemProvider.EditProtocol.SetAnalysisZStack(vm.Source);
                 PreviewAnalysisRangeSetting = null;
-                // Projection changes the Z handling, so the viewer is refreshed without image
-                // update and analysis data may be closed.
-                if(this.WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.MIP)
+                // A Slice protocol analyses each slice of the range, so the viewer is refreshed
+                // without image update and analysis data may be closed.
+                if(this.WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Slice)
                 {
                     this.SetProtocolToViewer(false, true, PropertyViewerViewModel.TabName.Protocol);
                 }

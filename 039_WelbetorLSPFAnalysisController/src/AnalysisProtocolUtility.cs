@@ -1014,14 +1014,14 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 {
                     zSetting.ZStackTarget = ZStackTargetType.All;
                 }
-                else if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.MIP)
+                else if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.Slice)
                 {
                     MinMax<int> zRange = importProtocol.AnalysisRangeSetting.AnalysisZStack.ZStackRange;
                     int min = RoundValue(zRange.Min, block.ZMin, block.ZMax);
                     int max = RoundValue(zRange.Max, block.ZMin, block.ZMax);
                     zSetting.ZStackRange = new MinMax<int>() { Min = min, Max = max };
-                    // For projection, the range may collapse to one slice, and step is clamped to
-                    // the stack size.
+                    // For the slice target, the range may collapse to one slice, and step is clamped
+                    // to the stack size.
                     zSetting.Step = RoundValue(importProtocol.AnalysisRangeSetting.AnalysisZStack.Step, 1, block.ZMax - block.ZMin + 1);
                 }
                 else if (baseProtocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD)
@@ -1225,13 +1225,13 @@ namespace Welbetor.LS.PFAnalysis.Controller
             ProjectionType beforeType = ch.ZProjection;
             if (measurementBlock.Type == MeasurementBlockType.ThreeD_Same_Z)
             {
-                // Z blocks analyzed per time need a projection; Z and Z-projection targets use
+                // Z blocks analyzed in 2D need a projection; 3D and slice targets use
                 // slices as they are.
                 if (setting.ZTarget == ZTargetEnum.TwoD && ch.ZProjection == ProjectionType.None)
                 {
                     ch.ZProjection = GetDefaultProjectionType(metaCh);
                 }
-                else if (setting.ZTarget == ZTargetEnum.ThreeD || setting.ZTarget == ZTargetEnum.MIP)
+                else if (setting.ZTarget == ZTargetEnum.ThreeD || setting.ZTarget == ZTargetEnum.Slice)
                 {
                     ch.ZProjection = ProjectionType.None;
                 }

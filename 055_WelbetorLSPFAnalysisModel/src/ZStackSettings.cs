@@ -21,7 +21,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         ThreeD,
         Slice,
         Abusolute = 3,
-        MIP,
         Active = 5,
         Static,
         ZSelect,

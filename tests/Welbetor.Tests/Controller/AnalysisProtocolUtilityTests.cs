@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -48,6 +49,28 @@ namespace Welbetor.Tests
             var post = Assert.Single(protocol.PostProcessList);
             Assert.Equal(PostProcessType.OutputFeature, post.ProcessType);
             Assert.Equal(new[] { written }, post.OutputFeatureSettingList.OutputExcludeSetting.OutputExcludeInfoList.Select(item => item.ExcludeFileName));
+        }
+
+        /// <summary>
+        /// A Slice protocol loaded onto a measurement without a range reset (batch, console)
+        /// keeps its Z sub-range, clamped to the block, which the analysis folder then lists.
+        /// </summary>
+        [Fact]
+        public void ASliceProtocolKeepsItsZSubRangeOnTheMeasurementsBlock()
+        {
+            var block = new MeasurementBlock { ZMin = 1, ZMax = 5, TMin = 1, TMax = 1 };
+            var metaData = (MeasurementMetaData)FormatterServices.GetUninitializedObject(typeof(MeasurementMetaData));
+            typeof(MeasurementMetaData).GetField("measurementBlockList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(metaData, new List<MeasurementBlock> { block });
+            var current = new AnalysisProtocol { ChannelSetting = new ChannelSetting { ZTarget = ZTargetEnum.Slice }, AnalysisRangeSetting = new AnalysisRangeSetting() };
+            var loaded = new AnalysisProtocol { ChannelSetting = new ChannelSetting { ZTarget = ZTargetEnum.Slice }, AnalysisRangeSetting = new AnalysisRangeSetting() };
+            loaded.AnalysisRangeSetting.AnalysisZStack.ZStackTarget = ZStackTargetType.Range;
+            loaded.AnalysisRangeSetting.AnalysisZStack.ZStackRange = new MinMax<int> { Min = 2, Max = 9 };
+            loaded.AnalysisRangeSetting.AnalysisZStack.Step = 2;
+
+            var zStack = AnalysisProtocolUtility.UpdateAnalysisRangeSettingFromProtocol(current, loaded, metaData).AnalysisZStack;
+
+            Assert.Equal(ZStackTargetType.Range, zStack.ZStackTarget);
+            Assert.Equal(new[] { 2, 4 }, zStack.GetZList(block.ZMin, block.ZMax));
         }
     }
 }

@@ -427,7 +427,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                 };
                 usedChannelSetting.AddRange(protocol.ChannelSetting.Where(item => usedChannelNumber.Contains(item.Number)));
                 // setting z range
-                this.analyzerZRange = protocol.ChannelSetting.ZTarget == ZTargetEnum.MIP ? new Tuple<int, int, int>(zRange.Item1, zRange.Item2, zRange.Item3) : new Tuple<int, int, int>(1, 1, 1);
+                this.analyzerZRange = protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice ? new Tuple<int, int, int>(zRange.Item1, zRange.Item2, zRange.Item3) : new Tuple<int, int, int>(1, 1, 1);
                 // The action lists are cleared before compiling, so calling Initialize again does
                 // not append a second copy of each step.
                 ReleaseActionList();

@@ -494,7 +494,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 
 
                 //--Initialize Value--
-                analyzerZRange = protocol.ChannelSetting.ZTarget == ZTargetEnum.MIP ? new Tuple<int, int, int>(zRange.Item1, zRange.Item2, zRange.Item3) :
+                analyzerZRange = protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice ? new Tuple<int, int, int>(zRange.Item1, zRange.Item2, zRange.Item3) :
                     new Tuple<int, int, int>(1, 1, 1);
                 
 
