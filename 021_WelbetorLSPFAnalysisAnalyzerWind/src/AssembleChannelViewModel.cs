@@ -281,7 +281,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             get
             {
                 if (SelectedCh == null) return System.Windows.Visibility.Collapsed;
-                if (AnalysisDimension != ZTargetEnum.ThreeD) return System.Windows.Visibility.Collapsed;
+                if (AnalysisDimension != ZTargetEnum.TwoD) return System.Windows.Visibility.Collapsed;
                 return System.Windows.Visibility.Visible;
             }
         }
