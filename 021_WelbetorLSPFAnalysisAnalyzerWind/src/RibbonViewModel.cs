@@ -3785,12 +3785,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // path must be at least two levels deep, or Parent is null.
             var measurementFolderPath = startupPath.Parent.Parent.FullName;
 
-            // An empty analysis folder means raw data. The measurement is opened by block and only
-            // the training channels are set. Otherwise the named folder under PFAnalysis is
-            // opened.
+            // An empty analysis folder means raw data. The measurement is opened on the training's
+            // block (block IDs are the index in the block list plus one) with its default
+            // protocol, and only the training channels are set. Otherwise the named folder under
+            // PFAnalysis is opened.
             if (reOpenObj.Item2.AnalysisFolder == "")
             {
-                this.DataTabViewModel.OpenMeasurement(measurementFolderPath, reOpenObj.Item2.BlockID, null, (int)DataTabViewModel.OpenMode.Protocol);
+                this.DataTabViewModel.OpenMeasurement(measurementFolderPath, reOpenObj.Item2.BlockID - 1, null, (int)DataTabViewModel.OpenMode.AnalysisData);
 
                 // Channel設定
                 this.SetChannelSettingForDeepLearningReOpen(reOpenObj);

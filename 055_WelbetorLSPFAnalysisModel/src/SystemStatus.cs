@@ -115,6 +115,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         Opening_Completed_Analysis = 0x18,
         Opening_Completed_Measurement = 0x19,
         解析データ開放済み = 0x1A,
+        // Idle, so the data tab may open a measurement while a training window reopens its
+        // source (from the ribbon, and from the gate step).
+        DataTabControlling = 0x1B,
+        IsWaiting = 0x1C,
         SplitPage = 0x1D,
 
         // Busy: a job or a file operation is running.
@@ -142,8 +146,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         OnlyZoom = 0x170,
         Runing = 0x171,
         AnalysisEdit = 0x205,
-        IsWaiting = 0x175,
-        DataTabControlling = 0x206,
         WindowOpen = 0x208,
     }
 

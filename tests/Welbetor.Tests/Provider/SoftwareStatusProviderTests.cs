@@ -25,6 +25,12 @@ namespace Welbetor.Tests
             provider.Status = SoftwareStatus.Preparing;
             Assert.True(provider.IsIdle);
             provider.Status = SoftwareStatus.MeasurementLoaded;   // idle to idle: no entry/leave
+            // A training window (from the ribbon, from the gate step) reopens its source through
+            // the data tab, which opens only when idle.
+            provider.Status = SoftwareStatus.DataTabControlling;
+            Assert.True(provider.IsIdle);
+            provider.Status = SoftwareStatus.IsWaiting;
+            Assert.True(provider.IsIdle);
             provider.Status = SoftwareStatus.RunningMain;
             Assert.True(provider.IsBusy);
             provider.Status = SoftwareStatus.Preparing;           // the analysis has completed
