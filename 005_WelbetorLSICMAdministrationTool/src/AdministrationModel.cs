@@ -297,6 +297,8 @@ namespace Welbetor.LS.ICM.AdministrationTool
             //単眼/複眼で変わりうるカメラのパス情報を一時的にCamerassetting.xmlから取得する
             CameraAssignManager.Current.LoadCameraParameterList(true);
 
+            // The tool writes the default sample containers that are missing: the instrument
+            // program starts it for that when it finds fewer than the defaults.
             EquipmentProvider provider = new EquipmentProvider();
             provider.LoadEquipmentFiles(
                 this.EquipmentConfigPath,
@@ -305,7 +307,8 @@ namespace Welbetor.LS.ICM.AdministrationTool
                 FolderUtil.GetUserConfigurationContainer(),
                 Path.Combine(FolderUtil.GetCalibrationFolder(), "ObjectiveLensCalibrationList.xml"),
                 Path.Combine(FolderUtil.GetSystemCondition(), "AutoFocusParameterList.xml"),
-                Path.Combine(FolderUtil.GetSystemCondition(), "LaserCalibrationList.xml"));
+                Path.Combine(FolderUtil.GetSystemCondition(), "LaserCalibrationList.xml"),
+                doCreateDefaultFile: true);
 
             // The handler type must be set together with the machine type before
             // CurrentEquipmentInfo is used, since it decides which dictionary is read.

@@ -88,11 +88,11 @@ namespace Welbetor.LS.ICM.Util
     public static string Camera_Log = "CameraLog";
 
     /// <summary>
-    /// システム設定ファイル (SystemSetting.xml, EquipmentConfiguration.xml) のフォルダを返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// システム設定ファイル (SystemSetting.xml, EquipmentConfiguration.xml) のフォルダを返す。isCreate が真なら無ければ作成する。
     /// </summary>
-    public static string GetSystemSettingFolder(bool isAbsolutePath)
+    public static string GetSystemSettingFolder(bool isCreate)
     {
-      return isAbsolutePath ? Path.Combine(GetSystemFolder(), System_Setting) : System_Setting;
+      return GetFolder(Path.Combine(GetSystemFolder(), System_Setting), isCreate);
     }
 
     /// <summary>
@@ -274,19 +274,19 @@ namespace Welbetor.LS.ICM.Util
     }
 
     /// <summary>
-    /// システム構成の容器定義ファイルのフォルダ (システム構成フォルダの下) を返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// システム構成の容器定義ファイルのフォルダ (システム構成フォルダの下) を返す。isCreate が真なら無ければ作成する。
     /// </summary>
-    public static string GetSystemConfigurationContainer(bool isAbsolutePath)
+    public static string GetSystemConfigurationContainer(bool isCreate)
     {
-      return Path.Combine(GetSystemConfiguration(isAbsolutePath), Configuration_Container);
+      return GetFolder(Path.Combine(GetSystemConfiguration(true), Configuration_Container), isCreate);
     }
 
     /// <summary>
-    /// ユーザー構成の容器定義ファイルのフォルダ (ユーザー設定フォルダの UserConfiguration の下) を返す。
+    /// ユーザー構成の容器定義ファイルのフォルダ (ユーザー設定フォルダの UserConfiguration の下) を返す。無ければ作成する。
     /// </summary>
     public static string GetUserConfigurationContainer()
     {
-      return Path.Combine(GetUserSettingFolder(), User_Configuration, Configuration_Container);
+      return GetFolder(Path.Combine(GetUserSettingFolder(), User_Configuration, Configuration_Container), true);
     }
 
     /// <summary>
@@ -306,11 +306,11 @@ namespace Welbetor.LS.ICM.Util
     }
 
     /// <summary>
-    /// システムのチャンネルプリセットのフォルダを返す。
+    /// システムのチャンネルプリセットのフォルダを返す。無ければ作成する。
     /// </summary>
     public static string GetSystemPresetChannel()
     {
-      return Path.Combine(GetSystemFolder(), Preset_Channel);
+      return GetFolder(Path.Combine(GetSystemFolder(), Preset_Channel), true);
     }
 
     public static string Template_AnalysisProtocol = "TemplateAnalysisProtocol";
@@ -326,19 +326,19 @@ namespace Welbetor.LS.ICM.Util
     }
 
     /// <summary>
-    /// システムのテンプレートアプリケーションのフォルダを返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// システムのテンプレートアプリケーションのフォルダを返す。isCreate が真なら無ければ作成する。
     /// </summary>
-    public static string GetSystemTemplateApplicationFolder(bool isAbsolutePath)
+    public static string GetSystemTemplateApplicationFolder(bool isCreate)
     {
-      return isAbsolutePath ? Path.Combine(GetSystemFolder(), System_Application) : System_Application;
+      return GetFolder(Path.Combine(GetSystemFolder(), System_Application), isCreate);
     }
 
     /// <summary>
-    /// CV 後処理のシステム設定のフォルダを返す。isAbsolutePath が偽ならシステムフォルダからの相対パス。
+    /// CV 後処理のシステム設定のフォルダを返す。isCreate が真なら無ければ作成する。
     /// </summary>
-    public static string GetCVPostProcessSystemSettingFolder(bool isAbsolutePath)
+    public static string GetCVPostProcessSystemSettingFolder(bool isCreate)
     {
-      return isAbsolutePath ? Path.Combine(GetSystemFolder(), PostProcess_Setting) : PostProcess_Setting;
+      return GetFolder(Path.Combine(GetSystemFolder(), PostProcess_Setting), isCreate);
     }
 
     /// <summary>
@@ -352,11 +352,11 @@ namespace Welbetor.LS.ICM.Util
     public static string Configuration_CollectionContainer = "CollectionContainer";
 
     /// <summary>
-    /// システム構成のコレクション容器 (ハンドリング装置用) 定義ファイルのフォルダ (システム構成フォルダの下) を返す。
+    /// システム構成のコレクション容器 (ハンドリング装置用) 定義ファイルのフォルダ (システム構成フォルダの下) を返す。無ければ作成する。
     /// </summary>
     public static string GetSystemConfigurationCollectionContainer()
     {
-      return Path.Combine(GetSystemConfiguration(true), Configuration_CollectionContainer);
+      return GetFolder(Path.Combine(GetSystemConfiguration(true), Configuration_CollectionContainer), true);
     }
 
     /// <summary>
@@ -432,6 +432,18 @@ namespace Welbetor.LS.ICM.Util
       }
 
       return result;
+    }
+
+    /// <summary>
+    /// フォルダを返す。isCreate が真なら無ければ作成する。
+    /// </summary>
+    private static string GetFolder(string path, bool isCreate)
+    {
+      if (isCreate)
+      {
+        CheckDirectory(path);
+      }
+      return path;
     }
 
     private static string GetSystemFolder()

@@ -29,6 +29,8 @@ namespace Welbetor.LS.ICM.Util
             {
                 UseShellExecute = true,
                 Verb = "runas",
+                // The tool looks for the instrument program's exe in its working folder.
+                WorkingDirectory = FolderUtil.GetAppStartupFolder(),
             };
             using (var process = Process.Start(info))
             {

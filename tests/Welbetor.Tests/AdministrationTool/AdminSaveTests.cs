@@ -8,7 +8,9 @@ using Welbetor.LS.ICM.AdministrationTool;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.StartUpView;
 using Welbetor.LS.ICM.Util;
+using Welbetor.LS.ICM.Views.AdministrationTool.Model;
 using Welbetor.LS.ICM.Utility.WpfControlLibrary;
 using Xunit;
 
@@ -23,24 +25,54 @@ namespace Welbetor.Tests
     /// </summary>
     public class AdminSaveTests : DeviceManagerSite
     {
-        public AdminSaveTests()
-        {
-            // What the installation leaves beside the equipment configuration the model writes.
-            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationAttachment());
-            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationCollectionAttachment());
-            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationCollectionContainer());
-            StartUpLoaderTests.WriteFirstStartFolder();
-        }
-
         static AdministrationToolMainViewModel MainViewModel(EMachineType machine, EHandlingMachineType handler)
         {
             var model = new AdministrationModel { IsSilentMode = true };
             model.Initialize(machine, handler);
+            return MainViewModel(model);
+        }
+
+        static AdministrationToolMainViewModel MainViewModel(AdministrationModel model)
+        {
             var vm = new AdministrationToolMainViewModel();
             typeof(AdministrationToolMainViewModel).GetField("source", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, model);
             vm.OptionUnitSettingViewModel.Source = model.CurrentEquipmentInfo;
             vm.OptionUnitSettingViewModel.SourceDeploy = model.CurrentDeploySetting;
             return vm;
+        }
+
+        /// <summary>
+        /// The instrument program's first start: with no system setting, LoaderICM has
+        /// CQ1AdminToolLauncher start the tool in the program's folder with its arguments for the
+        /// loader's 8.3 option; App takes the machine of the instrument exe it finds there (the
+        /// ICM's CQ1Software.exe, or the name a saved CQ or SS2000 configuration's program is
+        /// installed under) and runs OK. Save's steps run in its order but for its two checks (their
+        /// message boxes are WPF) and the Windows system settings (FTDI registry, netsh, fsutil);
+        /// the channel presets hold WPF colours, so their folder is only emptied.
+        /// </summary>
+        internal static void SilentStartAndOk()
+        {
+            var option = CQ1AdminToolLauncher.Setting8dot3Option.HideExistingIfMoved | CQ1AdminToolLauncher.Setting8dot3Option.MoveAvatedExisstingFile;
+            var args = AdminArgumentsManagerCreator.Create().ReadArguments(new[] { "/S", "/S83", ((int)option).ToString() });
+            var model = new AdministrationModel { IsSilentMode = args.Silent, Setting8dot3Value = args.Setting8dot3Value };
+            var saved = File.Exists(model.EquipmentConfigPath) ? EquipmentConfiguration.Load(model.EquipmentConfigPath) : null;
+            model.Initialize(saved?.MachineType ?? EMachineType.ICM, saved?.HandlingMachineType ?? EHandlingMachineType.Nothing);
+            VersionInfoCollecter.MainAssembly = typeof(LoaderICM).Assembly;
+            var vm = MainViewModel(model);
+
+            Run(vm, "OkCommandSystemSendCommand");
+            vm.UpdateConfig();
+            model.CurrentEquipmentInfo.Config.Save(model.EquipmentConfigPath);
+            model.CurrentEquipmentInfo.SaveSelectableLightSourceList();
+            model.CurrentEquipmentInfo.SaveSelectableFilterList();
+            model.CurrentEquipmentInfo.SaveSelectableObjectiveLensList();
+            foreach (var step in new[] { "SaveSystemSetting", "SaveAFParameter", "SaveLaserCalibrationList", "SaveCalibrationParameter", "SaveAdjustmentParametert",
+                "ExecuteDeleteChannelPreset", "CopyTemplateAnalysisProtocol", "CopySystemApplication" })
+            {
+                Run(vm, step);
+            }
+            Run(vm, "CopyCalibrationProtocol", model.EquipmentConfigPath);
+            Run(vm, "CopyPostProcessSetting");
         }
 
         static object Run(AdministrationToolMainViewModel vm, string name, params object[] args)

@@ -35,8 +35,6 @@ namespace Welbetor.Tests
         {
             Saved(EquipmentConfiguration.GenDefaultSS2000());
             StartUpLoaderTests.WriteFirstStartFolder();
-            // The installation's folder for the handler's containers.
-            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationCollectionContainer());
 
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();

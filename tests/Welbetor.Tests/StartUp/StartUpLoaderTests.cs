@@ -18,11 +18,12 @@ namespace Welbetor.Tests
 {
     /// <summary>
     /// The instrument program's start behind the licence and the activation (which refuse here):
-    /// LoaderICM.InitializeICM on a settings folder that the test makes. InitializeICM reaches
-    /// WPF's Application and MessageBox in its first lines, which Mono lacks, and the measurement
-    /// protocol holds WPF colours, so its steps from the settings to MainViewModel.Current are
-    /// taken here in its order, with the same classes; the loader's own steps that need no WPF
-    /// (the settings-update check and the arguments) are called on LoaderICM itself.
+    /// LoaderICM.InitializeICM on the settings that its first start has the administration tool
+    /// make. InitializeICM reaches WPF's Application and MessageBox in its first lines, which
+    /// Mono lacks, and the measurement protocol holds WPF colours, so its steps from the settings
+    /// to MainViewModel.Current are taken here in its order, with the same classes; the loader's
+    /// own steps that need no WPF (the settings-update check and the arguments) are called on
+    /// LoaderICM itself.
     /// </summary>
     public class StartUpLoaderTests : DeviceManagerSite
     {
@@ -34,13 +35,13 @@ namespace Welbetor.Tests
         }
 
         /// <summary>
-        /// The default sample containers and a user setting with the dummy camera and serial devices.
+        /// The settings of the first start, made by the administration tool's silent start and OK
+        /// (on the equipment configuration saved before, if any), and a user setting with the
+        /// dummy camera and serial devices.
         /// </summary>
         internal static void WriteFirstStartFolder()
         {
-            Directory.CreateDirectory(FolderUtil.GetSystemConfigurationContainer(true));
-            ContainersInformation.GenDefault(FolderUtil.GetSystemConfigurationContainer(true));
-            Directory.CreateDirectory(FolderUtil.GetUserConfigurationContainer());
+            AdminSaveTests.SilentStartAndOk();
             var user = UserSetting.GenDefault();
             user.DebugParameter.UseDummyCamera = true;
             user.DebugParameter.UseDummySerialDevices = true;
@@ -51,16 +52,22 @@ namespace Welbetor.Tests
         [Fact]
         public void FreshSettingsFolder_GivesTheModelsAndDevicesThatMainViewModelHolds()
         {
-            // The folder as the admin tool leaves it on the first start (equipment configuration and
-            // default sample containers) and a user setting with the dummy camera and serial devices.
-            Saved(EquipmentConfiguration.GenDefaultICM());
+            // No settings yet, so LoaderICM has the admin tool make them: the tool needs no folder
+            // but what the program's build puts beside it.
+            Assert.False(File.Exists(SystemSetting.FilePath));
             WriteFirstStartFolder();
 
-            // Templates and containers are in place, so the admin tool is not started for an update.
+            // The system setting and the containers are in place, so the next start neither starts
+            // the admin tool again nor for an update.
+            Assert.True(File.Exists(SystemSetting.FilePath));
             Assert.False((bool)Loader("CheckUpdateSettingFiles").Invoke(null, null));
 
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();
+            // The tool's equipment configuration (the ICM's, the machine of CQ1Software.exe) and its
+            // default containers from the system folder.
+            Assert.Equal(EMachineType.ICM, appModel.EquipmentProvider.Config.MachineType);
+            Assert.All(appModel.EquipmentProvider.ContainersInformation.WellPlates, plate => Assert.True(File.Exists(plate.ReadPath)));
             // The arguments override the loaded settings: the serial port and the maintenance mode.
             Loader("SetArgumentValue").Invoke(null, new object[] { CQ1ArgumentsManagerCreator.Create().ReadArguments(new[] { "/COM", "COM7", "/M" }), appModel });
             Assert.Equal("COM7", appModel.SettingProvider.System.SerialCommunication.SerialPort);
