@@ -516,14 +516,14 @@ namespace Welbetor.LS.ICM.AdministrationTool
 		/// <summary>
 		/// Lookup order for per-model methods, most specific first. For "GenDefault_" on an SS2000
 		/// handling type, the order is "GenDefault_" plus the handling type name, then
-		/// "GenDefault_CQ", then plain "GenDefault_". For any other handling type the first name
-		/// uses the machine type instead. The CQ variant is the shared fallback before the
-		/// unsuffixed name.
+		/// "GenDefault_ICM" (the CQ1's), then plain "GenDefault_". For any other handling type the
+		/// first name uses the machine type instead. The ICM variant is the shared fallback before
+		/// the unsuffixed name.
 		/// </summary>
 		protected virtual IEnumerable<string> GetExpectedMethodNames(string templateMethodName)
 		{
 			yield return templateMethodName + (HandlingMachineType.IsSS2000() ? HandlingMachineType.ToString() : MachineType.ToString());
-			yield return templateMethodName + EMachineType.CQ.ToString();
+			yield return templateMethodName + EMachineType.ICM.ToString();
 			yield return templateMethodName;
 		}
 
@@ -550,7 +550,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
 			// throws.
 			OrcaFlash4Parameter.Initialize = featureSettings =>
 			{
-				featureSettings.IsDisconnectAtPowerOff = MachineType == EMachineType.CQ || MachineType == EMachineType.CQ1_2LDDA;
+				featureSettings.IsDisconnectAtPowerOff = MachineType == EMachineType.ICM || MachineType == EMachineType.CQ1_2LDDA;
 				featureSettings.AmbientMaxTemperature = (double)this.Config.OperatingEnvironment.Temperature.Max;
 			};
 		}

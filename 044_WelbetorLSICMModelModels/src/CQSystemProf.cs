@@ -62,12 +62,12 @@ namespace Welbetor.LS.ICM.Model.Models
         #endregion Fields
 
         /// <summary>
-        /// CQ1 gets the shorter query set; every other machine type gets the extended set with
-        /// per-motor pulse positions.
+        /// CQ1 (the ICM) gets the shorter query set; every other machine type gets the extended set
+        /// with per-motor pulse positions.
         /// </summary>
         public CQSystemProf(EMachineType machineType)
         {
-            if (machineType == EMachineType.CQ)
+            if (machineType == EMachineType.ICM)
                 InitializeCQFirmQuery();
             else
                 InitializeFirmQuery();

@@ -224,9 +224,9 @@ namespace Welbetor.LS.ICM.Model.Models
         public MethodType GetDefaultLampMethod(bool isPhaseLampUnit, EMachineType machineType, EHandlingMachineType handlingMachineType)
         {
             MethodType res = MethodType.BrightField;
-            // Phase contrast is the default only on a CQ1 with a phase lamp unit and a handling
-            // type that is not SS2000. Every other case gets bright field.
-            if (isPhaseLampUnit && machineType == EMachineType.CQ && !EnumExtendMethod.IsSS2000(handlingMachineType))
+            // Phase contrast is the default only on a CQ1 (the ICM) with a phase lamp unit and a
+            // handling type that is not SS2000. Every other case gets bright field.
+            if (isPhaseLampUnit && machineType == EMachineType.ICM && !EnumExtendMethod.IsSS2000(handlingMachineType))
             {
                 res = MethodType.PhaseContrast;
             }

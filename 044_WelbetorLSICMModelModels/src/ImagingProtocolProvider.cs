@@ -440,6 +440,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					EnvironmentControlTableType = 1
 				};
 				return;
+			case EMachineType.ICM:
 			case EMachineType.CQ:
 			{
 				// SS2000 handling machines use environment control table 2, and all others use

@@ -86,8 +86,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
         /// <param name="rate"></param>
         public void CreateComSetting(string name, int rate)
         {
-            RemoteDeviceSerial serial = new RemoteDeviceSerial(name, rate);
-            DeviceManager.CreateDeviceChakerBoardObjects(serial);
+            // Only the CQ's manager holds the checker board: without it (the ICM) no port is
+            // opened and the board stays unlinked.
+            DeviceManager?.CreateDeviceChakerBoardObjects(new RemoteDeviceSerial(name, rate));
         }
 
         /// <summary>

@@ -31,8 +31,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
         private delegate float Delegate(ref int outStatus);
 
         /// <summary>
-        /// DeviceManager stays null unless the device is a DeviceCQVManager, and IsDeviceCQ1,
-        /// IsDeviceCQV and StartInspection all dereference it.
+        /// DeviceManager stays null unless the device is a DeviceCQVManager; while it is null
+        /// IsDeviceCQ1 and IsDeviceCQV are both false, so StartInspection has no sensor to read.
         /// </summary>
         public TemperatureInspectionModel(IDeviceManageable device)
         {
@@ -48,8 +48,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
         public DeviceCQVManager DeviceManager { get; set; }
 
 
-        public bool IsDeviceCQ1 => DeviceManager.Equipment.MachineType.IsICM();
-        public bool IsDeviceCQV => DeviceManager.Equipment.MachineType.IsCQV();
+        public bool IsDeviceCQ1 => DeviceManager?.Equipment.MachineType.IsICM() == true;
+        public bool IsDeviceCQV => DeviceManager?.Equipment.MachineType.IsCQV() == true;
 
         /// <summary>
         /// Blocks the calling thread for the whole check: 60 samples at just over one minute each,

@@ -627,11 +627,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
         /// <summary>
         /// Returns early unless the system is Idle. In that case the well centres stay at zero, and
-        /// DrawLensPosition does nothing because it checks the same flag.
+        /// DrawLensPosition does nothing because it checks the same flag. A machine without the
+        /// extended devices (the ICM) reports no system state, so it is not idle.
         /// </summary>
         private void Init()
         {
-            this.IsIdle = this.ExtendedDeviceManager.DeviceSystemUtility.GetSystemState() == SystemState.Idle;
+            this.IsIdle = this.ExtendedDeviceManager?.DeviceSystemUtility.GetSystemState() == SystemState.Idle;
             if (!this.isIdle)
             {
                 return;

@@ -205,7 +205,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
         /// <summary>
         /// 生成済みの画面からメニューを作り、先頭の画面を表示します。
-        /// 装置の画面はシリアル通信が開けた時だけ、温度検査はTORREVIKモードの時だけ並びます。
+        /// 装置の画面はシリアル通信が開けた時だけ、温度検査はTORREVIKモードの時だけ、給水はCQの時だけ並びます。
         /// </summary>
         public void InitializeContent(bool isTORREVIKMode, bool isSerialOpen)
         {
@@ -223,7 +223,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     items.Add("TemperatureInspection");
                 }
                 items.Add("Motor");
-                items.Add("WaterSupply");
+                // The water-immersion unit is the CQ's: only the CQ's device manager holds its
+                // devices (DeviceManagerFactory), so other machines are not offered the panel.
+                if (Configration.MachineType.IsCQV())
+                {
+                    items.Add("WaterSupply");
+                }
                 items.Add("PDCTLauncher");
             }
             items.Add("Camera");

@@ -1036,7 +1036,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             CO2InspectionResult = null;
 
             // O2 results are cleared only on CQ1, the only machine with an O2 chart.
-            if (EnvironmentInspectionModel.DeviceManager.Equipment.MachineType == EMachineType.CQ)
+            if (EnvironmentInspectionModel.DeviceManager?.Equipment.MachineType == EMachineType.ICM)
             {
                 O2ThreeSigma = null;
                 O2InspectionResult = null;
@@ -1247,7 +1247,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 // Assigns the field directly, so no change notification goes out for
                 // IsComPortOpening.
                 EnvironmentInspectionModel.CreateComSetting(Devices.DevicesCommunication.TestSiteEmulatedSerialPort.ICM_SpecialPortName, rate);
-                isComPortOpening = EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard.IsOpened;
+                isComPortOpening = EnvironmentInspectionModel.DeviceManager?.RemoteDeviceForChakerBoard.IsOpened == true;
             }
             else
             {
@@ -1259,7 +1259,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 }
                 catch (Exception)
                 {
-                    if (EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard != null
+                    if (EnvironmentInspectionModel.DeviceManager?.RemoteDeviceForChakerBoard != null
                         && EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard.IsOpened)
                     {
                         EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard.Close();
@@ -1282,7 +1282,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
             else
             {
-                if (EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard != null
+                if (EnvironmentInspectionModel.DeviceManager?.RemoteDeviceForChakerBoard != null
                     && EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard.IsOpened)
                 {
                     EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard.Close();
@@ -1296,7 +1296,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
         private void CloseComPort()
         {
-            if (EnvironmentInspectionModel.DeviceManager.RemoteDeviceForChakerBoard == null)
+            if (EnvironmentInspectionModel.DeviceManager?.RemoteDeviceForChakerBoard == null)
             {
                 return;
             }

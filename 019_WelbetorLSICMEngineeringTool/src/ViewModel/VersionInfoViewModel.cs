@@ -30,7 +30,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             DeviceManager = dev;
             // This is null when the device manager does not implement the extended interface.
-            // Every member that goes through ExtendedDeviceManager then throws.
+            // Update then skips the boards it holds; the other members that go through it throw.
             ExtendedDeviceManager = dev as IExtendedDeviceManageable;
         }
 
@@ -60,14 +60,18 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 SystemVersion = DeviceManager.DeviceUtility.GetSystemVersion();
 
                 // Motor versions go before temperature versions. Any exception here skips
-                // ReleaseMenuItem and leaves IsIdle false.
-                MotorUpdateCommand();
-                TemperatureUpdateCommand();
+                // ReleaseMenuItem and leaves IsIdle false. A machine without the extended devices
+                // (the ICM) has none of these boards, so they stay empty.
+                if (ExtendedDeviceManager != null)
+                {
+                    MotorUpdateCommand();
+                    TemperatureUpdateCommand();
+                }
 
                 UTBoxVersion = DeviceManager.DeviceUtilityBox.GetVersion();
                 // The gas mixer is optional on the extended manager. If it is absent,
                 // GMixerVersion becomes null instead of a version string.
-                GMixerVersion = ExtendedDeviceManager.DeviceGasMixer?.GetVersion();
+                GMixerVersion = ExtendedDeviceManager?.DeviceGasMixer?.GetVersion();
 
                 EngineeringToolViewModel.Current.ReleaseMenuItem();
 

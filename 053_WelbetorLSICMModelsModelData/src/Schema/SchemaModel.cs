@@ -480,7 +480,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Mounter = 10,
         // A machine of its own with its own motor list (019 MotorViewModel).
         IDL = 11,
-        // The CQ1 (CQ) variant the administration tool (005) names beside it.
+        // The CQ1 (ICM) variant the administration tool (005) names beside it.
         CQ1_2LDDA = 12,
     }
 

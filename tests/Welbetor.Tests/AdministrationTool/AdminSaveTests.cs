@@ -78,7 +78,17 @@ namespace Welbetor.Tests
         {
             // A CQ machine's equipment configuration reads back as CQ; "/Machine CQ" starts the
             // model on it, and OK writes it and the system setting with the CQ entry's defaults.
+            // Laser calibration and adjustment files of an older version are written again from
+            // the defaults the CQ entry looks up (the ICM's, the CQ1's shared ones).
             Saved(EquipmentProvider.GenDefaultEquipmentConfigurationCQV());
+            var laser = Path.Combine(FolderUtil.GetSystemCondition(), "LaserCalibrationList.xml");
+            var adjustment = Path.Combine(FolderUtil.GetSystemCondition(), "AdjustmentParameter.xml");
+            var oldLaser = LaserCalibrationList.GenDefault_ICM();
+            oldLaser.FileInformation.Version = "1.0";
+            oldLaser.Save(laser);
+            var oldAdjustment = AdjustmentParameter.GenDefault_ICM(Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraProviderItems.CameraName.ICMCapture);
+            oldAdjustment.FileInformation.Version = "0.9";
+            oldAdjustment.Save(adjustment);
             var vm = MainViewModel(EMachineType.CQ, EHandlingMachineType.Nothing);
             Assert.IsType<TargetEquipmentInfoCQV>(vm.Source.CurrentEquipmentInfo);
 
@@ -86,9 +96,13 @@ namespace Welbetor.Tests
             vm.UpdateConfig();
             vm.Source.CurrentEquipmentInfo.Config.Save(vm.Source.EquipmentConfigPath);
             Run(vm, "SaveSystemSetting");
+            Run(vm, "SaveLaserCalibrationList");
+            Run(vm, "SaveAdjustmentParametert");
 
             Assert.Equal(EMachineType.CQ, EquipmentConfiguration.Load(vm.Source.EquipmentConfigPath).MachineType);
             Assert.Equal(Welbetor.LS.ICM.Models.ModelData.Schema.SerialCommunication.GenDefaultCQ().SerialPort, SystemSetting.Load(SystemSetting.FilePath).SerialCommunication.SerialPort);
+            Assert.Equal(LaserCalibrationList.Current_Version, LaserCalibrationList.Load(laser).FileInformation.Version);
+            Assert.Equal("1.0", AdjustmentParameter.Load(adjustment).FileInformation.Version);
         }
 
         [Fact]
