@@ -503,10 +503,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 if (this.WindowItemProvider.ViewMeasurement.Protocol.Source != null)
                 {
                     this.ZTarget = this.WindowItemProvider.ViewMeasurement.Protocol.Source.ChannelSetting.ZTarget;
-                    // With the Focus Z target only one plane is shown, so both Z bounds are fixed
+                    // With the 2D target only one plane is shown, so both Z bounds are fixed
                     // at 1, for example Z_Min = Z_Max = 1 whatever the block's ZMin and ZMax are.
-                    this.Z_Min = this.ZTarget != ZTargetEnum.BEST ? this.Block.ZMin : 1;
-                    this.Z_Max = this.ZTarget != ZTargetEnum.BEST ? this.Block.ZMax : 1;
+                    this.Z_Min = this.ZTarget != ZTargetEnum.TwoD ? this.Block.ZMin : 1;
+                    this.Z_Max = this.ZTarget != ZTargetEnum.TwoD ? this.Block.ZMax : 1;
                 }
             }
             else
@@ -614,9 +614,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 this.FieldMode = ImageLocationControl.FieldModeType.Auto;
                 this.F_Max = this.Block.FMax;
-                // Z_Max follows the same Focus rule as Initialize: 1 for Focus, otherwise the
+                // Z_Max follows the same 2D rule as Initialize: 1 for 2D, otherwise the
                 // block's ZMax.
-                this.Z_Max = this.ZTarget != ZTargetEnum.BEST ? this.Block.ZMax : 1;
+                this.Z_Max = this.ZTarget != ZTargetEnum.TwoD ? this.Block.ZMax : 1;
                 // Clearing the field list ends the auto-play field range so the default bounds
                 // apply.
                 this.AutoPlayFieldIndexListOFAnalysisRange = null;

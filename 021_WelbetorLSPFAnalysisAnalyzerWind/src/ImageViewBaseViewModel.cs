@@ -702,7 +702,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
 
                 //表示Z設定
-                ViewZImageType = WindowItemProvider.ViewMeasurement.Protocol.Source != null ? WindowItemProvider.ViewMeasurement.Protocol.Source.ChannelSetting.ZTarget : ZTargetEnum.NONE;
+                ViewZImageType = WindowItemProvider.ViewMeasurement.Protocol.Source != null ? WindowItemProvider.ViewMeasurement.Protocol.Source.ChannelSetting.ZTarget : ZTargetEnum.TwoD;
 
                 //Zの範囲を更新
                 this.SetZRange();
@@ -773,7 +773,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private void SetZRange()
         {
             //(0)None→z_Min,z_Max,Z_Currentを1で固定
-            if (this.ViewZImageType == ZTargetEnum.NONE)
+            if (this.ViewZImageType == ZTargetEnum.TwoD)
             {
                 this.Z_Min = 1;
                 this.Z_Max = 1;
@@ -781,7 +781,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return;
             }
 
-            // Without a selected well, the previous Z range stays. With ZTarget NONE the range and
+            // Without a selected well, the previous Z range stays. With the 2D target the range and
             // current Z are pinned to 1 above, so a single slice is shown.
             this.Z_Max = (this.selectWell != null) ? this.block.ZMax : this.z_Max;
             this.Z_Min = (this.selectWell != null) ? this.block.ZMin : this.z_Min;

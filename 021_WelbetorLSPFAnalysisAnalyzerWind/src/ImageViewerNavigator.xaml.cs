@@ -246,7 +246,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // is assigned.
             TimelapsFormat = GetTimelapseFormat();
 
-            bool isDefaultZTarget = defaultZTarget == ZTargetEnum.BEST;
+            bool isDefaultZTarget = defaultZTarget == ZTargetEnum.TwoD;
 
             if (isReset)
             { 
@@ -257,7 +257,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             else
             {
-                // On a partial refresh only a Focus target resets Z, to 1; otherwise the current
+                // On a partial refresh only a 2D target resets Z, to 1; otherwise the current
                 // well, time point, field and Z are kept.
                 if (isDefaultZTarget)
                 {

@@ -110,15 +110,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public int TMax { get => (selectWell == null) ? 1 : block.TMax; }
         public int ZMax { get => (selectWell == null) ? 1 : block.ZMax; }
         /// <summary>
-        /// The Z slider is enabled only when the current protocol has a Z target. A projection
-        /// switches the Z target off.
+        /// The Z slider is enabled unless the current protocol is 2D. Projecting all channels
+        /// makes it 2D.
         /// </summary>
         public bool IsEnableZIndex
         {
             get
             {
                 var protocol = this.WindowItemProvider.ViewMeasurement.Protocol.Source;
-                return (protocol == null) ? false : protocol.ChannelSetting.ZTarget != ZTargetEnum.NONE;
+                return (protocol == null) ? false : protocol.ChannelSetting.ZTarget != ZTargetEnum.TwoD;
             }
         }
 
@@ -549,9 +549,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
                 else
                 {
-                    // A projection collapses Z, so the Z target is switched off. This also
+                    // A projection collapses Z, so the protocol becomes 2D. This also
                     // disables the Z index control through IsEnableZIndex.
-                    protocol.ChannelSetting.ZTarget = ZTargetEnum.NONE;
+                    protocol.ChannelSetting.ZTarget = ZTargetEnum.TwoD;
                     // Parsing works because every entry after "Original" in the list was produced
                     // by ProjectionType.ToString().
                     var projection = (ProjectionType)Enum.Parse(typeof(ProjectionType), selectedProjectionType);

@@ -142,8 +142,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // channel and Z axis information
             Channel = Block != null ? Block.ChannelList.FirstOrDefault() : null;
-            // Focal plane analysis needs at least two slices; every other target needs one.
-            MinimumSelectedCount = protocol.ChannelSetting.ZTarget == ZTargetEnum.BEST ? 2 : 1;
+            // 3D analysis needs at least two slices; every other target needs one.
+            MinimumSelectedCount = protocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD ? 2 : 1;
             LensImmersionRefractiveIndex = Channel != null ? Channel.ObjectiveLens.ImmersionRefractiveIndex : 1;
             source = protocol.AnalysisRangeSetting.AnalysisZStack;
             // Free per-slice selection is not offered for Z; only a contiguous range with a step
@@ -158,7 +158,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             UpdateViewItemsAndErrorCheck();
 
             // ZIndeSelecterViewModel Set.
-            ZTargetEnum zTarget = WindowItemProvider.EditProtocol.Source != null ? WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget : ZTargetEnum.BEST;
+            ZTargetEnum zTarget = WindowItemProvider.EditProtocol.Source != null ? WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget : ZTargetEnum.ThreeD;
             // Without a block only slice 1 is marked, so the selector always starts with something
             // selected.
             HashSet<int> zIndexSet = Block == null ? new HashSet<int> { 1 } : new HashSet<int>(source.GetZList(Block.ZMin, Block.ZMax));
@@ -170,8 +170,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
         internal override void InitRangeSetting(AnalysisProtocol protocol)
         {
-            // A single-slice target limits the range control to slice 1.
-            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.Slice)
+            // The 2D target limits the range control to slice 1.
+            if (protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD)
             {
                 MinValue = 1;
                 MaxValue = 1;
@@ -391,9 +391,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void CheckAndCloseAnalysisData()
         {
-            // In focal plane mode, close the analysis data
-            bool isFocalPlane = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.BEST;
-            // Existing focal plane results are closed only once the new range is valid, so they
+            // In 3D mode, close the analysis data
+            bool isFocalPlane = WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.ThreeD;
+            // Existing 3D results are closed only once the new range is valid, so they
             // stay open while fewer slices than needed are chosen.
             if (isFocalPlane && IsError == false) { CloseAnalysisData(); }
         }

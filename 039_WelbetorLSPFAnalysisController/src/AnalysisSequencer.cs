@@ -473,7 +473,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         public static List<int> GetZList(MeasurementBlock block, AnalysisZStack setting, ZTargetEnum target, out int step)
         {
             // Z解析無しなら、固定でＺ＝１にする。
-            if (target == ZTargetEnum.NONE)
+            if (target == ZTargetEnum.TwoD)
             {
                 step = 1;
                 return new List<int> { 1 };
@@ -541,7 +541,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             TimeAnalysisType tType = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget;
             ZTargetEnum zTarget = protocol.ChannelSetting.ZTarget;
             if (tType == TimeAnalysisType.TimeIndependent &&
-                zTarget != ZTargetEnum.BEST &&
+                zTarget != ZTargetEnum.ThreeD &&
                 Environment.Is64BitOperatingSystem)
             {
                 // ビルドをANY CPUにすると、64ビットOSにおいて、Y.I.のLibraryをロードできないため、32ビットなら1を、64ビットならば、
@@ -1037,9 +1037,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
             bool bRet = true;
             NumericImageStack list = new NumericImageStack();
             int r = row, c = col, index = -1, iindex = -1, fie = f;
-            // With no Z analysis the parameter uses the first Z of the range, for BEST it has no
-            // Z, and otherwise it takes the given zIndex.
-            int? z = this.protocol.ChannelSetting.ZTarget == ZTargetEnum.NONE ? zRange.Item1 : this.protocol.ChannelSetting.ZTarget == ZTargetEnum.BEST ? null : zIndex;
+            // A 2D target's parameter uses the first Z of the range, a 3D target's has no Z (its
+            // results span the range), and a slice target's takes the given zIndex.
+            int? z = this.protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD ? zRange.Item1 : this.protocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD ? null : zIndex;
             OneFieldAnalysisParameter param = new OneFieldAnalysisParameter(r, c, index, iindex, fie, z, 0, 0, t, this.imageAnalyzer.InitialDateTimeOffset);
             Func<Dictionary<int, ImageData>, IEnumerable<KeyValuePair<int, ImageData>>> sortImage
                 = dic => dic.OrderBy(item => item.Key);
@@ -1048,7 +1048,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             setParam = info =>
             {
                 int r1 = row, c1 = col, index1 = info.WellID, iindex1 = info.AreaIndex, fie1 = f;
-                int? z1 = this.protocol.ChannelSetting.ZTarget != ZTargetEnum.BEST ? zIndex : null;
+                int? z1 = this.protocol.ChannelSetting.ZTarget != ZTargetEnum.ThreeD ? zIndex : null;
                 param = new OneFieldAnalysisParameter(r1, c1, index1, iindex1, fie1, z1, info.X, info.Y, t, info.Time.Value);
                 setParam = imgInfo => { };
                 sortImage = dic => dic;

@@ -25,8 +25,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Static,
         ZSelect,
         Z_Stack,
-        BEST,
-        NONE,
         ZMAX,
         Layers,
         Whole = 16,
