@@ -2510,9 +2510,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 // Field items are tagged with the Z element even though they list field indexes.
                 this.DataField.Add(new CheckViewModel(EChartTableElement.Z, item3.ToString(), item3, typeof(int), true) { IsChecked = true });
             }
-            // Z items exist only when ZTargetEnum is All. Otherwise DataZ stays empty and
-            // IsExisitDataZ is false.
-            if (fdbInfo.ZTargetEnum == ZTargetEnum.ThreeD)
+            // Z items exist only for results of every slice (Slice), the only objects stored per
+            // Z. Otherwise DataZ stays empty and IsExisitDataZ is false.
+            if (fdbInfo.ZTargetEnum == ZTargetEnum.Slice)
             {
                 foreach (var item3 in fdbInfo.EnabledZIndexes)
                 {
