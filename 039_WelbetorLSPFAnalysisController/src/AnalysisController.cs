@@ -182,7 +182,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             else
             {
                 var exception = new Exception("License options are insufficient to run" + message + ".");
-                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.StartAnalysis_Progress_lackLicence, exception));
+                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.LICENSE_OPTION_ERROR, exception));
                 result = new Tuple<bool, bool, string>(false, simpleAnalysis, exception.Message);
             }
 
@@ -302,7 +302,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
 
                 // A null folder name is turned into an exception. The catch below then reports
-                // StartAnalysis_Aborted, and analysisFolderPath stays null.
+                // ANALYSIS_ABORTED, and analysisFolderPath stays null.
                 if (analysisFolder == null)
                 {
                     throw new Exception("Failed analysis folder name.");
@@ -357,7 +357,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 isSuccess = false;
                 resultType = ResultType.UnknownError;
                 message = "Force Aborted";
-                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.StartAnalysis_Aborted, ex));
+                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_ABORTED, ex));
             }
             finally
             {
@@ -395,7 +395,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // resultType is not changed, however.
                 isSuccess = false;
                 message = "Failed Analysis Result Files";
-                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.SaveFilesOfAnalysisEnd_Error, ex));
+                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_RESULT_SAVE_ERROR, ex));
             }
             finally
             {
@@ -525,7 +525,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 isSuccess = false;
                 resultType = ResultType.UnknownError;
                 message = "Force Aborted";
-                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.StartAnalysis_Aborted, ex));
+                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_ABORTED, ex));
             }
             finally
             {
@@ -555,7 +555,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             {
                 isSuccess = false;
                 message = "Failed Analysis Result Files";
-                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.SaveFilesOfAnalysisEnd_Error, ex));
+                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_RESULT_SAVE_ERROR, ex));
             }
             finally
             {
@@ -815,7 +815,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// <param name="sender">sender</param>
         private void ExceptionMessageEvent(object sender, string method, string message, Exception exception)
         {
-            var exp = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.SequencerStart_Error, exception);
+            var exp = (HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_ERROR, exception);
             exp.Information = message;
             this.OccurredError(exp);
         }

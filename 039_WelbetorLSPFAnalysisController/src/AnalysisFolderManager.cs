@@ -332,9 +332,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             // Z層の解析を行う範囲の情報
             var z = protocol.AnalysisRangeSetting.AnalysisZStack;
-            // The Z range is recorded only when every Z slice is analysed; otherwise the range
-            // keeps its defaults. In this case the step is always 1.
-            if ((z != null) && (z.ZStackTarget == ZStackTargetType.All))
+            // The Z range is recorded only when a Z sub-range is analysed (All carries no range);
+            // otherwise the range keeps its defaults. The reader checks Z against the bounds
+            // only, so the step is stored as 1.
+            if ((z != null) && (z.ZStackTarget == ZStackTargetType.Range))
             {
                 analysisRange.MinZ = z.ZStackRange.Min;
                 analysisRange.MaxZ = z.ZStackRange.Max;
@@ -343,9 +344,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             // タイムポイントの解析を行う範囲の情報
             var t = protocol.AnalysisRangeSetting.AnalysisTimePoints;
-            // The time range is recorded only when every time point is analysed, and it uses the
-            // protocol's own step.
-            if ((t != null) && (t.TimePointTarget == TimePointTargetType.All))
+            // The time range is recorded only when a time sub-range is analysed (All carries no
+            // range), and it uses the protocol's own step.
+            if ((t != null) && (t.TimePointTarget == TimePointTargetType.Range))
             {
                 analysisRange.MinTimepoint = t.TimePointRange.Min;
                 analysisRange.MaxTimepoint = t.TimePointRange.Max;

@@ -664,7 +664,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         FilterRegion_SortAndSelectDistance3D,
         FilterRegion_MaxDistanceBetween3Pixels3D,
         FilterRegion_MinDistanceBetween3Pixels3D,
-        Common_ObjImgRelease,
         Common_ObjImgToBinImg_static,
         Common_BinImgToBinImg_static,
         Common_BinImgToLabel_static,

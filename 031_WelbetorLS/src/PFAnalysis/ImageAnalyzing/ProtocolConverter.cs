@@ -587,7 +587,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 for (int j = currentObj.ImagingAlgorithm.Count - 1; 0 <= j; j--)
                 {
                     // 開放メソッドが既にあるなら措置不要のためreturn
-                    if (currentObj.ImagingAlgorithm[j].MethodName == AnalysisMethodName.Common_ObjImgRelease)
+                    if (currentObj.ImagingAlgorithm[j].MethodName == AnalysisMethodName.ReleaseIImageData)
                     {
                         // The cast assumes release parameters hold strings. A matching name found
                         // here means a later release already covers the image.
@@ -608,7 +608,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                                 {
                                     currentObj.ImagingAlgorithm.Insert(j + 1, new ImagingMethod()
                                     {
-                                        MethodName = AnalysisMethodName.Common_ObjImgRelease,
+                                        MethodName = AnalysisMethodName.ReleaseIImageData,
                                         MethodType = AnalysisMethodType.Special,
                                         OutputObjectName = null,
                                         ParameterList = new List<IValueData>()
