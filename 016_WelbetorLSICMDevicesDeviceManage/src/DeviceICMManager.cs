@@ -355,6 +355,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             // AF controllers.
             Welbetor.LS.ICM.Models.ModelData.Schema.VibrationCountermeasure vc = Welbetor.LS.ICM.Models.ModelData.Schema.SystemSetting.CurrentSetting.VCParameter;
             RemoteDevice = remote;
+            // A reply's OK/ERROR stands just before its first value, and the reply is matched by the
+            // fields before it: "ST_SPEED,OK,1" on the ICM (value at 2), "ST_SPEED,1,OK,1" with the
+            // SS2000 (value at 3).
+            remote.ResultIndex = this.ReturnParam1 - 1;
             DeviceXXX = new DeviceXXX(remote);
             DeviceFW = new Welbetor.LS.ICM.Devices.DeviceICM.DeviceICMFW(remote);
             DeviceStage = new Welbetor.LS.ICM.Devices.DeviceICM.DeviceICMStage(remote,(vc!=null) ? vc.XYMoveWait:0);

@@ -338,8 +338,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
             Action<int, int> a = AddAFPos_;
             // Invoke is synchronous, so the caller waits until the UI thread has updated the
-            // collection. BindingWindowsDispatcher must be set first.
-            BindingWindowsDispatcher.Invoke(a, peakNum, pos);
+            // collection. As with OnPropertyChanged, a port with no editor window (no dispatcher)
+            // records nothing, and the AF query is still answered.
+            BindingWindowsDispatcher?.Invoke(a, peakNum, pos);
         }
         public void AddAFPos_(int peakNum, int pos)
         {
@@ -362,7 +363,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         public void AddAFInt(int peakNum, int intensity)
         {
             Action<int, int> a = AddAFInt_;
-            BindingWindowsDispatcher.Invoke(a, peakNum, intensity);
+            BindingWindowsDispatcher?.Invoke(a, peakNum, intensity);
         }
         public void AddAFInt_(int peakNum, int intensity)
         {
@@ -383,7 +384,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         public void AddAFPeak(int peakNum, int pos, int intensity)
         {
             Action<int, int, int> a = AddAFPeak_;
-            BindingWindowsDispatcher.Invoke(a, peakNum, pos, intensity);
+            BindingWindowsDispatcher?.Invoke(a, peakNum, pos, intensity);
         }
         public void AddAFPeak_(int peaknum, int pos, int intensity)
         {

@@ -17,6 +17,8 @@ namespace Welbetor.Tests
     /// </summary>
     public class ConnectionManagerTests : DeviceManagerSite
     {
+        static readonly object LoggerReady = FrameWorkServiceTests.Fw;
+
         static EquipmentProvider Provider(EquipmentConfiguration config)
         {
             return new EquipmentProvider { Config = Saved(config) };
@@ -75,6 +77,50 @@ namespace Welbetor.Tests
             Assert.Equal(3, mgr.DeviceXXX.ReturnParam1);
             Assert.IsType<DeviceStub2>(mgr.DeviceStageIncubator);
             Assert.Empty(mgr.GetOtherDevices());
+        }
+
+        /// <summary>
+        /// The settings of the first start (on the configuration given, else the ICM's that the
+        /// administration tool writes), and the link opened as the main window's Connect opens it:
+        /// the user setting's dummy devices take the machine's own emulator. Replies wait 3 s.
+        /// </summary>
+        IDeviceManageable ConnectAsTheWindow(EquipmentConfiguration config = null)
+        {
+            if (config != null) Saved(config);
+            StartUpLoaderTests.WriteFirstStartFolder();
+            var appModel = new AppModel();
+            appModel.LoadSettingFromFile();
+            var provider = appModel.EquipmentProvider;
+            var mgr = DeviceManagerFactory.Create(provider);
+            var cm = new ConnectionManager(mgr, HandlingDeviceManagerFactory.Create(provider), mgr as IExtendedDeviceManageable);
+            this.Cleanup.Add(() => { cm.DisconnectOtherDevices(); cm.PortClose(); });
+            var settings = appModel.SettingProvider;
+            cm.InitSerialDevice(settings.User.DebugParameter.UseDummySerialDevices, settings.System.SerialCommunication.SerialPort, settings.System.SerialCommunication.BaudRate, provider);
+            cm.SetTimeout(3000);
+            return mgr;
+        }
+
+        [Fact]
+        public void IcmOfTheFirstStart_HasItsDeviceCommandsAnsweredOnItsOwnEmulator()
+        {
+            var mgr = Assert.IsType<DeviceICMManager>(ConnectAsTheWindow());
+
+            // The ICM's emulator answers "ST_SPEED,OK" and "ST_SPEED,OK,4,4".
+            Assert.Equal(TestSiteEmulatedSerialPort.ICM_SpecialPortName, mgr.RemoteDevice.PortName);
+            mgr.DeviceStage.SetSpeed(1, 4);
+            Assert.Equal(4, mgr.DeviceStage.GetSpeed(1));
+        }
+
+        /// <summary>
+        /// The autofocus step reads its peaks (position, intensity) from the CQ's emulator, which
+        /// has no editor window here.
+        /// </summary>
+        [Fact]
+        public void AutofocusPeakIsAnsweredByTheEmulator()
+        {
+            var mgr = ConnectAsTheWindow(EquipmentConfiguration.GenDefaultCQV());
+
+            Assert.Equal(new[] { 210000, 10000 }, mgr.DeviceAF.GetPeak(1));
         }
 
         [Fact]
