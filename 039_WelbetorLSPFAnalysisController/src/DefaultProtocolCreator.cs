@@ -291,7 +291,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         FeatureInfoList = new List<FeatureInfo>
         {
           new FeatureInfo { TargetObjectName = linkedName, FeatureType = AnalysisFeatureType.Count, DataType = typeof(double).FullName, Caption = null, DecimalPlace = 2 },
-          new FeatureInfo { TargetObjectName = linkedName, FeatureType = AnalysisFeatureType.TotalArea, DataType = typeof(double).FullName, Caption = null, DecimalPlace = 2 },
+          new FeatureInfo { TargetObjectName = linkedName, FeatureType = AnalysisFeatureType.Area, DataType = typeof(double).FullName, Caption = null, DecimalPlace = 2 },
           new FeatureInfo
           {
             TargetObjectName = linkedName, FeatureType = AnalysisFeatureType.MeanIntensity,

@@ -320,6 +320,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         WellSearchPostProcessX,
         WellSearchPostProcessY,
         OBJECT_CENTER,
-        TotalArea,
     }
 }

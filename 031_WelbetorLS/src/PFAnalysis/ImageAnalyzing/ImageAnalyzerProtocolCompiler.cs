@@ -1050,8 +1050,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 foreach (ColumnInfo columnInfo in tableColumns.Value)
                 {
                     // Columns with neither a feature type nor an expression get a null source key
-                    // here. SetLinkedActions still builds an aggregation action for them.
-                    if (columnInfo.FeatureType == null && !columnInfo.IsExpression)
+                    // here, and so does a Count column: SetLinkedActions builds an aggregation
+                    // action for them, which counts the linked objects of each tree.
+                    if ((columnInfo.FeatureType == null || columnInfo.FeatureType == AnalysisFeatureType.Count) && !columnInfo.IsExpression)
                     {
                         reCalculateFeatureList.Add(columnInfo, null);
                     }
@@ -1110,8 +1111,10 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             {
                 ColumnInfo columnInfo = columnToValue.Key;
                 ImageProcessorAction featureProcessAction = new ImageProcessorAction();
-                // A column without a group function is aggregated with LinkedSum.
-                var methodName = columnInfo.GroupFunction != null ? FunctionToMethodDic[columnInfo.GroupFunction.Value] : FeatureMethodName.LinkedSum;
+                // A column without a group function is aggregated with LinkedSum, and a Count
+                // column with LinkedCount.
+                var methodName = columnInfo.GroupFunction != null ? FunctionToMethodDic[columnInfo.GroupFunction.Value]
+                    : columnInfo.FeatureType == AnalysisFeatureType.Count ? FeatureMethodName.LinkedCount : FeatureMethodName.LinkedSum;
 
                 // SourceImageChannel must have a value; a null channel throws
                 // InvalidOperationException.
