@@ -1541,7 +1541,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 ObjectRegionTrackingParameter trackParam = trackSetting.ObjectRegionTrackingParameter;
 
                 // Used imaging analysis protocol
-                FeatureMethodName sizeMethodName = protocol.ChannelSetting.ZTarget == ZTargetEnum.TwoD ? FeatureMethodName.Area : FeatureMethodName.Volume;
+                // Only a 3D protocol's labels span the Z range; a 2D or slice protocol tracks its
+                // objects on one plane, where the 3D size is 0 and no track would start.
+                FeatureMethodName sizeMethodName = protocol.ChannelSetting.ZTarget == ZTargetEnum.ThreeD ? FeatureMethodName.Volume : FeatureMethodName.Area;
                 FeatureMethodName cxMethodName = FeatureMethodName.CentroidX;
                 FeatureMethodName cyMethodName = FeatureMethodName.CentroidY;
                 FeatureMethodName czMethodName = FeatureMethodName.CentroidZ;
