@@ -1048,6 +1048,12 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             this.OldY_Pulse = this.CurrentY_Pulse;
             this.CurrentX_Pulse = nextX_Pulse;
             this.CurrentY_Pulse = nextY_Pulse;
+            if (this.ExtendedDeviceManager == null) {
+                // Without the extended devices' XYZ motors (the ICM), XY moves on the stage and Z on the Z motor.
+                this.DeviceStage.SetMove(0, nextX_Pulse, nextY_Pulse);
+                this.DeviceZMotor.SetMove(nextZ_Pulse);
+                return;
+            }
             this.ExtendedDeviceManager.DeviceXYZMotors.SetMove(
                 nextX_Pulse, nextY_Pulse, nextZ_Pulse, 1
             );

@@ -174,7 +174,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 {
                     // FilterWheelIndex and FilterWheelPosition are read with .Value, so a channel
                     // whose emission has no wheel index or position throws here.
-                    this.deviceFWExtended.SetPos((IFilterWheelCH)ch.Emission.FilterWheelIndex.Value, ch.Emission.FilterWheelPosition.Value);
+                    ActionItemFW.SetFWPos(this.deviceFW, this.deviceFWExtended, ch.Emission.FilterWheelIndex.Value, ch.Emission.FilterWheelPosition.Value);
                 }
                 catch (Exception ex)
                 {

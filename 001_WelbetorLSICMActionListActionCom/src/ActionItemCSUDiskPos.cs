@@ -62,6 +62,12 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
         public override ExecResult Exec()
         {
+            // A CSU without the disk refuge (the ICM's) has nothing to read or move.
+            if (this.DeviceDiskRefuge == null)
+            {
+                return base.Exec();
+            }
+
             if (this.GetPos)
             {
                 this.DeviceDiskRefuge.GetPosition();

@@ -381,6 +381,13 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
       this.CurrentY_Pulse = nextY_Pulse;
 
       // Z is not cached here; only X and Y are tracked in StageModel.
+      if (this.ExtendedDeviceManager == null)
+      {
+        // Without the extended devices' XYZ motors (the ICM), XY moves on the stage and Z on the Z motor.
+        this.DeviceStage.SetMove(0, nextX_Pulse, nextY_Pulse);
+        this.DeviceZMotor.SetMove(nextZ_Pulse);
+        return;
+      }
       this.ExtendedDeviceManager.DeviceXYZMotors.SetMove(nextX_Pulse, nextY_Pulse, nextZ_Pulse, 1);
     }
 

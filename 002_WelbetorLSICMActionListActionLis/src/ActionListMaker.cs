@@ -996,7 +996,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
                 actAFPrepare.FWParameter = new ActionItemAutoFocusPrepare.AutoFocusFWParameter()
                                                {
                                                    DeviceFW = this.MeasurementManager.DeviceFW,
-                                                   DeviceFWExtended = this.MeasurementManagerExtended.DeviceFWExtended,
+                                                   DeviceFWExtended = this.MeasurementManagerExtended?.DeviceFWExtended,
                                                    GetAcquisitionChannelListFunc = getAcquisitionChannelListFunc
                                                };
                 if (isCheckImageAF)
@@ -1080,7 +1080,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
                 MeasurementContext = this.MeasurementContextViewModel.Source,
                 HasMeasureCGThicknessDone = getResult,
                 DeviceFW = this.MeasurementManager.DeviceFW,
-                DeviceFWExtended = this.MeasurementManagerExtended.DeviceFWExtended
+                DeviceFWExtended = this.MeasurementManagerExtended?.DeviceFWExtended
             };
 
             var actComposite = new ActionComposite();
@@ -1114,7 +1114,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             actCompositeZPriorityCHSupress.Insert(0, new ActionItemCSUDiskPos
             {
                 ChannelModel = MeasurementManager.SelectedChannelModel,
-                DeviceDiskRefuge = MeasurementManagerExtended.DeviceDiskRefuge,
+                DeviceDiskRefuge = MeasurementManagerExtended?.DeviceDiskRefuge,
                 GetPos = true
             });
 
@@ -1460,7 +1460,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             actSubitem.DeviceBeamCombiner = MeasurementManager.DeviceBeam;
             actSubitem.DeviceBF = MeasurementManager.DeviceBF;
             actSubitem.DeviceFW = MeasurementManager.DeviceFW;
-            actSubitem.DeviceFWExtended = MeasurementManagerExtended.DeviceFWExtended;
+            actSubitem.DeviceFWExtended = MeasurementManagerExtended?.DeviceFWExtended;
             actSubitem.DeviceUtility = MeasurementManager.DeviceUtility;
 
             actSubitem.FootPrintCursor = this.MeasurementContextViewModel.FootPrintCursor;
@@ -1645,7 +1645,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             return new ActionItemCSUDiskPos()
             {
                 ChannelModel = MeasurementManager.SelectedChannelModel,
-                DeviceDiskRefuge = this.MeasurementManagerExtended.DeviceDiskRefuge,
+                DeviceDiskRefuge = this.MeasurementManagerExtended?.DeviceDiskRefuge,
             };
         }
         private ActionItemCSUMS makeActionItemCSUMS(bool isWaitSpeedChange = false)
@@ -1740,8 +1740,8 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             return new ActionItemCQVRomSave()
             {
                 DeviceStage = this.MeasurementManager.DeviceStage,
-                DeviceTemperature = this.MeasurementManagerExtended.DeviceTemperatureControlHeater,
-                DeviceMSRevolver = MeasurementManagerExtended.DeviceMSRevolverExtended,
+                DeviceTemperature = this.MeasurementManagerExtended?.DeviceTemperatureControlHeater,
+                DeviceMSRevolver = MeasurementManagerExtended?.DeviceMSRevolverExtended,
                 DeviceUtility = this.MeasurementManager.DeviceUtility,
                 Mode = saveMode,
                 TemperatureControlMounted = tempertureControlMounted
@@ -1766,7 +1766,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             return new ActionItemRomLens()
             {
                 DeviceUtility = this.measurementManager.DeviceUtility,
-                DeviceRevolver = this.MeasurementManagerExtended.DeviceMSRevolverExtended,
+                DeviceRevolver = this.MeasurementManagerExtended?.DeviceMSRevolverExtended,
                 EquipmentConfiguration = equipmentConfiguration,
                 ZPositions = this.SettingProvider.System.ZPositions
             };

@@ -60,14 +60,15 @@ namespace Welbetor.Tests
         }
 
         /// <summary>
-        /// The settings put the stage directions and resolutions into the wrappers' statics; they
-        /// are put back for the other tests.
+        /// The settings put the stage directions and resolutions into the wrappers' statics, and an
+        /// autofocus its Z zero; they are put back for the other tests.
         /// </summary>
         protected void KeepStageStatics()
         {
             bool reverseX = FieldStageWrap.IsReverseXOffset, reverseY = FieldStageWrap.IsReverseYOffset;
             decimal xyResolution = FieldStageWrap.MicronParPulse, zResolution = ZPositionMotorWrap.MicronParPulse;
             var wellCenter = FieldStageWrap.WellCenterOffset_mm;
+            var afZero = ZPositionMotorWrap.CurrentFieldsAFZeroPosition_mm;
             this.Cleanup.Add(() =>
             {
                 FieldStageWrap.IsReverseXOffset = reverseX;
@@ -75,6 +76,7 @@ namespace Welbetor.Tests
                 FieldStageWrap.MicronParPulse = xyResolution;
                 ZPositionMotorWrap.MicronParPulse = zResolution;
                 FieldStageWrap.WellCenterOffset_mm = wellCenter;
+                ZPositionMotorWrap.CurrentFieldsAFZeroPosition_mm = afZero;
                 ZPositionMotorWrap.CurrentObjectiveLensDevice = null;
             });
         }

@@ -47,10 +47,14 @@ namespace Welbetor.Tests
         /// <summary>The start's joins from the settings folder to MainViewModel.Current, with the arguments given.</summary>
         MainViewModel Start(EquipmentConfiguration config, params string[] args)
         {
-            Saved(config);
+            if (config != null)
+            {
+                Saved(config);
+            }
             StartUpLoaderTests.WriteFirstStartFolder();
             var appModel = new AppModel();
             appModel.LoadSettingFromFile();
+            config = appModel.EquipmentProvider.Config;
             StartUpLoaderTests.Loader("SetArgumentValue").Invoke(null, new object[] { CQ1ArgumentsManagerCreator.Create().ReadArguments(args), appModel });
             CameraAssignManager.Current.UseDummyCamera = true;
             CameraAssignManager.Current.LoadCameraParameterList();
@@ -164,6 +168,59 @@ namespace Welbetor.Tests
 
             Assert.Equal(new[] { "T1 W1 F1/1 #1", "T1 W2 F1/1 #14", "T2 W1 F1/1 #1", "T2 W2 F1/1 #14" }, shots);
             Assert.Equal(2, main.AppModel.Experiment.CurrentMeasurement.MeasurementContext.LastTimePoint);
+        }
+
+        /// <summary>
+        /// On the ICM of the first start, whose device manager has none of the CQ's extended
+        /// devices, the connect's device initialization list takes the plain ones: its lens
+        /// detection, stage and lens ROM items (the first that MakeInitializeDevice adds, by its own
+        /// builders: Mono stops the connect where that maker names WPF's message box) read the
+        /// lenses' ROM through the ICM's utility.
+        /// </summary>
+        [Fact]
+        public void Connect_OnTheIcm_RunsTheInitializationListPastTheLensRom()
+        {
+            var main = Start(null);
+            Assert.IsType<DeviceICMManager>(main.DeviceManager);
+            Record.Exception(() => main.ConnectCommand.Execute(null));
+            var config = main.AppModel.EquipmentProvider.Config;
+            var list = new Welbetor.LS.ICM.ActionList.ActionComponents.ActionComposite();
+            foreach (var builder in new[] { "makeActionItemAutoDetectionLens", "makeActionItemStage", "makeActionItemRomLnes" })
+            {
+                var make = typeof(ActionListMaker).GetMethod(builder, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                list.Add((Welbetor.LS.ICM.ActionList.ActionComponents.ActionComponent)make.Invoke(main.ActionListMaker, make.GetParameters().Length == 0 ? new object[0] : new object[] { config }));
+            }
+
+            list.Exec();
+
+            // Each mounted lens's observation position, from the emulated ROM (195000 pulses).
+            Assert.All(config.ObjectiveLenses.Where(l => l.RevolverPosition.HasValue), l => Assert.Equal(195000 * ZPositionMotorWrap.MicronParPulse / 1000, l.ObserveOrignAbs_mm));
+        }
+
+        /// <summary>
+        /// A measurement on the ICM with autofocus at every field: two wells, two slices, two time
+        /// points; the channel's emission filter is set on the plain filter wheel, the CSU has no
+        /// disk refuge to move, and each field move takes the stage for XY and the Z motor for Z,
+        /// as the autofocus's retries do (the first autofocus at a field is retried). (Channel-first:
+        /// Snap's, Live's and the Z-first list's maker names the preview data, whose WPF-typed
+        /// member Mono cannot load, and that type then fails in the later tests.)
+        /// </summary>
+        [Fact]
+        public void MeasurementOnTheIcm_RunsEachWellsSlicesWithAutofocusAtEachTimePoint()
+        {
+            var main = Start(null);
+            var protocol = PlateReady(main, plate => plate.WellCount == 96, 14);
+            protocol.ZSetting.Slices = 2;
+            main.MeasurementContextViewModel.SkipsAutoFocus = false;
+            var shots = new List<string>();
+            var deliverer = main.MainCommands.ImageAcquisition.Deliverer;
+            main.MainCommands.ImageAcquisition.SetFootPrintCursor = cursor => shots.Add("T" + cursor.T + " #" + deliverer.GetWellNumber(cursor) + " Z" + cursor.Z + " fw" + main.DeviceManager.DeviceFW.GetPos());
+            var worker = new Welbetor.LS.ICM.CoreEngine.ThreadWorker.TimeLapseWorker();
+            var list = main.ActionListMaker.MakeSequenceCHFirstPriority(ERecordingMode.Rec, worker.IsStopActionCompositeFunc);
+
+            TimeLapseWorkerTests.Run(worker, main.MakeTimePointJobs(list, 2).ToArray());
+
+            Assert.Equal(new[] { 1, 2 }.SelectMany(t => new[] { 1, 14 }.SelectMany(well => new[] { 1, 2 }.Select(z => "T" + t + " #" + well + " Z" + z + " fw2"))), shots);
         }
 
         [Fact]
