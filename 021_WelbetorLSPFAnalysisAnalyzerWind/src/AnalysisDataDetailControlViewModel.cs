@@ -435,7 +435,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 isSuccess = false;
                 errorMessage = "AnalysisResult load error";
-                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.AnalysisResultOpenError, ex));
+                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_RESULT_LOAD_ERROR, ex));
                 return new Tuple<bool, string>(isSuccess, errorMessage);
             }
 
@@ -463,7 +463,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 isSuccess = false;
                 errorMessage = "RegionDB load or access error";
-                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.RegionDBLoadError, ex));
+                Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.REGIONDB_LOAD_ERROR, ex));
             }
             finally
             {

@@ -792,7 +792,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                                      }catch(Exception exception)
                                      {
-                                         ILogObject logObject = AlarmInfoDictionary.GetLogObject(LogDefineEnum.EX_MSG_0012, exception);
+                                         ILogObject logObject = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CSV_OUTPUT_ERROR, exception);
                                          ( (HandledException)logObject ).Information += this.WindowItemProvider.ViewMeasurement.AnalysisData.AnalysisFolder;
 
                                          AppProvider.Current.Logger.Write( this , logObject );

@@ -370,7 +370,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             catch (UnauthorizedAccessException un)
             {
-                AppProvider.Current.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.CMN_AGGR_16, un));
+                AppProvider.Current.Logger.Write(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.SYSLOG_MINIDUMP_ERROR, un));
             }
 
             // ユーザ作業フォルダを再帰的に拾う
@@ -562,7 +562,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             if (free == null)
             {
-                var medObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CMN_AGGR_02, null);
+                var medObj = AlarmInfoDictionary.GetLogObject(LogDefineEnum.FAILED_GET_DISK_FREESPACE, null);
                 ((HandledException)medObj).Information = ((HandledException)medObj).Information + " (" + driveName + ")";
                 AppProvider.Current.Logger.Write(this, medObj);
                 retmessage = ((HandledException)medObj).Information;

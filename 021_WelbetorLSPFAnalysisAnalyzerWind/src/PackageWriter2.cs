@@ -77,21 +77,21 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         catch (UnauthorizedAccessException un)
                         {
                             // エントリにファイル名を追加
-                            var ret = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CMN_AGGR_14, un);
+                            var ret = AlarmInfoDictionary.GetLogObject(LogDefineEnum.SYSLOG_UNAUTHORIZED_ACCESS_EXCEPTION, un);
                             ((HandledException)ret).Information = ((HandledException)ret).Information + file.PackageFileNameRelative;
                             AppProvider.Current.Logger.Write(null, ret);
                         }
                         catch (FileNotFoundException nf)
                         {
                             // エントリにファイル名を追加
-                            var ret = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CMN_AGGR_15, nf);
+                            var ret = AlarmInfoDictionary.GetLogObject(LogDefineEnum.SYSLOG_FILE_NOT_FOUND_EXCEPTION, nf);
                             ((HandledException)ret).Information = ((HandledException)ret).Information + file.PackageFileNameRelative;
                             AppProvider.Current.Logger.Write(null, ret);
                         }
                         catch (Exception ex)
                         {
                             // エントリにファイル名を追加
-                            var ret = AlarmInfoDictionary.GetLogObject(LogDefineEnum.CMN_AGGR_16, ex);
+                            var ret = AlarmInfoDictionary.GetLogObject(LogDefineEnum.SYSLOG_EXCEPTION, ex);
                             ((HandledException)ret).Information = ((HandledException)ret).Information + file.PackageFileNameRelative;
                             AppProvider.Current.Logger.Write(null, ret);
                         }

@@ -707,7 +707,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     // One failure does not stop the loop. Each failed protocol is listed by name
                     // and logged with its path.
                     errorMessage.AppendLine("  - " + protocol.ProtocolName);
-                    var ex2 = AlarmInfoDictionary.GetLogObject(LogDefineEnum.UserDeleteError, ex) as HandledException;
+                    var ex2 = AlarmInfoDictionary.GetLogObject(LogDefineEnum.FAILED_DELETE_PROTOCOL, ex) as HandledException;
                     ex2.Information += ": " + protocol.ProtocolFilePath;
                     Logger.Write(this, ex2);
                 }

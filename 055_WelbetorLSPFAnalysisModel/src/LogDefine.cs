@@ -185,14 +185,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         // Undefined
         //////////////////////////////
         UNDEFINED = 999999,
-        AnalysisResultOpenError = 300020,
-        RegionDBLoadError = 300021,
-        UserDeleteError = 300022,
-        CMN_AGGR_02 = 300027,
-        CMN_AGGR_14 = 300028,
-        CMN_AGGR_15 = 300029,
-        CMN_AGGR_16 = 300030,
-        EX_MSG_0012 = 300031,
         CreateImage_Failure = 100024,
     }
     /// <summary>
