@@ -495,6 +495,24 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         { "img", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.AnalysisObject } },
                     }
                 },
+                { "ConvertIImageDataToImageStackF32", new Dictionary<string, Object>()
+                    {
+                        { "imageData", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
+                        { "param", new StringValueInfo(){ Default = "param", Attribute = null } },
+                    }
+                },
+                { "ConvertIImageDataToImageStackU8", new Dictionary<string, Object>()
+                    {
+                        { "imageData", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
+                        { "param", new StringValueInfo(){ Default = "param", Attribute = null } },
+                    }
+                },
+                { "ConvertIImageDataToYRegions", new Dictionary<string, Object>()
+                    {
+                        { "imageData", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "param", new StringValueInfo(){ Default = "param", Attribute = null } },
+                    }
+                },
                 /// basic operation for two inputs ///////////////////////////////////////////
                 { "AddImage", new Dictionary<string, Object>()
                     {
@@ -765,6 +783,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 ///////// image operation from original bin of PFA   /////////////////////
                 { "ReleaseIImageData", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Deallocates the image data.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Void } } },
                 { "CloneIImageData", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Makes a clone of the image", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Clear } } },
+                { "ConvertIImageDataToImageStackF32", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Converts the image data to a 32-bit float image stack.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Image } } },
+                { "ConvertIImageDataToImageStackU8", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Converts the image data to an 8-bit image stack.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Binary } } },
+                { "ConvertIImageDataToYRegions", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Converts the labeled image data to regions.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
                 /// basic operation for two inputs ///
                 { "AddImage", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_ARITHMETIC, Description="Computes the per-element sum of the two images.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Image } } },
                 /// basic operation for scalar ///

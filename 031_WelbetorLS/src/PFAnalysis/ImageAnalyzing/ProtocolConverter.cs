@@ -850,7 +850,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// </summary>
         private static void AddConvertIImageDataOfInImageOutImageCase(ImagingAlgorithm imagingAlgorithm)
         {
-            AnalysisMethodName newMethodName = AnalysisMethodName.Common_ObjImgToBinImg_static;
+            AnalysisMethodName newMethodName = AnalysisMethodName.ConvertIImageDataToImageStackF32;
             AnalysisMethodType newAnalysisMethodType = AnalysisMethodType.Special;
             // GetMethod returns null if the enum name has no method of the same name, and
             // GetParameters then throws. Enum names and method names must stay in step.
@@ -906,9 +906,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// </summary>
         private static void AddConvertIImageDataOfInImageOutBinaryCase(ImagingAlgorithm imagingAlgorithm)
         {
-            AnalysisMethodName newMethodName1 = AnalysisMethodName.Common_ObjImgToBinImg_static;
+            AnalysisMethodName newMethodName1 = AnalysisMethodName.ConvertIImageDataToImageStackF32;
             var paramInfo1 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName1.ToString()).GetParameters();
-            AnalysisMethodName newMethodName2 = AnalysisMethodName.Common_BinImgToBinImg_static;
+            AnalysisMethodName newMethodName2 = AnalysisMethodName.ConvertIImageDataToImageStackU8;
             var paramInfo2 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName2.ToString()).GetParameters();
             AnalysisMethodType newAnalysisMethodType = AnalysisMethodType.Special;
 
@@ -962,9 +962,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// </summary>
         private static void AddConvertIImageDataOfInImageOutLabelCase(ImagingAlgorithm imagingAlgorithm)
         {
-            AnalysisMethodName newMethodName1 = AnalysisMethodName.Common_ObjImgToBinImg_static;
+            AnalysisMethodName newMethodName1 = AnalysisMethodName.ConvertIImageDataToImageStackF32;
             var paramInfo1 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName1.ToString()).GetParameters();
-            AnalysisMethodName newMethodName2 = AnalysisMethodName.Common_BinImgToLabel_static;
+            AnalysisMethodName newMethodName2 = AnalysisMethodName.ConvertIImageDataToYRegions;
             var paramInfo2 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName2.ToString()).GetParameters();
             AnalysisMethodType newAnalysisMethodType = AnalysisMethodType.Special;
 
@@ -1024,9 +1024,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// </summary>
         private static void AddConvertIImageDataOfInBinaryOutBinaryCase(ImagingAlgorithm imagingAlgorithm)
         {
-            AnalysisMethodName newMethodName1 = AnalysisMethodName.Common_ObjImgToBinImg_static;
+            AnalysisMethodName newMethodName1 = AnalysisMethodName.ConvertIImageDataToImageStackF32;
             var paramInfo1 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName1.ToString()).GetParameters();
-            AnalysisMethodName newMethodName2 = AnalysisMethodName.Common_BinImgToBinImg_static;
+            AnalysisMethodName newMethodName2 = AnalysisMethodName.ConvertIImageDataToImageStackU8;
             var paramInfo2 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName2.ToString()).GetParameters();
             AnalysisMethodType newAnalysisMethodType = AnalysisMethodType.Special;
 
@@ -1114,11 +1114,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// </summary>
         private static void AddConvertIImageDataOfInBinaryOutLabelCase(ImagingAlgorithm imagingAlgorithm)
         {
-            AnalysisMethodName newMethodName1 = AnalysisMethodName.Common_ObjImgToBinImg_static;
+            AnalysisMethodName newMethodName1 = AnalysisMethodName.ConvertIImageDataToImageStackF32;
             var paramInfo1 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName1.ToString()).GetParameters();
-            AnalysisMethodName newMethodName2 = AnalysisMethodName.Common_BinImgToBinImg_static;
+            AnalysisMethodName newMethodName2 = AnalysisMethodName.ConvertIImageDataToImageStackU8;
             var paramInfo2 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName2.ToString()).GetParameters();
-            AnalysisMethodName newMethodName3 = AnalysisMethodName.Common_BinImgToLabel_static;
+            AnalysisMethodName newMethodName3 = AnalysisMethodName.ConvertIImageDataToYRegions;
             var paramInfo3 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName3.ToString()).GetParameters();
             AnalysisMethodType newAnalysisMethodType = AnalysisMethodType.Special;
 
@@ -1216,11 +1216,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// </summary>
         private static void AddConvertIImageDataOfInLabelBase(ImagingAlgorithm imagingAlgorithm, int outputType)
         {
-            AnalysisMethodName newMethodName1 = AnalysisMethodName.Common_ObjImgToBinImg_static;
+            AnalysisMethodName newMethodName1 = AnalysisMethodName.ConvertIImageDataToImageStackF32;
             var paramInfo1 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName1.ToString()).GetParameters();
-            AnalysisMethodName newMethodName2 = AnalysisMethodName.Common_BinImgToBinImg_static;
+            AnalysisMethodName newMethodName2 = AnalysisMethodName.ConvertIImageDataToImageStackU8;
             var paramInfo2 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName2.ToString()).GetParameters();
-            AnalysisMethodName newMethodName3 = AnalysisMethodName.Common_BinImgToLabel_static;
+            AnalysisMethodName newMethodName3 = AnalysisMethodName.ConvertIImageDataToYRegions;
             var paramInfo3 = typeof(ImageAnalyzingMethods).GetMethod(newMethodName3.ToString()).GetParameters();
             AnalysisMethodType newAnalysisMethodType = AnalysisMethodType.Special;
 
@@ -1570,7 +1570,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             var newMethods = new ImagingMethod[2];
             newMethods[0] = CreateImagingMethodFromFeatureFilter(method, zTarget);
             {
-                AnalysisMethodName newMethodName = AnalysisMethodName.Common_BinImgToLabel_static;
+                AnalysisMethodName newMethodName = AnalysisMethodName.ConvertIImageDataToYRegions;
                 var paramInfo = typeof(ImageAnalyzingMethods).GetMethod(newMethodName.ToString()).GetParameters();
                 AnalysisMethodType newAnalysisMethodType = AnalysisMethodType.Special;
 
