@@ -18,11 +18,8 @@ namespace Welbetor.LS.PFAnalysis.Model
         SameInput = 1048576,
         AnalysisObject = 16,
         Clear = 32,
-        ImagingMethodInput = 64,
         Object = 128,
-        Region = 256,
         Void = 512,
-        ImageBinaryWithRegion = Image + Binary + Region,
         Original = 1024,
         BackgroundCorrected = 2048,
     }

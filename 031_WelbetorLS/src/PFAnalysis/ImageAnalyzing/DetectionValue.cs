@@ -18,7 +18,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             var findMaximum = ImageProcessorValueInfo.ValueInfo[nameof(DetectionMethodName.FindMaximumDistance)];
             return new Dictionary<string, object>()
             {
-                { "src", new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } },
+                { "src", new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } },
                 { "size1", findMaximum["size1"] },
                 { "size2", findMaximum["size2"] },
             };

@@ -68,7 +68,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             MethodType = AnalysisMethodType.Division,
             Description = "Divides the regions of the image uniformly.",
-            OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region }
+            OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label }
         };
         public static readonly ImagingMethodInfo METHOD_INFO_DETECT_CELLDETECTION = ImageProcessorValueInfo.ImagingMethodInfoDic[DETECT_METHOD_CELLDETECTION];
         public static readonly ImagingMethodInfo METHOD_INFO_DETECT_MACHINELEARNING = ImageProcessorValueInfo.ImagingMethodInfoDic[DETECT_METHOD_MACHINELEARNING];

@@ -1138,14 +1138,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
             };
             var mplDic = new Dictionary<Tuple<AnalysisObjectType, AnalysisObjectType>, Action> {
                 { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Image), ac},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Region), aci},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.ImageBinaryWithRegion), acit},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Region,AnalysisObjectType.Image), af},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Region,AnalysisObjectType.Region), afcf},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Region,AnalysisObjectType.ImageBinaryWithRegion), afcfit},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.ImageBinaryWithRegion,AnalysisObjectType.Image), ai},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.ImageBinaryWithRegion,AnalysisObjectType.Region), aif},
-                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.ImageBinaryWithRegion,AnalysisObjectType.ImageBinaryWithRegion), aifit}
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Binary), aci},
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Label), acit},
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Binary,AnalysisObjectType.Image), af},
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Binary,AnalysisObjectType.Binary), afcf},
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Binary,AnalysisObjectType.Label), afcfit},
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Label,AnalysisObjectType.Image), ai},
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Label,AnalysisObjectType.Binary), aif},
+                { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Label,AnalysisObjectType.Label), aifit}
             };
             var methodNameEnum = AnalysisMethodName.DetectionImageProcessing;
             // The preview layout comes from the last algorithm of the last detect setting that has
@@ -1260,14 +1260,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                 };
                 var mplDic = new Dictionary<Tuple<AnalysisObjectType, AnalysisObjectType>, Action<int, MethodPreviewCallbackInfo>> {
                     { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Image), acAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Region), aciAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.ImageBinaryWithRegion), acitAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Region,AnalysisObjectType.Image), afAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Region,AnalysisObjectType.Region), afcfAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Region,AnalysisObjectType.ImageBinaryWithRegion), afitAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.ImageBinaryWithRegion,AnalysisObjectType.Image), aiAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.ImageBinaryWithRegion,AnalysisObjectType.Region), aifAction},
-                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.ImageBinaryWithRegion,AnalysisObjectType.ImageBinaryWithRegion), aifitAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Binary), aciAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Image,AnalysisObjectType.Label), acitAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Binary,AnalysisObjectType.Image), afAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Binary,AnalysisObjectType.Binary), afcfAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Binary,AnalysisObjectType.Label), afitAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Label,AnalysisObjectType.Image), aiAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Label,AnalysisObjectType.Binary), aifAction},
+                    { new Tuple<AnalysisObjectType, AnalysisObjectType>(AnalysisObjectType.Label,AnalysisObjectType.Label), aifitAction},
                 };
                 var methodNameEnum = AnalysisMethodName.DetectionImageProcessing;
                 for (int i = originalAnalysisProtocol.ImagingAnalysisProtocol.ObjectDetectSettingList.Count - 1; i >= 0; i--) {

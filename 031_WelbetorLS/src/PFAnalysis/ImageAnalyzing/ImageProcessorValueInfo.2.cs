@@ -235,13 +235,13 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "BinarizeRegion", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                     }
                 },
                 /// Filter////////////////////////////////////////////////////////////////////////
                 { "DilationCircle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 3001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~3001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -249,7 +249,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "DilationRectangle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~10001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -257,7 +257,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "ErosionCircle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 3001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~3001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -265,7 +265,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "ErosionRectangle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~10001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -273,7 +273,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "ClosingCircle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 3001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~3001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -281,7 +281,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "ClosingRectangle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~10001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -289,7 +289,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "OpeningCircle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 3001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~3001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -297,7 +297,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "OpeningRectangle", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~10001)",
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
@@ -306,7 +306,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 /// morphology for gray scale images///////////////////////////////////////////////////////
                 { "FindMaximumDistance", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "size1", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~10001)",
                             Attribute = new ItemAttr(){ Name = "size1", Caption="size1", Description ="size1", Unit="pixel"} } },
@@ -316,7 +316,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "FindMaximumImage", new Dictionary<string, Object>()
                     {
-                        { "src1", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src1", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "src2", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "size", new NumericValueInfo(){ Minimum = 1, Maximum = 3001, DecimalPlaces = 0, Default = 3,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (0~3001)",
@@ -326,32 +326,32 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 /// morphology for binary images (3D)///////////////////////////////////////////////////////
                 { "Skeleton3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "EndPoints3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "Junctions3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "OneConnectivityPoint3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "ThreeOrMoreConnectivityPoint3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "Pruning3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                         { "length", new NumericValueInfo(){ Minimum = 1, Maximum = 511, DecimalPlaces = 0, Default = 1,
                             Attribute = new ItemAttr() { Name = "length", Caption="length", Description="branch length", Unit="pixel"} } }
                     }
@@ -359,28 +359,28 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 /// Labeling////////////////////////////////////////////////////////////////////////
                 { "Labeling", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "PointLabeling", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "EndPointLabeling", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "JuncPointLabeling", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "LineLabeling", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
-                        { "root", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.ImagingMethodInput } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
+                        { "root", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Binary } },
                     }
                 },
                 { "GridWholeLabeling", new Dictionary<string, Object>()
@@ -398,47 +398,47 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 /// region manipulation /////////////////////////////////////////////////
                 { "DilateRegion", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "size", new NumericValueInfo(){ Minimum = 1, Maximum = 10001, DecimalPlaces = 0, Default = 1,
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
                     }
                 },
                 { "ErodeRegion", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "size", new NumericValueInfo(){ Minimum = 1, Maximum = 10001, DecimalPlaces = 0, Default =1,
                             Attribute = new ItemAttr(){ Name = "size", Caption="size", Description ="size", Unit="pixel"} } },
                     }
                 },
                 { "SubRegion", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
-                        { "subImage", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
+                        { "subImage", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                     }
                 },
                 { "AndRegion", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
-                        { "andImage", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
+                        { "andImage", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                     }
                 },
                 { "ExpandRegion3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
-                        { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
+                        { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "mode", new BoolValueInfo() { Default = true } }
                     }
                 },
                 { "OrExpandRegion3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
-                        { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
+                        { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "mode", new BoolValueInfo() { Default = true } }
                     }
                 },
                 { "ExpandImage3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "threshold", new NumericValueInfo(){ Minimum =0.0m , Maximum = 65535.0m, DecimalPlaces = 1,
                              Default = 150.0m,
@@ -451,7 +451,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "OrExpandImage3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
                         { "threshold", new NumericValueInfo(){ Minimum =0.0m , Maximum = 65535.0m, DecimalPlaces = 1,
                              Default = 150.0m,
@@ -464,8 +464,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "ExpandDistanceImage3D", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
-                        { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
+                        { "expandArea", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "iteration", new NumericValueInfo(){ Minimum =1 , Maximum = 65535, DecimalPlaces = 0,
                              Default = loopDefault,
 
@@ -475,12 +475,12 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "FillUp", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                     }
                 },
                 { "ExcludeEdgeRegion", new Dictionary<string, Object>()
                     {
-                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                     }
                 },
 
@@ -509,7 +509,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 },
                 { "ConvertIImageDataToYRegions", new Dictionary<string, Object>()
                     {
-                        { "imageData", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } },
+                        { "imageData", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } },
                         { "param", new StringValueInfo(){ Default = "param", Attribute = null } },
                     }
                 },
@@ -761,31 +761,31 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 { "ThreeOrMoreConnectivityPoint3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_BINARYMORPHOLOGY, Description="Computes the points of three or more connectivity.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Binary } } },
                 { "Pruning3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_BINARYMORPHOLOGY, Description="Removes branches of the medial axis.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Binary } } },
                 ///////// Labeling ////////////////////////////////////////////////////
-                { "Labeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels connected components in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "PointLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels each component of one pixel in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "EndPointLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels the endpoints of the medial axis in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "JuncPointLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels the junction points of the medial axis in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "LineLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels line components of 6-connectivity in the image.", OutputInfo = new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Region } } },
-                { "GridWholeLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels grid in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "GridTileLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels grid in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
+                { "Labeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels connected components in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "PointLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels each component of one pixel in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "EndPointLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels the endpoints of the medial axis in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "JuncPointLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels the junction points of the medial axis in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "LineLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels line components of 6-connectivity in the image.", OutputInfo = new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Label } } },
+                { "GridWholeLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels grid in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "GridTileLabeling", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Labels grid in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
                 /// Region manipulation ///
-                { "DilateRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Dilates the labeled image by using a structuring element.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "ErodeRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Erodes the labeled image by using a structuring element.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "SubRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Computes the difference between the two labeled images.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "AndRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Calculates conjunction of the two labeled images.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "ExpandRegion3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills 3D gaps between connected components in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "OrExpandRegion3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Calculates conjunction of the two labeled images and fills 3D gaps between the connected components.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "ExpandImage3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills 3D gaps depending on gray level.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "OrExpandImage3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Calculates conjunction of the two labeled images and fills 3D gaps depending on gray level.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "ExpandDistanceImage3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills 3D gaps depending on the distance in distance transform image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "FillUp", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills up holes in connected components.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
-                { "ExcludeEdgeRegion", new ImagingMethodInfo(){  Caption="ExcludeEdge", MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Excludes connected components touching the edge of the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
+                { "DilateRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Dilates the labeled image by using a structuring element.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "ErodeRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Erodes the labeled image by using a structuring element.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "SubRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Computes the difference between the two labeled images.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "AndRegion", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Calculates conjunction of the two labeled images.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "ExpandRegion3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills 3D gaps between connected components in the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "OrExpandRegion3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Calculates conjunction of the two labeled images and fills 3D gaps between the connected components.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "ExpandImage3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills 3D gaps depending on gray level.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "OrExpandImage3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Calculates conjunction of the two labeled images and fills 3D gaps depending on gray level.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "ExpandDistanceImage3D", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills 3D gaps depending on the distance in distance transform image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "FillUp", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Fills up holes in connected components.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
+                { "ExcludeEdgeRegion", new ImagingMethodInfo(){  Caption="ExcludeEdge", MethodType = AnalysisMethodType.Func_IM_REGIONMANIPULATION, Description="Excludes connected components touching the edge of the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
                 ///////// image operation from original bin of PFA   /////////////////////
                 { "ReleaseIImageData", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Deallocates the image data.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Void } } },
                 { "CloneIImageData", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Makes a clone of the image", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Clear } } },
                 { "ConvertIImageDataToImageStackF32", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Converts the image data to a 32-bit float image stack.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Image } } },
                 { "ConvertIImageDataToImageStackU8", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Converts the image data to an 8-bit image stack.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Binary } } },
-                { "ConvertIImageDataToYRegions", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Converts the labeled image data to regions.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
+                { "ConvertIImageDataToYRegions", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT, Description="Converts the labeled image data to regions.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
                 /// basic operation for two inputs ///
                 { "AddImage", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_ARITHMETIC, Description="Computes the per-element sum of the two images.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Image } } },
                 /// basic operation for scalar ///
@@ -804,9 +804,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 { "NotImage", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_BINARY, Description="Performs per-element inversion of the image.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Binary } } },
                 /// call image analysis method by key ///////////////////////////////////////
                 { "MachineLearning", new ImagingMethodInfo(){ Caption="Classification by Machine-Learning", MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_PROGRAM, Description="Classify the pixel value of the image by machine learning technology.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Image } } },
-                { "CreateRegionManually", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_MANUALREGION, Description="Labeling is performed based on the polygon set by the user.", Caption="CreateRegionManually", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
+                { "CreateRegionManually", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_MANUALREGION, Description="Labeling is performed based on the polygon set by the user.", Caption="CreateRegionManually", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
                 { "DeepAreaFinder", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_FILTER, Description="Classify the pixel value of the image by deep learning technology.", Caption="DeepAreaFinder", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Image } } },
-                { "DeepCellDetector", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Classify the object of the image by deep learning technology.", Caption="DeepCellDetector", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Region } } },
+                { "DeepCellDetector", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_IM_LABELCONVERSION, Description="Classify the object of the image by deep learning technology.", Caption="DeepCellDetector", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Label } } },
                 /// simple structure element operation /////////////////////////////////////
                 { "Include", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_PARENTNODE, Description="Links objects with their included objects on one-to-one correspondence.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Object } } },
                 { "IncludeToMany", new ImagingMethodInfo(){ MethodType = AnalysisMethodType.Func_PFA_INHERITANCE_PARENTNODE, Description="Links objects with their included objects on one-to-many correspondence.", OutputInfo = new AnalysisObjectValueInfo() { ObjectType = AnalysisObjectType.Object } } },
