@@ -426,18 +426,18 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // SingleOrDefault throws if more than one table matches, and gives null if none does.
             TableInfo initialTrackTableInfo = TableInfoList.SingleOrDefault((item) =>
             {
-                return item.OriginalType == EOriginalTableType.TrackArrival && item.SourceName == info.SourceName;
+                return item.OriginalType == EOriginalTableType.ObjectTrackingData && item.SourceName == info.SourceName;
             });
             string archiveTime = System.DateTime.Now.ToString("yyyyMMdd'T'HHmmss");
             List<long> associatedTrackRootIds = csvController.SaveTrackingData(this.Parent.Folders.Reports, (fileNamePrefix + "_Tracking"), archiveTime, IDs, initialTrackTableInfo);
 
-            // Object rows for tracks are read from the TrackRoot table, so a TrackArrival
-            // selection is swapped for the TrackRoot table of the same source.
-            if (info.OriginalType == EOriginalTableType.TrackArrival)
+            // Object rows for tracks are read from the object table the tracks root in, so a
+            // tracking table selection is swapped for the object table of the same source.
+            if (info.OriginalType == EOriginalTableType.ObjectTrackingData)
             {
                 info = TableInfoList.SingleOrDefault((item) =>
                 {
-                    return item.OriginalType == EOriginalTableType.TrackRoot && item.SourceName == info.SourceName;
+                    return item.OriginalType == EOriginalTableType.ObjectData && item.SourceName == info.SourceName;
                 });
             }
 
@@ -459,12 +459,12 @@ namespace Welbetor.LS.PFAnalysis.Provider
             {
                 overallTableInfo = allTableInfoList.SingleOrDefault((item) =>
                 {
-                    return item.OriginalType == EOriginalTableType.ObjectGateBoundaryStats && item.SourceName == info.SourceName && item.GateName == info.GateName;
+                    return item.OriginalType == EOriginalTableType.WellTimeDataStatistics && item.SourceName == info.SourceName && item.GateName == info.GateName;
                 });
 
                 var gateBoundaryTableInfoList_mid = allTableInfoList.Where((item) =>
                 {
-                    return item.OriginalType == EOriginalTableType.ObjectGateBoundaryStats && item.SourceName == info.SourceName;
+                    return item.OriginalType == EOriginalTableType.WellTimeDataStatistics && item.SourceName == info.SourceName;
                 });
 
                 // Gates without a boundary stats table for this source are skipped silently. Each
@@ -486,12 +486,12 @@ namespace Welbetor.LS.PFAnalysis.Provider
             {
                 overallTableInfo = allTableInfoList.SingleOrDefault((item) =>
                 {
-                    return item.OriginalType == EOriginalTableType.DoseObjectGateBoundaryStats && item.SourceName == info.SourceName && item.GateName == info.GateName;
+                    return item.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics && item.SourceName == info.SourceName && item.GateName == info.GateName;
                 });
 
                 var gateBoundaryTableInfoList_mid = allTableInfoList.Where((item) =>
                 {
-                    return item.OriginalType == EOriginalTableType.DoseObjectGateBoundaryStats && item.SourceName == info.SourceName;
+                    return item.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics && item.SourceName == info.SourceName;
                 });
 
                 foreach (var gate in gateList)
@@ -534,14 +534,14 @@ namespace Welbetor.LS.PFAnalysis.Provider
             {
                 overallTableInfo = allTableInfoList.SingleOrDefault((item) =>
                 {
-                    return item.OriginalType == EOriginalTableType.TrackRootGateBoundaryStats && item.SourceName == info.SourceName;
+                    return item.OriginalType == EOriginalTableType.WellDataStatistics && item.SourceName == info.SourceName;
                 });
             }
             else
             {
                 overallTableInfo = allTableInfoList.SingleOrDefault((item) =>
                 {
-                    return item.OriginalType == EOriginalTableType.DoseTrackRootGateBoundaryStats && item.SourceName == info.SourceName;
+                    return item.OriginalType == EOriginalTableType.WellGroupDataStatistics && item.SourceName == info.SourceName;
                 });
             }
 

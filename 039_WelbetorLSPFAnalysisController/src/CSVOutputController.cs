@@ -214,15 +214,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
             switch (table.OriginalType)
             {
                 case EOriginalTableType.WellGroupTimeDataStatistics:
-                case EOriginalTableType.DoseObjectGateBoundaryStats:
                     rows = FeatureDB.SelectGroupTimeSTAData(table.SourceName, table.GateName, MeasurementID, IDs).Cast<IFeatureData>();
                     break;
                 case EOriginalTableType.WellDataStatistics:
-                case EOriginalTableType.TrackRootGateBoundaryStats:
                     rows = FeatureDB.SelectSTAData(table.SourceName, MeasurementID, IDs).Cast<IFeatureData>();
                     break;
                 case EOriginalTableType.WellGroupDataStatistics:
-                case EOriginalTableType.DoseTrackRootGateBoundaryStats:
                     rows = FeatureDB.SelectGroupSTAData(table.SourceName, MeasurementID, IDs).Cast<IFeatureData>();
                     break;
                 default:

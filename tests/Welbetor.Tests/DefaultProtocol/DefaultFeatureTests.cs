@@ -7,6 +7,7 @@ using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.ImageAnalyzing;
 using Welbetor.LS.PFAnalysis.ImageProcessing;
 using Welbetor.LS.PFAnalysis.Model;
+using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFAnalysis.Region;
 using Xunit;
 
@@ -95,6 +96,22 @@ namespace Welbetor.Tests
             Assert.Equal(new[] { 1.0, 1.0, 1.0 }, rows.Select(r => Convert.ToDouble(r.DataDic[columns[AnalysisFeatureType.Count]])));
             Assert.Equal(new[] { 12.0, 30.0, 5.0 }, rows.Select(r => Convert.ToDouble(r.DataDic[columns[AnalysisFeatureType.Area]])));
             Assert.Equal(new[] { 100.0, 50.5, 7.0 }, rows.Select(r => Convert.ToDouble(r.DataDic[columns[AnalysisFeatureType.MeanIntensity]])));
+        }
+
+        /// <summary>
+        /// The feature assemble and report windows list a new protocol's link's tables through
+        /// ProtocolProvider.GetObjectTables(link, detect list): the link's own table.
+        /// </summary>
+        [Fact]
+        public void ANewProtocolsLinkListsItsObjectTable()
+        {
+            var detect = DefaultProtocolCreator.GetDefaultObjectDetectSetting(AnalysisProtocolNameManager.GetDetectObjectName(null, null), AnalysisProtocolNameManager.GetDetectObjectCaption(null), 1, ZTargetEnum.TwoD);
+            var link = DefaultProtocolCreator.GetDefaultObjectLinkSetting(AnalysisProtocolNameManager.GetLinkTreeName(null, null), AnalysisProtocolNameManager.GetLinkTreeCaption(null), detect);
+
+            var table = Assert.Single(ProtocolProvider.GetObjectTables(link, new ObjectDetectSettingList { detect }));
+
+            Assert.Equal(link.Name, table.SourceName);
+            Assert.Equal(link.Name + ObjectData.Suffix_Table_Name, table.Name);
         }
     }
 }

@@ -6,12 +6,13 @@ using Welbetor.LS.PFAnalysis.Model;
 namespace Welbetor.Tests
 {
     /// <summary>
-    /// A feature DB with the object tables of a protocol, made by the steps of FeatureDataBase.Initialize
-    /// (without the gate tables, whose GateInfo holds a WPF colour that Mono cannot load).
+    /// A feature DB with the object tables of a protocol, and on request its tracking tables, made by
+    /// the steps of FeatureDataBase.Initialize (without the gate tables, whose GateInfo holds a WPF
+    /// colour that Mono cannot load).
     /// </summary>
     internal static class FeatureDBObjectTables
     {
-        public static FeatureDB Create(string folder, ImagingAnalysisProtocol imaging)
+        public static FeatureDB Create(string folder, ImagingAnalysisProtocol imaging, bool withTracking = false)
         {
             var tables = new VariableTableStructManager().GetTablesAndFeatures(imaging.FeatureSettingList, imaging.ObjectLinkSettingList, imaging.ObjectDetectSettingList);
 
@@ -24,6 +25,8 @@ namespace Welbetor.Tests
             Step("AddDefaultTableInfo");
             Step("AddDefaultColumnInfo");
             Step("CreateAndAddObjectDataTables", tables);
+            if (withTracking)
+                Step("CreateAndAddTrackingTables", new AnalysisProtocol { ImagingAnalysisProtocol = imaging }, tables);
             fdb.Commit();
             return created;
         }

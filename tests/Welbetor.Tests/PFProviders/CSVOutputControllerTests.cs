@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Welbetor.LS.PFAnalysis.Controller;
 using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.Model;
+using Welbetor.LS.PFAnalysis.Provider;
+using Welbetor.LS.PFData.MetaData;
 using Xunit;
 
 namespace Welbetor.Tests
@@ -47,6 +51,7 @@ namespace Welbetor.Tests
             var values = new Dictionary<string, Array>
             {
                 { "ObjectNumber", new[] { 1, 2, 3 } },
+                { "TrackID", new long[] { 1, 1, 2 } },
                 { "AreaCH1", new[] { 10.5, 20.0, 30.0 } },
                 { "PerimeterCH1", new[] { 1.0, 2.0, 3.0 } },
             };
@@ -106,6 +111,37 @@ namespace Welbetor.Tests
             Assert.Contains("Area", header);
             Assert.DoesNotContain("Perimeter", header);
             Assert.Contains("ObjectNumber", header);
+        }
+
+        /// <summary>
+        /// The cell panel's tracking CSV (AnalysisDataProvider.OutputCSVforTrackingInfo on the
+        /// measurement opened with its result) writes the chosen track and the objects it roots in.
+        /// </summary>
+        [Fact]
+        public void ChosenTracksAreWrittenWithTheirObjects()
+        {
+            var imaging = CellProtocol();
+            imaging.ObjectTrackingSettingList.Add(new ObjectTrackingSetting { TargetNode = "Cell", TargetNodeType = NodeType.Single, TTarget = TimeAnalysisType.ObjectRegionTracking });
+            db = FeatureDBObjectTables.Create(folder, imaging, true);
+            InsertThreeCells();
+            int a01 = db.GetWellID(1, 1, 1);
+            Assert.True(db.InsertObjectTrackingData("Cell", new long[] { 1, 2 }.Select(id => new ObjectTrackingData { ID = id, RootID = id, ParentID = id, WellID = a01, AreaIndex = 1, FieldIndex = 1, TreePath = id.ToString(), Description = "", Generation = 1, FirstTimePoint = 1, LastTimePoint = 1 })).Result);
+
+            // What OpenMeasurement and OpenAnalysis leave (Mono reads no metadata: its channels hold WPF colours).
+            var measurement = new MeasurementDataProvider();
+            measurement.Folders.SetMeasurement(folder);
+            var metaData = (MeasurementMetaData)FormatterServices.GetUninitializedObject(typeof(MeasurementMetaData));
+            void Set(object target, string field, object value) => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+            Set(metaData, "dbInfo", new MetaDBInfo { ConvertorName = "CV7-8kMetaDataConvertor" });
+            Set(measurement, "source", metaData);
+            Set(measurement, "openFolder", folder);
+            Set(measurement.AnalysisData, "featureDB", db);
+
+            measurement.AnalysisData.OutputCSVforTrackingInfo(new List<long> { 1 }, db.GetTableInfo().Single(t => t.Name == "CellObjectData"), "CellInfo");
+
+            string[] Rows(string pattern) => File.ReadAllLines(Directory.GetFiles(measurement.Folders.Reports, pattern).Single()).Skip(1).ToArray();
+            Assert.Single(Rows("CellInfo_Tracking_*.csv"));
+            Assert.Equal(2, Rows("CellInfo_TrackingObject_*.csv").Length);
         }
     }
 }

@@ -44,12 +44,6 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         ObjectTrackingData,
         WellDataStatistics,
         WellGroupDataStatistics,
-        TrackRoot,
-        TrackArrival,
-        ObjectGateBoundaryStats,
-        DoseObjectGateBoundaryStats,
-        TrackRootGateBoundaryStats,
-        DoseTrackRootGateBoundaryStats,
         ProcessingGroupInfo,
     }
 }

@@ -86,15 +86,15 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         }
 
         /// <summary>
-        /// Single-link form: it builds one feature setting that targets the link itself as an
-        /// object node and returns only the table infos, not their features.
+        /// Single-link form: it builds one feature setting that targets the link itself as a
+        /// link node and returns only the table infos, not their features.
         /// </summary>
         public static List<TableInfo> GetObjectTables(ObjectLinkSetting linkSetting, ObjectDetectSettingList detectList)
         {
             var linkList = new ObjectLinkSettingList() { linkSetting };
             var featureList = new FeatureSettingList(){
                 new FeatureSetting(){
-                    TargetNode = linkSetting.Name,     TargetNodeType = NodeType.Single }
+                    TargetNode = linkSetting.Name,     TargetNodeType = NodeType.Link }
             };
 
             var result = new List<TableInfo>();
