@@ -1129,7 +1129,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 bool ret = false;
                 //Trackingモードだが、管理が煩雑なので例外として暫定対応
                 if (region.LinkTreesSource != null && region.LinkTreesSource.TreeInfo.Name == treeName
-                    && region.LinkNode.Relationship == RelationshipType.Parent)
+                    && region.LinkNode.Relationship == RelationshipType.OneToOne)
                 {
                     ret = indices.Contains(region.LinkTreeSource.FeatureDataID);
                 }

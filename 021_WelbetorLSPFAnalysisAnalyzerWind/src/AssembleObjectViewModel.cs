@@ -241,10 +241,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void ValidateCaption()
         {
-            // The caption set spans object detections, groups and merges, but leaves out NT
-            // categories and display-only outputs. Only those kinds count as clashes in the first
-            // pass.
-            HashSet<string> hashset = Provider.ProtocolProvider.GetCaptionList(this.nameCheckingAnalysisProtocol);
+            // The caption set holds the protocol's other captions (link trees, links, gates) and
+            // the object names its algorithms refer to, but not the objects' own captions: the
+            // name-check protocol holds the objects being edited, which the second pass compares
+            // with each other.
+            HashSet<string> hashset = Provider.ProtocolProvider.GetCaptionList(this.nameCheckingAnalysisProtocol, excludeDetectCaption: true);
 
             // IsCaptionErrorをすべてリセットする。
             foreach (AssembleObjectItemViewModel item in this.objectList)

@@ -13,9 +13,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
     public class EditLinkSettingNodeViewModel : ViewModelBase {
 
         /// <summary>
-        /// Maps a (method type, relationship) pair to a method name, e.g. (Include, PARENT) to
-        /// TumorInclude. Only MUTUAL and PARENT have entries, so any other relationship, such as
-        /// ROOT, makes the lookups in the Relationship and MethodType setters throw
+        /// Maps a (method type, relationship) pair to a method name, e.g. (Include, OneToMany) to
+        /// IncludeToMany. Only OneToOne and OneToMany have entries, so any other relationship
+        /// makes the lookups in the Relationship and MethodType setters throw
         /// KeyNotFoundException.
         /// </summary>
         static readonly Dictionary<Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>, string> methodKeyDic
@@ -25,7 +25,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
                     AnalysisMethodName.Include.ToString()
                 },
                 {
-                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Include, RelationshipType.Parent),
+                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Include, RelationshipType.OneToMany),
                     AnalysisMethodName.IncludeToMany.ToString()
                 },
                 {
@@ -33,7 +33,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
                     AnalysisMethodName.Neighbor.ToString()
                 },
                 {
-                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Neighbor, RelationshipType.Parent),
+                    new Tuple<LinkSettingViewModel.LinkMethodType, RelationshipType>(LinkSettingViewModel.LinkMethodType.Neighbor, RelationshipType.OneToMany),
                     AnalysisMethodName.NeighborToMany.ToString()
                 }
             };

@@ -200,9 +200,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private bool OpenAddNodeView_CanExecute ()
         {
-            // A node can get a new child only when it is a Parent relationship and has fewer than
-            // 29 children. For example, 28 children allows one more, and 29 disables the command.
-            return this.selectedItem != null && this.selectedItem.Relationship.HasValue && this.selectedItem.Relationship == RelationshipType.Parent && this.selectedItem.Children.Count < 29;
+            // A node can get a new child only when it is one-to-one (the root, or a node sharing its
+            // row; a one-to-many node takes no children) and has fewer than 29 children. For
+            // example, 28 children allows one more, and 29 disables the command.
+            return this.selectedItem != null && this.selectedItem.Relationship.HasValue && this.selectedItem.Relationship == RelationshipType.OneToOne && this.selectedItem.Children.Count < 29;
         }
 
         private void OpenAddNodeView_Exec ()

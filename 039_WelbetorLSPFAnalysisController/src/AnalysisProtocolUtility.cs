@@ -1661,7 +1661,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 {
                     setting.ExpressionFeatureInfoList.Remove(expression);
                 }
-                else if (nameRelationDic[expression.TargetObjectName] == RelationshipType.Parent && expression.TargetObjectName != rootName)
+                else if (nameRelationDic[expression.TargetObjectName] == RelationshipType.OneToOne && expression.TargetObjectName != rootName)
                 {
                     setting.ExpressionFeatureInfoList.Remove(expression);
                 }
@@ -1751,7 +1751,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 List<IFeatureInfo> targetObjectFeatureInfo = null;
 
                 // If the target of expression's parent is link, set rootTarget to set
-                if (nameRelationDic[expression.TargetObjectName] == RelationshipType.Parent)
+                if (nameRelationDic[expression.TargetObjectName] == RelationshipType.OneToOne)
                 {
                     expression.TargetObjectName = rootTargetNode;
                 }
@@ -2168,7 +2168,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 HashSet<string> nameHashSet = new HashSet<string>();
                 foreach (ITargetNode target in link.GetNodeList())
                 {
-                    if (target.Relationship == RelationshipType.Parent)
+                    if (target.Relationship == RelationshipType.OneToOne)
                     {
                         nameHashSet.Add(target.TrgetNode);
                     }

@@ -277,8 +277,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
         Name = name,
         LinkNode = linkTarget.Name,
         Caption = linkTarget.Caption,
-        ImagingMethod = ImagingMethodInfoManager.GetImagingMethodInfo(AnalysisMethodName.ParentChildComponentData.ToString()).ToImagingMethod(),
-        Relationship = RelationshipType.Parent_Child
+        ImagingMethod = ImagingMethodInfoManager.GetImagingMethodInfo(AnalysisMethodName.IncludeToMany.ToString()).ToImagingMethod(),
+        Relationship = RelationshipType.OneToMany
       };
     }
 

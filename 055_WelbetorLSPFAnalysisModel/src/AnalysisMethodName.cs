@@ -674,7 +674,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         DeepLearningBox,
         DeepLearningTool,
         SelectOnRef,
-        ParentChildComponentData,
         TextureEnergyNTA,
         TextureEnergyMTA,
         TextureEnergyLTA,

@@ -29,8 +29,6 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         OneToOne,
         OneToMany,
-        Parent_Child = 3,
-        Parent = 11,
         Link = 12,
         Include = 13,
     }

@@ -966,7 +966,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             }
 
             var isManyList = new List<string>();
-            // Collects the targets of Parent_Child sub-links from every other tree. Within the
+            // Collects the targets of one-to-many sub-links from every other tree. Within the
             // same tree these links are not counted against each other.
             foreach (var objSetting in linkSettingList)
             {
@@ -975,16 +975,16 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                     continue;
                 }
 
-                foreach (var subLink in objSetting.SubLinkSettingList.Where(item => item.Relationship == RelationshipType.Parent_Child))
+                foreach (var subLink in objSetting.SubLinkSettingList.Where(item => item.Relationship == RelationshipType.OneToMany))
                 {
                     isManyList.Add(subLink.TrgetNode);
                 }
             }
 
             foreach (var resultItem in resultDic.Where(
-                item => item.Key is SubLinkSetting && item.Key.Relationship == RelationshipType.Parent_Child))
+                item => item.Key is SubLinkSetting && item.Key.Relationship == RelationshipType.OneToMany))
             {
-                // True when no other tree already links this object with Parent_Child.
+                // True when no other tree already links this object one-to-many.
                 bool isMany = !isManyList.Contains(resultItem.Key.TrgetNode);
                 resultItem.Value.IsSingleOneToMany = isMany;
             }

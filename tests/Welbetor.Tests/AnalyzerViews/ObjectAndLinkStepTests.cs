@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Linq;
+using Welbetor.LS.PFAnalysis.Controller;
+using Welbetor.LS.PFAnalysis.Model;
+using Welbetor.LS.PFAnalysis.Provider;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The protocol's object and link steps beneath their view models (AssembleObjectViewModel and
+    /// EditLinkSettingViewModel raise their changes through the PF ViewModelBase, which asks WPF's
+    /// Application, so Mono cannot run them). The objects' threshold steps are left out: the caption
+    /// and name lists look each step up in the method infos, which ImageAnalyzingMethods (WPF) makes.
+    /// </summary>
+    public class ObjectAndLinkStepTests
+    {
+        private static AnalysisProtocol NewProtocolWithTwoObjects()
+        {
+            var protocol = new AnalysisProtocol { ChannelSetting = new ChannelSetting { ZTarget = ZTargetEnum.TwoD }, ImagingAnalysisProtocol = new ImagingAnalysisProtocol() };
+            var imaging = protocol.ImagingAnalysisProtocol;
+            for (int ch = 1; ch <= 2; ch++)
+            {
+                var detect = DefaultProtocolCreator.GetDefaultObjectDetectSetting(ProtocolProvider.GetDetectObjectName(protocol), ProtocolProvider.GetDetectObjectCaption(protocol), ch, ZTargetEnum.TwoD);
+                detect.ImagingAlgorithm = new ImagingAlgorithm();
+                imaging.ObjectDetectSettingList.Add(detect);
+                if (ch == 1)
+                    imaging.ObjectLinkSettingList.Add(ProtocolProvider.GetDefaultObjectLinkSetting(ProtocolProvider.GetLinkTreeName(protocol), ProtocolProvider.GetLinkTreeCaption(protocol), detect));
+            }
+            return protocol;
+        }
+
+        /// <summary>
+        /// The object step's first caption pass (AssembleObjectViewModel.ValidateCaption, on open) checks
+        /// each object against the protocol's other captions, not against the objects being edited.
+        /// </summary>
+        [Fact]
+        public void ObjectStepOnOpen_FirstCaptionPassFlagsNoObjectButATreesCaption()
+        {
+            var nameChecking = NewProtocolWithTwoObjects().Clone() as AnalysisProtocol;
+            var captions = ProtocolProvider.GetCaptionList(nameChecking, excludeDetectCaption: true);
+
+            foreach (var detect in nameChecking.ImagingAnalysisProtocol.ObjectDetectSettingList)
+                Assert.True(ProtocolProvider.CheckCaptionOfObjectDetect(detect.Caption.Trim(), captions, out string none, 25), detect.Caption + ": " + none);
+            Assert.False(ProtocolProvider.CheckCaptionOfObjectDetect(nameChecking.ImagingAnalysisProtocol.ObjectLinkSettingList[0].Caption, captions, out string message, 25));
+            Assert.Equal(ProtocolProvider.Error_SameName_Message, message);
+        }
+
+        /// <summary>
+        /// A root is one-to-one, the relationship that takes children (OpenAddNodeView_CanExecute); the
+        /// second object added under it as the add step makes it (Include, one-to-many) validates, and a
+        /// second tree taking the same object one-to-many is refused.
+        /// </summary>
+        [Fact]
+        public void LinkStep_ARootTakesTheSecondObjectOneToMany_OnlyInOneTree()
+        {
+            var protocol = NewProtocolWithTwoObjects();
+            var imaging = protocol.ImagingAnalysisProtocol;
+            var child = imaging.ObjectDetectSettingList[1];
+            SubLinkSetting AddChild(ObjectLinkSetting tree, string name)
+            {
+                var sub = new SubLinkSetting { Name = name, LinkNode = child.Name, Caption = child.Caption, ParentNode = tree.RootLinkSetting.Name, Relationship = RelationshipType.OneToMany, ImagingMethod = new ImagingMethod { MethodName = AnalysisMethodName.IncludeToMany } };
+                tree.SubLinkSettingList.Add(sub);
+                return sub;
+            }
+            var tree1 = imaging.ObjectLinkSettingList[0];
+            var sub1 = AddChild(tree1, ProtocolProvider.GetLinkName(protocol));
+
+            Assert.DoesNotContain(ProtocolProvider.CheckRelationOfTargetNode(tree1, imaging.ObjectLinkSettingList).Values, result => result.HasError);
+
+            var tree2 = ProtocolProvider.GetDefaultObjectLinkSetting(ProtocolProvider.GetLinkTreeName(protocol), "Cell2", imaging.ObjectDetectSettingList[0]);
+            imaging.ObjectLinkSettingList.Add(tree2);
+            AddChild(tree2, ProtocolProvider.GetLinkName(protocol));
+            var results = ProtocolProvider.CheckRelationOfTargetNode(tree1, imaging.ObjectLinkSettingList);
+            Assert.Equal("other tree linked one to many.", results[sub1].GetSingleErrorMessage());
+        }
+    }
+}
