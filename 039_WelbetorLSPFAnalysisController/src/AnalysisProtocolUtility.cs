@@ -1124,11 +1124,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             if (exMetaData != null)
             {
-                // Without extended metadata the F target is reset to None.
+                // Without extended metadata the F target is reset to Single, the only target the
+                // base metadata serves (no tiles).
                 return newProtocol.ChannelSetting.FTarget;
             }
 
-            return FTargetEnum.NONE;
+            return FTargetEnum.Single;
         }
 
         private static TTargetEnum GetUpdatedTTarget(AnalysisProtocol newProtocol, ExMeasurementMetaData exMetaData)

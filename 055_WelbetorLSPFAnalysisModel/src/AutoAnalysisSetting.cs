@@ -14,6 +14,11 @@ namespace Welbetor.LS.PFAnalysis.Model
     {
         public const string Element_Name = "AutoAnalysisSetting";
 
+        /// <summary>
+        /// Default port of the instrument's end of the link; this program's end takes the next one.
+        /// </summary>
+        private const int DefaultBasePortNum = 52001;
+
         private List<NetworkNode> communicationList = new List<NetworkNode>();
         public List<NetworkNode> CommunicationList
         {
@@ -43,7 +48,11 @@ namespace Welbetor.LS.PFAnalysis.Model
 
         public static AutoAnalysisSetting GenDefault()
         {
-            return new AutoAnalysisSetting();
+            var setting = new AutoAnalysisSetting();
+            // UdpCore's receiver binds to IPAddress.Parse of the node's address (the local one, the
+            // remote one on a restart), so the node names the loopback address, not "localhost".
+            setting.CommunicationList.Add(new NetworkNode { IP = "127.0.0.1", Port = DefaultBasePortNum, LocalIP = "127.0.0.1", LocalPort = DefaultBasePortNum + 1 });
+            return setting;
         }
 
         public object Clone()

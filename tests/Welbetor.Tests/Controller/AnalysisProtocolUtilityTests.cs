@@ -72,5 +72,21 @@ namespace Welbetor.Tests
             Assert.Equal(ZStackTargetType.Range, zStack.ZStackTarget);
             Assert.Equal(new[] { 2, 4 }, zStack.GetZList(block.ZMin, block.ZMax));
         }
+
+        /// <summary>
+        /// A protocol converted onto a measurement without extended (tile) metadata, as every
+        /// console and batch job's protocol is (UpdateProtocol's channel step, UpdateChannelSetting;
+        /// Mono cannot run its loop over the block's channels, whose Channel holds a WPF colour),
+        /// takes the F target that step sets: Single, the one MeasurementDataAccesor.GetImageSizeDic
+        /// reads from the base metadata (it has no sizes for any other but Tile).
+        /// </summary>
+        [Fact]
+        public void WithoutExtendedMetadataTheConvertedProtocolTargetsSingleFields()
+        {
+            var saved = new AnalysisProtocol { ChannelSetting = new ChannelSetting { FTarget = FTargetEnum.Tile } };
+            var channelStepTarget = typeof(AnalysisProtocolUtility).GetMethod("GetUpdatedFTarget", BindingFlags.Static | BindingFlags.NonPublic);
+
+            Assert.Equal(FTargetEnum.Single, channelStepTarget.Invoke(null, new object[] { saved, null }));
+        }
     }
 }

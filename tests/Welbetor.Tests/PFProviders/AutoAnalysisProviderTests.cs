@@ -64,5 +64,47 @@ namespace Welbetor.Tests
             waiting.Remove(job);
             AppProvider.Current.BatchJobProvider.Save(Environment.UserName);
         }
+
+        /// <summary>
+        /// A login on a fresh system folder (SoftwareInitializer.InitializeApplication, then
+        /// PFCommands.LoginWindowsUser): both also take the LogProvider, which holds WPF bitmaps, so
+        /// the providers are joined here as InitializeEvent joins them, without the logger. The
+        /// system setting made for the folder gives the link a node, so the automatic analysis
+        /// binds it and the handlers after it run (the main window's status bar and data tab
+        /// subscribe last).
+        /// </summary>
+        [Fact]
+        public void ALoginOnAFreshSystemFolderRaisesEveryLoginHandler()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "system-" + Guid.NewGuid().ToString("N"));
+            Action<object, ILogObject> log = (s, l) => { };
+            var app = AppProvider.Current;
+            app.AccountProvider = new AccountProvider(log);
+            app.SettingProvider = new SettingProvider(log) { SystemSettingPath = Path.Combine(dir, "SystemSetting.xml") };
+            app.StatusProvider = new SoftwareStatusProvider(log);
+            app.Analyzer = new SingleAnalysisProvider(log);
+            app.BatchJobProvider = new BatchJobProvider(log);
+            app.AutoAnalysisProvider = auto = new AutoAnalysisProvider(log);
+            app.AccountProvider.LoginEvent += auto.AccountProvider_LoginEvent;
+            app.AccountProvider.LoginEvent += app.BatchJobProvider.AccountProvider_LoginEvent;
+            app.AccountProvider.LoginEvent += app.Analyzer.WelbetorServerProvider.AccountProvider_LoginEvent;
+            app.SettingProvider.ChangeSystemSetting += app.Analyzer.WelbetorServerProvider.SettingProvider_ChangeSystemSetting;
+            AccountInfo lastHandler = null;
+            app.AccountProvider.LoginEvent += info => lastHandler = info;
+            try
+            {
+                app.SettingProvider.LoadOrCreateSystemSetting(app.AccountProvider);
+
+                Assert.True(app.AccountProvider.Login());
+
+                Assert.Equal(Environment.UserName, lastHandler.UserName);
+                var node = SystemSetting.Load(app.SettingProvider.SystemSettingPath).AutoAnalysisSetting.CommunicationList.Single();
+                Assert.Equal(new object[] { node.LocalIP, node.LocalPort, node.IP, node.Port }, new object[] { auto.CurrentIpAddress, auto.CurrentPort, auto.CurrentRemoteIpAddress, auto.CurrentRemotePort });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
