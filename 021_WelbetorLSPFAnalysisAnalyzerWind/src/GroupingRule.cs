@@ -12,31 +12,38 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public static readonly int Infinity = -1;
 
         /// <summary>
-        /// A static field that is not readonly, so any code can replace the rule set. The last rule
-        /// groups two shading methods under one count limit.
+        /// Every method type a protocol's method carries: those of the method-info tables (but the
+        /// converter's own supplement steps) and those the classifier informations give their steps.
+        /// The group is named after the last one.
+        /// </summary>
+        private static readonly AnalysisMethodType[] MethodTypes =
+        {
+            AnalysisMethodType.Func_IM_FILTER, AnalysisMethodType.Func_IM_BINARIZE, AnalysisMethodType.Func_IM_BINARYMORPHOLOGY,
+            AnalysisMethodType.Func_IM_LABELCONVERSION, AnalysisMethodType.Func_IM_REGIONMANIPULATION,
+            AnalysisMethodType.Func_PFA_INHERITANCE_ARITHMETIC, AnalysisMethodType.Func_PFA_INHERITANCE_BINARY,
+            AnalysisMethodType.Func_PFA_INHERITANCE_PROGRAM, AnalysisMethodType.Func_PFA_INHERITANCE_MANUALREGION,
+            AnalysisMethodType.Func_PFA_INHERITANCE_PARENTNODE, AnalysisMethodType.Division,
+            AnalysisMethodType.Smoothing, AnalysisMethodType.DeepLearning, AnalysisMethodType.MorphologyGradation,
+            AnalysisMethodType.Binarization, AnalysisMethodType.Labeling, AnalysisMethodType.ObjectMeasuring,
+            AnalysisMethodType.BasicRobustThreshold, AnalysisMethodType.Classification, AnalysisMethodType.BASIC_CLASSIFIER,
+            AnalysisMethodType.Classifier, AnalysisMethodType.Abstraction, AnalysisMethodType.Detecting_subjects,
+            AnalysisMethodType.Nuclear, AnalysisMethodType.Multi, AnalysisMethodType.HighFunc, AnalysisMethodType.Morphology,
+            AnalysisMethodType.Filter, AnalysisMethodType.Mask, AnalysisMethodType.Detection,
+        };
+
+        /// <summary>
+        /// A static field that is not readonly, so any code can replace the rule set. Its one rule
+        /// holds the whole algorithm, so the group keeps the algorithm's order.
         /// </summary>
         public static IEnumerable<GroupingRule> Default = new[]
         {
-            new GroupingRule(1, 1, AnalysisObjectType.Original,
-                AnalysisMethodType.DotFileInput),
-            new GroupingRule(1, 1, AnalysisObjectType.Original,
-                AnalysisMethodType.DetectDustParticle),
-            new GroupingRule(1, 1, AnalysisObjectType.Original,
-                AnalysisMethodType.DetectScratch),
-            new GroupingRule(1, Infinity, AnalysisObjectType.Original,
-                AnalysisMethodType.DetectionFilter),
-            new GroupingRule(1, 1, AnalysisObjectType.BackgroundCorrected,
-                AnalysisMethodType.ShadingReduction,
-                AnalysisMethodType.ShadingReductionBK),
+            new GroupingRule(1, Infinity, AnalysisObjectType.All, MethodTypes),
         };
 
 
         public static IEnumerable<GroupingRule> BasicDefault = new[]
         {
-            new GroupingRule(1, 1, AnalysisObjectType.Original,
-                AnalysisMethodType.DotFileInput),
-            new GroupingRule(1, 1, AnalysisObjectType.Original,
-                AnalysisMethodType.DetectScratch),
+            new GroupingRule(1, Infinity, AnalysisObjectType.All, MethodTypes),
         };
 
 

@@ -1486,7 +1486,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 target.Add(WorkingDataViewModel.ReferenceNone);
             }
 
-            if ((mask & InputSelectionType.LocalReference) > 0) // 画像処理
+            if ((mask & InputSelectionType.AllSameObjectType) > 0) // 画像処理
             {
                 // Only steps earlier in the same stack (smaller Index) are offered. Their object
                 // type must share at least one flag with the required type. A step therefore
@@ -1529,8 +1529,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             InputSelectionType mask = spec.GetInputType(method);
 
             // Masks, results and work images from other detect settings are always eligible. Both
-            // PrevReferenceChannel and LocalReference also allow raw channel sources. Result and
-            // Work are already in the base set, so the extra flags in the LocalReference branch
+            // PrevReferenceChannel and AllSameObjectType also allow raw channel sources. Result and
+            // Work are already in the base set, so the extra flags in the AllSameObjectType branch
             // add only ChannelSource.
             EWorkType validWorkType = EWorkType.MaskImage | EWorkType.Result | EWorkType.Work;
             if ((mask & InputSelectionType.PrevReferenceChannel) > 0)
@@ -1538,7 +1538,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // PreAssemble の場合
                 validWorkType |= EWorkType.ChannelSource;
             }
-            else if (((mask & InputSelectionType.LocalReference) > 0))
+            else if (((mask & InputSelectionType.AllSameObjectType) > 0))
             {
                 validWorkType |= EWorkType.ChannelSource | EWorkType.Result | EWorkType.Work;
             }

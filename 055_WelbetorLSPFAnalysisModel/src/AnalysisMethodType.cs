@@ -95,11 +95,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         Filter,
         Mask,
         DotFileInput,
-        DetectDustParticle,
-        DetectScratch,
-        DetectionFilter,
-        ShadingReduction,
-        ShadingReductionBK,
         PreAssemble,
     }
 }

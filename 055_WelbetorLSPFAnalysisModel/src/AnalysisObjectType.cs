@@ -20,7 +20,5 @@ namespace Welbetor.LS.PFAnalysis.Model
         Clear = 32,
         Object = 128,
         Void = 512,
-        Original = 1024,
-        BackgroundCorrected = 2048,
     }
 }

@@ -14,7 +14,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         RequireInput = 256,
         ApplyBlurFilterImage = 512,
         ApplySmoothingImage = 1024,
-        LocalReference = 2048,
         PrevReferenceChannel = 4096,
     }
 

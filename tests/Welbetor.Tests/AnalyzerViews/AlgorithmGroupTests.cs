@@ -1,0 +1,37 @@
+using System.Linq;
+using Welbetor.LS.PFAnalysis.AnalyzerWindows;
+using Welbetor.LS.PFAnalysis.Controller;
+using Welbetor.LS.PFAnalysis.ImageAnalyzing;
+using Welbetor.LS.PFAnalysis.Model;
+using Xunit;
+
+namespace Welbetor.Tests
+{
+    /// <summary>
+    /// The algorithm window's groups (GroupingRule). MakeMethodGroupToEditing puts each method in the
+    /// groups holding its type, CommitEditingToSource joins the groups, and Add offers the table methods
+    /// of the group's types. (Under Mono no ImagingMethodViewModel can be made: the method catalogue's
+    /// ImageAnalyzingMethods needs PresentationCore, so this checks the rule they read.)
+    /// </summary>
+    public class AlgorithmGroupTests
+    {
+        [Fact]
+        public void ANewProtocolsAlgorithmFallsInOneGroupInItsOrder_AddOffersTheTablesMethods()
+        {
+            var setting = DefaultProtocolCreator.GetDefaultObjectDetectSetting("Object", "Object", 1, ZTargetEnum.TwoD);
+            var advance = ImageAnalyzingInformation.ConvertAdvanceMethod(setting.Name, 1, ClassifierType.Value, setting.ImagingAlgorithm, null);
+
+            foreach (var rules in new[] { GroupingRule.Default, GroupingRule.BasicDefault })
+            {
+                var rule = Assert.Single(rules);
+                Assert.Equal(GroupingRule.Infinity, rule.MaxOccurs);
+                // Basic (Threshold as a value classifier) and advanced (Threshold, Labeling) keep every step.
+                Assert.All(setting.ImagingAlgorithm.Concat(advance), m => Assert.Contains(m.MethodType, rule.AnalysisMethodTypes));
+                // Every table method but the converter's supplement steps (release, conversions) can be added.
+                var table = ImageProcessorValueInfo.ImagingMethodInfoDic;
+                Assert.Equal(table.Where(e => e.Value.MethodType != AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT).Select(e => e.Key),
+                    table.Where(e => rule.AnalysisMethodTypes.Contains(e.Value.MethodType)).Select(e => e.Key));
+            }
+        }
+    }
+}
