@@ -139,7 +139,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager {
 			lock( this.lockObjeFDB ) {
 				// These group function types are fixed for every initialization and are handed to
 				// the wrapper together with the protocol.
-				result =  this.featureDataBase.Initialize( protocol, new List<GroupFunctionType>() { GroupFunctionType.Average, GroupFunctionType.Max, GroupFunctionType.StandardDeviation, GroupFunctionType.Count } );
+				result =  this.featureDataBase.Initialize( protocol, new List<GroupFunctionType>() { GroupFunctionType.Average, GroupFunctionType.Max, GroupFunctionType.StandardDeviation, GroupFunctionType.Count, GroupFunctionType.Min, GroupFunctionType.Total } );
 			}
 			return result;
 		}

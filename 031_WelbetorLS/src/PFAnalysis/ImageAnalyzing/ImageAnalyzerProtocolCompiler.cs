@@ -2621,14 +2621,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         {
             // Generate individual(level) Statistics action
             foreach (TableInfo tableInfo in
-                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellDataStatistics))
+                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellTimeDataStatistics))
             {
                 actionList.Add(MakeFeatureDBCalcSTAAction(tableInfo, db));
             }
 
             // individual (level) statistics on tracking
             foreach (TableInfo tableInfo in
-                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellTimeDataStatistics))
+                db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellDataStatistics))
             {
                 string sourceName = tableInfo.SourceName;
 
@@ -2655,7 +2655,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                                            ref List<IFeatureDBAction> actionList, ref List<IFeatureDBAction> actionTrackList)
         {
             // individual(level) statistics
-            var statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellDataStatistics);
+            var statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellTimeDataStatistics);
 
             // Find statistics processing relationship between objects to avoid target object more than once
             TableInfo oldStatisticsTableInfo = statisticsTableInfoList.Where(table => table.GateName == null).First();
@@ -2709,7 +2709,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             IEnumerable<int?> wellGroupIDList = db.GetReagent(measurementID).Select(reg => reg.WellGroupID).Distinct();
 
             //  well(level) statistics
-            IEnumerable<TableInfo> statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupDataStatistics);
+            IEnumerable<TableInfo> statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics);
 
             foreach (int? wellGroupID in wellGroupIDList)
             {
@@ -2737,7 +2737,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             }
 
             // well statistics in tracking
-            statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupTimeDataStatistics);
+            statisticsTableInfoList = db.GetTableInfo().Where(table => table.OriginalType == EOriginalTableType.WellGroupDataStatistics);
 
             foreach (int? wellGroupID in wellGroupIDList)
             {
