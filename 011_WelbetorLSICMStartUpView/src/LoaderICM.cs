@@ -402,6 +402,9 @@ namespace Welbetor.LS.ICM.StartUpView
             LoadMeasurementProtocol(appModel);
 
             appModel.Experiment.CurrentMeasurement.MeasurementContext = appModel.MeasurementContextViewModel.Source;
+            var omeImageDescriptionMaker = new OMEImageDescriptionMaker(appModel.Experiment, appModel.MeasurementContextViewModel, appModel.SettingProvider.System, appModel.SettingProvider.System.OMEOptions.WritesOMEXMLToEachImageTag270);
+            ImageLib.Images.ImageDatabase.EncodeImageDescriptionOriginalDeligate = omeImageDescriptionMaker.GenImageDescriptionXMLForEachImage;
+            ImageLib.Images.ImageDatabase.EncodeImageDescriptionDeligate = omeImageDescriptionMaker.GenOMEDescriptionForEachImage;
             appModel.MeasurementContextViewModel.EquipmentStatusMonitor.IsTemperatureControlUnitMounted = appModel.EquipmentProvider.OptionUnits.IsTemperatureControlUnit;
             appModel.MeasurementContextViewModel.EquipmentStatusMonitor.IsHumidityControlUnitMounted = appModel.EquipmentProvider.OptionUnits.IsHumidityControlUnit;
             appModel.MeasurementContextViewModel.EquipmentStatusMonitor.IsCo2ControlUnitMounted = appModel.EquipmentProvider.OptionUnits.IsCO2ControlUnit;

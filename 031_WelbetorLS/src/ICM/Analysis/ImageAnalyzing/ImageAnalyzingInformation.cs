@@ -1066,6 +1066,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
                 { DetectionMethodName.AdaptiveThreshold.ToString(), new Func<IImageData, double, double, IImageData>(imageAnalyzingMethods.AdaptiveThreshold) },
                 { DetectionMethodName.ThresholdSigma.ToString(), new Func<IImageData, double, double, IImageData>(imageProcessor.ThresholdSigma) },
                 { DetectionMethodName.AdaptiveSigmaThreshold.ToString(), new Func<IImageData, double, double, double, IImageData>(imageAnalyzingMethods.AdaptiveSigmaThreshold) },
+                { DetectionMethodName.DynamicThreshold.ToString(), new Func<IImageData, int, double, double, IImageData>(imageProcessor.DynamicThreshold) },
+                { DetectionMethodName.DynamicSigmaThreshold.ToString(), new Func<PFAnalysis.ImageProcessing.IImageData, int, double, double, double, PFAnalysis.ImageProcessing.IImageData>(new PFAnalysis.ImageProcessing.ImageProcessor().DynamicSigmaThreshold) },
                 { DetectionMethodName.BinarizeRegion.ToString(), new Func<IImageData, IImageData>(imageProcessor.BinarizeRegion) },
                 { DetectionMethodName.DilationCircle.ToString(), new Func<IImageData,double,IImageData>(imageAnalyzingMethods.DilationCircle) },
                 { DetectionMethodName.DilationRectangle.ToString(), new Func<IImageData,double,IImageData>(imageAnalyzingMethods.DilationRectangle) },
