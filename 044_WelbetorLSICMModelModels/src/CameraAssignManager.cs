@@ -41,12 +41,12 @@ namespace Welbetor.LS.ICM.Model.Models
 
         /// <summary>
         /// Takes the camera parameters of the camera ports of the equipment configuration of
-        /// AppModel; throws when there is none. The administration tool, which holds no AppModel,
-        /// asks with isTemporary and gets those of the saved equipment configuration.
+        /// AppModel. With isTemporary (the administration tool) or without an AppModel (the
+        /// engineering tool) they are those of the saved equipment configuration.
         /// </summary>
         public void LoadCameraParameterList(bool isTemporary = false)
         {
-            var ports = isTemporary
+            var ports = isTemporary || AppModel.CurrentInstance == null
                 ? EquipmentConfiguration.Load(System.IO.Path.Combine(Util.FolderUtil.GetSystemSettingFolder(true), "EquipmentConfiguration.xml")).CameraPortInfos
                 : AppModel.CurrentInstance.EquipmentProvider.Config.CameraPortInfos;
             this.cameraParameters.Clear();

@@ -12,6 +12,8 @@ namespace Welbetor.Tests
         {
             var param = CameraParameterFactory.CreateDummyCameraParameter();
             CameraAccessor camera = CameraFactory.CreateInstance(param, () => true);
+            // (Mono cannot make the frame's description: the frame comes blank without one.)
+            BlankFrames.Wrap(camera);
 
             camera.IFunction.Open();
             camera.IFunction.SetParameter(1000, 0, 2);

@@ -121,6 +121,7 @@ namespace Welbetor.Tests
             ZPositionMotorWrap.CurrentObjectiveLensDevice = protocol.ObjectiveList[0];
             typeof(MSRevolverModel).GetField("currentObjectiveLens", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main.DeviceManager.MSRevolverModel, protocol.ObjectiveList[0]);
             CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
+            protocol.ChannelList.ForEach(channel => BlankFrames.Wrap(channel.CameraSetting.Camera));
             main.Wells[0].IsEnabled = main.Wells[otherWell - 1].IsEnabled = true;
             context.SkipsAutoFocus = true;
             return protocol;

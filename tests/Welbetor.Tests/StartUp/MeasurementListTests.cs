@@ -103,6 +103,7 @@ namespace Welbetor.Tests
             protocol.ZSetting.Slices = 3;
             protocol.ZSetting.Range = 2;
             CameraAssignManager.Current.AssignCameraToEachChannel(protocol);
+            protocol.ChannelList.ForEach(channel => BlankFrames.Wrap(channel.CameraSetting.Camera));
 
             // No autofocus in this protocol: the focus is the Z origin.
             appModel.MeasurementContextViewModel.SkipsAutoFocus = true;

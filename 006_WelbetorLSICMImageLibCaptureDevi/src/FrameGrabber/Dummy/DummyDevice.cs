@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Welbetor.LS.ICM.FrameWorkService;
+using Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Item;
 using Welbetor.LS.ICM.ImageLib.ICaptureDevice;
 using Welbetor.LS.ICM.ImageLib.Images;
 using DummyParameter = Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Dummy.Parameter;
@@ -127,7 +128,11 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dummy
             this.callback = fEventFunc;
         }
 
-        public void LockData(out YCVImage image)
+        /// <summary>
+        /// The blank frame is copied as a grabber copies its buffer, so it carries a description
+        /// (time stamp and id) like a camera's frame.
+        /// </summary>
+        public unsafe void LockData(out YCVImage image)
         {
             string file = this.NextImageFile();
             if (file != null)
@@ -136,7 +141,10 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dummy
             }
             else
             {
-                image = new YCVImage { Width = this.FrameWidth, Height = this.FrameHeight, Data = new ushort[this.FrameWidth * this.FrameHeight] };
+                fixed (ushort* p = new ushort[this.FrameWidth * this.FrameHeight])
+                {
+                    new CommonItem { frameWidth = this.FrameWidth, frameHeight = this.FrameHeight }.ImageCopy((IntPtr)p, out image);
+                }
             }
         }
 
