@@ -117,7 +117,9 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 this.Parent.Protocol.SetProtocol(protocol);
 
                 //MB
-                this.Parent.SetMeasurementBlock_Main(protocol.AnalysisRangeSetting.MeasurementBlockIndex);
+                // Without a reset: the block is picked for the protocol just set, which a reset
+                // would replace with the default protocol (dropping the analysis's gates).
+                this.Parent.SetMeasurementBlock_Main(protocol.AnalysisRangeSetting.MeasurementBlockIndex, false);
 
                 //DB
                 this.FeatureDB = FeatureDB.Open(Path.Combine(path, "Feature.fdb"));
