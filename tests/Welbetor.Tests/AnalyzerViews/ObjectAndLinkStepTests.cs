@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Welbetor.LS.PFAnalysis.Controller;
+using Welbetor.LS.PFAnalysis.ImageAnalyzing;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Xunit;
@@ -15,7 +16,7 @@ namespace Welbetor.Tests
     /// </summary>
     public class ObjectAndLinkStepTests
     {
-        private static AnalysisProtocol NewProtocolWithTwoObjects()
+        internal static AnalysisProtocol NewProtocolWithTwoObjects()
         {
             var protocol = new AnalysisProtocol { ChannelSetting = new ChannelSetting { ZTarget = ZTargetEnum.TwoD }, ImagingAnalysisProtocol = new ImagingAnalysisProtocol() };
             var imaging = protocol.ImagingAnalysisProtocol;
@@ -73,6 +74,23 @@ namespace Welbetor.Tests
             AddChild(tree2, ProtocolProvider.GetLinkName(protocol));
             var results = ProtocolProvider.CheckRelationOfTargetNode(tree1, imaging.ObjectLinkSettingList);
             Assert.Equal("other tree linked one to many.", results[sub1].GetSingleErrorMessage());
+        }
+
+        /// <summary>
+        /// The link step's Add (GetDefaultSubLinkSetting reads IncludeToMany's info) and its node editor
+        /// (the catalogue's Func_PFA_INHERITANCE_PARENTNODE methods) take the link methods from the method
+        /// catalogue, which joins each to its parameters and info.
+        /// </summary>
+        [Fact]
+        public void LinkStep_TheMethodCatalogueHoldsTheLinkMethods()
+        {
+            var catalogue = ImageAnalyzingInformation.Get(new Dictionary<int, ImageAnalyzingMethods>());
+
+            foreach (var name in new[] { LinkMethodName.Include, LinkMethodName.IncludeToMany, LinkMethodName.Neighbor, LinkMethodName.NeighborToMany })
+            {
+                Assert.Equal(AnalysisMethodType.Func_PFA_INHERITANCE_PARENTNODE, catalogue[name.ToString()].ImagingMethodInfo.MethodType);
+                Assert.Contains("linkNode", catalogue[name.ToString()].ValueInfoMap.Keys);
+            }
         }
     }
 }

@@ -12,7 +12,8 @@ namespace Welbetor.Tests
         [Fact]
         public void ANewProtocolsDetectionThresholdsItsChannelAndLabelsTheObjects()
         {
-            var setting = DefaultProtocolCreator.GetDefaultObjectDetectSetting("Object", "Object", 1, ZTargetEnum.TwoD);
+            // The object step's Add makes a second object on channel 2 so.
+            var setting = DefaultProtocolCreator.GetDefaultObjectDetectSetting("Object", "Object", 2, ZTargetEnum.TwoD);
 
             Assert.Equal(AlgorithmType.Basic, setting.ImagingAlgorithm.Mode);
             Assert.Equal(ClassifierType.Value, setting.ImagingAlgorithm.ClassifierName);
@@ -22,7 +23,8 @@ namespace Welbetor.Tests
                 setting.ImagingAlgorithm.ClassifierName, setting.ImagingAlgorithm, convertDic);
 
             Assert.Equal(new[] { AnalysisMethodName.Threshold, AnalysisMethodName.Labeling }, advance.Select(m => m.MethodName).ToArray());
-            Assert.Equal(ClassifierInformation.GetSRCCHName(setting.ReferenceChannel), advance[0].ParameterList.Single(p => p.Name == "src").ValueObj);
+            // The threshold reads the previous output, which the converter takes as the reference channel's image.
+            Assert.Equal(ImageAnalyzingInformation.PREVIOUSOUTPUT, advance[0].ParameterList.Single(p => p.Name == "src").ValueObj);
             Assert.Equal(50.0, advance[0].ParameterList.Single(p => p.Name == "threshold").ValueObj);
             Assert.Equal(advance[1].OutputObjectName, convertDic[setting.ImagingAlgorithm.Single().OutputObjectName]);
             // The plain threshold step the conversion made is not taken for a value step again.

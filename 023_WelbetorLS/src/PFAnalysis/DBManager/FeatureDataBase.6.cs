@@ -455,8 +455,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 {
                     // The same ID list drives both deletes, so object rows and link rows with
                     // matching IDs are removed together.
-                    var oCondition = new SelectColumnValue(ObjectData.CID.Name, removeIDs, removeIDs.GetType());
-                    var lCondition = new SelectColumnValue(ObjectLinkData.CID.Name, removeIDs, removeIDs.GetType());
+                    var oCondition = new SelectColumnValue(ObjectData.CID.Name, removeIDs, removeIDs.GetType(), SelectColumnValue.ConditionEnum.IN);
+                    var lCondition = new SelectColumnValue(ObjectLinkData.CID.Name, removeIDs, removeIDs.GetType(), SelectColumnValue.ConditionEnum.IN);
 
                     result.Result = base.DeleteData(objectTableInfo.Name, oCondition);
                     // The short-circuit skips the link-table delete if the object delete failed.
@@ -498,14 +498,15 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     Connection = ColumnConnectionEnum.AND,
                 }, ObjectLinkData.CID.DataType, SelectColumnValue.ConditionEnum.IN));
 
-            // Adds one condition per link column, comparing the column against -1.
+            // Adds one condition per link column; joined with AND, an object counts as unlinked only
+            // when every link column of this table is -1.
             foreach (var linkInfo in group)
             {
                 var selectColumn = new SelectColumnValue(
                     linkInfo.LinkColumnName,
                     -1,
                     ObjectLinkData.CLinkIDTemplate.DataType,
-                    SelectColumnValue.ConditionEnum.NotEqual);
+                    SelectColumnValue.ConditionEnum.Equal);
 
                 columnDatas.Add(selectColumn);
             }
@@ -516,7 +517,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 linkDataTableInfo.Name,
                 out DataTable table,
                 new List<string>() { ObjectLinkData.CID.Name },
-                this.CreateSelectWhere(columnDatas, BasicSQLite.ColumnConnectionEnum.OR));
+                this.CreateSelectWhere(columnDatas, BasicSQLite.ColumnConnectionEnum.AND));
 
             if (result == true)
             {

@@ -1513,14 +1513,15 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             // Generate error handling tracking ID
             foreach (TableInfo tableInfo in objectTableColumnDic.Keys)
             {
-                // Tables without an explicit tracking setting still get a time-based tracking ID
-                // action, so every object table has tracking IDs.
+                // Tables without an explicit tracking setting (such as a one-to-many node's) still
+                // get a tracking ID action, which passes their UIDs on (they have no tracking
+                // parameter), so every object table has tracking IDs.
                 if (!otherSourceSet.Contains(tableInfo.SourceName))
                 {
                     GenerateTrackingIDAction action = new GenerateTrackingIDAction()
                     {
                         SourceName = tableInfo.SourceName,
-                        AnalysisType = TimeAnalysisType.Time,
+                        AnalysisType = TimeAnalysisType.TimeIndependent,
                     };
                     actionList.Add(action);
                 }
@@ -1530,9 +1531,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         private void InterpretObjectTrackingSetting(ObjectTrackingSetting trackSetting, AnalysisProtocol protocol, Dictionary<int, Dictionary<string, Delegate>> chImgProcessorDic, ref List<IUpdateObjectDicAction> actionList)
         {
             IUpdateObjectDicAction action = null;
-            if (trackSetting.TTarget == TimeAnalysisType.Time)
+            if (trackSetting.TTarget == TimeAnalysisType.TimeIndependent)
             {
-                // set tracking-ID of the target node
+                // set tracking-ID of the target node (no tracking: its UIDs)
                 action = new GenerateTrackingIDAction()
                 {
                     SourceName = trackSetting.TargetNode,

@@ -63,7 +63,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             { ImageAnalysisMethodID.DESCRIPTION_METHOD_DIVISION, LinkValue.GetLinkValuesDivision()},
             { ImageAnalysisMethodID.DESCRIPTION_METHOD_LABELING, LinkValue.GetLinkValues()},
             { ImageAnalysisMethodID.DESCRIPTION_METHOD_MACHINELEARNING, LinkValue.GetLinkMachineLearningValues()},
-            { ImageAnalysisMethodID.DESCRIPTION_METHOD_DEEPLEARNING, LinkValue.GetLinkValuesDeepLearning()}
+            { ImageAnalysisMethodID.DESCRIPTION_METHOD_DEEPLEARNING, LinkValue.GetLinkValuesDeepLearning()},
+            { LinkMethodName.Include.ToString(), ImageProcessorValueInfo.ValueInfo[LinkMethodName.Include.ToString()]},
+            { LinkMethodName.IncludeToMany.ToString(), ImageProcessorValueInfo.ValueInfo[LinkMethodName.IncludeToMany.ToString()]},
+            { LinkMethodName.Neighbor.ToString(), ImageProcessorValueInfo.ValueInfo[LinkMethodName.Neighbor.ToString()]},
+            { LinkMethodName.NeighborToMany.ToString(), ImageProcessorValueInfo.ValueInfo[LinkMethodName.NeighborToMany.ToString()]}
         };
 
         /// <summary>
@@ -93,7 +97,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             { ImageAnalysisMethodID.LINK_METHOD_CELLDETECTION, ImageAnalysisMethodID.METHOD_INFO_LINK_CELLDETECTION},
             { ImageAnalysisMethodID.LINK_METHOD_LIQUIDDETECTION, ImageAnalysisMethodID.METHOD_INFO_LINK_LIQUIDDETECTION},
             { ImageAnalysisMethodID.LINK_METHOD_MACHINELEARNING, ImageAnalysisMethodID.METHOD_INFO_LINK_MACHINELEARNING},
-            { ImageAnalysisMethodID.LINK_METHOD_DEEPLEARNING, ImageAnalysisMethodID.METHOD_INFO_LINK_DEEPLEARNING}
+            { ImageAnalysisMethodID.LINK_METHOD_DEEPLEARNING, ImageAnalysisMethodID.METHOD_INFO_LINK_DEEPLEARNING},
+            { LinkMethodName.Include.ToString(), ImageProcessorValueInfo.ImagingMethodInfoDic[LinkMethodName.Include.ToString()]},
+            { LinkMethodName.IncludeToMany.ToString(), ImageProcessorValueInfo.ImagingMethodInfoDic[LinkMethodName.IncludeToMany.ToString()]},
+            { LinkMethodName.Neighbor.ToString(), ImageProcessorValueInfo.ImagingMethodInfoDic[LinkMethodName.Neighbor.ToString()]},
+            { LinkMethodName.NeighborToMany.ToString(), ImageProcessorValueInfo.ImagingMethodInfoDic[LinkMethodName.NeighborToMany.ToString()]}
         };
 
         /// <summary>

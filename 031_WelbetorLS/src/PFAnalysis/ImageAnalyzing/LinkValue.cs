@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 {
     /// <summary>
-    /// Parameter information of ImageAnalyzingInformation.LinkValueInfoMap. Its keys name detection
-    /// methods, not members of LinkMethodName, so no link method reads these maps and they hold no
-    /// parameters.
+    /// Parameter information of ImageAnalyzingInformation.LinkValueInfoMap under detection method
+    /// names. No link method reads these maps (they hold no parameters); the link methods' own
+    /// entries there come from ImageProcessorValueInfo.
     /// </summary>
     public static class LinkValue
     {

@@ -35,8 +35,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
         #region Default Algorithm
         /// <summary>
-        /// Builds a single threshold step that reads channel 1, with the threshold's own default.
-        /// The z target and reference region arguments are not used here.
+        /// Builds a single threshold step that reads the previous output (the object's reference
+        /// channel, as in the other classifiers), with the threshold's own default. The z target and
+        /// reference region arguments are not used here.
         /// </summary>
         public override ImagingAlgorithm GetDefaultBasicAlgorithm(string objName, ZTargetEnum zTarget, string referenceRegion1, string referenceRegion2)
         {
@@ -57,7 +58,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                         new ValueData<string>()
                         {
                             Name = "src",
-                            Value = GetSRCCHName(1)
+                            Value = ImageAnalyzingInformation.PREVIOUSOUTPUT
                         },
                         new ValueData<double>()
                         {
