@@ -230,7 +230,9 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
 
         private void CheckAndChangeAnalysisZTarget()
         {
-            if (outputImageInfo == null)
+            // A protocol saved without its analysis section (AnalysisOnTheFlyEnabled off) has no
+            // analysis Z target to check.
+            if (outputImageInfo == null || MeasurementProtocol.AnalysisProtocol == null)
                 return;
             SaveImageFileInfo imageFileInfo = outputImageInfo.ImageFileInfo;
             ZTargetType zTargetType = MeasurementProtocol.AnalysisProtocol.AnalysisSequenceSetting.ZTarget;

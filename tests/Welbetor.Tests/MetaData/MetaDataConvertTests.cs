@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Welbetor.LS.BTS.Measurement.Data;
+using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.PFData.MetaData;
 using Welbetor.LS.PFData.MetaData.CQ1;
 using Welbetor.LS.PFData.MetaData.CV7_8k;
 using Xunit;
+using Schema = Welbetor.LS.ICM.Models.ModelData.Schema;
 
 namespace Welbetor.Tests
 {
@@ -84,6 +86,34 @@ namespace Welbetor.Tests
 
             Assert.False(result.Result);
             Assert.IsType<DirectoryNotFoundException>(result.Exception);
+        }
+
+        /// <summary>
+        /// With analysis on the fly off (the deploy default) the instrument program saves its
+        /// measurement protocol without the analysis section. Opening such a CQ1 folder, the
+        /// convertor's first step, takes the output image info and has no analysis Z target to
+        /// check, so the folder opens.
+        /// </summary>
+        [Fact]
+        public void OpenCQ1Folder_ProtocolSavedWithoutAnalysis_Opens()
+        {
+            var protocol = new Schema.MeasurementProtocol
+            {
+                ImagingProtocol = new Schema.ImagingProtocol { ChannelList = new Schema.ChannelList(), PinholeDiskSetting = new Schema.PinholeDiskSetting() },
+                MeasurementTarget = new Schema.MeasurementTarget { AttachmentPath = new Schema.PathData { Value = "Attachment.xml" }, ContainerPath = new Schema.PathData { Value = "Container.xml" } },
+            };
+            protocol.Save(Path.Combine(dir, "MeasurementProtocol.xml"), false);
+            // The imaging result the instrument program's result writer saves at a measurement's end.
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(MetaDataConvertTests).Assembly.Location), "MetaData", "ImagingResult.xml"), Path.Combine(dir, "ImagingResult.xml"));
+            Schema.EquipmentConfiguration.GenDefaultICM().Save(Path.Combine(dir, "EquipmentConfiguration.xml"));
+            Schema.Attachment.GenDefault_MicroplateR1().Save(Path.Combine(dir, "Attachment.xml"));
+            Schema.Microplate.GenDefault_SensoPlate_662896().Save(Path.Combine(dir, "Container.xml"));
+            new MeasurementResultsWriter().SaveOutputImageInfo(Path.Combine(dir, "OutputImageInfo.xml"), protocol.ImagingProtocol);
+
+            var files = Activator.CreateInstance(typeof(CQ1MetaDataConvertor).Assembly.GetType("Welbetor.LS.PFData.MetaData.CQ1.CQ1DataFiles"), true);
+            files.GetType().GetMethod("Open").Invoke(files, new object[] { dir });
+
+            Assert.Null(((Schema.MeasurementProtocol)files.GetType().GetProperty("MeasurementProtocol").GetValue(files)).AnalysisProtocol);
         }
     }
 }
