@@ -65,6 +65,30 @@ namespace Welbetor.Tests
             Assert.Equal(1.5f, controller.TemperatureOffset);
         }
 
+        /// <summary>
+        /// On the first start the user folder has no temperature table: the provider copies those of
+        /// the EnvironmentController folder beside the exe (the build leaves it empty) and gives its
+        /// internal default, which the measurement's start saves with its result files.
+        /// </summary>
+        [Fact]
+        public void FirstStart_GivesTheInternalDefaultController()
+        {
+            StartUpLoaderTests.WriteFirstStartFolder();
+            var prevApp = AppModel.CurrentInstance;
+            new AppModel().LoadSettingFromFile();
+            EnvironmentControllerProvidor.Instace.WorkingDirectory = null;
+            this.Cleanup.Add(() => { AppModel.CurrentInstance = prevApp; EnvironmentControllerProvidor.Instace.WorkingDirectory = null; });
+            var param = EnvironmentControlParameter.GenDefault();
+
+            var result = EnvironmentControllerProvidor.Instace.GetController(new EnvironmentControllerGetterArgments
+            {
+                CoverType = param.CoverType, AttachmentType = param.AttachmentType, EnvironmentControlTableType = param.EnvironmentControlTableType,
+            });
+
+            Assert.True(result.HasError);
+            Assert.NotNull(result.Controller.Parameter);
+        }
+
         [Fact]
         public void ASensorInAlarmStopsTheSampleTemperatureReading()
         {
