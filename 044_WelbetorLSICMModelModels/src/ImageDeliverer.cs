@@ -336,7 +336,11 @@ namespace Welbetor.LS.ICM.Model.Models
             Provider.Current.WriteTraceLog("ImageDeliverer: image writer started on " + database.SourceFolder);
         }
 
-        private void ExitImageWriter()
+        /// <summary>
+        /// Ends the image writer after its queued images: its image database saves (closes) the
+        /// image index, which the measurement's result files read.
+        /// </summary>
+        public void ExitImageWriter()
         {
             if (this.writerDatabase == null)
             {

@@ -251,6 +251,8 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             var record = measurement.MeasurementContext;
             var acquisition = this.ImageAcquisition;
             acquisition.WaitTaskCompletion();
+            // The result files (the OME measurement result) read the image index the writer closes.
+            acquisition.Deliverer.ExitImageWriter();
             record.MeasurementEndTime = DateTime.Now;
             record.HasCompleted = completed;
             record.HasStopedRecording = !completed;
