@@ -430,11 +430,13 @@ namespace Welbetor.LS.ICM.StartUpView
             deviceManager.InitDeviceModelObjects(appModel.EquipmentProvider.Config);
             deviceManager.InitDeviceModelStage(appModel.EquipmentProvider.Config, appModel.SettingProvider.System.AutoFocusRetryParameter);
 
-            // The lens on the revolver is the one the Z positions and the autofocus use; a new lens
-            // makes the autofocus parameters sent before invalid.
+            // The lens on the revolver is the one the Z positions, the autofocus and the images'
+            // descriptions (the cursor's lens) use; a new lens makes the autofocus parameters sent
+            // before invalid.
             deviceManager.MSRevolverModel.CurrentObjectiveLensChanged += (sender, arg) =>
             {
                 ZPositionMotorWrap.CurrentObjectiveLensDevice = deviceManager.MSRevolverModel.CurrentObjectiveLens;
+                appModel.MeasurementContextViewModel.FootPrintCursor.ObjectiveLens = deviceManager.MSRevolverModel.CurrentObjectiveLens;
                 appModel.MeasurementContextViewModel.HasAFObjectiveLensChanged = true;
             };
 

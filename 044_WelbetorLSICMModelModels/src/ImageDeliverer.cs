@@ -7,6 +7,7 @@ using Welbetor.LS.ICM.ImageLib.Images;
 using Welbetor.LS.ICM.Model.ViewModels;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Welbetor.LS.ICM.Util;
+using ECameraGainType = Welbetor.LS.ICM.ImageLib.ICaptureDevice.CameraParameter.ECameraGainType;
 
 namespace Welbetor.LS.ICM.Model.Models
 {
@@ -373,7 +374,9 @@ namespace Welbetor.LS.ICM.Model.Models
         }
 
         /// <summary>
-        /// The image index and file name are built from these dimensions of the cursor.
+        /// The image index and file name are built from these dimensions of the cursor; the
+        /// imaging values (EXIF, maker note, the OME planes) from its channel, field (its centre
+        /// in the well, um), Z position (um, as the Z moves record it) and lens.
         /// </summary>
         private static void SetCursorToDescription(FootPrintCursor cursor, ImageDescription description)
         {
@@ -393,7 +396,26 @@ namespace Welbetor.LS.ICM.Model.Models
             }
             if (cursor.CurrentChannel != null)
             {
-                description.ChannelNumber = cursor.CurrentChannel.Number;
+                var channel = cursor.CurrentChannel;
+                description.ChannelNumber = channel.Number;
+                description.ExpotureTime_ms = channel.LightSource.Exposure;
+                description.LightSource = channel.LightSource.Name;
+                description.LaserPower = channel.LightSource.Power;
+                var gain = channel.CameraSetting.Gain;
+                description.GainType = gain.Type.ToString();
+                // The value the camera takes (ImageAcquisition's rule): a percent gain's value, a select gain's index.
+                description.Gain = gain.Type == ECameraGainType.Percent ? gain.Value : gain.Index.Value;
+                description.GainString = gain.ToString();
+            }
+            if (cursor.CurrentField != null)
+            {
+                description.CenterPositionX = cursor.CurrentField.X;
+                description.CenterPositionY = cursor.CurrentField.Y;
+            }
+            description.PositionZ = cursor.CurrentZPosition.Value_um;
+            if (cursor.ObjectiveLens != null)
+            {
+                description.Magnification = (int)cursor.ObjectiveLens.Magnification;
             }
         }
     }

@@ -57,6 +57,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             {
                 return this.snapCommand ?? (this.snapCommand = new RelayCommand(() =>
                 {
+                    this.ChangeToProtocolLens();
                     this.ImageAcquisition.ResetSequentialAcquisitionSetting();
                     this.MakeSnapList().Exec();
                     this.ImageAcquisition.WaitTaskCompletion();
@@ -79,6 +80,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                         this.IsLive = false;
                         return;
                     }
+                    this.ChangeToProtocolLens();
                     var acquisition = this.ImageAcquisition;
                     acquisition.ResetSequentialAcquisitionSetting();
                     acquisition.AcquisitionMode = EAcquisitionMode.Live;
@@ -146,6 +148,7 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
 
         private void StartMeasurement()
         {
+            this.ChangeToProtocolLens();
             var experiment = this.AppModel.Experiment;
             var context = this.MeasurementContextViewModel;
             var imaging = this.ProtocolProvider.Imaging.Protocol;

@@ -63,6 +63,21 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
                 context.IncubatorDoorPosition = this.HandlingDeviceManager.CoverDoor.GetPosition(CoverDoorCh.Incubator);
             }
             CameraAssignManager.Current.AssignCameraToEachChannel(null);
+            // The lens on the revolver, which the imaging lists and the Z positions take (the item sets the revolver model's lens).
+            this.ActionListMaker.MakeReadObjectiveLens(lens => { }, equipment.OptionUnits.IsTemperatureControlUnit).Exec();
+        }
+
+        /// <summary>
+        /// Turns the protocol's lens in before imaging when the revolver holds another one: the imaging lists take the
+        /// revolver's lens.
+        /// </summary>
+        private void ChangeToProtocolLens()
+        {
+            var lens = this.ProtocolProvider.Imaging.SelectedObjectiveLens;
+            if (!object.Equals(lens, this.DeviceManager.MSRevolverModel.CurrentObjectiveLens))
+            {
+                this.ActionListMaker.MakeChangeObjectiveLens(lens, this.AppModel.EquipmentProvider.OptionUnits.IsTemperatureControlUnit).Exec();
+            }
         }
 
         /// <summary>The environment controller of the protocol's cover and table and the attachment on the stage, on the connected devices.</summary>

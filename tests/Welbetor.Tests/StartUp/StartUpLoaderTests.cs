@@ -1,8 +1,10 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Welbetor.LS.ICM.ActionList.ActionListMaker;
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.FrameWorkService;
 using Welbetor.LS.ICM.ImageLib.CaptureDevice;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Models.R104;
@@ -47,6 +49,25 @@ namespace Welbetor.Tests
             user.DebugParameter.UseDummySerialDevices = true;
             user.UserFolderInfo.RootPath = Path.Combine(FolderUtil.GetUserSettingFolder(), "Experiments");
             user.Save(Path.Combine(FolderUtil.GetUserSettingFolder(), "UserSetting.xml"));
+        }
+
+        /// <summary>
+        /// The alarm definitions the build ships beside the program (the file its DeploySetting.xml
+        /// names), as 047 Provider loads them: LoaderICM picks the alarm language among their
+        /// languages by the language setting, which takes each of them.
+        /// </summary>
+        [Fact]
+        public void ShippedAlarmDefine_LoadsTheLanguagesOfTheLanguageSetting()
+        {
+            var folder = Path.GetDirectoryName(typeof(LoaderICM).Assembly.Location);
+            var deploy = DeploySetting.Load(Path.Combine(folder, "DeploySetting.xml"));
+            var file = deploy.ResourceSet.Find(r => r.Name == EResourceFeature.AlmDef.ToString()).FileName;
+
+            var alarms = new AlarmInfoDictionary(folder, file);
+
+            var language = UsingLanguage.GenDefault();
+            Assert.Equal(language.SelectableValues.Select(v => v.Value), alarms.Languages.Select(l => l.ShortName));
+            Assert.Equal(language.Value, alarms.SelectedLanguage.ShortName);
         }
 
         [Fact]
