@@ -241,11 +241,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void ValidateCaption()
         {
-            // The caption set holds the protocol's other captions (link trees, links, gates) and
-            // the object names its algorithms refer to, but not the objects' own captions: the
-            // name-check protocol holds the objects being edited, which the second pass compares
-            // with each other.
-            HashSet<string> hashset = Provider.ProtocolProvider.GetCaptionList(this.nameCheckingAnalysisProtocol, excludeDetectCaption: true);
+            // The caption set holds the protocol's link tree and gate captions and the object names
+            // its algorithms refer to, with the link step's flags: not the objects' own captions (the
+            // name-check protocol holds the objects being edited, which the second pass compares with
+            // each other), nor the sub-links', which take their object's caption and keep their own
+            // names apart from the objects' in the link step.
+            HashSet<string> hashset = Provider.ProtocolProvider.GetCaptionList(this.nameCheckingAnalysisProtocol, true, false, true, true, false);
 
             // IsCaptionErrorをすべてリセットする。
             foreach (AssembleObjectItemViewModel item in this.objectList)

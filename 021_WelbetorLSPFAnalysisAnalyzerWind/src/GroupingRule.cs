@@ -13,7 +13,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         /// <summary>
         /// Every method type a protocol's method carries: those of the method-info tables (but the
-        /// converter's own supplement steps) and those the classifier informations give their steps.
+        /// converter's own supplement steps and the link methods, Func_PFA_INHERITANCE_PARENTNODE,
+        /// whose parameters have no value info here: the link step offers and edits them) and those
+        /// the classifier informations give their steps.
         /// The group is named after the last one.
         /// </summary>
         private static readonly AnalysisMethodType[] MethodTypes =
@@ -22,7 +24,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             AnalysisMethodType.Func_IM_LABELCONVERSION, AnalysisMethodType.Func_IM_REGIONMANIPULATION,
             AnalysisMethodType.Func_PFA_INHERITANCE_ARITHMETIC, AnalysisMethodType.Func_PFA_INHERITANCE_BINARY,
             AnalysisMethodType.Func_PFA_INHERITANCE_PROGRAM, AnalysisMethodType.Func_PFA_INHERITANCE_MANUALREGION,
-            AnalysisMethodType.Func_PFA_INHERITANCE_PARENTNODE, AnalysisMethodType.Division,
+            AnalysisMethodType.Division,
             AnalysisMethodType.Smoothing, AnalysisMethodType.DeepLearning, AnalysisMethodType.MorphologyGradation,
             AnalysisMethodType.Binarization, AnalysisMethodType.Labeling, AnalysisMethodType.ObjectMeasuring,
             AnalysisMethodType.BasicRobustThreshold, AnalysisMethodType.Classification, AnalysisMethodType.BASIC_CLASSIFIER,

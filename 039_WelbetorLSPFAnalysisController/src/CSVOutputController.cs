@@ -91,7 +91,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         /// <summary>
         /// プロトコルの特徴量出力設定(OutputFeature)に従い、特徴量、トラッキング、統計のCSVを出力する。
-        /// 出力除外に登録されたファイルは出力しない。
+        /// 出力するのはファイルリスト(GetCSVFileList、Dose は実験情報があるときだけ)のファイルで、出力除外に登録されたファイルは出力しない。
+        /// "All" の統計ファイルは同じ種類の統計表すべての行を 1 ファイルに、各行に表の名前をつけて出力する。
         /// </summary>
         public void OutputAnalysisData(AnalysisProtocol protocol, WellRangeType wellRangeType, string reportFolderPath, string measurementName)
         {
@@ -105,7 +106,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var excludeSet = new HashSet<string>(settingList.OutputExcludeSetting != null
                 ? settingList.OutputExcludeSetting.OutputExcludeInfoList.Select(item => item.ExcludeFileName)
                 : Enumerable.Empty<string>());
-            var tableNames = new HashSet<string>(FeatureDB.GetTableInfo().Select(item => item.Name));
+            var tableInfos = FeatureDB.GetTableInfo();
+            var tableNames = new HashSet<string>(tableInfos.Select(item => item.Name));
+            int minT = MeasurementBlock != null ? MeasurementBlock.TMin : 1;
+            int maxT = MeasurementBlock != null ? MeasurementBlock.TMax : 1;
+            bool hasExperimentInfo = tableInfos.Any(item => item.OriginalType == EOriginalTableType.ReagentInfo && FeatureDB.GetRowCount(item.Name) > 0);
+            var offered = new HashSet<string>(GetCSVFileList(folder, minT, maxT, protocol, hasExperimentInfo));
 
             var wells = GetWellInfoList(protocol, wellRangeType);
             var wellIDs = wells.Select(item => item.ID).ToList();
@@ -113,15 +119,28 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
             Action<string, TableInfo, Func<IEnumerable<IFeatureData>>, Func<ColumnInfo, bool>> writeColumns = (name, table, rows, isOutput) =>
             {
-                if (excludeSet.Contains(name) || !tableNames.Contains(table.Name)) return;
+                if (excludeSet.Contains(name) || !offered.Contains(name) || !tableNames.Contains(table.Name)) return;
                 string path = Path.Combine(reportFolderPath, name.Replace(FeatureDBStructManager.FileName_Tag, archiveTime) + ".csv");
                 WriteCSV(path, FeatureDB.GetColumnInfo(table.Name, false).Where(isOutput).ToList(), rows(), wells);
             };
             Action<string, TableInfo, Func<IEnumerable<IFeatureData>>> write = (name, table, rows) => writeColumns(name, table, rows, column => true);
 
+            // 統計表の全行を 1 ファイルに (列はすべての表の列、先頭の Table 列に表のファイル名)
+            Action<string, List<TableInfo>, Func<TableInfo, IEnumerable<IFeatureData>>> writeAll = (name, tables, rows) =>
+            {
+                tables = tables.Where(table => tableNames.Contains(table.Name)).ToList();
+                if (excludeSet.Contains(name) || !offered.Contains(name)) return;
+                var columns = new List<ColumnInfo> { new ColumnInfo { Name = "Table", Caption = "Table" } };
+                columns.AddRange(tables.SelectMany(table => FeatureDB.GetColumnInfo(table.Name, false)).GroupBy(column => column.Name).Select(item => item.First()));
+                string path = Path.Combine(reportFolderPath, name.Replace(FeatureDBStructManager.FileName_Tag, archiveTime) + ".csv");
+                WriteCSV(path, columns, tables.SelectMany(table => rows(table).Select(row =>
+                {
+                    row.DataDic["Table"] = FeatureDBStructManager.ConvertStatsAndDoseName(table.Caption, table.GateCaption);
+                    return row;
+                })), wells);
+            };
+
             // 特徴量 (出力設定で選ばれた特徴量の列だけ)
-            int minT = MeasurementBlock != null ? MeasurementBlock.TMin : 1;
-            int maxT = MeasurementBlock != null ? MeasurementBlock.TMax : 1;
             var imaging = protocol.ImagingAnalysisProtocol;
             var objectTables = FeatureDBStructManager.GetObjectTablesPairs(imaging.FeatureSettingList, imaging.ObjectLinkSettingList, imaging.ObjectDetectSettingList);
             foreach (var group in GetTimePointGroupList(folder, minT, maxT, protocol.AnalysisRangeSetting.AnalysisTimePoints, settingList.TimePoint))
@@ -146,25 +165,24 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // 統計
             if (settingList.OutputStatisticsSetting.OutputStatisticsInfoList.Count > 0)
             {
-                foreach (var table in FeatureDBStructManager.GetWellTimeSTATables(protocol))
+                var statistics = new[]
                 {
-                    write(FeatureDBStructManager.ConvertStatsAndDoseName(table.Caption, table.GateCaption) + timepointTag, table,
-                        () => FeatureDB.SelectTimeSTAData(table.SourceName, table.GateName, MeasurementID).Where(item => wellIDSet.Contains(item.WellID)).Cast<IFeatureData>());
-                }
-                foreach (var table in FeatureDBStructManager.GetDoseTimeSTATables(protocol))
+                    Tuple.Create(FeatureDBStructManager.GetWellTimeSTATables(protocol), FeatureDBStructManager.FileNameStatsAll, new Func<TableInfo, IEnumerable<IFeatureData>>(table =>
+                        FeatureDB.SelectTimeSTAData(table.SourceName, table.GateName, MeasurementID).Where(item => wellIDSet.Contains(item.WellID)).Cast<IFeatureData>())),
+                    Tuple.Create(FeatureDBStructManager.GetDoseTimeSTATables(protocol), FeatureDBStructManager.FileNameDoseStatsAll, new Func<TableInfo, IEnumerable<IFeatureData>>(table =>
+                        FeatureDB.SelectGroupTimeSTAData(table.SourceName, table.GateName, MeasurementID).Cast<IFeatureData>())),
+                    Tuple.Create(FeatureDBStructManager.GetWellSTATables(protocol), FeatureDBStructManager.FileNameTrackingStatsAll, new Func<TableInfo, IEnumerable<IFeatureData>>(table =>
+                        FeatureDB.SelectSTAData(table.SourceName, MeasurementID).Where(item => wellIDSet.Contains(item.WellID)).Cast<IFeatureData>())),
+                    Tuple.Create(FeatureDBStructManager.GetDoseSTATables(protocol), FeatureDBStructManager.FileNameDoseTrackingStatsAll, new Func<TableInfo, IEnumerable<IFeatureData>>(table =>
+                        FeatureDB.SelectGroupSTAData(table.SourceName, MeasurementID).Cast<IFeatureData>())),
+                };
+                foreach (var kind in statistics)
                 {
-                    write(FeatureDBStructManager.ConvertStatsAndDoseName(table.Caption, table.GateCaption) + timepointTag, table,
-                        () => FeatureDB.SelectGroupTimeSTAData(table.SourceName, table.GateName, MeasurementID).Cast<IFeatureData>());
-                }
-                foreach (var table in FeatureDBStructManager.GetWellSTATables(protocol))
-                {
-                    write(FeatureDBStructManager.ConvertStatsAndDoseName(table.Caption, table.GateCaption) + timepointTag, table,
-                        () => FeatureDB.SelectSTAData(table.SourceName, MeasurementID).Where(item => wellIDSet.Contains(item.WellID)).Cast<IFeatureData>());
-                }
-                foreach (var table in FeatureDBStructManager.GetDoseSTATables(protocol))
-                {
-                    write(FeatureDBStructManager.ConvertStatsAndDoseName(table.Caption, table.GateCaption) + timepointTag, table,
-                        () => FeatureDB.SelectGroupSTAData(table.SourceName, MeasurementID).Cast<IFeatureData>());
+                    foreach (var table in kind.Item1)
+                    {
+                        write(FeatureDBStructManager.ConvertStatsAndDoseName(table.Caption, table.GateCaption) + timepointTag, table, () => kind.Item3(table));
+                    }
+                    writeAll(kind.Item2 + timepointTag, kind.Item1, kind.Item3);
                 }
             }
         }

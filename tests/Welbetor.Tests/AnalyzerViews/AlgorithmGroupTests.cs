@@ -27,10 +27,13 @@ namespace Welbetor.Tests
                 Assert.Equal(GroupingRule.Infinity, rule.MaxOccurs);
                 // Basic (Threshold as a value classifier) and advanced (Threshold, Labeling) keep every step.
                 Assert.All(setting.ImagingAlgorithm.Concat(advance), m => Assert.Contains(m.MethodType, rule.AnalysisMethodTypes));
-                // Every table method but the converter's supplement steps (release, conversions) can be added.
+                // Every table method but the converter's supplement steps (release, conversions) and the
+                // link methods (the link step's) can be added, and each has the value info of every
+                // parameter, from which the Add list (DatabindingViewModel) builds the parameter's view model.
                 var table = ImageProcessorValueInfo.ImagingMethodInfoDic;
-                Assert.Equal(table.Where(e => e.Value.MethodType != AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT).Select(e => e.Key),
-                    table.Where(e => rule.AnalysisMethodTypes.Contains(e.Value.MethodType)).Select(e => e.Key));
+                var offered = table.Where(e => rule.AnalysisMethodTypes.Contains(e.Value.MethodType)).Select(e => e.Key).ToList();
+                Assert.Equal(table.Where(e => e.Value.MethodType != AnalysisMethodType.Func_PFA_INHERITANCE_SUPPLEMENT && e.Value.MethodType != AnalysisMethodType.Func_PFA_INHERITANCE_PARENTNODE).Select(e => e.Key), offered);
+                Assert.All(offered, name => Assert.DoesNotContain(null, ImageProcessorValueInfo.ValueInfo.TryGetValue(name, out var infos) ? infos.Values : Enumerable.Empty<object>()));
             }
         }
     }

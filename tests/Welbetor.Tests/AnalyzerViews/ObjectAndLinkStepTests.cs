@@ -32,18 +32,23 @@ namespace Welbetor.Tests
         }
 
         /// <summary>
-        /// The object step's first caption pass (AssembleObjectViewModel.ValidateCaption, on open) checks
-        /// each object against the protocol's other captions, not against the objects being edited.
+        /// The object step's first caption pass (AssembleObjectViewModel.ValidateCaption, on open) after the link
+        /// step added the second object under the root with its defaults (the sub-link takes the object's caption):
+        /// with the link step's flags no object is flagged, while a tree's caption still is.
         /// </summary>
         [Fact]
-        public void ObjectStepOnOpen_FirstCaptionPassFlagsNoObjectButATreesCaption()
+        public void ObjectStepAfterADefaultLink_FirstCaptionPassFlagsNoObjectButATreesCaption()
         {
             var nameChecking = NewProtocolWithTwoObjects().Clone() as AnalysisProtocol;
-            var captions = ProtocolProvider.GetCaptionList(nameChecking, excludeDetectCaption: true);
+            var imaging = nameChecking.ImagingAnalysisProtocol;
+            // As GetDefaultSubLinkSetting gives it (its IncludeToMany method comes from the WPF method catalogue).
+            var child = imaging.ObjectDetectSettingList[1];
+            imaging.ObjectLinkSettingList[0].SubLinkSettingList.Add(new SubLinkSetting { Name = ProtocolProvider.GetLinkName(nameChecking), LinkNode = child.Name, Caption = child.Caption, Relationship = RelationshipType.OneToMany });
+            var captions = ProtocolProvider.GetCaptionList(nameChecking, true, false, true, true, false);
 
-            foreach (var detect in nameChecking.ImagingAnalysisProtocol.ObjectDetectSettingList)
+            foreach (var detect in imaging.ObjectDetectSettingList)
                 Assert.True(ProtocolProvider.CheckCaptionOfObjectDetect(detect.Caption.Trim(), captions, out string none, 25), detect.Caption + ": " + none);
-            Assert.False(ProtocolProvider.CheckCaptionOfObjectDetect(nameChecking.ImagingAnalysisProtocol.ObjectLinkSettingList[0].Caption, captions, out string message, 25));
+            Assert.False(ProtocolProvider.CheckCaptionOfObjectDetect(imaging.ObjectLinkSettingList[0].Caption, captions, out string message, 25));
             Assert.Equal(ProtocolProvider.Error_SameName_Message, message);
         }
 

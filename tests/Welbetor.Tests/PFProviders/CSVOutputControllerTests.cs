@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Welbetor.LS.PFAnalysis.Controller;
 using Welbetor.LS.PFAnalysis.DBManager;
+using Welbetor.LS.PFAnalysis.ImageAnalyzing;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
 using Welbetor.LS.PFData.MetaData;
@@ -111,6 +112,49 @@ namespace Welbetor.Tests
             Assert.Contains("Area", header);
             Assert.DoesNotContain("Perimeter", header);
             Assert.Contains("ObjectNumber", header);
+        }
+
+        /// <summary>
+        /// The report window offers the files GetCSVFileList names (no Dose file without experiment information);
+        /// the analysis output writes that set, StatsAll and TrackingStatsAll included, StatsAll holding the rows
+        /// of every well-time statistics table, each naming its table.
+        /// </summary>
+        [Fact]
+        public void AnalysisOutputWritesTheFilesTheReportOffers()
+        {
+            var imaging = CellProtocol();
+            imaging.ObjectDetectSettingList.Add(new ObjectDetectSetting { Name = "Nucleus", Caption = "Nucleus", ReferenceChannel = 1 });
+            imaging.FeatureSettingList.Add(new FeatureSetting { TargetNode = "Nucleus", TargetNodeType = NodeType.Single });
+            imaging.FeatureSettingList[1].FeatureInfoList.Add(new FeatureInfo { FeatureType = AnalysisFeatureType.Area, Caption = "Area", DataType = typeof(double).FullName, DecimalPlace = 1, TargetChannel = 1 });
+            imaging.ObjectTrackingSettingList.Add(new ObjectTrackingSetting { TargetNode = "Cell", TargetNodeType = NodeType.Single, TTarget = TimeAnalysisType.ObjectRegionTracking });
+            var settingList = new OutputFeatureSettingList { TimePoint = TimePointType.Total, IsAnalysisFolder = true, IsOutputCSV = true, OutputStatisticsSetting = new OutputStatisticsSetting() };
+            settingList.OutputStatisticsSetting.OutputStatisticsInfoList.Add(new OutputStatisticsInfo { GroupFunction = GroupFunctionType.Average });
+            var protocol = new AnalysisProtocol
+            {
+                ImagingAnalysisProtocol = imaging,
+                AnalysisRangeSetting = new AnalysisRangeSetting(),
+                PostProcessList = new PostProcessList { new PostProcess { ProcessType = PostProcessType.OutputFeature, IsValid = true, OutputFeatureSettingList = settingList } },
+            };
+            db = FeatureDBObjectTables.Create(folder, imaging, true, new List<GroupFunctionType> { GroupFunctionType.Average });
+            InsertThreeCells();
+            Assert.True(db.InsertData("NucleusObjectData", new Dictionary<string, object> { { "WellID", db.GetWellID(1, 1, 1) }, { "TimePoint", 1 }, { "AreaIndex", 1 }, { "FieldIndex", 1 } }, new Dictionary<string, Array> { { "ObjectNumber", new[] { 1, 2 } }, { "AreaCH1", new[] { 2.0, 4.0 } } }).Result);
+            // The well's statistics, as its last field's step computes them.
+            List<IFeatureDBAction> sta = new List<IFeatureDBAction>(), tracking = new List<IFeatureDBAction>();
+            new ImageAnalyzerProtocolCompiler().CreateDBCalcSTAAction(db, ref sta, ref tracking);
+            var param = new OneFieldAnalysisParameter(1, 1, 1, 1, 1, null, 0, 0, 1, DateTimeOffset.Now) { measurementID = 1 };
+            sta.ForEach(action => action.Execution(new Dictionary<string, object> { { ImageAnalyzerProtocolCompiler.ONEANALYSISPARAM, param } }));
+            string reports = Path.Combine(folder, "Reports");
+
+            new CSVOutputController { FeatureDB = db, MeasurementFolder = "Plate1", MeasurementFolderCSV = "Plate1", SampleContainerNameCSV = "" }
+                .OutputAnalysisData(protocol, WellRangeType.All, reports, "A001");
+
+            var offered = CSVOutputController.GetCSVFileList("Plate1", 1, 1, protocol, false);
+            Assert.Contains("StatsAll", offered);
+            Assert.Contains("TrackingStatsAll", offered);
+            Assert.Equal(offered.OrderBy(name => name), Directory.GetFiles(reports).Select(Path.GetFileNameWithoutExtension).OrderBy(name => name));
+            string[][] Rows(string name) => File.ReadAllLines(Path.Combine(reports, name + ".csv")).Skip(1).Select(line => line.Split(',')).ToArray();
+            Assert.Equal(new[] { "Cell_Stats", "Nucleus_Stats" }, Rows("StatsAll").Select(row => row[3]));
+            Assert.Equal(Rows("Cell_Stats")[0], Rows("StatsAll")[0].Where((value, i) => i != 3).Take(Rows("Cell_Stats")[0].Length));
         }
 
         /// <summary>
