@@ -21,8 +21,12 @@ namespace Welbetor.LS.ICM.IRobotService
         SiLAReturnValue ResponseEvent(int requestID, SiLAReturnValue returnValue, string responseData);
     }
 
+    /// <summary>
+    /// The receiver the instrument's event client calls and the bridge hosts: it takes V2's
+    /// ErrorEvent, which EventSender reaches by casting its proxy to IEventServiceV2.
+    /// </summary>
     [ServiceContract]
-    public interface IEventService : IEventServiceBase
+    public interface IEventService : IEventServiceV2
     {
     }
 

@@ -57,8 +57,8 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
         }
 
         /// <summary>
-        /// Proxy must also implement IEventServiceV2, or the cast throws. The text the controller
-        /// returns by ref is passed to continuationTask.
+        /// IEventService takes IEventServiceV2's ErrorEvent, so its proxy casts. The text the
+        /// controller returns by ref is passed to continuationTask.
         /// </summary>
         public Task<SiLAReturnValue> SendErrorAsync(SiLAReturnValue ret, CancellationToken ct, Action<string> continuationTask)
         {

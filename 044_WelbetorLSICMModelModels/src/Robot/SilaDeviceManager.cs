@@ -977,7 +977,9 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             EventReceiverServiceClient = new ServiceProxyManager<IEventService>()
             {
                 Address = uri,
-                BindingMode = Util.Service.BindingCreator.BindingMode.BasicHttp
+                // The scheme picks the binding: the ExternalController hands its net.pipe host, a scheduler http or net.tcp.
+                BindingMode = uri.StartsWith("net.pipe:") ? Util.Service.BindingCreator.BindingMode.NetNamedPipe
+                    : uri.StartsWith("net.tcp:") ? Util.Service.BindingCreator.BindingMode.Tcp : Util.Service.BindingCreator.BindingMode.BasicHttp
             };
             EventReceiverServiceClient.Connect();
             // The sender must get the proxy before AfterAct, since responses go out through
