@@ -34,9 +34,9 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 // is still updated below.
                 if (ObjectiveLens.RevolverPosition != DeviceMSRevolver.GetPos())
                 {
-                    // Z is sent to bottom stop before turning so the lens is not rotated at the
-                    // focus height.
-                    DeviceZMotor.SetPos(IZMotor_Pos.BottomStop);
+                    // Z is sent to the revolver's turning position before turning so the lens is
+                    // not rotated at the focus height.
+                    DeviceZMotor.SetPos(IZMotor_Pos.ESCAPE_FOR_REVOLVER);
                     DeviceMSRevolver.SetPos(ObjectiveLens.RevolverPosition.Value);
                     if (IsAllowMovingZFirstPos)
                     {

@@ -18,12 +18,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceICM
         /// </summary>
         Dictionary<IZMotor_Pos, int> ZMotorPosDic = new Dictionary<IZMotor_Pos, int>
             {
-                { IZMotor_Pos.LASER_BANK_ETL, 0 },
-                { IZMotor_Pos.Z_DETENT, 1 },
-                { IZMotor_Pos.NONE, 2 },
-                { IZMotor_Pos.MANUAL_UP, 3 },
-                { IZMotor_Pos.MANUAL_DOWN, 4 },
-                { IZMotor_Pos.REFLEX_MIRROR_LASER, 5 },
+                { IZMotor_Pos.ORIGIN, 0 },
+                { IZMotor_Pos.ESCAPE_FOR_REVOLVER, 1 },
+                { IZMotor_Pos.ESCAPE_FOR_SHUTDOWN, 2 },
+                { IZMotor_Pos.REVOLVER_TEACHING_POS, 3 },
+                { IZMotor_Pos.ESCAPE_FOR_STMOVE, 4 },
+                { IZMotor_Pos.FIRST, 5 },
             };
 
         /// <summary>

@@ -12,8 +12,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         ESCAPE_FOR_STMOVE,
         FIRST,
         INCUBATOR_WARMING,
-        // Positions named by the device classes of each unit (CV1k, CQV, ICM); the CQV and ICM Z
-        // motors map them to their own position numbers.
+        // Positions named by the device classes of each unit (CV1k, CQV); the CQV Z motor maps them
+        // to its own position numbers (the ICM's takes the positions above, its codes 0-5).
         FOCAL,
         SAMPLE_LOADER_CHANGE,
         HOME,
@@ -27,19 +27,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceInterface
         オープン,
         劣化度取得完了位置,
         Up,
-        LASER_BANK_ETL,
-        Z_DETENT,
-        NONE,
-        MANUAL_UP,
-        MANUAL_DOWN,
-        REFLEX_MIRROR_LASER,
         BOTTOM,
         /// <summary>
         /// Explicit value keeps UNDEFINED apart from every declared position.
         /// </summary>
         UNDEFINED = -1,
         // Positions of their own the action components (001) name.
-        BottomStop = 27,
         Lo = 28,
         Change = 29,
         // Positions the engineering tool (019) names, of their own; no Z motor device maps them yet
