@@ -276,7 +276,7 @@ namespace Welbetor.LS.ICM.Model.Models
             protocol.ObjectLinkSetting = GetDefaultObjectLinkSetting(linkTreeName, linkTreeCaption, protocol.ObjectDetectSettingList.First());
 
             // FeatureSetting
-            protocol.FeatureSetting = GetDefaultFeatureSetting(protocol.ObjectLinkSetting.Name, NodeType.Single);
+            protocol.FeatureSetting = GetDefaultFeatureSetting(protocol.ObjectLinkSetting.Name, NodeType.Link);
 
             return protocol;
         }
@@ -548,7 +548,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // Features are always retargeted to the new tree's root node, so a feature target
             // chosen earlier is dropped.
             AnalysisProtocol.FeatureSetting.TargetNode = linkSetting.Name;
-            AnalysisProtocol.FeatureSetting.TargetNodeType = NodeType.Single;
+            AnalysisProtocol.FeatureSetting.TargetNodeType = NodeType.Link;
             InitializeRegionViewSettingList();
             UpdateObjectLinkSettingEvent();
         }

@@ -306,14 +306,29 @@ namespace Welbetor.LS.ICM.OperationWindowICM.ViewModels
             return then =>
             {
                 deliverer.AddImageIndexForImageWriterRec -= collect;
+                // The analysis reads the written files through the image index, which finds them by
+                // the protocol's wells, channels and Z slices, as a past measurement's index does.
+                var index = measurement.RecordingItems.ImageDatabase.ImageIndex;
+                var imaging = measurement.Protocol.Imaging;
+                index.SetDimensionsRange(imaging.Protocol.EnabledWells.Count, imaging.Protocol.TimelapsSetting.SelectedIteration, imaging.Protocol.ZSetting.Slices,
+                    imaging.Protocol.EnabledChannelsCount, measurement.RecordingItems.ImageFileNameCreator.FolderDividingMethod);
+                index.GetZSlicesCountFromChannelIndexDelegate = imaging.GetChannelsZIndexes;
+                index.GetChannelIndexMaxFromSubItemDelegate = imaging.GetChannelIndexMaxFromSubItem;
+                index.GetWellNumberDelegate = imaging.GetWellNumber;
                 var worker = new AnalysisWorker
                 {
                     AnalysisField = this.AnalysisListMaker.MakeSequenceAnalysisField(false, EAnalysisMode.PastAnalyze),
                     JobsAnalysisOneField = fields,
                     ActCount = Math.Max(fields.Count, 1),
                 };
+                // The analysis result file takes the context's end time and result: completed, or an
+                // unexpected abort when the worker ends on an error.
+                var record = measurement.MeasurementContext;
+                record.AnalysisResult = EMeasurementResult.UnexpectedAbort;
+                worker.Completed += (sender, e) => record.AnalysisResult = EMeasurementResult.Completed;
                 worker.CompletedWork = () =>
                 {
+                    record.AnalysisEndTime = DateTime.Now;
                     this.resultsWriter.SaveFilesOfAnalysisEnd(experimentFolder, measurement, settings, EMeasurementStatus.Recording);
                     then();
                 };

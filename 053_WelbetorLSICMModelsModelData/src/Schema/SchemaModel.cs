@@ -918,8 +918,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         Link,
         Grainset,
         IndependentNode,
-        // The node type of a link tree root (044 analysis protocol).
-        Node,
         // The object node of a single-object link tree (002 AnalysisListMaker).
         Obj,
     }
@@ -1106,9 +1104,6 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <remarks/>
         SUM = Sum,
         ZStackImage, MIPImage = 6, SumImage,
-        ExistZSeries = 8,
-        ForceToZ0 = 9,
-        None = 10,
         SkipUsingScaleBarConfig = 11,
         TargetZ = 12,
     }

@@ -202,11 +202,11 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             = new Dictionary<ZTargetType, Func<ImageStack<YCVImage>, int, bool>>
               {
                   {
-                      ZTargetType.ExistZSeries,
+                      ZTargetType.AllData,
                       (image, count) => image.Where(imageKeyValue => imageKeyValue.Key > 0).Count() == count
                       },
                   {
-                      ZTargetType.ForceToZ0,
+                      ZTargetType.CenterOne,
                       (image, count) => image.Where(imageKeyValue => imageKeyValue.Key > 0).Count() == count
                       },
                   {
@@ -237,7 +237,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             Func<ImageStack<YCVImage>, int, bool> f = checkFuncFromZTarget[ztype];
             int targetCount = ztype == ZTargetType.MIP || ztype == ZTargetType.SUM ? 1 : protocol.ImagingProtocol.ZSetting.Slices;
 
-            if ( ztype == ZTargetType.ExistZSeries )
+            if ( ztype == ZTargetType.AllData )
             {
                 int[] zSeries = protocol.AnalysisProtocol.AnalysisSequenceSetting.ZSeries.ItemValues;
                 if ( zSeries != null )

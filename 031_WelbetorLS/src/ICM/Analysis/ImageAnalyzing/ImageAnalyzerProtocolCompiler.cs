@@ -904,19 +904,19 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
         }
 
         /// <summary>
-        /// Rows combine the correction kind with the z target. Auto and Others rows choose a
-        /// convertor by z target.
+        /// Rows combine the correction kind with the z target. Auto rows (corrected at imaging) and
+        /// None rows (no correction) convert the image as it is, Others rows correct it.
         /// </summary>
         static readonly Dictionary<Tuple<enItemKind, enZTargetType>, string> convertorString = new Dictionary<Tuple<enItemKind, enZTargetType>, string> {
-                { Tuple.Create(enItemKind.Auto, enZTargetType.None),    DetectionMethodName.ConvertYCVImageToIImageData.ToString() },
+                { Tuple.Create(enItemKind.Auto, enZTargetType.AllData), DetectionMethodName.ConvertYCVImageToIImageData.ToString() },
                 { Tuple.Create(enItemKind.Auto, enZTargetType.CenterOne),  DetectionMethodName.ConvertYCVImageToIImageDataCenter.ToString() },
                 { Tuple.Create(enItemKind.Auto, enZTargetType.MIP),     DetectionMethodName.ConvertYCVImageToIImageDataMIP.ToString() },
                 { Tuple.Create(enItemKind.Auto, enZTargetType.Sum),     DetectionMethodName.ConvertYCVImageToIImageDataSum.ToString() },
-                { Tuple.Create(enItemKind.None, enZTargetType.None),    "" },
-                { Tuple.Create(enItemKind.None, enZTargetType.CenterOne),  "" },
-                { Tuple.Create(enItemKind.None, enZTargetType.MIP),     "" },
-                { Tuple.Create(enItemKind.None, enZTargetType.Sum),     "" },
-                { Tuple.Create(enItemKind.Others, enZTargetType.None),    DetectionMethodName.ConvertCorrectedImage.ToString() },
+                { Tuple.Create(enItemKind.None, enZTargetType.AllData), DetectionMethodName.ConvertYCVImageToIImageData.ToString() },
+                { Tuple.Create(enItemKind.None, enZTargetType.CenterOne),  DetectionMethodName.ConvertYCVImageToIImageDataCenter.ToString() },
+                { Tuple.Create(enItemKind.None, enZTargetType.MIP),     DetectionMethodName.ConvertYCVImageToIImageDataMIP.ToString() },
+                { Tuple.Create(enItemKind.None, enZTargetType.Sum),     DetectionMethodName.ConvertYCVImageToIImageDataSum.ToString() },
+                { Tuple.Create(enItemKind.Others, enZTargetType.AllData), DetectionMethodName.ConvertCorrectedImage.ToString() },
                 { Tuple.Create(enItemKind.Others, enZTargetType.CenterOne),  DetectionMethodName.ConvertCorrectedImageCenter.ToString() },
                 { Tuple.Create(enItemKind.Others, enZTargetType.MIP),     DetectionMethodName.ConvertCorrectedImageMIP.ToString() },
                 { Tuple.Create(enItemKind.Others, enZTargetType.Sum),     DetectionMethodName.ConvertCorrectedImageSum.ToString() }

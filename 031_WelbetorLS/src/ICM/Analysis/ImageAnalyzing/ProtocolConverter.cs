@@ -313,6 +313,53 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 											}
 									}
 							}
+					},
+					// The instrument model's (044) default features: each raw optical value is the ICM
+					// intensity method of its statistic, per channel as Intensity. No ICM feature method
+					// computes the detection result, the median or the mode: they give no column.
+					{
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.DetectResult],
+						new FeatureInfoChangeItemList { TwoD = new List<FeatureInfoChangeItem>(), ThreeD = new List<FeatureInfoChangeItem>() }
+					},
+					{
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.RawOpticalValueMin],
+						new FeatureInfoChangeItemList
+							{
+								TwoD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "MinIntensity", Unit = null, Suffix = "" } },
+								ThreeD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "MinIntensity", Unit = null, Suffix = "" } }
+							}
+					},
+					{
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.RawOpticalValueMax],
+						new FeatureInfoChangeItemList
+							{
+								TwoD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "MaxIntensity", Unit = null, Suffix = "" } },
+								ThreeD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "MaxIntensity", Unit = null, Suffix = "" } }
+							}
+					},
+					{
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.RawOpticalValueMean],
+						new FeatureInfoChangeItemList
+							{
+								TwoD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "MeanIntensity", Unit = null, Suffix = "" } },
+								ThreeD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "MeanIntensity", Unit = null, Suffix = "" } }
+							}
+					},
+					{
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.RawOpticalValueStdDev],
+						new FeatureInfoChangeItemList
+							{
+								TwoD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "SdvIntensity", Unit = null, Suffix = "" } },
+								ThreeD = new List<FeatureInfoChangeItem> { new FeatureInfoChangeItem { FeatureType = "SdvIntensity", Unit = null, Suffix = "" } }
+							}
+					},
+					{
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.RawOpticalValueMedian],
+						new FeatureInfoChangeItemList { TwoD = new List<FeatureInfoChangeItem>(), ThreeD = new List<FeatureInfoChangeItem>() }
+					},
+					{
+						ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.RawOpticalValueMode],
+						new FeatureInfoChangeItemList { TwoD = new List<FeatureInfoChangeItem>(), ThreeD = new List<FeatureInfoChangeItem>() }
 					}
 				};
 
@@ -1184,7 +1231,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 
 			// 輝度の対象となるチャンネルの個数分の特徴量をListに追加する
 			if (featureInfo.FeatureType ==
-				ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.Intensity])
+				ISCASProto.FeatureValueType.TypeDic[ISCASProto.FeatureValueType.TypeEnum.Intensity]
+				|| featureInfo.FeatureType.StartsWith("RawOpticalValue"))
 			{
 				if (featureInfo.TargetChannel == null)
 				{
