@@ -52,7 +52,10 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
 
             var equipmentProvider = new EquipmentProvider()
             {
-                Config = EquipmentProvider.LoadEquipmentConfigurationFromMeasurementData(inDir)
+                Config = EquipmentProvider.LoadEquipmentConfigurationFromMeasurementData(inDir),
+                // The lens calibration the instrument saves with each measurement, read as the
+                // provider's full load reads its own (a default list where the file is missing).
+                ObjectiveLensCalibrationList = ICMSchemaUtil.ReadAndCreateDefaultFile<ObjectiveLensCalibrationList>(Path.Combine(inDir, "Calibration", ObjectiveLensCalibrationList.File_Name), false)
             };
             CopyImages(model, equipmentProvider.Config.ProductInformation.Model);
             var setting = new SettingProvider()
@@ -64,11 +67,17 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
             MeasurementProtocol protocol = MeasurementProtocol.Load(Path.Combine(inDir, "MeasurementProtocol.xml"), (mesPro) => ProtocolUpdater.Execution(mesPro));
             ImagingResult imagingResult = ImagingResult.Load(Path.Combine(inDir, ImagingResult.File_Name));
 
-            // The result makers read the equipment and the settings through the app model, as in
-            // the instrument program.
-            new AppModel() { EquipmentProvider = equipmentProvider, SettingProvider = setting };
+            // The result makers read the equipment, the settings and the current protocol through
+            // the app model, as in the instrument program: the measurement is its experiment's
+            // current measurement, in the experiment folder that holds the measurement folder.
+            var appModel = new AppModel() { EquipmentProvider = equipmentProvider, SettingProvider = setting };
+            appModel.CreateDefaultExperiment(Path.GetDirectoryName(Path.GetFullPath(inDir).TrimEnd(Path.DirectorySeparatorChar)));
+            // The tiles' descriptions, encoded as the instrument program encodes its images' (LoaderICM).
+            var omeImageDescriptionMaker = new OMEImageDescriptionMaker(appModel.Experiment, appModel.MeasurementContextViewModel, setting.System, setting.System.OMEOptions.WritesOMEXMLToEachImageTag270);
+            ImageDatabase.EncodeImageDescriptionOriginalDeligate = omeImageDescriptionMaker.GenImageDescriptionXMLForEachImage;
+            ImageDatabase.EncodeImageDescriptionDeligate = omeImageDescriptionMaker.GenOMEDescriptionForEachImage;
 
-            var measurement = new Measurement();
+            var measurement = appModel.Experiment.CurrentMeasurement;
             measurement.RecordingItems.ImageDatabase = new ImageDatabase(inDir, equipmentProvider.Config.ProductInformation.Model);
             measurement.Protocol.SetProtocol(protocol, equipmentProvider.Config, imagingResult);
             // The holder and container saved with the measurement (MeasurementResultsWriter) give
@@ -169,7 +178,9 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
                             {
                                 momentX = new List<int>();
                                 momentY = new List<int>();
-                                if (model.IsStitch)
+                                // TileMaker keeps each shift within the overlap, so with none there
+                                // is nothing to measure (its strips would be 0 pixels wide).
+                                if (model.IsStitch && para > 0)
                                 {
                                     int targetCh = model.TargetCh ?? ip.EnabledChannels.First().Number;
                                     tileMaker.CalcMontageImage(sources(targetCh, model.TargetImage == null ? z : 0), null, col, row, a + 1, 0, para, momentX, momentY);

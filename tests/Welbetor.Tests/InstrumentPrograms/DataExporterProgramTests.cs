@@ -3,7 +3,9 @@ using System.IO;
 using System.Xml.Linq;
 using Welbetor.LS.ICM.CQ1DataExporter;
 using Welbetor.LS.ICM.ImageLib.Images;
+using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
+using Welbetor.LS.ICM.Util;
 using Xunit;
 
 namespace Welbetor.Tests
@@ -109,6 +111,51 @@ namespace Welbetor.Tests
             }
             finally
             {
+                Directory.Delete(dir, true);
+            }
+        }
+        /// <summary>
+        /// The export hands the OME writer what the instrument program hands it when it writes the
+        /// same files: the lens calibration saved with the measurement, an experiment whose current
+        /// measurement is the one exported (the OME channels read its protocol), and the image
+        /// writer's description encoders (the tiles). Under Mono a protocol with channels does not
+        /// load (their colours are WPF's) and the images' descriptions are WPF's, so the measurement
+        /// here is the instrument's start files without images or channels, and the export ends
+        /// with 2 where the protocol provider takes its first channel.
+        /// </summary>
+        [Fact]
+        public void Export_GivesTheOmeWriterTheMeasurementsLensCalibrationAndExperiment()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "exp-" + Guid.NewGuid().ToString("N"));
+            var inDir = Path.Combine(dir, "M1");
+            var company = FolderUtil.Company;
+            FolderUtil.Company = Path.Combine(dir, "settings");
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(inDir, "Calibration"));
+                new MeasurementProtocol
+                {
+                    ImagingProtocol = new ImagingProtocol { ChannelList = new ChannelList(), PinholeDiskSetting = new PinholeDiskSetting() },
+                    MeasurementTarget = new MeasurementTarget { AttachmentPath = new PathData { Value = "Attachment.xml" }, ContainerPath = new PathData { Value = "Container.xml" } },
+                }.Save(Path.Combine(inDir, "MeasurementProtocol.xml"), false);
+                // The imaging result the instrument program's result writer saved.
+                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(DataExporterProgramTests).Assembly.Location), "MetaData", "ImagingResult.xml"), Path.Combine(inDir, "ImagingResult.xml"));
+                EquipmentConfiguration.GenDefaultICM().Save(Path.Combine(inDir, "EquipmentConfiguration.xml"));
+                var calibration = ObjectiveLensCalibrationList.GenDefault();
+                calibration.UpdateMagnificationRatio("000001", "PLAPON2X", 1.02m);
+                calibration.Save(Path.Combine(inDir, "Calibration", ObjectiveLensCalibrationList.File_Name));
+
+                Assert.Equal(2, Run(out var console, "/INDIR", inDir, "/OUTDIR", Path.Combine(dir, "out")));
+
+                var app = AppModel.CurrentInstance;
+                Assert.Equal(1.02m, app.EquipmentProvider.ObjectiveLensCalibrationList.GetMagnificationRatio("000001", "PLAPON2X").Coefficient);
+                Assert.Equal(inDir, app.Experiment.CurrentMeasurement.RecordingItems.ImageDatabase.SourceFolder);
+                Assert.NotNull(ImageDatabase.EncodeImageDescriptionOriginalDeligate);
+                Assert.NotNull(ImageDatabase.EncodeImageDescriptionDeligate);
+            }
+            finally
+            {
+                FolderUtil.Company = company;
                 Directory.Delete(dir, true);
             }
         }
