@@ -412,10 +412,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 this.OnPropertyChanged("AfResults");
                 return;
             };
-            // Unlike OnPropertyChanged, this has no null check. The AttachmentType,
-            // AdditionalAttachmentType and MSRevolverPos setters therefore need the dispatcher
-            // set, or they throw after the value has already been written to Source.
-            BindingWindowsDispatcher.Invoke(a);
+            // As with the AF results it clears, a port with no editor window (no dispatcher) has
+            // none to clear, and the AttachmentType, AdditionalAttachmentType and MSRevolverPos
+            // writes are still answered.
+            BindingWindowsDispatcher?.Invoke(a);
         }
         public decimal Co2Concentration_pct
         {
