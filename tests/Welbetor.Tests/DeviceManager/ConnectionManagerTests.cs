@@ -112,6 +112,21 @@ namespace Welbetor.Tests
         }
 
         /// <summary>
+        /// A lens change (ActionItemMSRevolver) sends the ICM's Z motor to the revolver's turning
+        /// position and then to the first observation position, its board's preset codes 1 and 5.
+        /// </summary>
+        [Fact]
+        public void IcmZMotorTakesTheLensChangesPositions()
+        {
+            var mgr = Assert.IsType<DeviceICMManager>(ConnectAsTheWindow());
+
+            mgr.DeviceZMotor.SetPos(IZMotor_Pos.ESCAPE_FOR_REVOLVER);
+            Assert.Equal(IZMotor_Pos.ESCAPE_FOR_REVOLVER, mgr.DeviceZMotor.GetPos());
+            mgr.DeviceZMotor.SetPos(IZMotor_Pos.FIRST);
+            Assert.Equal(IZMotor_Pos.FIRST, mgr.DeviceZMotor.GetPos());
+        }
+
+        /// <summary>
         /// The autofocus step reads its peaks (position, intensity) from the CQ's emulator, which
         /// has no editor window here.
         /// </summary>
