@@ -138,17 +138,22 @@ namespace Welbetor.LS.ICM.CQ1DataExporter
         /// Joins the fields of each area into one image per well, area, time point, Z and channel
         /// (TileMaker; the loader crops each field through its Stitcher). /TILE lays the fields
         /// side by side; /STITCH first measures the shift of each field on the target channel
-        /// with an overlap of OverlapPixel pixels (0 when not given) and places every channel by
-        /// those shifts: measured on each slice, or, with the third /STITCH value, once per time
-        /// point on the target channel's MIP or SUM. The images go to Tile or Stitch under
-        /// /OUTDIR, named like the fields with the area number in place of the field number.
+        /// with an overlap of OverlapPixel pixels (0 when not given or the fields carry no border)
+        /// and places every channel by those shifts: measured on each slice, or, with the third
+        /// /STITCH value, once per time point on the target channel's MIP or SUM. The images go to
+        /// Tile or Stitch under /OUTDIR, named like the fields with the area number in place of
+        /// the field number.
         /// </summary>
         private static void ExportTiles(DataExporterArgumentModel model, ImagingProtocol ip, ImagingResult imagingResult)
         {
             var tileMaker = new TileMaker();
             var compressOption = imagingResult.ImageDataInfo.ImageCompressParameter.GetTiffCompressOption();
             var dividing = imagingResult.ImageDataInfo.FolderDividingMethod;
-            int para = model.IsStitch ? (model.OverlapPixel ?? 0) : 0;
+            // TileMaker shifts each field within the 2*overlap border that the loader widens its
+            // ROI by. Fields saved without a ROI (a camera whose sensor is its effective area) load
+            // with no border, so there is no overlap to shift them within.
+            bool hasBorder = YCVImageLoader.GetImageDescription(Directory.GetFiles(Path.Combine(model.InputFolder, ImageUtility.ImageFolderName), "*.tif", SearchOption.AllDirectories).First()).IsRoiEnabled;
+            int para = model.IsStitch && hasBorder ? (model.OverlapPixel ?? 0) : 0;
             string destFolder = Path.Combine(model.OutputFolder, model.IsStitch ? "Stitch" : "Tile");
             Directory.CreateDirectory(destFolder);
             int lastTimePoint = imagingResult.ImageDataInfo.LastTimePoint;
