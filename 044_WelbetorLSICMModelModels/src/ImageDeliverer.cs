@@ -331,6 +331,8 @@ namespace Welbetor.LS.ICM.Model.Models
             }
             this.ExitImageWriter();
             this.imageWriter.StartImageWriterThread(database, isRec);
+            // The writer's workers run in parallel: its image index is opened before any image is queued.
+            this.imageWriter.WaitTaskCompletion();
             this.imageWriter.AddImageIndexEvent += this.OnAddImageIndex;
             this.imageWriter.RollbackImageIndexEvent += this.OnRollbackImageIndex;
             this.writerDatabase = database;

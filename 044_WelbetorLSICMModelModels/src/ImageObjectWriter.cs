@@ -196,8 +196,8 @@ namespace Welbetor.LS.ICM.Model.Models
         }
 
         /// <summary>
-        /// Opening the database is queued as the first task, so it runs before any image is
-        /// indexed.
+        /// Opening the database is queued as the first task; the workers run in parallel, so the
+        /// deliverer waits for it before it queues any image.
         /// </summary>
         private void PreProcess()
         {
