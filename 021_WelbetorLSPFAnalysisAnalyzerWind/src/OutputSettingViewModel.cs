@@ -754,17 +754,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private bool GetHasExperimentInfoFromReport()
         {
-            var feaDB = this.WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB;
-            // SingleOrDefault throws if more than one table is of type Experiment. With none, the
-            // result is false.
-            var table = feaDB.GetTableInfo().SingleOrDefault(item => { return item.OriginalType == EOriginalTableType.ReagentInfo; });
-            if (table == null)
-            {
-                return false;
-            }
-
-            // An Experiment table with no rows counts as having no experiment info.
-            return feaDB.GetRowCount(table.Name) > 0;
+            return Controller.CSVOutputController.HasExperimentInfo(this.WindowItemProvider.ViewMeasurement.AnalysisData.FeatureDB);
         }
 
         public OutputFeatureSettingList GetOutputSetting()

@@ -53,6 +53,23 @@ namespace Welbetor.LS.PFAnalysis.Controller
         #region ファイルリスト
 
         /// <summary>
+        /// Whether the feature DB holds experiment information (the Dose files are offered only then).
+        /// </summary>
+        public static bool HasExperimentInfo(FeatureDB featureDB)
+        {
+            // SingleOrDefault throws if more than one table is of type Experiment. With none, the
+            // result is false.
+            var table = featureDB.GetTableInfo().SingleOrDefault(item => { return item.OriginalType == EOriginalTableType.ReagentInfo; });
+            if (table == null)
+            {
+                return false;
+            }
+
+            // An Experiment table with no rows counts as having no experiment info.
+            return featureDB.GetRowCount(table.Name) > 0;
+        }
+
+        /// <summary>
         /// 出力されるファイルのリストを返す
         /// </summary>
         public static List<string> GetCSVFileList(string measurementFolder, int minT, int maxT, AnalysisProtocol protocol, bool hasExperimentFile)
@@ -110,7 +127,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var tableNames = new HashSet<string>(tableInfos.Select(item => item.Name));
             int minT = MeasurementBlock != null ? MeasurementBlock.TMin : 1;
             int maxT = MeasurementBlock != null ? MeasurementBlock.TMax : 1;
-            bool hasExperimentInfo = tableInfos.Any(item => item.OriginalType == EOriginalTableType.ReagentInfo && FeatureDB.GetRowCount(item.Name) > 0);
+            bool hasExperimentInfo = HasExperimentInfo(FeatureDB);
             var offered = new HashSet<string>(GetCSVFileList(folder, minT, maxT, protocol, hasExperimentInfo));
 
             var wells = GetWellInfoList(protocol, wellRangeType);
