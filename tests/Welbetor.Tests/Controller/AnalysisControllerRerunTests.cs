@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PFAnalysis.Controller;
+using Welbetor.LS.PFAnalysis.DBManager;
 using Welbetor.LS.PFAnalysis.Model;
 using Xunit;
 
@@ -39,6 +40,27 @@ namespace Welbetor.Tests
                 .Invoke(new AnalysisController(), new object[] { protocol, folder });
 
             Assert.NotNull(optional);
+        }
+
+        [Fact]
+        public void RerunCopiesAnEarlierFeatureDBThatTheViewerWroteAndRead_WithItsTables()
+        {
+            // The viewer's DB of the earlier analysis, written (its gates) and read (its charts)
+            // before the re-run closes it.
+            using (var viewed = FeatureDBObjectTables.Create(folder, new ImagingAnalysisProtocol()))
+            {
+                viewed.GetTableInfo();
+            }
+
+            // The WAL-mode DB's data reach Feature.fdb when its connections close; the re-run
+            // copies that file alone (AnalysisFolderManager.CreateFeatureDB).
+            var rerunFolder = Path.Combine(folder, "rerun");
+            Directory.CreateDirectory(rerunFolder);
+            File.Copy(Path.Combine(folder, "Feature.fdb"), Path.Combine(rerunFolder, "Feature.fdb"));
+            using (var copied = FeatureDB.Open(Path.Combine(rerunFolder, "Feature.fdb")))
+            {
+                Assert.NotEmpty(copied.GetTableInfo());
+            }
         }
     }
 }

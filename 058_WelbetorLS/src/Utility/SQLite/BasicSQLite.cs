@@ -225,8 +225,10 @@ namespace Welbetor.LS.Utility.SQLite
         /// </remarks>
         public DbDataReader ExecuteReader(string sql)
         {
-            SQLiteCommand command = new SQLiteCommand(sql, sqlConnectionTransaction);
-            return command.ExecuteReader();
+            using (SQLiteCommand command = new SQLiteCommand(sql, sqlConnectionTransaction))
+            {
+                return command.ExecuteReader();
+            }
         }
 
         /// <summary>
