@@ -182,9 +182,12 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                             {
                                 ret = ActionComposite.ExecAction(i, item);
                             }
-                            // No bound check here: after the last listed slice, the next lookup
-                            // reads past the array end.
-                            numOfEachCh[arrayIndex]++;
+                            // The counter stops at the last entry, so later slices compare against
+                            // the final listed slice number.
+                            if (numOfEachCh[arrayIndex] < expressedSequence[arrayIndex].Length-1)
+                            {
+                                numOfEachCh[arrayIndex]++;
+                            }
                         }//設定スライス番号でなく、かつフォーカス回数が１回全て取得しているならば、取得動作させる
                         else if (expressedSequence.Count() < 2)
                         {
@@ -221,7 +224,9 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
               
             }
-            return ret;
+            // An index at which no channel runs (a plane that only another slice mode lists) is
+            // done, so ExecAction does not run it again.
+            return ret.Result == EResult.Unadministered ? ExecResult.OK : ret;
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Welbetor.LS.ICM.ActionList.ActionComponents;
+using Welbetor.LS.ICM.Model.Models;
+using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Xunit;
 
 namespace Welbetor.Tests
@@ -91,6 +93,54 @@ namespace Welbetor.Tests
             Assert.Equal(EResult.OK, comp.Exec().Result);
             Assert.Equal(3, cursor.Z_Count);
             Assert.Equal(new[] { "z0", "z1", "z1", "z2" }, calls);
+        }
+
+        /// <summary>
+        /// Channel-first order, a DPC channel beside a channel that takes N slices: the DPC planes
+        /// make the Z loop longer than the slices, and the N-slice channel still runs once per
+        /// listed slice without reading past its list.
+        /// </summary>
+        [Fact]
+        public void ZSupressForChFirstThenZ_NSliceChannelBesideDpcPlanes_RunsEachListedSliceOnce()
+        {
+            var calls = new List<string>();
+            var dpc = new Channel
+            {
+                Number = 1, Method = MethodType.CEBrightField, ZParameter = new ZParameter(),
+                DPCParameter = new DPCParameter { DPCMode = DPCModeType.Simple, DeltaZ = 0.5m },
+            };
+            var nSlices = new Channel
+            {
+                Number = 2, Method = MethodType.EpiFluorescence,
+                ZParameter = new ZParameter { ZStackMode = EChannelZStackMode.NSlices, ZSliceNumber = 2 },
+            };
+            var channels = new List<Channel> { dpc, nSlices };
+            var cursor = new FootPrintCursor { CurrentChannel = dpc, CurrentChannels = channels };
+            cursor.ZMovementMatrix = new ZMovementMatrix(cursor)
+            {
+                Channels = channels, ZSetting = new ZSetting { Range = 2, Slices = 2 }, PriorityMode = EPriorityMode.ChannelPriority,
+            };
+            cursor.ZMovementMatrix.UpdatePositions();
+            var chFirst = new ActionCompositeZSupressForChFirstThenZ
+            {
+                EnabledChannels = channels, FootPrintCursor = cursor, NumberOfSlices = 2,
+                AcqSetting = new AcquisitionSetting
+                {
+                    AcquisitionList = new AcquisitionList
+                    {
+                        new AcquisitionItem { CurrentNumber = 1, ChannelNumberList = new List<int> { 1 } },
+                        new AcquisitionItem { CurrentNumber = 2, ChannelNumberList = new List<int> { 2 } },
+                    },
+                },
+            };
+            chFirst.Add(new ScriptedItem("c", calls));
+            var loop = new ActionCompositeZSupressBasic { FootPrintCursor = cursor, IndexCount = 2 };
+            loop.Add(chFirst);
+
+            loop.Exec();
+
+            Assert.Equal(2, calls.FindAll(c => c == "c1").Count);
+            Assert.Equal(4, calls.FindAll(c => c == "c0").Count);
         }
     }
 }
