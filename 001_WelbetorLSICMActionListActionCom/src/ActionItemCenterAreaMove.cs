@@ -146,8 +146,8 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
             CenterFieldAFSF();
 
-            // Errors inside CenterFieldAFSF are logged and swallowed, so the base Exec still runs
-            // after a failure.
+            // Errors inside CenterFieldAFSF are logged and passed on to the caller, so the base Exec
+            // runs only after success.
             return base.Exec();
         }
 
@@ -262,9 +262,9 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                         Information = resAndInfo,
                         InnerException = e
                     });
-                // Nothing is rethrown, so the stage model and cursor may be left partly updated
-                // after a failure.
-                return;
+                // The error is passed on after logging, so the caller does not continue with a
+                // partly updated stage model and cursor.
+                throw;
             }
         }
     }
