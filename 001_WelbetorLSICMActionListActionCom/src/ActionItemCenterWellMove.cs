@@ -77,6 +77,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 int x_pulse = FieldStageWrap.GetStageX_pulse(field);
                 int y_pulse = FieldStageWrap.GetStageY_pulse(field);
 
+                // The move is issued before the stage model is updated, so if SetMove throws, the
+                // model still holds the previous position.
+                DeviceStage.SetMove(0,
+                    FieldStageWrap.GetStageX_pulse(field), FieldStageWrap.GetStageY_pulse(field));
                 // Current positions are copied into the Old values before being overwritten, so
                 // the previous position survives the move.
                 StageModel.OldX_Pulse = StageModel.CurrentX_Pulse;
@@ -84,23 +88,19 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 StageModel.CurrentX_Pulse = x_pulse;
                 StageModel.CurrentY_Pulse = y_pulse;
                 StageModel.CurrentField = field;
-                // The stage model is updated before the move is issued, so if SetMove throws, the
-                // model already holds the new position.
-                DeviceStage.SetMove(0,
-                    FieldStageWrap.GetStageX_pulse(field), FieldStageWrap.GetStageY_pulse(field));
                 // Autofocus positions stored for this field are dropped once the stage has been
                 // sent to it.
                 StageModel.RemoveFieldsAfPosition(field);
             }
             catch (Exception ex)
             {
-                // Failures are only logged; Exec still returns the base result, so the sequence
-                // carries on.
+                // Failures are logged and passed on, so Exec does not return a normal result.
                 Provider.Current.WriteLog(new HandledException
                 {
                     Information = "Error WellCenter Move.",
                     InnerException = ex
                 });
+                throw;
             }
         }
         #endregion
