@@ -476,13 +476,20 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
             if (launcher.TryLaunchWithNoWindow(pythonSetting.PythonExe, arguments))
             {
                 // This polls until the process exits, with no timeout, so a hung script blocks the
-                // sequence. The exit code is not checked.
+                // sequence. A non-zero exit code aborts the sequence.
                 do
                 {
                     launcher.Process.WaitForExit(100);
                 } while (!launcher.Process.HasExited);
 
+                var exitCode = launcher.Process.ExitCode;
                 launcher.DisposeProcess();
+                if (exitCode != 0)
+                {
+                    var scriptEx = new InvalidOperationException($"Prediction script exited with code {exitCode}.");
+                    var execResultAbortSequence = new ExecResult() { Result = EResult.AbortSequence, OccurredException = scriptEx };
+                    throw new SequenceAbortException(scriptEx.Message, execResultAbortSequence.OccurredException);
+                }
                 return;
             }
             else
