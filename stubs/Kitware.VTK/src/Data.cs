@@ -163,6 +163,15 @@ namespace Kitware.VTK
 
         public vtkPointData GetPointData() => _pointData;
 
+        /// <summary>Takes the other image's shape and shares its scalars, as VTK's shallow copy does.</summary>
+        public void ShallowCopy(vtkDataObject src)
+        {
+            var image = (vtkImageData)src;
+            SetDimensions(image.Dimensions[0], image.Dimensions[1], image.Dimensions[2]);
+            SetSpacing(image.Spacing[0], image.Spacing[1], image.Spacing[2]);
+            _pointData.Scalars = image._pointData.Scalars;
+        }
+
         public IntPtr GetScalarPointer() => _pointData.Scalars?.Data ?? IntPtr.Zero;
 
         public int GetNumberOfScalarComponents() => _pointData.Scalars?.NumberOfComponents ?? 1;

@@ -66,7 +66,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
             //vertical flip
             imageFlip.SetFilteredAxis(1);
             imageFlip.Update();
-            return imageFlip.GetOutput();
+            vtkImageData output = vtkImageData.New();
+            output.ShallowCopy(imageFlip.GetOutput());
+            imageFlip.Dispose();
+            return output;
         }
 
         private static unsafe BitmapFrame BitmapFrameFromVtkImageData2(vtkImageData imagedata)
@@ -92,7 +95,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
             }
 
             // The stride is w * 4 because each Bgra32 pixel is four bytes.
-            return BitmapFrame.Create(BitmapSource.Create(w, h, 96, 96, System.Windows.Media.PixelFormats.Bgra32, VOCColorUtil.GetBitmapPalette(), colors, w * 4));
+            BitmapFrame frame = BitmapFrame.Create(BitmapSource.Create(w, h, 96, 96, System.Windows.Media.PixelFormats.Bgra32, VOCColorUtil.GetBitmapPalette(), colors, w * 4));
+            flippedImageData.Dispose();
+            return frame;
         }
 
         /// <summary>
