@@ -80,6 +80,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
             _speed = option.Speed;
             // The speed must be a key in the map, otherwise the lookup throws.
             _timer.Interval = TimeSpan.FromMilliseconds(_speedAndElapseTimeMap[_speed]);
+            _timer.Tick -= OnTimerElapsed;
             _timer.Tick += OnTimerElapsed;
             _timer.Start();
         }
@@ -136,7 +137,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
 
         private void Cleanup()
         {
-            _timer = null;
+            _timer.Stop();
+            _timer = new DispatcherTimer();
             _targetControl = null;
         }
 
@@ -265,8 +267,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
                 _vtkMovieMaker.AutoPlayFillCameraProperties(_targetControl);
                 _timer.Interval = TimeSpan.FromMilliseconds(_speedAndElapseTimeMap2[_speed]);
                 _autoRotationAngle = angle;
-                // Each call adds another Tick handler; repeated starts without removing it make
-                // one tick run several handlers.
+                // The handler is detached before it is added, so repeated starts keep a single
+                // handler per tick.
+                _timer.Tick -= OnTimerElapsedForAutoPlay;
                 _timer.Tick += OnTimerElapsedForAutoPlay;
                 _timer.Start();
                 _isAutoPlayRunning = true;
@@ -308,6 +311,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
                 }
                 _timer.Interval = TimeSpan.FromMilliseconds(_speedAndElapseTimeMap2[_speed]);
                 _isAutoPlayRunning = true;
+                _timer.Tick -= OnTimerElapsedOnSpeedChange;
                 _timer.Tick += OnTimerElapsedOnSpeedChange;
                 _timer.Start();
             }
