@@ -100,7 +100,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void FillAppendFilter(VTKVolumeData volumeData)
         {
-            // Any failure is swallowed, leaving the previous image data and mapper input in place.
+            // Any failure is passed on to the caller.
             try
             {
                 _mapper.SetBlendModeToComposite();
@@ -158,6 +158,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -108,6 +108,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -118,6 +118,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

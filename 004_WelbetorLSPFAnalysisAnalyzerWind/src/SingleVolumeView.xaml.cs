@@ -179,7 +179,16 @@ new PropertyMetadata(CompareViewType.None));
         private void ShowVolume(VolumesData list)
         {
             IVolumeCreator volumeCreator = GetVolumeCreatorProxy(list);
-            ShowVolumeImp(list, volumeCreator);
+            try
+            {
+                ShowVolumeImp(list, volumeCreator);
+            }
+            catch
+            {
+                // A volume that fails to build still closes the wait window.
+                CloseWaitWindow();
+                throw;
+            }
 
             CloseWaitWindow();
         }
@@ -1154,7 +1163,15 @@ typeof(bool), typeof(SingleVolumeView), (new FrameworkPropertyMetadata(false,
             var creator = volumeCreator != null ? volumeCreator : HighlightVolumeFactory.Instance.GetCreator(GetVolumeConfigObject());
             if (list.Any(v => v != null && v.IsUpdate && v.NumberOfZSlices >= 2))
             {
-                creator.Update(list);
+                try
+                {
+                    creator.Update(list);
+                }
+                catch
+                {
+                    CloseWaitWindow();
+                    throw;
+                }
                 UpdateRenderer();
                 CloseWaitWindow();
             }
@@ -1165,7 +1182,15 @@ typeof(bool), typeof(SingleVolumeView), (new FrameworkPropertyMetadata(false,
                     vtkVolume volume = null;
                     if (list.Any(v => v != null))
                     {
-                        volume = creator.Create(list);
+                        try
+                        {
+                            volume = creator.Create(list);
+                        }
+                        catch
+                        {
+                            CloseWaitWindow();
+                            throw;
+                        }
                     }
                     _ssWinFromHost.Visibility = Visibility.Visible;
                     AddVolumeToRenderer(volume, list);
