@@ -280,9 +280,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             fileNameMessageBox.Text = string.Empty;
-            // This also enables Start during a recording, because this handler does not check
-            // whether recording is in progress.
-            StartMovie.IsEnabled = true;
+            // Start stays disabled while a recording is in progress, which Stop being enabled
+            // indicates.
+            StartMovie.IsEnabled = !StopMovie.IsEnabled;
         }
 
         /// <summary>
