@@ -18,7 +18,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             set
             {
                 requestToStopMovie = value;
-                RaisePropertyChanged("requestToStopMovie");
+                RaisePropertyChanged("RequestToStopMovie");
             }
         }
 
