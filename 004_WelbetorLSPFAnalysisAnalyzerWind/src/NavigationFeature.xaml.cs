@@ -34,7 +34,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                    new PropertyMetadata(0.5f));
 
         /// <summary>
-        /// The colour channels are passed to VTK as raw 0-255 byte values, not as fractions.
+        /// The colour channels are passed to VTK as fractions of 255, not as raw byte values.
         /// </summary>
         public static readonly DependencyProperty NavigationRectColorProperty =
               DependencyProperty.Register(
@@ -179,7 +179,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var borderRepresentation = _borderWidget?.GetBorderRepresentation();
             if (borderRepresentation != null)
             {
-                borderRepresentation.SetBorderColor(NavigationRectColor.R, NavigationRectColor.G, NavigationRectColor.B);
+                borderRepresentation.SetBorderColor(NavigationRectColor.R / 255.0, NavigationRectColor.G / 255.0, NavigationRectColor.B / 255.0);
                 borderRepresentation.Modified();
                 _smallRenderWindowControl.RenderWindow?.Render();
             }
@@ -252,7 +252,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // The rectangle is driven only by the main camera, so user resizing and selection are
             // switched off.
             _borderWidget.ResizableOff();
-            borderRep.SetBorderColor(NavigationRectColor.R, NavigationRectColor.G, NavigationRectColor.B);
+            borderRep.SetBorderColor(NavigationRectColor.R / 255.0, NavigationRectColor.G / 255.0, NavigationRectColor.B / 255.0);
             borderRep.SetBorderThickness(NavRectBorderThickness);
             // Without a minimum of 1x1 the representation may clamp very small rectangles when the
             // main view is zoomed far in.
@@ -341,9 +341,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 _smallRenderWindowControl.RenderWindow.Render();
             }
 
-            // In pan or rotate state the style's OnMouseMove runs twice per event, once inside the
-            // branch and once here.
-            _outRendererInteractorStyle.OnMouseMove();
+            // In pan or rotate state the style's OnMouseMove already ran inside the branch, so it
+            // runs here only in other states.
+            int state = _outRendererInteractorStyle.GetState();
+            if (state != 1 && state != 2)
+            {
+                _outRendererInteractorStyle.OnMouseMove();
+            }
         }
 
         private void OnPanMovement(vtkRenderer renderer_big)
