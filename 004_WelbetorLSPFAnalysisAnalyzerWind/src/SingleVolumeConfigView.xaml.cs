@@ -229,15 +229,19 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                 if (_regionViewSettingControl.ViewModel.SelectedTarget.ViewMode == RegionViewModeType.Gate)
                                 {
                                     var gateSettingViewModel = _regionViewSettingControl.ViewModel.SelectedTarget.GateViewSettingList.FirstOrDefault();
-                                    // Throws if the gate list is empty in gate mode.
-                                    if (!gateSettingViewModel.IsVisible)
+                                    // The gate list may be empty in gate mode.
+                                    if (gateSettingViewModel != null && !gateSettingViewModel.IsVisible)
                                     {
                                         gateSettingViewModel.IsVisible = true;
                                     }
                                 }
                                 // The list is non-null here, but an empty one passes All and
                                 // FirstOrDefault then returns null.
-                                _regionViewSettingControl.ViewModel.SelectedTarget.RegionViewSettingList.FirstOrDefault().IsVisible = true;
+                                var regionSettingViewModel = _regionViewSettingControl.ViewModel.SelectedTarget.RegionViewSettingList.FirstOrDefault();
+                                if (regionSettingViewModel != null)
+                                {
+                                    regionSettingViewModel.IsVisible = true;
+                                }
                             }
                         }
                     }
