@@ -192,6 +192,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // touch the disposed widget.
                 _widgets.Remove(widget);
                 _textActors.Remove(actor);
+                widget.Off();
+                _renderer.RemoveActor(actor);
                 widget.Dispose();
                 RefreshRenderer();
             };
@@ -650,6 +652,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // The interactor and renderer stay set, so ClearAllTimeStamps still works after
             // detaching.
+            if (_isAlreadySubscribedForMenuClick && _host?.ContextMenu != null)
+            {
+                foreach (var item in _host.ContextMenu.Items)
+                {
+                    ((MenuItem)item).Click -= OnMenuItemClicked;
+                }
+            }
+            _isAlreadySubscribedForMenuClick = false;
             _host = null;
         }
 
