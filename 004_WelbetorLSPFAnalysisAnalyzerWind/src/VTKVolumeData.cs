@@ -81,13 +81,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         /// <summary>
         /// Frees each slice buffer with FreeHGlobal, so the pointers must come from AllocHGlobal. A
-        /// second call would free the same pointers again, because the map is not cleared.
+        /// second call frees nothing, because IsDisposed is checked first.
         /// </summary>
         public void Dispose()
         {
             try
             {
-                if (IsDisposeVolumeData)
+                if (IsDisposeVolumeData && !IsDisposed)
                 {
                     if (ZIndexImageDataMap?.Count > 0)
                     {
