@@ -184,11 +184,11 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
         /// <summary>
         /// The message is info, plus " : " and the exception text when ex is present. The title
-        /// comes from the current static model.
+        /// comes from the current static model, or is empty when no model exists yet.
         /// </summary>
         public static void ShowError(string info, Exception ex)
         {
-            string title = AdministrationToolModel.SoftwareName;
+            string title = AdministrationToolModel != null ? AdministrationToolModel.SoftwareName : string.Empty;
 
             MessageBox.Show(info + (ex != null ? " : " + ex.Message : string.Empty), title);
 
