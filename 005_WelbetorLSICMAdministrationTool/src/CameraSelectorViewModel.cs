@@ -139,7 +139,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             // Falls back to Manual when no listed camera matches, and Manual is added to the list
             // so the selection has an item to show even outside maintenance mode.
             CameraSelectorItemViewModel selectedItem = GetSelectedCameraPortInformation(source);
-            if (selectedItem == CameraSelectorItemViewModel.manual_mode)
+            if (selectedItem == CameraSelectorItemViewModel.manual_mode || isMaintenanceMode)
             {
                 AddManualMode();
             }
