@@ -191,15 +191,17 @@ public void ShowEmissionFilterListEditor()
     {
         selectableEmissionFilterList.EmissionFilterList = viewModel.GetEmissionFilterBaseList();
 
-        foreach (var item in EmissionFilters)
+        // Each assigned name is matched to the edited entry that had it as its previous
+        // name, so a rename carries over to the assignment. All matches are found before any
+        // name changes, since rows can share one catalogue entry.
+        var renames = EmissionFilters.Where(item => item.IsEnable).Select(item => new
         {
-            if (item.IsEnable)
-            {
-                // Each assigned name is matched to the edited entry that had it as its previous
-                // name, so a rename carries over to the assignment.
-                var emissionFilterItem = viewModel.EmissionFilters.Where(editFilter => { return editFilter.Used && editFilter.BeforeName == item.Name; }).SingleOrDefault();
-                item.SelectedItem.Name = emissionFilterItem.Name;
-            }
+            Item = item,
+            EmissionFilterItem = viewModel.EmissionFilters.Where(editFilter => { return editFilter.Used && editFilter.BeforeName == item.Name; }).SingleOrDefault()
+        }).ToList();
+        foreach (var rename in renames)
+        {
+            rename.Item.SelectedItem.Name = rename.EmissionFilterItem.Name;
         }
 
         // The edited assignments are read back and reapplied, so every row rebuilds its choice
