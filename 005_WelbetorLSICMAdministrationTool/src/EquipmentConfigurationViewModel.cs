@@ -231,17 +231,16 @@ namespace Welbetor.LS.ICM.AdministrationTool
             source.SerialCommunication.SerialPort = ComPortSettingViewModel.SelectComPort.Name;
             source.SerialCommunication.Name = ComPortSettingViewModel.SelectComPort.Caption;
 
-            // The loop indexes Config.CameraPortInfos by the view model position, and ports not in
-            // use are left out of that list. The index therefore matches only while the ports in
-            // use come first and have no gaps; otherwise a later port writes into the wrong entry
-            // or past the end.
+            // Ports not in use are left out of Config.CameraPortInfos, so the entry for a port is
+            // found by counting the ports in use before it.
             foreach ((CameraPortInformationViewModel camera, int Index) in CameraPortInfos.Select((CameraPortInformationViewModel camera, int Index) => (camera, Index)))
             {
                 if (camera.IsUse)
                 {
                     // For example, PortNo 2 is stored as "Port2".
-                    source.Config.CameraPortInfos[Index].CameraConnectionInfo.Port = string.Format("Port{0}", camera.PortNo);
-                    source.Config.CameraPortInfos[Index].CameraConnectionInfo.SerialNo = camera.SelectedCameraSerial ?? CameraSerialPlaceHolder;
+                    int usedIndex = CameraPortInfos.Take(Index).Count(c => c.IsUse);
+                    source.Config.CameraPortInfos[usedIndex].CameraConnectionInfo.Port = string.Format("Port{0}", camera.PortNo);
+                    source.Config.CameraPortInfos[usedIndex].CameraConnectionInfo.SerialNo = camera.SelectedCameraSerial ?? CameraSerialPlaceHolder;
                 }
             }
         }
@@ -270,11 +269,11 @@ namespace Welbetor.LS.ICM.AdministrationTool
             var cameraSerials = new List<string>();
 
             bool isEnableDcamIpc = true;
-            // Only the first port's camera type and ini file decide the IPC setting, and both
-            // First() calls throw if there are no ports or no camera entries.
-            string cameraName = CameraPortInfos.First().SelectedCamera;
-            string confFilePath = CameraPortInfos.First().CameraSelectorViewModel.CameraList.First().Camera.CameraParameter.Camera.CamIniFile;
-            if (cameraName == CameraProviderItems.CameraName.OrcaFlash4.ToString())
+            // Only the first port's camera type and ini file decide the IPC setting.
+            var firstPort = CameraPortInfos.FirstOrDefault();
+            string cameraName = firstPort?.SelectedCamera;
+            string confFilePath = firstPort?.CameraSelectorViewModel.CameraList.FirstOrDefault(item => item.Camera?.CameraParameter.Camera.Name.ToString() == cameraName)?.Camera.CameraParameter.Camera.CamIniFile;
+            if (cameraName == CameraProviderItems.CameraName.OrcaFlash4.ToString() && confFilePath != null)
             {
                 var parameterParser = new ParameterParser<OrcaFlash4Parameter>();
                 var parameter = parameterParser.Load(confFilePath);
