@@ -351,8 +351,8 @@ namespace Welbetor.LS.ICM.AdministrationTool
         #region Update ObservableCollection
         void SetSourceProcess()
         {
-                // New collections are assigned without a change notification, so bindings made to
-                // the old collections only pick them up after the "Source" notification.
+                // New collections are assigned with a change notification for each, so bindings
+                // made to the old collections move to the new ones.
                 var shapeInfos = new ObservableCollection<ObjectiveLensShapeViewModel>();
                 if (source.ObjectiveLensShapeInfoList != null)
                 {
@@ -362,22 +362,26 @@ namespace Welbetor.LS.ICM.AdministrationTool
                     }
                 }
                 ObjectiveLensShapeInfos = shapeInfos;
+                RaisePropertyChanged("ObjectiveLensShapeInfos");
 
                 CorrectionCollarPositions = new ObservableCollection<CorrectionCollarPositionViewModelViewModel>();
-                // When the model has no collar list, the mounted flag and channel keep the values
-                // they already had on this view model.
+                RaisePropertyChanged("CorrectionCollarPositions");
+                // When the model has no collar list, the mounted flag is cleared and the channel
+                // keeps the value it already had on this view model.
                 if (source.CorrectionCollarPositionList != null)
                 {
                     //Add isCorrectionCollarMounted & correctionCollarMotorChannelNumber
                     IsCorrectionCollarMounted = source.IsCorrectionCollarMounted;
-                    // Written to the field, not the property, so no change notification is raised
-                    // here.
-                    correctionCollarMotorChannelNumber = source.CorrectionCollarPositionList.MotorChannelNumber;
+                    CorrectionCollarMotorChannelNumber = source.CorrectionCollarPositionList.MotorChannelNumber;
 
                     foreach (var p in source.CorrectionCollarPositionList)
                     {
                         CorrectionCollarPositions.Add(new CorrectionCollarPositionViewModelViewModel() { Source = p });
                     }
+                }
+                else
+                {
+                    IsCorrectionCollarMounted = false;
                 }
         }
         void GetSourceProcess()
