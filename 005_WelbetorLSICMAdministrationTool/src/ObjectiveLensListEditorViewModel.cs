@@ -240,9 +240,9 @@ public class ObjectiveLensListEditorViewModel : ViewModelBase, IDisposable
             }
         }
         
-        // This replaces the earlier result, so a duplicate-name failure is kept only because those
-        // items are marked invalid and caught by the loop below.
-        result = ValidationBitValue();
+        // Combined with the earlier result, so a duplicate-name failure is kept even if the bit-value
+        // check clears those items' invalid flags.
+        result = ValidationBitValue() && result;
 
         foreach (var item in ObjectiveLenses)
         {

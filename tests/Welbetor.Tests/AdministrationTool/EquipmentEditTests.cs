@@ -78,5 +78,22 @@ namespace Welbetor.Tests
             lenses.ObjectiveLenses[1].SelectedItem = SelectableObjectiveLensList.NothingLens;
             Assert.True(lenses.IsValid);
         }
+
+        [Fact]
+        public void TwoEditedLensesWithOneNameAndTheirOwnBitValuesMakeTheEditorInvalid()
+        {
+            // The lens editor (Edit of the lens list) checks names first, then bit values.
+            var editor = new ObjectiveLensListEditorViewModel(EquipmentConfiguration.GetAllObjectiveLensesICM().Take(2), new System.Collections.Generic.List<string>());
+            var first = editor.ObjectiveLenses[0];
+            var second = editor.ObjectiveLenses[1];
+            first.Immersion = second.Immersion = ImmersionType.Dry;
+            first.BitValue = 1;
+            second.BitValue = 2;
+            Assert.True(editor.IsValid);
+
+            second.ProductName = first.ProductName;
+
+            Assert.False(editor.IsValid);
+        }
     }
 }
