@@ -554,8 +554,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             IsEditLampUnit = false;
             IsEditPinholeDisk = false;
             IsEditCO2Unit = false;
-            // Writes the field directly, so no change notification goes out for IsEditGasMixer.
-            this.isEditGasMixer = false;
+            this.IsEditGasMixer = false;
             this.IsEditUniformizer = false;
             this.IsEditHumidityControlUnit = false;
             IsEditOfficialHousing = false;
@@ -711,13 +710,13 @@ namespace Welbetor.LS.ICM.AdministrationTool
             }
             this.PinholeDiskViewModel.PinholeDiskSetSelection = PinholeDiskCombiViewModel.MakePinholeDiskSelectionICM();
             this.PinholeDiskViewModel.SetPinholeDisk(source.Config, source.DefaultConfig);
-            // Several fields here are assigned directly, without change notification, so the view
-            // must re-read them some other way. IsEditPinholeDisk is never enabled on this path.
-            this.isUniformizer = source.Config.OptionUnitsICM.IsUniformizer;
+            // The fields here are set through their properties, so the view is notified of each
+            // change. IsEditPinholeDisk is never enabled on this path.
+            this.IsUniformizerMounted = source.Config.OptionUnitsICM.IsUniformizer ?? false;
             this.IsEditUniformizer = true;
-            this.isGasMixer = source.Config.OptionUnitsICM.IsGasMixer;
-            this.isEditGasMixer = true;
-            this.isHumidityControlUnit = source.Config.OptionUnitsICM.IsHumidityControlUnit;
+            this.IsGasMixerMounted = source.Config.OptionUnitsICM.IsGasMixer ?? false;
+            this.IsEditGasMixer = true;
+            this.IsHumidityControlUnitMounted = source.Config.OptionUnitsICM.IsHumidityControlUnit ?? false;
             this.IsEditHumidityControlUnit = true;
             IsTemperatureControlUnitMounted = source.Config.OptionUnitsICM.IsTemperatureControlUnit;
             IsAfUnitMounted = source.Config.OptionUnitsICM.IsAutoFocusUnit;
