@@ -77,9 +77,15 @@ namespace Welbetor.LS.ICM.Views.AdministrationTool.Model
                     model.Setting8dot3 = true;
                     CQ1AdminToolLauncher.Setting8dot3Option enum8dot3;
                     // If the text is not a member name or number of Setting8dot3Option, TryParse
-                    // leaves zero. That zero value is then stored and no error is added.
-                    Enum.TryParse(value.Param[0], out enum8dot3);
-                    model.Setting8dot3Value = enum8dot3;
+                    // fails and a parameter error is added instead of storing a value.
+                    if (Enum.TryParse(value.Param[0], out enum8dot3))
+                    {
+                        model.Setting8dot3Value = enum8dot3;
+                    }
+                    else
+                    {
+                        model.ExceptionList.Add(new ArgumentException("Parameter error:" + value.ToString()));
+                    }
                 }
                 else
                 {
