@@ -96,6 +96,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.Camera.Item
             // of Step. Step must be non-null here; Increment and Decrement return early when it is
             // null.
             dynamic remainder = current % Step.Value;
+            if (remainder < 0) remainder += Step.Value;
 
             if (0 != remainder)
             {
