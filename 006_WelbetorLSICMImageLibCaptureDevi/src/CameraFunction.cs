@@ -123,6 +123,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice
                 camProp.CaptureIdleEvent.Set();
             }
             camProp.IFunc.Close();
+            GC.SuppressFinalize(this);
         }
         /// <summary>
         /// 撮像のステータスの取得
