@@ -356,17 +356,18 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AcapLib2
         /// </Summary>
         public void Close()
         {
+            if (hDevice != -1)
+            {
+                // hDevice is reset to -1 afterwards, so a second Close does not call AcapClose
+                // again with the same handle.
+                AcapLib2.AcapClose(hDevice, (Int32)Channel);
+                hDevice = -1;
+            }
+
             // Checking IsAllocated makes repeated Close calls harmless for the pin.
             if (gch.IsAllocated)
             {
                 gch.Free();
-            }
-
-            if (hDevice != -1)
-            {
-                // hDevice is not reset to -1 afterwards, so a second Close will call AcapClose
-                // again with the same handle.
-                AcapLib2.AcapClose(hDevice, (Int32)Channel);
             }
         }
         #endregion
