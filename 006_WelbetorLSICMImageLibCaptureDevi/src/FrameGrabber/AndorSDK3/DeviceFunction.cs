@@ -142,10 +142,11 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
                     // fields could be read means no match.
                     if (infoStr == GetModelInfo(handle, ","))
                     {
-                        // If the start-up settings fail, the method returns while the matched
-                        // handle is still open and before it is added to DeviceDic.
+                        // If the start-up settings fail, the matched handle is closed and the
+                        // method returns before it is added to DeviceDic.
                         if (InitSetting(handle, extSettings) != EErrorCode.Success)
                         {
+                            AtCoreWrapper.Close(handle);
                             return EErrorCode.Failure;
                         }
 
@@ -177,7 +178,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3
                 }
             }
 
-            return EErrorCode.Success;
+            return opend > 0 ? EErrorCode.Success : EErrorCode.Failure;
         }
 
         /// <summary>
