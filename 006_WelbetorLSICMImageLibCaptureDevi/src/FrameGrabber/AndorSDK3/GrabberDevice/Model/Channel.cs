@@ -95,10 +95,22 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
                 timeOut_ms = 1000;
             }
 
-            // Clears signals left from a previous thread so the new task neither exits nor grabs
-            // at once.
-            exitThreadEvent.Reset();
-            autoNewItemEvent.Reset();
+            if (grabberTask != null && exitThreadEvent.WaitOne(0) && Task.CurrentId != grabberTask.Id)
+            {
+                try
+                {
+                    grabberTask.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
+            }
+
+            // Fresh signals for the new task so it neither exits nor grabs at once; a previous
+            // task keeps its own signals.
+            exitThreadEvent = new ManualResetEvent(false);
+            autoNewItemEvent = new AutoResetEvent(false);
+            autoEventArray = new WaitHandle[] { autoNewItemEvent, exitThreadEvent };
 
             Action grabThread;
 
@@ -215,8 +227,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
         }
 
         /// <summary>
-        /// Blocks until the grab thread reports it has finished. Only GrabThreadInternal ever sets
-        /// IsliveFinished, so this wait relies on the Internal-trigger thread.
+        /// Blocks until the grab thread reports it has finished, or until the grab task has
+        /// completed.
         /// </summary>
         public EErrorCode GrapStop()
         {
@@ -224,7 +236,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
             {
                 IsLiveCancel = true;
 
-                while (IsliveFinished == false)
+                while (IsliveFinished == false && grabberTask != null && !grabberTask.IsCompleted)
                 {
                     Thread.Sleep(1);
                 }
@@ -399,6 +411,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
                 if (acqMode != triggerType)
                 {
                     // Re-create GrabberThread As Something has occured
+                    IsLiveCancel = true;
                     ExitGrabberThread();
                     CreateGrabberThread(false);
                 }
@@ -418,9 +431,13 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, UnmanagedCode = true)]
         private void GrabThreadInternal()
         {
-            Thread.CurrentThread.Name = "AndorSDK3 GrabberThread: Ch " + nId.ToString();
+            if (Thread.CurrentThread.Name == null)
+            {
+                Thread.CurrentThread.Name = "AndorSDK3 GrabberThread: Ch " + nId.ToString();
+            }
+            WaitHandle[] events = autoEventArray;
             int nWait;
-            while ((nWait = WaitHandle.WaitAny(autoEventArray)) != (int)1)
+            while ((nWait = WaitHandle.WaitAny(events)) != (int)1)
             {
                 // Each start signal begins a new acquisition and resets the timestamp clock.
                 bool isAcquiring = AcquisitionStart();
@@ -487,6 +504,11 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
                     {
                         return;
                     }
+
+                    if (!islive)
+                    {
+                        break;
+                    }
                 }
 
                 // Stop only if acquisition was running; the failure paths have already stopped it
@@ -506,11 +528,15 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, UnmanagedCode = true)]
         private void GrabThread()
         {
-            Thread.CurrentThread.Name = "AndorSDK3 GrabberThread: Ch " + nId.ToString();
+            if (Thread.CurrentThread.Name == null)
+            {
+                Thread.CurrentThread.Name = "AndorSDK3 GrabberThread: Ch " + nId.ToString();
+            }
+            WaitHandle[] events = autoEventArray;
             int nWait;
             // Each start signal takes exactly one software-triggered frame; live mode does not
             // loop here.
-            while ((nWait = WaitHandle.WaitAny(autoEventArray)) != (int)1)
+            while ((nWait = WaitHandle.WaitAny(events)) != (int)1)
             {
                 long BufferAddr = 0;
                 int BufferSize = 0;
@@ -554,6 +580,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.GrabberD
                 {
                     return;
                 }
+
+                IsliveFinished = true;
             }
         }
 
