@@ -173,6 +173,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AndorSDK3.NativeDL
         /// This is the callback signature for feature notifications. The feature string arrives as
         /// a marshalled string, and context is the same pointer that was given at registration.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public delegate IntPtr FeatureCallbackDelegate(int hndl, string feature, IntPtr context);
     }
 
