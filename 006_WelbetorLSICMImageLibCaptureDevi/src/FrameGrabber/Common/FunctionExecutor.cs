@@ -67,10 +67,10 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Common
             // second caller waits for the whole previous round including its timeout.
             lock (syncObj)
             {
-                // Both events are reset so a late completion signal from an earlier timed-out call
-                // does not satisfy this wait.
+                // areIn is reset and a fresh areOut is used so a late completion signal from an
+                // earlier timed-out call does not satisfy this wait.
                 this.areIn.Reset();
-                this.areOut.Reset();
+                this.areOut = new AutoResetEvent(false);
 
                 this.CanExecute = canExecute;
                 this.Func = func;
