@@ -62,8 +62,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
             if (0 < camNum)
             {
                 cameraNumber = camNum;
-                // The list is shared by reference, not copied, so Restart on either instance
-                // clears the address list of both.
+                // The list is shared by reference, not copied, so Restart without an argument on
+                // either instance clears the address list of both.
                 this.DcamAPIIPCProxyManagerClone(firstDcamAPI);
                 // camNum must be less than the count passed to the first instance, otherwise
                 // indexing addressList throws.
@@ -393,14 +393,15 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
         /// Without an argument, this relaunches the grabber with the last known camera count. With
         /// an argument, it adopts the addresses of the given instance, which must be a DcamAPIIPC,
         /// so that it reattaches to a process another instance already restarted. The shared memory
-        /// stays in place, but OpenBuffer is not sent again.
+        /// stays in place, and its name is sent again through OpenBuffer.
         /// </summary>
         public void Restart(IDcamAPI DcamAPI = null)
         {
             this.DisposeServer();
-            this.addressList.Clear();
             if (DcamAPI == null)
             {
+                this.Disconnect();
+                this.addressList.Clear();
                 // If the init result was never recorded, the count is 0. StartServer then does
                 // nothing, and the indexing that follows throws.
                 int value = this.cameraCount.GetValueOrDefault();
@@ -411,6 +412,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
                 this.DcamAPIIPCProxyManagerClone((DcamAPIIPC)DcamAPI);
             }
             this.ServiceProxyConnect(this.addressList[this.cameraNumber]);
+            this.DcamAPI.OpenBuffer(shareMemoryName);
         }
 
         /// <summary>
