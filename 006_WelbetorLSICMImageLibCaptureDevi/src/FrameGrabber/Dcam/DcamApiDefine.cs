@@ -15,7 +15,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
         /// </summary>
         NONE = 0x00000000,      /* unconverted */
         MONO8 = 0x00000001,      /* Mono, 8bit */
-        MONO16 = 0x00000080,      /* Mono, 16bit */
+        MONO16 = 0x00000002,      /* Mono, 16bit */
     }
 
     /// <summary>
