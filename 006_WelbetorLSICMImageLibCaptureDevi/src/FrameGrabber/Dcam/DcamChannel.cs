@@ -132,10 +132,11 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
                     isGrabInternal = false;
                     taskProcess = GrabThread;
                     break;
-                // For any other trigger mode taskProcess stays null, and acqMode keeps its
+                // For any other trigger mode no task is started, and acqMode keeps its
                 // previous value.
                 default:
-                    break;
+                    Provider.Current.WriteLog(new TraceLog { Information = "Error: CreateGrabberThread() unsupported trigger mode" });
+                    return;
             }
             #endregion
             // In internal mode the sequence is not started here. GrabThreadInternal starts it on
@@ -192,8 +193,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
         
 
         /// <summary>
-        /// Only live mode needs waiting. GrabStop spins on IsliveFinished, which only
-        /// GrabThreadInternal sets. Calling it from the grabber task itself would deadlock, which
+        /// Only live mode needs waiting. GrabStop spins on IsliveFinished, which the grabber task
+        /// sets after each run. Calling it from the grabber task itself would deadlock, which
         /// is why that case throws.
         /// </summary>
         public int GrabStop() {
@@ -407,16 +408,20 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
                 // A restart with isInit false keeps the current nTimeOut instead of resetting it
                 // to 1000 ms.
                 if(acqMode != trig) {
+                    IsLiveCancel = true;
                     ExitGrabberThread();
+                    if(grabberTask != null) {
+                        Task.WaitAny(grabberTask);
+                    }
                     CreateGrabberThread(isInit: false);
                 }
                 else {
                     if(!StartCapturing(GrabInternal, bufcount)) {
-                        goto Result;
+                        return DCAMWrapper.FUNC_STATUS.Fail;
                     }
                 }
                 acqMode = trig;
-                return DCAMWrapper.FUNC_STATUS.Fail;
+                return DCAMWrapper.FUNC_STATUS.Sucess;
             }
             Result:
              return DCAMWrapper.FUNC_STATUS.Sucess;
@@ -528,10 +533,12 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
                     Provider.Current.WriteLog(new TraceLog { Information = "Error: dcam_firetrigger()"});
                 }
                 else if(CaptureFrame(ref dwEvent)) {
+                    IsliveFinished = true;
                     continue;
                 }
 
                 GrabErrorHandling(dwEvent, ref lost_capture_counter);
+                IsliveFinished = true;
             }
         }
 
@@ -544,8 +551,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
                     int lost_capture_counter = 0;
                     uint dwEvent = DCAM_EVENT_VALUE.FRAMEEND_OCCURRED;
                     // The loop stops when the handle is zero, when GrabStop asks for a cancel, on
-                    // overflow, or when GrabErrorHandling returns false. Timeout and lost-frame
-                    // errors keep it running.
+                    // overflow, when GrabErrorHandling returns false, or after the frame of a
+                    // single-frame grab. Timeout and lost-frame errors keep it running.
                     while(pHandle != IntPtr.Zero && !IsLiveCancel) {
                         bool isbufferoverflow;
                         if(!CaptureFrameInternal(ref dwEvent, out isbufferoverflow, Thread.CurrentThread.Name)) {
@@ -562,6 +569,9 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam {
                                     break;
                                 }
                             }
+                        }
+                        if(!islive) {
+                            break;
                         }
                     }
                     // Capture is idled on every exit path of the inner loop, so the camera is not
