@@ -110,6 +110,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
                         // After this setting the camera starts in software-trigger mode.
                         if (!InitSetting(hdcam))
                         {
+                            DcamSdk.DcamClose(hdcam);
                             return -1;
                         }
 
