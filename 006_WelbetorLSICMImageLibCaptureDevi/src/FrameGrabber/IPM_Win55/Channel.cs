@@ -186,6 +186,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55
 
             var frameInfoTable = frameInfo;
             var userMemory = memory.memoryTable;
+            bool settled = false;
 
             // The line interrupt wait is armed before the grab starts so the start signal cannot
             // fire before anyone listens for it.
@@ -240,6 +241,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55
                 }
                 else
                 {
+                  settled = start;
                   if (start== false)
                   {
                     callback(1);
@@ -253,13 +255,15 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55
 
             // Each Pack must be matched by Unpack and Free on every path, including driver errors,
             // or the native overlapped structures leak once per frame.
+            if (!settled)
+              CancelDriverWaits();
             Overlapped.Unpack(nativeOverlapped1);
             Overlapped.Free(nativeOverlapped1);
             Overlapped.Unpack(nativeOverlapped2);
             Overlapped.Free(nativeOverlapped2);
             // A failed step clears the cancel flag, so in continuous mode a failure retries the
             // next frame rather than stopping.
-            if (grabCancelFlg || isContinue == false)
+            if (grabCancelFlg || isContinue == false || exitThreadEvent.WaitOne(0))
               break;
           } // end of while(true)
 
@@ -273,6 +277,19 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.IPM_Win55
 
         Provider.Current.WriteLog(new HandledException { Information = "IPM GrabThread Exception", InnerException = e });
 
+      }
+    }
+    private void CancelDriverWaits()
+    {
+      if (nId == 0)
+      {
+        mgGrabberCancel(pHandle);
+        mgCancelLineIntWaitEvent(pHandle);
+      }
+      else if (nId == 1)
+      {
+        mgGrabberCancelB(pHandle);
+        mgCancelLineIntWaitEventB(pHandle);
       }
     }
     /// <summary>
