@@ -25,6 +25,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return returnVisibility;
             }
             
+            if (!(values[0] is Visibility) || !(values[1] is bool))
+            {
+                return returnVisibility;
+            }
+
             Visibility visibleMVisibility = (Visibility)values[0];
             bool IsLoadCompleted = (bool)values[1];
 
