@@ -29,7 +29,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             string percentage = value.ToString().Split('%')[0];
             double per = 0;
             double perD = 0;
-            if (double.TryParse(percentage, out perD))
+            if (double.TryParse(percentage, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, culture, out perD))
             {
                 per = perD / 100;
             }
@@ -57,7 +57,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             string percentage = value.ToString().Split('%')[0];
             double per = 0;
             double perD = 0;
-            if (double.TryParse(percentage, out perD))
+            if (double.TryParse(percentage, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, culture, out perD))
             {
                 per = perD / 100;
             }
