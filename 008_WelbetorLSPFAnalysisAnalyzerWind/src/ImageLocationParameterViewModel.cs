@@ -35,6 +35,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 block = value;
                 RaisePropertyChanged(() => this.Block);
+                TimepointListOFAnalysisRange = null;
             }
         }
 

@@ -146,6 +146,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 this.block = value;
                 this.RaisePropertyChanged("Block");
+                this.TimepointListOFAnalysisRange = null;
             }
         }
 
