@@ -75,13 +75,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             var returnValue = false;
-            if (values == null || values.Count() != 7)
+            if (values == null || values.Count() != 7 ||
+                values.Where((v, i) => i != 3).Any(v => v == null || !bool.TryParse(v.ToString(), out bool parsed)))
             {
                 return returnValue;
             }
 
-            // bool.Parse throws on text other than True or False, so these bindings must give real
-            // booleans.
+            // Entries other than the alternate flag that are null or not True/False, for example
+            // DependencyProperty.UnsetValue during binding setup, gave false above.
             var pulse1Mode = bool.Parse(values[4].ToString());
             var pulse2Mode = bool.Parse(values[5].ToString());
             bool alexaMode = bool.Parse(values[6].ToString());
@@ -97,7 +98,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var isAlternate = bool.Parse(values[2].ToString());
             var alternate = false;
             // TryParse leaves alternate false on bad input, which enables the control.
-            bool.TryParse(values[3].ToString(), out alternate);
+            bool.TryParse(values[3]?.ToString(), out alternate);
 
             // In alternate mode the control needs both ends plus isAlternate and alexa mode, or
             // just "to"; with neither it stays disabled.

@@ -27,12 +27,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
             Boolean result = false;
 
             if (values == null ||
-                values.Count() != 6) {
+                values.Count() != 6 ||
+                values.Any(v => v == null || !Boolean.TryParse(v.ToString(), out Boolean parsed))) {
                 return result;
             }
 
-            // Parsing through ToString throws if an entry is null or not "True"/"False", for
-            // example DependencyProperty.UnsetValue during binding setup.
+            // Entries that are null or not "True"/"False", for example
+            // DependencyProperty.UnsetValue during binding setup, gave false above.
             Boolean isContainsROI = Boolean.Parse(values[2].ToString());
             Boolean isContainsTrackLine = Boolean.Parse(values[3].ToString());
 
