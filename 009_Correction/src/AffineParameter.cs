@@ -129,8 +129,8 @@ namespace Correction
 
         public AffineParameter()
         {
-            // The default is the 2 x 3 identity affine transform: x' = x and y' = y.
-            parameter = new double[2, 3] { { 1, 0, 0 }, { 0, 1, 0 } };
+            // The default is the 3 x 3 identity affine transform: x' = x and y' = y.
+            parameter = new double[3, 3] { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } };
         }
 
         /// <summary>
@@ -205,9 +205,8 @@ namespace Correction
             // is kept.
             if (use)
             {
-                // The loaded matrix is 3 x 3 with a bottom row of 0, 0, 1, while the constructor
-                // creates a 2 x 3 matrix; A to F read only the first two rows, so both shapes
-                // work.
+                // The loaded matrix is 3 x 3 with a bottom row of 0, 0, 1, the same shape the
+                // constructor creates; A to F read only the first two rows.
                 double[,] p = new double[3, 3];
                 p[0, 0] = (double)(double)element.Attribute(ns + "A");
                 p[0, 1] = (double)(double)element.Attribute(ns + "B");

@@ -188,12 +188,13 @@ namespace Correction
             // clearing any earlier values.
             if (use)
             {
-                // Exactly six values are required, laid out row-major as [[A,B,C],[D,E,F]].
+                // Exactly six values are required, laid out row-major as [[A,B,C],[D,E,F],[0,0,1]].
                 if (parameter == null || parameter.Length != 6) 
                     return false;
-                par = new double[2, 3] {
+                par = new double[3, 3] {
                 { parameter[0], parameter[1], parameter[2] },
-                { parameter[3], parameter[4], parameter[5] } };
+                { parameter[3], parameter[4], parameter[5] },
+                { 0, 0, 1 } };
             }
             if (target != null)
             {

@@ -208,6 +208,24 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void AffineParametersChainWithTheBinningMatrices()
+        {
+            var geometry = new GeometryParameter();
+            Assert.True(geometry.UpdateAffineParameterFromConsole(1, "m", 2, "10x", 10m, 3, "BP445/45", true, "Result:1,0,4,0,1,-2"));
+            var convertor = new ImageAffineConvertor();
+
+            // A shift by (4, -2) unbinned pixels moves a pixel binned by 2 by (2, -1), whether the
+            // parameter was parsed from the console or set through A to F as the test values are.
+            foreach (AffineParameter parameter in new[] { geometry.GetAffineParameter(1, 2, 3), new AffineParameter { Use = true, C = 4, F = -2 } })
+            {
+                double x, y;
+                convertor.Convert(10, 10, parameter.GetBinningMatrix(2), out x, out y);
+                Assert.Equal(12, x, 9);
+                Assert.Equal(9, y, 9);
+            }
+        }
+
+        [Fact]
         public void ConsoleOutputNeedsALabelAndSixNumbers()
         {
             var geometry = new GeometryParameter();
