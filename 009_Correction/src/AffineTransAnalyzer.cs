@@ -529,11 +529,11 @@ namespace Correction
         array[num + 3, 0] = minX;
         array[num + 3, 1] = maxY;
         array[num + 3, 2] = points[index].MainMinRect.X;
-        array[num + 3, 3] = points[index].MainMinRect.Y + points[index].SubMinRect.Height - 1.0;
+        array[num + 3, 3] = points[index].MainMinRect.Y + points[index].MainMinRect.Height - 1.0;
         array[num + 4, 0] = maxX;
         array[num + 4, 1] = maxY;
         array[num + 4, 2] = points[index].MainMinRect.X + points[index].MainMinRect.Width - 1.0;
-        array[num + 4, 3] = points[index].MainMinRect.Y + points[index].SubMinRect.Height - 1.0;
+        array[num + 4, 3] = points[index].MainMinRect.Y + points[index].MainMinRect.Height - 1.0;
       }
       double[,] matrix2 = this.affineConvertor.CalcAffineParamter(array);
       return this.affineConvertor.MultMatrix(matrix1, matrix2);
@@ -703,6 +703,8 @@ namespace Correction
       CalculationImageBuffer buffer = new CalculationImageBuffer(imageData1.Width, imageData1.Height, AffineTransAnalyzer.pixelMinValue);
       foreach (string imagePath in imagePathList)
       {
+        if (imagePath == null)
+          continue;
         imageData3.Read(imagePath);
         buffer.Maximum(imageData3.Pixels);
       }
@@ -824,7 +826,7 @@ namespace Correction
       {
         foreach (PairInfo pairInfo in labelImageSet.PairInfoList)
         {
-          if (pairInfo.LabelPair.IsPair)
+          if (pairInfo.LabelPair.IsPair && pairInfo.PointSubAndMain != null && pairInfo.PointMoveAndMain != null)
           {
             AreaCenter mainAreaCenter = pairInfo.MainAreaCenter;
             // The block is chosen from the reference centre. Offsets are summed per block, then
