@@ -161,7 +161,7 @@ namespace Correction
 
             //キャストしてGaugeプロパティに渡す
             this.Gauge = (rgb != null) ? BitmapSource.Create(tempFloats.GetLength(1), tempFloats.GetLength(0), 96, 96, PixelFormats.Rgb24, null, rgb, tempFloats.GetLength(1) * 3) : null;
-            int rgbLength = rgb.GetLength(0);
+            int rgbLength = (rgb != null) ? rgb.GetLength(0) : 0;
             if (rgbLength < 3)
             {
                 return;
