@@ -259,6 +259,8 @@ namespace Correction
             }
             #endregion
             finalParameters = Pars;
+            for (int i = 0; i < numberOfParameters + 1; i++)
+                if (Y[i] < Y[indexLo]) indexLo = i;
             finalParameter = new double[numberOfParameters];
             for (int i = 0; i < numberOfParameters; i++)
                 finalParameter[i] = Pars[indexLo, i];
