@@ -14,7 +14,8 @@ namespace Correction
             // Arrays are indexed as [y, x], so dimension 1 is the width.
             int width = region.GetLength(1);
             int height = region.GetLength(0);
-            int xSum = 0, ySum = 0, area = 0;
+            long xSum = 0, ySum = 0;
+            int area = 0;
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                     if (region[y, x])
@@ -46,8 +47,8 @@ namespace Correction
                     if (maxRegion < region[y, x])
                         maxRegion = region[y, x];
             //領域の番号の数
-            int[] xSum = new int[maxRegion];
-            int[] ySum = new int[maxRegion];
+            long[] xSum = new long[maxRegion];
+            long[] ySum = new long[maxRegion];
             int[] area = new int[maxRegion];
             //領域の番号の数だけ初期化
             for (int y = 0; y < height; y++)

@@ -764,8 +764,8 @@ namespace Correction
             int width = image.Width;
             int height = image.Height;
 
-            int xSum = 0;
-            int ySum = 0;
+            long xSum = 0;
+            long ySum = 0;
             int count = 0;
 
             try
@@ -819,8 +819,8 @@ namespace Correction
             int width = image.Width;
             int height = image.Height;
 
-            int xSum = 0;
-            int ySum = 0;
+            long xSum = 0;
+            long ySum = 0;
             int count = 0;
 
             try

@@ -226,6 +226,32 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void CentresOfRegionsCoveringALargeImageAreExact()
+        {
+            const int size = 2200;
+            var region = new bool[size, size];
+            var labels = new int[size, size];
+            for (int y = 0; y < size; y++)
+                for (int x = 0; x < size; x++)
+                {
+                    region[y, x] = true;
+                    labels[y, x] = 1;
+                }
+
+            AreaCenter centre = FeatureCalculator.GetAreaCenter(region);
+            AreaCenter labelCentre = FeatureCalculator.GetAreaCenter(labels)[0];
+            double shadingX, shadingY;
+            new ShadingRepoter().CalcShadingCenter(new ImageData(new double[size, size]), out shadingX, out shadingY);
+
+            Assert.Equal(1099.5, centre.X, 9);
+            Assert.Equal(1099.5, centre.Y, 9);
+            Assert.Equal(1099.5, labelCentre.X, 9);
+            Assert.Equal(1099.5, labelCentre.Y, 9);
+            Assert.Equal(1099.5, shadingX, 9);
+            Assert.Equal(1099.5, shadingY, 9);
+        }
+
+        [Fact]
         public void ConsoleOutputNeedsALabelAndSixNumbers()
         {
             var geometry = new GeometryParameter();
