@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using System.Windows.Controls;
 using System.IO;
 using System.Windows;
+using System.Globalization;
 
 namespace Correction
 {
@@ -78,9 +79,9 @@ namespace Correction
             for (int i = 0; i < 6; i++)
             {
                 double val;
-                // Parses with the current culture, so a culture that uses ',' as decimal mark
-                // cannot parse these values once the split has broken them at commas.
-                if (double.TryParse(split[length + i], out val))
+                // Parses with the invariant culture, so '.' is always the decimal mark whatever
+                // the machine's culture.
+                if (double.TryParse(split[length + i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
                 {
                     par[i] = val;
                 }
@@ -268,8 +269,8 @@ namespace Correction
 
             var dirPath = Path.GetDirectoryName(path);
             // GetDirectoryName returns empty for a bare file name, and Directory.Exists("") is
-            // false, so CreateDirectory would be called with an empty path.
-            if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
+            // false, so an empty path is skipped before CreateDirectory.
+            if (!string.IsNullOrEmpty(dirPath) && !Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
             root.Save(path);
         }
 

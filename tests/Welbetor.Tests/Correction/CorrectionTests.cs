@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Correction;
 using Xunit;
@@ -204,6 +205,23 @@ namespace Welbetor.Tests
             finally
             {
                 Directory.Delete(Path.GetDirectoryName(path), true);
+            }
+        }
+
+        [Fact]
+        public void ConsoleOutputIsReadWithADotAsDecimalMarkWhateverTheCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var geometry = new GeometryParameter();
+                Assert.True(geometry.UpdateAffineParameterFromConsole(1, "m", 2, "10x", 10m, 3, "BP445/45", true, "Result:0.997,-0.02,3,0.015,0.99,-2"));
+                Assert.Equal(0.997, geometry.GetAffineParameter(1, 2, 3).A, 9);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
