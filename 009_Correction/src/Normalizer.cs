@@ -69,7 +69,7 @@ namespace Correction
                 }
             }
             // 計算速度を高めるため除算から乗算に変更
-            double normalVal = normalizeValue / max;
+            double normalVal = max > 0 ? normalizeValue / max : 0;
 
             // Callers multiply by this factor instead of dividing by max; a ceiling of 255 with
             // max 200 gives 1.275.
