@@ -72,7 +72,7 @@ namespace Correction
             for (int i = 0; i < result.Length; i++)
             {
                 // The cast drops the fraction, so 127.9 becomes 127.
-                result[i] = (byte)byteResult[i];
+                result[i] = (byte)Math.Min(byteResult[i], 255f);
             }
 
             return result;
