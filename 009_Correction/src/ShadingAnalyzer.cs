@@ -998,9 +998,8 @@ namespace Correction
             }
             // An RMS of -1 signals an empty area instead of dividing by zero.
             shadingOutput.RMS = shadingOutput.UseArea == 0 ? -1 : Math.Sqrt(sumR / shadingOutput.UseArea);
-            // Error is overwritten here on every run, so this must come before CheckMinimizeError
-            // is read. As the call order stands in Analyze, any fit error set earlier is cleared
-            // to an empty string when the area is non-empty.
+            // The Error setter appends, so a fit error set earlier by CheckMinimizeError is kept;
+            // an empty area adds NonThrehsoldArea.
             shadingOutput.Error = shadingOutput.UseArea == 0 ? NonThrehsoldArea : "";
         }
 
