@@ -422,9 +422,9 @@ namespace Correction {
             sb.AppendLine("CenterY (Shading  - Image), " + this.CenterDifY.ToString("F3"));
 
             sb.AppendLine();
-            sb.AppendLine("Shading : Average(corner block) / Image Center, " + this.ShadingCSU.ToString("F3") + ",  " + (100 * this.ShadingCSU).ToString("F1") + " %");
-            sb.AppendLine("Shading : Average(corner block) / Shading Center, " + this.ShadingSC.ToString("F3") + ", " + (100 * this.ShadingSC).ToString("F1") + " %");
-            sb.AppendLine("Shading : Minimum(corner block) / Shading Center, " + this.ShadingMin.ToString("F3") + ", " + (100 * this.ShadingMin).ToString("F1") + " %");
+            sb.AppendLine("Shading : Average(corner block) / Image Center, " + (this.ShadingCSU / 100).ToString("F3") + ",  " + this.ShadingCSU.ToString("F1") + " %");
+            sb.AppendLine("Shading : Average(corner block) / Shading Center, " + (this.ShadingSC / 100).ToString("F3") + ", " + this.ShadingSC.ToString("F1") + " %");
+            sb.AppendLine("Shading : Minimum(corner block) / Shading Center, " + (this.ShadingMin / 100).ToString("F3") + ", " + this.ShadingMin.ToString("F1") + " %");
 
             sb.AppendLine();
             sb.AppendLine("=== Average intensity of shading blocks ===");
