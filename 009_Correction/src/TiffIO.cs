@@ -134,11 +134,12 @@ namespace Correction
                 // until Unlock.
                 bmp.Lock() ;
                 ushort* sourcePointer = (ushort*)bmp.BackBuffer.ToPointer() ;
+                int rowPitch = bmp.BackBufferStride / sizeof( ushort ) ;
                 Action<int, int> action = ( start, end ) =>
                     {
                         for( int u = start ; u < end ; u++ )
                         {
-                            int t = u * width ;
+                            int t = u * rowPitch ;
 
                             for( int i = 0 ; i < width ; i++ )
                             {
