@@ -190,8 +190,8 @@ namespace Correction
 
                     // The angle turns the base at right angles to the vector. For a vector of (1,
                     // 1), theta2 is 45 and angle is 315. The base then runs from (-0.71h, 0.71h)
-                    // to (0.71h, -0.71h), where h is halfLength. When either component is zero no
-                    // branch matches, and the base stays horizontal.
+                    // to (0.71h, -0.71h), where h is halfLength. When only Y is zero the base is
+                    // vertical; when X is zero the base stays horizontal.
                     double theta = ex==0 ? 0 : Math.Atan(Math.Abs(ey) / Math.Abs(ex));
                     if (theta == double.NaN) theta = 0;
                     double theta2 = theta * 180.0 / Math.PI;
@@ -202,6 +202,8 @@ namespace Correction
                     else if (ex > 0 && ey < 0) angle = 270 - theta2;
                     else if (ex < 0 && ey > 0) angle = 90 - theta2;
                     else if (ex < 0 && ey < 0) angle = 90 + theta2;
+                    else if (ex > 0) angle = 270;
+                    else if (ex < 0) angle = 90;
 
                     double u = Math.Cos(angle * Math.PI / 180.0);
                     double v = Math.Sin(angle * Math.PI / 180.0);
