@@ -122,7 +122,7 @@ namespace Welbetor.LS.PFAnalysis.Startup
             // second may then overwrite the earlier binary.
             Directory.CreateDirectory(folderPath);
 
-            if (model.SpecifySimple)
+            if (!model.SpecifyGatePreview)
             {
                 // The argument type depends on the preview kind. A mismatch makes info null and
                 // Save throws.

@@ -144,7 +144,7 @@ namespace Welbetor.LS.PFAnalysis.Startup
                 Directory.CreateDirectory(parentFolderPath);
 
 
-                if (this.model.SpecifySimple)
+                if (!this.model.SpecifyGatePreview)
                 {
                     var info = e as MethodPreviewCallbackInfo;
                     var binfile = Path.Combine(parentFolderPath, "PreviewBinary");
