@@ -301,9 +301,9 @@ namespace Welbetor.LS.ICM.StartUpView
             {
                 this.processID = value;
                 int processID;
-                // The ID counts only if it parses as an int: "1234" sets the flag, while "abc" or
-                // an empty string clears it.
-                this.SpecifyExteralControl = !string.IsNullOrEmpty(this.processID) && int.TryParse(this.processID, out processID);
+                // The ID counts only if it parses as an int and a pipe address is present: "1234"
+                // can set the flag, while "abc" or an empty string clears it.
+                this.SpecifyExteralControl = !string.IsNullOrEmpty(this.processID) && int.TryParse(this.processID, out processID) && !string.IsNullOrEmpty(this.pipeAddress);
             }
         }
 
@@ -321,10 +321,10 @@ namespace Welbetor.LS.ICM.StartUpView
             set
             {
                 this.pipeAddress = value;
-                // This overwrites the flag ProcessID just set, so whichever of the two is assigned
-                // last decides SpecifyExteralControl; with a valid ID and an empty address the
-                // flag ends false.
-                this.SpecifyExteralControl = !string.IsNullOrEmpty(this.pipeAddress);
+                // SpecifyExteralControl needs both a valid ID and a non-empty address, whichever of
+                // the two is assigned last; with a valid ID and an empty address the flag ends false.
+                int parsedID;
+                this.SpecifyExteralControl = !string.IsNullOrEmpty(this.pipeAddress) && int.TryParse(this.processID, out parsedID);
             }
         }
 

@@ -119,8 +119,6 @@ namespace Welbetor.LS.ICM.StartUpView
                 // EXTCTRL still lets a later one be applied.
                 if (!model.SpecifyExteralControl)
                 {
-                    // Order matters: PipeAddress is set last and decides the final flag, so an
-                    // unparsable ID alone does not block a later EXTCTRL.
                     model.ProcessID = value.Param[0];
                     model.PipeAddress = value.Param[1];
                     return;
