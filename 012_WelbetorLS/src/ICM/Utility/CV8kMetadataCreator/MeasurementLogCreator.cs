@@ -52,6 +52,8 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 
         object createRecordLock = new object();
 
+        object writeLock = new object();
+
         /// <summary>
         /// 初期化
         /// </summary>
@@ -255,32 +257,35 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
             var retryCount = 0;
             var isSuccess = false;
 
-            do
+            lock (writeLock)
             {
-                try
+                do
                 {
-                    error = null;
-                    if (this.writer == null)
+                    try
                     {
-                        this.writer = new MeasurementData.FastWriter(this.measurementDataFilePath);
-                    }
+                        error = null;
+                        if (this.writer == null)
+                        {
+                            this.writer = new MeasurementData.FastWriter(this.measurementDataFilePath);
+                        }
 
-                    this.writer.SeekToTail();
-                    this.writer.WriteLine(record);
-                    this.writer.WriteCloseRoot();
-                    isSuccess = true;
-                }
-                catch (Exception e)
-                {
-                    // Close flushes any cached records through WriteRecordCache before disposing,
-                    // so a failure here can also throw from that path.
-                    this.Close();
-                    this.writer = null;
-                    Thread.Sleep(retryWait);
-                    retryCount++;
-                    error = e;
-                }
-            } while (!isSuccess && retryCount < maxRetry);
+                        this.writer.SeekToTail();
+                        this.writer.WriteLine(record);
+                        this.writer.WriteCloseRoot();
+                        isSuccess = true;
+                    }
+                    catch (Exception e)
+                    {
+                        // Close flushes any cached records through WriteRecordCache before disposing,
+                        // so a failure here can also throw from that path.
+                        this.Close();
+                        this.writer = null;
+                        Thread.Sleep(retryWait);
+                        retryCount++;
+                        error = e;
+                    }
+                } while (!isSuccess && retryCount < maxRetry);
+            }
 
             return isSuccess;
         }
