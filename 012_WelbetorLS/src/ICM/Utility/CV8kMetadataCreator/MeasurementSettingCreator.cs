@@ -755,6 +755,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
                 {
                     // A channel number that appears in more than one acquisition entry makes
                     // Dictionary.Add throw. Each channel may belong to only one action.
+                    if (res.TryGetValue(ch.Number, out var existing) && existing == actionItem) { continue; }
                     res.Add(ch.Number, actionItem);
                 }
             }
