@@ -209,7 +209,11 @@ namespace Welbetor.LS.CVPP.CVPPSchema
                 {
                     Action action = () =>
                     {
-                        PropertyChanged(this, new PropertyChangedEventArgs(name));
+                        PropertyChangedEventHandler handler = PropertyChanged;
+                        if (handler != null)
+                        {
+                            handler(this, new PropertyChangedEventArgs(name));
+                        }
                     };
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(action);
                 }

@@ -85,7 +85,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
             // it inline.
             if (System.Threading.Thread.CurrentThread.IsBackground)
             {
-                Action action = () => PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+                Action action = () => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(action);
             }
             else

@@ -247,7 +247,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
 				{
 					Action protAny = delegate
 					{
-						this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+						this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
 					};
 					Application.Current.Dispatcher.BeginInvoke(protAny, null);
 				}

@@ -577,7 +577,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
                 {
                     Action action = () =>
                     {
-                        PropertyChanged(this, new PropertyChangedEventArgs(name));
+                        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                     };
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(action);
                 }

@@ -219,7 +219,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
                 {
                     Action action = () =>
                     {
-                        PropertyChanged(this, new PropertyChangedEventArgs(name));
+                        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                     };
                     // Posted asynchronously to the UI thread, which needs a current WPF
                     // Application.

@@ -227,7 +227,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
             Action<string> shootPropChanged = (name) =>
             {
-                this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+                this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
             };
             this.BindingWindowsDispatcher?.Invoke(shootPropChanged, prmName);
         }

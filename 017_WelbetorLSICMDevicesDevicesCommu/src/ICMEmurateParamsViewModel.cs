@@ -464,7 +464,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
             Action<string> shootPropChanged = (name) =>
             {
-                this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+                this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
             };
             // Without a dispatcher the notification is dropped silently. Invoke runs inline when
             // already on the dispatcher thread.

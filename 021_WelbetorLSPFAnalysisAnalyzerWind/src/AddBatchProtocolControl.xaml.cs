@@ -190,7 +190,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
             // calling thread.
             if (System.Windows.Application.Current != null
                 && System.Threading.Thread.CurrentThread.IsBackground) {
-                System.Action act = delegate () { PropertyChanged(this, new PropertyChangedEventArgs(name)); };
+                System.Action act = delegate () { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); };
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(act);
             } else {
                 PropertyChanged(this, new PropertyChangedEventArgs(name));

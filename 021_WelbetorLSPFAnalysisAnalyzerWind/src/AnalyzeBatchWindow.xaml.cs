@@ -303,7 +303,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // directly.
             if (System.Windows.Application.Current != null && Thread.CurrentThread.IsBackground)
             {
-                Action action = () => this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+                Action action = () => this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(action, null);
             }
             else

@@ -162,7 +162,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// Application exists, raises it directly.
 			if(Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground)
 			{
-				Action action = () => this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+				Action action = () => this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
 				Application.Current.Dispatcher.BeginInvoke(action);
 				return;
 			}

@@ -1881,7 +1881,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       {
         Action func = new Action(() =>
         {
-          this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+          this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         });
         Application.Current.Dispatcher.BeginInvoke(func);
       }

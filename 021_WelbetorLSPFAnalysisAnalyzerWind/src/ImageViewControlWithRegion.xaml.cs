@@ -1626,7 +1626,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground)
             {
                 Action action = new Action(() => {
-                    PropertyChanged(this, new PropertyChangedEventArgs(name));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 });
                 Application.Current.Dispatcher.BeginInvoke(action);
             }

@@ -591,7 +591,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // UI elements are updated on the UI thread. Otherwise it is raised directly.
             if (Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground)
             {
-                Action updatePropertyAction = () => { PropertyChanged(this, new PropertyChangedEventArgs(name)); };
+                Action updatePropertyAction = () => { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); };
 
                 Application.Current.Dispatcher.BeginInvoke(updatePropertyAction, null);
             }

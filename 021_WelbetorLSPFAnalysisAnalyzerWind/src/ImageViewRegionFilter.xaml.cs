@@ -781,7 +781,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 Action act = new Action(() =>
                 {
-                    PropertyChanged(this, new PropertyChangedEventArgs(name));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 });
                 Application.Current.Dispatcher.BeginInvoke(act);
             }

@@ -1415,7 +1415,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // is IsBackground, not dispatcher access. Otherwise the event is raised inline.
             if (Application.Current != null && Thread.CurrentThread.IsBackground)
             {
-                Action action = () => this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+                Action action = () => this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
                 Application.Current.Dispatcher.BeginInvoke(action);
             }
             else

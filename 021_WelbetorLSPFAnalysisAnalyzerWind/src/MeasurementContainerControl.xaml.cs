@@ -1005,7 +1005,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// On a background thread the notification is queued to the UI dispatcher and arrives
 			// later, not before this method returns.
 			if (Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground) {
-				Action method = () => { this.PropertyChanged(this, new PropertyChangedEventArgs(name)); };
+				Action method = () => { this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); };
 				Application.Current.Dispatcher.BeginInvoke(method, null);
 			} else {
 				this.PropertyChanged(this, new PropertyChangedEventArgs(name));

@@ -31,7 +31,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 System.Action action = () =>
                 {
-                    this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+                    this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 };
                 Application.Current.Dispatcher.BeginInvoke(action);
             }

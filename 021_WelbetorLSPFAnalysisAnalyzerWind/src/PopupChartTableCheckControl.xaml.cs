@@ -198,7 +198,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             //非同期処理に対してもバインドするため必要
             if (Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground)
             {
-                Action action = () => { PropertyChanged(this, new PropertyChangedEventArgs(name)); };
+                Action action = () => { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); };
                 // BeginInvoke is asynchronous, so listeners run after this method has returned.
                 Application.Current.Dispatcher.BeginInvoke(action);
             }

@@ -272,7 +272,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
       // without waiting. Other threads raise it directly.
       if (Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground) {
         Action action = delegate {
-          PropertyChanged(this, new PropertyChangedEventArgs(name));
+          PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         };
         Application.Current.Dispatcher.BeginInvoke(action);
       } else {

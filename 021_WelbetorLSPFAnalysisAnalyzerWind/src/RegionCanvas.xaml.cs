@@ -373,7 +373,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 Action action = () =>
                 {
-                    this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+                    this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 };
 
                 Application.Current.Dispatcher.BeginInvoke(action, null);

@@ -1564,7 +1564,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             if (Application.Current != null && Thread.CurrentThread.IsBackground == true)
             {
-                Action action = () => { PropertyChanged(this, new PropertyChangedEventArgs(name)); };
+                Action action = () => { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); };
                 Application.Current.Dispatcher.BeginInvoke(action, null);
             }
             else

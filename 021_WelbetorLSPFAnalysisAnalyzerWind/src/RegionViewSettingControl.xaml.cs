@@ -112,7 +112,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 Action act = () =>
                 {
-                    PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+                    PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
                 };
                 Application.Current.Dispatcher.BeginInvoke(act);
             }

@@ -351,7 +351,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             if (Application.Current != null && Thread.CurrentThread.IsBackground)
             {
-                Action method = () => { PropertyChanged(this, new PropertyChangedEventArgs(name)); };
+                Action method = () => { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); };
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(method);
             }
             else

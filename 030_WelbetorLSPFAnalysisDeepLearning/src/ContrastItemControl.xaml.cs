@@ -325,7 +325,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
         {
             if (Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground)
             {
-                Action action = () => PropertyChanged(this, new PropertyChangedEventArgs(name));
+                Action action = () => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 Application.Current.Dispatcher.BeginInvoke(action, null);
             }
             else

@@ -73,7 +73,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             {
                 Action action = () =>
                 {
-                    PropertyChanged(this, new PropertyChangedEventArgs(name));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 };
                 Application.Current.Dispatcher.BeginInvoke(action);
             }

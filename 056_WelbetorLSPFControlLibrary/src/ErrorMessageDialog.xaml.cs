@@ -159,7 +159,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             {
                 Action callback = () =>
                 {
-                    this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+                    this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 };
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(callback, null);
             }

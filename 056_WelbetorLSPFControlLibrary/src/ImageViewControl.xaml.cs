@@ -1095,7 +1095,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             if (System.Windows.Application.Current != null &&
                 System.Threading.Thread.CurrentThread.IsBackground)
             {
-                System.Action action = new System.Action(() => { PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name)); });
+                System.Action action = new System.Action(() => { PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name)); });
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(action);
             }
             else

@@ -152,7 +152,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         {
             if (Application.Current != null && Thread.CurrentThread.IsBackground)
             {
-                Action act = () => this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+                Action act = () => this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 Application.Current.Dispatcher.BeginInvoke(act, null);
             }
             else

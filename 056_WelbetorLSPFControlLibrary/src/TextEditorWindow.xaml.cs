@@ -105,7 +105,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             // other calls raise the event directly.
             if (Application.Current != null && Thread.CurrentThread.IsBackground)
             {
-                Action act = () => this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+                Action act = () => this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 Application.Current.Dispatcher.BeginInvoke(act, null);
             }
             else

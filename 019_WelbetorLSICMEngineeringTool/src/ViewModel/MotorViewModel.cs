@@ -1840,7 +1840,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // UI thread raises the event directly.
             if (System.Threading.Thread.CurrentThread.IsBackground)
             {
-                var action = new Action(() => this.PropertyChanged(this, new PropertyChangedEventArgs(name)));
+                var action = new Action(() => this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)));
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(action, null);
             }
             else

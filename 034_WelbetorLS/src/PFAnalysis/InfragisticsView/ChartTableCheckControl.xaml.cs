@@ -290,7 +290,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             if (Application.Current != null && System.Threading.Thread.CurrentThread.IsBackground)
             {
-                System.Action notify = () => PropertyChanged(this, new PropertyChangedEventArgs(name));
+                System.Action notify = () => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                 Application.Current.Dispatcher.BeginInvoke(notify);
             }
             else

@@ -272,7 +272,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerControl
             // dispatcher. Any other thread, or no running application, raises the event directly.
             if (Application.Current != null && Thread.CurrentThread.IsBackground)
             {
-                Action eventMethod = (() => { this.PropertyChanged(this, new PropertyChangedEventArgs(name)); });
+                Action eventMethod = (() => { this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); });
                 Application.Current.Dispatcher.BeginInvoke(eventMethod);
             }
             else
