@@ -156,7 +156,8 @@ namespace Welbetor.LS.CVPP.CVPPSchema
 			{
 				if (Thread.CurrentThread.IsBackground)
 				{
-					Action act = () => { this.PropertyChanged(this, new PropertyChangedEventArgs(name)); };
+					PropertyChangedEventHandler handler = this.PropertyChanged;
+					Action act = () => { handler(this, new PropertyChangedEventArgs(name)); };
 					Application.Current.Dispatcher.BeginInvoke(act, null);
 				}
 				else
