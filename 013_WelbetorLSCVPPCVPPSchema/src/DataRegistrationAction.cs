@@ -31,7 +31,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
         public string LogonUserName { get { return logonUserName; } set { string tmp = value?.Trim(); if (this.logonUserName == tmp) { return; } logonUserName = tmp; OnPropertyChanged("LogonUserName"); } }
 
         /// <summary>IncidentValues</summary>
-        public string Value { get { return value; } set { if (this.value == value) { return; } this.value = value; OnPropertyChanged("IncidentValues"); } }
+        public string Value { get { return value; } set { if (this.value == value) { return; } this.value = value; OnPropertyChanged("Value"); } }
         #endregion
 
         #region 要素情報生成

@@ -129,7 +129,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
 					return;
 				}
 				this.value = value;
-				this.OnPropertyChanged("IncidentValues");
+				this.OnPropertyChanged("Value");
 			}
 		}
 
