@@ -117,9 +117,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
                 command = this.CombineSetCommandStr("INTENSITY", ch, param);
                 this.SetParameter(command);
                 command = this.CombineSetCommandStr("SH", ch, 1);
-                // The start time is taken just before the open command is sent. If SetParameter
-                // throws, the channel still counts as emitting.
-                Provider.Current.LaserStartTimeDic[ch] = DateTime.Now;
+                // If the channel is not already emitting, the start time is taken just before the
+                // open command is sent. If SetParameter throws, the channel still counts as emitting.
+                if (Provider.Current.LaserStartTimeDic[ch] == DateTime.MinValue)
+                {
+                    Provider.Current.LaserStartTimeDic[ch] = DateTime.Now;
+                }
                 this.SetParameter(command);
             }
             else
