@@ -19,6 +19,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         /// NOT Device Last Setting State !!! Only session Stack !!!!!
         /// </summary>
         private CSUDiskRefugePosition CachedPosition { get; set; }
+        private bool _cacheValid;
         #endregion
 
         public DeviceCSUDiskRefuge(RemoteDeviceSerial remote) : base(remote)
@@ -37,7 +38,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // If the cache already matches, the command is skipped; if the unit has moved by other
             // means, this skip leaves it in the wrong place, so call GetPosition first to refresh
             // the cache.
-            if (CachedPosition == posEnum)
+            if (_cacheValid && CachedPosition == posEnum)
             {
                 return;
             }
@@ -46,7 +47,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // The cache is updated only when the device confirms, so a failed command is retried
             // on the next call.
             if(success)
+            {
                  CachedPosition = posEnum;
+                 _cacheValid = true;
+            }
         }
 
         public CSUDiskRefugePosition GetPosition()
@@ -56,6 +60,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             var stdata = (CSUDiskRefugePosition)iPos ;
             // caching 
             CachedPosition = (CSUDiskRefugePosition)iPos;
+            _cacheValid = true;
             return stdata;
         }
 
@@ -73,15 +78,16 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
 
         public void SetMove(int absPulse)
         {
-            // An absolute move does not update CachedPosition, so a later SetPosition may be
-            // skipped wrongly.
+            // An absolute move leaves the cached position unknown.
+            _cacheValid = false;
             var combinedCmd = CombineSetCommandStr("MOVE", absPulse);
             _ = SetParameter(combinedCmd);
         }
 
         public void SetMovePlus(int relativePulse)
         {
-            // A relative move does not update the cache either.
+            // A relative move leaves the cached position unknown as well.
+            _cacheValid = false;
             var combinedCmd = CombineSetCommandStr("MOVE+", relativePulse);
             _ = SetParameter(combinedCmd);
         }
