@@ -397,7 +397,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
 
             // Each Connect creates a new remote without closing the previous one, so call
             // Disconnect first when reconnecting.
-            base.Remote = new RemoteDeviceSerial(portName, GMParam.SerialCommunication.BaudRate);
+            base.Remote = new RemoteDeviceSerial(portName, GMParam?.SerialCommunication.BaudRate ?? Models.ModelData.Schema.SerialCommunication.BaudRateICM);
             base.Remote.SerialClient.Peer = "GM";
             // The reply is split into fields; field 0 holds the command name and field 2 holds the
             // result value.
