@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
@@ -42,9 +43,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // value is set.
             status = (ThermoSensorStatus)(int.Parse(ret[1]));
 
-            // float.Parse uses the current culture, so a decimal separator that differs from the
-            // device's text can fail or misread the value.
-            return float.Parse(ret[0]);
+            // float.Parse uses the invariant culture, so the device's dotted decimal text is read
+            // the same on every machine.
+            return float.Parse(ret[0], CultureInfo.InvariantCulture);
         }
 
         //

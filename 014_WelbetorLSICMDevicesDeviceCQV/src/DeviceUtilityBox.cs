@@ -31,9 +31,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
 				switch (index)
 				{
 					case 0:
-						// float.Parse uses the current culture, so a reply such as "25.3" can
-						// parse wrongly or throw under a culture that uses a comma for decimals.
-						temp = float.Parse(strTemps[index]);
+						temp = float.Parse(strTemps[index], System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case 1:
 						status = (EThermoSensorStatus)int.Parse(strTemps[index]);

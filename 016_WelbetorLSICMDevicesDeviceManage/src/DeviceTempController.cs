@@ -104,9 +104,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
 			// The status is written before the temperature is parsed, so status can already be
 			// updated when the float parse throws.
 			status = (ThermoSensorStatus)(int.Parse(arrRcv[1]));
-			// float.Parse uses the current culture, so the decimal separator in the reply has to
-			// match the culture of the host.
-			return float.Parse(arrRcv[0]);
+			return float.Parse(arrRcv[0], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		public void SetAlarmTemp(ThermoSensorID sensorID, float alarmTemp)
 		{

@@ -937,8 +937,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         }
         public virtual double Data
         {
-            // double.Parse uses the current culture.
-            get { return double.Parse(receivedFields[3]); }
+            get { return double.Parse(receivedFields[3], System.Globalization.CultureInfo.InvariantCulture); }
         }
 
         #endregion

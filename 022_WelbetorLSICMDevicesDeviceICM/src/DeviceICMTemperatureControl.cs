@@ -141,7 +141,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceICM
                 switch (i)
                 {
                     case 0:
-                        temp = float.Parse(parameter[i]);
+                        temp = float.Parse(parameter[i], System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case 1:
                         status = (EThermoSensorStatus)int.Parse(parameter[i]);

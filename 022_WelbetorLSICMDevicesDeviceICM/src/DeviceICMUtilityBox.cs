@@ -50,9 +50,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceICM
             for (int i = 0; i < list.Count; i++)
             {
                 // Item 0 is the temperature and item 1 is the status code. Extra items are
-                // ignored. float.Parse uses the current culture, so a decimal-comma locale can
-                // misread "25.5".
-                if (i == 0) temp = float.Parse(list[i]);
+                // ignored.
+                if (i == 0) temp = float.Parse(list[i], System.Globalization.CultureInfo.InvariantCulture);
                 if (i == 1) status = (EThermoSensorStatus)int.Parse(list[i]);
             }
         }

@@ -106,6 +106,20 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void SensorReadingIsParsedAlikeUnderACommaDecimalCulture()
+        {
+            WithDevice((remote, port) =>
+            {
+                var sensor = new Cqv.DeviceTemperatureSensor(remote);
+                var status = ThermoSensorStatus.UnKnown;
+                port.EmurateParams.CommandDictionary["TC_CURRTEMP,1"].ResStr = "36.8,0";
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+
+                Assert.Equal(36.8f, sensor.GetCurrentTemp((ThermoSensorID)1, ref status));
+            });
+        }
+
+        [Fact]
         public void ErrorReplyRaisesTheCommandExceptionWithTheDeviceErrorCode()
         {
             WithDevice((remote, port) =>
