@@ -462,15 +462,15 @@ namespace Welbetor.LS.ICM.Devices.DeviceCV1k
             status = EThermoSensorStatus.OK;
 
             List<string> stList = this.GetParameterStringList("CURRTEMP", ch);
-            // Fields after the second are ignored. Each field is parsed with float.Parse or
-            // int.Parse using the current culture, and a field that fails to parse throws a
-            // FormatException.
+            // Fields after the second are ignored. The temperature is parsed with float.Parse
+            // using the invariant culture and the status with int.Parse, and a field that fails
+            // to parse throws a FormatException.
             for (int i = 0; i < stList.Count; i++)
             {
                 switch (i)
                 {
                     case 0:
-                        temp = float.Parse(stList[i]);
+                        temp = float.Parse(stList[i], System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case 1:
                         // The status integer is cast to the enum without any check, so a code the

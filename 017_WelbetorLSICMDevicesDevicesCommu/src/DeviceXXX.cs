@@ -138,7 +138,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             string command = AddQuery(MakeCommand(secondaryCommand, ch));
 
             // Return value
-            return float.Parse(SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1]);
+            return float.Parse(SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string GetParameterString(string secondaryCommand, int ch)
@@ -164,7 +164,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             string command = AddQuery(PrimaryChar + secondaryCommand);
 
             // Return value
-            return float.Parse(SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1]);
+            return float.Parse(SendAndReceiveCommand(command).Split(DELIMITERS)[this.ReturnParam1], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string GetParameterString(string secondaryCommand)
@@ -247,8 +247,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             string command;
             command = MakeCommand(secondaryCommand, ch);
             // The custom format ".00000" gives five decimals and no leading zero. For example, 0.5
-            // becomes ".50000" and 12.3 becomes "12.30000", using the culture's decimal separator.
-            command += DELIMITERS[0] + param.ToString(".00000");
+            // becomes ".50000" and 12.3 becomes "12.30000", with a point as decimal separator.
+            command += DELIMITERS[0] + param.ToString(".00000", System.Globalization.CultureInfo.InvariantCulture);
 
             SendAndReceiveCommand(command);
         }
