@@ -203,6 +203,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// </summary>
         /// <remarks>GasMixerやQRReaderなど、複数フレームから使うデバイスを保護するためのハンドル</remarks>
         protected internal readonly ManualResetEvent OtherDevicesProcessing = new ManualResetEvent(true);
+        private readonly object _processingLock = new object();
         /// <summary>
         /// 他のデバイスの接続が切り替わったときに発生するイベント
         /// </summary>
@@ -217,9 +218,17 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             // Only one reconnect or disconnect pass runs at a time: the handle starts signalled, a
             // caller that cannot get it within wait_ms gets false and does nothing, and the handle
             // is reset here and set again only after every per-device task has finished.
-            if (this.OtherDevicesProcessing.WaitOne(wait_ms))
+            bool acquired;
+            lock (this._processingLock)
             {
-                this.OtherDevicesProcessing.Reset();
+                acquired = this.OtherDevicesProcessing.WaitOne(wait_ms);
+                if (acquired)
+                    this.OtherDevicesProcessing.Reset();
+            }
+            if (acquired)
+            {
+                try
+                {
 
                 // Only devices that exist and are closed are retried, each on its own task, so one
                 // slow or failing device does not hold up the others; WaitAll blocks until all
@@ -235,11 +244,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
 
                                 this.OtherDeviceConnectionChanged.Invoke(device);
                                 Provider.Current.WriteLog( new OperationLog{Information = device.GetType().Name + ": reconnected."});
+                                status.LastOpened = true;
                             }
                             catch
                             {
                                 // A failed retry reports a change only when the device was open
-                                // when this status was built; a device that was already down stays
+                                // when last built or reconnected; a device that was already down stays
                                 // silent on every later failed pass.
                                 if (status.LastOpened)
                                 {
@@ -250,10 +260,12 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                             }
                         }))
                         .ToArray());
-
-                // If WaitAll throws, this line is skipped and the handle stays reset, so every
-                // later reconnect and disconnect returns false.
-                this.OtherDevicesProcessing.Set();
+                }
+                finally
+                {
+                    // The handle is set again even if WaitAll throws.
+                    this.OtherDevicesProcessing.Set();
+                }
                 return true;
             }
             return false;
@@ -266,9 +278,17 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// <returns>処理完了できたかどうか</returns>
         public bool DisconnectOtherDevices(int wait_ms = 0)
         {
-            if (this.OtherDevicesProcessing.WaitOne(wait_ms))
+            bool acquired;
+            lock (this._processingLock)
             {
-                this.OtherDevicesProcessing.Reset();
+                acquired = this.OtherDevicesProcessing.WaitOne(wait_ms);
+                if (acquired)
+                    this.OtherDevicesProcessing.Reset();
+            }
+            if (acquired)
+            {
+                try
+                {
 
                 // Only open devices are disconnected; a null device or one already closed is
                 // skipped by the filter.
@@ -290,7 +310,11 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
                             }
                         }))
                         .ToArray());
-                this.OtherDevicesProcessing.Set();
+                }
+                finally
+                {
+                    this.OtherDevicesProcessing.Set();
+                }
                 return true;
             }
             return false;

@@ -207,6 +207,18 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void AReconnectPassWhoseNoticeThrowsDoesNotBlockLaterPasses()
+        {
+            var cm = Connect(Provider(EquipmentConfiguration.GenDefaultCQV()));
+            cm.OtherDeviceConnectionChanged += d => throw new InvalidOperationException();
+
+            Assert.True(cm.DisconnectOtherDevices());
+            Assert.ThrowsAny<Exception>(() => cm.ReconnectOtherDevices());
+
+            Assert.True(cm.DisconnectOtherDevices());
+        }
+
+        [Fact]
         public void GasMixerThatCannotBeReachedDoesNotStopStartupAndStaysSilent()
         {
             // Not a dummy: the gas mixer tries the serial port of its parameters, which is absent.
