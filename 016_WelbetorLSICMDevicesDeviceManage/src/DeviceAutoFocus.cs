@@ -237,7 +237,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// </summary>
         private OpenClose GetAFShutter()
         {
-            string commandStr = CombineSetCommandStr("SH", ch);
+            string commandStr = CombineGetCommandStr("SH", ch);
             return (OpenClose)GetParameter(commandStr);
         }
         private int GetBufferLength()
@@ -334,7 +334,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         private void SetRecThreshold(int recThresh)
         {
             // No clamping happens in this method; the value goes out as given.
-            string commandStr = CombineGetCommandStr("RECTHRESH", ch, recThresh);
+            string commandStr = CombineSetCommandStr("RECTHRESH", ch, recThresh);
             SetParameter(commandStr);
         }
 
@@ -439,7 +439,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// </summary>
         private int GetCoverGlassRange()
         {
-            string commandStr = CombineSetCommandStr("CGRANGE", ch);
+            string commandStr = CombineGetCommandStr("CGRANGE", ch);
             return GetParameter(commandStr);
         }
 
@@ -475,7 +475,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// </summary>
         private int GetRecInterval()
         {
-            string commandStr = CombineSetCommandStr("RECINTERVAL", ch);
+            string commandStr = CombineGetCommandStr("RECINTERVAL", ch);
             return GetParameter(commandStr);
         }
         #endregion
