@@ -51,10 +51,10 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         public void SetMSPlus(int msPlus)
         {
             // 制御コマンド
-            string commandStr = CombineSetCommandStr("MS", this.ch, msPlus);
+            string commandStr = CombineSetCommandStr("MS+", this.ch, msPlus);
 
-            // This sends "MS", the same command as SetMS, not a "+" command, so the value goes to
-            // the controller exactly as SetMS would send it.
+            // This sends the relative "MS+" command, so the controller adds the increment to its
+            // current value.
             SetParameter(commandStr);
         }
 
