@@ -169,6 +169,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         }
         catch
         {
+          if (IncubatorSide != backup) IncubatorSide.Close();
           IncubatorSide = backup;
           IncubatorSide.ReOpen();
 
@@ -188,6 +189,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         }
         catch
         {
+          if (SampleSide != backup) SampleSide.Close();
           SampleSide = backup;
           SampleSide.ReOpen();
 
