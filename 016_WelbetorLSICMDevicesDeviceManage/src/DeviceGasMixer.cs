@@ -202,9 +202,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// </summary>
         public string GetComPortName()
         {
-            // Dummy mode always reports the text "Dummy". Otherwise this reads Remote, which is
+            // Dummy mode always reports the text "Dummy". Otherwise this reads Remote, and gives
             // null if the first connection failed.
-            return IsDummy ? "Dummy" : Remote.PortName;
+            return IsDummy ? "Dummy" : Remote?.PortName;
         }
 
         // Special
