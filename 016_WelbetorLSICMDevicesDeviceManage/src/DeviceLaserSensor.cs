@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
@@ -369,9 +370,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             string command = readCommand + id + 37.ToString("000");
             string[] result = GetParameter(command);
 
-            // Parsing uses the current culture, so a locale with a comma decimal separator would
-            // misread "1.234".
-            return Double.Parse(result[3]);
+            return Double.Parse(result[3], CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -383,7 +382,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             string command = readCommand + id + 38.ToString("000");
             string[] result = GetParameter(command);
 
-            return Double.Parse(result[3]);
+            return Double.Parse(result[3], CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -426,9 +425,9 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// <returns>Details of error code</returns>
         private string ParseError(string errorCode)
         {
-            // Turns the number into its binary digits and reads them back as decimal, e.g. 5 →
-            // "101" → 101. The masks below are tested against that value.
-            int bitResult = int.Parse(Convert.ToString(int.Parse(errorCode), 2));
+            // The decimal error code is used directly as a bit field. The masks below are tested
+            // against that value.
+            int bitResult = int.Parse(errorCode);
 
             StringBuilder builder = new StringBuilder();
 
