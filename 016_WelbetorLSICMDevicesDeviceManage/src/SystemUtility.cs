@@ -216,9 +216,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
     /// <param name="offsetX">X axis</param>
     public void SetObjLensOffsetX(int lensPosition, int offsetX)
     {
-      // This setter builds its string with CombineGetCommandStr while the Y setter uses
-      // CombineSetCommandStr, so the two may not produce the same command form.
-      string s = CombineGetCommandStr("OBJOFFSETX", lensPosition, offsetX);
+      // This setter builds its string with CombineSetCommandStr, the same as the Y setter.
+      string s = CombineSetCommandStr("OBJOFFSETX", lensPosition, offsetX);
       SetParameter(s);
     }
 
