@@ -120,7 +120,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         }
         /// <summary>
         /// Fields split on commas compare numerically when both parse, so "2,10" sorts after "2,9".
-        /// With all shared fields equal, a longer left list gives -1 and a shorter one gives 0.
+        /// With all shared fields equal, a longer left list gives -1 and a shorter one gives 1.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -140,6 +140,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 }
                 if (res != 0) break;
             }
+            if (res == 0 && ns1.Length < ns2.Length) return 1;
             return res;
         }
         public override string ToString()
