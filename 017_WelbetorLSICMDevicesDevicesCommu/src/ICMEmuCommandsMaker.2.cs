@@ -259,7 +259,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             };
             // Used for PC_TRGTTEMP. The value is stored with one decimal place plus ",0". For
             // example, "42" becomes "42.0,0". ResStr then holds that whole pair, and the ON branch
-            // of makeTemperatureActWrite appends another ",0". writeHolePreAction, by contrast,
+            // of makeTemperatureActWrite, like writeHolePreAction,
             // only uses the part before the first comma.
             Action<string[], ICmdResAct> currtempPreAction = (prms, it) =>
             {
@@ -607,7 +607,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
                     if (ctrlon.ResStr == "1") // PenPC ON
                     {
-                        var pctarget = trgttmp.ResStr;
+                        var pctarget = trgttmp.ResStr.Split(',').First();
                         var pctarget2 = pctarget + ",0";
                         currtemp.ResStr = pctarget2;
                     }
