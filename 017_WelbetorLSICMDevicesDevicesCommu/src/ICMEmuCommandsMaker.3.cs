@@ -52,6 +52,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                     if (xyzPosition2PulseDic.TryGetValue(Tuple.Create("CQ", 1, motorCommand.Pos), out int pulse))
                                     {
                                         emurateParams.StagePositionStrX = pulse.ToString();
+                                        motorCommand.Pulse = pulse;
                                     }
                                 }
                                 else if (MotorBoardID.Board2 == boardCh && AxisNum.Axis1 == axisCh)
@@ -60,6 +61,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                     if (xyzPosition2PulseDic.TryGetValue(Tuple.Create("CQ", 2, motorCommand.Pos), out int pulse))
                                     {
                                         emurateParams.StagePositionStrY = pulse.ToString();
+                                        motorCommand.Pulse = pulse;
                                     }
                                 }
                                 else if (MotorBoardID.Board3 == boardCh && AxisNum.Axis1 == axisCh)
@@ -71,6 +73,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                     if (xyzPosition2PulseDic.TryGetValue(Tuple.Create("CQ", 3, emurateParams.ZPosition), out int pulse))
                                     {
                                         emurateParams.ZMMove(pulse.ToString());
+                                        motorCommand.Pulse = pulse;
                                     }
                                 }
 
