@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CV1K;
 using Welbetor.LS.ICM.Devices.DeviceInterface.Device;
@@ -291,7 +292,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 {
                     // Reports the emulated water level in mV, so it follows WaterLevel_mv rather
                     // than the fixed "200".
-                    it.ResStr = emurateParams.WaterLevel_mv.ToString();
+                    it.ResStr = emurateParams.WaterLevel_mv.ToString(CultureInfo.InvariantCulture);
 
                     return !it.ReturnsError;
                 },
@@ -368,7 +369,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 MatchStr = "SYS_SIOFFSET,0", ResStr = "0.5",
                 ActQuery = (prms, it) =>
                 {
-                    it.ResStr = emurateParams.SIOffset.ToString();
+                    it.ResStr = emurateParams.SIOffset.ToString(CultureInfo.InvariantCulture);
 
                     return !it.ReturnsError;
                 },
@@ -577,7 +578,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
                         if (emurateParams.CommandDictionary.ContainsKey(trgtTmp))
                         {
-                            decimal.TryParse(emurateParams.CommandDictionary[trgtTmp].ResStr, out currentTemp);
+                            decimal.TryParse(emurateParams.CommandDictionary[trgtTmp].ResStr, NumberStyles.Number, CultureInfo.InvariantCulture, out currentTemp);
                         }
 
                         string[] tempData = it.ResStr.Split(',');
@@ -588,7 +589,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         // "37.0,0". When control is off, it drops back to the room-air status.
                         if (isCtrlOn)
                         {
-                            it.ResStr = currentTemp.ToString() + "," + tempData[1];
+                            it.ResStr = currentTemp.ToString(CultureInfo.InvariantCulture) + "," + tempData[1];
                         }
                         else
                         {
@@ -705,7 +706,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     decimal trgt = 0.0M;
                     // A value that cannot be parsed is ignored and the previous concentration is
                     // kept. SI_CURRCO2,1 reports the new value straight away, with no ramp.
-                    if (decimal.TryParse(prms[2], out trgt))
+                    if (decimal.TryParse(prms[2], NumberStyles.Number, CultureInfo.InvariantCulture, out trgt))
                     {
                         emurateParams.Co2Concentration_pct = trgt;
                     }
@@ -717,7 +718,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 MatchStr = "SI_CURRCO2,1", ResStr = "5.1",
                 ActQuery = (prms, it) =>
                 {
-                    it.ResStr = emurateParams.Co2Concentration_pct.ToString();
+                    it.ResStr = emurateParams.Co2Concentration_pct.ToString(CultureInfo.InvariantCulture);
 
                     return !it.ReturnsError;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using Welbetor.LS.ICM.Devices.DeviceInterface;
@@ -51,12 +52,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                                 .Where(e => e.minval == getMinValue(e.data))
                                 .Select(e => e.data);
 
-                                it.ResStr = samples.First().Power_mw.ToString();
+                                it.ResStr = samples.First().Power_mw.ToString(CultureInfo.InvariantCulture);
                             }
                             else
                             {
                                 // Reading returned while no laser is on.
-                                it.ResStr = 0.017.ToString();
+                                it.ResStr = 0.017.ToString(CultureInfo.InvariantCulture);
                             }
 
                             return true;
@@ -138,7 +139,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         {
                             // If the stored target is not a number, TryParse leaves targetTemp at
                             // 0.
-                            decimal.TryParse(emurateParams.CommandDictionary[ssrtrgttempStr].ResStr, out targetTemp);
+                            decimal.TryParse(emurateParams.CommandDictionary[ssrtrgttempStr].ResStr, NumberStyles.Number, CultureInfo.InvariantCulture, out targetTemp);
                         }
 
                         // Keeps the status field after the comma. This needs ResStr to contain a
@@ -147,7 +148,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
                         if (isOn)
                         {
-                            it.ResStr = targetTemp + "," + temp[1]; //チャンネル毎のターゲット温度を返す
+                            it.ResStr = targetTemp.ToString(CultureInfo.InvariantCulture) + "," + temp[1]; //チャンネル毎のターゲット温度を返す
                         }
                         else
                         {
@@ -209,7 +210,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     {
                         // The reply comes from SIOffset, so the 0.5 ResStr is never returned once
                         // a query has run.
-                        it.ResStr = emurateParams.SIOffset.ToString();
+                        it.ResStr = emurateParams.SIOffset.ToString(CultureInfo.InvariantCulture);
                         return !it.ReturnsError;
                     }
                 });
@@ -236,12 +237,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         {
                             // float.Parse throws on text that is not a number. These writes do not
                             // catch that themselves.
-                            emurateParams.SS2kEmuParams.TempController.SensorDic[sensorID].AlarmTemp = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.SensorDic[sensorID].AlarmTemp = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (prms, self) =>
                         {
-                            self.ResStr = emurateParams.SS2kEmuParams.TempController.SensorDic[sensorID].AlarmTemp.ToString();
+                            self.ResStr = emurateParams.SS2kEmuParams.TempController.SensorDic[sensorID].AlarmTemp.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -263,10 +264,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             // only uses the part before the first comma.
             Action<string[], ICmdResAct> currtempPreAction = (prms, it) =>
             {
-                if (decimal.TryParse(prms[2], out var val) == false)
+                if (decimal.TryParse(prms[2], NumberStyles.Number, CultureInfo.InvariantCulture, out var val) == false)
                     throw new Exception();
 
-                it.ResStr = val.ToString("f1") + ",0";
+                it.ResStr = val.ToString("f1", CultureInfo.InvariantCulture) + ",0";
             };
 
             foreach (SSRHeaterID ssr in Enum.GetValues(typeof(SSRHeaterID)))
@@ -278,12 +279,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_SSRPARAMP," + ch,
                         ActWrite = (prms, self) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].P = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].P = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (prms, self) =>
                         {
-                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].P.ToString();
+                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].P.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -293,12 +294,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_SSRPARAMI," + ch,
                         ActWrite = (prms, self) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].I = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].I = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (prms, self) =>
                         {
-                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].I.ToString();
+                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].I.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -309,12 +310,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         ActWrite = (prms, self) =>
                         {
 
-                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].D = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].D = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (prms, self) =>
                         {
-                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].D.ToString();
+                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].D.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -347,12 +348,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_SSRTRGTTEMP," + ch,
                         ActWrite = (prms, self) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].TargetTemp = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].TargetTemp = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (prms, self) =>
                         {
-                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].TargetTemp.ToString();
+                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].TargetTemp.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -372,12 +373,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_SSRTTMAX," + ch,
                         ActWrite = (prms, self) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].MaxTargetTemp = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].MaxTargetTemp = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (prms, self) =>
                         {
-                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].MaxTargetTemp.ToString();
+                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].MaxTargetTemp.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -387,7 +388,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_SSRCTRLRATE," + ch,
                         ActQuery = (prms, self) =>
                         {
-                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CtrlRate.ToString();
+                            self.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CtrlRate.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -427,12 +428,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_SSRTTCOEFA," + ch,
                         ActWrite = (self, it) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefA = float.Parse(self[2]);
+                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefA = float.Parse(self[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (self, it) =>
                         {
-                            it.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefA.ToString();
+                            it.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefA.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -443,12 +444,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_SSRTTCOEFB," + ch,
                         ActWrite = (self, it) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefB = float.Parse(self[2]);
+                            emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefB = float.Parse(self[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (self, it) =>
                         {
-                            it.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefB.ToString();
+                            it.ResStr = emurateParams.SS2kEmuParams.TempController.HeaterDic[ssr].CoefB.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -463,12 +464,12 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_OFFSETTEMP," + chNo,
                         ActWrite = (prms, self) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].OffsetTemp = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].OffsetTemp = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             return true;
                         },
                         ActQuery = (prms, it) =>
                         {
-                            it.ResStr =emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].OffsetTemp.ToString();
+                            it.ResStr =emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].OffsetTemp.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -478,7 +479,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_RPROOF," + chNo,
                         ActWrite = (prms, self) =>
                         {
-                            emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].RProof = float.Parse(prms[2]);
+                            emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].RProof = float.Parse(prms[2], CultureInfo.InvariantCulture);
                             // Each RPROOF write replaces IntStdr with a new random value in [0,1).
                             // TC_INTSTDR then reads that value back.
                             emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].IntStdr = (float)new Random().NextDouble();
@@ -491,7 +492,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                         MatchStr = "TC_INTSTDR," + chNo,
                         ActQuery = (prms, it) =>
                         {
-                            it.ResStr =emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].IntStdr.ToString();
+                            it.ResStr =emurateParams.SS2kEmuParams.TempController.BoardDic[boardID].IntStdr.ToString(CultureInfo.InvariantCulture);
                             return true;
                         }
                     });
@@ -569,8 +570,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     // For example, a target of 30.5 gives "19.5,0". decimal.Parse throws if the
                     // target text is not a number, and makeTemperatureActWrite turns that into
                     // error 10004.
-                    var pctarget2 = 50.0m - decimal.Parse(pctarget);
-                    pccurrtempout.ResStr = pctarget2.ToString("f1") + ",0";
+                    var pctarget2 = 50.0m - decimal.Parse(pctarget, CultureInfo.InvariantCulture);
+                    pccurrtempout.ResStr = pctarget2.ToString("f1", CultureInfo.InvariantCulture) + ",0";
                 }
                 else // PenPC OFF
                 {

@@ -3,6 +3,7 @@ using Welbetor.LS.ICM.Devices.DeviceInterface.SS2K;
 using Welbetor.LS.ICM.Devices.DeviceInterface.SystemUtility;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -265,7 +266,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 yield return new CmdResAct(q, "037", (prms, self) =>
                 {
                     // The TryParse result is ignored, so an unparsable value stores 0 pressure.
-                    float.TryParse(prms[2], out float val);
+                    float.TryParse(prms[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float val);
                     // Scales the 0–4095 raw value to a percentage. For example, 2048 gives about
                     // 50.01, and 4095 gives 100.
                     emurateParams.SS2kEmuParams.TipPressure = 100 * val / 4095;
@@ -292,7 +293,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     var ss2KEmu = emurateParams.SS2kEmuParams;
                     // The stored pressure is reported only while the regulator is on. Otherwise
                     // the reply is the fixed "20.0".
-                    self.ResStr = ss2KEmu.UseRegulator ? $"{ss2KEmu.TipPressure:F2}" : "20.0";
+                    self.ResStr = ss2KEmu.UseRegulator ? ss2KEmu.TipPressure.ToString("F2", CultureInfo.InvariantCulture) : "20.0";
                     return true;
                 });
             }
@@ -486,25 +487,25 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 // The value is taken from the second-to-last field rather than a fixed index, so
                 // the field count may vary.
                 string strVal = prms.ElementAt(prms.Length - 2);
-                if (decimal.TryParse(strVal, out decimal mv_result))
+                if (decimal.TryParse(strVal, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal mv_result))
                 {
                     // Conversion factors come from the responses of the "D55"/"D54" handlers. When
                     // a response cannot be parsed, the factor defaults to 1 or 0.
-                    var num_a = decimal.TryParse(gmFixedNumA.ResStr, out decimal na) ? na : 1;
-                    var num_b = decimal.TryParse(gmFixedNumB.ResStr, out decimal nb) ? nb : 0;
+                    var num_a = decimal.TryParse(gmFixedNumA.ResStr, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal na) ? na : 1;
+                    var num_b = decimal.TryParse(gmFixedNumB.ResStr, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal nb) ? nb : 0;
                     // Converts a measured value to a target: (mv - b) / a. For example, mv 1000, a
                     // 2 and b 0 give 500.
                     var target = mv_result == 0 ? 0 : (mv_result - num_b) / num_a;
                     // The first reply is deliberately off by 2: an even target reads +2 (500 →
                     // 502), and any other value, including a fractional one, reads -2.
-                    self.ResStr = (target + (target % 2 == 0 ? 2 : -2)).ToString();
+                    self.ResStr = (target + (target % 2 == 0 ? 2 : -2)).ToString(CultureInfo.InvariantCulture);
                     // Fire-and-forget. After 10 seconds the response settles to the exact target.
                     // A second "D64" within that time starts another delay, and the two overwrite
                     // each other in completion order.
                     Task _ = Task.Run(async () =>
                      {
                          await Task.Delay(10000);
-                         self.ResStr = target.ToString();
+                         self.ResStr = target.ToString(CultureInfo.InvariantCulture);
                      });
                 }
                 else
@@ -549,16 +550,16 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             yield return new CmdResAct(q, "D91", (prms, self) =>
             {
                 string strVal = prms.ElementAt(prms.Length - 2);
-                if (decimal.TryParse(strVal, out decimal mv_result))
+                if (decimal.TryParse(strVal, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal mv_result))
                 {
-                    var num_a = decimal.TryParse(gmFixedNumA.ResStr, out decimal na) ? na : 1;
-                    var num_b = decimal.TryParse(gmFixedNumB.ResStr, out decimal nb) ? nb : 0;
+                    var num_a = decimal.TryParse(gmFixedNumA.ResStr, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal na) ? na : 1;
+                    var num_b = decimal.TryParse(gmFixedNumB.ResStr, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal nb) ? nb : 0;
                     var target = mv_result == 0 ? 0 : (mv_result - num_b) / num_a;
-                    self.ResStr = (target + (target % 2 == 0 ? 2 : -2)).ToString();
+                    self.ResStr = (target + (target % 2 == 0 ? 2 : -2)).ToString(CultureInfo.InvariantCulture);
                     Task _ = Task.Run(async () =>
                     {
                         await Task.Delay(10000);
-                        self.ResStr = target.ToString();
+                        self.ResStr = target.ToString(CultureInfo.InvariantCulture);
                     });
                 }
                 else

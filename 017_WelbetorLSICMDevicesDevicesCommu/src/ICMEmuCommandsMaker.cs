@@ -1002,15 +1002,13 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 					ActWrite = delegate(string[] prms, ICmdResAct it)
 					{
 						LaserState laserState = getLaserState(prms[1]);
-						// float.Parse uses the current culture, so the decimal separator accepted
-						// depends on the machine's locale.
-						laserState.Intensity_percent = float.Parse(prms[2]);
+						laserState.Intensity_percent = float.Parse(prms[2], System.Globalization.CultureInfo.InvariantCulture);
 						return !it.ReturnsError;
 					},
 					ActQuery = delegate(string[] prms, ICmdResAct it)
 					{
 						LaserState laserState = getLaserState(prms[1]);
-						it.ResStr = laserState.Intensity_percent.ToString();
+						it.ResStr = laserState.Intensity_percent.ToString(System.Globalization.CultureInfo.InvariantCulture);
 						return true;
 					}
 				});

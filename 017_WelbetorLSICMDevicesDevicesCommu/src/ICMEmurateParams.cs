@@ -599,7 +599,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     // The third comma-separated column is read as the power value. If that field
                     // does not parse, TryParse leaves 0 in the array and nothing fails. A line
                     // with fewer than three columns throws IndexOutOfRangeException.
-                    double.TryParse(lines[i].Split(',')[2], out da);
+                    double.TryParse(lines[i].Split(',')[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out da);
                     das[j] = da;
                 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 {
@@ -100,7 +101,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         }
 
         /// <summary>
-        /// The float uses its default ToString form, which follows the current culture.
+        /// The float is written with the invariant culture, so the decimal separator is always a point.
         /// </summary>
         protected string CombineSetCommandStr(string command, int ch, float param)
         {
@@ -110,7 +111,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 + Delimiters[0].ToString()
                 + ch.ToString()
                 + Delimiters[0].ToString()
-                + param;
+                + param.ToString(CultureInfo.InvariantCulture);
 
             return combinedCmd;
         }
@@ -134,7 +135,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         }
 
         /// <summary>
-        /// Both floats use the default, culture-dependent ToString form.
+        /// Both floats are written with the invariant culture.
         /// </summary>
         protected string CombineSetCommandStr(string command, int ch, float param1, float param2)
         {
@@ -144,9 +145,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 + Delimiters[0].ToString()
                 + ch.ToString()
                 + Delimiters[0].ToString()
-                + param1.ToString()
+                + param1.ToString(CultureInfo.InvariantCulture)
                 + Delimiters[0].ToString()
-                + param2.ToString();
+                + param2.ToString(CultureInfo.InvariantCulture);
 
             return combinedCmd;
         }
@@ -161,7 +162,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 + Delimiters[0].ToString()
                 + param1.ToString()
                 + Delimiters[0].ToString()
-                + param2.ToString();
+                + param2.ToString(CultureInfo.InvariantCulture);
 
             return combinedCmd;
         }
@@ -176,7 +177,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
         /// <summary>
         /// Mixed values, the first one being the channel: ("PX", 1, "IND", 2) gives "PX,1,IND,2".
-        /// Each value uses its default ToString form.
+        /// Each value is written with the invariant culture.
         /// </summary>
         protected string CombineSetCommandStr(string command, params object[] paramList)
         {
@@ -184,7 +185,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
             foreach (object param in paramList)
             {
-                combinedCmd = combinedCmd + Delimiters[0].ToString() + param.ToString();
+                combinedCmd = combinedCmd + Delimiters[0].ToString() + Convert.ToString(param, CultureInfo.InvariantCulture);
             }
 
             return combinedCmd;
@@ -313,9 +314,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         /// <returns>パラメータ</returns>
         protected float GetParameterFloat(string command)
         {
-            // float.Parse uses the current culture, so the decimal separator the device sends must
-            // match it.
-            return float.Parse(this.SendAndReceiveCommand(command).Split(Delimiters[0])[this.ParameterIndex]);
+            // float.Parse uses the invariant culture, so the device's decimal point is read
+            // correctly.
+            return float.Parse(this.SendAndReceiveCommand(command).Split(Delimiters[0])[this.ParameterIndex], CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -348,11 +349,11 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             string[] splitRecieved = this.SendAndReceiveCommand(command).Split(Delimiters);
 
             var paramList = new List<float>();
-            // Every field from index 3 is parsed with the current culture, the same as
+            // Every field from index 3 is parsed with the invariant culture, the same as
             // GetParameterFloat.
             for (int i = this.ParameterIndex; i < splitRecieved.Length; i++)
             {
-                paramList.Add(float.Parse(splitRecieved[i]));
+                paramList.Add(float.Parse(splitRecieved[i], CultureInfo.InvariantCulture));
             }
 
             return paramList;

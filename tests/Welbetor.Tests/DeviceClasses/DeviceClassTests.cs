@@ -106,6 +106,28 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void AlarmTemperatureIsSetAndReadBackAlikeUnderACommaDecimalCulture()
+        {
+            WithDevice((remote, port) =>
+            {
+                var sensor = new Cqv.DeviceTemperatureSensor(remote);
+                var defaultCulture = CultureInfo.DefaultThreadCurrentCulture;
+                // The emulator answers on its own threads, which take the process's culture.
+                CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    sensor.SetAlarmTemp((ThermoSensorID)3, 45.5f);
+
+                    Assert.Equal(45.5f, sensor.GetAlarmTemp((ThermoSensorID)3));
+                }
+                finally
+                {
+                    CultureInfo.DefaultThreadCurrentCulture = defaultCulture;
+                }
+            });
+        }
+
+        [Fact]
         public void SensorReadingIsParsedAlikeUnderACommaDecimalCulture()
         {
             WithDevice((remote, port) =>
