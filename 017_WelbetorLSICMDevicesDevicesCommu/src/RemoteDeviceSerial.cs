@@ -283,7 +283,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         /// </summary>
         public virtual void SendBaseCommand(out RemoteDeviceBaseCommandResult result, string command, int? timeout = null, params object[] args)
         {
-            bool isTried = false;
+            bool isTried = IsTimePredictable;
+            result = null;
+            if (!isTried)
             lock (syncRoot)
             {
                 var prevReadTimeout = this.SerialClient.PropReadTimeout;
@@ -321,6 +323,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 		/// </summary>
 		public void SendBaseAsyncCommand(out RemoteDeviceBaseCommandResult result, string command, int? timeout = null, params object[] args)
         {
+            result = null;
+            if (IsTimePredictable) return;
+
             lock (syncRoot)
             {
                 var prevReadTimeout = this.SerialClient.PropReadTimeout;
@@ -349,7 +354,15 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     //receive next response.
                     Task.Run<bool>(() =>
                     {
-                        return TryReceiveOnly(command);
+                        try
+                        {
+                            return TryReceiveOnly(command);
+                        }
+                        catch (Exception)
+                        {
+                            this.commandCloak.ResisterAsyncResult(command, new RemoteDeviceBaseCommandResult(string.Empty));
+                            return false;
+                        }
                     });
                 }
                 finally
@@ -543,6 +556,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 
         public void SendBaseCommandFromLaserSensor(out LaserSensorCommandResult result, string command, int? timeout = null, params object[] args)
         {
+            result = null;
+            if (IsTimePredictable) return;
+
             lock (syncRoot)
             {
                 var prevReadTimeout = this.SerialClient.PropReadTimeout;
