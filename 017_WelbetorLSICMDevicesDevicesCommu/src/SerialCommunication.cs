@@ -121,6 +121,11 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                     _portObj = new TestSiteEmulatedSerialPort(this.propPortName);
                 }
             }
+            else if (_portObj is TestSiteEmulatedSerialPort)
+            {
+                // A physical port name needs a real port object again.
+                _portObj = new ISerialPort();
+            }
 
             try
             {
