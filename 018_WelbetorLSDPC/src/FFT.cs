@@ -63,7 +63,7 @@ namespace Welbetor.LS.DPC
             IplImage result = Cv.CreateImage(new CvSize(optimalCols, optimalRows), BitDepth.F32, 1);
 
             //傅里叶反变换，结果保存在原始矩阵中
-            Cv.DFT(dft, dft, DFTFlag.Inverse, optimalCols);
+            Cv.DFT(dft, dft, DFTFlag.Inverse, 0);
             //只取实部，虚部不要了。虚部应该全是0
             Cv.Split(dft, result, null, null, null);
             // An unscaled inverse DFT multiplies by the element count, so dividing restores input
