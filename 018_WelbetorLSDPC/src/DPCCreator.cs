@@ -88,7 +88,7 @@ namespace Welbetor.LS.DPC
                 throw new ArgumentException("normalizeEnergy is out of range.");
             }
             // A tile must be at least 10 pixels and smaller than the shorter side. The edge-tile
-            // code in GridCalculator relies on grid <= height - 1.
+            // code in GridCalculator needs grid <= height.
             if (gridSize < 10 || gridSize > Math.Min(width, height) - 1)
             {
                 throw new ArgumentException("gridSize is out of range.");

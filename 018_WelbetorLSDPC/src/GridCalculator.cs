@@ -69,9 +69,9 @@ namespace Welbetor.LS.DPC
             {
                 //余った列を最後のグリッドにぶっこむ処理
                 var ixWidthBase = width - grid;
-                // Starting row of the last tile row. It stays non-negative only because the caller
-                // guarantees grid <= height - 1.
-                var ixHeightBase = height - grid - 1;
+                // Starting row of the last tile row. It stays non-negative as long as
+                // grid <= height.
+                var ixHeightBase = height - grid;
                 var retGridx = xGridNum - 1;
 
                 for (var iy = 0; iy < yGridNum - 1; iy++)

@@ -61,6 +61,21 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void AllInFocusCountsTheLastImageRowInTheLastTileRow()
+        {
+            // Only the last row differs between frames 2 and 3, with the same RMS as the others.
+            var blurred = Frame((x, y) => 1250);
+            var sharp = Frame((x, y) => y < H - 1 ? 1250 : x % 2 == 0 ? 1750 : 250);
+            var stack = new[] { blurred, blurred, blurred, sharp };
+
+            var allInFocus = Dpc(dst => DPCCreator.CreateDPCImage(stack, dst, W, H, W * 2, W * 4, FilterType.T, 3f, 1250, 10, 1));
+            var pair = Dpc(dst => DPCCreator.CreateDPCImage(blurred, sharp, dst, W, H, W * 2, W * 4, FilterType.T, 3f));
+
+            Assert.Contains(pair, v => Math.Abs(v) > 1e-3);
+            for (var i = (H - 1) * W; i < pair.Length; i++) Assert.Equal(pair[i], allInFocus[i], 4);
+        }
+
+        [Fact]
         public void StackArgumentsOutOfRangeAreRejected()
         {
             var f = Frame((x, y) => 1);
