@@ -156,6 +156,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
         {
             // True means start the next job now; false means the timer or the end of the list
             // decides what happens next.
+            // A failed job ends the run, as the end of the list does.
+            if (e.Error != null)
+            {
+                JobDone(this, EventArgs.Empty);
+                return;
+            }
             if (e.Result != null && (bool)e.Result)
             {
                 bw.RunWorkerAsync();
