@@ -94,9 +94,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
         // 設定情報の保存.
         public void Save(string folderPath)
         {
-            // Save needs SubBoard.Data to hold at least one entry; with an empty list the indexer
-            // throws ArgumentOutOfRangeException before anything is written.
-            var subData = this.SubBoard.Data[0];
+            // subData is null when SubBoard.Data is null or empty.
+            var subData = this.SubBoard.Data != null ? this.SubBoard.Data.FirstOrDefault() : null;
 
             // The path is set before the serializer is built, so the file goes to folderPath.
             Util.Serializer<FirmWritingToolSetting>.DefaultPath = folderPath;
