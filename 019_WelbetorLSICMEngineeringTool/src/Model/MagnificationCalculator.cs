@@ -173,7 +173,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                     if (sigmaB_2 < val2)
                     {
                         sigmaB_2 = val2;
-                        max = k;
+                        max = k + 1;
                     }
                 }
             }
