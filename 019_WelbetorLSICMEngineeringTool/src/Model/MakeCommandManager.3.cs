@@ -1556,17 +1556,6 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                 }
             });
 
-            cl.Add(new ICMCommand()
-            {
-                Name = "SYS_SAVEMEM",
-                Title_JP = "システム設設定 本体S/N",
-                Details = new System.Collections.Generic.List<ICMCommandDetail>()
-                {
-                    new ICMCommandDetail(){Detail="0,?",Function_JP="本体S/Nを取得する"},
-                    new ICMCommandDetail(){Detail="0,<ag1>",Function_JP="本体S/Nを設定する",Comment_JP="ag1：文字列15文字以内 保存実行はSYS_SAVEMEM"},
-                }
-            });
-
             // String settings such as S/N, names and IDs are limited to 15 characters. Any change
             // is lost on restart unless SYS_SAVEMEM follows.
             cl.Add(new ICMCommand()
@@ -1712,11 +1701,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                 }
             });
 
-            // The trailing comma is part of the Name string as written here. Whatever consumes
+            // The Name string is used exactly as written here. Whatever consumes
             // Name receives it unchanged.
             cl.Add(new ICMCommand()
             {
-                Name = "SYS_CAMERATYPE,",
+                Name = "SYS_CAMERATYPE",
                 Title_JP = "システム設設定 カメラタイプ",
                 Details = new System.Collections.Generic.List<ICMCommandDetail>()
                 {
@@ -1727,7 +1716,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
 
             cl.Add(new ICMCommand()
             {
-                Name = "SYS_CAMERASN,",
+                Name = "SYS_CAMERASN",
                 Title_JP = "システム設設定 カメラS/N",
                 Details = new System.Collections.Generic.List<ICMCommandDetail>()
                 {
@@ -1738,7 +1727,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
 
             cl.Add(new ICMCommand()
             {
-                Name = "SYS_LASERSN,",
+                Name = "SYS_LASERSN",
                 Title_JP = "システム設設定 レーザーS/N",
                 Details = new System.Collections.Generic.List<ICMCommandDetail>()
                 {
