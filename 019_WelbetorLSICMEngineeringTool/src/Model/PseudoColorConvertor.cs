@@ -73,7 +73,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
             {
                 // Rounds the index to the centre of its step before scaling to 0..255, so all
                 // indices in one step share a color.
-                var data = (i / levelRatio + 0.5) * levelRatio * levelRange;
+                var data = (int)(i / levelRatio + 0.5) * levelRatio * levelRange;
                 // Blue to cyan to green to yellow to red over four bands of 64: B falls over
                 // 64..127, G rises over 0..63 and falls over 192..255, R rises over 128..191.
                 var Bvalue = data <= 64 - 1 ? 255 :
