@@ -616,6 +616,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
             var heigh = (centerY + topShift > height) ? (centerY + topShift) - height : topShift;
             List<Rect> rects = new List<Rect>();
             rects.Add(new Rect((centerX > 0) ? centerX : 0, (centerY > 0) ? centerY : 0, wid, heigh));
+            rects.Add(new Rect(leftTopX, leftTopY, leftShift, topShift));
             rects.Add(new Rect(rightTopX, leftTopY, leftShift, topShift));
             rects.Add(new Rect(leftTopX, rightBottomY, leftShift, topShift));
             rects.Add(new Rect(rightTopX, rightBottomY, leftShift, topShift));
