@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Runtime.InteropServices;
+using System.Runtime.ExceptionServices;
 using System.Windows.Interop;
 using System.Windows.Media;
 
@@ -67,6 +68,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
             // action returns or throws.
             worker.Dispose();
             this.Close();
+            if (e.Error != null)
+            {
+                ExceptionDispatchInfo.Capture(e.Error).Throw();
+            }
         }
 
     }
