@@ -26,8 +26,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
             this.Title = "Port Setting " + number.ToString();
             this.Number = number;
             List<string> list = new List<string>();
-            // The list holds the ports present when the window opens. The first one is
-            // preselected; the port argument passed in is not used for that.
+            // The list holds the ports present when the window opens. The port argument is
+            // preselected when present; otherwise the first one is.
             string[] names = SerialPort.GetPortNames();
             list.AddRange(names);
             List<int> baudRateList = new List<int>();
@@ -39,7 +39,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
             CBPort.ItemsSource = list;
             CBBaudRate.Items.Clear();
             CBBaudRate.ItemsSource = baudRateList;
-            if (list.Count > 0 && list.Contains(list[0]))
+            if (list.Contains(port))
+            {
+                CBPort.SelectedItem = port;
+            }
+            else if (list.Count > 0)
             {
                 CBPort.SelectedItem = list[0];
             }
