@@ -196,8 +196,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.View
                         }
 
                         // The X range comes from the first and last channel-1 points, which
-                        // assumes the list is in time order. An empty list throws here because
-                        // Points[0] does not exist.
+                        // assumes the list is in time order. An empty list leaves the axes as they
+                        // are.
+                        if (ChartTemperature.Series[0].Points.Count == 0)
+                        {
+                            return;
+                        }
                         ChartTemperature.ChartAreas[0].AxisX.Minimum = ChartTemperature.Series[0].Points[0].XValue;
                         ChartTemperature.ChartAreas[0].AxisX.Maximum = ChartTemperature.Series[0].Points[ChartTemperature.Series[0].Points.Count - 1].XValue;
 
