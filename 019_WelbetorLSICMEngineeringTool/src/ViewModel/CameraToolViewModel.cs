@@ -1426,6 +1426,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
             //backグランドノイズ除去
+            var originalData = (ushort[])img.data.Clone();
             var handle = GCHandle.Alloc(img.data, GCHandleType.Pinned);
             var handlePtr = handle.AddrOfPinnedObject();
             ushort* dataPtr = (ushort*)(handlePtr.ToPointer());
@@ -1464,6 +1465,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
             this.currentImageData = img.data;
             this.SetImageInfo();
+            Array.Copy(originalData, img.data, originalData.Length);
 
             // The rectangles are rebuilt on every frame. The blue ones are the fixed shading
             // regions, and the green one is centred on the beam centre that SetImageInfo just
@@ -1788,6 +1790,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         if (lens is null)
                         {
                             MessageBox.Show("Start AdministrationTool and Reset ObjectiveLens", "Device Error");
+                            return;
                         }
 
                         // The lens magnification, the tick spacing and the constant 6.5 are passed
