@@ -384,9 +384,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 uiWidth_pixel = value;
                 RaisePropertyChanged(nameof(UIWidth_pixel));
 
-                // Only the max position is renewed on width change; the min position and width are
-                // renewed by later contrast updates.
+                // The contrast bar positions and width are renewed on width change.
+                RaisePropertyChanged(nameof(UIContrastMinPos));
                 RaisePropertyChanged(nameof(UIContrastMaxPos));
+                RaisePropertyChanged(nameof(UIContrastWidth));
             }
         }
 
