@@ -294,7 +294,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 RaisePropertyChanged(nameof(this.IsLensMaintenance));
 
                 // Leaving maintenance mode returns the revolver to the selected slot's
-                // maintenance-mapped position. The offset pulse is computed but not applied here.
+                // position. The offset pulse is computed but not applied here.
                 if (!this.isLensMaintenance)
                 {
                     // 対物レンズ位置に戻す
@@ -303,7 +303,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     {
                         int offset;
                         int index = this.GetLensMaintenancePosition(rb.Index, out offset);
-                        this.DeviceManager.DeviceMSRevolver.SetPos(index);
+                        this.DeviceManager.DeviceMSRevolver.SetPos(rb.Index);
                     }
                 }
             }
@@ -648,17 +648,17 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // and 385000, scaled by the resolution ratio. Well 2 sits at the centre.
             this.well1CenterX = this.stageCenterX - (int)(370000.00M * this.xyStageResolutionRatio) * this.stageX_Direction;
             // The jig Y offset moves each well centre in Y. This line and the Y lines for wells 2
-            // and 3 multiply by stageX_Direction, not stageY_Direction.
-            this.well1CenterY = this.stageCenterY - (int)(jigOffsetY[0] * this.xyStageResolutionRatio) * this.stageX_Direction;
+            // and 3 multiply by stageY_Direction.
+            this.well1CenterY = this.stageCenterY - (int)(jigOffsetY[0] * this.xyStageResolutionRatio) * this.stageY_Direction;
             // Integer division turns the pulse offset into canvas units. With the CQV jig, 122500
             // / 10000 = 12, so the top becomes 15 + 12 = 27.
             this.Well1CanvasTop = defaltWell1CanvasTop + jigOffsetY[0] / 10000;
 
             this.well2CenterX = this.stageCenterX;
-            this.well2CenterY = this.stageCenterY - (int)(jigOffsetY[1] * this.xyStageResolutionRatio) * this.stageX_Direction;
+            this.well2CenterY = this.stageCenterY - (int)(jigOffsetY[1] * this.xyStageResolutionRatio) * this.stageY_Direction;
 
             this.well3CenterX = this.stageCenterX + (int)(385000.00M * this.xyStageResolutionRatio) * this.stageX_Direction; ;
-            this.well3CenterY = this.stageCenterY - (int)(jigOffsetY[2] * this.xyStageResolutionRatio) * this.stageX_Direction;
+            this.well3CenterY = this.stageCenterY - (int)(jigOffsetY[2] * this.xyStageResolutionRatio) * this.stageY_Direction;
 
 
             this.SelectedObjectiveLens = GetCurrentObjectLens(); ;

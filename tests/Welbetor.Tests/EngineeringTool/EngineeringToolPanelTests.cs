@@ -54,5 +54,34 @@ namespace Welbetor.Tests
             panel.XYMoveCommand.Execute("Left");
             Assert.Equal("-24500,0", port.EmurateParams.CommandDictionary["ST_MOVE+,0"].ResStr);
         }
+
+        /// <summary>
+        /// The CQV jig shifts the dish (well 1) by 122500 pulses at 0.1 um (61250 here) in Y, on the
+        /// side the stage's Y direction gives (here reversed, X not): at the dish's centre an arrow
+        /// step stays inside it and reaches the stage.
+        /// </summary>
+        [Fact]
+        public void ArrowStepInsideTheJigsDishFollowsTheStagesYDirection()
+        {
+            KeepStageStatics();
+            var eq = Saved(EquipmentConfiguration.GenDefaultCQV());
+            var mgr = new DeviceCQVManager { Equipment = eq };
+            var remote = OpenLink();
+            mgr.CreateDeviceObjects(remote, true);
+            var port = Emulator(remote);
+            Reply(port, "SYS_STATE,1", ((int)Welbetor.LS.ICM.Devices.DeviceInterface.SystemState.Idle).ToString());
+            Reply(port, "AT_TYPE,2", "111100");
+            Reply(port, "ST_MOVE,0", "-185000,61250");
+            Welbetor.LS.ICM.Model.Models.FieldStageWrap.IsReverseXOffset = false;
+            Welbetor.LS.ICM.Model.Models.FieldStageWrap.IsReverseYOffset = true;
+
+            var panel = new CommandServiceViewModel(eq, mgr, CommandServiceSetting.GenDefaultCQV());
+            panel.XMotorOutput = -185000;
+            panel.YMotorOutput = 61250;
+            panel.RatioChangeCommand.Execute("1000");
+            panel.XYMoveCommand.Execute("Right");
+
+            Assert.Equal("1000,0", port.EmurateParams.CommandDictionary["ST_MOVE+,0"].ResStr);
+        }
     }
 }
