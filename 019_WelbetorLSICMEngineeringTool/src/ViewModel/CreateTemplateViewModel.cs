@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -208,8 +209,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             var saveFilePath = Path.Combine(userDefaultFolder, EnumExtendMethod.GetFileName(selectedTemplate));
 
 
-            // Clone throws if ClippingRect lies outside the bitmap or has zero size.
-            using (var output = templateSourceImage.Clone(ClippingRect, templateSourceImage.PixelFormat))
+            // ClippingRect is cut to the bitmap; an empty result creates no template.
+            var rect = Rectangle.Intersect(ClippingRect, new Rectangle(0, 0, templateSourceImage.Width, templateSourceImage.Height));
+            if (rect.Width <= 0 || rect.Height <= 0)
+            {
+                return;
+            }
+            using (var output = templateSourceImage.Clone(rect, templateSourceImage.PixelFormat))
             {
                 if (File.Exists(saveFilePath))
                 {
@@ -256,12 +262,20 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         public CreateTemplateViewModel(CreateTemplateMessage msg)
         {
             templateSourceImage = msg.SourceImage;
+            GC.SuppressFinalize(msg);
             parameter = msg.Parameter;
 
-            // The handle returned by GetHbitmap is a GDI object that is not released here.
+            // The handle returned by GetHbitmap is a GDI object that is released once the source is built.
             var hBitmap = msg.SourceImage.GetHbitmap();
-            DisplayedImage = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+            try
+            {
+                DisplayedImage = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
+                    BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
 
             // Window size is the image plus fixed margins: 80 wide and 160 tall for the
             // surrounding controls.
@@ -270,8 +284,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         }
 
         /// <summary>
-        /// The source bitmap is disposed only when this object is finalised, and the same bitmap is
-        /// also disposed by the message's finaliser.
+        /// The source bitmap is disposed only when this object is finalised; the message's finaliser
+        /// is suppressed so it does not dispose the same bitmap.
         /// </summary>
         ~CreateTemplateViewModel()
         {
@@ -300,6 +314,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
             return new Rectangle(x, y, w, h);
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         #endregion メソッド
     }
