@@ -250,8 +250,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                                 this.InitChart();
                             };
                             // Invoke is used here rather than BeginInvoke. The adjuster is rebuilt
-                            // on the UI thread before the worker goes on to use it below.
-                            Application.Current.Dispatcher.Invoke(ui);
+                            // on the UI thread before the worker goes on to use it below. A cancel
+                            // aborts the pending call so the worker reaches its finally.
+                            Application.Current.Dispatcher.Invoke(ui, DispatcherPriority.Send, ct);
 
                             string msg = string.Empty;
                             this.adjuster.CancelToken = ct;
@@ -310,9 +311,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         }
                         this.ChangeLens(REVOLVER_POS_7);
 
-                        // If the token is canceled before the task starts, the task never runs and
-                        // are is never set. OperationCanceledException is swallowed below.
-                        await Task.Run(calibration, ct);
+                        // The task always runs, so are is always set even after an early cancel.
+                        // OperationCanceledException is swallowed below.
+                        await Task.Run(calibration);
                     }
                     catch (OperationCanceledException)
                     {
@@ -555,9 +556,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                             }
                             else if (exs != null)
                             {
-                                // Rethrowing here loses the original stack, and no message box is
-                                // shown.
-                                throw exs;
+                                // The failure is reported in the message box.
+                                sb.Append(exs.Message);
+                                image = MessageBoxImage.Error;
                             }
                             else if (isCompleted)
                             {
