@@ -273,7 +273,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// コンストラクタ
         /// </summary>
         public FirmWritingToolViewModelFTD(IHandlingDeviceManageable handlingDevice, IExtendedDeviceManageable deviceManageable,bool isSS2000 = false, bool isCQV = false, bool isYMGMode = false)
-            : base(handlingDevice, deviceManageable,isSS2000=false, isCQV = false, isYMGMode = false)
+            : base(handlingDevice, deviceManageable, isSS2000, isCQV, isYMGMode)
         {
         }
 
