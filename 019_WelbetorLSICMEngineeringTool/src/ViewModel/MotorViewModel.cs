@@ -623,7 +623,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             //(4)Sensor座標Y取得 stepパルスで離れていたら取得しない。
             for (i = 0; i <= subLoop * 2; i++)
             {
-                posY = posY + (stepPulseY * i);
+                posY = posY + (i == 0 ? 0 : stepPulseY);
                 sensorState = this.checkATSensorWithMovingY(posY);
 
                 //変化が無い場合⇒次へ
@@ -639,7 +639,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 }
             }
 
-            if (i != subLoop * 2)
+            if (i <= subLoop * 2)
             {
                 posY = (onPulseY + offPulseY) / 2;
 
@@ -649,9 +649,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 //(4)Sensor座標X取得 stepパルスで離れていたら取得しない。
                 onPulseX = 0;
                 offPulseX = 0;
-                for (i = 0; i <= 20; i++)
+                for (i = 0; i <= subLoop * 2; i++)
                 {
-                    posX = posX + (stepPulseX * i);
+                    posX = posX + (i == 0 ? 0 : stepPulseX);
                     sensorState = this.checkATSensorWithMovingX(posX);
 
                     //変化が無い場合⇒次へ
@@ -667,7 +667,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     }
                 }
 
-                if (i != subLoop * 2)
+                if (i <= subLoop * 2)
                 {
                     this.PulseXOfbitPos = (onPulseX + offPulseX) / 2;
                     this.PulseYOfbitPos = posY;
@@ -697,7 +697,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 for (i = 0; i <= subLoop * 2; i++)
                 {
-                    posX = posX + (stepPulseX * i);
+                    posX = posX + (i == 0 ? 0 : stepPulseX);
                     sensorState = this.checkATSensorWithMovingX(posX);
 
                     if (sensorState == 0 && sensorStateBeforeX != 1)
@@ -712,7 +712,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     }
                 }
 
-                if (i != subLoop * 2)
+                if (i <= subLoop * 2)
                 {
                     posY = 657500;
                     posY = posY - (stepPulseY * subLoop);
@@ -722,9 +722,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                     onPulseY = 0;
                     offPulseY = 0;
+                    sensorStateBeforeY = 0;
                     for (i = 0; i <= subLoop * 2; i++)
                     {
-                        posY = posY + (stepPulseY * i);
+                        posY = posY + (i == 0 ? 0 : stepPulseY);
                         sensorState = this.checkATSensorWithMovingY(posY);
 
 
@@ -741,7 +742,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         }
                     }
 
-                    if (i != subLoop * 2)
+                    if (i <= subLoop * 2)
                     {
                         this.PulseXOfbitPos = posX;
                         this.PulseYOfbitPos = (onPulseY + offPulseY) / 2;
@@ -1641,7 +1642,15 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                                 return this.GetXYStageFlatness();
                             });
 
-                            await task;
+                            try
+                            {
+                                await task;
+                            }
+                            catch (Exception)
+                            {
+                                this.XResultSTDegTB = "NG";
+                                this.YResultSTDegTB = "NG";
+                            }
 
                             this.StartEnableB = true;
 
