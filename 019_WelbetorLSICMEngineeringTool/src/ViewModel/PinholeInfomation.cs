@@ -51,7 +51,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
       {
         maxIntensity = value;
         RaisePropertyChanged();
-        RaisePropertyChanged("ThreshIntensity");
+        RaisePropertyChanged(nameof(UpperThreshIntensity));
+        RaisePropertyChanged(nameof(UnderThreshIntensity));
         // Setting MaxIntensity re-runs the judgement, because both thresholds are derived from it.
         RaisePropertyChanged(nameof(IsPass));
       }
