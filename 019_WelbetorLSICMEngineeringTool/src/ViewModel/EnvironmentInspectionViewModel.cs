@@ -2293,7 +2293,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 SlaveRev = revision.Item1;
                 BoardRev = revision.Item2;
                 FirmVer = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlBoard.GetVersion(this.selectedThermoBoardID);
-                // Resets the field to 0, so SetCommonParameter writes 0 as the internal standard
+                // Resets the field to 0, so SetCommonParameter sends no external reference
                 // resistance unless it is edited first.
                 this.ExtResistance = 0.0f;
                 this.IsReadCommonParams = true;
@@ -2313,7 +2313,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlBoard.SetTempOffset(this.selectedThermoBoardID, CurrentOffsetTemp);
                 EnvironmentInspectionModel.DeviceManager.DeviceTemperatureContorolSensor.SetOuterTempCh(this.selectedThermoBoardID, CurrentOuterTempCh);
-                EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlBoard.SetInternalStdResistance(this.selectedThermoBoardID, this.ExtResistance);
+                if (this.ExtResistance != 0)
+                {
+                    EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlBoard.SetInternalStdResistance(this.selectedThermoBoardID, this.ExtResistance);
+                }
                 // Reads the value back to show what the board kept.
                 this.IntResistance = EnvironmentInspectionModel.DeviceManager.DeviceTemperatureControlBoard.GetInternalStdResistance(this.selectedThermoBoardID);
             }

@@ -1930,7 +1930,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     this.tokenSource = new CancellationTokenSource();
                     await this.StartMeasurement();
                 },
-                () => true));
+                () => !this.IsAbortable));
             }
         }
 
@@ -2049,13 +2049,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// <param name="prevComport">prevComport</param>
         private void ResetCOM(ref string port, string prevComport)
         {
-            // A null selection is restored to the previous value. Any other selection is replaced
-            // by the first list entry, or by null when the list is empty.
+            // A null selection is restored to the previous value. A selection missing from the
+            // list is replaced by the first list entry, or by null when the list is empty.
             if (port == null)
             {
                 port = prevComport;
             }
-            else
+            else if (!this.ComList.Contains(port))
             {
                 if (this.ComList.Count > 0)
                 {
@@ -2274,8 +2274,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 this.BoardRev = revision.Item2;
                 this.FirmVer = tmp.GetVersion(this.selectedThermoBoardID);
 
-                // The entry field is cleared after each read. SetCommonParameter writes this field
-                // as the internal standard resistance, and then shows the value read back from the
+                // The entry field is cleared after each read. SetCommonParameter sends this field
+                // as the external reference resistance that calibrates the internal standard
+                // resistance (none while it is 0), and then shows the value read back from the
                 // board.
                 this.ExtResistance = default(float);
 
@@ -2300,7 +2301,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 tmp.SetOuterTempCh(this.SelectedThermoBoardID, (OuterTempCh)this.CurrentOuterTempCh);
 
-                tmp.SetInternalStdResistance(this.SelectedThermoBoardID, this.ExtResistance);
+                if (this.ExtResistance != 0)
+                {
+                    tmp.SetInternalStdResistance(this.SelectedThermoBoardID, this.ExtResistance);
+                }
 
                 this.IntResistance = tmp.GetInternalStdResistance(this.SelectedThermoBoardID);
             }
@@ -2994,6 +2998,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     catch (Exception e)
                     {
                         System.Windows.MessageBox.Show(e.InnerException != null ? e.InnerException.Message : e.Message, "Exception", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                    }
+                    // An interval of 0 takes one sample only, whether or not it failed.
+                    if (this.IntervalMinutes <= 0)
+                    {
+                        break;
                     }
                 }
             }
