@@ -119,7 +119,7 @@ namespace Welbetor.LS.ICM.ExternalController
 
                     bool isTimeout = false;
                     string modeArg = string.Empty;
-                    using (var timeoutTask = Task.Run(() =>
+                    var timeoutTask = Task.Run(() =>
                     {
                         bool canNotExecute = false;
                         string arg = string.Empty;
@@ -135,7 +135,7 @@ namespace Welbetor.LS.ICM.ExternalController
                         }
 
                         return new Tuple<bool, string>(canNotExecute, arg);
-                    }))
+                    });
                     {
                         // If the query times out, modeArg stays empty. Reset still relaunches with
                         // an empty argument, unlike RestartSoftware.
@@ -169,7 +169,7 @@ namespace Welbetor.LS.ICM.ExternalController
                                 // disposed, so the reconnect reuses them.
                                 string addr = ConnectionManagerHolder.Instance.InternalDeviceControl.Address;
                                 Action<Exception> errorAct = ConnectionManagerHolder.Instance.InternalDeviceControl.ErrorAct;
-                                using (Task task = Task.Run(() =>
+                                Task task = Task.Run(() =>
                                 {
                                     try
                                     {
@@ -178,7 +178,7 @@ namespace Welbetor.LS.ICM.ExternalController
                                     catch
                                     {
                                     }
-                                }))
+                                });
                                 {
                                     // The exit request gets up to 30 s. If it times out, or the
                                     // process is still alive 30 s later, the process is killed.
@@ -280,7 +280,7 @@ namespace Welbetor.LS.ICM.ExternalController
 
             // ACC超えのためiRobotのみ設定追加
             string modeArg = string.Empty;
-            using (Task<string> timeoutTask = Task.Run(() =>
+            Task<string> timeoutTask = Task.Run(() =>
             {
                 string myArg = string.Empty;
                 try
@@ -289,12 +289,24 @@ namespace Welbetor.LS.ICM.ExternalController
                 }
                 catch { }
                 return myArg;
-            }))
+            });
             {
                 if (timeoutTask.Wait(timeoutTime))
                 {
                     modeArg = timeoutTask.Result;
                 }
+            }
+
+            // 起動引数が取得できなかった場合は再起動せずにエラーを返す
+            if (string.IsNullOrEmpty(modeArg))
+            {
+                return new SiLAReturnValue
+                {
+                    returnCode = 2001,
+                    message = "modeArg is an empty string",
+                    duration = IRobotService.Util.ConvertToDuraionString(TimeSpan.Zero),
+                    deviceClass = 4
+                };
             }
 
             // アプリケーションからリスタートAPIを呼び出された場合は再起動処理を行わない
@@ -322,18 +334,6 @@ namespace Welbetor.LS.ICM.ExternalController
                     current.PriorityClass = backup;
 
                     ProcessLauncher launcher = new ProcessLauncher();
-
-                    // 起動引数が取得できなかった場合は再起動せずにエラーを返す
-                    if (string.IsNullOrEmpty(modeArg))
-                    {
-                        return new SiLAReturnValue
-                        {
-                            returnCode = 2001,
-                            message = "modeArg is an empty string",
-                            duration = IRobotService.Util.ConvertToDuraionString(TimeSpan.Zero),
-                            deviceClass = 4
-                        };
-                    }
 
                     string args =
                          "\"" + modeArg + "\"" + " " +
