@@ -227,7 +227,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             set
             {
                 zRange = value;
+                this.zValue = null;
                 this.RaisePropertyChanged("ZRange");
+                this.RaisePropertyChanged("ZValue");
                 this.RaisePropertyChanged("TopZ");
                 this.RaisePropertyChanged("BottomZ");
                 this.RaisePropertyChanged("ZStackTarget");
