@@ -313,7 +313,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             batchMeasurementData.SuspendConfirmationSelectedFolder = !isCheckFolder;
             batchMeasurementData.SelectedFolder = path;
             batchMeasurementData.SuspendConfirmationSelectedFolder = suspendConfirmation;
-            if (SelectedProtocol != null)
+            if (SelectedProtocol != null && SelectedProtocol.ProtocolInformation != null)
             {
                 batchMeasurementData.OutputFolderSuffix = StringUtil.Trimming(SelectedProtocol.ProtocolInformation.Name, batchMeasurementData.MaxSuffixByteCount);
             }
