@@ -22,6 +22,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
 
         public AddBatchProtocolControl() {
             InitializeComponent();
+            SetCurrentValue(SelectedHistoryProperty, new ObservableCollection<string>());
             // Only the inner panel binds to the control itself. The control's own DataContext
             // stays inherited, so outside bindings on these properties still resolve against the
             // parent's context.
@@ -75,11 +76,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
         }
 
         /// <summary>
-        /// This default collection is created once for the property. It is not created per control
-        /// instance.
+        /// The starting collection is created per control instance in the constructor.
         /// </summary>
         public static readonly DependencyProperty SelectedHistoryProperty = DependencyProperty.Register("SelectedHistory", typeof(ObservableCollection<string>), typeof(AddBatchProtocolControl),
-                                             new FrameworkPropertyMetadata(new ObservableCollection<string>(), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                                             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                                              OnSelectedHistoryChanged));
         public ObservableCollection<string> SelectedHistory {
             get { return (ObservableCollection<string>)GetValue(SelectedHistoryProperty); }
