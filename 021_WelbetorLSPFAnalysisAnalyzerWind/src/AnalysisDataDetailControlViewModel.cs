@@ -408,6 +408,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // The element type is compared exactly, so subclasses of these view models would
                 // not be removed.
                 if (targetTabModels.Count == 0 ||
+                    targetTabModels[0] == null ||
                     targetTabModels[0].GetType() == typeof(LinkSettingViewModel) ||
                     targetTabModels[0].GetType() == typeof(GateSettingViewModel) ||
                     targetTabModels[0].GetType() == typeof(FeatureListViewModel))
