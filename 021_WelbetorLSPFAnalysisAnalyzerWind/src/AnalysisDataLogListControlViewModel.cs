@@ -170,6 +170,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         bool isStop = false;
+        volatile bool isRunning = false;
 
         /// <summary>
         /// Must run on the thread that raises the events; it blocks until a running load sees
@@ -177,7 +178,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void UpdateAnalysisLog()
         {
-            if (worker.IsBusy)
+            if (isRunning)
             {
                 isStop = true;
                 autoResetEvent.WaitOne();
@@ -203,6 +204,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // Reset before queuing so a later wait blocks until this run's completion signals
                 // the event.
                 autoResetEvent.Reset();
+                isRunning = true;
                 // RunWorkerAsync is started from a pool thread, so its completion handler is not
                 // marshalled back to this thread, which is the one that may be waiting on the
                 // event.
@@ -221,6 +223,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            isRunning = false;
             autoResetEvent.Set();
         }
 
@@ -379,7 +382,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public override void Dispose()
         {
             isDisposing = true;
-            if (worker.IsBusy)
+            if (isRunning)
             {
                 isStop = true;
                 autoResetEvent.WaitOne();
