@@ -4,8 +4,8 @@ using Welbetor.LS.PFAnalysis.Model;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Info is kept in its own _inf, which hides the base inf, so the base Caption and Description
-    /// still read the base placeholder.
+    /// Info is kept in its own _inf, which hides the base inf; its Attribute is also given to the
+    /// base info so the base Caption and Description read it.
     /// </summary>
     public class AnalysisObjectValueInfoViewModel : StringValueDataViewModel, IControlVisibility
     {
@@ -27,7 +27,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             if (inf != null)
             {
-                // This assigns the hiding property, so only _inf changes, never the base atz.
+                // This assigns the hiding property, which updates _inf and the base info's Attribute.
                 this.inf = inf;
             }
         }
@@ -38,6 +38,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             set
             {
                 this._inf = (AnalysisObjectValueInfo)value;
+                this.atz.Attribute = this._inf.Attribute;
             }
         }
 

@@ -31,5 +31,16 @@ namespace Welbetor.Tests
             Assert.Null(ValueDataViewModelFactory.Create(typeof(bool), new ValueData<bool> { Name = "isRoundZero", Value = true },
                 peakEnergy["isRoundZero"], null));
         }
+
+        [Fact]
+        public void AnAnalysisObjectParameter_ShowsItsOwnCaptionAndDescription()
+        {
+            var info = new AnalysisObjectValueInfo { ObjectType = AnalysisObjectType.Image, Attribute = new ItemAttr { Caption = "Source", Description = "Input image" } };
+
+            var vm = Assert.IsType<AnalysisObjectValueInfoViewModel>(
+                ValueDataViewModelFactory.Create(typeof(string), new ValueData<string> { Name = "src", Value = "Ch1" }, info, null));
+            Assert.Equal("Source", vm.Caption);
+            Assert.Equal("Input image", vm.Description);
+        }
     }
 }
