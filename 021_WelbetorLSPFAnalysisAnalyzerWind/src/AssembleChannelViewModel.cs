@@ -574,6 +574,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     // row when the removed row was last.
                     SelectedCh = index < chList.Count ? chList[index] : chList[chList.Count - 1];
                 }
+                ValidateCaption();
                 RaisePropertyIsEnabled() ;
             }
         }
