@@ -632,19 +632,24 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             List<ImageViewMLFilterDeepSSDViewModel> targetVMs = this.GetTargetImageVMs<ImageViewMLFilterDeepSSDViewModel>(target);
             AnalysisProtocol currentp = WindowItemProvider.EditProtocol.Source;
             // The preview runs against an edited clone of the protocol; the original is put back
-            // afterwards. An exception during analysis skips the restore and leaves the clone in
-            // place.
+            // afterwards, even when the analysis throws.
             WindowItemProvider.EditProtocol.SetProtocol((AnalysisProtocol)currentp.Clone(), true);
-            EditProtocolForSingleAnalysisPreview();
-            int index = 0;
-            foreach (ImageViewMLFilterDeepSSDViewModel imageVM in targetVMs)
+            try
             {
-                // Each targeted viewer gets its position within the target list, not its control
-                // index.
-                imageVM.StartSinglePreviewAnalysis(index);
-                index++;
+                EditProtocolForSingleAnalysisPreview();
+                int index = 0;
+                foreach (ImageViewMLFilterDeepSSDViewModel imageVM in targetVMs)
+                {
+                    // Each targeted viewer gets its position within the target list, not its control
+                    // index.
+                    imageVM.StartSinglePreviewAnalysis(index);
+                    index++;
+                }
             }
-            WindowItemProvider.EditProtocol.SetProtocol(currentp, true);
+            finally
+            {
+                WindowItemProvider.EditProtocol.SetProtocol(currentp, true);
+            }
         }
 
         /// <summary>
