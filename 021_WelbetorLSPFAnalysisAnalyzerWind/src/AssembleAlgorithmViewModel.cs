@@ -779,92 +779,97 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                         //preview the path to here.
                         WindowItemProvider.EditProtocol.SetProtocol((AnalysisProtocol)protocol.Clone(), true);
-
-                        // Feature lists are emptied on the working copy so the preview computes
-                        // objects only and does not compute feature values.
-                        foreach (var feat in WindowItemProvider.EditProtocol.Source.ImagingAnalysisProtocol.FeatureSettingList)
+                        try
                         {
-                            feat.FeatureInfoList.Clear();
-                            feat.ExpressionFeatureInfoList.Clear();
-                        }
-
-                        // Results are stored by job number, so infoArray[jobNo - 1] expects job
-                        // numbers to run from 1 up to the number of fields.
-                        var infoArray = new MethodPreviewCallbackInfo[jobFields.Count()];
-                        int jobNo = 0;
-                        // executed when anasysis  single finished.
-                        Action<object, EventArgs> callback = (sender, e) =>
-                        {
-                            //callback to a restricted part.
-                            MethodPreviewCallbackInfo info = e as MethodPreviewCallbackInfo;
-                            // The callback reads jobNo when it runs, not when it is created, so it
-                            // must run before the loop moves on to the next job. ShowDialog blocks
-                            // until the single analysis closes, which keeps this order.
-                            infoArray[jobNo - 1] = info;
-
-                            Action doCallbackInRestrictedPart = () =>
+                            // Feature lists are emptied on the working copy so the preview computes
+                            // objects only and does not compute feature values.
+                            foreach (var feat in WindowItemProvider.EditProtocol.Source.ImagingAnalysisProtocol.FeatureSettingList)
                             {
-                                this.AdvancedPreviewPaneViewModel.UpdateProcessedImage(jobNo, info);
-                            };
+                                feat.FeatureInfoList.Clear();
+                                feat.ExpressionFeatureInfoList.Clear();
+                            }
 
-                            // The analysis may call back on a worker thread, and the preview
-                            // images have to be updated on the UI thread.
-                            Application.Current.Dispatcher.Invoke(doCallbackInRestrictedPart, null);
-                        };
-                        this.AdvancedPreviewPaneViewModel.ClearImages();
-                        SetAnalysisViewSetting();
-
-                        foreach (var job in jobFields)
-                        {
-                            jobNo = job.JobNumber;
-                            // This finds the first job for the same well, field and time index. If
-                            // that job has a lower number than the current job, the field was
-                            // already analysed and its stored result is replayed instead of
-                            // running again.
-                            JobAnalysisOneField copiedJob = jobFields.First((x) => x.FieldIndex == job.FieldIndex && x.TIndex == job.TIndex && x.WellNumber == job.WellNumber);
-
-                            if (copiedJob.JobNumber >= jobNo)
+                            // Results are stored by job number, so infoArray[jobNo - 1] expects job
+                            // numbers to run from 1 up to the number of fields.
+                            var infoArray = new MethodPreviewCallbackInfo[jobFields.Count()];
+                            int jobNo = 0;
+                            // executed when anasysis  single finished.
+                            Action<object, EventArgs> callback = (sender, e) =>
                             {
-                                var arangeSet = GetAnalysisRangeSetting(job);
-                                WindowItemProvider.EditProtocol.SetAnalysisRangeSetting(arangeSet);
+                                //callback to a restricted part.
+                                MethodPreviewCallbackInfo info = e as MethodPreviewCallbackInfo;
+                                // The callback reads jobNo when it runs, not when it is created, so it
+                                // must run before the loop moves on to the next job. ShowDialog blocks
+                                // until the single analysis closes, which keeps this order.
+                                infoArray[jobNo - 1] = info;
 
-                                var singleVM = new AnalyzeSingleViewModel()
+                                Action doCallbackInRestrictedPart = () =>
                                 {
-                                    ProgressVisibility = false,
-                                    RemainingTimeVisibility = false,
+                                    this.AdvancedPreviewPaneViewModel.UpdateProcessedImage(jobNo, info);
                                 };
 
-                                var w = new AnalyzeSingleWindow();
-                                w.Owner = ViewModelBase.GetTargetWindow(this);
-                                w.DataContext = singleVM;
+                                // The analysis may call back on a worker thread, and the preview
+                                // images have to be updated on the UI thread.
+                                Application.Current.Dispatcher.Invoke(doCallbackInRestrictedPart, null);
+                            };
+                            this.AdvancedPreviewPaneViewModel.ClearImages();
+                            SetAnalysisViewSetting();
 
-                                //start analysis single
-                                singleVM.StartPreviewAnalysis(jobNo.ToString(), true, callback);
-
-                                //open analysis single window (it is closed when analysis single finished)
-                                w.ShowDialog(); // analysis single window popped. and Waiting.
-
-                                singleVM.Dispose();
-                            }
-                            else
+                            foreach (var job in jobFields)
                             {
-                                // The stored result is replayed through the callback. The callback
-                                // then saves it under the current jobNo, so the null check below
-                                // sees it.
-                                callback(null, infoArray[copiedJob.JobNumber - 1]);
+                                jobNo = job.JobNumber;
+                                // This finds the first job for the same well, field and time index. If
+                                // that job has a lower number than the current job, the field was
+                                // already analysed and its stored result is replayed instead of
+                                // running again.
+                                JobAnalysisOneField copiedJob = jobFields.First((x) => x.FieldIndex == job.FieldIndex && x.TIndex == job.TIndex && x.WellNumber == job.WellNumber);
+
+                                if (copiedJob.JobNumber >= jobNo)
+                                {
+                                    var arangeSet = GetAnalysisRangeSetting(job);
+                                    WindowItemProvider.EditProtocol.SetAnalysisRangeSetting(arangeSet);
+
+                                    var singleVM = new AnalyzeSingleViewModel()
+                                    {
+                                        ProgressVisibility = false,
+                                        RemainingTimeVisibility = false,
+                                    };
+
+                                    var w = new AnalyzeSingleWindow();
+                                    w.Owner = ViewModelBase.GetTargetWindow(this);
+                                    w.DataContext = singleVM;
+
+                                    //start analysis single
+                                    singleVM.StartPreviewAnalysis(jobNo.ToString(), true, callback);
+
+                                    //open analysis single window (it is closed when analysis single finished)
+                                    w.ShowDialog(); // analysis single window popped. and Waiting.
+
+                                    singleVM.Dispose();
+                                }
+                                else
+                                {
+                                    // The stored result is replayed through the callback. The callback
+                                    // then saves it under the current jobNo, so the null check below
+                                    // sees it.
+                                    callback(null, infoArray[copiedJob.JobNumber - 1]);
+                                }
+
+                                // If a job produced no result, for example because the analysis window
+                                // closed without calling back, the remaining fields are skipped.
+                                if (infoArray[jobNo - 1] == null)
+                                {
+                                    break;
+                                }
                             }
 
-                            // If a job produced no result, for example because the analysis window
-                            // closed without calling back, the remaining fields are skipped.
-                            if (infoArray[jobNo - 1] == null)
-                            {
-                                break;
-                            }
+                            this.IsVisibleAnalysisPreview = true;
                         }
-
-                        this.IsVisibleAnalysisPreview = true;
-
-                        WindowItemProvider.EditProtocol.SetProtocol(protocol, true);
+                        finally
+                        {
+                            // The original protocol is put back also when the preview throws.
+                            WindowItemProvider.EditProtocol.SetProtocol(protocol, true);
+                        }
                     },
                     (vm) =>
                     {

@@ -391,6 +391,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // no change notification reaches the edit protocol; the original object is put back
             // afterwards.
             WindowItemProvider.EditProtocol.SetProtocol(prot.Clone() as AnalysisProtocol, true);
+            try
             {
                 EditProtocolForSingleAnalysisPreview();
 
@@ -404,9 +405,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
             }
             
-            // Restores the original protocol instance captured before the swap; if a preview call
-            // throws, this line is skipped and the clone stays in place.
-            WindowItemProvider.EditProtocol.SetProtocol(prot, true);
+            finally
+            {
+                // Restores the original protocol instance captured before the swap, also when a
+                // preview call throws.
+                WindowItemProvider.EditProtocol.SetProtocol(prot, true);
+            }
         }
 
         /// <summary>

@@ -208,24 +208,27 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// プロトコルのコピーを取り、コピーしたプロトコルで置き換える
 			var protocol = WindowItemProvider.EditProtocol.Source;
 			// Previews run against a clone, so changes made while previewing never reach the edit
-			// protocol. If a preview throws, the clone stays in place because nothing restores the
-			// original on that path.
+			// protocol. The original is restored also when a preview throws.
 			WindowItemProvider.EditProtocol.SetProtocol(protocol.Clone() as AnalysisProtocol, true);
-
-			// 分類パラメータの取得
-			var parameter = EditClassViewModel.GetParamterForPreview();
-
-			int i = 0;
-			foreach (var imageVM in imageVMs)
+			try
 			{
-				// 画像VMに対するプレビューを行う
-				imageVM.PreviewGate(i, parameter, labelBrushDic, valueBrushDic);
-				// i is the position in imageVMs and is passed to each image's PreviewGate.
-				i++;
-			}
+				// 分類パラメータの取得
+				var parameter = EditClassViewModel.GetParamterForPreview();
 
-			// 分類器プロトコルを現行プロトコルに戻す
-			WindowItemProvider.EditProtocol.SetProtocol(protocol, true);
+				int i = 0;
+				foreach (var imageVM in imageVMs)
+				{
+					// 画像VMに対するプレビューを行う
+					imageVM.PreviewGate(i, parameter, labelBrushDic, valueBrushDic);
+					// i is the position in imageVMs and is passed to each image's PreviewGate.
+					i++;
+				}
+			}
+			finally
+			{
+				// 分類器プロトコルを現行プロトコルに戻す
+				WindowItemProvider.EditProtocol.SetProtocol(protocol, true);
+			}
 		}
 
         /// <summary>
