@@ -403,10 +403,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             foreach(IFeatureData feature in features)
             {
                 long trackingID = (long)feature.DataDic[ObjectTrackingData.GetIDColumnName()];
-                // Passing null as the well returns the objects of this track number without a well
-                // filter. The chart update instead passes the well, because the same track number
-                // can occur in several wells.
-                List<IFeatureData> originalObjects = ChartViewModelBase.featureDBChartManager.GetObjectDataInTrackingNumber( this.SelectedTableInfo.SourceName , trackingID , null );
+                // The well of the selected row is passed, as in the chart update, because the same
+                // track number can occur in several wells.
+                int wellID = ( int )feature.DataDic[ObjectTrackingData.GetWellIDColumnName()];
+                List<IFeatureData> originalObjects = ChartViewModelBase.featureDBChartManager.GetObjectDataInTrackingNumber( this.SelectedTableInfo.SourceName , trackingID , wellID );
                 if(originalObjects != null && originalObjects.Count > 0)
                 {
                     trackingFeatures.AddRange( originalObjects );
