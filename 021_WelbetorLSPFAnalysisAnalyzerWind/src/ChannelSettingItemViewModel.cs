@@ -245,9 +245,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             if (ch.ZProjection == ProjectionType.None) return AssembleProjectionItemViewModel.ProjectionDataMode.None;
 
-            // This reads the source channel's ToString, not the projection type, so the match
-            // below depends on that text.
-            var projectionStr = this.source.ToString();
+            // The projection type's text is what the records below are matched against.
+            var projectionStr = ch.ZProjection.ToString();
             var pjRecord = metaCh.ProjectionList.SingleOrDefault(item => item.ProjectionType == projectionStr);
             // A missing projection record means the data has to be created; one match means it can
             // be loaded. SingleOrDefault throws on duplicate records.
