@@ -122,9 +122,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     okCommand = new RelayCommand<Window>((window) =>
                     {
-                        // Both selections are read without a null check; with an empty region or
-                        // class list the selection stays null and this throws.
+                        // OK does nothing until both a region and a class are selected.
                         var selectedRegionTrainLabel = this.selectedRegionTrainLabel;
+                        if (selectedRegionTrainLabel == null || SelectedClassVM == null)
+                        {
+                            return;
+                        }
                         // Result is (tree name, node name, caption, class label), set before
                         // DialogResult so it is ready when ShowDialog returns.
                         Result = new Tuple<string, string, string, int>(
