@@ -119,15 +119,17 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // kept.
             if (maxLabel != classCount)
             {
+                int oldMaxLabel = maxLabel;
                 maxLabel = classCount;
                 foreach (var item in RegionTrainLabels)
                 {
                     item.LabelMax = maxLabel;
-                    // Labels above the new maximum are lowered to maxLabel itself, which is the
-                    // background label. Labels that are still in range keep their value.
-                    if (item.Label > maxLabel)
+                    // Labels at or above the new maximum are lowered to maxLabel - 1, the last
+                    // label before the background label; a row on the old background label stays
+                    // on the background label. Labels that are still in range keep their value.
+                    if (item.Label >= maxLabel)
                     {
-                        item.Label = maxLabel;
+                        item.Label = item.Label == oldMaxLabel ? maxLabel : maxLabel - 1;
                     }
                 }
             }
