@@ -62,9 +62,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             else if (e.Key == Key.Return)
             {
-                // Enter uses OpenDataCommand in both lists, while double-clicking a measurement
-                // item uses OpenDataFromMeasurementListCommand.
-                if (ViewModel.OpenDataCommand.CanExecute(null)) ViewModel.OpenDataCommand.Execute(null);
+                // Enter uses OpenDataFromMeasurementListCommand here, the same as double-clicking
+                // a measurement item.
+                if (ViewModel.OpenDataFromMeasurementListCommand.CanExecute(null)) ViewModel.OpenDataFromMeasurementListCommand.Execute(null);
             }
         }
 
