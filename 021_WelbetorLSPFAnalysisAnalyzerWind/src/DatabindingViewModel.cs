@@ -626,9 +626,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         public object Clone()
         {
-            // MemberwiseClone shares _inf and the errors dictionary with the original; only val
-            // and the setter delegate are replaced below.
+            // MemberwiseClone shares _inf with the original; val, the errors dictionary and the
+            // setter delegate are replaced below.
             NumericValueDataViewModel cl = this.MemberwiseClone() as NumericValueDataViewModel;
+            cl.errors = new Dictionary<string, string>(errors);
 
             cl.InstanceSerialNo = ++totalInstanceNewCount;
 
