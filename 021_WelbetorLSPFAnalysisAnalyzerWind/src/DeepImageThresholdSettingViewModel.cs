@@ -261,9 +261,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var analysisList = expInfo.WellDataList
                     .Where(w => hashsetNumbers.Contains(new Tuple<int, int>(w.Row, w.Column))).ToList();
                 var doses = analysisList.Select(w => w.DoseAmount).Distinct().OrderBy(d => d).ToList();
-                // Only exactly one distinct dose fails; when no selected well has experiment data
-                // the count is 0 and the check passes.
-                if (doses.Count == 1)
+                // Fewer than two distinct doses fails, including when no selected well has
+                // experiment data.
+                if (doses.Count <= 1)
                 {
                     ErrorMessage = "Dose doesn't have multi values.";
                     return false;
