@@ -104,7 +104,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             FileInfo FI_textFile = new FileInfo(textFile);
             string baseDirectory = FI_textFile.Directory.FullName;
-            FileStream fs = new FileStream(textFile, FileMode.Open);
+            FileStream fs = new FileStream(textFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             // The whole file is read into memory so its encoding can be guessed before parsing
             // lines.
             byte[] data = new byte[fs.Length];
@@ -117,7 +117,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return false;
             }
             fs.Close();
-            StreamReader reader = new StreamReader(textFile, encode);
+            StreamReader reader = new StreamReader(new FileStream(textFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), encode);
 
             string targetDirectory;
             // Each line, including an empty one, is treated as a directory; relative lines resolve

@@ -95,7 +95,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
 
             // The whole file is read into memory so its encoding can be detected before it is
             // parsed line by line.
-            FileStream fs = new FileStream(textFile, FileMode.Open);
+            FileStream fs = new FileStream(textFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             byte[] bytes = new byte[fs.Length];
             fs.Read(bytes, 0, bytes.Length);
 
@@ -110,7 +110,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
 
             fs.Close();
             //エンコードに合わせて行をパースする
-            StreamReader sr = new StreamReader(textFile, encode);
+            StreamReader sr = new StreamReader(new FileStream(textFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), encode);
 
             string path;
             while ((path = sr.ReadLine()) != null)
