@@ -161,7 +161,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         public string CaptionErrorMessage {
             get { return this.captionErrorMessage; }
-            set { this.captionErrorMessage = value; this.RaisePropertyChanged("CaptionErrorMessage"); }
+            set { this.captionErrorMessage = value; this.RaisePropertyChanged("CaptionErrorMessage"); this.RaisePropertyChanged("SettingErrorMessage"); }
         }
 
         public bool IsSubNodeCaptionError {
@@ -476,9 +476,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     isValidLink = false;
                     node.IsError = true;
                     // RefObjectDetectSetting comes from SingleOrDefault, so it is null when no
-                    // detect setting has a matching name. In that case building this message
-                    // throws.
-                    node.ErrorMessage = node.RefObjectDetectSetting.Caption + " is " + validationResult.GetSingleErrorMessage(); }
+                    // detect setting has a matching name. In that case the node caption is used
+                    // instead.
+                    node.ErrorMessage = (node.RefObjectDetectSetting != null ? node.RefObjectDetectSetting.Caption : node.Caption) + " is " + validationResult.GetSingleErrorMessage(); }
                 else {
                     node.IsError = false;
                     node.ErrorMessage = null;
