@@ -148,7 +148,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 Label = this.ClassesVM.Count() + 1,
                 Name = "Label" + (this.ClassesVM.Count() + 1).ToString(),
-                Caption = defaultCaptions[this.ClassesVM.Count() % DefalutColors.Count],
+                Caption = defaultCaptions[this.ClassesVM.Count() % defaultCaptions.Count],
                 Color = DefalutColors[this.ClassesVM.Count() % DefalutColors.Count],
                 UpdateCaptionAction = CheckCaption
             };
