@@ -401,6 +401,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         {
                             this.SelectedRegionClassViewModel = index < classList.Count ? classList[index] : classList[classList.Count - 1];
                         }
+                        else
+                        {
+                            this.SelectedRegionClassViewModel = null;
+                        }
                     }
                 }
             }
