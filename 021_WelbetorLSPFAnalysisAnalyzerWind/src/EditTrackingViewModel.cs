@@ -415,7 +415,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             this.Source = objectTrackingSetting;
             this.LinkSetting = linkSetting;
             this.ValidateRangeAction = ValidateRangeAction;
-            // Source may be null here, but the lines that follow read Source members directly.
+            // Source may be null here, so the lines that follow read Source members null-safely.
             this.SelectedSeries = this.Source?.TTarget ?? TimeAnalysisType.TimeIndependent;// ObjectTrackingSettingが無い場合は"なし"
             var trackingList = new List<string>();
             var dic = new Dictionary<string, string>();
@@ -438,7 +438,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             this.TargetDic = dic;
             // TargetObjectName is matched against node names (the dictionary values), not
             // captions.
-            var objName = Source.ObjectRegionTrackingParameter != null ? Source.ObjectRegionTrackingParameter.TargetObjectName : TargetDic.Values.First();
+            var objName = Source?.ObjectRegionTrackingParameter != null ? Source.ObjectRegionTrackingParameter.TargetObjectName : TargetDic.Values.First();
 
             // Single throws if no value matches the stored name, or if two captions map to the
             // same name.
@@ -446,7 +446,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Parameters are loaded only when the saved kind is Tracking. Otherwise the field
             // defaults stay and pass through the setters' validation.
-            if (this.Source.TTarget == TimeAnalysisType.Tracking)
+            if (this.Source?.TTarget == TimeAnalysisType.Tracking)
             {
                 if (this.Source.ObjectRegionTrackingParameter != null)
                 {
