@@ -69,6 +69,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 RaisePropertyChanged(nameof(ChannelNumber));
                 RaisePropertyChanged(nameof(LightSourceList));
                 RaisePropertyChanged(nameof(EmissionFilter));
+                RaisePropertyChanged(nameof(VirtualChannel));
+                RaisePropertyChanged(nameof(ProjectionStr));
             }
         }
         /// <summary>
