@@ -42,7 +42,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void ListView_Loaded(object sender, RoutedEventArgs e)
         {
-            if (this.ViewModel != null)
+            if (this.ViewModel != null && (this.tempExpressionList != null || this.tempSelectedExpression != null))
             {
                 // Restores what DataContextChanged held back, then drops the held references.
                 this.ViewModel.ExpressionList = this.tempExpressionList;
