@@ -577,7 +577,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             Initialize(measurementData, selectWell, ignoreFieldList, mode, changeFieldAct);
             if (selectedFieldList != null)
             {
+                bool bak = this.suspendRaiseChangeField;
+                this.suspendRaiseChangeField = true;
                 SelectField(selectedFieldList, true);
+                this.suspendRaiseChangeField = bak;
             }
         }
         public void Initialize(MeasurementDataProvider measurementData, MeasurementWell selectWell, IEnumerable<int> ignoreFieldList, int? selectedField, EMode mode, Action<int, bool> changeFieldAct)
@@ -585,7 +588,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             Initialize(measurementData, selectWell, ignoreFieldList, mode, changeFieldAct);
             if (selectedField != null)
             {
+                bool bak = this.suspendRaiseChangeField;
+                this.suspendRaiseChangeField = true;
                 SelectField(selectedField.Value, true);
+                this.suspendRaiseChangeField = bak;
             }
         }
         /// <summary>
@@ -996,7 +1002,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (target.IsSelected != setVal && CanChangeValFunc(target.Index, setVal))
             {
                 target.IsSelected = setVal;
-                ChangeFieldAct(target.Index, setVal);
+                RaiseChangeField(target.Index, setVal);
             }
         }
         private void SelectField_Multi(int targetIndex, bool setVal = true)
