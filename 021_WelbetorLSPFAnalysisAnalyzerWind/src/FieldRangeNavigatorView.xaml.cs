@@ -129,9 +129,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // the stored target.
             ModeList.Remove(RangeSettingControl.ModeType.Range);
 
-            // Relies on FieldTargetType names matching ModeType names; an unmatched name makes
-            // Enum.Parse throw.
-            SelectMode = (RangeSettingControl.ModeType)Enum.Parse(typeof(RangeSettingControl.ModeType), Source.FieldTarget.ToString());
+            // Every target other than All (Selection, Is, IsInclude as written by UpdateSelectMode)
+            // analyses the fields outside SameIgnoreFields, so it maps to Selection.
+            SelectMode = Source.FieldTarget == FieldTargetType.All ? RangeSettingControl.ModeType.All : RangeSettingControl.ModeType.Selection;
             InitRangeSetting(protocol);
             InitSelectSetting();
 

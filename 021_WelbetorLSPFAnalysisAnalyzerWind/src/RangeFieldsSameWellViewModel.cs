@@ -119,9 +119,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             FirstValue = MinValue;
             LastValue = MaxValue;
 
-            // This parse relies on FieldTargetType and ModeType sharing member names. A
-            // FieldTarget value with no ModeType of the same name makes Enum.Parse throw.
-            SelectMode = (RangeSettingControl.ModeType)Enum.Parse(typeof(RangeSettingControl.ModeType), Source.FieldTarget.ToString());
+            // Every FieldTarget other than All (Selection, Is, IsInclude) analyses the fields
+            // outside SameIgnoreFields, so it maps to Selection.
+            SelectMode = Source.FieldTarget == FieldTargetType.All ? RangeSettingControl.ModeType.All : RangeSettingControl.ModeType.Selection;
 
             UnselectedValueList = new ObservableCollection<int>();
             if (Source.SameIgnoreFields != null)
