@@ -1735,7 +1735,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       {
         UpdateCanSelectFieldEachWell_SelectMode(setting, this.ContainerInfo, ref this.fieldIndexItemDic);
 
-        if (this.SelectWell == null)
+        if (this.SelectWell == null || !this.fieldIndexItemDic.ContainsKey(this.SelectWell))
         {
           var item = new LocationRangeItem();
           item.InitFullRange(1,1);
@@ -1743,8 +1743,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
         else
         {
-          // In select mode every container well has an entry, so the selected well must be one of
-          // ContainerInfo.Item2.
+          // The selected well has an entry here; a well of a previous container has none and
+          // takes the 1..1 range above.
           this.AutoFieldIndexItem = this.fieldIndexItemDic[this.SelectWell].RangeItem;
         }
       }
