@@ -1244,10 +1244,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 StringBuilder intensityInfo = new StringBuilder();
                 // Channels are listed in ascending channel number. Missing data shows as "----",
                 // for example "Ch1:120, Ch2:----".
-                foreach (var imageData in this.ViewImageSourceDic.OrderBy(item => item.Key))
+                foreach (var imageData in (this.ViewImageSourceDic ?? new Dictionary<int, ImageData>()).OrderBy(item => item.Key))
                 {
                     int ch = imageData.Key;
-                    string intensity = (imageData.Value != null && imageData.Value.Data != null) ?
+                    string intensity = (imageData.Value != null && imageData.Value.Data != null &&
+                        x < imageData.Value.Data.Width && y < imageData.Value.Data.Height) ?
                         ((int)imageData.Value.Data[x, y]).ToString() : "----";
                     intensityInfo.Append("Ch" + ch.ToString() + ":" + intensity + ", ");
                 }

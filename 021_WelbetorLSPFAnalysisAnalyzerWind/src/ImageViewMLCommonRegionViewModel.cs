@@ -419,13 +419,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			{
 				this.LocationStr = $"{x}, {y}";
 				var intensity = "";
-				foreach (var image in this.ViewImageSourceDic)
+				foreach (var image in this.ViewImageSourceDic ?? new Dictionary<int, ImageData>())
 				{
 					var chNumber = image.Key;
 					// The pixel is indexed [x, y], column first. It is truncated to an int for
-					// display, and every entry, including the last, ends with ", ".
-					var pixel = image.Value.Data[x, y];
-					intensity += "Ch" + chNumber.ToString() + ":" + ((int)pixel).ToString() + ", ";
+					// display, and every entry, including the last, ends with ", ". A channel
+					// smaller than the point shows "----".
+					var pixel = x < image.Value.Data.Width && y < image.Value.Data.Height ? ((int)image.Value.Data[x, y]).ToString() : "----";
+					intensity += "Ch" + chNumber.ToString() + ":" + pixel + ", ";
 				}
 				this.IntensityStr = intensity;
 			}
