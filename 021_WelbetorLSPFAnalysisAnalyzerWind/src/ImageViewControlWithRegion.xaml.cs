@@ -1067,11 +1067,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             double x = 0;
             double y = 0;
-            double width = this.ImageSource.PixelWidth;
-            double height = this.ImageSource.PixelHeight;
+            double width = this.ImageSource.Width;
+            double height = this.ImageSource.Height;
 
             // A scroll bar of zero size means that axis does not scroll, so the whole image is
-            // visible on it and the defaults of offset 0 and full pixel size are kept.
+            // visible on it and the defaults of offset 0 and full image size are kept.
             if (this.horizontalScrollBarSize > 0)
             {
                 // Offsets and viewport are in zoomed pixels. Dividing by ImageScale gives the
