@@ -893,7 +893,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 			// The bounds start at the extreme ints and then shrink or grow to fit the regions. If
 			// no region has a non-null slice with Area > 0 at the current ZIndex, the values are
-			// never replaced, and the width and height computed from them overflow.
+			// never replaced, and no clip image is produced.
 			int left = int.MaxValue, top = int.MaxValue, right = int.MinValue, bottom = int.MinValue;
 			foreach (var region in clipRegions)
 			{
@@ -927,6 +927,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// Right and bottom are exclusive edges (base + size), so right - left is the pixel
 			// width. Example: a region with base X 5 and width 20 gives left 5 and right 25, so
 			// the width is 20.
+			if (right < left || bottom < top)
+			{
+				return null;
+			}
 			return ClipImage(new Int32Rect(left, top, right - left, bottom - top), this.ViewImage);
 		}
 
