@@ -794,9 +794,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // be in 17..495. The yellow border uses DisplayWidth instead, so it marks the cursor
             // but need not match the size of the patch that is cut.
             if (1 < x - (SaveWidth / 2) &&
-                x + (SaveWidth / 2) < this.ImageSource.Width - 1 &&
+                x + (SaveWidth / 2) < this.ImageSource.PixelWidth - 1 &&
                 1 < y - (SaveWidth / 2) &&
-                y + (SaveWidth / 2) < this.ImageSource.Height - 1)
+                y + (SaveWidth / 2) < this.ImageSource.PixelHeight - 1)
             {
                 CanClip = true;
                 Canvas.SetLeft(this.border1, x - (DisplayWidth / 2));
