@@ -147,9 +147,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // the result depends on the plane, so the full reset and preview path runs.
             if (type == ImageLocationControl.OperationType.Z && isFirstUpdateImage)
             {
-                // With no regions there is nothing to redraw, and this also skips the image
-                // reload.
-                if (Regions == null) return;
+                // With no regions there is nothing to redraw, so only the image is reloaded.
+                if (Regions == null) { UpdateImage(); return; }
 
                 if (WindowItemProvider.EditProtocol.Source.ChannelSetting.ZTarget == ZTargetEnum.Slice)
                 {
