@@ -281,6 +281,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (ResultImageStack.ContainsKey(ZIndex))
             {
                 // A preview result for this Z takes priority over the training mask.
+                SaveTrainImage();
                 SegmentationImage = ResultImageStack[ZIndex] as WriteableBitmap;
                 UpdateSegmentationImage();
             }
@@ -596,7 +597,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var isFreePaint = imageViewControlWithRegion.IgnoreImageAreaMouseMove && MLFilterDeepSegPaintMode == MLFilterDeepSegPaintMode.PaintFreeHand;
             var isLabelSelected = SelectedClass != null;
 
-            if (isFreePaint && isLabelSelected && Mouse.LeftButton == MouseButtonState.Pressed && SegmentationImage != null)
+            if (isFreePaint && isLabelSelected && Mouse.LeftButton == MouseButtonState.Pressed && SegmentationImage != null && !SegmentationImage.IsFrozen)
             {
                 // The pixel value is the class label itself, matching the Indexed8 palette.
                 var paintByte = (byte)SelectedClass.Label;
@@ -667,7 +668,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             //判定用
             var paintByte = (byte)SelectedClass.Label;
             var bitmap = SegmentationImage;
-            if (bitmap == null)
+            if (bitmap == null || bitmap.IsFrozen)
             {
                 return;
             }
