@@ -189,16 +189,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
-        /// Uses Width, which is in device-independent units and depends on the bitmap's DPI, while
-        /// RegionWidth uses PixelWidth. They agree only at 96 DPI. A 2000-pixel image at 192 DPI
-        /// gives Width 1000.
+        /// Uses PixelWidth, as RegionWidth does, so the image and the region canvas agree whatever
+        /// the bitmap's DPI. A 2000-pixel image at 192 DPI gives 2000.
         /// </summary>
         public double ScalingImageWidth
         {
             get
             {
                 if (this.ImageSource == null) return 0;
-                return this.ImageSource.Width;
+                return this.ImageSource.PixelWidth;
             }
         }
         public double ScalingImageHeight 
@@ -206,7 +205,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             get
             {
                 if (this.ImageSource == null) return 0;
-                return this.ImageSource.Height;
+                return this.ImageSource.PixelHeight;
             }
         }
 
@@ -460,8 +459,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             if (previousScale != ImageScale)
             {
-                double scalingImageWidth = this.ImageSource.Width * this.ImageScale;
-                double scalingImageHetight = this.ImageSource.Height * this.ImageScale;
+                double scalingImageWidth = this.ScalingImageWidth * this.ImageScale;
+                double scalingImageHetight = this.ScalingImageHeight * this.ImageScale;
                 // GetPosition on imageArea is taken inside the LayoutTransform, so mousePointImage
                 // is in unscaled image units. Multiplying by the new scale and subtracting the
                 // cursor's viewer position gives the offset that keeps the same image point under
