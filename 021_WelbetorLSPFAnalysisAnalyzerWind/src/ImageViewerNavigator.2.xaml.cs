@@ -1356,8 +1356,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             else
             {
-                // The indexer throws if SelectWell has no entry in the dictionary just built.
-                this.AutoFieldIndexItem = this.fieldIndexItemDic[this.SelectWell].RangeItem;
+                // Falls back to the full range if SelectWell has no entry in the dictionary just built.
+                this.UpdateFieldRangeItem();
             }
 
             this.UpdateFieldIndex();
