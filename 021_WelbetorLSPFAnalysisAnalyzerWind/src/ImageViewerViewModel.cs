@@ -71,7 +71,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public int F_Max { get { return selectWell == null ? f_Max : selectWell.FieldCount; } set { f_Max = value; RaisePropertyChanged("F_Max"); } } 
         public int T_Max { get { return selectWell == null ? t_Max : block.TMax; } } 
         public int Z_Max { get { return z_Max; } set { z_Max = value; RaisePropertyChanged("Z_Max"); } } 
-        public int W_Max { get { return selectWell == null ? w_Max : block.WMax; } set { w_Max = value; RaisePropertyChanged("W_Max"); } }
+        public int W_Max { get { return w_Max; } set { w_Max = value; RaisePropertyChanged("W_Max"); } }
         public int F_Current { get { return f_Current; } set { if (f_Current != value) { f_Current = value; RaisePropertyChanged("F_Current"); UpdateImage(); } } } 
         public int T_Current { get { return t_Current; } set { if (t_Current != value) { t_Current = value; RaisePropertyChanged("T_Current"); UpdateImage(); } } }
         public int Z_Current {
@@ -289,7 +289,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             SetWellLabels(this.WindowItemProvider.ViewMeasurement.Protocol.Source.AnalysisRangeSetting.AnalysisWells);
 
             //Field初期表示用
-            var first = EnabledWellLabels.SingleOrDefault(w => w.Col == SelectWell.Well.Column && w.Row == SelectWell.Well.Row);
+            var first = SelectWell == null ? null : EnabledWellLabels.SingleOrDefault(w => w.Col == SelectWell.Well.Column && w.Row == SelectWell.Well.Row);
             if (first != null)
             {
                 this.WellLabel = first;
