@@ -2714,17 +2714,18 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         #endregion
 
         /// <summary>
-        /// MemberwiseClone shares every reference field with the copy. Only Source and the
-        /// Parameters entries are cloned into it. Each parameter must implement ICloneable.
+        /// MemberwiseClone shares every reference field with the copy. Only Source, Output and the
+        /// Parameters entries are cloned into it, and its input errors start empty. Each parameter
+        /// must implement ICloneable.
         /// </summary>
         public object Clone()
         {
             ImagingMethodViewModel retViewModel = this.MemberwiseClone() as ImagingMethodViewModel;
 
             retViewModel.InstanceSerialNo = ++totalInstanceNewCount;
-            output = (WorkingDataViewModel)this.Output.Clone();
+            retViewModel.output = (WorkingDataViewModel)this.Output.Clone();
 
-            errors = new Dictionary<string, string>();
+            retViewModel.errors = new Dictionary<string, string>();
 
             retViewModel.Source = Source.Clone() as ImagingMethod;
 
