@@ -163,13 +163,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
-        /// Always updates the grid held in wellplateGrid, passing the clicked tab's header as the
+        /// Updates the grid inside the clicked tab, passing the clicked tab's header as the
         /// property to show.
         /// </summary>
         private void item_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             TabItem item = (TabItem)sender;
-            wellplateGrid.UpdateGridElement(item.Header.ToString());
+            ((WellplateGrid)((Viewbox)item.Content).Child).UpdateGridElement(item.Header.ToString());
         }
         #endregion
 
