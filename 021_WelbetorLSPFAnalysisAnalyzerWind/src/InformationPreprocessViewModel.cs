@@ -371,15 +371,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// <returns>押下可能:true、押下不可能:false</returns>
         private bool CanOKCommand()
         {
-            // OK needs a setting for the selected deep type, from the loaded list or from an
+            // OK needs a valid setting for the selected deep type, from the loaded list or from an
             // accepted dialog; Normal needs nothing.
             if (this.InfomationPreprocessType == InfomationPreprocessType.DeepImageResponse)
             {
-                return this.preProcessForDeepImageResponse != null;
+                return this.preProcessForDeepImageResponse != null && this.preProcessForDeepImageResponse.IsValid;
             }
             else if (this.InfomationPreprocessType == InfomationPreprocessType.DeepImageThreshold)
             {
-                return this.preProcessForDeepImageThreshold != null;
+                return this.preProcessForDeepImageThreshold != null && this.preProcessForDeepImageThreshold.IsValid;
             }
             return true;
         }
