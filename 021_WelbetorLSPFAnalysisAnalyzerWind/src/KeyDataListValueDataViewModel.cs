@@ -84,8 +84,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 this._inf = inf;
                 this.descriptionDic = inf.Attribute.FinderDescriptionInfoDic;
-                // This reads val.Value even when val was null, so inf without val fails here.
-                this.KeyDataDescription = descriptionDic[val.Value.KeyName];
+                // The description is looked up only when val was given.
+                if (val != null)
+                {
+                    this.KeyDataDescription = descriptionDic[val.Value.KeyName];
+                }
             }
 
             if (im != null)
