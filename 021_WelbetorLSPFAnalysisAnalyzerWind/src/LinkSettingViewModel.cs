@@ -220,6 +220,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
             // Re-resolves every node's detect setting by target name. This is needed after detect
             // settings are renamed or replaced.
             ObjectDetectSettingList detectSettingList = protocol == null ? null : protocol.ImagingAnalysisProtocol.ObjectDetectSettingList;
+            if (TreeRoot == null || detectSettingList == null) {
+                return;
+            }
 
             Queue<LinkSettingNodeViewModel> myQueue = new Queue<LinkSettingNodeViewModel>();
             myQueue.Enqueue(TreeRoot);
