@@ -183,6 +183,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             /* from here Check */
+            var prevStatus = AppProvider.Current.StatusProvider.Status;
             AppProvider.Current.StatusProvider.Status = SoftwareStatus.EXECUTED_OTHER;
 
             var progressWindow = new WaitProgressWindow(true, false)
@@ -221,6 +222,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // Detached once the dialog has closed, so the handler does not keep this command
             // referenced from the window.
             progressWindow.CanceldClick -= this.ProgressWindow_CanceldClick;
+            AppProvider.Current.StatusProvider.Status = prevStatus;
+            this.RaiseCanExecuteChanged();
 
             // Explorer is opened only when the zip really exists in the output folder.
             if ((ret != null) && ret.Item1 && (ret.Item2 != null) && System.IO.File.Exists(System.IO.Path.Combine(outputFolder, ret.Item2)))
