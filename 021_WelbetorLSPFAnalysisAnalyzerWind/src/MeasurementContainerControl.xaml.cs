@@ -709,6 +709,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// The DataContext is set on the inner panel, not the control itself, so a DataContext
 			// supplied by the host still applies to bindings set on this control.
 			mainPanel.DataContext = this;
+			Rows = RowColumnPair.Item1;
+			Columns = RowColumnPair.Item2;
 		}
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -872,7 +874,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 			// Single mode selects on release, using the well under the pointer at that moment
 			// rather than where the press happened.
-			if (SelectOperation == SelectOperationType.Single) {
+			if (CanChangeSelection && SelectOperation == SelectOperationType.Single) {
 				SelectMousePointWell(Mouse.GetPosition(wellControl));
 			}
 
