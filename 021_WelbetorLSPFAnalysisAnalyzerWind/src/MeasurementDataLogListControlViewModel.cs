@@ -62,6 +62,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         
 
         bool isStop = false;
+        volatile bool isWorkerActive = false;
 
         /// <summary>
         /// Blocks until any running load stops, then clears and reloads; a null source leaves the
@@ -69,7 +70,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void ViewMeasurement_ChangeSource(MeasurementDataProvider obj)
         {
-            if (worker.IsBusy)
+            if (worker.IsBusy || isWorkerActive)
             {
                 isStop = true;
                 autoResetEvent.WaitOne();
@@ -82,6 +83,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 // Reset so Dispose or the next change waits for this run's completion.
                 autoResetEvent.Reset();
+                isWorkerActive = true;
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(context =>
                 {
                     worker.RunWorkerAsync();
@@ -99,6 +101,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            isWorkerActive = false;
             autoResetEvent.Set();
         }
 
@@ -146,7 +149,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public override void Dispose()
         {
             isDisposing = true;
-            if (worker.IsBusy)
+            if (worker.IsBusy || isWorkerActive)
             {
                 isStop = true;
                 autoResetEvent.WaitOne();
