@@ -41,8 +41,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
-        /// Runs again on every DataContext change, and each run appends four more controls, so only
-        /// indices 0 to 3 are ever placed.
+        /// Runs again on every DataContext change; the four controls are created once and rebound
+        /// to the current view model on each run.
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -53,7 +53,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             //ChartBaseControlを4つ作成する
             for (int i = 0; i < 4; i++)
             {
-                ChartBaseControl view = new ChartBaseControl();
+                ChartBaseControl view = i < this.CellChartControllList.Count ? this.CellChartControllList[i] : new ChartBaseControl();
                 // Each chart control binds to one slot of ChartVMs by index, so ChartVMs needs at
                 // least four entries for all charts to get a view model.
                 Binding _binding = new Binding("ChartVMs[" + i + "]");
@@ -62,7 +62,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 _binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
                 view.SetBinding(UserControl.DataContextProperty, _binding);
 
-                this.CellChartControllList.Add(view);
+                if (i >= this.CellChartControllList.Count) this.CellChartControllList.Add(view);
 
             }
         }
@@ -183,12 +183,20 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             else if (ViewModel.IsCheck13) Grid21.Children.Add(CellChartControllList[2]);
             else Grid21.Children.Add(CellChartControllList[3]);
 
-            // If both slots pick the same chart, adding it a second time fails because it already
-            // has a parent in the first slot.
-            if (ViewModel.IsCheck21) Grid22.Children.Add(CellChartControllList[0]);
-            else if (ViewModel.IsCheck22) Grid22.Children.Add(CellChartControllList[1]);
-            else if (ViewModel.IsCheck23) Grid22.Children.Add(CellChartControllList[2]);
-            else Grid22.Children.Add(CellChartControllList[3]);
+            // If both slots pick the same chart, it stays in the first slot only, because an
+            // element can have just one parent.
+            if (ViewModel.IsCheck21) AddChart(Grid22, CellChartControllList[0]);
+            else if (ViewModel.IsCheck22) AddChart(Grid22, CellChartControllList[1]);
+            else if (ViewModel.IsCheck23) AddChart(Grid22, CellChartControllList[2]);
+            else AddChart(Grid22, CellChartControllList[3]);
+        }
+
+        /// <summary>
+        /// Adds the chart to the panel unless it already has a parent.
+        /// </summary>
+        private void AddChart(Panel panel, ChartBaseControl chart)
+        {
+            if (chart.Parent == null) panel.Children.Add(chart);
         }
 
         /// <summary>
@@ -201,10 +209,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             else if (ViewModel.IsCheck13) Grid23.Children.Add(CellChartControllList[2]);
             else Grid23.Children.Add(CellChartControllList[3]);
 
-            if (ViewModel.IsCheck21) Grid24.Children.Add(CellChartControllList[0]);
-            else if (ViewModel.IsCheck22) Grid24.Children.Add(CellChartControllList[1]);
-            else if (ViewModel.IsCheck23) Grid24.Children.Add(CellChartControllList[2]);
-            else Grid24.Children.Add(CellChartControllList[3]);
+            if (ViewModel.IsCheck21) AddChart(Grid24, CellChartControllList[0]);
+            else if (ViewModel.IsCheck22) AddChart(Grid24, CellChartControllList[1]);
+            else if (ViewModel.IsCheck23) AddChart(Grid24, CellChartControllList[2]);
+            else AddChart(Grid24, CellChartControllList[3]);
         }
 
 
