@@ -56,12 +56,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
-        /// Runs before ViewModel is read for null, so a context that is cleared or of another type
-        /// throws here. When the 3D viewer is off, the child keeps no data context.
+        /// Returns at once when ViewModel is null, as when the context is cleared or of another
+        /// type. When the 3D viewer is off, the child keeps no data context.
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (!ViewModel.SettingProvider.ActivateOptionSetting.Enable3DViewer)
+            if (ViewModel == null || !ViewModel.SettingProvider.ActivateOptionSetting.Enable3DViewer)
             {
                 return;
             }
