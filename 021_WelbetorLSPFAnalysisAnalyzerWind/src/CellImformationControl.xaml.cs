@@ -25,6 +25,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // A cleared context, or one of another type, has nothing to bind.
+            if (ViewModel == null) return;
+
             // Hands the view model callbacks for finding the active grid and for redoing the
             // layout on tab changes.
             ViewModel.GetFrameworkElement = GetFrameworkElemnt;

@@ -39,12 +39,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         #region Itemsコントローラ用
         /// <summary>
         /// Hands the view model a way to reach the thumbnail ItemsControl. This runs again for each
-        /// new DataContext. The DataContext must be a CellInfoImgObjectViewModel here, or ViewModel
-        /// is null.
+        /// new DataContext. Nothing is set when the DataContext is not a CellInfoImgObjectViewModel,
+        /// as when it is cleared.
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            ViewModel.GetFrameworkElement = GetFrameworkElement;
+            if (ViewModel != null) ViewModel.GetFrameworkElement = GetFrameworkElement;
         }
         #endregion
 

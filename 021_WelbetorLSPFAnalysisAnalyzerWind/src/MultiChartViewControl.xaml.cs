@@ -46,6 +46,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // A cleared context, or one of another type, has nothing to bind.
+            if (ViewModel == null) return;
+
             // Hands the view model a callback that returns the panel for its current
             // SelectedIndex.
             ViewModel.GetFrameworkElement = this.GetFrameworkElemnt;

@@ -47,7 +47,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private void UserControl_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             // Expects the new DataContext to be a MultiImageViewModel; every view model member
-            // used in this control goes through this cast.
+            // used in this control goes through this cast. A cleared context has nothing to bind.
+            if (ViewModel == null) return;
             ViewModel.GetFrameworkElement = GetFrameworkElemnt;
 
             for (int _i = 0; _i < 4; _i++)

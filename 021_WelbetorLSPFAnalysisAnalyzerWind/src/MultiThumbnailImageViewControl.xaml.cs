@@ -40,9 +40,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Hands the view model a way to reach screenShotRegion, the grid holding the row
-            // information and the thumbnails. This throws if the new DataContext is not a
+            // information and the thumbnails. Nothing is set if the new DataContext is not a
             // MultiThumbnailImageViewModel.
-            ViewModel.GetFrameworkElement = GetFrameworkElemnt;
+            if (ViewModel != null)
+            {
+                ViewModel.GetFrameworkElement = GetFrameworkElemnt;
+            }
         }
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
