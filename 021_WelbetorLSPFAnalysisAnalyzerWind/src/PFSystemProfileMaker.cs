@@ -67,7 +67,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var driveName = Path.GetPathRoot(Environment.CurrentDirectory).Trim(new char[] { '\\' });
             // Refers to the drive of the current directory, not the output folder. It produces
             // text such as "(C:)250.0[GB] ".
-            string diskResult = "(" + driveName + ")" + diffreeRet.Value.ToString("#0.0") + "[GB] ";
+            string diskResult = "(" + driveName + ")" + (diffreeRet.HasValue ? diffreeRet.Value.ToString("#0.0") : "-") + "[GB] ";
             sys.DiskFree = diskResult;
             sys.Created = System.DateTime.Now;
             return sys;
