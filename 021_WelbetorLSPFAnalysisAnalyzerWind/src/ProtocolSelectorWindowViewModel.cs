@@ -232,6 +232,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 RaisePropertyChanged("ObjectDetectSettingList");
                 RaisePropertyChanged("LinkAndFeatureTabViewModel");
                 RaisePropertyChanged("Description");
+                this.UpdateDetailsViewModel();
                 // This is set last so the path follows the protocol that the newly selected tab
                 // already holds. If that tab has nothing selected, the path becomes null.
                 SelectedProtocolPath = SelectedProtocol != null ? SelectedProtocol.ProtocolFilePath : null;
@@ -484,13 +485,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // The stop flag is cleared first so that LoadFiles can run again after an earlier
             // stop.
             this.isStop = false;
+            // Dispose polls this flag until the worker thread finishes. Setting it before the
+            // work item is queued means the flag is already true while the item waits to run.
+            this.isBusy = true;
             System.Threading.ThreadPool.QueueUserWorkItem(
                 obj =>
                 {
-                    // Dispose polls this flag until the worker thread finishes. Setting it inside
-                    // the work item means the flag is true only while the loop is actually
-                    // running.
-                    this.isBusy = true;
                     foreach (var item in this.FolderList)
                     {
                         // Stop and dispose are checked only between folders. A folder that is
