@@ -397,6 +397,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             this.IgnoreWellList.Clear();
 
+            if (this.ContainerInfo == null)
+                return;
+
             // Requires ContainerInfo to be set, so InitializeImageLocation must run before this.
             this.WellNameMode = MeasurementContainerViewModel.GetWellCaptionMode(this.ContainerInfo.Item1);
 
@@ -557,10 +560,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // SyncViewImageList changes the bound ObservableCollection, so it is marshalled to the
             // UI thread; the lock keeps ignore-list edits from interleaving with the resync.
-            lock (ignoreItemChangeLockObject)
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                Application.Current.Dispatcher.Invoke(new Action(() => { SyncViewImageList(startField, endField); }));
-            }
+                lock (ignoreItemChangeLockObject)
+                {
+                    SyncViewImageList(startField, endField);
+                }
+            }));
 
             // Images whose load key differs from the requested location are cleared first, so
             // stale pictures from another well, time or Z are not shown while the new ones load.
@@ -1149,7 +1155,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                               ? AdjustmentOfContrast.Mode.Skip
                               : AdjustmentOfContrast.Mode.Otsu;
 
-                            AdjustmentOfContrast.GetContrastValueU16(
+                            var c = AdjustmentOfContrast.GetContrastValueU16(
                                 imageData.Data.ImageData,
                                 imageData.Data.Width,
                                 imageData.Data.Height,
@@ -1158,7 +1164,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                 MeasurementContainerViewModel.AutoContrastAdjustParameter,
                                 mode);
 
-                            contrast = new double[] { item.Item2.MinContrast, item.Item2.MaxContrast };
+                            contrast = new double[] { c[0], c[1] };
                         }
                         else
                         {
