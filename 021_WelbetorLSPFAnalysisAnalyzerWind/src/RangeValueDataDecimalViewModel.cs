@@ -93,6 +93,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
  	         RangeValueDataDecimalViewModel clone = (RangeValueDataDecimalViewModel)base.MemberwiseClone();
              ValueData<MinMax<decimal>> v = (ValueData<MinMax<decimal>>)rangeVal.Clone();
              clone.rangeVal = v;
+             clone.val = v;
              return clone;
         }
 
