@@ -79,8 +79,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
                 // The move is issued before the stage model is updated, so if SetMove throws, the
                 // model still holds the previous position.
-                DeviceStage.SetMove(0,
-                    FieldStageWrap.GetStageX_pulse(field), FieldStageWrap.GetStageY_pulse(field));
+                DeviceStage.SetMove(0, x_pulse, y_pulse);
                 // Current positions are copied into the Old values before being overwritten, so
                 // the previous position survives the move.
                 StageModel.OldX_Pulse = StageModel.CurrentX_Pulse;
