@@ -209,6 +209,20 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// </summary>
         public event Action<ISerialDevice> OtherDeviceConnectionChanged = (device)=>{};
         /// <summary>
+        /// Takes the handle for one reconnect or disconnect pass: waits up to wait_ms for it and
+        /// resets it, under one lock so that two callers cannot both pass the wait.
+        /// </summary>
+        private bool TryBeginOtherDevicesPass(int wait_ms)
+        {
+            lock (this._processingLock)
+            {
+                bool acquired = this.OtherDevicesProcessing.WaitOne(wait_ms);
+                if (acquired)
+                    this.OtherDevicesProcessing.Reset();
+                return acquired;
+            }
+        }
+        /// <summary>
         /// 他のデバイスに再接続を試みる
         /// </summary>
         /// <param name="wait_ms">実行ブロック待機時間（ミリ秒）</param>
@@ -218,14 +232,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             // Only one reconnect or disconnect pass runs at a time: the handle starts signalled, a
             // caller that cannot get it within wait_ms gets false and does nothing, and the handle
             // is reset here and set again only after every per-device task has finished.
-            bool acquired;
-            lock (this._processingLock)
-            {
-                acquired = this.OtherDevicesProcessing.WaitOne(wait_ms);
-                if (acquired)
-                    this.OtherDevicesProcessing.Reset();
-            }
-            if (acquired)
+            if (this.TryBeginOtherDevicesPass(wait_ms))
             {
                 try
                 {
@@ -278,14 +285,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
         /// <returns>処理完了できたかどうか</returns>
         public bool DisconnectOtherDevices(int wait_ms = 0)
         {
-            bool acquired;
-            lock (this._processingLock)
-            {
-                acquired = this.OtherDevicesProcessing.WaitOne(wait_ms);
-                if (acquired)
-                    this.OtherDevicesProcessing.Reset();
-            }
-            if (acquired)
+            if (this.TryBeginOtherDevicesPass(wait_ms))
             {
                 try
                 {
