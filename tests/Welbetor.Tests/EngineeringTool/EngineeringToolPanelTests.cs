@@ -1,4 +1,5 @@
 using Welbetor.LS.ICM.Devices.DeviceManager;
+using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.EngineeringTool.Model;
 using Welbetor.LS.ICM.EngineeringTool.ViewModel;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
@@ -12,6 +13,20 @@ namespace Welbetor.Tests
     /// </summary>
     public class EngineeringToolPanelTests : DeviceManagerSite
     {
+        /// <summary>
+        /// The default CQV's devices made on the emulator's link, with the system idle.
+        /// </summary>
+        DeviceCQVManager IdleCqvDevices(out EquipmentConfiguration eq, out TestSiteEmulatedSerialPort port)
+        {
+            eq = Saved(EquipmentConfiguration.GenDefaultCQV());
+            var mgr = new DeviceCQVManager { Equipment = eq };
+            var remote = OpenLink();
+            mgr.CreateDeviceObjects(remote, true);
+            port = Emulator(remote);
+            Reply(port, "SYS_STATE,1", ((int)Welbetor.LS.ICM.Devices.DeviceInterface.SystemState.Idle).ToString());
+            return mgr;
+        }
+
         /// <summary>
         /// A line typed in the serial console goes out as it is and its reply comes back whole
         /// (the console's view model and its script sender name WPF types Mono lacks, so the test
@@ -31,12 +46,7 @@ namespace Welbetor.Tests
         [Fact]
         public void StageArrowStepReachesTheEmulatedStageOnlyInsideAWell()
         {
-            var eq = Saved(EquipmentConfiguration.GenDefaultCQV());
-            var mgr = new DeviceCQVManager { Equipment = eq };
-            var remote = OpenLink();
-            mgr.CreateDeviceObjects(remote, true);
-            var port = Emulator(remote);
-            Reply(port, "SYS_STATE,1", ((int)Welbetor.LS.ICM.Devices.DeviceInterface.SystemState.Idle).ToString());
+            var mgr = IdleCqvDevices(out var eq, out var port);
             Reply(port, "ST_MOVE,0", "0,0");
 
             var panel = new CommandServiceViewModel(eq, mgr, CommandServiceSetting.GenDefaultCQV());
@@ -64,12 +74,7 @@ namespace Welbetor.Tests
         public void ArrowStepInsideTheJigsDishFollowsTheStagesYDirection()
         {
             KeepStageStatics();
-            var eq = Saved(EquipmentConfiguration.GenDefaultCQV());
-            var mgr = new DeviceCQVManager { Equipment = eq };
-            var remote = OpenLink();
-            mgr.CreateDeviceObjects(remote, true);
-            var port = Emulator(remote);
-            Reply(port, "SYS_STATE,1", ((int)Welbetor.LS.ICM.Devices.DeviceInterface.SystemState.Idle).ToString());
+            var mgr = IdleCqvDevices(out var eq, out var port);
             Reply(port, "AT_TYPE,2", "111100");
             Reply(port, "ST_MOVE,0", "-185000,61250");
             Welbetor.LS.ICM.Model.Models.FieldStageWrap.IsReverseXOffset = false;
