@@ -503,7 +503,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var p = e.GetPosition(this);
 
             // Moving and editing dispatch on the type of the dragged region, not on the type
-            // currently chosen for drawing. Only a polygon view model yields a type here.
+            // currently chosen for drawing.
             var analysisType = this.GetAnalysisType();
 
             // An unfinished polygon takes precedence, so the cursor cannot move or reshape another
@@ -635,7 +635,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             else
             {
-                return null;
+                return this.dragRegionShapeViewModel.RegionAnalysisType;
             }
         }
 
@@ -926,11 +926,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             //ドラッグ元の座標とDataからの座標に差異を算出
             foreach (Point item in this.dragOffsetCollection)
             {
-                // xMove and yMove start at 0. A snapshot point outside 0..Width or 0..Height sets
+                // xMove and yMove start at 0. A dragged point outside 0..Width or 0..Height sets
                 // the shift that would bring it back to that edge, and a later offending point
                 // overwrites an earlier one. For example, with Width 500 and X 520, xMove is -20.
-                var headX = item.X;
-                var headY = item.Y;
+                var headX = item.X + x;
+                var headY = item.Y + y;
 
                 if (headX < 0)
                 {
