@@ -1423,8 +1423,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 int dilate = RegionViewModelBase.Max_Dilate_Thickness;
                 var left = outline.LocationBaseX - dilate;
                 var top = outline.LocationBaseY - dilate;
-                var right = left + outline.Width - 1 + dilate;
-                var bottom = top + outline.Height - 1 + dilate;
+                var right = outline.LocationBaseX + outline.Width - 1 + dilate;
+                var bottom = outline.LocationBaseY + outline.Height - 1 + dilate;
 
                 // For example, an edge at 250 falls in block 2; negative indices are clamped to
                 // block 0.
