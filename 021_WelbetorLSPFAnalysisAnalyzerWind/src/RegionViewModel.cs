@@ -547,6 +547,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 isFill = value;
                 RaisePropertyChanged("IsFill");
                 RaisePropertyChanged("FillBrush");
+                RaisePropertyChanged("StrokeThickness");
             }
         }
         /// <summary>
