@@ -211,10 +211,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 autoResetEvent.WaitOne();
             }
 
-            this.IsRunning = true;
-            // Clears a signal left by a completed run that nobody waited for, so the next wait
-            // blocks until this run ends.
-            autoResetEvent.Reset();
+            lock (this.isRunningLockObj)
+            {
+                this.isRunning = true;
+                // Clears a signal left by a completed run that nobody waited for, so the next wait
+                // blocks until this run ends.
+                autoResetEvent.Reset();
+            }
             this.IsStop = false;
             // Values are read here on the UI thread because dependency properties cannot be read
             // from the worker thread; the scan uses this snapshot.
@@ -258,9 +261,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Releases a SearchFile call waiting for this run to end.
-            this.autoResetEvent.Set();
-            this.IsRunning = false;
+            lock (this.isRunningLockObj)
+            {
+                this.isRunning = false;
+                // Releases a SearchFile call waiting for this run to end.
+                this.autoResetEvent.Set();
+            }
         }
 
         /// <summary>
