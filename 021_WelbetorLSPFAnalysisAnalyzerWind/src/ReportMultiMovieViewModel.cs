@@ -421,6 +421,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     {
                         foreach (var z in ZStackList)
                         {
+                            if (progressWindow.GetBackgroundWorkerCancellationPending())
+                            {
+                                return null;
+                            }
+
                             // With projection the "_Z" suffix is left off, so each z pass builds
                             // the same file name as the one before it. Example: a well name, then
                             // "_F0002_Z0003" plus the extension.
@@ -536,6 +541,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     {
                         foreach (var time in TimeList)
                         {
+                            if (progressWindow.GetBackgroundWorkerCancellationPending())
+                            {
+                                return null;
+                            }
+
                             // Example file name: a well name, then "_F0001_T0002" plus the
                             // extension.
                             string fileName = createFileName(well, field) + "_T" + time.ToString("0000");
@@ -554,7 +564,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                             // Once OutputMovie returns false, the rest of this movie's z-slices
                             // are skipped. False means cancel or a frame that could not be built.
-                            // The loops over wells, fields and times still go on.
+                            // The loops over wells, fields and times go on unless the export was cancelled.
                             bool res = true;
                             foreach (var z in ZStackList)
                             {
@@ -697,7 +707,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             int maxSize)
         {
             // On cancel the frame is skipped and false is returned. ProgressWorkZ stops the
-            // current movie on false, and ProgressWorkTimepoint goes on.
+            // current movie on false, and ProgressWorkTimepoint goes on; on cancel both stop before the next movie.
             if (progressWindow.GetBackgroundWorkerCancellationPending())
             {
                 return false;
