@@ -303,7 +303,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                     Logger.Write(this, log);
 
                                     count++;
-                                    break;
+                                    continue;
                                 }
 
                                 MeasurementDataProvider.DisposeImageDic(imageDic);
@@ -515,7 +515,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                                         Logger.Write(this, log);
 
                                         count++;
-                                        break;
+                                        continue;
                                     }
 
                                     ImageData img = imageDic[channelIndex];
