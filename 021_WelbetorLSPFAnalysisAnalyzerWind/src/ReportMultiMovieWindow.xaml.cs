@@ -36,8 +36,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
         if (viewModel.SetMeasurementWell(welldata)) {
           viewModel.SelectedWellList = selectedWellList;
         }
+        ViewModel.WellCount = viewModel.SelectedWellList.Count;
       }
-      ViewModel.WellCount = viewModel.SelectedWellList.Count;
     }
 
     private void MeasurementContainerControl_SelectionChanged(MeasurementContainerControl arg1, MeasurementContainerControl.WellData arg2) {

@@ -64,7 +64,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             // WellCount must match the selection as it stands after the restore.
-            this.ViewModel.WellCount = vm.SelectedWellList.Count;
+            if (vm != null)
+            {
+                this.ViewModel.WellCount = vm.SelectedWellList.Count;
+            }
         }
 
         /// <summary>
