@@ -238,10 +238,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         // But(or called AND), the number of selected data (count 'True-value') must be '1'.
                         int count1 = AnalysisList.Where(item => item.IsSelected).Count();
                         int count2 = AnalysisList2.Where(item => item.IsSelected).Count();
-                        // OK is enabled when either list on its own has exactly one checked item.
-                        // One checked in each list still passes, and so does one in the first list
-                        // with several in the second.
-                        return (count1 == 1 || count2 == 1);
+                        // OK is enabled only when exactly one item is checked across both lists.
+                        return (count1 + count2 == 1);
                     }
                     );
                 }
