@@ -811,7 +811,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // The result has to be a tuple of (list of (name, ID, paths), success flag, message).
             // If it has any other shape, the as-cast yields null.
-            var result = e.Result as Tuple<List<Tuple<string, long, List<string>>>, bool, string>;
+            var result = e.Error == null ? e.Result as Tuple<List<Tuple<string, long, List<string>>>, bool, string> : null;
 
             (sender as BackgroundWorker).DoWork -= downloadAnalysisResultWorker_DoWork;
             (sender as BackgroundWorker).RunWorkerCompleted -= downloadAnalysisResultWorker_RunWorkerCompleted;
@@ -819,7 +819,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             // Entries are added to the downloaded list only when the call as a whole reports
             // success.
-            if (result.Item2)
+            if (result != null && result.Item2)
             {
                 //viewのリストからIDが一致するものを検索
                 foreach (var viewModel in this.downloadableAnalysisJobViewModels.ToList())
@@ -944,12 +944,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public void downloadTrainResultWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
 
-            var result = e.Result as Tuple<List<Tuple<string, long, List<string>>>, bool, string>;
+            var result = e.Error == null ? e.Result as Tuple<List<Tuple<string, long, List<string>>>, bool, string> : null;
 
             (sender as BackgroundWorker).DoWork -= downloadTrainResultWorker_DoWork;
             (sender as BackgroundWorker).RunWorkerCompleted -= downloadTrainResultWorker_RunWorkerCompleted;
 
-            if (result.Item2)
+            if (result != null && result.Item2)
             {
                 //viewのリストからIDが一致するものを検索
                 foreach (var viewModel in this.downloadableTrainJobViewModels.ToList())
@@ -1049,11 +1049,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public List<ServerAnalysisResultJobViewModel> UpdateJobs(System.Collections.ObjectModel.ObservableCollection<ServerAnalysisResultJobViewModel> oldVM, List<AnalysisResultJob> newList)
         {
             // The key is the job ID. If the old collection holds two rows with the same ID,
-            // Dictionary.Add throws ArgumentException.
+            // the later row wins.
             Dictionary<string, ServerAnalysisResultJobViewModel> dic = new Dictionary<string, ServerAnalysisResultJobViewModel>();
             foreach (ServerAnalysisResultJobViewModel vm in oldVM)
             {
-                dic.Add(vm.ID, vm);
+                dic[vm.ID] = vm;
             }
 
             var newVM = new List<ServerAnalysisResultJobViewModel>();
