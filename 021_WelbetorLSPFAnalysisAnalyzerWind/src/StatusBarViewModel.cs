@@ -119,13 +119,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     // stays null through the division and marks the space as unknown.
                     DiskFree_GB = size / 1000.0 / 1000 / 1000;
 
-                    // An unknown size latches the error flag, which holds back further queries for
-                    // this drive until the drive letter changes.
-                    IsDiskFreeSpaceError = DiskFree_GB == null;
+                    // An unknown size, or free space below the ratio of the drive size, latches the
+                    // error flag, which holds back further queries for this drive until the drive
+                    // letter changes.
+                    IsDiskFreeSpaceError = DiskFree_GB == null || size < DriveUtil.GetDriveBytes(path) * checkDiskFreeRatio;
 
                     var message = DiskFree_GB == null ? "unknown." : DiskFree_GB + " GB free.";
-                    // Only an unknown size logs the storage warning. Any known amount, however
-                    // small, is written as a trace entry.
+                    // Only an unknown size or a nearly full drive logs the storage warning. Any
+                    // other known amount is written as a trace entry.
                     if (IsDiskFreeSpaceError)
                     {
                         var l = AlarmInfoDictionary.GetLogObject(LogDefineEnum.DISK_FREESPACE_UNKNOWN, null);
