@@ -359,10 +359,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 this.WellList = obj.MeasurementBlock.WellList;
                 this.SelectWell = (WellList.Count > 0) ? WellList.First() : null;
             }
-            // Sets the field rather than the property, so UpdateProjectionAllChannel is not run
-            // and the protocol's channel setting stays as it is. Only the combo box is reset to
-            // "Original".
+            // Resets the combo box to "Original" and, when a projection was selected, restores
+            // the protocol's original channel setting before the image is loaded.
+            var wasProjected = selectedProjectionType != projectionTypeList[0];
             selectedProjectionType = "Original";
+            if (wasProjected)
+            {
+                UpdateProjectionAllChannel(selectedProjectionType);
+            }
             RaisePropertyChanged(nameof(SelectedProjectionType));
             RaisePropertyChanged(nameof(IsEnableProjection));
             RaisePropertyChanged(nameof(IsViewOperation));
