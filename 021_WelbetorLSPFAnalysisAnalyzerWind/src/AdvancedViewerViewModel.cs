@@ -1828,7 +1828,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // ignore list for the selected well is read.
             ImageLocationControl.UpdateCanSelectFieldEachWell(this.RangeSetting.AnalysisFields, this.containerInfo, ref this.fieldIndexOfAnalysisRange);
 
-            var ignoreIndex = this.fieldIndexOfAnalysisRange != null && this.fieldIndexOfAnalysisRange.ContainsKey(this.SelectWell) ? this.fieldIndexOfAnalysisRange[this.SelectWell].IgnoreList : null;
+            var ignoreIndex = this.SelectWell != null && this.fieldIndexOfAnalysisRange != null && this.fieldIndexOfAnalysisRange.ContainsKey(this.SelectWell) ? this.fieldIndexOfAnalysisRange[this.SelectWell].IgnoreList : null;
             this.FieldMapViewModel.Initialize(measurement, this.SelectWell, ignoreIndex, this.FIndex, FieldMapViewModel.EMode.Single, this.ChangeField);
         }
 

@@ -893,7 +893,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             ImageLocationControl.UpdateCanSelectFieldEachWell(RangeSetting.AnalysisFields, containerInfo, ref fieldIndexOfAnalysisRange);
             // The null check on SelectWell comes before ContainsKey, since a Dictionary key lookup
             // with null throws.
-            var ignoreList = fieldIndexOfAnalysisRange != null && fieldIndexOfAnalysisRange.ContainsKey(SelectWell) ?
+            var ignoreList = SelectWell != null && fieldIndexOfAnalysisRange != null && fieldIndexOfAnalysisRange.ContainsKey(SelectWell) ?
                 fieldIndexOfAnalysisRange[SelectWell].IgnoreList : null;
             FieldMapViewModel.Initialize(WindowItemProvider.ViewMeasurement, SelectWell, ignoreList, FIndex, FieldMapViewModel.EMode.Single, ChangeField);
 
@@ -1435,10 +1435,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void CalcFeature()
         {
+            // selectedTextureTypeViewModel may be null after a filter was deselected, because
+            // Preview calls this method anyway.
+            if (selectedTextureTypeViewModel == null)
+            {
+                return;
+            }
+
             if (!isCompletedTextureImage || !isCompletedAnalysisRegion)
             {
-                // selectedTextureTypeViewModel may be null here after a filter was deselected,
-                // because Preview calls this method anyway.
                 selectedTextureTypeViewModel.MeanSTA.ResetFeature();
                 selectedTextureTypeViewModel.TotalSTA.ResetFeature();
 
