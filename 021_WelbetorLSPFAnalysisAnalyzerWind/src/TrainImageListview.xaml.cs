@@ -40,10 +40,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             { }
             );
 
+        private GridViewColumn removedLastColumn;
+
         /// <summary>
         /// In semantic segmentation mode the ROI menu item is hidden and the last grid column is
-        /// removed. The removal repeats on every DataContext change, so each new segmentation
-        /// context drops one more column.
+        /// removed once; a later context in another mode restores both.
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -53,8 +54,18 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 if (trainSettingVM.DeepLearningTrainMode == DeepLearningTrainModeType.Semantic)
                 {
                     MenuItemSetROI.Visibility = Visibility.Collapsed;
-                    var lastColumn = (listView1.View as GridView).Columns.Last();
-                    (listView1.View as GridView).Columns.Remove(lastColumn);
+                    if (removedLastColumn == null)
+                    {
+                        var lastColumn = (listView1.View as GridView).Columns.Last();
+                        (listView1.View as GridView).Columns.Remove(lastColumn);
+                        removedLastColumn = lastColumn;
+                    }
+                }
+                else if (removedLastColumn != null)
+                {
+                    MenuItemSetROI.Visibility = Visibility.Visible;
+                    (listView1.View as GridView).Columns.Add(removedLastColumn);
+                    removedLastColumn = null;
                 }
             }
         }
