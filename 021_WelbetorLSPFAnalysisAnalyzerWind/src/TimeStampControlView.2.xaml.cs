@@ -621,7 +621,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     this.FontSize = (int)f.Size;
                     // Style flags are read from the enum's text. Regular resets both weight and
                     // style. Bold and Italic are then applied on top, and a flag that is absent
-                    // leaves the previous value unchanged.
+                    // resets its setting to normal.
                     if (f.Style.ToString().Contains("Regular"))
                     {
                         this.FontWeight = FontWeights.Normal;
@@ -632,10 +632,18 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     {
                         this.FontWeight = FontWeights.Bold;
                     }
+                    else
+                    {
+                        this.FontWeight = FontWeights.Normal;
+                    }
 
                     if (f.Style.ToString().Contains("Italic"))
                     {
                         this.FontStyle = FontStyles.Italic;
+                    }
+                    else
+                    {
+                        this.FontStyle = FontStyles.Normal;
                     }
 
                     var name2 = new System.Drawing.Font(this.FontFamily.ToString(), this.FontSize);

@@ -415,9 +415,17 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     {
                         this.FontWeight = FontWeights.Bold;
                     }
+                    else
+                    {
+                        this.FontWeight = FontWeights.Normal;
+                    }
                     if (f.Style.ToString().Contains("Italic"))
                     {
                         this.FontStyle = FontStyles.Italic;
+                    }
+                    else
+                    {
+                        this.FontStyle = FontStyles.Normal;
                     }
 
                     var name2 = new System.Drawing.Font(this.FontFamily.ToString(), this.TextFontSize);

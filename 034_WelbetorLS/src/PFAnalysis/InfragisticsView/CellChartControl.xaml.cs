@@ -438,9 +438,17 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     {
                         mItem.FontWeight = FontWeights.Bold;
                     }
+                    else
+                    {
+                        mItem.FontWeight = FontWeights.Normal;
+                    }
                     if (font.Style.ToString().Contains("Italic"))
                     {
                         mItem.FontStyle = FontStyles.Italic;
+                    }
+                    else
+                    {
+                        mItem.FontStyle = FontStyles.Normal;
                     }
 
                     var ff = new System.Drawing.Font(mItem.FontFamily.ToString(), (float)mItem.FontSize);
@@ -522,9 +530,17 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     {
                         mItem.FontWeight = FontWeights.Bold;
                     }
+                    else
+                    {
+                        mItem.FontWeight = FontWeights.Normal;
+                    }
                     if (font.Style.ToString().Contains("Italic"))
                     {
                         mItem.FontStyle = FontStyles.Italic;
+                    }
+                    else
+                    {
+                        mItem.FontStyle = FontStyles.Normal;
                     }
 
                     var ff = new System.Drawing.Font(mItem.FontFamily.ToString(), (float)mItem.FontSize);
