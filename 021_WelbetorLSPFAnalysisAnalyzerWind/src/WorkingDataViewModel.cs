@@ -226,7 +226,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 { EWorkType.ChannelSource, () => { return GetChannelSourceCaption(SourceChannelNo); } },
                 { EWorkType.Result, () => { return GetResultObjectCaption(OwnedObjectDetectSetting.Caption); } },
-                { EWorkType.Work, () => { return GetWorkObjectCaption(Index, OwnedObjectDetectSetting.Caption, OwnedMethodCaption); } },
+                { EWorkType.Work, () => { return GetWorkObjectCaption(Index, OwnedObjectDetectSetting == null ? "" : OwnedObjectDetectSetting.Caption, OwnedMethodCaption); } },
                 { EWorkType.LostReference, () => { return "Lost Reference"; } },
                 { EWorkType.NotSpecified, () => { return GetPreviousOutputCaption(); } },
                 {EWorkType.ReferenceNone, () => { return GetReferenceNoneCaption(); }}
@@ -250,6 +250,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             WorkingDataViewModel newWorkingDataViewModel =
                 (WorkingDataViewModel)this.MemberwiseClone();
+            newWorkingDataViewModel.InitGetNameByWorkTypeDic();
+            newWorkingDataViewModel.InitGetCaptionByWorkTypeDic();
             // The clone gets the source serial number plus one rather than a value from the shared
             // counter, so it can equal the serial of another instance.
             newWorkingDataViewModel.InstanceSerialNo = ++newWorkingDataViewModel.InstanceSerialNo;

@@ -36,5 +36,22 @@ namespace Welbetor.Tests
                 Assert.All(offered, name => Assert.DoesNotContain(null, ImageProcessorValueInfo.ValueInfo.TryGetValue(name, out var infos) ? infos.Values : Enumerable.Empty<object>()));
             }
         }
+
+        /// <summary>
+        /// A copied step's output (ImagingMethodViewModel.Clone) is named by its own settings, not by those of
+        /// the one it was copied from. (The Index and method setters raise through MvvmLight, which asks WPF, so
+        /// the copy takes another source channel here.)
+        /// </summary>
+        [Fact]
+        public void ACopiedOutput_IsNamedByItsOwnSettings()
+        {
+            var output = new WorkingDataViewModel { WorkType = EWorkType.ChannelSource, SourceChannelNo = 1 };
+            var copy = (WorkingDataViewModel)output.Clone();
+            copy.SourceChannelNo = 2;
+
+            Assert.Equal(WorkingDataViewModel.GetChannelSourceName(1), output.Name);
+            Assert.Equal(WorkingDataViewModel.GetChannelSourceName(2), copy.Name);
+            Assert.Equal("Ch. 2 Source", copy.Caption);
+        }
     }
 }
