@@ -48,6 +48,23 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void ANullIntegerIsStoredAsSqlNull()
+        {
+            using (var db = new BasicSQLite())
+            {
+                Assert.True(db.CreateDB(Path.Combine(folder, "a.db")));
+                var table = SampleTable();
+                table.ColumnDic.Add("Amount", new ColumnStructure() { ColumnName = "Amount", ColumnType = typeof(int), IsNullValue = true });
+                Assert.True(db.CreateTable(table));
+                Assert.True(db.Insert("Sample", new List<IColumnValue>() { new ColumnValue("Name", "none"), new ColumnValue("Amount", null, typeof(int)) }));
+
+                DataTable dt;
+                Assert.True(db.Select("Sample", out dt));
+                Assert.Equal(DBNull.Value, dt.Rows[0]["Amount"]);
+            }
+        }
+
+        [Fact]
         public void CreateDBRefusesAnExistingFile()
         {
             var path = Path.Combine(folder, "a.db");

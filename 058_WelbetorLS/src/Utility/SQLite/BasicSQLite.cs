@@ -1110,6 +1110,10 @@ namespace Welbetor.LS.Utility.SQLite
                 {
                     value = columnValueList[i].Value;
                 }
+                else if ((columnValueList[i].Value == null) && (columnValueList[i].Type != typeof(string)))
+                {
+                    value = DBNull.Value;
+                }
                 else
                 {
                     value = CastValue(columnValueList[i], false);

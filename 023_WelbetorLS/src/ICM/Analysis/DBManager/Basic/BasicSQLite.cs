@@ -391,7 +391,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
                 {
                     try
                     {
-                        if (useAutoConnection == true)
+                        if (useAutoConnection == true && connection.State != ConnectionState.Open)
                             connection.Open();
 
                         retVal = adapter.Fill(table);
@@ -961,7 +961,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
                 // Names end in 0 to match the row-0 placeholders. Columns A and B give "INSERT
                 // INTO [T] ([A],[B]) VALUES (@A0,@B0);". Each value is bound as the unquoted text
                 // from CastValue and is then converted by the column's affinity.
-                paramList[i] = new SQLiteParameter("@" + columnValueList[i].Column + "0", CastValue(columnValueList[i], false));
+                paramList[i] = new SQLiteParameter("@" + columnValueList[i].Column + "0", columnValueList[i].Value == null && columnValueList[i].Type != typeof(string) ? (object)DBNull.Value : CastValue(columnValueList[i], false));
             }
 
             return SQL;
@@ -1377,7 +1377,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
                 if (list.Count == 0)
                     return "";
 
-                Type listType = type.GetGenericTypeDefinition();
+                Type listType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 
                 StringBuilder sb = new StringBuilder();
                 foreach (object obj in list)
