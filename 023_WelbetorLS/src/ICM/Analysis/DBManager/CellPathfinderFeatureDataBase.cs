@@ -264,8 +264,8 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
             Select(tableName, out table, null, CreateSelectWhere(columnValues));
             // A nullable is used because ObjectData is a value type; null marks "not found".
             ObjectData? objData = null;
-            // Zero or several rows with this ID give a default ObjectData from the final cast
-            // rather than an exception; only a failed select throws.
+            // Zero or several rows with this ID give ObjectData.NullObjectData rather than an
+            // exception; only a failed select throws.
             if (table != null && table.Rows.Count == 1)
             {
                 objData = ObjectData.GetInstance(table.Rows[0], GetColumnInfo(tableName, false));
@@ -280,7 +280,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
             }
             if (table == null && objData == null) throw new Exception("ObjectData table select error.");
             if (table != null) table.Dispose();
-            return (ObjectData)objData;
+            return objData ?? ObjectData.NullObjectData;
         }
         public List<ObjectData> SelectObjectInWell(string objName, string gateName, int measurementID, int column, int row, int? timepoint, int? z, bool getLink)
         {

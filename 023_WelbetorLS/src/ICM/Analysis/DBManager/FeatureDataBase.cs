@@ -775,8 +775,8 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
             System.Data.DataTable table;
             this.Select(tableName, out table, null, where);
 
-            // ObjectData is a struct, hence the nullable. Reading .Value when no row matched
-            // throws InvalidOperationException.
+            // ObjectData is a struct, hence the nullable. When no row matched,
+            // ObjectData.NullObjectData is returned.
             ObjectData? objData = null;
             if (table != null && table.Rows.Count == 1)
             {
@@ -797,7 +797,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                 table.Dispose();
             }
 
-            return objData.Value;
+            return objData ?? ObjectData.NullObjectData;
         }
         /// <summary>
         /// A null timepoint or z leaves out that filter, so all time points or z planes of the well
