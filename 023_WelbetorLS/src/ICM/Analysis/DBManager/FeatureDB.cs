@@ -683,7 +683,19 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
             }
             // Runs while the caller holds lockObjeFDB, so no other thread can commit or roll back
             // between begin and end.
-            ResultObj result = action();
+            ResultObj result;
+            try
+            {
+                result = action();
+            }
+            catch
+            {
+                if (ownTransaction)
+                {
+                    featureDataBase.Rollback();
+                }
+                throw;
+            }
             if (ownTransaction)
             {
                 // ResultObj.Result decides the outcome: false rolls back everything the action
