@@ -182,9 +182,12 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                 List<TableInfo> tableInfos = GetTableInfo();
 
                 // SingleOrDefault throws when two ObjectData tables share this source name, and
-                // returns null when none does; the next line then dereferences targetTable, so an
-                // unknown tableName ends in an exception rather than an empty list.
-                TableInfo targetTable = tableInfos.Where((item) => item.OriginalType == EOriginalTableType.ObjectData && item.SourceName == tableName).SingleOrDefault();
+                // returns null when none does; the table is then looked up by its own name, and an
+                // unknown tableName gives an empty list.
+                TableInfo targetTable = tableInfos.Where((item) => item.OriginalType == EOriginalTableType.ObjectData && item.SourceName == tableName).SingleOrDefault()
+                    ?? tableInfos.FirstOrDefault((item) => item.Name == tableName);
+                if (targetTable == null)
+                { return new List<ColumnInfo>(); }
                 List<ColumnInfo> infoList = featureDataBase.GetColumnInfo(targetTable.Name, isFeature);
                 if (targetTable.OriginalType == EOriginalTableType.ObjectData)
                 {
