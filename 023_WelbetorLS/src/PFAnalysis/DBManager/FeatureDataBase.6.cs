@@ -431,6 +431,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
         public ResultObj RemoveNoLinkObject(int wellID, int field, int timepoint)
         {
             ResultObj result = default(ResultObj);
+            result.Result = true;
 
             var linkInfoList = this.GetLinkInfo();
 

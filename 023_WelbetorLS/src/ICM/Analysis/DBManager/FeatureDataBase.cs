@@ -1522,6 +1522,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
         public virtual ResultObj RemoveNoLinkObject(int wellID ,int field, int timepoint)
         {
             ResultObj result = new ResultObj();
+            result.Result = true;
 
             var allLink = this.GetLinkInfo();
             var allObjectTable = this.GetTableInfo(EOriginalTableType.ObjectData);
