@@ -336,9 +336,9 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     {
                         var featuresetitem = (IFeatureInfo)feature.Clone();
                         // A one-to-many table always has a Parent set at creation, but the root
-                        // table has none. A one-to-many link held by the root would give a null
-                        // parent here.
-                        var parentTable = tableAndLinks.Item1.Parent;
+                        // table has none, so a one-to-many link held by the root puts its
+                        // column in the root table itself.
+                        var parentTable = tableAndLinks.Item1.Parent ?? tableAndLinks.Item1;
 
                         var featureColumn = new FeatureColumn
                         {

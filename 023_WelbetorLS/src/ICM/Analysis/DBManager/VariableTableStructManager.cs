@@ -532,13 +532,13 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                     }
 
                     // With a group function, the statistics columns go to the table's Parent, one
-                    // per link. On the root table, Parent is null.
+                    // per link. The root table has no Parent, so they go to the root table itself.
                     if (feature.GroupFunction != null && groupByRelationship.ContainsKey(RelationshipType.OneToMany))
                     {
                         foreach (var link in groupByRelationship[RelationshipType.OneToMany].grouping)
                         {
                             FeatureInfo copiedInfo = (FeatureInfo)feature.Clone();
-                            TableNode linkedChild = tableAndLink.Item1.Parent;
+                            TableNode linkedChild = tableAndLink.Item1.Parent ?? tableAndLink.Item1;
                             FeatureColumn featureColumn = new FeatureColumn() { Info = copiedInfo, LinkName = link.Name, LinkCaption = (link.Caption?.Length > 0) ? link.Caption : link.Name, IsStatistics = true, SourceObject = link.Name, SourceImageChannel = objectNameToRefChannel[link.TrgetNode] };
                             linkedChild.FeatureList.Add(featureColumn);;
                         }
