@@ -151,8 +151,13 @@ namespace Welbetor.LS.PFAnalysis.DBManager {
 		/// <returns></returns>
 		public long GetRowCount(string sourceName)
         {
+            if( this.featureDataBase == null )
+                return 0;
+
             // Delegates to the wrapper for the row count of the named source table.
-            return this.FeatureDataBase.GetRowCount(sourceName);
+            lock( this.lockObjeFDB ) {
+                return this.featureDataBase.GetRowCount(sourceName);
+            }
         }
 
 		/// <summary>
@@ -1307,9 +1312,17 @@ namespace Welbetor.LS.PFAnalysis.DBManager {
 				// The delegate runs while the lock is held and inside the transaction. It must not
 				// start or end a transaction itself, or the commit and rollback decision below
 				// would act on a transaction it does not own.
-				var ret = func();
-				// The outcome depends only on ret.Result. If the delegate throws, neither commit
-				// nor rollback runs here, and a transaction begun by this call is left open.
+				ResultObj ret;
+				try {
+					ret = func();
+				}
+				catch {
+					if( inTransaction )
+						this.featureDataBase.Rollback();
+					throw;
+				}
+				// The outcome depends only on ret.Result. If the delegate throws, a transaction
+				// begun by this call is rolled back and the exception is rethrown.
 				if( inTransaction ) {
 					if( ret.Result )
 						this.featureDataBase.Commit();
