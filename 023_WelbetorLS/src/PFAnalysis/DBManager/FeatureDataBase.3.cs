@@ -213,6 +213,18 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 		public List<ReagentInfo> GetReagentInfoByWellSeries(int measurementID, int wellSeries)
 		{
 			var conditions = new List<IColumnValue> { ReagentInfo.CWellSeries.ToColumnValue(wellSeries) };
+			conditions.Add(new SelectColumnValue(ReagentInfo.CWellID.Name,
+				new RelationCondition
+				{
+					TableName = "WellInfo",
+					RelationColumn = WellInfo.CID.Name,
+					Conditions = new List<IColumnValue>
+					{
+						WellInfo.CMeasurementID.ToColumnValue(measurementID)
+					},
+					Connection = ColumnConnectionEnum.AND
+				},
+				ReagentInfo.CWellID.DataType, SelectColumnValue.ConditionEnum.IN));
 
 			var columnList = ReagentInfo.GetColumnsInfo();
 			var selectColumn = new List<string>();
@@ -224,6 +236,18 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 		public List<ReagentInfo> GetReagentInfoByWellGroupID(int measurementID, int wellGroupID)
 		{
 			var conditions = new List<IColumnValue> { ReagentInfo.CWellGroupID.ToColumnValue(wellGroupID) };
+			conditions.Add(new SelectColumnValue(ReagentInfo.CWellID.Name,
+				new RelationCondition
+				{
+					TableName = "WellInfo",
+					RelationColumn = WellInfo.CID.Name,
+					Conditions = new List<IColumnValue>
+					{
+						WellInfo.CMeasurementID.ToColumnValue(measurementID)
+					},
+					Connection = ColumnConnectionEnum.AND
+				},
+				ReagentInfo.CWellID.DataType, SelectColumnValue.ConditionEnum.IN));
 
 			var columnList = ReagentInfo.GetColumnsInfo();
 			var selectColumn = new List<string>();
