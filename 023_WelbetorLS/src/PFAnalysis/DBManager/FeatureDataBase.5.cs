@@ -451,12 +451,16 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             // gate score table
             if (sourceTables.Count > 1)
             {
-                // Starts at 1 on the assumption that index 0 is the object table; each further
-                // table is joined by matching the object ID to its row ID, giving an implicit
-                // inner join in the FROM list.
-                for (int i = 1; i < sourceTables.Count; ++i)
+                // The object table itself is skipped, wherever it falls in the table order; each
+                // other table is joined by matching the object ID to its row ID, giving an
+                // implicit inner join in the FROM list.
+                for (int i = 0; i < sourceTables.Count; ++i)
                 {
                     TableInfo sourceTable = sourceTables[i];
+                    if (sourceTable.ID == objectTable.ID)
+                    {
+                        continue;
+                    }
                     SelectColumnValue selectObjCondition = new SelectColumnValue(ObjectData.CID.Name, new ConnectionValue { Table = sourceTable.Name, Column = ObjectGateScoreData.CID.Name }, typeof(ConnectionValue), SelectColumnValue.ConditionEnum.Equal, objectTable.Name);
 
                     conditionList.Add(selectObjCondition);

@@ -213,14 +213,18 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 }, ObjectData.CWellID.DataType, SelectColumnValue.ConditionEnum.IN, objectDataTable.Name));
             }
             // Extra source tables are joined to ObjectData by matching their ID column to
-            // ObjectData's ID. Index 0 is skipped because it is assumed to be ObjectData itself;
-            // the conditions still hold if it is not.
+            // ObjectData's ID. The ObjectData table itself is skipped, wherever it falls in the
+            // table order.
             if (sourceTables.Count > 1)
             {
                 // Relation with sourceTable
-                for (int index = 1; index < sourceTables.Count; index++)
+                for (int index = 0; index < sourceTables.Count; index++)
                 {
                     TableInfo table = sourceTables[index];
+                    if (table.ID == objectDataTable.ID)
+                    {
+                        continue;
+                    }
                     conditionList.Add(new SelectColumnValue(ObjectData.CID.Name, new ConnectionValue()
                     {
                         Table = table.Name,
