@@ -315,11 +315,11 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 foreach (KeyValuePair<string, VariableTableStructManager.TableNode> nameKeyAddInfo in variableTables.TableNameKeyTablesAddInfo)
                 {
                     // The dictionary key is the node name used for the gate score lookup and the
-                    // table names. The feature columns come from the node's own Name.
+                    // table names. The feature columns are looked up by the same key.
                     string targetNodeName = nameKeyAddInfo.Key;
 
                     //カラム情報に特徴量（使用しない特徴量はnullのカラム）を追加
-                    List<ColumnInfo> columns = GetSTATimeFeatureColumns(functionList, nameKeyAddInfo.Value.Name);
+                    List<ColumnInfo> columns = GetSTATimeFeatureColumns(functionList, targetNodeName);
 
                     //親GateからGateScoreカラム情報を取得
                     List<ColumnInfo> parentGateScoreColumns = GetSTATimeGateScoreColumns(functionList, targetNodeName, gateScoreVariableTables, targetNodeName);
