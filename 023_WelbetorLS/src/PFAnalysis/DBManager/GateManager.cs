@@ -46,6 +46,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     if (newGateSetting == null) // 新規設定が存在しない場合
                     {
                         gateJobInfo.UpdateGateType = UpdateGateType.Delete;
+                        list.Add(gateJobInfo);
                     }
                     else
                     {
