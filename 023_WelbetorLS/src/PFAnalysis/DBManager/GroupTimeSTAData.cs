@@ -184,8 +184,10 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             if (this.ID == other.ID
                 && this.WellGroupID == other.WellGroupID
                 && this.TimePoint == other.TimePoint
-                && this.ReagentInfo.DoseAmount == other.ReagentInfo.DoseAmount
-                && this.ReagentInfo.WellSeries == other.ReagentInfo.WellSeries)
+                && ((object)this.ReagentInfo == null || (object)other.ReagentInfo == null
+                    ? (object)this.ReagentInfo == (object)other.ReagentInfo
+                    : this.ReagentInfo.DoseAmount == other.ReagentInfo.DoseAmount
+                      && this.ReagentInfo.WellSeries == other.ReagentInfo.WellSeries))
             {
                 return true;
             }
