@@ -195,6 +195,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             {
                 if (!dataDic.ContainsKey(CFieldIndex.Name))
                     return 0; 
+                if (dataDic[CFieldIndex.Name] == null)
+                    return 0;
                 return (int)dataDic[CFieldIndex.Name]; 
             }
             set { dataDic[CFieldIndex.Name] = value; }

@@ -150,6 +150,8 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
             {
                 if (!this.dataDic.ContainsKey(CFieldIndex.Name))
                     return 0;
+                if (this.dataDic[CFieldIndex.Name] == null)
+                    return 0;
                 return (int)this.dataDic[CFieldIndex.Name];
             }
             set
