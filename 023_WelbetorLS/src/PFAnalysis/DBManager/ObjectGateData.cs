@@ -187,8 +187,8 @@ public struct ObjectGateData : IEquatable<ObjectGateData> {
         // 最初の1行からプロパティの存在と型とString -> 各型に変換する Funcionをあらかじめ決めておく
         DataRow rowFirst = table.Rows[0];
         // Converters are chosen once from the first row, so every row must store each column as
-        // the same type. A column that is NULL in the first row gets a converter that returns null
-        // for all rows, including later non-null ones.
+        // the same type. A column that is NULL in the first row gets a converter that checks each
+        // value on its own.
         Dictionary<ColumnInfo, Func<object, object>> convertDic = MakeConvertDic(columnInfoList, rowFirst);
 
         // 各行の処理
@@ -223,7 +223,7 @@ public struct ObjectGateData : IEquatable<ObjectGateData> {
                 // OverflowException.
                 if (firstValue is DBNull || firstValue == null) {
                     // NULL はそのまま
-                    ret.Add(column, (value) => { return null; });
+                    ret.Add(column, (value) => { return ConvertValue(value, column.Type); });
                 } else if (firstValue.GetType() == column.Type) {
                     // ColumnInfo の型に一致
                     ret.Add(column, (value) => { return value; });
@@ -240,6 +240,18 @@ public struct ObjectGateData : IEquatable<ObjectGateData> {
             }
         }
         return ret;
+    }
+
+    /// <summary>値を1つずつ検査して ColumnInfo の型へ変換する</summary>
+    /// <param name="value">変換するオブジェクト</param>
+    /// <param name="type">ColumnInfo の型</param>
+    /// <returns>変換結果</returns>
+    private static object ConvertValue(object value, Type type) {
+        if (value is DBNull || value == null) { return null; }
+        if (value.GetType() == type) { return value; }
+        if (type == typeof(DateTimeOffset)) { return DateTimeOffset.Parse((String)value); }
+        if (type.IsEnum) { return Enum.Parse(type, (String)value); }
+        return Convert.ChangeType(value, type);
     }
 
     /// <summary>DataRow から ObjectGateData を作成する</summary>
@@ -317,7 +329,7 @@ public struct ObjectGateData : IEquatable<ObjectGateData> {
             // reader ordinal.
             if (firstValue is DBNull || firstValue == null) {
                 // NULL はそのまま
-                ret.Add(column, (value) => { return null; });
+                ret.Add(column, (value) => { return ConvertValue(value, column.Type); });
             } else if (firstValue.GetType() == column.Type) {
                 // ColumnInfo の型に一致
                 ret.Add(column, (value) => { return value; });
