@@ -122,7 +122,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 tableStructure.ColumnDic.Add(columnName, cs);
 
                 // インデックス情報（Unique[Att]なし）
-                tableStructure.IndexList.Add(new IndexStructure("Index_ObjectLinkData_" + columnName, columnName, false));
+                tableStructure.IndexList.Add(new IndexStructure("Index_ObjectLinkData_" + objectName + "_" + columnName, columnName, false));
             }
 
             return tableStructure;

@@ -153,9 +153,9 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
                 // A repeated Item1 makes the dictionary Add throw, so link column names must be
                 // unique within one object.
                 tableStr.ColumnDic.Add(item.Item1, col);
-                // Each link column gets its own index named from the column, for lookups by linked
-                // ID.
-                tableStr.IndexList.Add(new IndexStructure("Index_ObjectLinkData_" + item.Item1, item.Item1));
+                // Each link column gets its own index named from the object and the column, for
+                // lookups by linked ID.
+                tableStr.IndexList.Add(new IndexStructure("Index_ObjectLinkData_" + objectName + "_" + item.Item1, item.Item1));
             }
             return tableStr;
         }
