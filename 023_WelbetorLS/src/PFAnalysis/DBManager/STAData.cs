@@ -368,9 +368,9 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
             while (reader.Read())
             {
-                // GetValues fills only as many fields as the array holds, so every mapped index
-                // must be below indexToColumnDic.Count.
-                object[] values = new object[indexToColumnDic.Count];
+                // The array holds every field of the reader, so any mapped ordinal can be
+                // indexed.
+                object[] values = new object[reader.FieldCount];
                 reader.GetValues(values);
 
                 WellInfo wellInfo = null;
