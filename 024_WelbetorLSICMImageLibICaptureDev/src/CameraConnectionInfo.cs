@@ -165,9 +165,9 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         /// <returns>True if equal, false otherwise</returns>
 		public override bool Equals(object obj)
 		{
-			// obj must not be null. The result depends only on the hash codes of the port and
-			// sensor key.
-			return this.GetHashCode().Equals(obj.GetHashCode());
+			// The result depends only on the port and sensor key.
+			CameraConnectionInfo other = obj as CameraConnectionInfo;
+			return other != null && string.Equals(GetComparableCameraParameterKey(), other.GetComparableCameraParameterKey());
 		}
 	
         /// <summary>

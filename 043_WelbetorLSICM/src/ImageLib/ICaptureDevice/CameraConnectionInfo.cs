@@ -117,12 +117,12 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             return retval;
         }
         /// <summary>
-        /// Equality compares hash codes, so it accepts any object with a matching hash, including
-        /// objects of other types.
+        /// Equality compares the port and sensor key of another CameraConnectionInfo.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return obj != null && this.GetHashCode().Equals(obj.GetHashCode());
+            CameraConnectionInfo other = obj as CameraConnectionInfo;
+            return other != null && string.Equals(GetComparableCameraParameterKey(), other.GetComparableCameraParameterKey());
         }
 
         /// <summary>
