@@ -287,7 +287,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
         /// <summary>
         /// Counts slices by stepping from bottom up to and including top; for example bottom -10,
         /// top 10, step 5 gives -10, -5, 0, 5, 10, which is 5 slices. Top below bottom gives 0. A
-        /// step of zero or less never passes top, so the loop does not end. Floating-point sums can
+        /// step of zero or less counts only the bottom slice. Floating-point sums can
         /// drop the last slice when the step does not add up exactly.
         /// </summary>
         internal static int GetZSliceCount(double top, double bottom, double step)
@@ -296,6 +296,10 @@ namespace Welbetor.LS.BTS.Measurement.Data
             for (double i = bottom; i <= top; i += step)
             {
                 sliceCount++;
+                if (step <= 0)
+                {
+                    break;
+                }
             }
 
             return sliceCount;

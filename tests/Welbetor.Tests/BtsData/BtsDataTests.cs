@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Welbetor.LS.BTS.Measurement.Data;
 using Welbetor.LS.BTS.Measurement.Data.Dispense;
@@ -56,6 +57,15 @@ namespace Welbetor.Tests
             var actions = loaded.Timelapse.Timeline[0].ActionList.ActionItem;
             Assert.Equal(ImageProcessing.MAXIMUM, ((ActionAcquire3D)actions[1]).ImageProcessing);
             Assert.Equal(new[] { 1 }, loaded.GetImageChannels().Select(c => c.Ch));
+        }
+
+        [Fact]
+        public void FreshAcquire3D_IsNotWritten3D_WithoutHanging()
+        {
+            // Slice length zero, top equal to bottom: one slice.
+            var read = Task.Run(() => new ActionAcquire3D().IsWirte3D);
+            Assert.True(read.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(read.Result);
         }
 
         [Fact]
