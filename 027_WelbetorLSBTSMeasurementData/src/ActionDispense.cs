@@ -22,7 +22,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
         {
             XNamespace ns = XmlUtil.NS;
             XElement element = new XElement(ELEMENT_NAME,
-                new XAttribute(ns + "DispenseSettingName", _DispenseSettingName));
+                new XAttribute(ns + "DispenseSettingName", _DispenseSettingName ?? string.Empty));
             return element;
         }
 
