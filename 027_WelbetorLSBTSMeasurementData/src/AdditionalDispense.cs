@@ -53,10 +53,10 @@ namespace Welbetor.LS.BTS.Measurement.Data
 		public XElement SerializeToXml()
 		{
 			XNamespace ns = XmlUtil.NS;
-			// Both attributes are always written, unlike the optional ones in LiveOption, so every
-			// element read back has a timing value.
+			// The timing attribute is always written, unlike the optional ones in LiveOption, so every
+			// element read back has a timing value. The setting name is omitted when it is null.
 			return new XElement(ELEMENT_NAME,
-				new XAttribute(ns + "DispenseSettingName", _DispenseSettingName),
+				_DispenseSettingName == null ? null : new XAttribute(ns + "DispenseSettingName", _DispenseSettingName),
 				new XAttribute(ns + "DispenseTiming", _DispenseTiming));
 		}
 
