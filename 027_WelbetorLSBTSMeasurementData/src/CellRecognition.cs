@@ -11,7 +11,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
         static public readonly XName ELEMENT_NAME = XmlUtil.NS + "CellRecognition";
 
         /// <summary>
-        /// Null by default. SerializeToXml passes this value straight to an XAttribute.
+        /// Null by default. SerializeToXml writes an empty string when this is null.
         /// </summary>
         string _Algorithm;
         int _Threshold;
@@ -91,7 +91,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
         {
             XNamespace ns = XmlUtil.NS;
             return new XElement(ELEMENT_NAME
-                , new XAttribute(ns + "Algorithm", _Algorithm)
+                , new XAttribute(ns + "Algorithm", _Algorithm ?? string.Empty)
                 , new XAttribute(ns + "Threshold", _Threshold)
                 , new XAttribute(ns + "Diameter", _Diameter)
                 , new XAttribute(ns + "RemoveOutside", _RemoveOutside)
