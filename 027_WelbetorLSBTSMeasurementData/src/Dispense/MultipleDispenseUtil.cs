@@ -433,7 +433,7 @@ namespace Welbetor.LS.BTS.Measurement.Data.Dispense
         {
             // Volumes from every reagent setting add up in the same well entries, so a well fed by
             // several reagents gets their combined volume.
-            foreach (string settingName in dispenseSettingNames)
+            foreach (string settingName in dispenseSettingNames.Distinct())
             {
                 List<DispenseOperation>[,] destinationSourceDispenseArray = arrangedDispenseSetting[settingName];
                 foreach (DispenseOperation op in destinationSourceDispenseArray[destinationPlateIndex, sourcePlateIndex])
