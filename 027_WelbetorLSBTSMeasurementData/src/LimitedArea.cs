@@ -88,7 +88,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
             // file.
             XElement element = new XElement(ELEMENT_NAME,
                 new XAttribute(ns + "Version", _Version),
-                new XAttribute(ns + "Condition", _Condition),
+                _Condition != null ? new XAttribute(ns + "Condition", _Condition) : null,
                 new XAttribute(ns + "HorizontalOffset", _HorizontalOffset),
                 new XAttribute(ns + "VerticalOffset", _VerticalOffset),
                 new XAttribute(ns + "BottomWidth", _WellBottomWidth),
