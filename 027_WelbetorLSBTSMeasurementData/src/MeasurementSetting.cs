@@ -158,7 +158,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
             XElement element = new XElement(ELEMENT_NAME,
                 new XAttribute(ns + "Version", _Version),
                 new XAttribute(ns + "ProductID", _ProductID),
-                new XAttribute(ns + "Application", _Application),
+                new XAttribute(ns + "Application", _Application ?? string.Empty),
                 new XAttribute(ns + "Columns", _Columns),
                 new XAttribute(ns + "Rows", _Rows)
             );
