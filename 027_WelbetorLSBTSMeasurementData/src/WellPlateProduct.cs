@@ -452,11 +452,12 @@ namespace Welbetor.LS.BTS.Measurement.Data
 				element.Add(new XAttribute(ns + "Precise", _Precise));
 
 			// The five bottom-profile attributes are written as a group, keyed on the side shape
-			// alone. A null top shape alongside a set side shape is still passed to an attribute.
+			// alone. A null top shape alongside a set side shape is left out.
 			if (_WellBottomSideShape != null)
 			{
 				element.Add(new XAttribute(ns + "WellBottomSideShape", _WellBottomSideShape));
-				element.Add(new XAttribute(ns + "WellBottomTopShape", _WellBottomTopShape));
+				if (_WellBottomTopShape != null)
+					element.Add(new XAttribute(ns + "WellBottomTopShape", _WellBottomTopShape));
 				element.Add(new XAttribute(ns + "WellBottomZDepth", _WellBottomZDepth));
 				element.Add(new XAttribute(ns + "WellBottomTopWidth", _WellBottomTopWidth));
 				element.Add(new XAttribute(ns + "WellBottomTopHeight", _WellBottomTopHeight));
@@ -703,6 +704,7 @@ namespace Welbetor.LS.BTS.Measurement.Data
 		private void UpdateCache(string filePath)
 		{
 			string dirPath = Path.GetDirectoryName(new FileInfo(filePath).FullName);
+			wppFileTable.Remove(filePath);
 
 			// CV1000-JZ
 			if (_WellBottomSideShape == null)

@@ -69,6 +69,19 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void WellPlateProduct_SavedAgainToALoadedPath_LoadsTheSavedData()
+        {
+            string path = Path.Combine(dir, "plate" + WellPlateProduct.FILE_EXTENSION);
+            new WellPlateProduct { Name = "P", Manufacturer = "M", WellShape = WellPlateProduct.WELLSHAPE_ROUND, BottomMaterial = WellPlateProduct.MATERIAL_GLASS, Columns = 12, Rows = 8 }.SaveFile(path, false);
+            var product = WellPlateProduct.LoadFile(path, false);
+
+            product.Columns = 24;
+            product.SaveFile(path, false);
+
+            Assert.Equal(24, WellPlateProduct.LoadFile(path, false).Columns);
+        }
+
+        [Fact]
         public void MeasurementData_LogWrittenByFastWriter_LoadsWithLoadFile()
         {
             string path = Path.Combine(dir, MeasurementData.FILE_NAME);
