@@ -828,6 +828,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                     targetAnnotation.AverageObjectPixelSize = size;
                     targetAnnotation.Save(FileInfos[i].FullName, true);
                 }
+                CurrentAnnotation.AverageObjectPixelSize = size;
             }
         }
 
