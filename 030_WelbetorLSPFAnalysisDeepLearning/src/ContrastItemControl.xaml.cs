@@ -127,7 +127,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             }
             else if (txt < this.Min)
             {
-                txt = this.Min;
+                txt = Math.Min(this.Min, this.MaxValue);
             }
             // A clamped value differs from the incoming one, so this set re-enters the callback
             // once. Listeners then get ContrastChanged and the MinValue notification twice.
@@ -169,7 +169,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             }
             else if (txt > this.Max)
             {
-                txt = this.Max;
+                txt = Math.Max(this.Max, this.MinValue);
             }
             // A clamped value re-enters the callback once here as well.
             this.MaxValue = txt;
