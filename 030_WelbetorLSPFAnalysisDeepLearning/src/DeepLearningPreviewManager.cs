@@ -187,6 +187,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                     fpDest++;
                     readDataPointer++;
                 }
+                fpDest += destStride - width;
             }
 
             destWriteable.AddDirtyRect(new Int32Rect(0, 0, width, height));
@@ -219,7 +220,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             Tuple<MemoryMappedFile, string> mapfileInfo = null;
             try
             {
-                mapfileInfo = SetFloatImageDataToMap(srcList, allocSize);
+                mapfileInfo = SetFloatImageDataToMap(srcList.Take(1).ToList(), allocSize);
                 if (!deepLearningEngine.Analyze(this.paramKey,
                     -1,
                     mapfileInfo.Item2,
