@@ -149,6 +149,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             this.CheackFolder();
             if (this.IsConvertEnable)
             {
+                bool annotationFolderExisted = Directory.Exists(this.annotationFolder);
                 try
                 {
                     this.MakeAnnotations();
@@ -156,9 +157,10 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 catch (Exception e)
                 {
                     MessageBox.Show(e.Message);
-                    // Directory.Delete without recursion throws if annotation files were already
-                    // written, and that exception escapes this handler.
-                    Directory.Delete(this.annotationFolder);
+                    // A folder created by this run is removed with its contents; a folder that
+                    // existed before is kept so earlier annotations survive.
+                    if (!annotationFolderExisted && Directory.Exists(this.annotationFolder))
+                        Directory.Delete(this.annotationFolder, true);
                 }
             }
         }
