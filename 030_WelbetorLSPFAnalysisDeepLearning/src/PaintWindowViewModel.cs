@@ -137,8 +137,8 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             string ansPath = this.GetSegmentationPath(annotation);
             if (!File.Exists(ansPath))
             {
-                int blackWidth = this.OriginalImage.PixelWidth;
-                int blackHeight = this.OriginalImage.PixelHeight;
+                int blackWidth = annotation.PixelWidth;
+                int blackHeight = annotation.PixelHeight;
                 var writabelBitmap = new WriteableBitmap(blackWidth, blackHeight, 96, 96, PixelFormats.Indexed8, this.bitmapPaletteForSave);
                 this.SaveSegmentationImage(writabelBitmap, ansPath);
             }
@@ -272,7 +272,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 Annotation imageAnnotation = this.GetAnnotation(this.FileInfos[i]);
                 string ansPath = this.GetSegmentationPath(imageAnnotation);
                 // This also creates a blank label file for any image that has none; that size
-                // comes from OriginalImage, the currently shown image, not file i.
+                // comes from file i's annotation.
                 WriteableBitmap writabelBitmap = this.ReadSegmentationImage(imageAnnotation);
                 ChangeOneColorToOneColorBase(writabelBitmap, beforSetting, afterSetting);
                 this.SaveSegmentationImage(writabelBitmap, ansPath);
