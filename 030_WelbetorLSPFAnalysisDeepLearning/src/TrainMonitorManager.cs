@@ -99,9 +99,13 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             (provider as DeepLearningTrainProvider).ParameterExistChanged -= Provider_ParameterExistChanged;
             (provider as DeepLearningTrainProvider).ErrorOccured -= Provider_ErrorOccured;
             provider.Complete -= Provider_Complete;
-            // This runs before the dialog closes, because Run clears trainMonitorViewModel
-            // afterwards.
-            trainMonitorViewModel.IsSafeStop = result;
+            // Run clears trainMonitorViewModel after the dialog closes, so a late completion
+            // has no view model to update.
+            var viewModel = trainMonitorViewModel;
+            if (viewModel != null)
+            {
+                viewModel.IsSafeStop = result;
+            }
         }
     }
 }
