@@ -319,12 +319,22 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
             {
                 foreach ( ImagingMethod algo in setting.ImagingAlgorithm )
                 {
+                    if ( null != algo.OutputObjectName )
+                    {
+                        outputNameToObject[algo.OutputObjectName] = setting;
+                    }
+                }
+            }
+            foreach ( ObjectDetectSetting setting in detectSettingList )
+            {
+                foreach ( ImagingMethod algo in setting.ImagingAlgorithm )
+                {
                     ImagingMethodInfo aInfo = ImageAnalyzingInformation.MethodInfoDic[algo.MethodName];
                     if ( null != algo.OutputObjectName )
                     {
-                        // Later algorithms with the same output name overwrite earlier ones; since
-                        // this table fills while scanning, only outputs of earlier or the current
-                        // detection are known when a parameter is read.
+                        // Later algorithms with the same output name overwrite earlier ones; the
+                        // table is filled for all detections beforehand, so outputs of later
+                        // detections are also known when a parameter is read.
                         outputNameToObject[algo.OutputObjectName] = setting;
                     }
 
