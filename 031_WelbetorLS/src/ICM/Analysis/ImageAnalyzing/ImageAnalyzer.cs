@@ -760,8 +760,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 
                 TableInfo tableInfo = this.objectNameToTable[pair.setting.Name];
                 string objectName = tableInfo.Name;
-                string treeName = this.objectNameToTreeName[pair.setting.Name];
-                LinkTrees linkTrees = objectDic["LinkTrees" + treeName] as LinkTrees;
+                string treeName;
+                LinkTrees linkTrees = this.objectNameToTreeName.TryGetValue(pair.setting.Name, out treeName) ?
+                    objectDic["LinkTrees" + treeName] as LinkTrees : null;
                 int[] objectUniquIndices;
 
                 objectUniquIndices = objectDic["OID" + pair.setting.Name] as int[];
