@@ -44,8 +44,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			foreach (ImageProcessorAction.VariNameAndIndexParameter item2 in outputKeyList)
 			{
 				// Any image already held under an output name is released before being
-				// overwritten, so outputs must not name an input that is still needed.
-				if (objectDic.ContainsKey(item2.VariName) && objectDic[item2.VariName] is IImageData)
+				// overwritten by a different object, so outputs must not name an input that is still needed.
+				if (objectDic.ContainsKey(item2.VariName) && objectDic[item2.VariName] is IImageData && !object.ReferenceEquals(objectDic[item2.VariName], (item2.Index == inputParameter.Length) ? ret : inputParameter[item2.Index]))
 				{
 					imgProcessorReleaseImg((IImageData)objectDic[item2.VariName]);
 				}
