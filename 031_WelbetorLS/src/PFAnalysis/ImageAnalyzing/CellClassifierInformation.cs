@@ -71,7 +71,10 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             foreach (var method in basicAlgorithm)
             {
                 advanceAlgorithm.AddRange(ConvertAdvanceMethod(objName, method, advanceAlgorithm.Count + 1, convertDic, previousOutputName));
-                previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                if (advanceAlgorithm.Count != 0)
+                {
+                    previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                }
             }
 
             return advanceAlgorithm;
@@ -101,7 +104,10 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             foreach (var method in basicAlgorithm)
             {
                 advanceAlgorithm.AddRange(ConvertAdvanceMethod(objName, method, advanceAlgorithm.Count + 1, convertDic, previousOutputName));
-                previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                if (advanceAlgorithm.Count != 0)
+                {
+                    previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                }
             }
 
             listObjectDetectSetting[index].ImagingAlgorithm = advanceAlgorithm;
