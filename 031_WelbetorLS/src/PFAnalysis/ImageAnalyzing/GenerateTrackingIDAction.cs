@@ -804,10 +804,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             {
                 JudgeAddTrackInfo(objectDic, newRegionCandidateList);
             }
-            // Parents are removed before failed tracks, and only indices below preIDCounter are
-            // checked.
-            DeleteParentModel(trackParam, preIDCounter);
+            // Failed tracks are removed before parents, and only the tracks known at the start of
+            // the time point are checked.
+            int countBeforeDelete = trackParam.InternalModelDictonaly.LatestTrackInfoDic.Count;
             DeleteFailedModel(trackParam, preMatch, preIDCounter, oneFieldParam.TimePoint);
+            DeleteParentModel(trackParam, preIDCounter - (countBeforeDelete - trackParam.InternalModelDictonaly.LatestTrackInfoDic.Count));
 
             if (isEstimateNextPosition)
             {
@@ -1627,7 +1628,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 var TPone = model.Value[count - 2];
                 var TPtwo = model.Value[count - 3];
                 // Z uses only the last step.
-                double NormalZ = TPone.CenterZ - TPnow.CenterZ;
+                double NormalZ = TPnow.CenterZ - TPone.CenterZ;
                 TPnow.PredictedMotionVectorZ = NormalZ;
                 double v1 = TPtwo.CenterX - TPone.CenterX;
                 double v2 = TPnow.CenterX - TPone.CenterX;
