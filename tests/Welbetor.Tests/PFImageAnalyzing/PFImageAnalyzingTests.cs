@@ -42,6 +42,31 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void ANuclearDetectionInTrainModeConvertsToNoStepsWithoutFailing()
+        {
+            // A machine-learning detection in train mode only saves its training, so it expands
+            // to no steps; the setting's algorithm is still replaced.
+            var basic = ImageAnalyzingInformation.GetDefaultClassifierAlgorithm("Nucleus", 1, ClassifierType.Nuclear, AlgorithmType.Basic, "R1", "R2", ZTargetEnum.TwoD);
+            ((KeyDataList)basic.Single().ParameterList.Single(p => p.Name == "method").ValueObj).KeyName = BasicBaseMethod.MachineLearning1.ToString();
+            basic.Single().ParameterList.Add(new ValueData<bool> { Name = "trainMode", Value = true });
+
+            Assert.Empty(ImageAnalyzingInformation.ConvertAdvanceMethod("Nucleus", 1, ClassifierType.Nuclear, basic, new Dictionary<string, string>()));
+
+            var settings = new ObjectDetectSettingList { new ObjectDetectSetting { Name = "Nucleus", ReferenceChannel = 1, ImagingAlgorithm = basic } };
+            new NuclearClassifierInformation().ConvertAdvanceAlgorithm("Nucleus", settings, out var convertDic, 0);
+            Assert.Equal(AlgorithmType.Advance, settings[0].ImagingAlgorithm.Mode);
+            Assert.Empty(settings[0].ImagingAlgorithm);
+        }
+
+        [Fact]
+        public void TheDefaultGridAlgorithmReadsTheChannelItIsMadeFor()
+        {
+            var advance = ImageAnalyzingInformation.GetDefaultClassifierAlgorithm("Grid", 2, ClassifierType.Grid, AlgorithmType.Advance, "R1", "R2", ZTargetEnum.TwoD);
+
+            Assert.All(advance, m => Assert.Equal(ClassifierInformation.GetSRCCHName(2), m.ParameterList.Single(p => p.Name == "src").ValueObj));
+        }
+
+        [Fact]
         public void AFeatureSwitchesToItsOtherFormOrIsRefusedWhenItHasNone()
         {
             // The switch tables read the feature change items when FeatureUtility loads; a form

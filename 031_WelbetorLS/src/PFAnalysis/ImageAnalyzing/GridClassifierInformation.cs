@@ -88,6 +88,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             };
 
             var srcCHName = GetSRCCHName(ch);
+            // The default basic step reads channel 1, so it is pointed at channel ch first.
+            basicAlgorithm[0].ParameterList.OfType<ValueData<string>>().Single(param => param.Name == "src").Value = srcCHName;
             // Each expanded method reads the output of the last step produced so far. The order of
             // basic methods therefore sets the chain.
             foreach (var method in basicAlgorithm)
@@ -260,7 +262,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             return new GridClassifierParameter()
             {
                 Src = GetSRCCHName(1),
-                Method = new KeyDataList() { KeyName = "G1", Param = null },
+                Method = new KeyDataList() { KeyName = "G1", Param = new List<IValueData>() },
                 GridLength = 50,
                 Threshold = 0
             };
