@@ -893,12 +893,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                                 }
                             }
                         } catch {
-                            // A failing partition disposes every value in its copy and swallows
-                            // the exception. Because the copy is shallow, this also disposes
-                            // objects that the shared dictionary and the other partitions still
-                            // hold. The error is not reported through ExceptionMessageEvent from
-                            // here.
-                            ReleaseObjectDic(ref od3, new List<string>());
+                            // A failing partition disposes only the values of its copy that the
+                            // shared dictionary does not hold, then rethrows so the caller reports
+                            // the error or abort.
+                            ReleaseObjectDic(ref od3, od3.Keys.Where(k => objectDic.ContainsKey(k) && ReferenceEquals(od3[k], objectDic[k])).ToList());
+                            throw;
                         }
                     }
                     );
@@ -1049,9 +1048,8 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                     ExecuteImageConvertion(ref objectDic);
                     InformationMessageEvent(this, methodName, "Start Object Detection" + descriptionMessage);
                     ExecuteObjectDetection(ref objectDic);
-                    // The preview info is taken before the release below, so it holds references
-                    // to this slice's images. Disposal is skipped only because noDeletedKeyList is
-                    // empty and those objects still get disposed.
+                    // The preview info is taken before the release below. Its stacks and regions
+                    // are copies that are not IDisposable, so the release leaves them intact.
                     callbackInfoDic[z] = GenerateMethodPreviewCallbackInfo(objectDic);
                     ReleaseObjectDic(ref objectDic, noDeletedKeyList);
                 }
