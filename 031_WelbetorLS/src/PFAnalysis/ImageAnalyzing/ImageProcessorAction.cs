@@ -238,13 +238,13 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 var outputName = output.VariName;
                 var index = output.Index;
                 object prevOutputObject;
+                object newOutputObject = index == inputParameter.Length ? returnParam : inputParam[index];
                 if (objectDic.TryGetValue(outputName, out prevOutputObject))
                 {
-                    if (prevOutputObject is IImageData)
+                    if (prevOutputObject is IImageData && !ReferenceEquals(prevOutputObject, newOutputObject))
                     {
-                        // Releases the old image before it is overwritten. If an output name
-                        // matches an input key, the image passed to the function is released after
-                        // the call.
+                        // Releases the old image before it is overwritten, unless the same image
+                        // object is written back under that name.
                         imgProcessorReleaseImg((IImageData)prevOutputObject);
                     }
                 }
