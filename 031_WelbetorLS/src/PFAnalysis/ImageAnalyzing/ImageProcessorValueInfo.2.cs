@@ -179,7 +179,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 { "AdaptiveThreshold", new Dictionary<string, Object>()
                     {
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
-                        { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 20.0m,
+                        { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 21.0m,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
                             Attribute = new ItemAttr() { Name = "maskSize", Caption="Mask Size", Description="Mask Size", Unit="pixel"} } },
                         { "userThreshold", new NumericValueInfo(){ Minimum = 0.0m, Maximum = 1.000m, DecimalPlaces = 3, Default = 0.900m,
@@ -210,7 +210,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 { "DynamicThreshold", new Dictionary<string, Object>()
                     {
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
-                        { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 10,
+                        { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 11,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
                             Attribute = new ItemAttr() { Name = "maskSize", Caption="Mask Size", Description="Mask Size", Unit="pixel"} } },
                         { "thresholdFactor", new NumericValueInfo(){ Minimum = 0.1m, Maximum = 10.0m, DecimalPlaces = 1, Default = 1.0m,
@@ -222,7 +222,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                 { "DynamicSigmaThreshold", new Dictionary<string, Object>()
                     {
                         { "src", new AnalysisObjectValueInfo(){ ObjectType = AnalysisObjectType.Image } },
-                        { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 10,
+                        { "maskSize", new NumericValueInfo(){ Minimum = 3, Maximum = 10001, DecimalPlaces = 0, Default = 11,
                             Constraint = IsOdd, ConstraintText = "The value must be an odd number (3~1001)",
                             Attribute = new ItemAttr() { Name = "maskSize", Caption="Mask Size", Description="Mask Size", Unit="pixel"} } },
                         { "thresholdFactor", new NumericValueInfo(){ Minimum = 0.1m, Maximum = 100.0m, DecimalPlaces = 1, Default = 1.0m,
