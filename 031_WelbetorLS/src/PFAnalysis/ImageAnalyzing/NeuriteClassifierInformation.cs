@@ -142,7 +142,10 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             foreach (var item in basicAlgorithm)
             {
                 advanceAlgorithm.AddRange(ConvertAdvanceMethod(objName, item, advanceAlgorithm.Count + 1, convertDic, previousOutputObjectName));
-                previousOutputObjectName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                if (advanceAlgorithm.Count > 0)
+                {
+                    previousOutputObjectName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                }
             }
             return advanceAlgorithm;
         }
