@@ -120,7 +120,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             foreach (var item in basicAlgorithm)
             {
                 advanceAlgorithm.AddRange(ConvertAdvanceMethod(objName, item, advanceAlgorithm.Count + 1, convertDic, previousOutputName));
-                previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                if (advanceAlgorithm.Count != 0) { previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName; }
             }
 
             return advanceAlgorithm;
@@ -139,7 +139,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             foreach (var item in baseAlgorithm)
             {
                 advanceAlgorithm.AddRange(ConvertAdvanceMethod(objName, item, advanceAlgorithm.Count + 1, convertDic, previousOutputName));
-                previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName;
+                if (advanceAlgorithm.Count != 0) { previousOutputName = advanceAlgorithm[advanceAlgorithm.Count - 1].OutputObjectName; }
             }
             // The expanded algorithm replaces the entry in place. Output names used by the other
             // settings are then rewritten through the collected map.
@@ -358,8 +358,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             outputList.Add(ClassifierInformation.GetLabelingInfo(objName, expandItemName, number, outputList.Count()));
             expandItemName = outputList[outputList.Count - 1].OutputObjectName;
 
-            // With a reference region, base labels are first expanded inside it, and that result
-            // then becomes the input for the final expansion.
+            // With a reference region, the reference labels are first grown inside the base
+            // labels, as the cell chain grows them, and that result then becomes the input for
+            // the final expansion.
             if (parameter.ReferenceRegion != ImageAnalyzingInformation.REFERENCENONE)
             {
                 outputList.Add(ClassifierInformation.GetExpandDistanceImage3DInfo(objName, parameter.ReferenceRegion, baseItemName, parameter.Iteration, number, outputList.Count()));
