@@ -341,7 +341,7 @@ namespace Welbetor.LS.PFAnalysis.Image
                 var skipCount = histParamList[j].skipCount + 1;
                 for (int i = 0; i < pixCount; i += skipCount)
                 {
-                    list.Add(imageList[j][i]);
+                    list.Add(((float*)((byte*)imageList[j] + (long)(i / histParamList[j].width) * histParamList[j].stride))[i % histParamList[j].width]);
                 }
             }
             // Positions in the sample are taken from the trim fractions; endEndPix is rounded to
