@@ -175,13 +175,11 @@ namespace Welbetor.LS.PFAnalysis.Image
                             for (var j = 0; j < binningFactor; j++)
                                 for (var i = 0; i < binningFactor; i++)
                                     tmpPixelSum += image[x_dst * binningFactor + i, y_dst * binningFactor + j];
-                            // The mean is rounded up and stored as two little-endian bytes
-                            // whatever the pixel type.
+                            // The mean is rounded up for the integer types and stored in the
+                            // image's pixel type.
                             tmpPixelSum /= biningSq;
 
-                            var dstPtr = (IntPtr)setFunc(dstPointer, dstStride, x_dst, y_dst);
-                            byte[] data = ConvertDoubleToByteArray((int)Math.Ceiling(tmpPixelSum));
-                            Marshal.Copy(data, 0, dstPtr, data.Length);
+                            WriteBinnedPixel(image.Type, setFunc(dstPointer, dstStride, x_dst, y_dst), tmpPixelSum);
                         }
                     }
                 });
@@ -222,9 +220,7 @@ namespace Welbetor.LS.PFAnalysis.Image
             }
             var biningSq = extraHeight * extraWidth;
             tmpPixelSum /= biningSq;
-            var dstPtr = (IntPtr)setFunc(dstPointer, dstStride, resizeWidth, resizeHeight);
-            byte[] data = ConvertDoubleToByteArray((int)Math.Ceiling(tmpPixelSum));
-            Marshal.Copy(data, 0, dstPtr, data.Length);
+            WriteBinnedPixel(image.Type, setFunc(dstPointer, dstStride, resizeWidth, resizeHeight), tmpPixelSum);
         }
 
         /// <summary>
@@ -243,9 +239,7 @@ namespace Welbetor.LS.PFAnalysis.Image
                     tmpPixelSum += image[extraWidth * binningFactor, resizeHeight * binningFactor + i];
                 }
                 tmpPixelSum /= extraHeight;
-                var dstPtr = (IntPtr)setFunc(dstPointer, dstStride, extraWidth, resizeHeight);
-                byte[] data = ConvertDoubleToByteArray((int)Math.Ceiling(tmpPixelSum));
-                Marshal.Copy(data, 0, dstPtr, data.Length);
+                WriteBinnedPixel(image.Type, setFunc(dstPointer, dstStride, extraWidth, resizeHeight), tmpPixelSum);
             }
         }
 
@@ -265,9 +259,7 @@ namespace Welbetor.LS.PFAnalysis.Image
                     tmpPixelSum += image[resizeWidth * binningFactor + i, extraHeight * binningFactor];
                 }
                 tmpPixelSum /= extraWidth;
-                var dstPtr = (IntPtr)setFunc(dstPointer, dstStride, resizeWidth, extraHeight);
-                byte[] data = ConvertDoubleToByteArray((int)Math.Ceiling(tmpPixelSum));
-                Marshal.Copy(data, 0, dstPtr, data.Length);
+                WriteBinnedPixel(image.Type, setFunc(dstPointer, dstStride, resizeWidth, extraHeight), tmpPixelSum);
             }
         }
 
@@ -276,15 +268,15 @@ namespace Welbetor.LS.PFAnalysis.Image
             return (dimension % binningFactor) != 0;
         }
 
-        /// <summary>
-        /// Writes the low 16 bits in little-endian order; higher bits are dropped.
-        /// </summary>
-        private static byte[] ConvertDoubleToByteArray(int d)
+        private static unsafe void WriteBinnedPixel(ImageType type, byte* dst, double mean)
         {
-            byte[] data = new byte[2];
-            data[0] = (byte)((d) & 0xff);
-            data[1] = (byte)((d >> 8) & 0xff);
-            return data;
+            switch (type)
+            {
+                case ImageType.U8: *dst = (byte)(int)Math.Ceiling(mean); break;
+                case ImageType.U16: *((ushort*)dst) = (ushort)(int)Math.Ceiling(mean); break;
+                case ImageType.I32: *((int*)dst) = (int)Math.Ceiling(mean); break;
+                case ImageType.F32: *((float*)dst) = (float)mean; break;
+            }
         }
 
         #region private method

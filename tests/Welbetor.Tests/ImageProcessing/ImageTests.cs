@@ -66,6 +66,18 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void DownSamplingAFloatImageStoresTheMeanAsAFloat()
+        {
+            IImage output = null;
+            var image = new YImage(ImageType.F32, 4, 2);
+            var row = new float[] { 0, 0.5f, 1, 1.5f };
+            for (var y = 0; y < image.Height; y++) Marshal.Copy(row, 0, image.ImageData + y * image.Stride, row.Length);
+            ImageScaler.DownSampleImage(image, 2, ref output);
+
+            Assert.Equal(new double[] { 0.25, 1.25 }, new[] { output[0, 0], output[1, 0] });
+        }
+
+        [Fact]
         public void ScalingToASizeKeepsTheAspectRatioWithNearestNeighbourPixels()
         {
             IImage image = Filled(new OpenCVImage(ImageType.U8, 10, 5), (x, y) => 10 * y + x);
