@@ -31,7 +31,7 @@ namespace Welbetor.LS.PFAnalysis.Image
             }
 
             var directoryPath = Path.GetDirectoryName(path);
-            if (!Directory.Exists(directoryPath))
+            if (!string.IsNullOrEmpty(directoryPath) && !Directory.Exists(directoryPath))
             {
                 Directory.CreateDirectory(directoryPath);
             }
