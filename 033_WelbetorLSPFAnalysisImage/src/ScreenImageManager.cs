@@ -209,7 +209,7 @@ namespace Welbetor.LS.PFAnalysis.Image
                 // work ends. Parallel.ForEach returns only when every chunk is done.
                 var chImage = InitializeLUTMode(imageList, parameterList, format);
 
-                if (imageList.Count == 1)
+                if (chImage.Count == 1)
                 {
                     Parallel.ForEach(
                         partitioner,
@@ -219,7 +219,7 @@ namespace Welbetor.LS.PFAnalysis.Image
                         }
                     );
                 }
-                else if (imageList.Count == 2)
+                else if (chImage.Count == 2)
                 {
                     Parallel.ForEach(
                         partitioner,
@@ -328,7 +328,7 @@ namespace Welbetor.LS.PFAnalysis.Image
             {
                 for (var x = 0; x < width; x++)
                 {
-                    var lutIndex = (int)((x * lutOffsetValue + min + origOfs) / lutDiv);
+                    var lutIndex = (int)((x * lutOffsetValue + origLower + origOfs) / lutDiv);
                     var p = outPointer + x * 3 + y * stride;
 
                     *(p) = (byte)lut.Pointer[lutIndex * 3];
@@ -367,7 +367,7 @@ namespace Welbetor.LS.PFAnalysis.Image
 
             var chImage = InitializeLUTMode(imageList, parameterList, format);
 
-            if (imageList.Count == 1)
+            if (chImage.Count == 1)
             {
                 Parallel.ForEach(
                     partitioner,
@@ -377,7 +377,7 @@ namespace Welbetor.LS.PFAnalysis.Image
                     }
                 );
             }
-            else if (imageList.Count == 2)
+            else if (chImage.Count == 2)
             {
                 Parallel.ForEach(
                     partitioner,
