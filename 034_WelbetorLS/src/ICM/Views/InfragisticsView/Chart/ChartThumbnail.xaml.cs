@@ -380,6 +380,7 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Chart
                 // Bins are matched on open ranges. An x value exactly on a bin edge matches no
                 // bin, and overlapping bins make SingleOrDefault throw.
                 startHistFeature = item.HistFeatures.Where(item => item.RangeMin<newXValue&&item.RangeMax>newXValue).SingleOrDefault();
+                endHistFeature = startHistFeature;
 
             }
             else
