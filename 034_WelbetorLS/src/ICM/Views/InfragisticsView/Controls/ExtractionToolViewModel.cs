@@ -550,6 +550,10 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Controls
 
         private void UpdateControlTypeFromChart()
         {
+            if (this.ThumbnailChartViewModel == null)
+            {
+                return;
+            }
             // Exactly one panel is visible in Histogram or Scatter mode. In any other mode both
             // are collapsed.
             this.VisibleHistogramControl = this.ThumbnailChartViewModel.ThumbnailMode == Chart.ThumbnailMode.Histogram ? Visibility.Visible : Visibility.Collapsed;
