@@ -446,8 +446,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 foreach (var oldItem in e.OldItems)
                 {
                     // A removed shape that has no gate being edited is ignored.
-                    var item = EditGateCollection.SingleOrDefault(item1 => item1.GateShapeViewModelBase == oldItem);
-                    if (item != null)
+                    foreach (var item in EditGateCollection.Where(item1 => item1.GateShapeViewModelBase == oldItem).ToList())
                     {
                         EditGateCollection.Remove(item);
                         GateList.Remove(item);
