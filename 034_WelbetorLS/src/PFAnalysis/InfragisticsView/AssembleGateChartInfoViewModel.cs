@@ -36,7 +36,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 {
                     // Strokes is indexed by Source's position in Sources, so the two lists are
                     // treated as parallel.
-                    return GateShapeViewModelBase.Strokes[GateShapeViewModelBase.Sources.IndexOf(Source)];
+                    int index = GateShapeViewModelBase.Sources.IndexOf(Source);
+                    if (index != -1 && index < GateShapeViewModelBase.Strokes.Count)
+                        return GateShapeViewModelBase.Strokes[index];
                 }
                 return null;
             }
