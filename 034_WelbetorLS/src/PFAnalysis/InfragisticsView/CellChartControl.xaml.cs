@@ -35,7 +35,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             InitializeComponent();
 
             // Types 1, 21 and 22 all share the Scatter template. This constructor also registers
-            // 24 (Bar), which the chartType constructor does not.
+            // 24 (Bar).
             this.changeItemTemplateDic = new Dictionary<int, Action>
                 {
                     { 1, () => 
@@ -83,8 +83,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             InitializeComponent();
 
-            // This table has no entry for 24, so a control built this way throws
-            // KeyNotFoundException when asked for a Bar chart.
+            // This table registers the same chart types as the parameterless constructor,
+            // including 24 (Bar).
             this.changeItemTemplateDic = new Dictionary<int, Action>
                 {
                     { 1, () =>
@@ -115,6 +115,11 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     { 23, () =>
                         {
                             this.itemControl.ItemTemplate = (DataTemplate)this.Resources["HeatMap"];
+                        }
+                    },
+                    { 24, () =>
+                        {
+                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["Bar"];
                         }
                     },
                 };
