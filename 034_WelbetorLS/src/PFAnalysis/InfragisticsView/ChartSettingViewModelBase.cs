@@ -2308,7 +2308,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             obj.cancelCommand = null;
             obj.colorAddCommand = null;
             obj.colorDeleteCommand = null;
-            this.CreateChart = null;
+            obj.CreateChart = null;
         }
 
         /// <summary>
@@ -2417,6 +2417,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             this.DataDoeses.Clear();
             this.TableSeries.Clear();
             this.DataSeries.Clear();
+            this.TableReagents.Clear();
+            this.DataReagents.Clear();
             this.TableWellRows.Clear();
             this.DataWellRows.Clear();
             this.TableWellColumns.Clear();
