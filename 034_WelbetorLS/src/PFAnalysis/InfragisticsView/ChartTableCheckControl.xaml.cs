@@ -280,6 +280,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 CheckViewModelList[i].IsChecked = hashset.Contains(i);
             }
+            UpdateIsCurrent();
         }
 
         /// <summary>
