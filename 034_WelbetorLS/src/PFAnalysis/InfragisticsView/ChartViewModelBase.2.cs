@@ -495,6 +495,16 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 // Any exception becomes a message for the error display instead of propagating.
                 return "Error! " + ex.Message;
             }
+            finally
+            {
+                if (ChartMode == EChartMode.Object || ChartMode == EChartMode.Tracking)
+                {
+                    featureDBChartManager.UnsetSelectdObjectID();
+                    featureDBChartManager.UnsetSelectdTrackingID();
+                    featureDBChartManager.UnSetFiledFilter();
+                    featureDBChartManager.UnSetZFilter();
+                }
+            }
 
             //何事もなく処理が終われば、nullを返す
             return null;
