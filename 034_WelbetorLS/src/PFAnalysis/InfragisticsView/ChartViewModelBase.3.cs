@@ -427,13 +427,11 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
                         IFitParameter curveFitParam = null;
 
-                        // cnt counts every average series, not only the fitted ones, so
-                        // curveFitParamList[cnt] matches only while every series before this one
-                        // was also fitted. A skipped earlier series can shift the index past the
-                        // end of the result list.
-                        if (indexList.Contains(mLoop) && curveFitParamList[cnt] != null)
+                        // cnt counts every average series, not only the fitted ones, so fit
+                        // results are looked up by the series' position in indexList.
+                        if (indexList.Contains(mLoop) && curveFitParamList[indexList.IndexOf(mLoop)] != null)
                         {
-                            curveFitParam = curveFitParamList[cnt];
+                            curveFitParam = curveFitParamList[indexList.IndexOf(mLoop)];
 
                             // The fit line is sampled at 500 points across the chart's X range,
                             // with the log-scale flags applied.
