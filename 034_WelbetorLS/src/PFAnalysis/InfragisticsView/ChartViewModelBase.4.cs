@@ -181,6 +181,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
                 foreach (var data in histogramChartViewModel.Data[index])
                 {
+                    if (data.DataDic[SelectedXColumnInfo.Name] == null)
+                    {
+                        continue;
+                    }
                     double xValue = (double)Convert.ChangeType(data.DataDic[SelectedXColumnInfo.Name], typeof(double));
 
                     // SingleOrDefault throws if two bins both hold xValue, so bins must not
