@@ -571,7 +571,7 @@ public abstract partial class ChartViewModelBase : Welbetor.LS.PF.ControlLibrary
         for (int i = 0; i < format.Length; i++)
         {
             // Single quotes toggle literal mode and are dropped. Characters inside the quotes are
-            // prefixed with backslashes.
+            // each prefixed with a backslash.
             if (format[i] == '\'')
             {
                 isEscape = !isEscape;
@@ -580,7 +580,7 @@ public abstract partial class ChartViewModelBase : Welbetor.LS.PF.ControlLibrary
             {
                 if (isEscape)
                 {
-                    text.Append(@"\\");
+                    text.Append(@"\");
                 }
                 text.Append(format[i]);
             }
