@@ -60,8 +60,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
         /// <summary>
         /// Copies averaged series to the clipboard, one column per average and one row per X value.
-        /// If any component has no average descriptions, the method returns and nothing is copied
-        /// at all, not even the series already collected. Every component is cast to
+        /// A component with no average descriptions is skipped, and the series of the other
+        /// components are still copied. Every component is cast to
         /// ScatterChartViewModel, so any other component type fails here.
         /// </summary>
         private void SaveFitPointDataCommand_Exec_Average()
@@ -79,7 +79,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 int index = 1;
                 if (scatterViewModel.AverageDataDescription.Count == 0)
                 {
-                    return;
+                    continue;
                 }
                 index = 1;
                 foreach (List<IFeatureData> singleAvg in scatterViewModel.AverageData)
