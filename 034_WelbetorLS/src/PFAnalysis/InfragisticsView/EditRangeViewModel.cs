@@ -153,13 +153,14 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         }
 
         /// <summary>
-        /// MinX is restored first, so it may be clamped by the current maxX. Example: current maxX
-        /// 2 and stored range 5 to 10 give 2 to 10.
+        /// The maxX field is set to the stored Max before MinX is restored, so MinX is checked
+        /// against the stored range and not the current maxX.
         /// </summary>
         public override void UndoValue()
         {
             var parameter = Gateparamater as LinearParameter;
 
+            maxX = parameter.XRange.Max;
             MinX = parameter.XRange.Min;
             MaxX = parameter.XRange.Max;
         }
@@ -362,13 +363,15 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         }
 
         /// <summary>
-        /// Each Min is restored before its Max, so it can be clamped by the current Max on that
-        /// axis first.
+        /// Each Max field is set to its stored value before the Mins are restored, so each Min is
+        /// checked against the stored Max on that axis.
         /// </summary>
         public override void UndoValue()
         {
             var parameter = Gateparamater as RectangleParameter;
 
+            maxX = parameter.XRange.Max;
+            maxY = parameter.YRange.Max;
             MinX = parameter.XRange.Min;
             MaxX = parameter.XRange.Max;
             MinY = parameter.YRange.Min;
