@@ -113,6 +113,13 @@ namespace Welbetor.Tests
             manager.UnsetSelectdObjectID();
             Assert.Equal(3, manager.GetObjectDataInWell("Cell", a01, null, 1).Count);
         }
+
+        [Fact]
+        public void AMeasurementWithoutTimeStatisticsGivesNoStatisticsPoints()
+        {
+            db = CreateCellDB();
+            Assert.Null(Manager().GetTimeStaData("Cell", 1, null, 1));
+        }
     
         /// <summary>
         /// A gate set on a histogram while the gates are edited: the analyzer window (AssembleGateViewModel) turns the

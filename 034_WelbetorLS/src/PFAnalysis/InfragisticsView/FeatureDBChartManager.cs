@@ -371,9 +371,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             {
                 return null;
             }
-            // With selection on, selectedTrackingIDDic is indexed directly, so a source with no
-            // Set call throws KeyNotFoundException.
-            if (this.isShowOnlySelectedTrackingDs == false || (this.isShowOnlySelectedTrackingDs && this.selectedTrackingIDDic[sourceName] != null && this.selectedTrackingIDDic[sourceName].Contains(trakingNumber)))
+            // With selection on, a source with no Set call is not filtered by selection.
+            if (this.isShowOnlySelectedTrackingDs == false || this.selectedTrackingIDDic.ContainsKey(sourceName) == false || (this.isShowOnlySelectedTrackingDs && this.selectedTrackingIDDic[sourceName] != null && this.selectedTrackingIDDic[sourceName].Contains(trakingNumber)))
             {
                 var objectDatas = this.objectDatasTrackingDic[key];
                 return this.GetObjectDataInWellBase(sourceName, objectDatas);
@@ -1210,17 +1209,16 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             if (this.timeSTADatasDic.ContainsKey(para) == false)
             {
                 List<TimeSTAData> timeSTADatas = this.fDB.SelectTimeSTAData(sourceName, gate, 1/*dummy*/);
-                if (timeSTADatas == null)
+                if (timeSTADatas == null || timeSTADatas.Count == 0)
                 {
-                    // A null result is cached as null, so the database is not asked again. Getters
+                    // A null or empty result is cached as null, so the database is not asked again. Getters
                     // then return null until Initialize or ClearGateData removes the entry.
                     this.timeSTADatasDic.Add(para, null);
                     return;
                 }
                 List<IFeatureData> featureDatas = new List<IFeatureData>();
                 // Missing gate-score columns are found from the first row only and added to every
-                // row as null, so all rows share the column set in timeSTAGateScoreColumnNames. An
-                // empty non-null result throws on First.
+                // row as null, so all rows share the column set in timeSTAGateScoreColumnNames.
                 var firstTimesSta = timeSTADatas.First();
                 List<string> notContainsGateScore = new List<string>();
                 foreach (var columnName in this.timeSTAGateScoreColumnNames)
