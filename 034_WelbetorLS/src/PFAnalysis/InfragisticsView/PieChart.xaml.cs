@@ -110,6 +110,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
 
             // Any other slice reports a null selection so listeners clear what they hold.
+            this.ViewModel.ResetColor();
             this.SliceClick(this.ViewModel, null);
         }
 
