@@ -165,6 +165,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.Wells, EChartTableElement.Unknown,true),SetIChartData_Sta_Scattter_Well },
                 { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.Unknown, EChartTableElement.Wells,false),SetIChartData_Sta_Scattter_Well },
                 { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.Unknown, EChartTableElement.Wells,true),SetIChartData_Sta_Scattter_Well },
+                { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.WellRow, EChartTableElement.WellCol,false),SetIChartData_Sta_Scattter_Well },
+                { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.WellRow, EChartTableElement.WellCol,true),SetIChartData_Sta_Scattter_Well },
+                { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.WellCol, EChartTableElement.WellRow,false),SetIChartData_Sta_Scattter_Well },
+                { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.WellCol, EChartTableElement.WellRow,true),SetIChartData_Sta_Scattter_Well },
                 { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.Unknown, EChartTableElement.Unknown,false),SetIChartData_Sta_Scattter_Well },
                 { new Tuple<EChartTableElement,EChartTableElement,bool>(EChartTableElement.Unknown, EChartTableElement.Unknown,true),SetIChartData_Sta_Scattter_Well },
             };
@@ -2031,9 +2035,19 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             var vm = this.MemberwiseClone() as StatsChartViewModel;
             vm.Setting = (StatsChartSettingViewModel)Setting.Clone();
+            vm.SetIChartDataDic = RebindHandlers(SetIChartDataDic, vm);
+            vm.SetIChartDataScatterDoseSereisDic = RebindHandlers(SetIChartDataScatterDoseSereisDic, vm);
+            vm.SetIChartDataScatterWellDic = RebindHandlers(SetIChartDataScatterWellDic, vm);
             // Base-class state is copied after the new Setting is in place.
             CloneBase(vm);
             return vm;
+        }
+
+        private static Dictionary<TKey, Func<ChartPositionColorViewModelBase, TableInfo, List<string>>> RebindHandlers<TKey>(Dictionary<TKey, Func<ChartPositionColorViewModelBase, TableInfo, List<string>>> source, StatsChartViewModel target)
+        {
+            return source.ToDictionary(
+                kv => kv.Key,
+                kv => (Func<ChartPositionColorViewModelBase, TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, TableInfo, List<string>>), target, kv.Value.Method));
         }
     }
 }
