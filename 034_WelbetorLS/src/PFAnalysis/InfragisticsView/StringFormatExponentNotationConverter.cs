@@ -69,7 +69,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             string result = ((double)System.Convert.ChangeType(value, typeof(double))).ToString("0.0e0");
             int num = result.IndexOf('e');
             // Everything from 'e' on is removed, leaving the mantissa.
-            return result.Remove(num);
+            return num < 0 ? result : result.Remove(num);
         }
         /// <summary>
         /// ConvertBack
