@@ -98,10 +98,21 @@ namespace UdpCore
             // cleared on socket errors, so a failed listener can be restarted.
             if (udpReceived == false)
             {
-                // IPAddress.Parse throws FormatException on a bad address string; only
-                // SocketException is caught below, so that error ends the background thread
-                // unhandled.
-                IPAddress ip = IPAddress.Parse(ipAddress);
+                // IPAddress.Parse throws FormatException on a bad address string; that error is
+                // reported through ExceptionStaticNotice and the receive thread ends.
+                IPAddress ip;
+                try
+                {
+                    ip = IPAddress.Parse(ipAddress);
+                }
+                catch (FormatException ex)
+                {
+                    if (ExceptionStaticNotice != null)
+                    {
+                        ExceptionStaticNotice.Invoke(ex.Message);
+                    }
+                    return;
+                }
                 localEP = new IPEndPoint(ip, localPort);
                 try
                 {
