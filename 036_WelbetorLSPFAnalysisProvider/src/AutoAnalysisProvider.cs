@@ -384,6 +384,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void OnWaitingAutoAnalysisList_AsyncWork()
         {
             onWaitingAutoAnalysisListFlag = true;
+            autoAnalysisListDetected = false;
 
             // The factor counts 100 ms sleeps per polling cycle: with the timer at 5 it is 50
             // sleeps, so the job list is checked about every 5 seconds.
@@ -396,6 +397,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     // Clearing the flag here as well as breaking keeps the flag false once the
                     // watch ends, so a later halt and this loop agree on its state.
                     onWaitingAutoAnalysisListFlag = false;
+                    autoAnalysisListDetected = true;
                     break;
                 }
 
@@ -426,6 +428,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private AnalysisJob OnWaitingMeasurementData_AsyncWork(AnalysisJob item)
         {
             OnWaitingMeasurementDataFlag = true;
+            measurementDataOpened = false;
 
             // Same timing as the list watch: 5 × 10 sleeps of 100 ms give one open attempt about
             // every 5 seconds.
@@ -441,6 +444,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 if (conn.OpenMeasurement(item.MeasurementPath, null, false))
                 {
                     OnWaitingMeasurementDataFlag = false;
+                    measurementDataOpened = true;
                     conn.CloseMeasurement();
                     break;
                 }
@@ -494,7 +498,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             }
 
             // A job flagged for removal while waiting is not started even when the data opens.
-            if (res && !job.IsRemove)
+            if (res && !job.IsRemove && measurementDataOpened)
             {
                 //バッチタブロック遷移
                 BatchJobProvider.BatchTabLockTransition();
@@ -511,6 +515,8 @@ namespace Welbetor.LS.PFAnalysis.Provider
         /// <param name="r"></param>
         private void OnWaitingAutoAnalysisList_Callback(IAsyncResult r)
         {
+            if (!autoAnalysisListDetected) return;
+
             // 2003メッセージ処理状態を変更
             AutoAnalysisStatusModel.No2003MsgRcvProcessStatusManager.Status = No2003MessageProcessStatus.No2003MsgIdle;
 
@@ -621,6 +627,8 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private Welbetor.LS.PFAnalysis.Controller.AutoAnalysisController autoAnalysisController;
         private bool no2003ModeSwitchCancelTimerTimeOut;
         private bool onWaitingMeasurementDataFlag;
+        private bool autoAnalysisListDetected;
+        private bool measurementDataOpened;
 
         public bool GetNo2003ModeSwitchCancelTimerTimeOut()
         {
