@@ -28,7 +28,15 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // back to their own thread.
             ThreadPool.QueueUserWorkItem((context) =>
             {
-                var result = DPCImageProjector.SearchZIndex(loadImageFunc, zMin, zMax, zIndexRange);
+                int[] result = null;
+                try
+                {
+                    result = DPCImageProjector.SearchZIndex(loadImageFunc, zMin, zMax, zIndexRange);
+                }
+                catch (Exception ex)
+                {
+                    PFCommands.Logger.Write(null, new TraceLog("DPCZSearchCommand::" + ex.Message));
+                }
                 //結果1項目目はズレ量の判定結果表示、2項目目はズレ量
                 callBack(result != null, result);
             });
