@@ -395,17 +395,14 @@ namespace Welbetor.LS.PFAnalysis.Provider
         }
 
         /// <summary>
-        /// Adds sub's entries to main without duplicates and sorts the result. The returned
+        /// Keeps only main's entries that sub also ignores and sorts the result. The returned
         /// sequence is main itself.
         /// </summary>
         private static IEnumerable<IgnoreField> MergeAnalysisFieldsBase(AnalysisFields main, AnalysisFields sub)
         {
-            foreach (var item in sub)
+            foreach (var item in main.Where(field => !sub.Contains(field)).ToList())
             {
-                if (!main.Contains(item))
-                {
-                    main.Add(item);
-                }
+                main.Remove(item);
             }
             main.Sort();
             return main;
