@@ -267,21 +267,21 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // subscriber still sees the controller alive and may read its results before it is
             // disposed.
             this.Complete(this, result, AnalysisJobProvider.Mode.DeepLearningTrainOnly, parameter_full_path);
-            deepLearningTrainController.Started -= DeepLearningTrainController_Started;
-            deepLearningTrainController.ProgressChanged -= DeepLearningTrainController_ProgressChanged;
-            deepLearningTrainController.ProgressInformationChanged -= DeepLearningTrainController_ProgressInformationChanged;
-            deepLearningTrainController.EstimatedTimeChanged -= DeepLearningTrainController_EstimatedTimeChanged;
-            deepLearningTrainController.LossValueChanged -= DeepLearningTrainController_LossValueChanged;
-            deepLearningTrainController.ParameterExistChanged -= DeepLearningTrainController_ParameterExistChanged;
+            sender.Started -= DeepLearningTrainController_Started;
+            sender.ProgressChanged -= DeepLearningTrainController_ProgressChanged;
+            sender.ProgressInformationChanged -= DeepLearningTrainController_ProgressInformationChanged;
+            sender.EstimatedTimeChanged -= DeepLearningTrainController_EstimatedTimeChanged;
+            sender.LossValueChanged -= DeepLearningTrainController_LossValueChanged;
+            sender.ParameterExistChanged -= DeepLearningTrainController_ParameterExistChanged;
 
-            deepLearningTrainController.ErrorOccured -= DeepLearningTrainController_ErrorOccured;
+            sender.ErrorOccured -= DeepLearningTrainController_ErrorOccured;
 
-            deepLearningTrainController.Complete -= DeepLearningTrainController_Complete;
+            sender.Complete -= DeepLearningTrainController_Complete;
 
-            // After this the field still references the disposed controller; Stop and
+            // Unless a newer run has started, the field still references the disposed controller; Stop and
             // DeepLearningTrainParameter keep using that reference until the next StartTrain
             // replaces it.
-            deepLearningTrainController.Dispose();
+            sender.Dispose();
         }
 
         #endregion
