@@ -13,6 +13,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
     public class GatePreviewJobProvider : AnalysisJobProvider
     {
         private GatePreviewController controller;
+        private readonly Dictionary<GatePreviewController, Controller.RemainingTimeContoller> runTimers = new Dictionary<GatePreviewController, Controller.RemainingTimeContoller>();
 
         public override event Action<AnalysisJobProvider, string> Started = (AnalysisJobProvider sender, string analysisFolder) => { };
         public override event Action<AnalysisJobProvider, bool, AnalysisJobProvider.Mode, string> Complete = (AnalysisJobProvider sender, bool result, AnalysisJobProvider.Mode mode, string parameter_full_path) => { };
@@ -82,6 +83,10 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
             remainingTimeContoller = new Controller.RemainingTimeContoller();
             remainingTimeContoller.Start(5);
+            lock (runTimers)
+            {
+                runTimers[this.controller] = remainingTimeContoller;
+            }
         }
 
         private void Controller_Started(GatePreviewController obj)
@@ -93,10 +98,21 @@ namespace Welbetor.LS.PFAnalysis.Provider
         {
             // Unsubscribing before Complete fires means that a listener which starts a new preview
             // does not also receive this controller's later events.
-            this.controller.Started -= Controller_Started;
-            this.controller.Complete -= Controller_Complete;
+            arg1.Started -= Controller_Started;
+            arg1.Complete -= Controller_Complete;
 
-            remainingTimeContoller.Stop();
+            Controller.RemainingTimeContoller runTimer;
+            lock (runTimers)
+            {
+                if (runTimers.TryGetValue(arg1, out runTimer))
+                {
+                    runTimers.Remove(arg1);
+                }
+            }
+            if (runTimer != null)
+            {
+                runTimer.Stop();
+            }
 
             Complete(this, arg2, AnalysisJobProvider.Mode.GatePreview, arg3);
         }
