@@ -39,7 +39,12 @@ namespace Welbetor.LS.PFAnalysis.Provider
             var taskExclusion = exclusionFolder ? exclusionFolderList : new HashSet<string>();
             ThreadPool.QueueUserWorkItem((context) =>
             {
-                Engine.SearchData(path, depth, taskExclusion, progressCallBack, clearAct, completeSearchData);
+                // A command disposed before this runs has no engine left, so nothing is searched.
+                var taskEngine = Engine;
+                if (taskEngine != null)
+                {
+                    taskEngine.SearchData(path, depth, taskExclusion, progressCallBack, clearAct, completeSearchData);
+                }
             });
 
             // The trace is written as soon as the work is queued, before the search has started or
@@ -55,8 +60,8 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
         public void Dispose()
         {
-            // Clearing the field makes a second Dispose do nothing; a search already queued still
-            // reads Engine and may find it null.
+            // Clearing the field makes a second Dispose do nothing, and a search already queued
+            // finds no engine and does not run.
             if (engine != null)
             {
                 engine.Dispose();
