@@ -330,7 +330,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
             // default range for the batch run.
             var tuple = ConvertProtocol(protocol, metaData, exMetaData, userName, true);
 
-            if (!initRangeSettting)
+            if (!initRangeSettting && tuple.Item1 != null)
             {
                 // When the caller asks to keep its range, the range stored in the original
                 // protocol is re-applied on top of the converted one. This is only done when
