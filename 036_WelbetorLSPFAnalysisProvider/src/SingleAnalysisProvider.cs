@@ -195,9 +195,10 @@ namespace Welbetor.LS.PFAnalysis.Provider
         public void InitJob(String measurementPath, String protocolPath, bool initRangeSettting)
         {
             Exception error = null;
-            // Any load error is held in error and not checked; the protocol result goes straight
-            // to provider selection.
+            // A load error or a missing file is raised to the caller; otherwise the protocol
+            // result goes straight to provider selection.
             var protocol = ProtocolProvider.Load(protocolPath, out error);
+            if (protocol == null) throw error ?? new System.IO.FileNotFoundException("Protocol file not found.", protocolPath);
             // File-based init passes softwareWindowStart false, so the server provider is never
             // chosen on this path even when the server option is on.
             this.SelectRunningProvider(protocol, false);
@@ -331,7 +332,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         /// </summary>
         public void Stop()
         {
-            this.runningProvider.Stop();
+            if (this.runningProvider != null) this.runningProvider.Stop();
         }
 
         /// <summary>
@@ -423,10 +424,9 @@ namespace Welbetor.LS.PFAnalysis.Provider
                 {
                     var log = AlarmInfoDictionary.GetLogObject(LogDefineEnum.OtherDLLException, ex);
                     ((HandledException)log).Information += "Completed Event Error";
-                    // Logging goes through runningProvider, which is null when this is called
-                    // after completion or from SetMeasurementProtocolOnly, so a handler error
-                    // there would throw from the catch.
-                    runningProvider.Logger.Write(this, log);
+                    // Logging goes through runningProvider, or the standard provider when it is
+                    // null after completion or from SetMeasurementProtocolOnly.
+                    (runningProvider ?? analysisJobProvider).Logger.Write(this, log);
                 }
             }
         }
