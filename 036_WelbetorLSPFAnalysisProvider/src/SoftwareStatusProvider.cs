@@ -210,8 +210,14 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
         public static void ResetBusyMutex() {
             if (mutexObject != null) {
-                mutexObject.Dispose();
-                mutexObject = null;
+                try {
+                    mutexObject.ReleaseMutex();
+                } catch (ApplicationException) {
+                    // Owned by another thread; closing the handle below still drops it.
+                } finally {
+                    mutexObject.Dispose();
+                    mutexObject = null;
+                }
             }
         }
         #endregion
