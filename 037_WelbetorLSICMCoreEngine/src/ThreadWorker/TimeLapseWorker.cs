@@ -291,8 +291,12 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker
         {
             this.timer.Stop();
             this.timer.IsEnabled = false;
-            // Leaves status and the stop flag unchanged, so the completion handler proceeds
-            // according to the current status.
+            // Sets the stop flag, so the completion handler ends the run with StopCompleted once
+            // the cancelled job ends.
+            lock (this.completedLockObject)
+            {
+                this.farceCompletedEvent = true;
+            }
             CancelBackgroundWorker();
         }
 
@@ -497,7 +501,8 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker
         {
             Job job = e.Argument as Job;
 
-            Thread.CurrentThread.Name = "TimeLapseWorker-" + job.JobName;
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = "TimeLapseWorker-" + job.JobName;
 
             BackgroundWorker worker = sender as BackgroundWorker;
 

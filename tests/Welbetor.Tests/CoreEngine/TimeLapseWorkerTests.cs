@@ -93,5 +93,35 @@ namespace Welbetor.Tests
             Assert.Equal("act broke", failed.Message);
             Assert.Equal(new[] { "pre", "begin" }, trace);
         }
+
+        [Fact]
+        public void AnImmediateStopInTheFirstOfTwoTimePointsEndsWithStopCompleted()
+        {
+            var trace = new List<string>();
+            var worker = new TimeLapseWorker();
+            var dispatcher = Dispatcher.CurrentDispatcher;
+            var frame = new DispatcherFrame();
+            bool stopped = false;
+            worker.StopCompleted += (s, e) => { stopped = true; frame.Continue = false; };
+            worker.TimelapsJobs = new List<Job> { MakeJob(() => { dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(worker.StopMeasurementImmediately)); SpinWait.SpinUntil(worker.IsStopActionCompositeFunc, 5000); return true; }, trace), MakeJob(() => false, trace, "T0002") };
+            worker.Interval = TimeSpan.FromHours(1);
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new DispatcherContext(dispatcher));
+            try
+            {
+                using (new Timer(_ => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false)), null, 20000, Timeout.Infinite))
+                {
+                    worker.StartMeasurement();
+                    Dispatcher.PushFrame(frame);
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+
+            Assert.True(stopped, "StopCompleted was not raised");
+            Assert.Equal(EProcessingStatus.Idle, worker.ProcessingStatus);
+        }
     }
 }

@@ -273,7 +273,8 @@ namespace Welbetor.LS.ICM.CoreEngine.ThreadWorker.R104
         private void TimelapseThread_DoWork(object sender, DoWorkEventArgs e)
         {
 
-            System.Threading.Thread.CurrentThread.Name = "LiveRecordingWorker";
+            if (System.Threading.Thread.CurrentThread.Name == null)
+                System.Threading.Thread.CurrentThread.Name = "LiveRecordingWorker";
 
             // Each pass runs the job at the current index. This loop never moves the index itself;
             // only RunNextTimeLap or RestartMeasurement change it while running.
