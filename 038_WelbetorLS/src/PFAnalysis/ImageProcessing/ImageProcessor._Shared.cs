@@ -1467,6 +1467,9 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 
                 startPoint = endPoint;
             }
+
+            // The last vertex reached is added here, since each edge leaves its end vertex out.
+            checkList.Add(new PointInt { X = (int)startPoint.X, Y = (int)startPoint.Y });
         }
 
         /// <summary>

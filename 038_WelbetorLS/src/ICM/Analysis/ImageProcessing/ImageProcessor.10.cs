@@ -962,6 +962,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
                 startPoint = endPoint;
             }
+
+            // The last vertex reached is added here, since each edge leaves its end vertex out.
+            checkList.Add(new PointInt { X = (int)startPoint.X, Y = (int)startPoint.Y });
         }
 
         /// <summary>
