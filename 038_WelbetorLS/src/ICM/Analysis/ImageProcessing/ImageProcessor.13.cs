@@ -230,7 +230,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                     }
                     else
                     {
-                        delta_each = new Point3D(1, (pixelRate.Z / pixelRate.Y), 1);
+                        delta_each = new Point3D((pixelRate.Y / pixelRate.X), 1, 1);
                     }
                 }
                 else
