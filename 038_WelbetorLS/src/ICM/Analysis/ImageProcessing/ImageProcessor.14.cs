@@ -265,11 +265,11 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                                 {
                                     *(int*)(pLine + col) = (int)labelNum;
 
-                                    // Sums are in pixel units from the box origin; col and row
-                                    // here are relative to BMinX and BMinY, not to the image.
+                                    // Sums are in image pixel units; col and row here are
+                                    // relative to BMinX and BMinY, so the box origin is added.
                                     blobsArea[labelInfo]++;
-                                    blobsCentX[labelInfo] += col;
-                                    blobsCentY[labelInfo] += row;
+                                    blobsCentX[labelInfo] += col + BMinX;
+                                    blobsCentY[labelInfo] += row + BMinY;
                                     blobsCentZ[labelInfo] += z;
                                 }
                             }
@@ -359,26 +359,32 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             #endregion
 
             // Pixel rate is set to 1 so the edge features are compared in pixel units; it is put
-            // back at the end. If a filter throws, the rate stays at 1.
+            // back at the end, also when a filter throws.
             Point3D preValue = this.pixelRate;
-            this.pixelRate.X = 1;
-            this.pixelRate.Y = 1;
-            this.pixelRate.Z = 1;
-            //FILTER 1st EDGE (MIN X)
-            var minX = GetMinX(dst);
-            FilterByFeature(ocvDst, minX, 1, double.MaxValue);
-            //FILTER 2nd EDGE (MAX X)
-            var maxX = GetMaxX(dst);
-            // Objects whose MaxX reaches Width - 1 touch the right border and are dropped; the
-            // left border test keeps MinX of at least 1. Y is handled the same way.
-            FilterByFeature(ocvDst, maxX, double.MinValue, dst.Width - 2);
-            //FILTER 3rd EDGE (MIN Y)
-            var minY = GetMinY(dst);
-            FilterByFeature(ocvDst, minY, 1, double.MaxValue);
-            //FILTER 4th EDGE (MAX Y)
-            var maxY = GetMaxY(dst);
-            FilterByFeature(ocvDst, maxY, double.MinValue, dst.Height - 2);
-            this.pixelRate = preValue;
+            try
+            {
+                this.pixelRate.X = 1;
+                this.pixelRate.Y = 1;
+                this.pixelRate.Z = 1;
+                //FILTER 1st EDGE (MIN X)
+                var minX = GetMinX(dst);
+                FilterByFeature(ocvDst, minX, 1, double.MaxValue);
+                //FILTER 2nd EDGE (MAX X)
+                var maxX = GetMaxX(dst);
+                // Objects whose MaxX reaches Width - 1 touch the right border and are dropped; the
+                // left border test keeps MinX of at least 1. Y is handled the same way.
+                FilterByFeature(ocvDst, maxX, double.MinValue, dst.Width - 2);
+                //FILTER 3rd EDGE (MIN Y)
+                var minY = GetMinY(dst);
+                FilterByFeature(ocvDst, minY, 1, double.MaxValue);
+                //FILTER 4th EDGE (MAX Y)
+                var maxY = GetMaxY(dst);
+                FilterByFeature(ocvDst, maxY, double.MinValue, dst.Height - 2);
+            }
+            finally
+            {
+                this.pixelRate = preValue;
+            }
         }
 
         /// <summary>
