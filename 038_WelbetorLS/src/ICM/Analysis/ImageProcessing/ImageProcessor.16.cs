@@ -1139,9 +1139,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             int width = oImg.Width;
             int height = oImg.Height;
 
-            // Excess kurtosis, m4/σ⁴ − 3, so a normal distribution gives 0. The divisor uses only
-            // width × height of one slice.
-            double kurtosis = dev > 0 ? ((sum_mean_Total_power / (height * width * (dev * dev * dev * dev))) - 3) : 0.0;
+            // Excess kurtosis, m4/σ⁴ − 3, so a normal distribution gives 0. The divisor is the
+            // total pixel count across all planes.
+            double kurtosis = dev > 0 ? ((sum_mean_Total_power / (height * width * (double)oImg.NumImages * (dev * dev * dev * dev))) - 3) : 0.0;
             ReleaseIImageData(o_image);
             return kurtosis;
         }

@@ -116,7 +116,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
             // Too few pixels above the threshold in the window means no measurable target, and the
             // method reports -1.
-            if (numObjPixel < minOccupyPixels)
+            if (numObjPixel < minOccupyPixels || centroid.Item4 == 0)
             {
                 return -1;
             }
@@ -228,9 +228,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
             int widthSize = o_image.Width;
             int heightSize = o_image.Height;
-            // The third central moment is normalised by the single-plane area only, even when the
-            // image has several planes.
-            double outVal = sdv > 0 ? sub_mean_power / (heightSize * widthSize * sdv * sdv * sdv) : 0;
+            // The third central moment is normalised by the total pixel count across all planes.
+            double outVal = sdv > 0 ? sub_mean_power / (heightSize * widthSize * (double)o_image.NumImages * sdv * sdv * sdv) : 0;
             // The clipped copy is released here, so it is never handed back to the caller.
             ReleaseIImageData(truncated_image);
             return outVal;
