@@ -204,10 +204,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         {
             int w = blueImage.Width;
             int h = blueImage.Height;
-            // Rows of the source are stepped by Width, not by WidthStep, so this assumes 8-bit
-            // single-channel images with no row padding. Both inputs must have the blue image's
-            // size.
-            int bufSize = blueImage.Width;
+            // Rows of the source are stepped by WidthStep, so row padding is skipped. This assumes
+            // 8-bit single-channel images. Both inputs must have the blue image's size.
+            int bufSize = blueImage.WidthStep;
 
 
 
@@ -877,8 +876,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             double diffW = rect.Width * (scale - 1);
             double diffH = rect.Height * (scale - 1);
 
-            int x = (int)(rect.X + diffW / 2);
-            int y = (int)(rect.Y + diffH / 2);
+            int x = (int)(rect.X - diffW / 2);
+            int y = (int)(rect.Y - diffH / 2);
 
             RectangleInt scaledRect = new RectangleInt() { X = x, Y = y, Width = (int)(rect.Width + diffW), Height = (int)(rect.Height + diffH) };
             if (scaledRect.X < 0)
@@ -959,11 +958,11 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
             int widthStep = o_src.OImage[0].WidthStep;
             IplImage ipl = o_src.OImage[0];
-            // The ROI is set on the shared image and never reset, so later users of this image see
-            // only rect.
+            // The ROI is set on the shared image and reset after the moments are taken.
             ipl.SetROI(new OpenCvSharp.CvRect(rect.X, rect.Y, rect.Width, rect.Height));
             CvHuMoments huMoments;
             ipl.Moments(false).GetHuMoments(out huMoments);
+            ipl.ResetROI();
 
             float[] result = { (float)huMoments.Hu1, (float)huMoments.Hu2, (float)huMoments.Hu3, (float)huMoments.Hu4, (float)huMoments.Hu5, (float)huMoments.Hu6, (float)huMoments.Hu7 };
 
@@ -979,11 +978,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             // The byte cast wraps, so gradient must lie between 2 and 256 for grayMax to be the
             // intended top level.
             byte grayMax = (byte)(gradient - 1);
-            // This is integer division, unlike the float version, so the step is truncated. For
-            // example, a range of 0 to 100 with gradient 16 gives 100 / 15 = 6 instead of 6.67. A
-            // range narrower than grayMax gives 0, which makes the float division below produce
-            // infinity or NaN.
-            int rangeAvg = (rangeMax - rangeMin) / grayMax;
+            // As in the float version, the step keeps its fraction. For example, a range of 0 to
+            // 100 with gradient 16 gives 100 / 15 = 6.67.
+            float rangeAvg = (float)(rangeMax - rangeMin) / grayMax;
 
             for (int img = 0; img < o_src.NumImages; ++img)
             {
