@@ -530,8 +530,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             // The local minimum and maximum of the relative deviation, taken over the same mask,
             // give a per-pixel range. The final result is (value - local min) / range, scaled by
             // 256. Where the range is zero the division has a zero denominator.
-            ErosionImage(nr_image_add, maskSize, nr_image_abs_max);
-            DilationImage(nr_image_add, maskSize, nr_image_abs_min);
+            ErosionImage(nr_image_add, maskSize, nr_image_abs_min);
+            DilationImage(nr_image_add, maskSize, nr_image_abs_max);
             SubImage(nr_image_abs_max, nr_image_abs_min, nr_image_abs);
             SubImage(nr_image_add, nr_image_abs_min, nr_image_add_max);
             ReleaseIImageData(nr_image_abs_max);
@@ -540,6 +540,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             ReleaseIImageData(nr_image_abs);
             ReleaseIImageData(nr_image_add_max);
             MulSImage(nr_image_div, 256, dst);
+            ReleaseIImageData(nr_image_add);
+            ReleaseIImageData(nr_image_div);
         }
 
 
@@ -761,7 +763,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                 Cv.Copy(m_src1.OImage[i], pC);
                 Cv.GetSubRect(pA, out pC, new CvRect(src1_w, 0, pA.Cols - src1_w, src1_h));
                 Cv.Zero(pC);
-                Cv.DFT(pA, pA, DFTFlag.Scale, src2_h);
+                Cv.DFT(pA, pA, DFTFlag.Scale, src1_h);
                 Cv.GetSubRect(pB, out pC, new CvRect(0, 0, src2_w, src2_h));
                 Cv.Copy(m_src2.OImage[i], pC);
                 Cv.GetSubRect(pB, out pC, new CvRect(src2_w, 0, pB.Cols - src2_w, src2_h));
@@ -790,8 +792,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             int sy = (int)max_y.Average();
             int sz = 0;
             // Peaks beyond the first image's extent are taken as negative shifts.
-            if (sx > src1_w) sx = sx - dst.Width - 1;
-            if (sy > src1_h) sy = sy - dst.Height - 1;
+            if (sx >= src1_w) sx = sx - dst.Width;
+            if (sy >= src1_h) sy = sy - dst.Height;
 
             ReleaseIImageData(dst);
 
@@ -821,7 +823,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             Cv.Copy(src1, pC);
             Cv.GetSubRect(pA, out pC, new CvRect(src1_w, 0, pA.Cols - src1_w, src1_h));
             Cv.Zero(pC);
-            Cv.DFT(pA, pA, DFTFlag.Scale, src2_h);
+            Cv.DFT(pA, pA, DFTFlag.Scale, src1_h);
             Cv.GetSubRect(pB, out pC, new CvRect(0, 0, src2_w, src2_h));
             Cv.Copy(src2, pC);
             Cv.GetSubRect(pB, out pC, new CvRect(src2_w, 0, pB.Cols - src2_w, src2_h));
