@@ -77,8 +77,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
         /// <summary>
         /// Fits a polynomial of the given order through planes spaced symmetrically around centerZ
-        /// to estimate dI/dz, then filters it and divides by the centre plane. The result is not
-        /// saved or returned.
+        /// to estimate dI/dz, then filters it and divides by the centre plane. The result is
+        /// written out through SaveDebugImage.
         /// </summary>
         public void QPM_HighOrder(IImageData src1, int order, int centerZ, double deltaZ, int highPassParameter, string fileName)
         {
@@ -98,10 +98,15 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             ReleaseIImageData(src1);
 
             IplImage intensity = TIEFilter(dIdz, highPassParameter, imageWidth, imageHeight, true);
+            Cv.ReleaseImage(intensity);
             intensity = TIEFilter(dIdz, highPassParameter, imageWidth, imageHeight, true);
+            Cv.ReleaseImage(dIdz);
             Cv.Div(intensity, centerImage, intensity);
+            Cv.ReleaseImage(centerImage);
 
             Cv.Scale(intensity, intensity, -Math.PI / 300);
+            SaveDebugImage(intensity, fileName);
+            Cv.ReleaseImage(intensity);
         }
 
         ///-----------------------------------
