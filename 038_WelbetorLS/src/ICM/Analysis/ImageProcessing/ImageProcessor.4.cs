@@ -678,7 +678,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
       OcvImageData iImg = src as OcvImageData;
 
-      ParallelFor(0, iImg.OImage.Count, numThread, delegate() { return isStoping; }, delegate(int i)
+      ParallelFor(0, 1, numThread, delegate() { return isStoping; }, delegate(int i)
       {
         var src_tmp = Gaussian(src, maskSize);
         // The second aperture is the first one scaled by k and forced odd, e.g. maskSize 5 with k
