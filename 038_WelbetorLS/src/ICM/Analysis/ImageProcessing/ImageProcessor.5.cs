@@ -49,7 +49,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             //Re(DFTed image)
             Cv.Mul(dftR, MBR, dftR);
             //Im(DFTed image)
-            Cv.Mul(dftI, MBI, dftI);
+            Cv.Mul(dftI, MBR, dftI);
             // MBR is no longer read after the multiply above. MBI is kept only as a buffer that is
             // written over below.
             MBR.Dispose();
@@ -64,7 +64,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
             //Create odd x kernel
             CvMat h1k = CreateQuadratureOddXKernelAndIFFTShift(dftWidth, dftHeight);
-            // Writes into MBI, whose kernel values were already used above, so no extra buffer is
+            // Writes into MBI, whose kernel values are not needed, so no extra buffer is
             // needed. dftR and dftI keep the filtered spectrum for the y pass below.
             Cv.Mul(dftI, h1k, MBI);
             h1k.Dispose();
@@ -568,9 +568,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             // HoughCircles needs an 8-bit image, so the floats are rescaled to 0..255 first.
             IplImage gray = ConvertFloat32ToGray8(src);
 
-            // The minimum distance between centres is twice the minimum radius. The accumulator
-            // threshold is that value but never below 10.
-            int houghForCenter = minRadius * 2;
+            // The minimum distance between centres is twice the minimum radius, but at least 1.
+            // The accumulator threshold is that value but never below 10.
+            int houghForCenter = Math.Max(minRadius * 2, 1);
             int houghForCenterMax = houghForCenter > 10 ? houghForCenter : 10;
             CvMemStorage storage = Cv.CreateMemStorage(0);
             CvSeq<CvCircleSegment> circles = Cv.HoughCircles(gray, storage, HoughCirclesMethod.Gradient,
@@ -602,7 +602,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                 for (int j = 0; j < matrixSize; j++)
                 {
                     // prepare y position
-                    if((yStart > -1)&&(yStart + j < hegith))
+                    if((yStart + j > -1)&&(yStart + j < hegith))
                     {
                         int yPosition = j - radius;
                         int yStepPosition = widthStep * j + yStartOffset;
@@ -610,7 +610,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                         for (int k = 0; k < matrixSize; k++)
                         {
                             // prepare x position
-                            if ((xStart > -1) && (xStart + k < width))
+                            if ((xStart + k > -1) && (xStart + k < width))
                             {
                                 int xPosition = k - radius;
 
