@@ -338,6 +338,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         {
             IImageData srcPlus = src;
             ConvertDistanceImagePlus20(ref srcPlus, out float min, out float max);
+            src = srcPlus;
             var src2 = srcPlus as OcvImageData;
             var img = src2.OImage;
             var widthStep = img.First().WidthStep;
