@@ -584,6 +584,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             // Both instances share the same img list and IplImage objects. Disposing either one
             // releases native images that the other still references.
             OcvImageData returnOImageData = (OcvImageData)this.MemberwiseClone();
+            GC.SuppressFinalize(returnOImageData);
 
             return returnOImageData;
         }
