@@ -164,7 +164,15 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                         ImageAddress = new AddressInfo[src.NumImages]
                     };
                     // アドレスレコード
-                    bw.Seek(HeaderByte + AddressByte, SeekOrigin.Begin);
+                    // The data starts after the reserved table space, or after the table when it
+                    // needs more than AddressByte bytes, so writing it back overwrites no data.
+                    long addressSize;
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        addressInfo.SetStream(ms);
+                        addressSize = ms.Length;
+                    }
+                    fs.Seek(HeaderByte + Math.Max(AddressByte, addressSize), SeekOrigin.Begin);
 
                     // z-stack数分のOutline画像をシリアライズしてファイルに保存
                     int i = 0;

@@ -25,7 +25,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing {
         private const int HeaderByte = 5120;
         /// <summary>
         /// Space reserved for the address table. Payload data starts at HeaderByte + AddressByte,
-        /// so the table must fit in these 5120 bytes.
+        /// or later when the table needs more than these 5120 bytes.
         /// </summary>
         private const int AddressByte = 5120;
 
@@ -46,7 +46,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing {
                 throw new FileNotFoundException();
             }
 
-            var fs = new FileStream(path, FileMode.Open, FileAccess.Read);
+            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read)) {
             var encoding = Encoding.UTF8;
             var reader = new BinaryReader(fs, encoding, true);
 
@@ -124,10 +124,11 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing {
             }
 
             return image;
+            }
         }
 
         /// <summary>
-        /// Writes the payload first, starting at HeaderByte + AddressByte, and records where each
+        /// Writes the payload first, starting at HeaderByte + AddressByte (or after a larger table), and records where each
         /// part lands. The address table is then written back at AddressByte, so it must come last.
         /// </summary>
         public static void WriteFile(string path, OcvImageData src) {
@@ -160,7 +161,12 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing {
 
             // Skips past the header and the reserved address table. The bytes in between are
             // filled in at the end.
-            fs.Seek(HeaderByte + AddressByte, SeekOrigin.Begin);
+            long tableSize;
+            using (var tableMs = new MemoryStream()) {
+                addInfo.SetStream(tableMs);
+                tableSize = tableMs.Length;
+            }
+            fs.Seek(HeaderByte + Math.Max(AddressByte, tableSize), SeekOrigin.Begin);
 
             var idx = 0;
             foreach (var image in src.OImage) {
