@@ -296,9 +296,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>Base64形式の文字列</returns>
         public static string GetBase64(List<LabelInfo> labelList)
         {
-            // An empty list becomes an empty string, not an encoded zero count. Decoding the empty
-            // string gives no bytes, and the four-byte count read then throws
-            // EndOfStreamException, so callers must check for the empty string before decoding.
+            // An empty list becomes an empty string, not an encoded zero count. The decoder reads
+            // the empty string back as an empty list.
             if (labelList.Count == 0)
             {
                 return "";
@@ -327,6 +326,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>LabelInfoリスト</returns>
         public static List<LabelInfo> GetLabelListBase64(string base64Str)
         {
+            if (base64Str.Length == 0)
+            {
+                return new List<LabelInfo>();
+            }
             //受け取った文字送をストリームに変換する
             var inputMemoryStream = new MemoryStream(Convert.FromBase64String(base64Str));
             //受け取ったストリームから、リスト作成
@@ -411,11 +414,9 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>Base64形式の文字列</returns>
         public static string GetBase64(SortedList<LabelInfo, LabelInfo> labelList)
         {
-            // An empty dictionary becomes an empty string, which the decoder cannot read back, so
-            // callers must check for it.
+            // An empty dictionary becomes an empty string, which the decoder reads back as empty.
             if (labelList.Count == 0)
             {
-                // This is the empty result the decoding methods must not be given.
                 return "";
             }
             //出力用のバイナリ出力先を作成する
@@ -441,6 +442,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>LabelInfo辞書</returns>
         public static SortedList<LabelInfo, LabelInfo> GetLabelAndLabelFromBase64(string base64Str)
         {
+            if (base64Str.Length == 0)
+            {
+                return new SortedList<LabelInfo, LabelInfo>();
+            }
             //受け取った文字送をストリームに変換する
             var inputMemoryStream = new MemoryStream(Convert.FromBase64String(base64Str));
             //受け取ったストリームから、辞書作成
@@ -542,7 +547,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>Base64形式の文字列</returns>
         public static string GetBase64(SortedList<LabelInfo, List<LabelInfo>> labelsList)
         {
-            // An empty dictionary becomes an empty string, which the decoder cannot read back.
+            // An empty dictionary becomes an empty string, which the decoder reads back as empty.
             if (labelsList.Count == 0)
             {
                 return "";
@@ -569,6 +574,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>LabelInfo辞書</returns>
         public static SortedList<LabelInfo, List<LabelInfo>> GetLabelAndLabelsFromBase64(string base64Str)
         {
+            if (base64Str.Length == 0)
+            {
+                return new SortedList<LabelInfo, List<LabelInfo>>();
+            }
             //受け取った文字送をストリームに変換する
             var inputMemoryStream = new MemoryStream(Convert.FromBase64String(base64Str));
 
@@ -657,7 +666,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>Base64形式の文字列</returns>
         public static string GetBase64(Dictionary<LabelInfo, uint> labelList)
         {
-            // An empty dictionary becomes an empty string, which the decoder cannot read back.
+            // An empty dictionary becomes an empty string, which the decoder reads back as empty.
             if (labelList.Count == 0)
             {
                 return "";
@@ -684,6 +693,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>LabelInfo辞書</returns>
         public static Dictionary<LabelInfo, uint> GetLabelAndUIntFromBase64(string base64Str)
         {
+            if (base64Str.Length == 0)
+            {
+                return new Dictionary<LabelInfo, uint>();
+            }
             //受け取った文字送をストリームに変換する
             var inputMemoryStream = new MemoryStream(Convert.FromBase64String(base64Str));
             //受け取ったストリームから、辞書作成
@@ -765,7 +778,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>Base64形式の文字列</returns>
         public static string GetBase64(Dictionary<LabelInfo, double> labelList)
         {
-            // An empty dictionary becomes an empty string, which the decoder cannot read back.
+            // An empty dictionary becomes an empty string, which the decoder reads back as empty.
             if (labelList.Count == 0)
             {
                 return "";
@@ -792,6 +805,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>LabelInfo辞書</returns>
         public static Dictionary<LabelInfo, double> GetLabelAndDoubleFromBase64(string base64Str)
         {
+            if (base64Str.Length == 0)
+            {
+                return new Dictionary<LabelInfo, double>();
+            }
             //受け取った文字送をストリームに変換する
             var inputMemoryStream = new MemoryStream(Convert.FromBase64String(base64Str));
             //受け取ったストリームから、辞書作成
@@ -899,7 +916,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>Base64形式の文字列</returns>
         public static string GetBase64(Dictionary<LabelInfo, List<System.Windows.Media.Media3D.Point3D>> labelList)
         {
-            // An empty dictionary becomes an empty string, which the decoder cannot read back.
+            // An empty dictionary becomes an empty string, which the decoder reads back as empty.
             if (labelList.Count == 0)
             {
                 return "";
@@ -926,6 +943,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>LabelInfo辞書</returns>
         public static Dictionary<LabelInfo, List<System.Windows.Media.Media3D.Point3D>> GetLabelAndPoint3DListFromBase64(string base64Str)
         {
+            if (base64Str.Length == 0)
+            {
+                return new Dictionary<LabelInfo, List<System.Windows.Media.Media3D.Point3D>>();
+            }
             //受け取った文字送をストリームに変換する
             var inputMemoryStream = new MemoryStream(Convert.FromBase64String(base64Str));
             //受け取ったストリームから、辞書作成
@@ -1050,7 +1071,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>Base64形式の文字列</returns>
         public static string GetBase64(Dictionary<LabelInfo, List<List<System.Windows.Media.Media3D.Point3D>>> labelList)
         {
-            // An empty dictionary becomes an empty string, which the decoder cannot read back.
+            // An empty dictionary becomes an empty string, which the decoder reads back as empty.
             if (labelList.Count == 0)
             {
                 return "";
@@ -1077,6 +1098,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <returns>LabelInfo辞書</returns>
         public static Dictionary<LabelInfo, List<List<System.Windows.Media.Media3D.Point3D>>> GetLabelAndPoint3DListInListFromBase64(string base64Str)
         {
+            if (base64Str.Length == 0)
+            {
+                return new Dictionary<LabelInfo, List<List<System.Windows.Media.Media3D.Point3D>>>();
+            }
             //受け取った文字送をストリームに変換する
             var inputMemoryStream = new MemoryStream(Convert.FromBase64String(base64Str));
             //受け取ったストリームから、辞書作成

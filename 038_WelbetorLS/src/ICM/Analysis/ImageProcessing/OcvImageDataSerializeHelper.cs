@@ -87,10 +87,13 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         {
             //データ読み込むためにストリームを確保する必要がある
             var memstreamForImage = new MemoryStream();
-            // The second argument of CopyTo is the copy buffer size, not a byte limit. Everything
-            // left in inputStream is copied, and readSize is then treated as the data size in the
-            // call below.
-            inputStream.CopyTo(memstreamForImage, readSize);
+            // Only readSize bytes are taken from inputStream, so any data after the image stays in
+            // inputStream. readSize is then treated as the data size in the call below.
+            using (var reader = new BinaryReader(inputStream, Encoding.UTF8, true))
+            {
+                var imageBytes = reader.ReadBytes(readSize);
+                memstreamForImage.Write(imageBytes, 0, imageBytes.Length);
+            }
 
             memstreamForImage.Seek(0, SeekOrigin.Begin);
 
@@ -267,6 +270,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             {
                 // The budget is one byte less than the decoded length. Reading stops once at most
                 // one byte remains after a whole record.
+                if (mse.Length == 0)
+                {
+                    return new List<LabelInfo>();
+                }
                 return GetLabelListFromBinary(mse, mse.Length - 1);
             }
         }
@@ -355,6 +362,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
             {
                 // Same budget rule as the label list: the decoded length minus one.
+                if (mse.Length == 0)
+                {
+                    return new SortedList<LabelInfo, LabelInfo>();
+                }
                 return GetLabelAndLabelFromBinary(mse, mse.Length - 1);
             }
         }
@@ -465,6 +476,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                 // leaveOpen.
                 using (var br = new BinaryReader(mse))
                 {
+                    if (mse.Length == 0)
+                    {
+                        return new SortedList<LabelInfo, List<LabelInfo>>();
+                    }
                     return GetLabelAndLabelsFromBinary(mse, mse.Length - 1);
                 }
             }
@@ -557,6 +572,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         {
             using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
             {
+                if (mse.Length == 0)
+                {
+                    return new Dictionary<LabelInfo, uint>();
+                }
                 return GetLabelAndUIntFromBinary(mse, mse.Length - 1);
             }
         }
@@ -647,6 +666,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         {
             using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
             {
+                if (mse.Length == 0)
+                {
+                    return new Dictionary<LabelInfo, double>();
+                }
                 return GetLabelAndDoubleFromBinary(mse, mse.Length - 1);
             }
         }
@@ -754,6 +777,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         {
             using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
             {
+                if (mse.Length == 0)
+                {
+                    return new Dictionary<LabelInfo, List<Point3D>>();
+                }
                 return GetLabelAndPoint3DListFromBinary(mse, mse.Length - 1);
             }
         }
@@ -872,6 +899,10 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         {
             using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
             {
+                if (mse.Length == 0)
+                {
+                    return new Dictionary<LabelInfo, List<List<Point3D>>>();
+                }
                 return GetLabelAndPoint3DListInListFromBinary(mse, mse.Length - 1);
             }
         }
