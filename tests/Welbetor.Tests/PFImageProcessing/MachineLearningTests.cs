@@ -95,5 +95,21 @@ namespace Welbetor.Tests
             Assert.Equal(1.0, Cv.Get2D(dst, 3, 1).Val0);
             Assert.Equal(2.0, Cv.Get2D(dst, 3, 10).Val0);
         }
+
+        [Fact]
+        public void IntensityFeatureOfATallImageIsTakenAroundItsCentre()
+        {
+            var param = new AreaFinderParam { binning = 1, averageSizeOut = 3, averageSizeIn = 1, calculateSize = 5, isIntensity = true, intensityArea = RecognitionArea.OneArea, morophologyArea = RecognitionArea.None, gamma = 1.0 };
+            var builder = new AreaFinderProtocolBuilder();
+            builder.Initialize(param, 0, 0);
+            // Dark above and below, bright across the middle rows 7..13 of a 7 x 21 image.
+            var img = Plane(7, 21, x => 0f);
+            for (int y = 7; y <= 13; y++)
+            {
+                Marshal.Copy(Enumerable.Repeat(200f, 7).ToArray(), 0, img.ImageData + y * img.Stride, 7);
+            }
+
+            Assert.Equal(200.0, builder.CalcFeature(img).Single()[0], 3);
+        }
     }
 }

@@ -438,9 +438,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 
             // シート中心の抽出
             int iniU = (img.Width - kernel.Width) / 2;
+            int iniV = (img.Height - kernel.Height) / 2;
             byte* imgPtr = img.ImageDataPtr;
             int step = img.WidthStep;
-            imgPtr = imgPtr + iniU * 4 + iniU * step;
+            imgPtr = imgPtr + iniU * 4 + iniV * step;
             byte* kernelPtr0 = (byte*)kernel.Data;
             int step2 = kernel.Step;
 
@@ -497,9 +498,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             {
                 IplImage img = gabor[i];
                 iniU = (img.Width - kernel.Width) / 2;
+                int iniV = (img.Height - kernel.Height) / 2;
                 byte* imgPtr = img.ImageDataPtr;
                 int step = img.WidthStep;
-                imgPtr = imgPtr + iniU * 4 + iniU * step;
+                imgPtr = imgPtr + iniU * 4 + iniV * step;
                 byte* kernelPtr0 = (byte*)((IntPtr)kernel.Data).ToPointer();
                 int step2 = kernel.Step;
 
