@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Linq;
@@ -369,6 +370,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                         continue;
                     }
 
+                    try
+                    {
                     var ns = client.GetStream();
                     var sr = new StreamReader(ns, Encoding.UTF8);
 
@@ -391,6 +394,11 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                     ns.Dispose();
                     client.Close();
                     client.Dispose();
+                    }
+                    catch (IOException)
+                    {
+                        client.Close();
+                    }
                 }
 
             }//while
@@ -490,8 +498,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <summary>
         /// Fields are key, batch, objectSize, map name, size, type, channels, count, then
         /// width,height for each image, then two floats with 2 decimals. For example, a 0.005
-        /// threshold is sent as "0.01". The number format follows the current culture, so a comma
-        /// decimal separator would break the comma-split fields.
+        /// threshold is sent as "0.01". The floats use the invariant culture, so the decimal
+        /// separator is always a period.
         /// </summary>
         private bool SendAnalyze(string key, int batchCount, string mapName, int mapSize, int[] imageWidth, int[] imageHeight,
             int numImage, int chCount, string type, int objectSize, float scoreThresh, float splitFactor)
@@ -515,8 +523,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 sbArg.Append(imageHeight[i] + ",");
             }
 
-            sbArg.Append(scoreThresh.ToString("F2") + ",");
-            sbArg.Append(splitFactor.ToString("F2") + ",");
+            sbArg.Append(scoreThresh.ToString("F2", CultureInfo.InvariantCulture) + ",");
+            sbArg.Append(splitFactor.ToString("F2", CultureInfo.InvariantCulture) + ",");
 
             // Length-1 drops the trailing comma.
             return SendCommand(Command.Analyze.ToString(), sbArg.ToString(0, sbArg.Length - 1)).Item1;
@@ -775,7 +783,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             // Workers are stopped from the end of the running list. A worker whose Stop throws
             // stays in the list, and the index still moves past it.
             int index = runningProcessList.Count - 1;
-            while (runningProcessList.Count > targetCount && runningProcessList.Count > 0)
+            while (runningProcessList.Count > targetCount && runningProcessList.Count > 0 && index >= 0)
             {
                 try
                 {
@@ -883,7 +891,15 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 }
 
                 if (waitEvent != null)
-                    waitEvent.WaitOne();
+                {
+                    try
+                    {
+                        waitEvent.WaitOne();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
 
             }
 
