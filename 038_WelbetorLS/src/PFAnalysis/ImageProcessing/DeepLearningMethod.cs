@@ -976,8 +976,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <summary>
         /// Writes writeVal into the int label pixels of dst wherever src carries one of the target
         /// labels. The larger value wins, so overlapping objects keep the higher key. The loops
-        /// stop before minRect[2] and minRect[3], so the last row and column of the inclusive box
-        /// are not visited.
+        /// run through minRect[2] and minRect[3], so the last row and column of the inclusive box
+        /// are visited.
         /// </summary>
         private static unsafe void WriteLabelImage(IplImage src, IplImage dst, HashSet<int> targetLabel, int writeVal, int[] minRect)
         {
@@ -988,11 +988,11 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             // from Depth in bits.
             var pSrc = (src.ImageDataPtr) + widthStepSrc * minRect[0] + minRect[1] * (int)src.Depth / 8;
             var pDst = (dst.ImageDataPtr) + widthStepDst * minRect[0] + minRect[1] * (int)dst.Depth / 8;
-            for (int i = minRect[0]; i < minRect[2]; i++)
+            for (int i = minRect[0]; i <= minRect[2]; i++)
             {
                 var workSrc = (int*)pSrc;
                 var workDst = (int*)pDst;
-                for (int j = minRect[1]; j < minRect[3]; j++)
+                for (int j = minRect[1]; j <= minRect[3]; j++)
                 {
                     if (targetLabel.Contains(*workSrc) && *workDst < writeVal)
                     {
