@@ -634,7 +634,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                     }
                     else
                     {
-                        point = new Point3D(1, pixelRate.Z / pixelRate.Y, 1);
+                        point = new Point3D(pixelRate.Y / pixelRate.X, 1, 1);
                     }
                 }
                 else
