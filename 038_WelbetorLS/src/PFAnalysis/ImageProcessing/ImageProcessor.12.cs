@@ -845,8 +845,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                                 pColBuf[0] = (uint)label2D;
 
                                 BlobsArea[labelInfo]++;
-                                BlobsSumX[labelInfo] += xx;
-                                BlobsSumY[labelInfo] += (heightId);
+                                BlobsSumX[labelInfo] += (xx + minX);
+                                BlobsSumY[labelInfo] += (heightId + minY);
                                 BlobsSumZ[labelInfo] += z;
                             }
 
