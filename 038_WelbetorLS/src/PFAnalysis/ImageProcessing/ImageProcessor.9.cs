@@ -487,7 +487,10 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 int heightIndex = imageWidthStepDivededByFour * y;
                 for (int x = scanStartX2; x <= scanEndX2; ++x)
                 {
-                    dstImagePointer[heightIndex + x] = 0;
+                    if (*(dstImagePointer + heightIndex + x) == labelNo)
+                    {
+                        dstImagePointer[heightIndex + x] = 0;
+                    }
                 }
             }
 

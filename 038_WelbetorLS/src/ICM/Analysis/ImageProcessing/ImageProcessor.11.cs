@@ -295,11 +295,12 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             {
                 int topOffset = imageWidthStep * tempY;
 
-                // Unlike the other erode loops, this final square zeroes every pixel regardless of
-                // label.
                 for (int tempX = remainingXMinRange; tempX <= remainingXMaxRange; tempX++)
                 {
-                    *(int*)(dstImagePointer + topOffset + 4 * tempX) = 0;
+                    if (*(uint*)(dstImagePointer + topOffset + 4 * tempX) == labelNo)
+                    {
+                        *(int*)(dstImagePointer + topOffset + 4 * tempX) = 0;
+                    }
                 }
             }
         }
