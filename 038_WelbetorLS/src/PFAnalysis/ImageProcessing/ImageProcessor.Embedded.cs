@@ -200,8 +200,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             uint* topLabel = (uint*)(labelPtr + 4);
             float* topSrc = (float*)(srcPtr + 4);
 
-            uint* bottomLabel = (uint*)(labelPtr + labelStep * (src.Height - 2) + 4);
-            float* bottomSrc = (float*)(srcPtr + srcStep * (src.Height - 2) + 4);
+            uint* bottomLabel = (uint*)(labelPtr + labelStep * (src.Height - 1) + 4);
+            float* bottomSrc = (float*)(srcPtr + srcStep * (src.Height - 1) + 4);
 
             // On the top and bottom rows only the horizontal neighbours are checked, so a region
             // that touches the image edge is not counted as an edge there unless a side neighbour
