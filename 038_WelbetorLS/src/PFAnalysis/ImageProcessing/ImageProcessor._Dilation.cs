@@ -586,7 +586,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 			IplImage real = Cv.CreateImage(new CvSize(dft_N, dft_M), BitDepth.F32, 1);
 			IplImage imaginary = Cv.CreateImage(new CvSize(dft_N, dft_M), BitDepth.F32, 1);
 
-			Cv.DFT(dft, dft, DFTFlag.Inverse, dft_N);
+			Cv.DFT(dft, dft, DFTFlag.Inverse, dft_M);
 			Cv.Split(dft, real, imaginary, null, null);
 			return real;
 		}
@@ -597,8 +597,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 		{
 			int dft_M = Cv.GetOptimalDFTSize(dft.Height);
 			int dft_N = Cv.GetOptimalDFTSize(dft.Width);
-			using (CvMat real = Cv.CreateMat(dft_M, dft_N, MatrixType.F64C1))
-			using (CvMat imaginary = Cv.CreateMat(dft_M, dft_N, MatrixType.F64C1))
+			using (CvMat real = Cv.CreateMat(dft_M, dft_N, MatrixType.F32C1))
+			using (CvMat imaginary = Cv.CreateMat(dft_M, dft_N, MatrixType.F32C1))
 			{
 				Cv.Split(dft, real, imaginary, null, null);
 				for (int i = 0; i < dft_M; i++)

@@ -533,7 +533,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
             // The inverse transform runs in place, so the passed spectrum is overwritten. Only the
             // real channel is returned.
-            Cv.DFT(dft, dft, DFTFlag.Inverse, opt_img_w1);
+            Cv.DFT(dft, dft, DFTFlag.Inverse, opt_img_h1);
             Cv.Split(dft, realInput, imaginaryInput, null, null);
 
             return realInput;
