@@ -568,7 +568,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             {
                 ParallelFor(0, o_src.OImage.Count, numThread, () => isStoping, i =>
                 {
-                    IplImage expanded = ChangeCanvasSize(o_src.OImage[i], offsetTemp, 0);
+                    IplImage expanded = ChangeCanvasSize(o_src.OImage[i], offsetTemp, 255);
                     IplImage erosionTemp = new IplImage(expanded.Width, expanded.Height, expanded.Depth, expanded.NChannels);
 
                     ErosionCircle_FFT_Main(expanded, kernelInfo, erosionTemp);

@@ -53,9 +53,9 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 				ParallelFor(0, o_src.OImage.Count, numThread, () => isStoping,
 					(i) =>
 					{
-						// The margin is filled with 0, so erosion near the image edge treats
-						// outside pixels as background.
-						var image = ChangeCanvasSize(o_src.OImage[i], offsetTemp, 0);
+						// The margin is filled with 255, so erosion near the image edge treats
+						// outside pixels as foreground.
+						var image = ChangeCanvasSize(o_src.OImage[i], offsetTemp, 255);
 						var tempOutImage = new IplImage(image.Width, image.Height, image.Depth, image.NChannels);
 						{
 							// Erosion must run before dilation, because opening is erosion
