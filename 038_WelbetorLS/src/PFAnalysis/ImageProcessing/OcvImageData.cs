@@ -358,18 +358,21 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 
             SortedList<LabelInfo, double> zSumInt = new SortedList<LabelInfo, double>(zSumIntensity.Count);
             SortedList<LabelInfo, double> zMeanInt = new SortedList<LabelInfo, double>(zMeanIntensity.Count);
-            SortedList<LabelInfo, double> zSdvInt = new SortedList<LabelInfo, double>(zSdvIntensity.Count);
-            SortedList<LabelInfo, double> zMinInt = new SortedList<LabelInfo, double>(zMinIntensity.Count);
-            SortedList<LabelInfo, double> zMaxInt = new SortedList<LabelInfo, double>(zMaxIntensity.Count);
+            SortedList<LabelInfo, double> zSdvInt = zSdvIntensity == null ? null : new SortedList<LabelInfo, double>(zSdvIntensity.Count);
+            SortedList<LabelInfo, double> zMinInt = zMinIntensity == null ? null : new SortedList<LabelInfo, double>(zMinIntensity.Count);
+            SortedList<LabelInfo, double> zMaxInt = zMaxIntensity == null ? null : new SortedList<LabelInfo, double>(zMaxIntensity.Count);
             for (int i = 0; i < flag.Length; i++)
             {
                 if (flag[i])
                 {
                     zSumInt.Add(zSumIntensity.Keys[i], zSumIntensity.Values[i]);
                     zMeanInt.Add(zMeanIntensity.Keys[i], zMeanIntensity.Values[i]);
-                    zSdvInt.Add(zSdvIntensity.Keys[i], zSdvIntensity.Values[i]);
-                    zMinInt.Add(zMinIntensity.Keys[i], zMinIntensity.Values[i]);
-                    zMaxInt.Add(zMaxIntensity.Keys[i], zMaxIntensity.Values[i]);
+                    if (zSdvInt != null)
+                        zSdvInt.Add(zSdvIntensity.Keys[i], zSdvIntensity.Values[i]);
+                    if (zMinInt != null)
+                        zMinInt.Add(zMinIntensity.Keys[i], zMinIntensity.Values[i]);
+                    if (zMaxInt != null)
+                        zMaxInt.Add(zMaxIntensity.Keys[i], zMaxIntensity.Values[i]);
                 }
                 else
                 {
@@ -393,7 +396,11 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// </summary>
         public OcvImageData ShallowCopy()
         {
-            return (OcvImageData)this.MemberwiseClone();
+            OcvImageData copy = (OcvImageData)this.MemberwiseClone();
+            // The copy does not own the shared native images, so it must not release them when
+            // finalized.
+            GC.SuppressFinalize(copy);
+            return copy;
         }
 
         //Implement IDispose
