@@ -88,6 +88,18 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         /// <param name="outputStream">書き込むストリーム</param>
         public static unsafe void SetStream(IplImage image, int index,Stream outputStream)
         {
+            // A multi-channel image is split first, and only the named channel is written.
+            if (image.NChannels > 1)
+            {
+                using (var channel = new IplImage(image.Size, image.Depth, 1))
+                {
+                    var planes = new IplImage[4];
+                    planes[index] = channel;
+                    Cv.Split(image, planes[0], planes[1], planes[2], planes[3]);
+                    SetStream(channel, 0, outputStream);
+                }
+                return;
+            }
             // The whole pixel buffer of ImageSize bytes is copied, including any padding at the
             // end of each row. For example, an 8-bit single-channel 640x480 image with a row step
             // of 640 gives 307200 bytes. A reader must get the same width, height and type to
