@@ -390,6 +390,14 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
         {
             this.ReleaseCvMat(paramA);
             this.ReleaseCvMat(paramB);
+            if (ReferenceEquals(paramA, this.normalParamA))
+            {
+                this.normalParamA = null;
+            }
+            if (ReferenceEquals(paramB, this.normalParamB))
+            {
+                this.normalParamB = null;
+            }
         }
         private void ReleaseCvMat(CvMat mat)
         {
