@@ -146,9 +146,9 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 for (int y = 0; y < hConstPix; y++)
                 {
                     float* offset0 = (float*)(imagePtr + stride * y);
-					// Bottom band rows start one row above the last hConstPix rows, so the final
-					// row is skipped.
-					float* offset1 = (float*)(imagePtr + stride * (height - hConstPix - 1 + y));
+					// Bottom band rows are the last hConstPix rows, including the final
+					// row.
+					float* offset1 = (float*)(imagePtr + stride * (height - hConstPix + y));
 					for (int x = 0; x < width; x++)
                     {
                         intensity += *offset0;
@@ -164,7 +164,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 for (int y = hConstPix; y < height - hConstPix; y++)
                 {
                     float* outLineLeft = (float*)(imagePtr + stride * y);
-                    float* outLineRight = (float*)(imagePtr + stride * y) + (width - wConstPix - 1);
+                    float* outLineRight = (float*)(imagePtr + stride * y) + (width - wConstPix);
                     for (int x = 0; x < wConstPix; x++)
                     {
                         intensity += *outLineLeft;
