@@ -34,6 +34,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// <summary>別スレッドで走らせるためのワーカーです。</summary>
         private BackgroundWorker worker;
 
+        /// <summary>The simple-analysis flag of the running start, reported when the worker fails.</summary>
+        private bool simpleAnalysis;
+
         /// <summary>解析の開始時刻を返します。</summary>
         public DateTimeOffset StartAnalysisTime
         {
@@ -112,6 +115,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // The stop flag is cleared on every start, so a Stop from the previous run does not
             // abort this one at once.
             this.IsStop = false;
+            this.simpleAnalysis = simpleAnalysis;
 
             this.worker = new BackgroundWorker();
             this.worker.DoWork += new DoWorkEventHandler(this.worker_DoWork);
@@ -151,7 +155,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // partial and full re-analysis, so the full path never receives it.
                 var optionalParam = GetOptionalStartAnalysisParam((AnalysisProtocol)param[4], (string)param[14]);
 
-                if (optionalParam != null)
+                if (optionalParam != null && !simpleAnalysis)
                 {
                     result = this.StartAnalysis_Main(new StartAnalysisParam
                     {
@@ -187,8 +191,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             // worker_RunWorkerCompleted reads this value as Tuple<bool, bool, string>. If DoWork
-            // throws instead, e.Result is not set, and accessing it in the completed handler
-            // rethrows the error.
+            // throws instead, the completed handler reports the error and a failed result.
             e.Result = result;
         }
 
@@ -203,6 +206,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
             worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             worker.Dispose();
             worker = null;
+            if (e.Error != null)
+            {
+                this.OccurredError((HandledException)AlarmInfoDictionary.GetLogObject(LogDefineEnum.ANALYSIS_ABORTED, e.Error));
+                this.Complete(false, this.simpleAnalysis, "Force Aborted");
+                return;
+            }
             // The "as" cast gives null when e.Result is not that tuple type, and result.Item1
             // would then throw.
             var result = e.Result as Tuple<bool, bool, string>;
@@ -212,7 +221,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// <summary>
         /// Returns null when there is no earlier folder, no protocol, or any change that rules out
         /// partial re-analysis. A non-null value selects the partial path in
-        /// StartAnalysis_Main(StartAnalysisParam).
+        /// StartAnalysis_Main(StartAnalysisParam) unless the run is a simple analysis.
         /// </summary>
         private OptionalStartAnalysisParam GetOptionalStartAnalysisParam(AnalysisProtocol protocol, string preAnalysisFolder)
         {
@@ -480,7 +489,6 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 var requestDoseInfos = createdFile.Item1.Item3;
                 // The dose information from the new files is compared with the reagents stored for
                 // measurement ID 1, and the result decides whether the well-group data is rebuilt.
-                // When simpleAnalysis is true, fdb is null and this line throws.
                 var isChangeDose = AnalysisProtocolUtility.CheckReagentInfo(fdb.GetReagent(1), requestDoseInfos);
 
                 message = "Initialize Analysis Job";
