@@ -570,10 +570,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
             targetProtocol.PreProcessList = UpdatePreprocessList(targetProtocol, measurementBlock, isChangeZtarget, isChangeFTarget);
 
             string messageBeforeDetail = "Protocol has been changed to keep integrity with the channel.";
-            // The argument order is reversed here: the updated protocol is passed as the "new"
-            // side. For the change flags this gives the same sections, because they test
-            // inequality.
-            message = CreateChangeProtocolMessage(targetProtocol, beforeUpdateProtocol, messageBeforeDetail);
+            // The protocol before the update is passed as the "new" side and the updated one
+            // second, so a preprocess list dropped by the update is reported.
+            message = CreateChangeProtocolMessage(beforeUpdateProtocol, targetProtocol, messageBeforeDetail);
         }
 
         /// <summary>
