@@ -91,12 +91,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// <param name="log"></param>
         public void OccurredVirtualChannelCreatorLog(object sender, ILogObject log)
         {
-            // The message is read through a cast to HandledException, so any other non-null log
-            // type throws here.
+            // A HandledException supplies its own information; any other log type is reported by
+            // its message.
             if(log!=null)
             {
                 Exception ex = log is HandledException ? (log as HandledException).InnerException : null;
-                this.ExceptionMessageEvent(sender, null, (log as HandledException).Information+" (in analyzer)", ex);
+                this.ExceptionMessageEvent(sender, null, (log is HandledException ? (log as HandledException).Information : log.Message)+" (in analyzer)", ex);
             }
         }
 
@@ -537,8 +537,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // タスクを作成する際の、画像の取得、O.D、O.T、E.F.を実行する時のメモリを見積もる
             ulong needMemory = ((ulong)sizeInOneCh * (ulong)maxImageCount) + ((ulong)sizeInOneCh * (ulong)zCount * (ulong)methodCount);
 
-            // First throws when the protocol has no tracking setting.
-            TimeAnalysisType tType = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.First().TTarget;
+            // With no tracking setting the type is null, which leads to a single processor.
+            ObjectTrackingSetting trackingSetting = protocol.ImagingAnalysisProtocol.ObjectTrackingSettingList.FirstOrDefault();
+            TimeAnalysisType? tType = trackingSetting != null ? trackingSetting.TTarget : (TimeAnalysisType?)null;
             ZTargetEnum zTarget = protocol.ChannelSetting.ZTarget;
             if (tType == TimeAnalysisType.TimeIndependent &&
                 zTarget != ZTargetEnum.ThreeD &&
