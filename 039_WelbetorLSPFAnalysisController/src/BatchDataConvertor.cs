@@ -99,7 +99,16 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var paramList = (List<ConvertDataParameter>)values[1];
             var progressCallBack = (Action<string, int, int, int, int, Exception, bool>)values[2];
             var exitCallBack = (Action<bool, Dictionary<string, List<Exception>>>)values[3];
-            var cboDic = ConvertData(user, paramList, progressCallBack);
+            Tuple<bool, Dictionary<string, List<Exception>>> cboDic;
+            try
+            {
+                cboDic = ConvertData(user, paramList, progressCallBack);
+            }
+            catch (Exception ex)
+            {
+                SendLogAct(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.CONVERT_METADATA_ERROR, ex));
+                cboDic = new Tuple<bool, Dictionary<string, List<Exception>>>(false, new Dictionary<string, List<Exception>>());
+            }
             e.Result = new object[] { exitCallBack, cboDic };
         }
 
@@ -110,12 +119,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
         /// <param name="e"></param>
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Signals before IsRunning is cleared and before the exit callback runs.
-            autoResetEvent.Set();
+            // Clears IsRunning, then signals, before the exit callback runs.
             IsRunning = false;
+            autoResetEvent.Set();
 
-            // If ConvertData throws, e.Result throws here with the inner error and the exit
-            // callback is not called.
+            // A failure in ConvertData is returned as a failed result, so the exit callback
+            // is still called.
             var obj = e.Result as object[];
             var exitCallBack = (Action<bool, Dictionary<string, List<Exception>>>)obj[0];
             var item = (Tuple<bool, Dictionary<string, List<Exception>>>)obj[1];

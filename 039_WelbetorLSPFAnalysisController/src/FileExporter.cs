@@ -132,8 +132,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.autoResetEvent.Set();
             this.IsRunning = false;
+            this.autoResetEvent.Set();
             object[] param = e.Result as object[];
             var exitCallBack = param[0] as Action<bool, List<Tuple<string, Exception>>>;
             var errorMessageList = param[1] as List<Tuple<string, Exception>>;

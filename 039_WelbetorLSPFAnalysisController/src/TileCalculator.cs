@@ -92,14 +92,23 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var paramList = (List<CalculateTileParameter>)values[1];
             var progressCallBack = (Action<string, int, int, int, int, Exception, bool>)values[2];
             var exitCallBack = (Action<bool, Dictionary<string, List<Exception>>>)values[3];
-            var result = CalculateTile(user, paramList, progressCallBack);
+            Tuple<bool, Dictionary<string, List<Exception>>> result;
+            try
+            {
+                result = CalculateTile(user, paramList, progressCallBack);
+            }
+            catch (Exception ex)
+            {
+                SendLogAct(this, AlarmInfoDictionary.GetLogObject(LogDefineEnum.CALCULATE_TILE_FEATURE_ERROR, ex));
+                result = new Tuple<bool, Dictionary<string, List<Exception>>>(false, new Dictionary<string, List<Exception>>());
+            }
             e.Result = new object[] { exitCallBack, result };
         }
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            autoResetEvent.Set();
             IsRunning = false;
+            autoResetEvent.Set();
 
             var obj = e.Result as object[];
             var exitCallBack = (Action<bool, Dictionary<string, List<Exception>>>)obj[0];
