@@ -63,6 +63,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         public void Start(string gateTrainFolder)
         {
             targetGateTrainFolder = gateTrainFolder;
+            isFinished = false;
 
             // Handlers are added on every Start and removed in Worker_RunWorkerCompleted, so one
             // Start must complete before the next; calling Start while the worker is busy makes
@@ -137,9 +138,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
             string dataFolder = System.IO.Path.Combine(targetGateTrainFolder, "DeepImageThreshold", counter.ToString());
             string annoationFolder = System.IO.Path.Combine(dataFolder, TrainSettingManager.Annotation_Folder_Name);
             Directory.CreateDirectory(annoationFolder);
-            // Add throws on a duplicate key; this dictionary is never cleared, so a second run on
-            // the same instance fails here.
-            TrainFolderDescriptionDic.Add(dataFolder, description);
+            // Assigned by key; this dictionary is never cleared, so a second run on the same
+            // instance replaces the earlier entry for the same folder.
+            TrainFolderDescriptionDic[dataFolder] = description;
 
             foreach (var keyValue in annotationDic)
             {
