@@ -69,6 +69,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             this.reportFolder = reportFolder;
             this.maxParallelJobCount = maxParallelJobCount;
             this.jobIndex = 0;
+            this.lossDataDic.Clear();
         }
         /// <summary>
         /// 学習を開始します
@@ -96,10 +97,13 @@ namespace Welbetor.LS.PFAnalysis.Controller
             param.CreateResultFolder();
             param.SetBinaryHeader(null, null, null);
 
-            // The child controller is never added to activeControllers, so Stop() only reaches
-            // controllers placed there elsewhere.
+            // The child controller is added to activeControllers so Stop() can reach it.
             DeepLearningTrainController callback = new DeepLearningTrainController(true);
             callback.Initialize(param);
+            lock (this.lockobj)
+            {
+                this.activeControllers.Add(callback);
+            }
 
             callback.ProgressChanged += this.Controller_ProgressChanged;
             callback.ProgressInformationChanged += this.Controller_ProgressInformationChanged;
@@ -118,10 +122,16 @@ namespace Welbetor.LS.PFAnalysis.Controller
         public bool Stop()
         {
             bool allStopped = true;
+            DeepLearningTrainController[] controllers;
+            lock (this.lockobj)
+            {
+                controllers = this.activeControllers.ToArray();
+                this.activeControllers.Clear();
+            }
 
             // Each controller is asked to stop without keeping its result, then unhooked and
-            // disposed.
-            foreach (DeepLearningTrainController controller in this.activeControllers)
+            // disposed. Taken out of the list first, so its own completion is ignored.
+            foreach (DeepLearningTrainController controller in controllers)
             {
                 if (!controller.Stop(false))
                 {
@@ -193,6 +203,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             lock (this.lockobj)
             {
+                // A controller taken out by Stop is released there; its completion is ignored.
+                if (!this.activeControllers.Contains(sender))
+                {
+                    return;
+                }
+
                 // jobIndex is advanced before the result is checked, so it already names the next
                 // dataset when Start runs below.
                 this.jobIndex++;
