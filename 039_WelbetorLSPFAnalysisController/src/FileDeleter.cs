@@ -133,10 +133,13 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Released before IsRunning is cleared, so a waiting Delete resumes as soon as this
+            // Cleared and released together, so a waiting Delete resumes as soon as this
             // run ends.
-            this.autoResetEvent.Set();
-            this.IsRunning = false;
+            lock (this.isRunningLockObj)
+            {
+                this.isRunning = false;
+                this.autoResetEvent.Set();
+            }
 
             object[] param = e.Result as object[];
             var exitCallBack = param[0] as Action<bool, List<Tuple<string, Exception>>>;
