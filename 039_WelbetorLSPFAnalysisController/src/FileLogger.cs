@@ -30,7 +30,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 if (value.HasValue)
                 {
                     // Zero or a negative count is raised to 1, so at least one log file is kept;
-                    // setting a value prunes right away.
+                    // setting a value prunes right away when the output folder exists.
                     maxLogFileCount = value > 0? value : 1;
 
                     DeleteOlderFiles();
@@ -159,9 +159,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 are.Set();
             }
             // This waits up to 60 seconds, and then the event, queue and stream are released even
-            // if the worker has not finished. If Close is called without an earlier Open, t is
-            // null here.
-            t.Join(60000);
+            // if the worker has not finished. Without an earlier Open, t is null and nothing waits.
+            if(t != null)
+            {
+                t.Join(60000);
+            }
 
             lock(syncObj)
             {
@@ -341,6 +343,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private void DeleteOlderFiles()
         {
             if(!this.MaxLogFileCount.HasValue)
+            {
+                return;
+            }
+
+            if(string.IsNullOrEmpty(this.OutputFolder) || !Directory.Exists(this.OutputFolder))
             {
                 return;
             }
