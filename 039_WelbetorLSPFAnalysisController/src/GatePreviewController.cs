@@ -71,8 +71,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // Detaching here makes the worker single-use; a repeat run needs Init again.
             this.backgourndWorker.DoWork -= BackgourndWorker_DoWork;
             this.backgourndWorker.RunWorkerCompleted -= BackgourndWorker_RunWorkerCompleted;
-            // On error e.Result is not read, so the callback gets null and must handle it.
-            this.oneFieldCompletedEvent(this, e.Result as GatePreviewCallbackInfo);
+            // On error e.Result is not read and the callback is skipped; Complete reports the error.
+            if (e.Error == null)
+            {
+                this.oneFieldCompletedEvent(this, e.Result as GatePreviewCallbackInfo);
+            }
 
             // Complete carries success and the error message, or an empty string on success.
             bool res = (e.Error == null) ? true : false;
