@@ -82,6 +82,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 }
                 // Ports already listening are skipped, e.g. 5000 busy gives 5010.
                 ServerPort = GetAssignPort(portList, ServerPort);
+                portList.Add(ServerPort);
                 SendPort = GetAssignPort(portList, SendPort);
 
 
@@ -126,7 +127,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // The mapping must stay open until the reply arrives, otherwise the script cannot
                 // open it by name.
                 var tuple = CopyFitCurveOriginalDataToMappedMemory(xValsList, yValsList);
-                SendMessage(CreateSendMessage(formulaNumber, tuple.Item2, tuple.Item3, xValsList));
+                if (!SendMessage(CreateSendMessage(formulaNumber, tuple.Item2, tuple.Item3, xValsList)))
+                {
+                    // Not sent: every series is reported as a failed fit (null), as the caller expects.
+                    tuple.Item1.Dispose();
+                    return new List<IFitParameter>(new IFitParameter[xValsList.Count]);
+                }
                 string message = WaitAndGetReciveMessage();
                 ret = CreateFitCurveResult(message);
 
