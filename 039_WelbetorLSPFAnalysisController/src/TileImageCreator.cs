@@ -232,11 +232,13 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 top = 0;
             }
 
-            // The ROI origin (left, top) is not binned, but the width and height are. The later
-            // comparison mixes the unbinned origin with binned field positions. Example: ROI width
+            // The ROI origin (left, top) is binned along with the width and height, so the later
+            // comparison uses the same scale as the binned field positions. Example: ROI width
             // 1000 at factor 4 gives a 250-pixel tile.
             width = this.CalculateBinnedValue(width, chSetting.BinningFactor);
             height = this.CalculateBinnedValue(height, chSetting.BinningFactor);
+            left = this.CalculateBinnedValue(left, chSetting.BinningFactor);
+            top = this.CalculateBinnedValue(top, chSetting.BinningFactor);
 
             int right = left + width;
             int bottom = top + height;
@@ -300,9 +302,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 if (!(xLoc + imageWidth < left || right < xLoc || yLoc + imageHeight < top || bottom < yLoc))
                 {
                     int imageField = group.Key.FieldIndex;
-                    // A field with one image uses that image's ZIndex. A field with several images
-                    // falls back to 1.
-                    int imageCh = group.Count() == 1 ? group.First().Item2.ZIndex : 1;
+                    // A field whose images all share one ZIndex uses that ZIndex. A field with
+                    // mixed ZIndex values falls back to 1.
+                    int imageCh = group.All(g => g.Item2.ZIndex == group.First().Item2.ZIndex) ? group.First().Item2.ZIndex : 1;
 
                     var image = this.imageCreator.CreateVirtualChannel_Main(block.BaseBlock, virtualCh, col, row, imageField, time, imageCh, xOffset, yOffset, chSetting, ref exceptionList);
 
@@ -346,8 +348,12 @@ namespace Welbetor.LS.PFAnalysis.Controller
             var image_pointer_byte = (byte*)image.ImageData.ToPointer();
             var image_stride = image.Stride;
             // Each row is written by only one partition, so the parallel loop needs no locking.
-            // Partitioner.Create with an empty range (start >= end) runs no iterations, so an
-            // image entirely above or below the tile copies nothing.
+            // An empty row range (start >= end) returns before the loop, so an image entirely
+            // above or below the tile copies nothing.
+            if (startImageHeight >= endImageHeight)
+            {
+                return;
+            }
             Parallel.ForEach(Partitioner.Create(startImageHeight, endImageHeight), (range, loopState) =>
             {
                 for (int row = range.Item1; row < range.Item2; row++)
