@@ -67,6 +67,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             ((System.IDisposable)imgData2).Dispose();
             ((System.IDisposable)imgData3).Dispose();
             ((System.IDisposable)imgData4).Dispose();
+            img2.Dispose();
         }
 
         /// <summary>
