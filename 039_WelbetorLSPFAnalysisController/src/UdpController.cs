@@ -168,9 +168,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 udpCore.ReceiveMessageNotice -= new UdpCore.UdpCore.ReceiveMessageNoticeHandler(AaUdp_ReceiveMessageNotice);
                 udpCore.SocketExceptionNotice -= new UdpCore.UdpCore.SocketExceptionNoticeHandler(AaUdp_SocketExceptionNotice);
                 udpCore.EndReceive();
-                // The replacement receiver binds to EndIPAddress, while the constructor binds to
-                // LocalIP. Both use LocalPort.
-                udpCore = new UdpCore.UdpCore(EndIPAddress, LocalPort);
+                // The replacement receiver binds to LocalIP and LocalPort, as the constructor does.
+                udpCore = new UdpCore.UdpCore(LocalIP, LocalPort);
                 udpCore.ReceiveMessageNotice += new UdpCore.UdpCore.ReceiveMessageNoticeHandler(AaUdp_ReceiveMessageNotice);
                 udpCore.SocketExceptionNotice += new UdpCore.UdpCore.SocketExceptionNoticeHandler(AaUdp_SocketExceptionNotice);
                 udpCore.StartUdpReceive();
