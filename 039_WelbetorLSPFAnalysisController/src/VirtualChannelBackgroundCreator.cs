@@ -21,6 +21,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         AutoResetEvent autoResetEvent = new AutoResetEvent(false);
 
+        private readonly object runLock = new object();
+
         /// <summary>
         /// プレビューの準備完了時に発生するイベント
         /// </summary>
@@ -121,7 +123,14 @@ namespace Welbetor.LS.PFAnalysis.Controller
             ThreadPool.QueueUserWorkItem((context) =>
             {
                 // 別スレッドでサムネイルを作成する
-                worker.RunWorkerAsync(param);
+                lock (runLock)
+                {
+                    while (worker.IsBusy)
+                    {
+                        Thread.Sleep(1);
+                    }
+                    worker.RunWorkerAsync(param);
+                }
             });
         }
 
@@ -192,7 +201,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // A stopped or failed run gives a null dictionary to both events.
-            var dic = (e.Result != null) ? e.Result as Dictionary<int, ImageData> : null;
+            var dic = (e.Error == null && e.Result != null) ? e.Result as Dictionary<int, ImageData> : null;
 
             // 変換前のプレビュー準備完了を通知
             PreviewLoaded(this, dic);
