@@ -562,17 +562,16 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor
             //ヒンジ点と一致するデータがあるとき、そのIDを先頭において結果を返す
             for (int ite = 0; ite < list_id.Length; ite++)
             {
-                // This compares the raw coordinates with the raw centre in decimal, before any log
-                // scaling. Converting a NaN or infinite double to decimal throws
-                // OverflowException, so such a coordinate would throw here instead of being
+                // This compares the raw coordinates with the raw centre as double, before any log
+                // scaling. A NaN or infinite coordinate never matches, so such a point is
                 // skipped. Only the first matching point is put first.
-                if ((decimal)list_x[ite] == centerX && (decimal)list_y[ite] == centerY)
+                if (list_x[ite] == (double)centerX && list_y[ite] == (double)centerY)
                 {
                     int dlen = dst_id.Length + 1;
                     long[] ret_id = new long[dlen];
-                    // The first slot holds the value from list_id. The slots after it hold
-                    // positions taken from the sub-gate.
-                    ret_id[0] = list_id[ite];
+                    // The first slot holds the position of the matching point. The slots after it
+                    // hold positions taken from the sub-gate.
+                    ret_id[0] = ite;
                     for (int c = 1; c < dlen; c++)
                     {
                         ret_id[c] = dst_id[c - 1];

@@ -60,5 +60,32 @@ namespace Welbetor.Tests
             Assert.Equal(new long[] { 1 }, gate.LogicGate(logicalFormulaEnum.Sub, a, b));
             Assert.Empty(gate.LogicGate(logicalFormulaEnum.And, a, new long[0]));
         }
+
+        [Fact]
+        public void AHingeGateKeepsAnObjectOnItsCentreInListOrderSoItsResultCanBeAParent()
+        {
+            var gate = new GateProcessor();
+            long[] ids = { 1, 2, 3 };
+            double[] x = { 3, 2, 6 };
+            double[] y = { 3, 2, 3 };
+
+            // Object 2 lies on the hinge centre (2, 2).
+            long[] kept = gate.GateQuadtreeWithHingeS1TopRight(ids, ids, x, y, 2m, 2m, 2m, 5m, 10m, 10m);
+
+            Assert.Equal(new long[] { 1, 2, 3 }, kept);
+            Assert.Equal(new long[] { 1, 2 }, gate.GateLinear(kept, ids, x, 0m, 5m));
+        }
+
+        [Fact]
+        public void APreviewHingeGateSkipsANaNAndGivesItsCentreObjectAsAPosition()
+        {
+            var preview = new GateProcessorPreview();
+            long[] ids = { 10, 20, 30, 40 };
+            double[] x = { double.NaN, 3, 2, 6 };
+            double[] y = { 1, 3, 2, 3 };
+
+            // Positions: 2 is on the hinge centre (2, 2), 1 and 3 lie inside.
+            Assert.Equal(new long[] { 2, 1, 3 }, preview.GateQuadtreeWithHingeS1TopRight(ids, x, y, 2m, 2m, 2m, 5m, 10m, 10m));
+        }
     }
 }
