@@ -438,11 +438,16 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor {
                 {
                     long size = result.Length + 1;
                     long[] ResultWithCenter = new long[size];
-                    ResultWithCenter[0] = list_id[i];
+                    int pos = 0;
+                    for (int k = 0; k < n; k++) {
+                        if (pos < result.Length && result[pos] == list_id[index[k]]) pos++;
+                    }
+                    ResultWithCenter[pos] = list_id[i];
                     // z is an int while size is a long; result.Length + 1 is always within int
                     // range, so this holds.
-                    for (int z = 1; z < size; z++) {
-                        ResultWithCenter[z] = result[z - 1];
+                    for (int z = 0; z < size; z++) {
+                        if (z < pos) ResultWithCenter[z] = result[z];
+                        else if (z > pos) ResultWithCenter[z] = result[z - 1];
                     }
                     return ResultWithCenter;
                 }

@@ -288,16 +288,21 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor {
                     XAxisMax,
                     YAxisMax);
 
-            // As in the int[]-only version, a point exactly at the centre goes in front; only the
-            // first match is added.
+            // A point exactly at the centre is added in list order, so the result can be a parent
+            // for GetIndex3; only the first match is added.
             for (int n = 0; n < index.Length; n++) {
                 int i = index[n];
                 if ((decimal)list_x[i] == centerX && (decimal)list_y[i] == centerY) {
                     int size = result.Length + 1;
                     int[] ResultWithCenter = new int[size];
-                    ResultWithCenter[0] = list_id[i];
-                    for (int z = 1; z < size; z++) {
-                        ResultWithCenter[z] = result[z - 1];
+                    int pos = 0;
+                    for (int k = 0; k < n; k++) {
+                        if (pos < result.Length && result[pos] == list_id[index[k]]) pos++;
+                    }
+                    ResultWithCenter[pos] = list_id[i];
+                    for (int z = 0; z < size; z++) {
+                        if (z < pos) ResultWithCenter[z] = result[z];
+                        else if (z > pos) ResultWithCenter[z] = result[z - 1];
                     }
                     return ResultWithCenter;
                 }
