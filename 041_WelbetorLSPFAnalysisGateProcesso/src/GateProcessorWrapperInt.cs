@@ -8,7 +8,7 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor {
     public partial class GateProcessor {
         /// <summary>
         /// Uses the ordered-subsequence GetIndex in this file, so src_id may come in any order and
-        /// IDs not in list_id are dropped. Unfilled slots at the end stay 0 and re-test position 0.
+        /// IDs not in list_id are dropped, so fewer positions than src_id may come back.
         /// </summary>
         public int[] GateLinear(int[] src_id, int[] list_id, double[] list_x, decimal startX, decimal endX) {
             // 0 Values Shortcut
@@ -458,7 +458,7 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor {
         }
         /// <summary>
         /// Each list_id entry found in src_id is recorded in list_id order. If src_id has IDs
-        /// missing from list_id, the trailing slots keep 0.
+        /// missing from list_id, they are left out and the result is shorter.
         /// </summary>
         private int[] GetIndex(int[] src_id, int[] list_id) {
             int n = 0;
@@ -475,6 +475,7 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor {
                 }
             }
 
+            Array.Resize(ref index, n);
             return index;
         }
 
