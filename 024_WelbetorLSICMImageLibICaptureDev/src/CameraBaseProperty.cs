@@ -138,7 +138,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             this.Binning = int.Parse(element.Element("Binning").Value);
             this.BitDepth = int.Parse(element.Element("BitDepth").Value);
             this.FrameTranceferTime_us = uint.Parse(element.Element("FrameTranceferTime_us").Value);
-            this.OpticalZooms = decimal.Parse(element.Element("OpticalZooms").Value);
+            this.OpticalZooms = decimal.Parse(element.Element("OpticalZooms").Value, System.Globalization.CultureInfo.InvariantCulture);
             this.ExposureTimesForDarkFrameAcquisition_ms = int.Parse(element.Element("ExposureTimesForDarkFrameAcquisition_ms").Value);
             this.DarkCharge_ADU = int.Parse(element.Element("DarkCharge_ADU").Value);
             this.ThreshLimitForFlatFieldCalibration_ADU = int.Parse(element.Element("ThreshLimitForFlatFieldCalibration_ADU").Value);

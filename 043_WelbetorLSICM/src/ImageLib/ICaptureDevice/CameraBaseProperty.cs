@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using System.Globalization;
 
 namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
 {
@@ -121,11 +122,11 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         private void SetValuesFromXElement(XElement element)
         {
             // Every child element here is required; a missing one throws NullReferenceException,
-            // and parsing uses the current culture.
+            // and the zoom value is parsed with the invariant culture.
             Binning = int.Parse(element.Element("Binning").Value);
             BitDepth = int.Parse(element.Element("BitDepth").Value);
             FrameTranceferTime_us = uint.Parse(element.Element("FrameTranceferTime_us").Value);
-            OpticalZooms = decimal.Parse(element.Element("OpticalZooms").Value);
+            OpticalZooms = decimal.Parse(element.Element("OpticalZooms").Value, CultureInfo.InvariantCulture);
             ExposureTimesForDarkFrameAcquisition_ms = int.Parse(element.Element("ExposureTimesForDarkFrameAcquisition_ms").Value);
             DarkCharge_ADU = int.Parse(element.Element("DarkCharge_ADU").Value);
             ThreshLimitForFlatFieldCalibration_ADU = int.Parse(element.Element("ThreshLimitForFlatFieldCalibration_ADU").Value);
