@@ -98,8 +98,8 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         {
             this.EffectiveHorizontalPixels_pixel = int.Parse(element.Element("EffectiveHorizontalPixels_pixel").Value);
             this.EffectiveVerticalPixels_pixel = int.Parse(element.Element("EffectiveVerticalPixels_pixel").Value);
-            this.HorizonalCellSize_um = decimal.Parse(element.Element("HorizonalCellSize_um").Value);
-            this.VerticalCellSize_um = decimal.Parse(element.Element("VerticalCellSize_um").Value);
+            this.HorizonalCellSize_um = decimal.Parse(element.Element("HorizonalCellSize_um").Value, System.Globalization.CultureInfo.InvariantCulture);
+            this.VerticalCellSize_um = decimal.Parse(element.Element("VerticalCellSize_um").Value, System.Globalization.CultureInfo.InvariantCulture);
             this.GainType = (CameraParameter.ECameraGainType)Enum.Parse(typeof(CameraParameter.ECameraGainType),
                 element.Element("GainType").Value);
             this.AvailableBinnings = GetInstanceAvailableBinnings(element.Element(AvailableBinnings_Element_Name));

@@ -179,5 +179,25 @@ namespace Welbetor.Tests
             // Only right angles have a RotateFlipType.
             Assert.Throws<ArgumentException>(() => new ImageRotation { Rotation = 45 }.ToRotateFlipType());
         }
+
+        [Fact]
+        public void CameraSpecificationElementFormReadsAPointCellSizeUnderACommaLocale()
+        {
+            var thread = System.Threading.Thread.CurrentThread;
+            var culture = thread.CurrentCulture;
+            thread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var spec = CameraBaseSpecification.GetInstance(XElement.Parse(
+                    "<CameraBaseSpecification><EffectiveHorizontalPixels_pixel>2048</EffectiveHorizontalPixels_pixel>" +
+                    "<EffectiveVerticalPixels_pixel>2048</EffectiveVerticalPixels_pixel><HorizonalCellSize_um>6.5</HorizonalCellSize_um>" +
+                    "<VerticalCellSize_um>6.5</VerticalCellSize_um><GainType>Index</GainType><AvailableBinnings /></CameraBaseSpecification>"));
+                Assert.Equal(new[] { 6.5m, 6.5m }, new[] { spec.HorizonalCellSize_um, spec.VerticalCellSize_um });
+            }
+            finally
+            {
+                thread.CurrentCulture = culture;
+            }
+        }
     }
 }

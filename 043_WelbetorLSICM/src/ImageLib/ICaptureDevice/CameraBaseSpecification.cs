@@ -65,15 +65,15 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
 		}
 
         /// <summary>
-        /// Reads the element-style layout whose child names match the field names; int.Parse and
-        /// decimal.Parse use the current culture.
+        /// Reads the element-style layout whose child names match the field names; int.Parse uses
+        /// the current culture and decimal.Parse the invariant culture.
         /// </summary>
         private void SetValuesFromXElement(XElement element)
         {
             this.EffectiveHorizontalPixels_pixel = int.Parse(element.Element("EffectiveHorizontalPixels_pixel").Value);
             this.EffectiveVerticalPixels_pixel = int.Parse(element.Element("EffectiveVerticalPixels_pixel").Value);
-            this.HorizonalCellSize_um = decimal.Parse(element.Element("HorizonalCellSize_um").Value);
-            this.VerticalCellSize_um = decimal.Parse(element.Element("VerticalCellSize_um").Value);
+            this.HorizonalCellSize_um = decimal.Parse(element.Element("HorizonalCellSize_um").Value, System.Globalization.CultureInfo.InvariantCulture);
+            this.VerticalCellSize_um = decimal.Parse(element.Element("VerticalCellSize_um").Value, System.Globalization.CultureInfo.InvariantCulture);
             this.GainType = (CameraParameter.ECameraGainType)System.Enum.Parse(typeof(CameraParameter.ECameraGainType), element.Element("GainType").Value);
 
             this.AvailableBinnings = GetInstanceAvailableBinnings(element.Element(AvailableBinnings_Element_Name));
