@@ -194,12 +194,14 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             {
                 // BlockCopy counts bytes and each ushort is two, so 1000 pixels copy 2000 bytes.
                 int length = 2 * data.Length;
+                image.data = new ushort[data.Length];
                 Buffer.BlockCopy(data, 0, image.data, 0, length);
                 image.IsLoaded = true;
             }
             if (base.Description != null)
             {
                 image.Description = (ImageDescription) base.Description.Clone();
+                image.IsLoadedDescription = true;
             }
             return image;
         }
