@@ -132,7 +132,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         /// </summary>
         public static PMD SimpleRating = new PMDSystem() { Description = "Simple Rating ", FieldName = "SimpleRating ", TagID = 18246, Type = EIFDType.SHORT, Count = "1", QueryPath = "/ifd" };
         public static PMD Rating = new PMDSystem() { Description = "Rating ", FieldName = "Rating ", TagID = 18249, Type = EIFDType.SHORT, Count = "1", QueryPath = "/ifd" };
-        public static PMD Keywords = new PMDSystem() { Description = "Keywords", FieldName = "Keywords", TagID = 18247, Type = EIFDType.BYTE, Count = "Any", QueryPath = "/ifd" };
+        public static PMD Keywords = new PMDSystem() { Description = "Keywords", FieldName = "Keywords", TagID = 40094, Type = EIFDType.BYTE, Count = "Any", QueryPath = "/ifd" };
         /// <summary>
         /// From here on, entries use the default exif path.
         /// </summary>
@@ -174,7 +174,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         public static PMD DigitalZoomRatio = new PMD() { Description = "Digital zoom ratio", FieldName = "DigitalZoomRatio", TagID = 41988, Type = EIFDType.RATIONAL, Count = "1" };
         public static PMD FocalLengthIn35mmFilm = new PMD() { Description = "Focal length in 35mm film", FieldName = "FocalLengthIn35mmFilm", TagID = 41989, Type = EIFDType.SHORT, Count = "1" };
         public static PMD SceneCaptureType = new PMD() { Description = "Scene capture type", FieldName = "SceneCaptureType", TagID = 41990, Type = EIFDType.SHORT, Count = "1" };
-        public static PMD GainControl = new PMD() { Description = "Gain control", FieldName = "GainControl", TagID = 41991, Type = EIFDType.RATIONAL, Count = "1" };
+        public static PMD GainControl = new PMD() { Description = "Gain control", FieldName = "GainControl", TagID = 41991, Type = EIFDType.SHORT, Count = "1" };
         public static PMD Contrast = new PMD() { Description = "Contrast", FieldName = "Contrast", TagID = 41992, Type = EIFDType.SHORT, Count = "1" };
         public static PMD Saturation = new PMD() { Description = "Saturation", FieldName = "Saturation", TagID = 41993, Type = EIFDType.SHORT, Count = "1" };
         public static PMD Sharpness = new PMD() { Description = "Sharpness", FieldName = "Sharpness", TagID = 41994, Type = EIFDType.SHORT, Count = "1" };

@@ -544,7 +544,7 @@ namespace Welbetor.LS.PF.Utility
         {
             Description = "Keywords",               // キーワード
             FieldName = "Keywords",
-            TagID = 0x4747,
+            TagID = 0x9C9E,
             Type = EIFDType.BYTE,
             Count = "Any",
             QueryPath = "/ifd"
@@ -826,7 +826,7 @@ namespace Welbetor.LS.PF.Utility
             Description = "Gain control",
             FieldName = "GainControl",
             TagID = 0xA407,
-            Type = EIFDType.RATIONAL,
+            Type = EIFDType.SHORT,
             Count = "1",
         };
         public static PMD Contrast = new PMD()

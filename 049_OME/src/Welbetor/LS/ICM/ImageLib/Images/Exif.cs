@@ -105,7 +105,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         /// </summary>
         public static PMD SimpleRating = new PMDSystem() { Description = "Simple Rating ", FieldName = "SimpleRating ", TagID = 0x4746, Type = EIFDType.SHORT, Count = "1", QueryPath = "/ifd" };
         public static PMD Rating = new PMDSystem() { Description = "Rating ", FieldName = "Rating ", TagID = 0x4749, Type = EIFDType.SHORT, Count = "1", QueryPath = "/ifd" };
-        public static PMD Keywords = new PMDSystem() { Description = "Keywords", FieldName = "Keywords", TagID = 0x4747, Type = EIFDType.BYTE, Count = "Any", QueryPath = "/ifd" };
+        public static PMD Keywords = new PMDSystem() { Description = "Keywords", FieldName = "Keywords", TagID = 0x9C9E, Type = EIFDType.BYTE, Count = "Any", QueryPath = "/ifd" };
 
         public static PMD ExposureTime = new PMD() { Description = "Exposure time", FieldName = "ExposureTime", TagID = 0x829A, Type = EIFDType.RATIONAL, Count = "1" };
         public static PMD FNumber = new PMD() { Description = "F number", FieldName = "FNumber", TagID = 0x829D, Type = EIFDType.RATIONAL, Count = "1" };
@@ -141,7 +141,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         public static PMD DigitalZoomRatio = new PMD() { Description = "Digital zoom ratio", FieldName = "DigitalZoomRatio", TagID = 0xA404, Type = EIFDType.RATIONAL, Count = "1" };
         public static PMD FocalLengthIn35mmFilm = new PMD() { Description = "Focal length in 35mm film", FieldName = "FocalLengthIn35mmFilm", TagID = 0xA405, Type = EIFDType.SHORT, Count = "1" };
         public static PMD SceneCaptureType = new PMD() { Description = "Scene capture type", FieldName = "SceneCaptureType", TagID = 0xA406, Type = EIFDType.SHORT, Count = "1" };
-        public static PMD GainControl = new PMD() { Description = "Gain control", FieldName = "GainControl", TagID = 0xA407, Type = EIFDType.RATIONAL, Count = "1" };
+        public static PMD GainControl = new PMD() { Description = "Gain control", FieldName = "GainControl", TagID = 0xA407, Type = EIFDType.SHORT, Count = "1" };
         public static PMD Contrast = new PMD() { Description = "Contrast", FieldName = "Contrast", TagID = 0xA408, Type = EIFDType.SHORT, Count = "1" };
         public static PMD Saturation = new PMD() { Description = "Saturation", FieldName = "Saturation", TagID = 0xA409, Type = EIFDType.SHORT, Count = "1" };
         public static PMD Sharpness = new PMD() { Description = "Sharpness", FieldName = "Sharpness", TagID = 0xA40A, Type = EIFDType.SHORT, Count = "1" };
