@@ -104,7 +104,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             // is left pointing at it.
             SaveTiffImage(ycvImage, compressOption);
 
-            // SideRangeX goes to ImageHeight_um and SideRangeY to ImageWidth_um. Keep the same
+            // SideRangeX goes to ImageWidth_um and SideRangeY to ImageHeight_um. Keep the same
             // mapping in AddImageIndex so both paths agree.
             ImageCursor cursor = new ImageCursor {
                 GUID            = ycvImage.Description.UUID,
@@ -122,8 +122,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 YPos_um         = ycvImage.Description.CenterPositionY,
                 ZPos_um         = ycvImage.Description.PositionZ,
                 LensMagnification = ycvImage.Description.Magnification,
-                ImageHeight_um    = ycvImage.Description.SideRangeX,
-                ImageWidth_um     = ycvImage.Description.SideRangeY,
+                ImageHeight_um    = ycvImage.Description.SideRangeY,
+                ImageWidth_um     = ycvImage.Description.SideRangeX,
                 Mip             = ycvImage.Description.Mip,
                 Sum             = ycvImage.Description.Sum,
                 XYResolution_um = ycvImage.Description.XYResolution_um,
@@ -153,8 +153,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 YPos_um = description.CenterPositionY,
                 ZPos_um = description.PositionZ,
                 LensMagnification = description.Magnification,
-                ImageHeight_um = description.SideRangeX,
-                ImageWidth_um = description.SideRangeY,
+                ImageHeight_um = description.SideRangeY,
+                ImageWidth_um = description.SideRangeX,
                 Mip = description.Mip,
                 Sum = description.Sum,
                 XYResolution_um = description.XYResolution_um,
