@@ -147,10 +147,10 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             int baseWidth = img.Width;
             int baseHeight = img.Height;
 
-            // Integer division happens before the double conversion, so 1000/300 gives a step of 3
-            // rather than 3.33, and the result covers only the top-left part of the image.
-            double intervalX = baseWidth / sizeX;
-            double intervalY = baseHeight / sizeY;
+            // Division is done in double, so 1000/300 gives a step of 3.33 rather than 3, and the
+            // result covers the whole image.
+            double intervalX = (double)baseWidth / sizeX;
+            double intervalY = (double)baseHeight / sizeY;
 
             var pos = 0;
 
@@ -160,7 +160,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 for (int i = 0; i < sizeX; i++)
                 {
                     // Sampling is nearest-pixel by fixed steps, without averaging.
-                    tmp.data[pos] = img.data[(int)(i * intervalX + j * intervalY * baseWidth)];
+                    tmp.data[pos] = img.data[(int)(i * intervalX) + (int)(j * intervalY) * baseWidth];
                     pos++;
                 }
 

@@ -88,19 +88,17 @@ public static class ImageUtility
         YCVImage resultImg = new YCVImage(sizeX, sizeY);
         int originalSizeX = img.Width;
         int originalSizeY = img.Height;
-        // Integer division happens before the double conversion, so steps truncate: 1000 px to 300
-        // gives a step of 3, not 3.33.
-        double convSampleSizeX = originalSizeX / sizeX;
-        double convSampleSizeY = originalSizeY / sizeY;
+        // Division is done in double, so 1000 px to 300 gives a step of 3.33, not 3.
+        double convSampleSizeX = (double)originalSizeX / sizeX;
+        double convSampleSizeY = (double)originalSizeY / sizeY;
 
         int resultCnt = 0;
         for (int y = 0; y < sizeY; y++)
 		{
             for (int x = 0; x < sizeX; x++)
             {
-                // Nearest-neighbour sampling with no averaging; the y term is not truncated to a
-                // whole row, so for non-integer products the sample can fall mid-row.
-                resultImg.data[resultCnt] = img.data[(int)(x * convSampleSizeX + y * convSampleSizeY * originalSizeX)];
+                // Nearest-neighbour sampling with no averaging; the y term is truncated to a whole row.
+                resultImg.data[resultCnt] = img.data[(int)(x * convSampleSizeX) + (int)(y * convSampleSizeY) * originalSizeX];
                 resultCnt++;
             }
         }
