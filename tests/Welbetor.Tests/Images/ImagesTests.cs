@@ -199,5 +199,16 @@ namespace Welbetor.Tests
                 thread.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void YCVImageStatisticsUseTheExactMeanAndFollowNewPixelData()
+        {
+            var image = new YCVImage { Width = 2, Height = 1, Data = new ushort[] { 1, 2 } };
+            Assert.Equal(0.5, image.StandardDeviation, 6);
+
+            image.Data = new ushort[] { 10, 10 };
+            Assert.Equal(10, image.Mean);
+            Assert.Equal(0, image.StandardDeviation, 6);
+        }
     }
 }

@@ -79,7 +79,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 }
                 return data;
             }
-            set { data = value; }
+            set { base.Data = value; }
         }
 
         public override int Width

@@ -57,7 +57,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         public virtual ushort[] Data
         {
             get { return data; }
-            set { data = value; }
+            set { data = value; mean = -1; rms = -1; }
         }
 
         /// <summary>
@@ -83,8 +83,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         {
             get
             {
-                // The cached mean is recomputed when Width or Height change, but not when only the
-                // pixel data changes.
+                // The cached mean is recomputed when Width or Height change or new pixel data is
+                // assigned.
                 if (mean < 0 || loadDarkWidth != this.Width || loadDarkHeight != this.Height)
                 {
                     var sums = new ConcurrentBag<double>();
@@ -102,9 +102,9 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                     });
 
                     mean = sums.Sum() / data.Length;
-                    // The mean is rounded to a whole number, which then also feeds the standard
-                    // deviation.
+                    // The mean is rounded to a whole number.
                     mean = Math.Round(mean, 0, MidpointRounding.AwayFromZero);
+                    rms = -1;
                     loadDarkHeight = this.Height;
                     loadDarkWidth = this.Width;
                 }
@@ -123,21 +123,21 @@ namespace Welbetor.LS.ICM.ImageLib.Images
 
             get
             {
-                // The value is cached with no size check, so it can go stale after data or size
-                // changes.
-                if (rms == (-1))
+                // The value is cached and recomputed when data or size changes.
+                if (rms == (-1) || loadDarkWidth != this.Width || loadDarkHeight != this.Height)
                 {
                     double sum = 0.0;
+                    double s = 0.0;
                     double m = this.Mean;
                     for (int i = 0; i < data.Length; i++)
                     {
                         double x = data[i];
+                        s += x;
                         sum += x * x;
                     }
 
-                    // This is the population form, sqrt(E[x²] - m²), with m the rounded mean; for
-                    // pixels 1 and 2 the mean rounds to 2, so 2.5 - 4 is negative and the result
-                    // is NaN.
+                    m = s / data.Length;
+                    // This is the population form, sqrt(E[x²] - m²), with m the exact mean.
                     this.rms = Math.Sqrt(sum / data.Length - m * m);
                 }
 

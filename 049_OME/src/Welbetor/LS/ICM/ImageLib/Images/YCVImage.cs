@@ -30,7 +30,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
 
         public virtual ushort[] Data {
             get { return data; }
-            set { data = value; }
+            set { data = value; mean = -1.0; rms = -1.0; }
         }
 
         public virtual int Width { get; set; }
@@ -169,6 +169,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
                     }));
                     mean = sums.Sum() / data.Length;
                     mean = Math.Round(mean, 0, MidpointRounding.AwayFromZero);// ピクセルに演算子であるので整数丸め込みする
+                    rms = -1.0;
                     loadDarkHeight = Height;
                     loadDarkWidth = Width;
                 }
@@ -181,17 +182,19 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
         /// </summary>
         public virtual double StandardDeviation {
             get {
-                if (rms < 0.0) {
+                if (rms < 0.0 || loadDarkWidth != Width || loadDarkHeight != Height) {
+                    var sum = 0.0;
                     var sumOfSquares = 0.0;
                     var average = Mean;  //　局所化する
                     foreach (var item in data) {
                         var val = (double)item;
+                        sum += val;
                         sumOfSquares += val * val;
                     }
 
-                    // Uses E[x²] − mean², where the mean has already been rounded, so the result
-                    // is approximate. Float error can push the argument slightly below zero and
-                    // give NaN on flat images.
+                    average = sum / data.Length;
+                    // Uses E[x²] − mean² with the exact, unrounded mean. Float error can push the
+                    // argument slightly below zero and give NaN on flat images.
                     rms = Math.Sqrt(sumOfSquares / data.Length - average * average);
                 }
                 return rms;

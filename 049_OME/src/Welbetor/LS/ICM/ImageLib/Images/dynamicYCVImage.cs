@@ -71,7 +71,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             }
             set
             {
-                this.data = value;
+                base.Data = value;
             }
         }
         public override int Width
