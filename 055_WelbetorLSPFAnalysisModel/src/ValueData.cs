@@ -134,9 +134,9 @@ namespace Welbetor.LS.PFAnalysis.Model
                 // form.
                 tElement.Value = this.value.ToString().ToLower();
             }
-            else 
+            else if (this.value != null)
             {
-                // Unlike the overload above, a null value throws here.
+                // As in the overload above, a null value writes an empty element.
                 tElement.Value = this.value.ToString();
             }
             return tElement;

@@ -124,9 +124,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
                 // gives "True" or "False".
                 result.Value = value.ToString().ToLower();
             }
-            else
+            else if (this.value != null)
             {
-                // Unlike the overload above, there is no null check here, so a null value throws.
+                // As in the overload above, a null value leaves the element empty.
                 result.Value = value.ToString();
             }
 
