@@ -191,9 +191,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
     /// </summary>
     public void ToViewSetting(ref AnalysisViewSetting setting)
     {
-      // Clears the caller's current list before replacing it; if that list is shared with another
-      // object, that object also sees it emptied.
-      setting.RegionViewSettingList.Clear();
+      // Clears the caller's current list before replacing it, unless it is already this protocol's
+      // list; if that list is shared with another object, that object also sees it emptied.
+      if (!ReferenceEquals(setting.RegionViewSettingList, this.viewSetting.RegionViewSettingList))
+        setting.RegionViewSettingList.Clear();
       // 浅いコピー
       setting.RegionViewSettingList = this.viewSetting.RegionViewSettingList;
       setting.CommonSetting = this.viewSetting.CommonSetting;
