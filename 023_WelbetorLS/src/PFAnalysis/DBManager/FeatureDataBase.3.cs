@@ -190,18 +190,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 			var tempList1 = new List<IColumnValue>();
 			// Reagents are selected for all wells of the measurement through a subquery on
 			// WellInfo.
-			tempList1.Add(new SelectColumnValue(ReagentInfo.CWellID.Name,
-				new RelationCondition
-				{
-					TableName = "WellInfo",
-					RelationColumn = WellInfo.CID.Name,
-					Conditions = new List<IColumnValue>
-					{
-						WellInfo.CMeasurementID.ToColumnValue(measurementID)
-					},
-					Connection = ColumnConnectionEnum.AND
-				},
-				ReagentInfo.CWellID.DataType, SelectColumnValue.ConditionEnum.IN));
+			tempList1.Add(MeasurementWellsCondition(measurementID));
 			var whereStr = CreateSelectWhere(tempList1, ColumnConnectionEnum.AND);
 
 			var columnList = ReagentInfo.GetColumnsInfo();
@@ -210,10 +199,12 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 			return GetReagentInfo(selectColumn, whereStr);
 		}
 
-		public List<ReagentInfo> GetReagentInfoByWellSeries(int measurementID, int wellSeries)
+		/// <summary>
+		/// Limits reagent rows to the wells of the measurement, through a subquery on WellInfo.
+		/// </summary>
+		private static SelectColumnValue MeasurementWellsCondition(int measurementID)
 		{
-			var conditions = new List<IColumnValue> { ReagentInfo.CWellSeries.ToColumnValue(wellSeries) };
-			conditions.Add(new SelectColumnValue(ReagentInfo.CWellID.Name,
+			return new SelectColumnValue(ReagentInfo.CWellID.Name,
 				new RelationCondition
 				{
 					TableName = "WellInfo",
@@ -224,7 +215,13 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 					},
 					Connection = ColumnConnectionEnum.AND
 				},
-				ReagentInfo.CWellID.DataType, SelectColumnValue.ConditionEnum.IN));
+				ReagentInfo.CWellID.DataType, SelectColumnValue.ConditionEnum.IN);
+		}
+
+		public List<ReagentInfo> GetReagentInfoByWellSeries(int measurementID, int wellSeries)
+		{
+			var conditions = new List<IColumnValue> { ReagentInfo.CWellSeries.ToColumnValue(wellSeries) };
+			conditions.Add(MeasurementWellsCondition(measurementID));
 
 			var columnList = ReagentInfo.GetColumnsInfo();
 			var selectColumn = new List<string>();
@@ -236,18 +233,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 		public List<ReagentInfo> GetReagentInfoByWellGroupID(int measurementID, int wellGroupID)
 		{
 			var conditions = new List<IColumnValue> { ReagentInfo.CWellGroupID.ToColumnValue(wellGroupID) };
-			conditions.Add(new SelectColumnValue(ReagentInfo.CWellID.Name,
-				new RelationCondition
-				{
-					TableName = "WellInfo",
-					RelationColumn = WellInfo.CID.Name,
-					Conditions = new List<IColumnValue>
-					{
-						WellInfo.CMeasurementID.ToColumnValue(measurementID)
-					},
-					Connection = ColumnConnectionEnum.AND
-				},
-				ReagentInfo.CWellID.DataType, SelectColumnValue.ConditionEnum.IN));
+			conditions.Add(MeasurementWellsCondition(measurementID));
 
 			var columnList = ReagentInfo.GetColumnsInfo();
 			var selectColumn = new List<string>();
