@@ -246,7 +246,7 @@ public struct ObjectGateData : IEquatable<ObjectGateData> {
     /// <param name="value">変換するオブジェクト</param>
     /// <param name="type">ColumnInfo の型</param>
     /// <returns>変換結果</returns>
-    private static object ConvertValue(object value, Type type) {
+    internal static object ConvertValue(object value, Type type) {
         if (value is DBNull || value == null) { return null; }
         if (value.GetType() == type) { return value; }
         if (type == typeof(DateTimeOffset)) { return DateTimeOffset.Parse((String)value); }

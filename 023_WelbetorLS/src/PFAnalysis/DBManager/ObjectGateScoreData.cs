@@ -381,7 +381,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                     var data = rowFirst[column.Name];
                     if (data is DBNull || data == null)
                     {
-                        convertDic.Add(column, value => ConvertValue(value, column.Type));
+                        convertDic.Add(column, value => ObjectGateData.ConvertValue(value, column.Type));
                     }
                     else if (data.GetType() == column.Type)
                     {
@@ -623,7 +623,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 var data = valuesFirst[indexKvp.Key];
                 if (data is DBNull || data == null)
                 {
-                    convertDic.Add(column, value => ConvertValue(value, column.Type));
+                    convertDic.Add(column, value => ObjectGateData.ConvertValue(value, column.Type));
                 }
                 else if (data.GetType() == column.Type)
                 {
@@ -744,33 +744,6 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             sb.Append($"{ type.FullName }");
 
             return sb.ToString();
-        }
-
-        /// <summary>
-        /// 値ごとの変換
-        /// </summary>
-        /// <param name="value">値</param>
-        /// <param name="type">型</param>
-        /// <returns>変換後の値</returns>
-        private static object ConvertValue(object value, Type type)
-        {
-            if (value is DBNull || value == null)
-            {
-                return null;
-            }
-            if (value.GetType() == type)
-            {
-                return value;
-            }
-            if (type == typeof(DateTimeOffset))
-            {
-                return DateTimeOffset.Parse((string)value);
-            }
-            if (type.IsEnum)
-            {
-                return Enum.Parse(type, (string)value);
-            }
-            return Convert.ChangeType(value, type);
         }
     }
 }
