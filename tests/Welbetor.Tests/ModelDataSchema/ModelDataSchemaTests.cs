@@ -138,5 +138,16 @@ namespace Welbetor.Tests
             Assert.Null(list.GetSameWaveLengthLaserSource("561nm/50mW"));
             Assert.Null(list.GetSameWaveLengthLaserSource("Lamp"));
         }
+
+        [Fact]
+        public void Area_MadeAfterLoadingOneWithAHigherId_TakesAnotherId()
+        {
+            // A file saved in an earlier session holds an ID among the next ones this session gives.
+            var element = new Area().GetElement();
+            element.SetAttributeValue(ICMSchemaUtil.NS + "UniqueID", (int)element.Attribute(ICMSchemaUtil.NS + "UniqueID") + 3);
+            var loaded = Area.GetInstance(element);
+
+            Assert.DoesNotContain(loaded, new[] { new Area(), new Area(), new Area() });
+        }
     }
 }

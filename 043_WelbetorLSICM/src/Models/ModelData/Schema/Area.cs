@@ -104,8 +104,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public Area()
         {
             // Each new Area takes the next process-wide ID, starting at 1; the counter is not
-            // thread-safe and is not reseeded from loaded files, so IDs read from XML can repeat
-            // IDs made later.
+            // thread-safe and is raised past IDs read from XML so later IDs do not repeat them.
             totalInstanceNewCount++;
             this.UniqueID = totalInstanceNewCount;
         }
@@ -250,6 +249,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         private void SetValuesFromXElement(XElement element, XNamespace ns)
         {
             this.UniqueID = (int)element.Attribute(ns + "UniqueID");
+            if (this.UniqueID > totalInstanceNewCount)
+            {
+                totalInstanceNewCount = this.UniqueID;
+            }
             {
                 XAttribute xAttr = element.Attribute(ns + "Label");
                 if (xAttr != null)
