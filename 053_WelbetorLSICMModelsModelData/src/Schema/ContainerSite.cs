@@ -92,7 +92,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <returns></returns>
         public object Clone()
         {
-            return (ContainerSite)MemberwiseClone();
+            var clone = (ContainerSite)MemberwiseClone();
+            clone.origine = (origine == null) ? null : (Coord)origine.Clone();
+            return clone;
         }
 }
 }

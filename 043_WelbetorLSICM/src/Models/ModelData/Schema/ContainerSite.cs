@@ -98,9 +98,14 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <returns></returns>
         public object Clone()
         {
-            // The copy is shallow, so the clone shares the same Coord instance as Origine.
-            // Changing the coordinate's fields through either object affects both.
-            return this.MemberwiseClone();
+            // The clone gets its own Coord instance for Origine.
+            // Changing the coordinate's fields through one object does not affect the other.
+            ContainerSite clone = (ContainerSite)this.MemberwiseClone();
+            if (this.origine != null)
+            {
+                clone.origine = (Coord)this.origine.Clone();
+            }
+            return clone;
         }
 
     }
