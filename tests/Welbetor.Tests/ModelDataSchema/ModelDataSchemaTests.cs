@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
@@ -148,6 +149,17 @@ namespace Welbetor.Tests
             var loaded = Area.GetInstance(element);
 
             Assert.DoesNotContain(loaded, new[] { new Area(), new Area(), new Area() });
+        }
+
+        [Fact]
+        public void FeatureSetting_KeepsTheFormulaOfAnExpressionFeature()
+        {
+            var setting = new FeatureSetting { TargetNode = "Link1", TargetNodeType = NodeType.Link };
+            setting.ExpressionFeatureList.Add(new ExpressionFeatureInfo { Caption = "Ratio", DataType = "Double", Expression = "Value1 / Value2", FeatureInfoList = new List<FeatureInfo>() });
+
+            var loaded = FeatureSetting.GetInstance(setting.GetElement());
+
+            Assert.Equal("Value1 / Value2", loaded.ExpressionFeatureList.Single().Expression);
         }
     }
 }

@@ -134,6 +134,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             XAttribute attElm_dp = element.Attribute(ns + "DecimalPlace");
             if (attElm_dp != null)
                 this.DecimalPlace = (int)attElm_dp;
+            this.Expression = (string)element.Attribute(ns + "Expression");
 
             var tmpFeatureInfoList = new List<FeatureInfo>();
             foreach (var eaF in element.Elements())
