@@ -59,10 +59,20 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 		//ファイルに保存
 		public void Save(string path)
 		{
+			// An instance built with the constructor and never loaded gets its FileInformation on
+			// the first save, as MeasurementDescription does.
+			if (this.FileInformation == null)
+			{
+				this.FileInformation = new FileInformation()
+				{
+					Version = Struct_Version,
+					Name = Element_Name,
+					CreateTime = DateTimeOffset.Now,
+					CreateUser = Environment.UserName
+				};
+			}
 			//変更日時を毎回更新しないと、チェックを入れた時に保存してくれない。
 			this.FileInformation.LastUpdateTime = DateTimeOffset.Now;
-			// Save uses FileInformation as it is, so it must already be set. Unlike
-			// MeasurementDescription, no FileInformation is created here.
 			this.FileInformation.LastUpdateUser = Environment.UserName;
 
 			ICMSchemaUtil.Save(path, this.GetElement(), null);

@@ -114,10 +114,19 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public void Save(string path)
         {
             //ファイル情報の更新
+            if (this.FileInformation == null)
+            {
+                this.FileInformation = new FileInformation()
+                {
+                    Version = Struct_Version,
+                    Name = Element_Name,
+                    CreateTime = DateTimeOffset.Now,
+                    CreateUser = Environment.UserName
+                };
+            }
             this.FileInformation.LastUpdateTime = DateTimeOffset.Now;
-            // FileInformation must be non-null before saving; unlike MeasurementDescription.Save,
-            // nothing here creates it, so an instance built with the constructor and never loaded
-            // throws here.
+            // An instance built with the constructor and never loaded gets a new FileInformation
+            // above before it is stamped.
             this.FileInformation.LastUpdateUser = Environment.UserName;
 
             // The last-update fields are stamped before serialising so the written file carries
