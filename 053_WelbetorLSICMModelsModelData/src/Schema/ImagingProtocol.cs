@@ -319,8 +319,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <summary>
         /// MemberwiseClone first copies every field, then the settings below are replaced with deep
-        /// copies. AcquisitionSetting, ImageFileInfo and ImagingOption are not re-cloned here, so
-        /// the clone and the original hold the same references to them.
+        /// copies. AcquisitionSetting and ImagingOption are not re-cloned here, so the clone and
+        /// the original hold the same references to them.
         /// </summary>
         public object Clone()
         {
@@ -333,6 +333,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             clone.FocusSetting = (this.FocusSetting == null) ? null : this.FocusSetting.Clone() as FocusSetting;
             clone.TimelapsSetting = (this.TimelapsSetting == null) ? null : this.TimelapsSetting.Clone() as R104.TimelapsSetting;
             clone.FlatFieldCorrectSetting = (this.FlatFieldCorrectSetting == null) ? null : this.FlatFieldCorrectSetting.Clone() as FlatFieldCorrectSetting;
+            clone.ImageFileInfo = (this.ImageFileInfo == null) ? null : this.ImageFileInfo.Clone() as SaveImageFileInfo;
 
             if (this.ObjectiveList != null)
             {

@@ -161,5 +161,16 @@ namespace Welbetor.Tests
 
             Assert.Equal("Value1 / Value2", loaded.ExpressionFeatureList.Single().Expression);
         }
+
+        [Fact]
+        public void ImagingProtocol_CloneHasItsOwnImageOutputSetting()
+        {
+            var protocol = new ImagingProtocol { ChannelList = new ChannelList() };
+
+            var copy = (ImagingProtocol)protocol.Clone();
+            copy.ImageFileInfo.ExistsMIP = false;
+
+            Assert.True(protocol.ImageFileInfo.ExistsMIP);
+        }
     }
 }

@@ -318,9 +318,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public object Clone()
         {
             // MemberwiseClone copies value fields and leaves reference fields shared. Each
-            // reference below is replaced with a clone. ImageFileInfo, StructVersion and
-            // PriorityMode are not replaced, so the clone shares the same ImageFileInfo instance.
+            // reference below is replaced with a clone. StructVersion and PriorityMode are not
+            // replaced.
             ImagingProtocol result = (this.MemberwiseClone()) as ImagingProtocol;
+
+            result.ImageFileInfo = this.ImageFileInfo == null ? null : this.ImageFileInfo.Clone() as SaveImageFileInfo;
 
             result.ChannelList = this.ChannelList == null ? null : this.ChannelList.Clone() as ChannelList;
 
