@@ -93,7 +93,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             element.SetAttributeValue(ns + "Name", Name);
             // The file name is stored as element text rather than as an attribute; it is read back
             // from Value.
-            element.Value = FileName;
+            element.Value = FileName ?? string.Empty;
             return element;
         }
         /// <summary>

@@ -64,7 +64,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             element.SetAttributeValue(ns + "Name", Name);
             // The file name is the element text, not an attribute, so a null FileName writes an
             // empty element and reads back as an empty string rather than null.
-            element.Value = FileName;
+            element.Value = FileName ?? String.Empty;
             return element;
         }
         private void SetValuesFromXElement(XElement element, XNamespace ns)
