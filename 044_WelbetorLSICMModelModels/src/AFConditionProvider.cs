@@ -93,7 +93,7 @@ namespace Welbetor.LS.ICM.Model.Models {
         {
             // The bitwise | evaluates IsBottomDetect even when the name check is already true, so
             // both run on every call; the lens name is compared ignoring case here.
-            var isFirstPeekDetectableLens = (AFParamList.FirstPeekDetectableLensList != null && AFParamList.FirstPeekDetectableLensList.Any(name => string.Compare(name, lens.ProductInformation.Name, true) == 0)
+            var isFirstPeekDetectableLens = ((AFParamList.FirstPeekDetectableLensList != null && AFParamList.FirstPeekDetectableLensList.Any(name => string.Compare(name, lens.ProductInformation.Name, true) == 0))
                                              | IsBottomDetect(container, lens)
             );
 
