@@ -302,9 +302,9 @@ namespace Welbetor.LS.ICM.Model.Models.Analysis
 
             int[,] chunkHist = new int[Environment.ProcessorCount, 256];
 
-            // Divides by one less than the processor count so the ranges number about the
-            // processor count, keeping each chunk index within the histogram rows.
-            int size = img.Length / (Environment.ProcessorCount - 1);
+            // Rounds the range size up so the ranges number at most the processor count,
+            // keeping each chunk index within the histogram rows.
+            int size = (img.Length - 1) / Environment.ProcessorCount + 1;
             // Fixed-size ranges let each chunk derive its own histogram row from its start index,
             // so no two chunks share a row and no locking is needed.
             Parallel.ForEach(Partitioner.Create(0, img.Length, size), (range) =>
