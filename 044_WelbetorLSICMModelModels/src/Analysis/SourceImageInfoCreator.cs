@@ -109,10 +109,14 @@ namespace Welbetor.LS.ICM.Model.Models.Analysis
             {
                 sourceImageOffset = (double)resulttionAssays.BaseIntensityOffset;
             }
+            else if (string.IsNullOrEmpty(darkPath))
+            {
+                // If the file was missing, darkPath is empty at this point, so the camera-derived
+                // offset is used instead.
+                sourceImageOffset = GetBaseIntensityImageOffset(ch);
+            }
             else
             {
-                // If the file was missing, darkPath is empty at this point, so the load has no
-                // real file to read.
                 var darkYCVImage = ImageLib.Images.YCVImageLoader.LoadFromStandardTiffFile(new FileInfo(darkPath));
                 sourceImageOffset = darkYCVImage.Mean;
             }
