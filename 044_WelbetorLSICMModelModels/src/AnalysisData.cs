@@ -221,6 +221,7 @@ namespace Welbetor.LS.ICM.Model.Models
         public static Analyses GetAnalyses(DirectoryInfo dir)
         {
             Analyses analyses = new Analyses();
+            analyses.Directory = dir.FullName;
             if (!dir.Exists)
             {
                 return analyses;
