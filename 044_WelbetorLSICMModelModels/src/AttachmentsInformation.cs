@@ -781,8 +781,6 @@ namespace Welbetor.LS.ICM.Model.Models
                         {
                             cS.Origine.X -= 0.4m;
                             cS.Origine.Y -= 0.3m;
-                            cS.Origine.X += -0.4m;
-                            cS.Origine.Y += -0.3m;
                         }
                     }
                 }
