@@ -250,9 +250,13 @@ namespace Welbetor.LS.ICM.Model.Models
             // successful one means it is absent.
             Mutex cpfMutex = new Mutex(false, checkID);
             bool existCpf = true;
-            // The ownership taken by a successful WaitOne is never released before Dispose.
-            // Releasing it by closing the handle can leave the mutex abandoned for other waiters.
-            if (cpfMutex.WaitOne(0, false)) existCpf = false;
+            // The ownership taken by a successful WaitOne is released before Dispose, so the
+            // mutex is not left owned or abandoned for other waiters.
+            if (cpfMutex.WaitOne(0, false))
+            {
+                existCpf = false;
+                cpfMutex.ReleaseMutex();
+            }
             cpfMutex.Dispose();
             return existCpf;
         }
@@ -359,13 +363,10 @@ namespace Welbetor.LS.ICM.Model.Models
 
             cellpathfinderProcess.Start();
 
-            if (isSynchronizationWaiting)
-            {
-                // Output is read only in waiting mode. In the other mode stdout stays redirected
-                // but is never read, so a process that writes a lot can block once the pipe buffer
-                // fills.
-                cellpathfinderProcess.BeginOutputReadLine();
-            }
+            // Output is read in both modes. Only waiting mode has a handler that relays it as
+            // progress. In the other mode the lines are read and dropped, so the pipe buffer
+            // does not fill and block the process.
+            cellpathfinderProcess.BeginOutputReadLine();
 
             return cellpathfinderProcess;
         }
