@@ -12,8 +12,8 @@ namespace Welbetor.LS.ICM.Model.Models
     public class CollectionAttachmentProvider : IDisposable
     {
         /// <summary>
-        /// Handlers are excluded from binary serialization. The empty delegate lets the events be
-        /// raised without a null check until Dispose sets them to null.
+        /// Handlers are excluded from binary serialization, so after deserialization or Dispose the
+        /// events may be null and are raised with a null check.
         /// </summary>
         [field: NonSerialized()]
         public event EventHandler AttachmentsAttached = delegate { };
@@ -37,7 +37,7 @@ namespace Welbetor.LS.ICM.Model.Models
             set
             {
                 this._selectedAttachment = value;
-                SelectedAttachmentChanged(this, EventArgs.Empty);
+                SelectedAttachmentChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -109,7 +109,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // Listeners run after all attachments are stored but before the selection is
             // corrected, so during this event SelectedAttachment may still refer to an attachment
             // that was just removed.
-            this.AttachmentsAttached(this, EventArgs.Empty);
+            this.AttachmentsAttached?.Invoke(this, EventArgs.Empty);
 
             // The selection is kept if it is still usable. Otherwise it falls back to the base
             // attachment, then the optional one, then null, and that fallback raises
@@ -121,9 +121,8 @@ namespace Welbetor.LS.ICM.Model.Models
 
         public override string ToString()
         {
-            // This throws when Attachment is null. The optional part contributes nothing when it
-            // is absent.
-            return "Base:" + this.Attachment.ToString() + " Additional:" + (this.AdditionalAttachment is null ? "" : this.AdditionalAttachment.ToString()) + " Optional:" + this.OptionalAttachment?.ToString();
+            // The base and optional parts contribute nothing when they are absent.
+            return "Base:" + this.Attachment?.ToString() + " Additional:" + (this.AdditionalAttachment is null ? "" : this.AdditionalAttachment.ToString()) + " Optional:" + this.OptionalAttachment?.ToString();
         }
 
         public void Dispose()
