@@ -48,7 +48,7 @@ namespace Welbetor.LS.ICM.Model.Models {
         /// clone.
         /// </summary>
         public object Clone() {
-            return (CoverGlassChamber)MemberwiseClone();
+            return (CoverGlassChamber_R104)MemberwiseClone();
         }
         #endregion
 
