@@ -102,9 +102,10 @@ namespace Welbetor.LS.ICM.Model.Models.ECParam
 			{
 				if (doc == null)
 				{
-					// The first file becomes the base document and is then added again below, so
-					// its elements appear twice.
+					// The first file becomes the base document; the remaining files are added to it
+					// below.
 					doc = LoadXDoc(filePath);
+					continue;
 				}
 				// Throws if a file disappears between enumeration and loading, since LoadXDoc then
 				// returns null.
