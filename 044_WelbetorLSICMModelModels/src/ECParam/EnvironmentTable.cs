@@ -614,7 +614,7 @@ namespace Welbetor.LS.ICM.Model.Models.ECParam
             var attr = element.Attribute(ns + XMLUtil.GetName(() => ret.VaryTemperature_degree));
             if (attr != null)
             {
-                ret.VaryTemperature_degree = decimal.Parse(attr.Value);
+                ret.VaryTemperature_degree = decimal.Parse(attr.Value, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             var imm_attr = element.Attribute(ns + XMLUtil.GetName(() => ret.LensImmersion));
