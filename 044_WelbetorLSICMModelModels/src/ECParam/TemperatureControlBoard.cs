@@ -125,7 +125,7 @@ namespace Welbetor.LS.ICM.Model.Models.ECParam {
                 TemperatureSensor w = new TemperatureSensor() {
                     Ch = d,
                     AlarmTemperature_degree = 50,
-                    LowAlarmTemperature_degree = 99,
+                    LowAlarmTemperature_degree = -99,
                 };
                 temperatureSensors.Add(w);
             }
