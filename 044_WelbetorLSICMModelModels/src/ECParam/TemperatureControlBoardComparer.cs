@@ -5,8 +5,8 @@ using Welbetor.LS.ICM.Util;
 namespace Welbetor.LS.ICM.Model.Models.ECParam {
     public class TemperatureControlBoardComparer : IEqualityComparer<TemperatureControlBoard> {
         /// <summary>
-        /// Except ignores duplicates and checks only that x has nothing missing from y, so extra
-        /// items in y still compare equal.
+        /// Except ignores duplicates and is applied in both directions, so extra
+        /// items on either side compare unequal.
         /// </summary>
         public bool Equals(TemperatureControlBoard x, TemperatureControlBoard y) {
             //DA制御時間間隔間隔値の同値比較
@@ -19,19 +19,22 @@ namespace Welbetor.LS.ICM.Model.Models.ECParam {
             }
 
             //PIDControllerコレクションの中身の同値比較
-            int cntDiffPIDController = x.PIDControllers.Except(y.PIDControllers, new ComparerOfPIDController()).ToList().Count;
+            int cntDiffPIDController = x.PIDControllers.Except(y.PIDControllers, new ComparerOfPIDController()).ToList().Count
+                + y.PIDControllers.Except(x.PIDControllers, new ComparerOfPIDController()).ToList().Count;
             if (cntDiffPIDController > 0) {
                 return false;
             }
 
             //TemperatureSensorコレクションの中身の同値比較
-            int cntDiffTemperatureSensor = x.TemperatureSensors.Except(y.TemperatureSensors, new TemperatureSensorComparer()).ToList().Count;
+            int cntDiffTemperatureSensor = x.TemperatureSensors.Except(y.TemperatureSensors, new TemperatureSensorComparer()).ToList().Count
+                + y.TemperatureSensors.Except(x.TemperatureSensors, new TemperatureSensorComparer()).ToList().Count;
             if (cntDiffTemperatureSensor > 0) {
                 return false;
             }
 
             //LensHeaterSwitchのコレクションの中身の同値比較
-            int cntDiffLensHeaterSwitch = x.LensHeaterSwitches.Except(y.LensHeaterSwitches, new LensHeaterSwitchComparer()).ToList().Count;
+            int cntDiffLensHeaterSwitch = x.LensHeaterSwitches.Except(y.LensHeaterSwitches, new LensHeaterSwitchComparer()).ToList().Count
+                + y.LensHeaterSwitches.Except(x.LensHeaterSwitches, new LensHeaterSwitchComparer()).ToList().Count;
             if (cntDiffLensHeaterSwitch > 0) {
                 return false;
             }
