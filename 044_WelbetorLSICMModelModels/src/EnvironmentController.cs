@@ -275,8 +275,8 @@ namespace Welbetor.LS.ICM.Model.Models
             .ForEach(sensor =>
             {
                 float currentTemperature = 0;
-                // This placeholder is nonzero, so on CQV it counts as a fault when status checks
-                // are disabled. On other equipment it matches none of the three listed states.
+                // This placeholder is nonzero, so the shutdown check below is skipped when status
+                // checks are disabled. On other equipment it matches none of the three listed states.
                 var status = (EThermoSensorStatus)9999;
 
                 if (IsStatusCheckEnabled)
@@ -303,7 +303,7 @@ namespace Welbetor.LS.ICM.Model.Models
 
                 // This throws on the first faulty sensor. Sensors after it in the list keep their
                 // previous readings.
-                if (IsTemperatureControlShutDownOccerd(sensor.ThermoSensorStatus))
+                if (IsStatusCheckEnabled && IsTemperatureControlShutDownOccerd(sensor.ThermoSensorStatus))
                 {
                     string sensorNumber;
 
