@@ -18,9 +18,8 @@ namespace Welbetor.LS.ICM.Model.Models
                 if (this.workingDirectory == null)
                 {
                     var wkd = Path.Combine(FolderUtil.GetUserSettingFolder(), "EnvironmentController");
-                    // Sets the property through the singleton, so this fills the field only when
-                    // this object is that instance.
-                    Instace.WorkingDirectory = new DirectoryInfo(wkd);
+                    // Fills this object's own field.
+                    this.WorkingDirectory = new DirectoryInfo(wkd);
 
                     var exeTableFolder = Path.Combine(FolderUtil.GetAppStartupFolder(), "EnvironmentController");
                     // Runs once, when the field is first filled, so user copies are refreshed
@@ -174,7 +173,7 @@ namespace Welbetor.LS.ICM.Model.Models
 
         /// <summary>
         /// Among matches for the attachment, picks the released entry with the highest table type;
-        /// if none is released, uses the unknown-attachment lookup.
+        /// if none is released or several share the highest table type, uses the unknown-attachment lookup.
         /// </summary>
         private EnvironmentControlParameterSearchedResult SelectRecentReleasedTable(EnvironmentControllerGetterArgments arg, List<EnvironmentControlParameterSearchedResult> results)
         {
@@ -186,13 +185,13 @@ namespace Welbetor.LS.ICM.Model.Models
 
             //検索結果：　リリースされている最大のテーブルタイプ
             var result = released.Where(r => r.Parameter.EnvironmentControlTableType == tblTypes.Max());
-            if (result == null || !result.Any())
+            if (result == null || result.Count() != 1)
             {
                 return this.GetUnknownAttachmentParameter(arg);
             }
             else
             {
-                // Single throws if two released entries share the highest table type.
+                // Exactly one released entry has the highest table type here.
                 var ret = result.ToList().Single();
                 ret.Message = "Recent temperature-table type '" + ret.Parameter.EnvironmentControlTableType.ToString() + "' has been selected.";
                 return ret;

@@ -89,6 +89,31 @@ namespace Welbetor.Tests
             Assert.NotNull(result.Controller.Parameter);
         }
 
+        /// <summary>
+        /// Two released tables of the dish holder share their table type, and the protocol asks for
+        /// another one: the provider falls back to a default with a warning.
+        /// </summary>
+        [Fact]
+        public void TwoReleasedTablesOfOneTypeAndNoneOfTheProtocols_GiveAWarning()
+        {
+            var prevApp = AppModel.CurrentInstance;
+            new AppModel { EquipmentProvider = new EquipmentProvider { Config = Saved(EquipmentConfiguration.GenDefaultCQV()) } };
+            this.Cleanup.Add(() => AppModel.CurrentInstance = prevApp);
+            var info = new EnvironmentProtocol().EnvironmentControlInfo;
+            var param = EnvironmentControlParameter.GenDefault();
+            param.AttachmentType = (int)EAttachmentType.Dish1;
+            SaveAnalogHeaterTable(param);
+            EnvironmentControlParameterIO.Save(param, Path.Combine(EnvironmentControllerProvidor.Instace.WorkingDirectory.FullName, "Table" + param.AttachmentType + "_2.xml"));
+
+            var result = EnvironmentControllerProvidor.Instace.GetController(new EnvironmentControllerGetterArgments
+            {
+                CoverType = info.CoverType, AttachmentType = param.AttachmentType, EnvironmentControlTableType = info.EnvironmentControlTableType,
+            });
+
+            Assert.True(result.HasWarning, result.Message);
+            Assert.NotNull(result.Controller.Parameter);
+        }
+
         [Fact]
         public void ASensorInAlarmStopsTheSampleTemperatureReading()
         {
