@@ -341,12 +341,11 @@ namespace Welbetor.LS.ICM.Model.Models
             var afparam = from a in Config.ObjectiveLenses.SelectMany(lens => { return this.AFParamList; }, (lens, pram) => new { lens, pram })
                           where a.lens.ProductInformation.Name == a.pram.ProductName
                           select new { a.lens, a.pram };
+            afParameterOfLensDic.Clear();
             foreach (var obj in afparam)
             {
                 // Dictionary.Add throws ArgumentException on a duplicate key. This happens if two
-                // lenses share a product name, if two AF entries match the same lens, or if this
-                // method runs a second time on the same instance, since the dictionary is never
-                // cleared.
+                // lenses share a product name, or if two AF entries match the same lens.
                 afParameterOfLensDic.Add(obj.lens.ProductInformation.Name, obj.pram);
             }
 
@@ -876,7 +875,7 @@ namespace Welbetor.LS.ICM.Model.Models
         /// <returns>AF後、上端の移動可能位置[mm]</returns>
         public Position GetZMotorTopLimitOnAF(AttachmentProvider attachmentProvider, SampleContainer container)
         {
-            if (this.Config == null)
+            if (this.Config == null || this.ZPositions == null)
             {
                 return Position.Zero;
             }
@@ -884,8 +883,7 @@ namespace Welbetor.LS.ICM.Model.Models
             var limit = GetZMotorLimit(attachmentProvider, container);
             // BaseAfPrecisionTolerance is treated as micrometres. It is doubled and divided by
             // 1000 to get millimetres. For example, a 12 mm limit with a tolerance of 50 gives 12
-            // − 100/1000 = 11.9 mm. Throws NullReferenceException if ZPositions was never set,
-            // because only Config is checked above.
+            // − 100/1000 = 11.9 mm. Position.Zero is returned above if ZPositions was never set.
             decimal topLimit = limit - ((this.ZPositions.BaseAfPrecisionTolerance * 2) / 1000);
             return new Position(topLimit);
         }
