@@ -386,9 +386,9 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 return;
             }
-            // The measurement is expected to be in the list; if it is not, measurement is null and
-            // the next line throws.
-            var measurement = MeasurementResults.Where(item => item.RecordingItems.FolderName == mes.RecordingItems.FolderName).SingleOrDefault();
+            // The measurement is expected to be in the list; if it is not, the given measurement
+            // is used.
+            var measurement = MeasurementResults.Where(item => item.RecordingItems.FolderName == mes.RecordingItems.FolderName).SingleOrDefault() ?? mes;
             if (mes.RecordingItems.ReportFolder == measurement.MeasurementReportFolder)
             {
                 measurement.OnUpdateReportFolder();
