@@ -708,11 +708,11 @@ namespace Welbetor.LS.ICM.Model.Models
 
         private YCVImage LoadFromTiffFileScaled(FileInfo fInfo, Channel ch)
         {
-            // In the one-scale overload the retry calls that overload again, so a file that keeps
-            // failing keeps recursing with no limit.
+            // In the one-scale overload the retry loads the file once more, and a file that still
+            // fails then raises an error.
             Func<FileInfo, Channel, double, YCVImage> autofocus = (fileInfo, channel, scale) =>
             {
-                return LoadFromTiffFileScaled(fileInfo, channel);
+                return LoadFromTiffFileScaled(fileInfo, channel, scale, ThrowReloadFailed);
             };
             int binningNumber = ch.CameraSetting.Binning;
             return LoadFromTiffFileScaled(fInfo, ch, 1d / binningNumber, autofocus);
@@ -720,7 +720,12 @@ namespace Welbetor.LS.ICM.Model.Models
 
         private YCVImage LoadFromTiffFileScaled(FileInfo fInfo, Channel ch, double scale)
         {
-            return LoadFromTiffFileScaled(fInfo, ch, scale, LoadFromTiffFileScaled);
+            return LoadFromTiffFileScaled(fInfo, ch, scale, (f, c, s) => LoadFromTiffFileScaled(f, c, s, ThrowReloadFailed));
+        }
+
+        private static YCVImage ThrowReloadFailed(FileInfo fInfo, Channel ch, double scale)
+        {
+            throw new FileFormatException(fInfo.FullName);
         }
 
         private YCVImage LoadFromTiffFileScaled(FileInfo fInfo, Channel ch, double scale, Func<FileInfo, Channel, double, YCVImage> reloadFuncAtError)
