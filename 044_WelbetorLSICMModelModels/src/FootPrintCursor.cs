@@ -171,8 +171,8 @@ namespace Welbetor.LS.ICM.Model.Models
 
         public void InitToFirst()
         {
-            // The area index is not cleared here, so A keeps its last value across a restart.
-            this.w = this.t = this.f = this.z = this.s = this.c = null;
+            // Every index is cleared here, so each reads as its first position after a restart.
+            this.w = this.t = this.a = this.f = this.z = this.s = this.c = null;
         }
 
         public void ResetTimepoint()
