@@ -138,9 +138,9 @@ namespace Welbetor.LS.ICM.Model.Models
         public static string GetPreviewFilePath(string measurementFolderName, EFolderDividingMethod folderDividingMethod, ImageDescription description)
         {
             string fileName = ImageUtility.GetFileName(description);
-            // folderDividingMethod is not used; preview paths here never include a division
-            // folder, unlike CreateFilePathPreview.
-            return Path.Combine("Preview", measurementFolderName, fileName);
+            // The division folder is chosen the same way as in CreateFilePathPreview.
+            string folderName = ImageUtility.CreateCVFolderName(description, folderDividingMethod);
+            return Path.Combine("Preview", measurementFolderName, folderName, fileName);
         }
     }
 }
