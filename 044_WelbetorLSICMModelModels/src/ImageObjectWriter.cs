@@ -164,6 +164,7 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             if (!isDisposed)
             {
+                this.FileWritingWorker.WaitTaskCompletion(null);
                 PostProcess();
                 this.FileWritingWorker.WaitTaskCompletion(null);
                 this.FileWritingWorker.Dispose();
