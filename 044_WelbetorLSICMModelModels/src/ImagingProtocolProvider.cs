@@ -327,7 +327,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			List<Channel> result = new List<Channel>();
 			foreach (IGrouping<int?, Channel> item in from c in list
 				where c.IsEnabled
-				group c by c.Emission.FilterWheelIndex into c
+				group c by (int?)(c.Emission.FilterWheelIndex ?? 1) into c
 				orderby c.Key.Value
 				select c)
 			{
