@@ -77,8 +77,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // Copy appends entry references, so the saved list grows across saves until cleared.
             this.mapPreDir.Copy(this.mapPreDirBeforeRec);
             this.mapPreDirBeforeRec.ListMapIndex.Clear();
-            // Open appends when the file exists, so saving twice adds a second root element to the
-            // same file.
+            // Open overwrites an existing file, so a second save rewrites it with the whole list.
             this.mapPreDir.Save(System.IO.Path.Combine(recFolderFullPath, MapPreDir.MAP_DIRECTORY_XML_FILE_NAME));
         }
 

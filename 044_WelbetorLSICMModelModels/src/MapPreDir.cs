@@ -126,11 +126,11 @@ namespace Welbetor.LS.ICM.Model.Models
         /// <returns>ファイルストリーム</returns>
         private StreamWriter OpenLogStream(string fileName)
         {
-            // ファイルがあれば追加書き込み
+            // ファイルがあれば上書き
             if (File.Exists(fileName))
             {
                 FileInfo fi = new FileInfo(fileName);
-                return fi.AppendText();
+                return new StreamWriter(fi.FullName, false, Encoding.UTF8);
             }
             else
             {

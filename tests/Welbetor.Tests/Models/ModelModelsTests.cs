@@ -159,6 +159,31 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void MapDirIndex_SavedTwiceForOneRecordFolder_ReadsBackEveryWell()
+        {
+            var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mapdir-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                var data = new MapDirData();
+                foreach (var well in new[] { 1, 2 })
+                {
+                    data.AddMapDir(well, false, 10m, "W" + well);
+                    data.SetMapIntensity(1, 0, 100 * well, well);
+                    data.SaveMapDirIndex("Rec", folder);
+                }
+
+                var read = new MapPreDir();
+                read.ReadMapDirXML(System.IO.Path.Combine(folder, MapPreDir.MAP_DIRECTORY_XML_FILE_NAME));
+                Assert.Equal(new[] { "1 Rec\\W1 100", "2 Rec\\W2 200" }, read.ListMapIndex.Select(m => m.WellIndex + " " + m.DirPath + " " + m.MaxIntensityDic[1]));
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void ZPositions_OffsetsCountOnlyInZStackPriority_AndDpcAddsPlanesAroundEachSlice()
         {
             var z = new ZSetting { Range = 2, Slices = 2 };   // slices at 0 and 2 um
