@@ -160,9 +160,9 @@ namespace Welbetor.LS.ICM.Model.Models
 
                     // ini (Camera Link専用)
                     List<string> cameraLinkIniFilePathList = cameraPortInfo.CameraParameter.Grabber.CameraLink.IniFileList;
-                    // This Clear acts on the live config's port, not the customized copy, so the
-                    // relative path list in memory is emptied for the rest of the session.
-                    cameraPortInfo.CameraParameter.Grabber.CameraLink.IniFileRelativePathList.Clear();
+                    // This Clear acts on the customized copy's port, so the live config's
+                    // relative path list in memory stays as it is.
+                    customizedEquipmentConfig.CameraPortInfos.Where(cameraPort => cameraPort.SimpleCameraParameterKey == keys.Key).SingleOrDefault().CameraParameter.Grabber.CameraLink.IniFileRelativePathList.Clear();
 
                     foreach (string cameraLinkIniFilePath in cameraLinkIniFilePathList)
                     {
@@ -463,6 +463,7 @@ namespace Welbetor.LS.ICM.Model.Models
             {
                 cV8kMetadataManager.CloseMeasurementLogCreator(imageAcquisition);
             }
+            measurement.CV8kMetaDataManagerList.Clear();
 
             // New metadata managers are created only in Rec mode. In any other mode the list stays
             // empty after the close loop above.
