@@ -21,14 +21,14 @@ namespace Welbetor.LS.ICM.Model.Models
                 sw.WriteLine();
                 // The dot maps the drive to the current directory when the batch runs, so the file
                 // is meant to be run from the folder it sits in.
-                sw.WriteLine("Subst " + driveLetter + " .");
+                sw.WriteLine("Subst " + letter + ": .");
             }
 
             using (var sw = new StreamWriter(path_unmnt, append: false)) {
                 sw.WriteLine("' Genelated by CV1000 Measurement Software ");
                 sw.WriteLine("' This command unmounts virtual drive " + driveLetter);
                 sw.WriteLine();
-                sw.WriteLine("Subst " + driveLetter + " /d");
+                sw.WriteLine("Subst " + letter + ": /d");
             }
         }
     }
