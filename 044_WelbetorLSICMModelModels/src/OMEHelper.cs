@@ -207,7 +207,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 AcquisitionMode = ChannelAcquisitionMode.SpinningDiskConfocal,
                 AcquisitionModeSpecified = true,
 
-                ContrastMethod = ch.LightSource.Type == LightSourceType.Laser ? ChannelContrastMethod.Fluorescence : ch.Method == MethodType.DIC ? ChannelContrastMethod.Phase : ChannelContrastMethod.Brightfield,
+                ContrastMethod = ch.LightSource.Type == LightSourceType.Laser ? ChannelContrastMethod.Fluorescence : ch.Method == MethodType.DIC ? ChannelContrastMethod.DIC : ChannelContrastMethod.Brightfield,
                 ContrastMethodSpecified = true,
 
                 // specified属性(Nillable)は必要なもの以外には入れず、上のLightSourceSettings.WavelengthなどはEpifluorescenceにぶら下がってる想定
