@@ -114,10 +114,9 @@ namespace Welbetor.LS.ICM.Model.Models
 
                 if (this.machineType.IsCQSeries())
                 {
-                    // IsGasMixer is nullable and read with .Value, so a null value throws here
-                    // instead of reading as false.
+                    // IsGasMixer is nullable, and a null value reads as false.
                     if (this.source.OptionUnitsICM is not null)
-                        if (this.source.OptionUnitsICM.IsGasMixer.Value) return this.AndThenSS2000;
+                        if (this.source.OptionUnitsICM.IsGasMixer ?? false) return this.AndThenSS2000;
                     return false;
                 }
                 else if (this.machineType == EMachineType.CV1000)
@@ -156,7 +155,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 if (machineType.IsCQSeries())
                 {
                     if (this.source.OptionUnitsICM is not null)
-                        if (this.source.OptionUnitsICM.IsGasMixer.Value) return this.AndThenSS2000;
+                        if (this.source.OptionUnitsICM.IsGasMixer ?? false) return this.AndThenSS2000;
                     return false;
                 }
                 else if (this.machineType == EMachineType.CV1000)
