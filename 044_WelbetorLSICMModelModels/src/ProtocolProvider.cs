@@ -453,16 +453,16 @@ namespace Welbetor.LS.ICM.Model.Models
             }
 
             // When a previous protocol exists, a newly made default, or a missing method info, is
-            // filled from a copy of the previous protocol's values. This assumes the previous
-            // protocol has cell sampling data. Otherwise a default is used.
-            if (pastProtocol != null
+            // filled from a copy of the previous protocol's values. When the previous protocol
+            // has no such values, a default is used.
+            if (pastProtocol?.CellSamplingProtocol?.SamplingMethodInfo != null
                 && (genDefault || protocol.CellSamplingProtocol.SamplingMethodInfo == null))
                 protocol.CellSamplingProtocol.SamplingMethodInfo
                     = pastProtocol.CellSamplingProtocol.SamplingMethodInfo.Clone() as SamplingMethodInfo;
             else if (protocol.CellSamplingProtocol.SamplingMethodInfo == null)
                 protocol.CellSamplingProtocol.SamplingMethodInfo = SamplingMethodInfo.GenDefault();
 
-            if (pastProtocol != null
+            if (pastProtocol?.CellSamplingProtocol?.SamplingParameter != null
                 && (genDefault || protocol.CellSamplingProtocol.SamplingParameter == null))
                 protocol.CellSamplingProtocol.SamplingParameter
                     = pastProtocol.CellSamplingProtocol.SamplingParameter.Clone() as SamplingParameter;
