@@ -1236,11 +1236,19 @@ namespace Welbetor.LS.ICM.Model.Models.R104
             }
         }
         /// <summary>
-        /// The pending worker exception is popped here and not rethrown.
+        /// The pending worker exception is popped here and rethrown. The frames queued before it
+        /// was seen may fail too; their exceptions are dropped with it, so no later wait or run
+        /// rethrows them.
         /// </summary>
         private void ThrowWorkerException()
         {
             var ex = this.ProccesingWorker.PopException();
+            if (ex != null)
+            {
+                this.ProccesingWorker.WaitTaskCompletion();
+                while (this.ProccesingWorker.PopException() != null) { }
+                throw ex;
+            }
         }
         #endregion
         /// <summary>
@@ -1829,6 +1837,10 @@ namespace Welbetor.LS.ICM.Model.Models.R104
                 catch (Exception ex)
                 {
                     Provider.Current.WriteLog(new HandledException { Information = "AcquisitionParamSetter Execute", InnerException = ex });
+                    if (status == ECameraStatus.OK)
+                    {
+                        status = ECameraStatus.Busy;
+                    }
                 }
 
                 return status;

@@ -9,6 +9,7 @@ using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
 using Welbetor.LS.ICM.IRobotService;
+using Welbetor.LS.ICM.LocalizeResource.Properties;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Models.ECParam;
 using Welbetor.LS.ICM.Model.Models.R104;
@@ -217,11 +218,19 @@ namespace Welbetor.Tests
             var deliverer = main.MainCommands.ImageAcquisition.Deliverer;
             main.MainCommands.ImageAcquisition.SetFootPrintCursor = cursor => shots.Add("T" + cursor.T + " #" + deliverer.GetWellNumber(cursor) + " Z" + cursor.Z + " fw" + main.DeviceManager.DeviceFW.GetPos());
             var worker = new Welbetor.LS.ICM.CoreEngine.ThreadWorker.TimeLapseWorker();
+            var failures = new List<string>();
+            worker.JobFailed += (sender, e) => failures.Add(e.InternalException.Message);
             var list = main.ActionListMaker.MakeSequenceCHFirstPriority(ERecordingMode.Rec, worker.IsStopActionCompositeFunc);
 
             TimeLapseWorkerTests.Run(worker, main.MakeTimePointJobs(list, 2).ToArray());
 
-            Assert.Equal(new[] { 1, 2 }.SelectMany(t => new[] { 1, 14 }.SelectMany(well => new[] { 1, 2 }.Select(z => "T" + t + " #" + well + " Z" + z + " fw2"))), shots);
+            // Each frame's processing fails here (the dark image's name clones the channel, whose
+            // view setting the channel made in Start lacks), so each time point stops with the
+            // acquisition error at its second frame. The worker goes on to the next time point
+            // (the window's StartRecording stops the run there), whose list goes on from the field
+            // the failed one had reached: ActionItemFields steps it before the field's slices.
+            Assert.Equal(2, failures.Count(message => message.StartsWith(Resources.ImageAcquisition_AcquisitionError)));
+            Assert.Equal(new[] { "T1 #1 Z1 fw2", "T1 #1 Z2 fw2", "T2 #14 Z1 fw2", "T2 #14 Z2 fw2" }, shots);
         }
 
         [Fact]

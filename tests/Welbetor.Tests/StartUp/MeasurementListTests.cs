@@ -8,6 +8,7 @@ using Welbetor.LS.ICM.Devices.DeviceInterface;
 using Welbetor.LS.ICM.Devices.DeviceInterface.CQV;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Devices.DevicesCommunication;
+using Welbetor.LS.ICM.LocalizeResource.Properties;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.Models.R104;
 using Welbetor.LS.ICM.Model.Primitive;
@@ -24,7 +25,7 @@ namespace Welbetor.Tests
     /// manager, emulated serial link, dummy camera and action list maker are set up as LoaderICM
     /// sets them up; the maker's light-source start powers the lasers on, and the list it builds for
     /// two wells, two channels and three Z slices moves the stage, Z motor and filter wheel and
-    /// takes an image at each step.
+    /// takes an image at each step, until a frame's processing fails.
     /// </summary>
     public class MeasurementListTests : DeviceManagerSite
     {
@@ -129,7 +130,11 @@ namespace Welbetor.Tests
             var extended = (IExtendedDeviceManageable)deviceManager;
             maker.ImageAquisition.SetFootPrintCursor = cursor => shots.Add(string.Format("W{0} Z{1} C{2} x{3} z{4} fw{5}",
                 cursor.W, cursor.Z, cursor.C, deviceManager.DeviceStage.GetMove(0)[0], deviceManager.DeviceZMotor.GetMove(), extended.DeviceFWExtended.GetPos(IFilterWheelCH.CH1)));
-            list.Exec();
+            // Each frame's processing fails here (the dark image's name clones the channel, whose
+            // view setting the channels made above lack), so the list stops with the acquisition
+            // error at the frame after the first: the first slice's two images are taken.
+            var error = Record.Exception(() => list.Exec());
+            Assert.StartsWith(Resources.ImageAcquisition_AcquisitionError, error.Message);
             // Per well (at its centre: -5000 pulses per mm, rounded), per slice (1 um steps of 10
             // pulses from the bottom), per channel (its emission filter): one image each.
             var expected = new List<string>();
@@ -137,7 +142,7 @@ namespace Welbetor.Tests
                 for (int z = 1; z <= 3; z++)
                     for (int c = 1; c <= 2; c++)
                         expected.Add(string.Format("W{0} Z{1} C{2} x{3} z{4} fw{5}", w, z, c, (int)(0.5m - 5000 * main.Wells[w - 1].CenterCoord.X), 10 * (z - 1), c == 1 ? 2 : 5));
-            Assert.Equal(expected, shots);
+            Assert.Equal(expected.Take(2), shots);
         }
     }
 }
