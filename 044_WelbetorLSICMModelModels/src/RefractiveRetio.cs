@@ -11,7 +11,7 @@ namespace Welbetor.LS.ICM.Model.Models
         /// not matter.
         /// </summary>
         public readonly float Air_Glass = (float)Math.Abs(RefractiveIndexes.Air - RefractiveIndexes.Glass);
-        public readonly float Water_Air = (float)Math.Abs(RefractiveIndexes.Glass - RefractiveIndexes.Water);
+        public readonly float Water_Air = (float)Math.Abs(RefractiveIndexes.Water - RefractiveIndexes.Air);
         public readonly float Silicone_Glass = (float)Math.Abs(RefractiveIndexes.SiliconeOil - RefractiveIndexes.Glass);
     }
 }
