@@ -71,9 +71,10 @@ namespace Welbetor.LS.ICM.Model.Models.Report
 
                     // Win7
                     Version vSupported = new Version(6, 1);
+                    Version vCurrent = new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor);
                     // Version compares major then minor, so 6.1 is treated as Windows 7 and
                     // anything later gets the larger limit.
-                    if (Environment.OSVersion.Version > vSupported)
+                    if (vCurrent > vSupported)
                     {
                         // 4096x2304 Win 8.1 or higher
                         writer.MaxWidth = 4096;
@@ -83,7 +84,7 @@ namespace Welbetor.LS.ICM.Model.Models.Report
                         writer.Alliment = 16;
                         mp4_supported = true;
                     }
-                    else if (Environment.OSVersion.Version == vSupported)
+                    else if (vCurrent == vSupported)
                     {
                         // 1920x1088 Win 7の場合    これ以上はエンコードで失敗する ワイド比率の制約。1080Pについては1080だが64の倍数になっていないため、1088で出力。応答をもらっているが未確認
                         writer.MaxWidth = 1920;
@@ -168,6 +169,11 @@ namespace Welbetor.LS.ICM.Model.Models.Report
 
         public void Close()
         {
+            if (this.isClosed)
+            {
+                return;
+            }
+            this.isClosed = true;
             // WMV files get one blank frame plus enough to reach MEDIA_PLAYER_WMV_MIN_FRAME; with
             // 2 frames written, 1 + 1 are added, and a negative count adds none.
             if(this.setting.FileFormat == MovieFileFormat.Wmv && this.totalFrameNum > 0)
@@ -186,6 +192,7 @@ namespace Welbetor.LS.ICM.Model.Models.Report
         public bool IsOpened { get; private set; } = false;
 
         bool isCalcCamvasEnabled;
+        bool isClosed = false;
         private const int MEDIA_PLAYER_WMV_MIN_FRAME = 4;
         private const int MAX_BITRATE_BPS = 245760000;
         int totalFrameNum = 0;

@@ -65,7 +65,8 @@ namespace Welbetor.LS.PF.Utility
 
                     // Win7
                     Version vSupported = new Version(6, 1);
-                    if (Environment.OSVersion.Version > vSupported)
+                    Version vCurrent = new Version(Environment.OSVersion.Version.Major, Environment.OSVersion.Version.Minor);
+                    if (vCurrent > vSupported)
                     {
                         // 4096x2304 Win 8.1 or higher
                         writer.MaxWidth = 4096;
@@ -75,7 +76,7 @@ namespace Welbetor.LS.PF.Utility
                         writer.Alliment = 16;
                         mp4_supported = true;
                     }
-                    else if (Environment.OSVersion.Version == vSupported)
+                    else if (vCurrent == vSupported)
                     {
                         // 1920x1088 Win 7の場合 これ以上はエンコードで失敗する
                         writer.MaxWidth = 1920;
@@ -154,6 +155,11 @@ namespace Welbetor.LS.PF.Utility
 
         public void Close()
         {
+            if (this.isClosed)
+            {
+                return;
+            }
+            this.isClosed = true;
             // WMV files get one blank frame plus enough to reach MEDIA_PLAYER_WMV_MIN_FRAME.
             if (this.setting.FileFormat == MovieFileFormat.WMV && this.totalFrameNum > 0)
             {
@@ -169,6 +175,7 @@ namespace Welbetor.LS.PF.Utility
         }
 
         bool isCalcCamvasEnabled;
+        bool isClosed = false;
         private const int MEDIA_PLAYER_WMV_MIN_FRAME = 4;
         private const uint MAX_BITRATE_BPS = 245760000;
         int totalFrameNum = 0;
