@@ -116,12 +116,23 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 {
                     // A fresh lookup reads the live priority; it is killed only when this still
                     // matches the saved one.
-                    using (var curProcess = Process.GetProcessById(this.serviceProcess.Id))
+                    try
                     {
-                        if (this.processPriority == curProcess.PriorityClass)
+                        using (var curProcess = Process.GetProcessById(this.serviceProcess.Id))
                         {
-                            this.serviceProcess.Kill();
+                            if (this.processPriority == curProcess.PriorityClass)
+                            {
+                                this.serviceProcess.Kill();
+                            }
                         }
+                    }
+                    catch (ArgumentException)
+                    {
+                        // The process has already exited on its own.
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The process exited during the lookup or before the kill.
                     }
                 }
             }
