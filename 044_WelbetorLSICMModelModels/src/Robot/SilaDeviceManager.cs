@@ -420,7 +420,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                         var retcode = res.returnCode == (int)ReturnCodes.Success ? ReturnCodes.AsynchronousCommandFinished : (ReturnCodes)Enum.ToObject(typeof(ReturnCodes), res.returnCode);
                         if (SubStateManager == null)
                         {
-                            res = sender.SendResponseAsync(ReturnValueMaker.MakeReturnValue(retcode, res.message, res.duration), token).Result;
+                            res = sender.SendResponseAsync(ReturnValueMaker.MakeReturnValue(retcode, res.message, res.duration), token).GetAwaiter().GetResult();
 
                         }
                         else
@@ -441,9 +441,9 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                                     SubStateManager.ChangeState(this, new RobotStateEventArgs((int)Substate.ResponseWaiting));
                                 }
                             }
-                            // .Result blocks until the send finishes. A cancellation or timeout
+                            // GetResult blocks until the send finishes. A cancellation or timeout
                             // inside it surfaces here and is routed to the catch blocks below.
-                            res = sendtask.Result;
+                            res = sendtask.GetAwaiter().GetResult();
                         }
 
                         // The reply from the event receiver replaces the device result, so only
