@@ -891,6 +891,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             try
             {
                 act();
+                error.returnCode = (int)IRobotService.ReturnCodes.Success;
             }
             catch (Exception ex)
             {

@@ -33,6 +33,17 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void ServiceCanExecute_AnswersSuccessWithTheSlavesAnswer()
+        {
+            // The simulator slave can always execute; the call ends without error.
+            SilaDeviceProvider.PowerOnReset(true);
+            bool canExecute = false;
+            var answer = new SilaInternalDeviceService().ServiceCanExecute(ref canExecute);
+            Assert.Equal((int)ReturnCodes.Success, answer.returnCode);
+            Assert.True(canExecute);
+        }
+
+        [Fact]
         public void Reset_MakesTheEventClientWithTheBindingItsAddressNames()
         {
             // The ExternalController hands its net.pipe event host, a scheduler its http receiver.
