@@ -149,9 +149,11 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
 
             #region waitData transition
 
-            // DataWaiting only accepts WaitData, so any other trigger from it throws
+            // DataWaiting accepts WaitData, End and Wake; any other trigger from it throws
             // KeyNotFoundException in the manager.
             mgr.Add(new RoboTransition(data, new RobotStateEventArgs((int)TransitionSubstate.WaitData), data, waitdata));
+            mgr.Add(new RoboTransition(data, new RobotStateEventArgs((int)TransitionSubstate.End), asynch, pausereq));
+            mgr.Add(new RoboTransition(data, new RobotStateEventArgs((int)TransitionSubstate.Wake), processing, process));
 
             #endregion waitData transition
 
