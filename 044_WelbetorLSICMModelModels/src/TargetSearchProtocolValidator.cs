@@ -430,11 +430,11 @@ namespace Welbetor.LS.ICM.Model.Models
             }
 
             var dbParm = analyzedAreaDataSourceParameter.DBDataSourceParameter;
-            // GetTargetLinkSetting may return null when the list is empty, and GetOneToOneNodeList
-            // would then throw on linkSetting.GetNodeList().
+            // GetTargetLinkSetting may return null when the list is empty, and then no nodes are
+            // collected.
             Welbetor.LS.PFAnalysis.Model.ObjectLinkSetting link = GetTargetLinkSetting(item.AnalysisProtocol, dbParm);
 
-            HashSet<string> oneToOneList = GetOneToOneNodeList(link);
+            HashSet<string> oneToOneList = link != null ? GetOneToOneNodeList(link) : new HashSet<string>();
 
             var searchSetting = item.AnalysisProtocol.ImagingAnalysisProtocol.FeatureSettingList
                 .SingleOrDefault(setting => (setting.TargetNodeType == Welbetor.LS.PFAnalysis.Model.NodeType.Link && setting.TargetNode == link?.Name));
