@@ -111,7 +111,7 @@ namespace Welbetor.LS.ICM.Model.ViewModels
         #region YMLIP_WELLPLATE
         private bool CanEditStart()
         {
-            return !string.IsNullOrEmpty("");
+            return true;
         }
         public void EditStart()
         {
