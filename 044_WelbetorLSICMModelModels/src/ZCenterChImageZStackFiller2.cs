@@ -105,7 +105,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     var addedImage = (YCVImage)centerImage.Clone();
 
                     //copy to all z stack range
-                    string centerRelativePath = CreateCVFileName(1, description.T, description.F, description.Z, description.C);
+                    string centerRelativePath = CreateCVFileName(wellIndex, description.T, description.F, description.Z, description.C);
                     centerRelativePath = Path.Combine(relativePath, centerRelativePath);
                     string centerFullPath = Path.Combine(measurementFolderpath, centerRelativePath);
 
