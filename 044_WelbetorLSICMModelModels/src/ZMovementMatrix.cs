@@ -124,10 +124,10 @@ namespace Welbetor.LS.ICM.Model.Models
                                     {
                                         stepsInSlice = 2;
                                     }
-                                    // DPC planes within a slice are 2*DeltaZ apart, starting at
-                                    // -DeltaZ. With two steps and DeltaZ 1, the planes are -1 and
-                                    // +1 around each slice height.
-                                    indexHeight = 2 * ch.DPCParameter.DeltaZ * (stepsInSlice - 1);
+                                    // DPC planes within a slice span -DeltaZ to +DeltaZ, evenly
+                                    // spaced, so the top plane less DeltaZ is the slice height.
+                                    // With two steps and DeltaZ 1, the planes are -1 and +1.
+                                    indexHeight = 2 * ch.DPCParameter.DeltaZ / System.Math.Max(1, stepsInSlice - 1);
                                     offset -= ch.DPCParameter.DeltaZ;
                                 }
 
