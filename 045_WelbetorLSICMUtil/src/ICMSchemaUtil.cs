@@ -81,7 +81,7 @@ namespace Welbetor.LS.ICM.Util
           element);
 
       var dir = Path.GetDirectoryName(fileName);
-      if (!Directory.Exists(dir))
+      if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
       {
         Directory.CreateDirectory(dir);
       }
