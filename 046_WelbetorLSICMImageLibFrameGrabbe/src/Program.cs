@@ -69,11 +69,12 @@ namespace Welbetor.LS.ICM.ImageLib.FrameGrabber
                     endPointAddressList.Add(arg);
                 }
 
+                // An unknown grabber name throws KeyNotFoundException here, inside the surrounding
+                // try.
+                var createManager = createServiceHostManagerDic[taregetGrabber];
                 Thread ServerThread = new Thread(() =>
                 {
-                    // An unknown grabber name throws KeyNotFoundException on this thread, outside
-                    // the surrounding try.
-                    var m = createServiceHostManagerDic[taregetGrabber].Invoke();
+                    var m = createManager.Invoke();
                     m.BaseAddress = baseAddress;
                     m.EndPointAddressList = endPointAddressList;
                     m.BindingMode = BindingCreator.BindingMode.NetNamedPipe;
