@@ -27,7 +27,7 @@ namespace Welbetor.LS.ICM.FrameWorkService
         private void Initialize(string fileName)
         {
             // Any load or parse failure is swallowed, leaving root, Languages and SelectedLanguage
-            // null; later lookups from the definition file will then throw.
+            // null; later lookups from the definition file then report an unknown alarm code.
             try
             {
                 // AlarmDefine.xmlを読み込んで、言語リソースの一覧を取得する
@@ -97,6 +97,11 @@ namespace Welbetor.LS.ICM.FrameWorkService
         {
             // 必ずどれかの言語情報が含まれるはず
             int code = alarmInfo.Code;
+            if (root == null || SelectedLanguage == null)
+            {
+                alarmInfo.Title = "Unknown Alarm Code";
+                return;
+            }
             // Codes that fail to parse count as 0, so a request for code 0 can also match
             // malformed entries.
             var alarmDefine =

@@ -135,6 +135,14 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void MissingDefinitionFileGivesUnknownTitle()
+        {
+            var alarms = new AlarmInfoDictionary(Root, "NoSuchAlarmDefine.xml");
+
+            Assert.Equal("Unknown Alarm Code", alarms.GetAlarmInfo((int)AlarmDefines.CAMERA_GAIN_PROTECTED).Title);
+        }
+
+        [Fact]
         public void SuppressedTraceLogIsDroppedAndOtherEntriesStillWritten()
         {
             var traced = Marker();
