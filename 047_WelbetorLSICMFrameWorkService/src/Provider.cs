@@ -69,13 +69,13 @@ namespace Welbetor.LS.ICM.FrameWorkService
         /// システムログの出力処理で例外が発生した時に通知される Action
         /// 引数 に発生した例外が渡される
         /// </summary>
-        public event Action<Exception> OccurredWriteSystemLogError;
+        public event Action<Exception> OccurredWriteSystemLogError = delegate { };
 
         /// <summary>
         /// 計測ログの出力処理で例外が発生した時に通知される Action
         /// 引数 に発生した例外が渡される
         /// </summary>
-        public event Action<Exception> OccurredWriteMeasurementLogError;
+        public event Action<Exception> OccurredWriteMeasurementLogError = delegate { };
 
         /// <summary>
         /// Alarm が発生した時にアプリケーションレイヤの GUI に表示する目的で使う Event
