@@ -155,9 +155,9 @@ namespace Welbetor.LS.ICM.ImageLib.ImageProcessingLib {
                 }
                 else
                 {
-                    R = 0;
-                    G = 0;
-                    B = 0;
+                    R = v;
+                    G = v;
+                    B = v;
                     return;
                 }
             }

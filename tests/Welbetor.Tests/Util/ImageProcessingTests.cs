@@ -112,5 +112,13 @@ namespace Welbetor.Tests
             Assert.Equal(3.5, d.Ave, 9);
             Assert.Equal(Math.Sqrt(35.0 / 12), d.StDv, 9);
         }
+
+        [Fact]
+        public void HsvWithoutSaturationIsTheGrayOfItsValueWhateverTheHue()
+        {
+            var gray = new HSV() { Hue = 120, Saturation = 0, Value = 0.5 };
+
+            Assert.Equal("#808080", gray.ToColorName());
+        }
     }
 }
