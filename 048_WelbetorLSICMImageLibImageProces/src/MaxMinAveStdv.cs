@@ -74,7 +74,7 @@ namespace Welbetor.LS.ICM.ImageLib.ImageProcessingLib
             // stays Double.MaxValue.
             double ave = total / N;
 
-            double stdv = Math.Sqrt(totalSquare / N - ave * ave);
+            double stdv = Math.Sqrt(Math.Max(0.0, totalSquare / N - ave * ave));
 
             return new MaxMinAveStdv<double>() { Ave = (double)ave, StDv = (double)stdv, Max = (double)max, Min = (double)min };
         }
@@ -117,7 +117,7 @@ namespace Welbetor.LS.ICM.ImageLib.ImageProcessingLib
             }
 
             var ave = total / N;
-            var stdv = Math.Sqrt(totalSquare / N - ave * ave);
+            var stdv = Math.Sqrt(Math.Max(0.0, totalSquare / N - ave * ave));
 
             return new MaxMinAveStdv<double>() { Ave = (double)ave, StDv = (double)stdv, Max = (double)max, Min = (double)min };
         }

@@ -120,5 +120,12 @@ namespace Welbetor.Tests
 
             Assert.Equal("#808080", gray.ToColorName());
         }
+
+        [Fact]
+        public void MaxMinAveStdvOfConstantFractionsHasNoDeviation()
+        {
+            Assert.Equal(0, MaxMinAveStdv.GetMaxMinAveStdv(new double[] { 0.1, 0.1, 0.1 }).StDv);
+            Assert.Equal(0, MaxMinAveStdv.GetMaxMinAveStdv(new double[,] { { 0.1, 0.1, 0.1 } }).StDv);
+        }
     }
 }
