@@ -16,7 +16,7 @@ namespace OME {
         /// </summary>
         public XmlElement ToXmlNode() {
             var container = new System.Text.StringBuilder();
-            container.Append($"<Modulo namespace=\"{ Namespace }\">");
+            container.Append($"<Modulo namespace=\"{ System.Security.SecurityElement.Escape(Namespace) }\">");
             // Without ModuloAlongT the Modulo element is written empty.
             if (this.ModuloAlongT != null) {
                 container.Append("  " + this.ModuloAlongT.ToString());
@@ -35,7 +35,7 @@ namespace OME {
         public int Step { get; set; }
         public int End { get; set; }
         public override string ToString() {
-            return $"<ModuloAlongT Type=\"{Type}\" Start=\"{Start}\" Step=\"{Step}\" End=\"{End}\" />";
+            return $"<ModuloAlongT Type=\"{System.Security.SecurityElement.Escape(Type)}\" Start=\"{Start}\" Step=\"{Step}\" End=\"{End}\" />";
         }
     }
 
