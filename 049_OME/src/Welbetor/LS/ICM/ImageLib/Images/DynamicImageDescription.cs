@@ -14,7 +14,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         ImageCursor cursor = null;
         Func<string, ImageDescription> loadImageDescriptionFunc = null;
         string filePath = "";
-        bool isLoaded = false;
+        volatile bool isLoaded = false;
+        bool isLoading = false;
 
         object loadLockobject = new object();
 
@@ -115,7 +116,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
 
             lock (loadLockobject)
             {
-                if (!isLoaded)
+                if (!isLoaded && !isLoading)
                 {
                     ret = Load_Main();
                 }
@@ -129,8 +130,9 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         }
 
         /// <summary>
-        /// isLoaded is set before the loader runs so that any getter reached on this instance
-        /// during the copy returns the base value instead of calling Load again. The lock is
+        /// A loading flag is set before the loader runs so that any getter reached on this instance
+        /// during the copy returns the base value instead of loading again, while isLoaded is set
+        /// only after the full copy so other threads wait on the lock. The lock is
         /// reentrant, so such a call would not block and would recurse. Any exception, including a
         /// null loader after Dispose, is swallowed and reported as false. The loader is kept for a
         /// later try, and properties copied before the failure stay as copied.
@@ -139,11 +141,12 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         {
             try
             {
-                this.isLoaded = true;
+                this.isLoading = true;
 
                 var param = this.loadImageDescriptionFunc.Invoke(this.filePath);
 
                 this.SetValue_Internal(param);
+                this.isLoaded = true;
                 // The loader is dropped only after a full copy, so it and anything it captures can
                 // be collected and no second read can happen.
                 this.loadImageDescriptionFunc = null;
@@ -151,6 +154,10 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             catch
             {
                 this.isLoaded = false;
+            }
+            finally
+            {
+                this.isLoading = false;
             }
 
             return this.isLoaded;
