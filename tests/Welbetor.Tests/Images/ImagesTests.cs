@@ -80,6 +80,25 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void ARecordAfterAFailedOneIsStillWrittenToTheSameIndex()
+        {
+            var dir = NewFolder();
+            var file = Path.Combine(dir, ImageDatabase.FILE_NAME);
+            var index = new ImageIndex();
+            index.Open(file);
+            index.Add(Record(1, 1, false, false, "a.tif"));
+            var bad = Record(2, 1, false, false, "b.tif");
+            bad.XPos_um = null;
+            Assert.ThrowsAny<Exception>(() => index.Add(bad));
+            index.Add(Record(3, 1, false, false, "c.tif"));
+            index.Close();
+
+            var records = XDocument.Load(file).Root.Elements("MeasurementRecord").Select(r => r.Value);
+            Assert.Equal(new[] { "a.tif", "c.tif" }, records);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void ExifRationalCarriesTheExposureTime()
         {
             Assert.Equal(0.25m, Exif.ParseUnsignedRational(Exif.CreateUnsignedRationalFromMilliSeconds(250)));

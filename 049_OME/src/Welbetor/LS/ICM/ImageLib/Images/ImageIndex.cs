@@ -84,12 +84,14 @@ public class ImageIndex : IDisposable
 	{
 		try
 		{
-			stream = OpenFileStream(fileName);
+			var records = new List<XElement>();
+			stream = OpenFileStream(fileName, records);
 			xmlTexWriter = new XmlTextWriter(stream);
 			xmlTexWriter.Formatting = Formatting.Indented;
 			xmlTexWriter.Indentation = 2;
 			xmlTexWriter.WriteStartDocument();
 			xmlTexWriter.WriteStartElement("ImageIndex");
+			records.ForEach(r => r.WriteTo(xmlTexWriter));
 		}
 		catch
 		{
@@ -105,21 +107,17 @@ public class ImageIndex : IDisposable
 		}
 	}
 
-	private StreamWriter OpenFileStream(string fileName)
+	private StreamWriter OpenFileStream(string fileName, List<XElement> records)
 	{
 		filename_cache = fileName;
 
-		// An existing file is appended to, so each Open adds another ImageIndex root to the same
-		// file.
+		// An existing file is read and rewritten, so Open writes its records back under the one
+		// ImageIndex root instead of adding a second root to the same file.
 		if (File.Exists(fileName))
 		{
-			FileInfo fi = new FileInfo(fileName);
-			return fi.AppendText();
+			records.AddRange(XDocument.Load(fileName).Root.Elements());
 		}
-		else
-		{
-			return new StreamWriter(fileName, true, System.Text.Encoding.UTF8, BUFSIZE);
-		}
+		return new StreamWriter(fileName, false, System.Text.Encoding.UTF8, BUFSIZE);
 	}
 
 	/// <summary>
@@ -190,20 +188,24 @@ public class ImageIndex : IDisposable
 
 	private void AddRecordFromImageCursor(ImageCursor cursor)
 	{
+		// TimeStamp and the X/Y/Z positions are nullable; a null value throws here, before the
+		// record is started, and triggers the AddRecord retry.
+		string time = string.Format(DATETIME_FORMAT, cursor.TimeStamp.Value);
+		string x = string.Format(UM_FORMAT, cursor.XPos_um.Value);
+		string y = string.Format(UM_FORMAT, cursor.YPos_um.Value);
+		string z = string.Format(UM_FORMAT, cursor.ZPos_um.Value);
 		xmlTexWriter.WriteStartElement("MeasurementRecord");
 		xmlTexWriter.WriteAttributeString(ATT_TYPE, "IMG");
-		// TimeStamp and the X/Y/Z positions are nullable; a null value throws here and triggers
-		// the AddRecord retry.
-		xmlTexWriter.WriteAttributeString(ATT_TIMESTAMP, string.Format(DATETIME_FORMAT, cursor.TimeStamp.Value));
+		xmlTexWriter.WriteAttributeString(ATT_TIMESTAMP, time);
 		xmlTexWriter.WriteAttributeString(ATT_COLUMN, cursor.ColumnIndex.ToString());
 		xmlTexWriter.WriteAttributeString(ATT_ROW, cursor.RowIndex.ToString());
 		xmlTexWriter.WriteAttributeString(ATT_TIMEPOINTINDEX, cursor.TimePointIndex.ToString());
 		xmlTexWriter.WriteAttributeString(ATT_FIELDINDEX, cursor.FieldIndex.ToString());
 		xmlTexWriter.WriteAttributeString(ATT_ZPOSITIONINDEX, cursor.Zindex.ToString());
 		xmlTexWriter.WriteAttributeString(ATT_CHANNELINDEX, cursor.ChannelNumber.ToString());
-		xmlTexWriter.WriteAttributeString(ATT_X, string.Format(UM_FORMAT, cursor.XPos_um.Value));
-		xmlTexWriter.WriteAttributeString(ATT_Y, string.Format(UM_FORMAT, cursor.YPos_um.Value));
-		xmlTexWriter.WriteAttributeString(ATT_Z, string.Format(UM_FORMAT, cursor.ZPos_um.Value));
+		xmlTexWriter.WriteAttributeString(ATT_X, x);
+		xmlTexWriter.WriteAttributeString(ATT_Y, y);
+		xmlTexWriter.WriteAttributeString(ATT_Z, z);
 		xmlTexWriter.WriteAttributeString(ATT_MIP, cursor.Mip.ToString());
 		xmlTexWriter.WriteAttributeString(ATT_SUM, cursor.Sum.ToString());
 		xmlTexWriter.WriteAttributeString("UUID", cursor.GUID.ToString());
@@ -239,9 +241,11 @@ public class ImageIndex : IDisposable
 			}
 			catch (Exception ex)
 			{
-				// Close clears filename_cache, so the Open on the next attempt does nothing and
-				// that attempt fails again on the null writer.
+				// Close clears filename_cache, so it is restored here and the Open on the next
+				// attempt reopens the cached file.
+				string cachedName = filename_cache;
 				Close();
+				filename_cache = cachedName;
 				Thread.Sleep(retryWait);
 				retryCount++;
 				error = ex;
