@@ -11,8 +11,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         public static void SaveTiffImage(YCVImage ycvImage, string imageFileNameFullPath = "",
                                          BitmapMetadata tiffMetadata = null, TiffCompressOption compress = TiffCompressOption.None)
         {
-            // An empty path keeps the stored name, but SaveTiffFile below is still given the empty
-            // argument.
+            // An empty path keeps the stored name, and SaveTiffFile below is given the resulting
+            // stored name.
             ycvImage.Description.FileNameFullPath = String.IsNullOrEmpty(imageFileNameFullPath)
                 ? ycvImage.Description.FileNameFullPath : imageFileNameFullPath;
 
@@ -22,7 +22,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 ycvImage.data, ycvImage.Width * ycvImage.Description.PixelFormat.BitsPerPixel /8);
 
             try{
-                SaveTiffFile(bitmap, imageFileNameFullPath,tiffMetadata,compress);
+                SaveTiffFile(bitmap, ycvImage.Description.FileNameFullPath,tiffMetadata,compress);
             }
             catch (Exception e)
             {
