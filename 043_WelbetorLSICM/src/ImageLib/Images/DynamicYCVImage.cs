@@ -196,6 +196,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 int length = 2 * data.Length;
                 image.data = new ushort[data.Length];
                 Buffer.BlockCopy(data, 0, image.data, 0, length);
+                image.Width = base.Width;
+                image.Height = base.Height;
                 image.IsLoaded = true;
             }
             if (base.Description != null)

@@ -138,7 +138,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
 
                     m = s / data.Length;
                     // This is the population form, sqrt(E[x²] - m²), with m the exact mean.
-                    this.rms = Math.Sqrt(sum / data.Length - m * m);
+                    this.rms = Math.Sqrt(Math.Max(0.0, sum / data.Length - m * m));
                 }
 
                 return rms;

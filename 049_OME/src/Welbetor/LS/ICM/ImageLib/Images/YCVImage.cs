@@ -125,14 +125,20 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
             if (rfType == System.Drawing.RotateFlipType.RotateNoneFlipNone) {
                 return;
             }
-            // The Bitmap wraps the pinned buffer directly. It has to be disposed inside the fixed
-            // block so GDI+ never sees a moved array.
-            var stride = Width * Description.PixelFormat.BitsPerPixel / 8;
+            // The Bitmap wraps a pinned copy of the buffer whose rows are padded to 4 bytes. It has
+            // to be disposed inside the fixed block so GDI+ never sees a moved array.
+            var rowBytes = Width * Description.PixelFormat.BitsPerPixel / 8;
+            var stride = (rowBytes + 3) & ~3;
+            var padded = new byte[stride * Height];
+            for (var y = 0; y < Height; y++) {
+                Buffer.BlockCopy(data, y * rowBytes, padded, y * stride, rowBytes);
+            }
             unsafe {
-                fixed (void* handleData = data) {
+                fixed (void* handleData = data)
+                fixed (byte* paddedData = padded) {
                     using (var img = new System.Drawing.Bitmap(Width, Height, stride,
                                                                System.Drawing.Imaging.PixelFormat.Format16bppGrayScale,
-                                                               new IntPtr(handleData))) {
+                                                               new IntPtr(paddedData))) {
                         img.RotateFlip(rfType);
                         var lockData = img.LockBits(new System.Drawing.Rectangle(0, 0, img.Width, img.Height),
                                                     System.Drawing.Imaging.ImageLockMode.ReadOnly,
@@ -140,7 +146,11 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
                         // For 90 or 270 degree rotations Width and Height swap, but the byte count
                         // is unchanged, so copying back into the same array fits. Some GDI+ builds
                         // do not support 16bpp grayscale, in which case this throws.
-                        CopyMemory(handleData, lockData.Scan0.ToPointer(), Buffer.ByteLength(data));
+                        var newRowBytes = img.Width * Description.PixelFormat.BitsPerPixel / 8;
+                        for (var y = 0; y < img.Height; y++) {
+                            CopyMemory((byte*)handleData + y * newRowBytes,
+                                       (byte*)lockData.Scan0.ToPointer() + y * lockData.Stride, newRowBytes);
+                        }
                         img.UnlockBits(lockData);
                         Width = img.Width;
                         Height = img.Height;
@@ -193,9 +203,9 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
                     }
 
                     average = sum / data.Length;
-                    // Uses E[x²] − mean² with the exact, unrounded mean. Float error can push the
-                    // argument slightly below zero and give NaN on flat images.
-                    rms = Math.Sqrt(sumOfSquares / data.Length - average * average);
+                    // Uses E[x²] − mean² with the exact, unrounded mean; float error below zero on
+                    // flat images is taken as zero.
+                    rms = Math.Sqrt(Math.Max(0.0, sumOfSquares / data.Length - average * average));
                 }
                 return rms;
             }

@@ -49,7 +49,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             get { return filePath; }
             set { filePath = value; }
         }
-        private bool isLoaded;
+        private volatile bool isLoaded;
+        private bool isLoading;
         public bool IsLoaded
         {
             get { return isLoaded; }
@@ -135,7 +136,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
 
             lock (loadLockobject)
             {
-                if (!this.isLoaded)
+                if (!this.isLoaded && !this.isLoading)
                 {
                     output = this.Load_Main();
                 }
@@ -152,8 +153,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
             try
             {
                 // Set before loading because the lock is reentrant: a same-thread access during
-                // loading sees the flag and does not load again. It is reset on failure.
-                this.isLoaded = true;
+                // loading sees the flag and does not load again. It is reset when loading ends.
+                this.isLoading = true;
                 YCVImage img = loadFunction(this.FilePath, this.reducedScale, this.method, this.doCrop);
                 this.data = img.data;
                 Width = img.Width;
@@ -163,6 +164,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                     (Description as DynamicImageDescription).Dispose();
                 }
                 Description = img.Description;
+                this.isLoaded = true;
 
                 // The loader is kept on failure so the next access can retry.
                 this.loadFunction = null;
@@ -173,6 +175,10 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 // false.
                 this.Data = null;
                 this.isLoaded = false;
+            }
+            finally
+            {
+                this.isLoading = false;
             }
             return this.isLoaded;
         }
@@ -186,6 +192,8 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 int size = this.data.Length * sizeof(ushort);
                 clone.data = new ushort[this.data.Length];
                 Buffer.BlockCopy(this.data, 0, clone.data, 0, size);
+                clone.Width = base.Width;
+                clone.Height = base.Height;
                 // A clone without pixels stays unloaded and loads with the same loader when first
                 // read.
                 clone.IsLoaded = true;
