@@ -929,7 +929,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
                 foreach (var chInfo in info.ChannelInfoDic)
                 {
                     imageInfo.Ch = chInfo.Value.Channel.Index;
-                    imageInfo.SizeID = imageSizeDic[imageInfo.Ch].ID;
+                    imageInfo.SizeID = imageSizeDic[chInfo.Key].ID;
                     // Example: bottom 100 um, step 2 um and z=3 give Z = 104 um.
                     imageInfo.Z = (double)(bottom + (z - 1) * zSetting.StepHeight_um);
                     DateTimeOffset? firstTime = null;
@@ -998,7 +998,7 @@ namespace Welbetor.LS.PFData.MetaData.CQ1
             foreach (var chInfo in info.ChannelInfoDic)
             {
                 imageInfo.Ch = chInfo.Value.Channel.Index;
-                imageInfo.SizeID = imageSizeDic[imageInfo.Ch].ID;
+                imageInfo.SizeID = imageSizeDic[chInfo.Key].ID;
                 Dictionary<string, DateTimeOffset> firstTimeDic = new Dictionary<string, DateTimeOffset>();
                 for (int t = info.Block.TMin; t <= info.Block.TMax; ++t)
                 {
