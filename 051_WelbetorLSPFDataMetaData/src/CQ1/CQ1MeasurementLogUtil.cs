@@ -53,12 +53,13 @@ namespace Welbetor.LS.PFData.MetaData.CQ1 {
           while (!sr.EndOfStream) {
             String line = sr.ReadLine();
             StringBuilder logStr = new StringBuilder(line);
-            // Because || binds looser than &&, a null line at end of file still reaches
-            // line.Last() and throws.
-            while (line != null && !(line.Contains("</") || line.Contains("/>")) || line.Last()!='>') {
+            // Joining stops at end of file, and a null line never reaches line.Last(); an entry
+            // cut off by the end of file is left out.
+            while (line != null && (!(line.Contains("</") || line.Contains("/>")) || line.Last()!='>')) {
               line = sr.ReadLine();
               logStr.Append(line);
             }
+            if (line == null) break;
             XElement xe = XElement.Parse(logStr.ToString());
 
             //タグ名がlvDic.Keyに含まれる場合、そのタグを変換できるメソッドをlvDic.Valueから取得して実行する

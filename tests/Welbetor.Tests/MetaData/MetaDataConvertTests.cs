@@ -115,5 +115,34 @@ namespace Welbetor.Tests
 
             Assert.Null(((Schema.MeasurementProtocol)files.GetType().GetProperty("MeasurementProtocol").GetValue(files)).AnalysisProtocol);
         }
+
+        /// <summary>
+        /// The measurement log the instrument program writes, cut off inside its last entry (the
+        /// program stopped while writing it): the CQ1 reader keeps the entries before the cut.
+        /// </summary>
+        [Fact]
+        public void CQ1MeasurementLog_CutOffInItsLastEntry_GivesTheEntriesBeforeIt()
+        {
+            var fw = FrameWorkServiceTests.Fw;
+            var folder = Path.Combine(dir, "Log");
+            fw.OpenMeasurementLog(folder);
+            try
+            {
+                fw.WriteLog(new Welbetor.LS.ICM.FrameWorkService.OperationLog { Information = "first" });
+                fw.WriteLog(new Welbetor.LS.ICM.FrameWorkService.OperationLog { Information = "second" });
+            }
+            finally
+            {
+                fw.CloseMeasurementLog();
+            }
+            var file = Directory.GetFiles(folder).Single();
+            var text = File.ReadAllText(file).TrimEnd();
+            File.WriteAllText(file, text.Substring(0, text.Length - 5));
+
+            var extract = typeof(CQ1MetaDataConvertor).Assembly.GetType("Welbetor.LS.PFData.MetaData.CQ1.CQ1MeasurementLogUtil").GetMethod("ExtractMeasurementLog");
+            var logs = ((IEnumerable<MeasurementLog>)extract.Invoke(null, new object[] { file })).ToList();
+
+            Assert.Equal("first", logs.Single().Message);
+        }
     }
 }
