@@ -570,7 +570,6 @@ namespace Welbetor.LS.PFData.MetaData
             // The enum is stored by name, so renaming an OpticalMethodType member breaks reading
             // rows saved under the old name.
             list.Add(COpticalMethod.ToColumnValue(this.opticalMethod.ToString()));
-            list.Add(COffsetValue.ToColumnValue(offsetValue));
 
             // Optional values are added only when present. On insert, an absent column takes NULL,
             // which the readers map back to a null property.
