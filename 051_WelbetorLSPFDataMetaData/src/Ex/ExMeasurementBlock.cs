@@ -154,7 +154,7 @@ namespace Welbetor.LS.PFData.MetaData.Ex {
                 // With no base block nothing is loaded and null is returned, so the lookups below
                 // rely on Parent being null in that case to return early.
                 if(null != baseBlock && null == this.wellList) {
-                    List<MeasurementWell> mewlList = baseBlock.Parent.GetMeasurementWellList(this.ID);
+                    List<MeasurementWell> mewlList = baseBlock.Parent.GetMeasurementWellList(baseBlock.ID);
 
                     foreach(MeasurementWell item in mewlList) {
                         item.BaseFieldCount = item.FieldCount;
