@@ -903,15 +903,15 @@ namespace Welbetor.LS.PFData.MetaData
         /// </summary>
         public override string ToString()
         {
-            // Lists every public readable property through reflection; Width and Height throw when
-            // Size is null, so this call throws too in that case.
+            // Lists every public readable property through reflection; Width and Height are left
+            // out while Size is null, since their getters need it.
             var nType = this.GetType();
             var nProperties = nType.GetProperties(BindingFlags.Instance | BindingFlags.Public);
             StringBuilder bild = new StringBuilder();
 
             foreach (var nProp in nProperties)
             {
-                if (nProp.CanRead)
+                if (nProp.CanRead && (null != this.size || (nProp.Name != "Width" && nProp.Name != "Height")))
                 {
                     bild.Append(nProp.Name + "=" + nProp.GetValue(this) + ", ");
                 }
