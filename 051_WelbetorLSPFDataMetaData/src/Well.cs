@@ -71,10 +71,10 @@ namespace Welbetor.LS.PFData.MetaData
 
         public bool Equals(Well other)
         {
-            // Two wells count as equal when they share an ID or when they share the same column
-            // and row. Wells with different IDs at the same position are therefore equal. Passing
+            // Two wells count as equal when they share the same column and row. Wells with
+            // different IDs at the same position are therefore equal. Passing
             // null throws because other is dereferenced without a check.
-            return ID == other.ID || (Column == other.Column && Row == other.Row);
+            return Column == other.Column && Row == other.Row;
         }
 
 
