@@ -125,7 +125,7 @@ namespace Welbetor.LS.PF.ModelCommon
             // IsPreview is null when no analysis folder is set, false when the folder lies under
             // this measurement's PFAnalysis folder, and true otherwise. Reading PFAnalysis here
             // also creates that folder when IsCreateNewFolder is set.
-            this.isPreview = (this.analysisFolder == null) ? null : (bool?)(!this.analysisFolder.StartsWith(this.PFAnalysis));
+            this.isPreview = (this.analysisFolder == null) ? null : (bool?)(this.pfAnalysis == null || !this.analysisFolder.StartsWith(this.PFAnalysis));
             // Only an analysis folder inside this measurement gets its own Reports and
             // view-setting paths; a preview folder or no folder leaves both null, so Reports and
             // ViewSetting fall back to the measurement paths.

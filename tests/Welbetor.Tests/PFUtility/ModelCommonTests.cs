@@ -65,5 +65,16 @@ namespace Welbetor.Tests
             util.RestAnalysisFolder();
             Assert.Null(util.IsPreview);
         }
+
+        [Fact]
+        public void AnAnalysisFolderWithoutAMeasurementIsAPreview()
+        {
+            var util = new MeasurementFolderUtil() { IsCreateNewFolder = false };
+
+            util.SetAnalysisFolder(Path.Combine(folder, "A1"));
+
+            Assert.True(util.IsPreview);
+            Assert.Null(util.Reports);
+        }
     }
 }
