@@ -45,11 +45,14 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
         {
             // Content is copied only as a reference or value, not cloned.
             CompositContainer<T> cloned = (CompositContainer<T>)this.MemberwiseClone();
-            // Children must be non-null on every node; the copy recurses through the whole tree.
-            cloned.Children = new List<CompositContainer<T>>();
-            foreach (CompositContainer<T> item in this.Children)
+            // Children may be null on a node; otherwise the copy recurses through the whole tree.
+            if (this.Children != null)
             {
-                cloned.Children.Add((CompositContainer<T>)item.Clone());
+                cloned.Children = new List<CompositContainer<T>>();
+                foreach (CompositContainer<T> item in this.Children)
+                {
+                    cloned.Children.Add((CompositContainer<T>)item.Clone());
+                }
             }
             return cloned;
         }

@@ -155,9 +155,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
             var clone = new CompositContainer<T>();
             clone = (CompositContainer<T>)MemberwiseClone();
             clone.Children = new List<CompositContainer<T>>();
-            // Children must be non-null on every node of the tree, leaves included, or this
-            // throws.
-            foreach (var x in Children)
+            // A null Children list, as on a new leaf, is cloned as an empty list.
+            foreach (var x in Children ?? new List<CompositContainer<T>>())
             {
                 clone.Children.Add((CompositContainer<T>)x.Clone());
             }
