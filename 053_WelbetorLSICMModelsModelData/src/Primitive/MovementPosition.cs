@@ -12,9 +12,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
 
         public int CompareTo(MovementPosition other)
         {
-            // The difference is truncated to an int, so positions less than 1 apart compare equal,
-            // such as 1.2 and 1.9; a very large difference overflows the cast.
-            return (int)(this.Position - other.Position);
+            // Positions are compared as decimals, so positions less than 1 apart stay ordered,
+            // such as 1.2 and 1.9.
+            return this.Position.CompareTo(other.Position);
         }
         public override string ToString()
         {
