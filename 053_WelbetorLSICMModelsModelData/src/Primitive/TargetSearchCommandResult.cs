@@ -22,7 +22,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
             if (result == null)
             {
                 // 基底クラスのみ実装の場合は成功したかどうかを完了情報にする
-                this.IsCompleted = this.IsSuccess;
+                this.IsCompleted = other.IsSuccess;
             }
             else
             {
