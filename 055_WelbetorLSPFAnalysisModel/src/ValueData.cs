@@ -16,9 +16,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <returns></returns>
         public override string ToString()
         {
-            // Throws if value is null. GetHashCode builds on this string, so name and value
-            // together decide the hash.
-            return "Name:" + this.name + ", Value:" + this.value.ToString();
+            // A null value is written as empty text. GetHashCode builds on this string, so name
+            // and value together decide the hash.
+            return "Name:" + this.name + ", Value:" + this.value;
         }
 
         /// <summary>

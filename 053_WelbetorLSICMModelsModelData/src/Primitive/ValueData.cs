@@ -55,9 +55,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
         /// <returns>文字列</returns>
         public override string ToString()
         {
-            // Throws NullReferenceException when Value is null, because ToString is called on it
-            // directly. This differs from GetElement, which skips a null value.
-            return "Name:" + this.name + ", Value:" + this.value.ToString();
+            // A null Value is written as empty text, in the same way that GetElement skips a
+            // null value.
+            return "Name:" + this.name + ", Value:" + this.value;
         }
 
         /// <summary>

@@ -30,8 +30,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
 
         public override string ToString()
         {
-            // Throws NullReferenceException when Value is null.
-            return "Name:" + name + ", Value:" + value.ToString();
+            // A null Value is written as empty text.
+            return "Name:" + name + ", Value:" + value;
         }
 
         public override int GetHashCode()
