@@ -156,7 +156,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <summary>
         /// Any gain that is not a GainValueParameter is treated as GainSelectParameter; a null Gain
-        /// makes the cast yield null and the call throws.
+        /// writes no gain attributes.
         /// </summary>
         private void SetGainAttribute(XElement element, XNamespace ns)
         {
@@ -164,7 +164,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             {
                 (this.Gain as GainValueParameter).SetValuesToXElement(element, ns);
             }
-            else
+            else if (this.Gain != null)
             {
                 (this.Gain as GainSelectParameter).SetValuesToXElement(element, ns);
             }

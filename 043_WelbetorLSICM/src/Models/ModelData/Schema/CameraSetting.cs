@@ -174,13 +174,13 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// </summary>
         private void SetGainAttribute(XElement element, XNamespace ns)
         {
-            // Any gain that is not a value gain is treated as a select gain; a null Gain makes
-            // this throw.
+            // Any gain that is not a value gain is treated as a select gain; a null Gain writes
+            // no gain attributes.
             if(this.Gain is GainValueParameter)
             {
                 (this.Gain as GainValueParameter).SetValuesToXElement(element, ns);
             }
-            else
+            else if (this.Gain != null)
             {
                 (this.Gain as GainSelectParameter).SetValuesToXElement(element, ns);
             }
