@@ -518,11 +518,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         public object Clone()
         {
-            // MemberwiseClone leaves DetectionRangeOfHeight and CoverGlassChamberGasket shared
-            // with this object, and copies readPath and xmlDataHash as they are. FileInformation,
+            // MemberwiseClone leaves CoverGlassChamberGasket shared with this object, and copies
+            // readPath and xmlDataHash as they are. FileInformation,
             // ProductInformation and both lists must be non-null here. A null LegacyHashList stays
             // null.
             CollectionAttachment t = (CollectionAttachment)this.MemberwiseClone();
+            t.DetectionRangeOfHeight = (Primitive.MinMax<decimal>)this.DetectionRangeOfHeight?.Clone();
             t.FileInformation = (FileInformation)this.FileInformation.Clone();
             t.ProductInformation = (ProductInformation)this.ProductInformation.Clone();
             // HolderInfoList
