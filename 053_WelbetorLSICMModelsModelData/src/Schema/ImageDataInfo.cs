@@ -148,7 +148,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 				element.Add(this.EnableArea.GetElement("EnableArea"));
 			}
 
-			if (isTimelapseConvertCompare == false)
+			if (isTimelapseConvertCompare == false && this.ImageCompressParameter != null)
 			{ element.Add(this.ImageCompressParameter.GetElement()); }
 
 			return element;
