@@ -563,6 +563,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             var enumWells = resultWells.ToList();
 
             var zigzagWells = new List<Well>();
+            if (enumWells.Count == 0)
+            {
+                return zigzagWells;
+            }
             int start = resultWells.First().Row;
             int end = resultWells.Last().Row;
             for (int i = start; i <= end; i++)
@@ -705,8 +709,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                 var allCenter = this.EnabledChannels.All(item => item.ZParameter.ZStackMode == EChannelZStackMode.Center1);
                 return allCenter ? 1 : this.ZSetting.Slices;
             }
-            var listSub = this.WellSubItemDic.Where(item => item.Key.IsEnabled).ToList();
-            return listSub.Count == 0 ? this.ZSetting.Slices : listSub.ToList().Max(item => item.Value.ZSetting.Slices);
+            var listSub = this.SubItemKeyMode == ESubItemKeyMode.Area
+                ? this.AreaSubItemDic.Values.ToList()
+                : this.WellSubItemDic.Where(item => item.Key.IsEnabled).Select(item => item.Value).ToList();
+            return listSub.Count == 0 ? this.ZSetting.Slices : listSub.Max(item => item.ZSetting.Slices);
         }
 
         /// <summary>

@@ -481,8 +481,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
                 List<Well> zigzagWells = new List<Well>();
                 // The row range comes from the first and last enabled wells in collection order,
-                // so Wells must be ordered by row. At least one well must be enabled, because
-                // First() throws on an empty sequence.
+                // so Wells must be ordered by row. With no enabled well the list stays empty.
+                if (enabledWellList.Count == 0)
+                {
+                    return zigzagWells;
+                }
                 int firstWellRow = enabledWells.First().Row;
                 int lastWellRow = enabledWells.Last().Row;
                 for (int i = firstWellRow; i <= lastWellRow; i++)
@@ -641,17 +644,19 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         public int GetZStackSlicesFromAllSubItem()
         {
-            // A non-empty sub-item list switches to the per-well maximum. Only WellSubItemDic
-            // entries whose well is enabled count; area sub-items are not consulted here.
+            // A non-empty sub-item list switches to the sub-items' maximum: the area sub-items in
+            // Area key mode, else the WellSubItemDic entries whose well is enabled.
             if (this.MeasurementSettingSubItems.Count != 0)
             {
-                List<KeyValuePair<Well, MeasurementSettingSubItem>> t = WellSubItemDic.Where(item => item.Key.IsEnabled).ToList();
+                List<MeasurementSettingSubItem> t = this.SubItemKeyMode == ESubItemKeyMode.Area
+                    ? AreaSubItemDic.Values.ToList()
+                    : WellSubItemDic.Where(item => item.Key.IsEnabled).Select(item => item.Value).ToList();
                 if(t.Count == 0)
                 {
                     return ZSetting.Slices;
                 }
                 // Example: enabled-well sub-items with 5 and 9 slices give 9.
-                return t.Max(item => item.Value.ZSetting.Slices);
+                return t.Max(item => item.ZSetting.Slices);
             }
 
             // All() is true for an empty sequence, so no enabled channels at all also yields 1.
