@@ -369,8 +369,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         public object Clone()
         {
             // MemberwiseClone copies the fields first; the sub-objects are then replaced with
-            // their own clones. CellSamplingTarget is not replaced, so the copy shares that
-            // instance with this one.
+            // their own clones.
             MeasurementProtocol newProtocol = this.MemberwiseClone() as MeasurementProtocol;
             newProtocol.ProtocolInformation = ProtocolInformation == null ? null : ProtocolInformation.Clone() as FileInformation;
             newProtocol.MeasurementTarget = MeasurementTarget == null ? null : MeasurementTarget.Clone() as MeasurementTarget;
@@ -378,6 +377,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             newProtocol.AnalysisProtocol = AnalysisProtocol == null ? null : AnalysisProtocol.Clone() as AnalysisProtocol;
             newProtocol.GateAnalysisProtocol = GateAnalysisProtocol == null ? null : GateAnalysisProtocol.Clone() as GateAnalysisProtocol;
             newProtocol.CellSamplingProtocol = CellSamplingProtocol == null ? null : CellSamplingProtocol.Clone() as CellSamplingProtocol;
+            newProtocol.CellSamplingTarget = CellSamplingTarget == null ? null : CellSamplingTarget.Clone() as CellSamplingTarget;
             
             if (PostProcessList != null)
             {
