@@ -20,8 +20,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         #endregion
 
         /// <summary>
-        /// Each new instance takes the next counter value, but loading from XML then overwrites
-        /// UniqueID with the stored one, which can collide with counter-issued IDs.
+        /// Each new instance takes the next counter value; loading from XML then overwrites
+        /// UniqueID with the stored one and advances the counter past it.
         /// </summary>
         public MeasurementSettingSubItem()
         {
@@ -129,6 +129,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         private void SetValuesFromXElement(XElement element, XNamespace ns)
         {
             this.UniqueID = (int)element.Attribute(ns + "UniqueID");
+            if (this.UniqueID > totalInstanceNewCount)
+                totalInstanceNewCount = this.UniqueID;
             this.ListID = (int)element.Attribute(ns + "ListID");
             ZSetting = ZSetting.GetInstance(element.Element(ns + "ZSetting"));
             Channels = new List<Channel>();

@@ -102,6 +102,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         private void SetValuesFromXElement(XElement element, XNamespace ns)
         {
             this.UniqueID = (int)element.Attribute(ns + "UniqueID");
+            if (this.UniqueID > MeasurementSettingSubItem.totalInstanceNewCount)
+                MeasurementSettingSubItem.totalInstanceNewCount = this.UniqueID;
             this.ListID = (int)element.Attribute(ns + "ListID");
             this.ZSetting = ZSetting.GetInstance(element.Element(ns + "ZSetting"));
 
