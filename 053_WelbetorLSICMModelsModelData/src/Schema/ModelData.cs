@@ -355,10 +355,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             SampleContainer result = GetInstance(elm);
 
             // 過去のバージョンのコンテナの更新
-            if (runUpdator)
+            if (runUpdator && result != null)
             {
-                // The updater runs before the null check below, so a file that GetInstance could
-                // not read makes this call throw a NullReferenceException when runUpdator is true.
+                // The updater runs only on an instance that GetInstance could read.
                 UpdateVersionLoadFile(result);
             }
 
@@ -476,9 +475,9 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             SetValuesFromXElementAutoFocusParamterForSampleContainer(element.Element(ns + AutoFocusParameterForSampleContainer_Element_Name), ns);
 
             var x = element.Element(ns + "MediumRefractiveIndex");
-            // The element is read with an explicit cast, so a file without MediumRefractiveIndex
-            // throws here and GetInstance then returns null.
-            MediumRefractiveIndex = (decimal)x;
+            // A file without MediumRefractiveIndex keeps the default value.
+            if (x != null)
+                MediumRefractiveIndex = (decimal)x;
 
             XElement legacyHashElm = element.Element(ns + LegacyHashList_Element_Name);
             if (legacyHashElm != null)

@@ -103,6 +103,21 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void OlderContainerWithoutMediumRefractiveIndex_LoadsWithTheDefaultIndex()
+        {
+            var path = Path.Combine(dir, "Container.xml");
+            Microplate.GenDefault_BD353224().Save(path);
+            var root = XElement.Load(path);
+            root.Element(ICMSchemaUtil.NS + "MediumRefractiveIndex").Remove();
+            root.Save(path);
+
+            var loaded = SampleContainer.Load(path);
+
+            Assert.IsType<Microplate>(loaded);
+            Assert.Equal(1.3m, loaded.MediumRefractiveIndex);
+        }
+
+        [Fact]
         public void EnvironmentCalibration_SavesInTheSchemaNamespace_AndLoadsBackOverTheDefaults()
         {
             var saved = EnvironmentCalibration.GenDefault(EHandlingMachineType.Nothing);

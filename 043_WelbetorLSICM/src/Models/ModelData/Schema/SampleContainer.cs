@@ -352,8 +352,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
         protected virtual void SetValuesFromXElement(XElement element, XNamespace ns)
         {
-            // Required: ID, IsOriginalData, FileInformation, Product, BottomParameter and
-            // MediumRefractiveIndex; a missing one throws. IsValid, MinThickness, autofocus and
+            // Required: ID, IsOriginalData, FileInformation, Product and BottomParameter; a
+            // missing one throws. IsValid, MinThickness, autofocus, MediumRefractiveIndex and
             // legacy hashes are optional.
             StructVersion = (string)element.Attribute(ns + "StructVersion");
             ID_Number = (string)element.Attribute(ns + "ID"); ;
@@ -367,7 +367,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             SetValuesFromXElementProduct(element.Element(ns + Product_Element_Name), ns);
             SetValuesFromXElementBottom(element.Element(ns + BottomParameter_Element_Name), ns);
             SetValuesFromXElementAutoFocusParamterForSampleContainer(element.Element(ns + AutoFocusParameterForSampleContainer_Element_Name), ns);
-            this.MediumRefractiveIndex = (decimal)element.Element(ns + "MediumRefractiveIndex");
+            this.MediumRefractiveIndex = (decimal?)element.Element(ns + "MediumRefractiveIndex") ?? this.MediumRefractiveIndex;
             // The variable holds the LegacyHashList element despite its name.
             var element_MediumRefractiveIndex = element.Element(ns + LegacyHashList_Element_Name);
             if (element_MediumRefractiveIndex != null)
