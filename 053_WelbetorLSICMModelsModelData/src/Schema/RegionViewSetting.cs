@@ -175,11 +175,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <param name="ns">名前空間</param>
         protected void SetValuesFromXElement(XElement element, XNamespace ns)
         {
-            // Name, Caption and ViewMode are read through .Value, so a missing attribute throws. A
-            // null Name or Caption is omitted when written, so saving one and loading it back
-            // fails.
-            this.Name = element.Attribute(ns + "Name").Value;
-            this.Caption = element.Attribute(ns + "Caption").Value;
+            // ViewMode is read through .Value, so a missing attribute throws. A null Name or
+            // Caption is omitted when written and reads back as null.
+            this.Name = (string)element.Attribute(ns + "Name");
+            this.Caption = (string)element.Attribute(ns + "Caption");
             // The explicit bool, int and double casts throw if the attribute is missing or
             // malformed. Field defaults apply only to new instances, never to missing attributes.
             this.IsVisible = (bool)element.Attribute(ns + "IsVisible");

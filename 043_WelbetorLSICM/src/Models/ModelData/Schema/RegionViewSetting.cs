@@ -181,11 +181,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// <param name="ns">XNamespace</param>
         protected void SetValuesFromXElement(XElement element, XNamespace ns)
         {
-            // Every attribute is required. Name and Caption throw NullReferenceException when
-            // missing, and the bool, int and double conversions throw ArgumentNullException. The
-            // field defaults apply only to instances that are not read from XML.
-            this.Name        = element.Attribute(ns + "Name").Value;
-            this.Caption     = element.Attribute(ns + "Caption").Value;
+            // Every attribute but Name and Caption is required: a null Name or Caption is omitted
+            // when written and reads back as null. The bool, int and double conversions throw
+            // ArgumentNullException. The field defaults apply only to instances that are not read
+            // from XML.
+            this.Name        = (string)element.Attribute(ns + "Name");
+            this.Caption     = (string)element.Attribute(ns + "Caption");
             this.IsVisible   = (bool)element.Attribute(ns + "IsVisible");
             this.IsFill      = (bool)element.Attribute(ns + "IsFill");
             this.StrokeThickness = (int)element.Attribute(ns + "StrokeThickness");
