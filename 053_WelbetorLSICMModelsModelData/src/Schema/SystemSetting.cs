@@ -462,7 +462,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                 element.Add(this.MeasureBottomThicknessLensList.GetElement());
             }
             // AcquisitionParameter, SequentialAcquisitionParameter, MapParameter,
-            // OtherSystemParameters, OMEOptions and ExternalControlSetting are also written
+            // OtherSystemParameters and OMEOptions are also written
             // unconditionally and must be non-null.
             element.Add(this.AcquisitionParameter.GetElement());
             element.Add(this.SequentialAcquisitionParameter.GetElement());
@@ -478,8 +478,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
                 element.Add(this.DeploySetting.GetElement());
             }
             // ExternalControlSetting is only assigned on load when its element exists, so a file
-            // without it loads with a null value and then fails here on save.
-            element.Add(this.ExternalControlSetting.GetElement());
+            // without it loads with a null value and is then omitted here on save.
+            if (this.ExternalControlSetting != null)
+            {
+                element.Add(this.ExternalControlSetting.GetElement());
+            }
             // Written under the explicit name TrimmingParameterLimitOfGeometry, which must match
             // the name read back in SetValuesFromXElement.
             element.Add(this.TrimmingParameterLimitOfGeometry.GetElement("TrimmingParameterLimitOfGeometry"));

@@ -103,6 +103,22 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void SystemSettingFromAFileWithoutExternalControl_IsSavedAgain()
+        {
+            var path = Path.Combine(dir, "SystemSetting.xml");
+            SystemSetting.GenDefault().Save(path);
+            var root = XElement.Load(path);
+            root.Element(ICMSchemaUtil.NS + "ExternalControlSetting").Remove();
+            root.Save(path);
+
+            var loaded = SystemSetting.Load(path);
+            Assert.Null(loaded.ExternalControlSetting);
+            loaded.Save(path);
+
+            Assert.Null(XElement.Load(path).Element(ICMSchemaUtil.NS + "ExternalControlSetting"));
+        }
+
+        [Fact]
         public void OlderContainerWithoutMediumRefractiveIndex_LoadsWithTheDefaultIndex()
         {
             var path = Path.Combine(dir, "Container.xml");
