@@ -23,7 +23,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <summary>
         /// Both child settings must be non-null, or the GetElement calls throw
-        /// NullReferenceException; an instance read without an auto-save element fails here.
+        /// NullReferenceException.
         /// </summary>
         public XElement GetElement()
         {
@@ -34,8 +34,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         }
 
         /// <summary>
-        /// Reading is asymmetric: a missing sequence element falls back to its defaults, but a
-        /// missing auto-save element leaves AutoSaveSetting null.
+        /// A missing sequence or auto-save element falls back to its defaults.
         /// </summary>
         private void SetValuesFromXElement(XElement element, XNamespace ns)
         {
@@ -43,6 +42,10 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             if(elem_autoSaveSetting != null)
             {
                 AutoSaveSetting = TargetSearchAutoSaveSetting.GetInstance(elem_autoSaveSetting);
+            }
+            else
+            {
+                AutoSaveSetting = TargetSearchAutoSaveSetting.GenDefault();
             }
 
             XElement elem_sequenceSetting = element.Element(ns + TargetSearchSequenceSetting.Element_Name);

@@ -134,6 +134,20 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void UserSettingWithoutTheTargetSearchAutoSave_IsSavedAgainWithItsDefault()
+        {
+            var path = Path.Combine(dir, "UserSetting.xml");
+            UserSetting.GenDefault().Save(path);
+            var root = XElement.Load(path);
+            root.Element(ICMSchemaUtil.NS + TargetSearchParameter.Element_Name).Element(ICMSchemaUtil.NS + TargetSearchAutoSaveSetting.Element_Name).Remove();
+            root.Save(path);
+
+            UserSetting.Load(path).Save(path);
+
+            Assert.NotNull(XElement.Load(path).Element(ICMSchemaUtil.NS + TargetSearchParameter.Element_Name).Element(ICMSchemaUtil.NS + TargetSearchAutoSaveSetting.Element_Name));
+        }
+
+        [Fact]
         public void EnvironmentCalibration_SavesInTheSchemaNamespace_AndLoadsBackOverTheDefaults()
         {
             var saved = EnvironmentCalibration.GenDefault(EHandlingMachineType.Nothing);
