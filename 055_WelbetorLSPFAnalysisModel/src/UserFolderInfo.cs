@@ -138,7 +138,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             // element must always carry SearchSubfolderDepth.
             this.SearchSubfolderDepth = (int)element.Attribute(ns + "SearchSubfolderDepth");
             // If the RootPathHistory child is missing, GetInstancePathHistory receives null and
-            // throws when it enumerates it.
+            // yields an empty history.
             this.RootPathHistory = GetInstancePathHistory(element.Element(ns + RootPathHistory_Element_Name));
         }
         #region s:履歴
@@ -156,6 +156,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         private static List<string> GetInstancePathHistory(XElement element)
         {
             List<string> pathHistory = new List<string>();
+            if (element == null) return pathHistory;
             // Every child element is read, whatever its name, and its text value is taken as a
             // path in document order.
             foreach(XElement e in  element.Elements())

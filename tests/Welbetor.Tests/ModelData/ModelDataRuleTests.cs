@@ -134,6 +134,18 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void UserSettingWithoutAFolderHistory_LoadsWithAnEmptyHistory()
+        {
+            var path = Path.Combine(dir, "UserSetting.xml");
+            UserSetting.GenDefault().Save(path);
+            var root = XElement.Load(path);
+            root.Element(ICMSchemaUtil.NS + "UserFolderInfo").Element(ICMSchemaUtil.NS + UserFolderInfo.RootPathHistory_Element_Name).Remove();
+            root.Save(path);
+
+            Assert.Empty(UserSetting.Load(path).UserFolderInfo.RootPathHistory);
+        }
+
+        [Fact]
         public void UserSettingWithoutTheTargetSearchAutoSave_IsSavedAgainWithItsDefault()
         {
             var path = Path.Combine(dir, "UserSetting.xml");

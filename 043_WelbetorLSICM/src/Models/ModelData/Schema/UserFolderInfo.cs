@@ -178,11 +178,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 
         /// <summary>
         /// Every child is read whatever its name or namespace. A missing RootPathHistory element
-        /// passes null here, and calling Elements() on it throws.
+        /// passes null here and yields an empty history.
         /// </summary>
         private static List<string> GetInstancePathHistory(XElement element)
         {
             var list = new List<string>();
+            if (element == null) return list;
 
             foreach (var item in element.Elements())
             {

@@ -151,7 +151,7 @@ namespace Welbetor.LS.ICM
 				{
 						RootPath = (string)element.Attribute(ns + "RootPath");
 						// Assigning through the property raises the change event once; a missing
-						// RootPathHistory element makes the helper fail on a null element.
+						// RootPathHistory element yields an empty history.
 						RootPathHistory = GetInstancePathHistory(element.Element(ns + RootPathHistory_Element_Name));
 				}
 				#endregion
@@ -196,6 +196,7 @@ namespace Welbetor.LS.ICM
 				private static List<string> GetInstancePathHistory(System.Xml.Linq.XElement element)
 				{
 						List<string> list = new List<string>();
+						if (element == null) return list;
 						// Every child is read regardless of its name, so items written under
 						// another tag name would still load.
 						IEnumerable<XElement> elements = element.Elements();
