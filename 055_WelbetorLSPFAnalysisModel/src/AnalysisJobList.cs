@@ -84,7 +84,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <returns></returns>
         public object Clone()
         {
-            var clone = this.MemberwiseClone() as AnalysisJobList;
+            var clone = new AnalysisJobList();
             clone.Clear();
 
             foreach (var item in this)

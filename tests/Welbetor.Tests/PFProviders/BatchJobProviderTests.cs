@@ -63,5 +63,23 @@ namespace Welbetor.Tests
             }
             loaded.Save(AppProvider.Current.AccountProvider.Account.UserName);
         }
+
+        // The batch list view (BatchControlViewModel.Initialize) shows a clone of the batch setting,
+        // so a waiting job must clone without touching the provider's list.
+        [Fact]
+        public void SettingWithAWaitingJob_IsClonedForTheBatchList()
+        {
+            var batch = NewBatch(dir, out string protocolPath);
+            string plate = Path.Combine(dir, "Plate1");
+            batch.AddAnalysisJob(protocolPath, null, plate, null, false, AnalysisMode.Manual);
+
+            var copy = batch.BatchAnalysisSetting.Clone() as BatchAnalysisSetting;
+
+            Assert.Contains(copy.WaitingJobList, j => j.MeasurementPath == plate);
+            var job = batch.BatchAnalysisSetting.WaitingJobList.Find(j => j != null && j.MeasurementPath == plate);
+            Assert.NotNull(job);
+            batch.BatchAnalysisSetting.WaitingJobList.Remove(job);
+            batch.Save(AppProvider.Current.AccountProvider.Account.UserName);
+        }
     }
 }
