@@ -492,10 +492,14 @@ namespace Welbetor.LS.PFAnalysis.Model
                 return;
             }
             this.zStackTarget = source.zStackTarget;
-            // The range values are copied into this instance's existing range object, so that
-            // object must exist. Step is not copied.
+            // The range values are copied into this instance's range object, which is created
+            // from the source when missing. Step is not copied.
             if (source.zStackRange != null)
             {
+                if (this.zStackRange == null)
+                {
+                    this.zStackRange = source.zStackRange.Clone() as MinMax<int>;
+                }
                 this.zStackRange.Min = source.zStackRange.Min;
                 this.zStackRange.Max = source.zStackRange.Max;
             }
@@ -654,7 +658,11 @@ namespace Welbetor.LS.PFAnalysis.Model
             if (source.sameIgnoreFields != null)
             {
                 // The existing set is refilled in place, so other holders of the same set see the
-                // change. This set must already exist.
+                // change. A missing set is created first.
+                if (this.sameIgnoreFields == null)
+                {
+                    this.sameIgnoreFields = new HashSet<int>();
+                }
                 this.sameIgnoreFields.Clear();
                 foreach(var f in source.sameIgnoreFields)
                 {
