@@ -267,11 +267,12 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <returns></returns>
         public object Clone()
         {
-            // The file information, the batch parameters and both job lists are replaced with
-            // clones, so that editing the copy's queues does not change the source's queues.
+            // The file information, the batch and auto parameters and both job lists are replaced
+            // with clones, so that editing the copy does not change the source.
             var clone = this.MemberwiseClone() as BatchAnalysisSetting;
             clone.FileInformation = this.FileInformation.Clone() as FileInformation;
             clone.BatchAnalysisParameter = this.BatchAnalysisParameter.Clone() as BatchAnalysisParameter;
+            clone.AutoAnalysisParameter = this.AutoAnalysisParameter.Clone() as AutoAnalysisParameter;
             clone.WaitingJobList = this.WaitingJobList.Clone() as AnalysisJobList;
             clone.ProcessedJobList = this.ProcessedJobList.Clone() as AnalysisJobList;
 
