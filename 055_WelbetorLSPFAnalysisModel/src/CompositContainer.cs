@@ -44,9 +44,9 @@ namespace Welbetor.LS.PFAnalysis.Model
 
             //Children.
             newInstance.Children = new List<CompositContainer<T>>();
-            // Throws when Children is null, its initial value, so leaf nodes need an empty list
-            // before cloning. Content is copied by reference.
-            foreach (var child in this.Children)
+            // A null Children list, its initial value, is cloned as an empty list.
+            // Content is copied by reference.
+            foreach (var child in this.Children ?? new List<CompositContainer<T>>())
             {
                 // Recursive, so the whole subtree is copied; a cycle in the tree would recurse
                 // without end.
