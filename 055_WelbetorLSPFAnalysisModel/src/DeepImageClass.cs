@@ -110,11 +110,10 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <returns>ハッシュコード</returns>
         public override int GetHashCode()
         {
-            // Throws NullReferenceException if Name or Caption is null, as after reading XML
-            // without those attributes.
+            // Name or Caption may be null, as after reading XML without those attributes.
             return this.Label.GetHashCode() ^
-                this.Name.GetHashCode() ^
-                this.Caption.GetHashCode() ^
+                (this.Name == null ? 0 : this.Name.GetHashCode()) ^
+                (this.Caption == null ? 0 : this.Caption.GetHashCode()) ^
                 this.IsValid.GetHashCode();
         }
 
