@@ -128,7 +128,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         public void SetValuesFromXElement(XElement element, XNamespace ns, bool lightDataMode = false)
         {
             // StructVersion is read with an explicit string cast, so a missing attribute yields
-            // null; GetHashCode later calls GetHashCode on it and would throw.
+            // null; GetHashCode treats a null version as zero.
             StructVersion = (string)element.Attribute(ns + "StructVersion");
             // Enum.Parse throws if the StructureType attribute is missing or names no member of
             // DeepLearningStructureType.
@@ -217,9 +217,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         {
             // Only the channel count enters the hash, so lists with equal counts but different
             // values collide; Equals still tells them apart.
-            return this.StructVersion.GetHashCode() ^
+            return (this.StructVersion == null ? 0 : this.StructVersion.GetHashCode()) ^
                 this.StructureType.GetHashCode() ^  
-                this.InputChannelList.Count ^
+                (this.InputChannelList == null ? 0 : this.InputChannelList.Count) ^
                 this.DeepImageClassList.GetHashCode();
         }
 
