@@ -26,7 +26,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             set { this.deleteTrainData = value; }
         }
 
-        private List<int> inputChannelList;
+        private List<int> inputChannelList = new List<int>();
         public List<int> InputChannelList
         {
             get { return this.inputChannelList; }
