@@ -45,7 +45,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// </summary>
         private List<int> inputChannelList;
         /// <summary>
-        /// Starts out null, and Clone enumerates it, so a value must be assigned before cloning.
+        /// Starts out null, and Clone keeps it null in the copy until a value is assigned.
         /// </summary>
         public List<int> InputChannelList
         {
@@ -121,12 +121,15 @@ namespace Welbetor.LS.PFAnalysis.Model
         public object Clone()
         {
             var setting = this.MemberwiseClone() as DeepImageThresholdSetting;
-            // A fresh list of the same channel numbers keeps the copy independent. This throws if
-            // InputChannelList is still null.
-            setting.InputChannelList = new List<int>();
-            foreach (var num in this.InputChannelList)
+            // A fresh list of the same channel numbers keeps the copy independent. A null
+            // InputChannelList stays null in the copy.
+            if (this.InputChannelList != null)
             {
-                setting.InputChannelList.Add(num);
+                setting.InputChannelList = new List<int>();
+                foreach (var num in this.InputChannelList)
+                {
+                    setting.InputChannelList.Add(num);
+                }
             }
             // The training setting is cloned in depth, including its option setting.
             setting.DeepLearningTrainSetting = this.DeepLearningTrainSetting.Clone() as DeepLearningTrainSetting;
