@@ -544,7 +544,7 @@ namespace Welbetor.LS.PFAnalysis.Model
                             info.MaxCropRatio = reader.ReadSingle();
                             info.UseAnnotation = (reader.ReadByte() == 255);
                             info.UseLabelImage = (reader.ReadByte() == 255);
-                            info.UseWeightMap = (reader.ReadByte() == 255);
+                            if (file_version >= 4) { info.UseWeightMap = (reader.ReadByte() == 255); }
                         }
                         // This Int32 is read and discarded to keep the reader aligned with the
                         // following fields.
