@@ -63,17 +63,16 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
             var clone = new EnumeratableSettingItemBase<T>();
             clone = (EnumeratableSettingItemBase<T>)MemberwiseClone();
             clone.Attribute = Attribute != null ? (ItemAttr)Attribute.Clone() : null;
-            clone.MultiSelectValues = new List<T>();
-            // MultiSelectValues and SelectableValues must both be non-null here, or Clone throws
-            // NullReferenceException; each list is rebuilt so the clone's list changes never reach
-            // the source.
-            foreach (var val in MultiSelectValues)
+            clone.MultiSelectValues = MultiSelectValues != null ? new List<T>() : null;
+            // A null list, the initial value, stays null in the clone; each list is rebuilt so
+            // the clone's list changes never reach the source.
+            foreach (var val in MultiSelectValues ?? new List<T>())
             {
                 clone.MultiSelectValues.Add(val);
             }
 
-            clone.SelectableValues = new List<EnumeratValue<T>>();
-            foreach (var val in SelectableValues)
+            clone.SelectableValues = SelectableValues != null ? new List<EnumeratValue<T>>() : null;
+            foreach (var val in SelectableValues ?? new List<EnumeratValue<T>>())
             {
                 // Each selectable entry is cloned too, so its Attribute is not shared with the
                 // source item.
