@@ -136,6 +136,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             // Does nothing when Lock failed or was never called.
             if (mutexObject != null)
             {
+                mutexObject.ReleaseMutex();
                 mutexObject.Dispose();
                 mutexObject = null;
             }

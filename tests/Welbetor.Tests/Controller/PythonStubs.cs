@@ -49,11 +49,8 @@ namespace Welbetor.Tests
         }
 
         /// <summary>
-        /// Runs a start of a Python program on one thread that lives as long as the tests: each
-        /// start records the process through ExeManager.Append, whose lock keeps the named mutex
-        /// with the first thread that took it (UnLock disposes it without releasing it), so a
-        /// start from another thread would be refused or meet an abandoned mutex. Returns false
-        /// when the action did not end within the time given.
+        /// Runs a start of a Python program on one thread that lives as long as the tests. Returns
+        /// false when the action did not end within the time given.
         /// </summary>
         public static bool OnToolThread(Action action, int timeoutMs = 10000)
         {

@@ -50,7 +50,6 @@ namespace Welbetor.Tests
                     }.ToList()
                 }.Save(list);
 
-                // on the thread that keeps ExeManager's named mutex for the whole test run (see PythonStubs.OnToolThread)
                 Assert.True(PythonStubs.OnToolThread(() => new SoftwareInitializer().KillProcessOnExeManager()));
 
                 Assert.True(helper.WaitForExit(5000));
@@ -61,6 +60,32 @@ namespace Welbetor.Tests
             {
                 if (!helper.HasExited) helper.Kill();
                 liveHelper.Kill();
+                File.Delete(list);
+            }
+        }
+
+        // Helpers (previews, trainings, tools) are started on different threads; each one must be
+        // recorded for the clean-up of the next start.
+        [Fact]
+        public void HelpersStartedOnTwoThreads_AreBothRecorded()
+        {
+            string list = Path.Combine(FolderUtil.UserSettingFolder, ExeManager.FILE_NAME);
+            Directory.CreateDirectory(FolderUtil.UserSettingFolder);
+            var first = Start("sleep", "30");
+            var second = Start("sleep", "30");
+            try
+            {
+                Assert.True(PythonStubs.OnToolThread(() => ExeManager.Append(first)));
+                ExeManager.Append(second);
+
+                var ids = ExeManager.Load(list).ExeInfo.Select(e => e.ID).ToList();
+                Assert.Contains(first.Id, ids);
+                Assert.Contains(second.Id, ids);
+            }
+            finally
+            {
+                first.Kill();
+                second.Kill();
                 File.Delete(list);
             }
         }
