@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using Welbetor.LS.PF.ModelCommon;
 
@@ -120,9 +121,9 @@ namespace Welbetor.LS.PFAnalysis.Model
             for (int i = 0; i < this.DataList.Count; i++)
             {
                 XElement node = new XElement(PFSchemaUtil.NS + Value_Element_Name);
-                // ToString uses the current culture, and float.Parse on load does too, so a file
-                // written under a comma-decimal culture may not read back under another one.
-                node.Value = this.DataList[i].ToString();
+                // Values are written in the invariant culture so a file reads back under any culture;
+                // load still accepts values that older files wrote in the current culture.
+                node.Value = this.DataList[i].ToString(CultureInfo.InvariantCulture);
                 element.Add(node);
             }
         }
@@ -134,7 +135,12 @@ namespace Welbetor.LS.PFAnalysis.Model
             foreach (XElement node in element.Elements())
             {
                 // An empty or non-numeric value throws FormatException and aborts the whole load.
-                dataList.Add(Single.Parse(node.Value));
+                float value;
+                if (!Single.TryParse(node.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                {
+                    value = Single.Parse(node.Value);
+                }
+                dataList.Add(value);
             }
             return dataList;
         }
