@@ -69,8 +69,9 @@ namespace Welbetor.LS.PFAnalysis.Model
 
             element.SetAttributeValue(ns + "StructVersion", this.StructVersion);
 
-            // DeepImageGatePreviewSetting must be set before saving, or this throws.
-            element.Add(DeepImageGatePreviewSetting.GetElement());
+            // DeepImageGatePreviewSetting is written only when it is set.
+            if (DeepImageGatePreviewSetting != null)
+                element.Add(DeepImageGatePreviewSetting.GetElement());
 
             return element;
         }
@@ -85,8 +86,8 @@ namespace Welbetor.LS.PFAnalysis.Model
             //XML要素から属性値を返す
             StructVersion = (string)element.Attribute(ns + "StructVersion");
             
-            // When the child is absent the property stays null, and a later GetElement would then
-            // throw.
+            // When the child is absent the property stays null, and a later GetElement then
+            // omits the child.
             if(element.Element(ns + "DeepImageGatePreviewSetting") != null)
                 this.DeepImageGatePreviewSetting = DeepImageGatePreviewSetting.GetInstance(element.Element(ns + "DeepImageGatePreviewSetting"));
         }
