@@ -455,6 +455,9 @@ namespace Welbetor.LS.PFAnalysis.Model
             this.MaxContrast = source.MaxContrast;
             this.BitDepth = source.BitDepth;
             this.Color = source.Color;
+            this.GammaValue = source.GammaValue;
+            this.ViewMode = source.ViewMode;
+            this.BaseChIdentifier = source.BaseChIdentifier;
         }
 
         #endregion
