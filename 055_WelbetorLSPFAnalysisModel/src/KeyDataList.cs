@@ -93,7 +93,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <param name="ns"></param>
         private void SetValuesFromXElement(XElement element, XNamespace ns)
         {
-            KeyName = element.Attribute(ns + "KeyName").Value;
+            KeyName = (string)element.Attribute(ns + "KeyName");
             // Doubles are read before ints, so after a reload all double entries come before the
             // int entries whatever their order in the file.
             Param = new List<IValueData>();
