@@ -101,9 +101,14 @@ namespace Welbetor.LS.PFAnalysis.Model
         }
         public override int GetHashCode()
         {
-            // The hash is the list's reference hash, while Equals compares coordinates. Two equal
-            // polygons can hash differently.
-            return PointList.GetHashCode();
+            // The hash is built from the vertex coordinates in order, matching Equals.
+            int hash = 17;
+            foreach (var p in PointList)
+            {
+                hash = unchecked(hash * 31 + p.X.GetHashCode());
+                hash = unchecked(hash * 31 + p.Y.GetHashCode());
+            }
+            return hash;
         }
         public override bool Equals(object obj)
         {
