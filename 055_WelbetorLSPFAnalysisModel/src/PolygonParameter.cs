@@ -122,10 +122,21 @@ namespace Welbetor.LS.PFAnalysis.Model
 
 		public override int GetHashCode()
 		{
-			// This hash comes from the list reference, not the points, so two polygons that Equals
-			// reports as equal usually hash differently and will not match as dictionary or set
-			// keys.
-			return PointList.GetHashCode();
+			// This hash comes from the point coordinates in vertex order, matching Equals.
+			if (PointList == null)
+			{
+				return 0;
+			}
+			int hash = 17;
+			unchecked
+			{
+				foreach (Coord coord in PointList)
+				{
+					hash = hash * 31 + coord.X.GetHashCode();
+					hash = hash * 31 + coord.Y.GetHashCode();
+				}
+			}
+			return hash;
 		}
 
 		public override bool Equals(object obj)
