@@ -129,9 +129,9 @@ namespace Welbetor.LS.PFAnalysis.Model
         }
 
         /// <summary>
-        /// Only the response and threshold settings are cloned deeply. Any other reference stays
-        /// shared between the clone and this instance. Either branch throws if the chosen setting
-        /// is null.
+        /// The response, threshold and train settings are cloned deeply. Any other reference stays
+        /// shared between the clone and this instance. The response and threshold branches throw
+        /// if the chosen setting is null.
         /// </summary>
         public object Clone()
         {
@@ -144,6 +144,10 @@ namespace Welbetor.LS.PFAnalysis.Model
             else if (this.ProcessType == PreProcessType.DeepImageThreshold)
             {
                 clone.DeepImageThresholdSetting = this.DeepImageThresholdSetting.Clone() as DeepImageThresholdSetting;
+            }
+            else if (this.ProcessType == PreProcessType.DeepLearningTrainOnly && this.DeepLearningTrainSetting != null)
+            {
+                clone.DeepLearningTrainSetting = this.DeepLearningTrainSetting.Clone() as DeepLearningTrainSetting;
             }
 
             return clone;
