@@ -116,12 +116,21 @@ namespace Welbetor.LS.PF.ControlLibrary
         /// </summary>
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // リソース開放
-            this.threadStartEvent.Dispose();
-            this.worker.DoWork -= new DoWorkEventHandler(this.Worker_DoWork);
-            this.worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(this.Worker_RunWorkerCompleted);
-            this.worker.Dispose();
-            this.worker = null;
+            lock (this.threadLockObj)
+            {
+                // リソース開放
+                this.threadStartEvent.Dispose();
+                this.worker.DoWork -= new DoWorkEventHandler(this.Worker_DoWork);
+                this.worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(this.Worker_RunWorkerCompleted);
+                this.worker.Dispose();
+                this.worker = null;
+
+                // 異常終了時は受付を再開
+                if (!this.isStop)
+                {
+                    this.StartThread();
+                }
+            }
         }
 
         /// <summary>
