@@ -17,13 +17,13 @@ namespace Welbetor.LS.PF.ControlLibrary
 
             bool val0 = false;
             bool val1 = false;
-            // A null binding value makes ToString throw here.
-            if (!bool.TryParse(values[0].ToString(), out val0) || !bool.TryParse(values[1].ToString(), out val1)) return true;
+            // A null binding value converts to an empty string and does not parse.
+            if (!bool.TryParse(System.Convert.ToString(values[0]), out val0) || !bool.TryParse(System.Convert.ToString(values[1]), out val1)) return true;
 
             if (values.Count() == 3)
             {
                 bool val2 = false;
-                bool.TryParse(values[2].ToString(), out val2);
+                bool.TryParse(System.Convert.ToString(values[2]), out val2);
 
                 // With a third value, it returns true when both it and the first flag are set; a
                 // third value that fails to parse counts as false.
