@@ -137,7 +137,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             var dvalue = (decimal)value;
             dvalue = dvalue > this.Max ? this.Max : dvalue;
             dvalue = dvalue < this.Min ? this.Min : dvalue;
-            return this.Max - dvalue + this.Min;
+            return Decimal.ToDouble(this.Max - dvalue + this.Min);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
