@@ -84,7 +84,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         {
             // Setting the same value again inside its own change callback does not raise the
             // callback again, so this does not recurse.
-            this.ImageSource = (System.Windows.Media.Imaging.BitmapSource)args.NewValue;
+            this.SetCurrentValue(ImageSourceProperty, (System.Windows.Media.Imaging.BitmapSource)args.NewValue);
             this.PropertyChanged(this, new PropertyChangedEventArgs("ImageSource"));
             // Canvas Width and Height bind to these derived properties, so they must be
             // re-notified whenever the image changes. Otherwise the scrollable area keeps the old
@@ -137,7 +137,7 @@ namespace Welbetor.LS.PF.ControlLibrary
 
         private void OnImageScaleChanged(DependencyPropertyChangedEventArgs args)
         {
-            this.ImageScale = (double)args.NewValue;
+            this.SetCurrentValue(ImageScaleProperty, (double)args.NewValue);
             this.PropertyChanged(this, new PropertyChangedEventArgs("ImageScale"));
             // The canvas is scaled through its LayoutTransform. Its bound size stays the unscaled
             // image size, and the scroll extent follows the size times ImageScale.
@@ -194,7 +194,7 @@ namespace Welbetor.LS.PF.ControlLibrary
 
         private void OnImageScaleMinChanged(DependencyPropertyChangedEventArgs args)
         {
-            this.ImageScaleMin = (double)args.NewValue;
+            this.SetCurrentValue(ImageScaleMinProperty, (double)args.NewValue);
             this.PropertyChanged(this, new PropertyChangedEventArgs("ImageScaleMin"));
         }
         #endregion
@@ -220,7 +220,7 @@ namespace Welbetor.LS.PF.ControlLibrary
 
         private void OnImageScaleMaxChanged(DependencyPropertyChangedEventArgs args)
         {
-            this.ImageScaleMax = (double)args.NewValue;
+            this.SetCurrentValue(ImageScaleMaxProperty, (double)args.NewValue);
             this.PropertyChanged(this, new PropertyChangedEventArgs("ImageScaleMax"));
         }
         #endregion
@@ -246,7 +246,7 @@ namespace Welbetor.LS.PF.ControlLibrary
 
         private void OnImageScaleStepChanged(DependencyPropertyChangedEventArgs args)
         {
-            this.ImageScaleStep = (double)args.NewValue;
+            this.SetCurrentValue(ImageScaleStepProperty, (double)args.NewValue);
             this.PropertyChanged(this, new PropertyChangedEventArgs("ImageScaleStep"));
         }
         #endregion
@@ -598,8 +598,8 @@ namespace Welbetor.LS.PF.ControlLibrary
             double left = 0;
             double top = 0;
 
-            double width = ImageSource.PixelWidth;   // 画像の横幅（ピクセル単位）.
-            double height = ImageSource.PixelHeight; // 画像の縦幅（ピクセル単位）.
+            double width = ImageSource.Width;   // 画像の横幅（デバイス非依存単位）.
+            double height = ImageSource.Height; // 画像の縦幅（デバイス非依存単位）.
             if (0 < horizontalScrollBarSize)
             {
                 // Offsets and viewport size are in scaled canvas units. Dividing by the scale
