@@ -104,7 +104,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             else if (e.Argument is Func<object>)
             {
                 // If the work throws, BackgroundWorker passes the exception to RunWorkerCompleted,
-                // and reading e.Result there rethrows it.
+                // which then leaves e.Result unread.
                 e.Result = (e.Argument as Func<object>).Invoke();
             }
         }
@@ -122,7 +122,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             this.Close();
 
             // A null result leaves resultTemp unchanged, so an earlier value can be returned.
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 this.resultTemp = e.Result;
             }
