@@ -507,7 +507,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             (sender as BackgroundWorker).RunWorkerCompleted -= new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
 
             BackgroundWorker senderBackgroundWorker = sender as BackgroundWorker;
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 this.resultTemp = e.Result;
             }
