@@ -687,9 +687,9 @@ namespace Welbetor.LS.PFAnalysis.Region
             var dic = GetColumnToIndexDic(reader);
             while (reader.Read())
             {
-                // The array is sized to the mapped column count. GetValues fills only as many
-                // slots as fit, so any extra columns in the result set are ignored.
-                object[] rowValues = new object[dic.Count];
+                // The array is sized to the reader's field count, so every mapped ordinal has a
+                // slot even when the result set holds extra columns.
+                object[] rowValues = new object[reader.FieldCount];
                 reader.GetValues(rowValues);
                 var lo = GetInstance(rowValues, dic);
                 if (lo != null)
