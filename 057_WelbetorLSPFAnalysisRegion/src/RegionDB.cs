@@ -304,6 +304,8 @@ namespace Welbetor.LS.PFAnalysis.Region
 
             lock (this.lockObjeDB)
             {
+                bool doTransaction = this.BeginTransaction();
+
                 try
                 {
                     // 一度削除
@@ -323,6 +325,8 @@ namespace Welbetor.LS.PFAnalysis.Region
                 }
 
                 ret.ReturnTime = DateTime.Now;
+
+                this.EndTransaction(doTransaction, ret);
             }
 
             return ret;
@@ -374,6 +378,8 @@ namespace Welbetor.LS.PFAnalysis.Region
 
             lock (this.lockObjeDB)
             {
+                bool doTransaction = this.BeginTransaction();
+
                 try
                 {
                     // 一度削除
@@ -391,6 +397,8 @@ namespace Welbetor.LS.PFAnalysis.Region
                 }
 
                 ret.ReturnTime = DateTime.Now;
+
+                this.EndTransaction(doTransaction, ret);
             }
 
             return ret;
