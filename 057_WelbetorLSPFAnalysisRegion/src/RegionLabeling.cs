@@ -727,6 +727,10 @@ namespace Welbetor.LS.PFAnalysis.Region
         internal static unsafe void ToBitmapPointer_Main(YRegions regions, IntPtr image, int height, int stride, Func<YRegions, int, uint> getIDFunc, int z = 1, int strokeThickness = 1, bool isFill = true)
         {
             byte* pointer = (byte*)image.ToPointer();
+            if (regions.Count == 0)
+            {
+                return;
+            }
 
             System.Threading.Tasks.Parallel.ForEach(Partitioner.Create(0, regions.Count), range =>
             {
@@ -922,7 +926,7 @@ namespace Welbetor.LS.PFAnalysis.Region
                             if (*(temp_digit_pt - 1) != 0 && *temp_digit_pt != *(temp_digit_pt - 1))
                             {
                                 *digit_pt = boundaryVal;
-                                *(temp_digit_pt - 1) = boundaryVal;
+                                *(digit_pt - 1) = boundaryVal;
                             }
 
                             //윗쪽 픽셀과 다른 인덱스 값을 가진다면 경계선
@@ -963,7 +967,7 @@ namespace Welbetor.LS.PFAnalysis.Region
                     *temp_digit_pt != *(temp_digit_pt - 1))
                 {
                     *digit_pt = boundaryVal;
-                    *(temp_digit_pt - 1) = boundaryVal;
+                    *(digit_pt - 1) = boundaryVal;
                 }
 
                 digit_pt++;

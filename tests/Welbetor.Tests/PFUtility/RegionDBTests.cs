@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
 using Welbetor.LS.PFAnalysis.Region;
 using Xunit;
 
@@ -51,6 +53,30 @@ namespace Welbetor.Tests
         public void CreateRefusesAnExistingFile()
         {
             Assert.Throws<Exception>(() => RegionDB.Create(db.Path));
+        }
+    }
+
+    public class RegionImageTests
+    {
+        /// <summary>
+        /// An object that found no region in a field draws a label image of background only.
+        /// </summary>
+        [Fact]
+        public void LabelImageOfAnObjectWithoutRegionsIsBackground()
+        {
+            var regions = new YRegions { ObjectName = "Nuc", Width = 4, Height = 3 };
+            var image = Enumerable.Repeat(7, 12).ToArray();
+            var handle = GCHandle.Alloc(image, GCHandleType.Pinned);
+            try
+            {
+                regions.ToLabelImagePointer(handle.AddrOfPinnedObject(), 4, 3, 16);
+            }
+            finally
+            {
+                handle.Free();
+            }
+
+            Assert.All(image, v => Assert.Equal(0, v));
         }
     }
 }
