@@ -24,13 +24,13 @@ namespace Welbetor.LS.PF.Utility
             {
                 string arg = @"-q -x";
 
-                Process p = Process.Start(new ProcessStartInfo($"\"{exePath}\"", arg)
+                Process p = new Process { StartInfo = new ProcessStartInfo($"\"{exePath}\"", arg)
                 {
                     CreateNoWindow = true,
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true
-                });
+                } };
 
                 p.Start();
                 string buf = p.StandardOutput.ReadToEnd();
