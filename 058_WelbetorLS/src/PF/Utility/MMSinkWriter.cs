@@ -40,7 +40,7 @@ namespace Welbetor.LS.PF.Utility
             try
             {
                 // This startup must be paired with the MFShutdown in Close.
-                MFUtil.ThrowExceptionForHR(Methods.MFStartup(0x0270, MFStartup.FULL));
+                MFUtil.ThrowExceptionForHR(Methods.MFStartup(0x00020070, MFStartup.FULL));
                 MFUtil.ThrowExceptionForHR(Methods.MFCreateSinkWriterFromURL(FilePath, null, null, out sinkWriter));
 
                 MFUtil.ThrowExceptionForHR(Methods.MFCreateMediaType(out mediaTypeOut));
