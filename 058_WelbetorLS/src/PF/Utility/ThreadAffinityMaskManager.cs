@@ -61,13 +61,13 @@ namespace Welbetor.LS.PF.Utility
             for (int c = 0; c < ProcessorInfo.ProcessorCount; c++)
             {
                 int count = 0;
-                uint mask = 0;
+                ulong mask = 0;
 
                 for (int i = 0; i < ProcessorInfo.LogicalCoreCount; i++)
                 {
-                    // Sets bit bitCount. The mask is a uint, so only bits 0 to 31 can be
+                    // Sets bit bitCount. The mask is a ulong, so only bits 0 to 63 can be
                     // represented.
-                    mask += (uint)Math.Pow(2, bitCount);
+                    mask |= 1UL << bitCount;
                     count++;
 
                     if (count == groupCount)
