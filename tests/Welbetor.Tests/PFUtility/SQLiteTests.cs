@@ -96,5 +96,23 @@ namespace Welbetor.Tests
                 Assert.Equal("50% done", dt.Rows[0]["Name"]);
             }
         }
+
+        [Fact]
+        public void StartWithOutsideATransactionMatchesTheCase()
+        {
+            using (var db = new BasicSQLite())
+            {
+                Assert.True(db.CreateDB(Path.Combine(folder, "a.db")));
+                Assert.True(db.CreateTable(SampleTable()));
+                Assert.True(db.Insert("Sample", new List<IColumnValue>() { new ColumnValue("Name", "Cell") }));
+                Assert.True(db.Insert("Sample", new List<IColumnValue>() { new ColumnValue("Name", "cell") }));
+
+                var where = db.CreateSelectWhere(new SelectColumnValue("Name", "C", typeof(string), SelectColumnValue.ConditionEnum.StartWith), BasicSQLite.ColumnConnectionEnum.AND);
+                DataTable dt;
+                Assert.True(db.Select("Sample", out dt, new List<string>() { "Name" }, where, null));
+                Assert.Equal(1, dt.Rows.Count);
+                Assert.Equal("Cell", dt.Rows[0]["Name"]);
+            }
+        }
     }
 }

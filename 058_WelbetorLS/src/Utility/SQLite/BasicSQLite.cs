@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SQLite;
 using System.Data.SqlTypes;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -114,7 +115,11 @@ namespace Welbetor.LS.Utility.SQLite
             sqlConnectionTransaction = GetSQLConnection();
 
             //フォルダがなかったら作成
-            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            string directoryName = Path.GetDirectoryName(dbPath);
+            if (!string.IsNullOrEmpty(directoryName))
+            {
+                Directory.CreateDirectory(directoryName);
+            }
 
             bool flag = true;
             try
@@ -144,6 +149,10 @@ namespace Welbetor.LS.Utility.SQLite
             //LIKEで大文字小文字を区別する
             string str = "PRAGMA case_sensitive_like = 1";
             SendSql(str);
+            using (SQLiteCommand cmd = new SQLiteCommand(str, sqlConnection))
+            {
+                cmd.ExecuteNonQuery();
+            }
         }
 
         #region プロパティ
@@ -313,9 +322,18 @@ namespace Welbetor.LS.Utility.SQLite
                         //connectionが切断されていたらつなぎなおし
                         if (connection.State != ConnectionState.Open)
                         {
+                            SQLiteConnection oldConnection = connection;
                             connection.Close();
                             connection.Dispose();
                             connection = GetSQLConnection();
+                            if (oldConnection == sqlConnection)
+                            {
+                                sqlConnection = connection;
+                            }
+                            else if (oldConnection == sqlConnectionTransaction)
+                            {
+                                sqlConnectionTransaction = connection;
+                            }
 
                             cmd.Connection = connection;
                         }
@@ -1641,7 +1659,8 @@ namespace Welbetor.LS.Utility.SQLite
 
 
             //上記以外
-            return prefix + CastWildCardValue(value.ToString(), escapeWildCard) + suffix;
+            string valueStr = (value is double || value is float || value is decimal) ? Convert.ToString(value, CultureInfo.InvariantCulture) : value.ToString();
+            return prefix + CastWildCardValue(valueStr, escapeWildCard) + suffix;
         }
 
         /// <summary>

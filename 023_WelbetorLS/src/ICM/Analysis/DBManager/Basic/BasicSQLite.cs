@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Data.SQLite;
@@ -245,7 +246,9 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
             sqlConnection = GetSQLConnection();
 
             // パスがない場合、エラーが発生するので、ディレクトリを作成.
-            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            string directoryName = Path.GetDirectoryName(dbPath);
+            if (!string.IsNullOrEmpty(directoryName))
+                Directory.CreateDirectory(directoryName);
 
             bool value = true;
             try
@@ -323,6 +326,8 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
             SQLiteCommand command = new SQLiteCommand(sql, connection);
 
             connection.Open();
+            using (SQLiteCommand pragma = new SQLiteCommand("PRAGMA case_sensitive_like = 1", connection))
+                pragma.ExecuteNonQuery();
             // CloseConnection closes this reader's own connection when the reader is disposed, so
             // callers must dispose it. The reader is never part of Transaction.
             return command.ExecuteReader(CommandBehavior.CloseConnection);
@@ -392,7 +397,11 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
                     try
                     {
                         if (useAutoConnection == true && connection.State != ConnectionState.Open)
+                        {
                             connection.Open();
+                            using (SQLiteCommand pragma = new SQLiteCommand("PRAGMA case_sensitive_like = 1", connection))
+                                pragma.ExecuteNonQuery();
+                        }
 
                         retVal = adapter.Fill(table);
                         break;
@@ -1391,7 +1400,8 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
             }
             else
             {
-                return prefix + CastWildCardValue(value.ToString(), escapeWildCard) + suffix;
+                string valueStr = (value is double || value is float || value is decimal) ? Convert.ToString(value, CultureInfo.InvariantCulture) : value.ToString();
+                return prefix + CastWildCardValue(valueStr, escapeWildCard) + suffix;
             }
         }
 
