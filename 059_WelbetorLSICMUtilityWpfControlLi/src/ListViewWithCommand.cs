@@ -24,7 +24,7 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
 		/// </summary>
 		public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register("CommandParameter", typeof(object), typeof(ListViewWithCommand), new PropertyMetadata(null));
 
-		private static EventHandler canExecuteChangedHandler;
+		private EventHandler canExecuteChangedHandler;
 
 		/// <summary>
 		/// Gets or sets the Command property.
@@ -75,8 +75,8 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
 
 		private void AddCommand(ICommand oldCommand, ICommand newCommand)
 		{
-			// The field is static, so it holds only the delegate created by the most recent
-			// command change on any instance.
+			// The field is per instance, so it holds the delegate created by this instance's most
+			// recent command change.
 			canExecuteChangedHandler = new EventHandler(CanExecuteChanged);
 			if (newCommand != null) {
 				newCommand.CanExecuteChanged += canExecuteChangedHandler;
