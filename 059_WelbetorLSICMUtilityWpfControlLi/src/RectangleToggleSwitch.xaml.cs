@@ -213,6 +213,10 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
 
             // This can run before Loaded, when ActualWidth is 0 and the knob target is 0;
             // UserControl_Loaded redraws with the measured widths.
+            if (this.borderTrack.Background != null && this.borderTrack.Background.IsFrozen)
+            {
+                this.borderTrack.Background = this.borderTrack.Background.CloneCurrentValue();
+            }
             this.UpdateControl(this.IsOn);
 
             if (this.SwitchChanged != null)
