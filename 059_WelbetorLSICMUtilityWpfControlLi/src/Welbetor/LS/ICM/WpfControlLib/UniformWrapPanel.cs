@@ -19,7 +19,7 @@ namespace Welbetor.LS.ICM.WpfControlLib
 		{
 			if (base.InternalChildren.Count < 1)
 			{
-				return availableSize;
+				return new Size(double.IsInfinity(availableSize.Width) ? 0.0 : availableSize.Width, double.IsInfinity(availableSize.Height) ? 0.0 : availableSize.Height);
 			}
 			tileCordinator.N = base.InternalChildren.Count;
 			// Infinite space, as inside a scroll viewer, is replaced by a fixed size so the tile
