@@ -231,17 +231,13 @@ namespace Welbetor.LS.ICM.AdministrationTool
             source.SerialCommunication.SerialPort = ComPortSettingViewModel.SelectComPort.Name;
             source.SerialCommunication.Name = ComPortSettingViewModel.SelectComPort.Caption;
 
-            // Ports not in use are left out of Config.CameraPortInfos, so the entry for a port is
-            // found by counting the ports in use before it.
-            foreach ((CameraPortInformationViewModel camera, int Index) in CameraPortInfos.Select((CameraPortInformationViewModel camera, int Index) => (camera, Index)))
+            // Ports not in use are left out of Config.CameraPortInfos, so only the ports in use are
+            // numbered, in the same order.
+            foreach ((CameraPortInformationViewModel camera, int Index) in CameraPortInfos.Where(c => c.IsUse).Select((CameraPortInformationViewModel camera, int Index) => (camera, Index)))
             {
-                if (camera.IsUse)
-                {
-                    // For example, PortNo 2 is stored as "Port2".
-                    int usedIndex = CameraPortInfos.Take(Index).Count(c => c.IsUse);
-                    source.Config.CameraPortInfos[usedIndex].CameraConnectionInfo.Port = string.Format("Port{0}", camera.PortNo);
-                    source.Config.CameraPortInfos[usedIndex].CameraConnectionInfo.SerialNo = camera.SelectedCameraSerial ?? CameraSerialPlaceHolder;
-                }
+                // For example, PortNo 2 is stored as "Port2".
+                source.Config.CameraPortInfos[Index].CameraConnectionInfo.Port = string.Format("Port{0}", camera.PortNo);
+                source.Config.CameraPortInfos[Index].CameraConnectionInfo.SerialNo = camera.SelectedCameraSerial ?? CameraSerialPlaceHolder;
             }
         }
 
