@@ -18,8 +18,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         /// <summary>
         /// NOT Device Last Setting State !!! Only session Stack !!!!!
         /// </summary>
-        private CSUDiskRefugePosition CachedPosition { get; set; }
-        private bool _cacheValid;
+        private CSUDiskRefugePosition? CachedPosition { get; set; }
         #endregion
 
         public DeviceCSUDiskRefuge(RemoteDeviceSerial remote) : base(remote)
@@ -38,7 +37,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // If the cache already matches, the command is skipped; if the unit has moved by other
             // means, this skip leaves it in the wrong place, so call GetPosition first to refresh
             // the cache.
-            if (_cacheValid && CachedPosition == posEnum)
+            if (CachedPosition == posEnum)
             {
                 return;
             }
@@ -47,10 +46,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // The cache is updated only when the device confirms, so a failed command is retried
             // on the next call.
             if(success)
-            {
                  CachedPosition = posEnum;
-                 _cacheValid = true;
-            }
         }
 
         public CSUDiskRefugePosition GetPosition()
@@ -60,7 +56,6 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             var stdata = (CSUDiskRefugePosition)iPos ;
             // caching 
             CachedPosition = (CSUDiskRefugePosition)iPos;
-            _cacheValid = true;
             return stdata;
         }
 
@@ -79,7 +74,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetMove(int absPulse)
         {
             // An absolute move leaves the cached position unknown.
-            _cacheValid = false;
+            CachedPosition = null;
             var combinedCmd = CombineSetCommandStr("MOVE", absPulse);
             _ = SetParameter(combinedCmd);
         }
@@ -87,7 +82,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public void SetMovePlus(int relativePulse)
         {
             // A relative move leaves the cached position unknown as well.
-            _cacheValid = false;
+            CachedPosition = null;
             var combinedCmd = CombineSetCommandStr("MOVE+", relativePulse);
             _ = SetParameter(combinedCmd);
         }
