@@ -293,16 +293,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 this.isLensMaintenance = value;
                 RaisePropertyChanged(nameof(this.IsLensMaintenance));
 
-                // Leaving maintenance mode returns the revolver to the selected slot's
-                // position. The offset pulse is computed but not applied here.
+                // Leaving maintenance mode returns the revolver to the selected slot's position.
                 if (!this.isLensMaintenance)
                 {
                     // 対物レンズ位置に戻す
                     var rb = this.ObjectiveLensSources.SingleOrDefault(item => item.IsSelected);
                     if (rb != null)
                     {
-                        int offset;
-                        int index = this.GetLensMaintenancePosition(rb.Index, out offset);
                         this.DeviceManager.DeviceMSRevolver.SetPos(rb.Index);
                     }
                 }
