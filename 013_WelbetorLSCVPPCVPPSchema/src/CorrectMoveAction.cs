@@ -209,11 +209,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
                 {
                     Action action = () =>
                     {
-                        PropertyChangedEventHandler handler = PropertyChanged;
-                        if (handler != null)
-                        {
-                            handler(this, new PropertyChangedEventArgs(name));
-                        }
+                        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
                     };
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(action);
                 }
