@@ -183,14 +183,11 @@ new PropertyMetadata(CompareViewType.None));
             {
                 ShowVolumeImp(list, volumeCreator);
             }
-            catch
+            finally
             {
                 // A volume that fails to build still closes the wait window.
                 CloseWaitWindow();
-                throw;
             }
-
-            CloseWaitWindow();
         }
 
         internal void CloseWaitWindow()
