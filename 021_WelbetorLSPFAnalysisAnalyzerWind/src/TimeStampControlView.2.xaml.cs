@@ -619,15 +619,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     this.FontFamily = new FontFamily(f.FontFamily.GetName(0));
                     // Truncates fractional point sizes, e.g. 10.5 becomes 10.
                     this.FontSize = (int)f.Size;
-                    // Style flags are read from the enum's text. Regular resets both weight and
-                    // style. Bold and Italic are then applied on top, and a flag that is absent
-                    // resets its setting to normal.
-                    if (f.Style.ToString().Contains("Regular"))
-                    {
-                        this.FontWeight = FontWeights.Normal;
-                        this.FontStyle = FontStyles.Normal;
-                    }
-
+                    // Style flags are read from the enum's text. Bold and Italic are applied when
+                    // present, and a flag that is absent resets its setting to normal.
                     if (f.Style.ToString().Contains("Bold"))
                     {
                         this.FontWeight = FontWeights.Bold;

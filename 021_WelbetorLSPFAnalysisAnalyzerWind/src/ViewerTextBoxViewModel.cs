@@ -406,11 +406,6 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     this.FontFamily = new FontFamily(f.FontFamily.GetName(0));
                     // Fractional sizes are truncated to whole units.
                     this.TextFontSize = (int)f.Size;
-                    if (f.Style.ToString().Contains("Regular"))
-                    {
-                        this.FontWeight = FontWeights.Normal;
-                        this.FontStyle = FontStyles.Normal;
-                    }
                     if (f.Style.ToString().Contains("Bold"))
                     {
                         this.FontWeight = FontWeights.Bold;
