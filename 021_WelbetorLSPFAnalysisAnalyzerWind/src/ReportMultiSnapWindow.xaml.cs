@@ -61,11 +61,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 {
                     vm.SelectedWellList = backup;
                 }
-            }
 
-            // WellCount must match the selection as it stands after the restore.
-            if (vm != null)
-            {
+                // WellCount must match the selection as it stands after the restore.
                 this.ViewModel.WellCount = vm.SelectedWellList.Count;
             }
         }
