@@ -70,7 +70,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         private void ViewMeasurement_ChangeSource(MeasurementDataProvider obj)
         {
-            if (worker.IsBusy || isWorkerActive)
+            if (isWorkerActive)
             {
                 isStop = true;
                 autoResetEvent.WaitOne();
@@ -149,7 +149,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public override void Dispose()
         {
             isDisposing = true;
-            if (worker.IsBusy || isWorkerActive)
+            if (isWorkerActive)
             {
                 isStop = true;
                 autoResetEvent.WaitOne();
