@@ -51,7 +51,6 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         internal bool IsRunning
         {
             get { lock (this.isRunningLockObj) { return this.isRunning; } }
-            set { lock (this.isRunningLockObj) { this.isRunning = value; } }
         }
         /// <summary>
         /// Set to ask a running scan to stop; the scan checks it before each file.
