@@ -117,7 +117,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return false;
             }
             fs.Close();
-            StreamReader reader = new StreamReader(new FileStream(textFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), encode);
+            StreamReader reader = new StreamReader(new MemoryStream(data), encode);
 
             string targetDirectory;
             // Each line, including an empty one, is treated as a directory; relative lines resolve
