@@ -1087,8 +1087,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             // avoid two charts editing one setting. CloneBase runs after that.
             var instance = base.MemberwiseClone() as CellChartViewModel;
             instance.Setting = this.Setting.Clone() as CellChartSettingViewModel;
-            instance.SetIChartDataDic = this.SetIChartDataDic.ToDictionary(pair => pair.Key, pair => (Func<ChartPositionColorViewModelBase, DBManager.TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, DBManager.TableInfo, List<string>>), instance, pair.Value.Method));
-            instance.SetIChartDataTimeDic = this.SetIChartDataTimeDic.ToDictionary(pair => pair.Key, pair => (Func<ChartPositionColorViewModelBase, DBManager.TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, DBManager.TableInfo, List<string>>), instance, pair.Value.Method));
+            instance.SetIChartDataDic = RebindHandlers(this.SetIChartDataDic, instance);
+            instance.SetIChartDataTimeDic = RebindHandlers(this.SetIChartDataTimeDic, instance);
             this.CloneBase(instance);
             return instance;
         }

@@ -352,6 +352,17 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             obj.saveHeatmapCommand = null;
             obj.saveFitPointDataCommand = null;
         }
+
+        /// <summary>
+        /// Copies a table of SetIChartData handlers with each handler bound to target, so a
+        /// MemberwiseClone copy runs its own handlers and not those of the chart it was cloned from.
+        /// </summary>
+        protected static Dictionary<TKey, Func<ChartPositionColorViewModelBase, TableInfo, List<string>>> RebindHandlers<TKey>(Dictionary<TKey, Func<ChartPositionColorViewModelBase, TableInfo, List<string>>> source, ChartViewModelBase target)
+        {
+            return source.ToDictionary(
+                kv => kv.Key,
+                kv => (Func<ChartPositionColorViewModelBase, TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, TableInfo, List<string>>), target, kv.Value.Method));
+        }
         #endregion
     }
 }

@@ -2042,12 +2042,5 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             CloneBase(vm);
             return vm;
         }
-
-        private static Dictionary<TKey, Func<ChartPositionColorViewModelBase, TableInfo, List<string>>> RebindHandlers<TKey>(Dictionary<TKey, Func<ChartPositionColorViewModelBase, TableInfo, List<string>>> source, StatsChartViewModel target)
-        {
-            return source.ToDictionary(
-                kv => kv.Key,
-                kv => (Func<ChartPositionColorViewModelBase, TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, TableInfo, List<string>>), target, kv.Value.Method));
-        }
     }
 }

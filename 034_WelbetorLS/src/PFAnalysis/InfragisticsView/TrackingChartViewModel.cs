@@ -733,7 +733,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             // MemberwiseClone shares every reference field. Setting is cloned separately so the
             // copy and the source do not edit the same settings.
             TrackingChartViewModel cloneVM = this.MemberwiseClone() as TrackingChartViewModel;
-            cloneVM.SetIChartDataDic = this.SetIChartDataDic.ToDictionary(pair => pair.Key, pair => (Func<ChartPositionColorViewModelBase, TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, TableInfo, List<string>>), cloneVM, pair.Value.Method));
+            cloneVM.SetIChartDataDic = RebindHandlers(this.SetIChartDataDic, cloneVM);
             cloneVM.Setting = this.Setting.Clone() as TrackingChartSettingViewModel;
             this.CloneBase(cloneVM);
             return cloneVM;

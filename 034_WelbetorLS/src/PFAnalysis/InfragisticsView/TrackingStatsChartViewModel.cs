@@ -1042,9 +1042,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             // MemberwiseClone would share the Setting object. It is cloned so that editing one
             // chart does not change the copy.
             ret.Setting = this.Setting.Clone() as TrackingStatsChartSettingViewModel;
-            ret.SetIChartDataDic = this.SetIChartDataDic.ToDictionary(pair => pair.Key, pair => (Func<ChartPositionColorViewModelBase, TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, TableInfo, List<string>>), ret, pair.Value.Method));
-            ret.SetIChartDataScatterDoseSereisDic = this.SetIChartDataScatterDoseSereisDic.ToDictionary(pair => pair.Key, pair => (Func<ChartPositionColorViewModelBase, TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, TableInfo, List<string>>), ret, pair.Value.Method));
-            ret.SetIChartDataScatterWellDic = this.SetIChartDataScatterWellDic.ToDictionary(pair => pair.Key, pair => (Func<ChartPositionColorViewModelBase, TableInfo, List<string>>)Delegate.CreateDelegate(typeof(Func<ChartPositionColorViewModelBase, TableInfo, List<string>>), ret, pair.Value.Method));
+            ret.SetIChartDataDic = RebindHandlers(this.SetIChartDataDic, ret);
+            ret.SetIChartDataScatterDoseSereisDic = RebindHandlers(this.SetIChartDataScatterDoseSereisDic, ret);
+            ret.SetIChartDataScatterWellDic = RebindHandlers(this.SetIChartDataScatterWellDic, ret);
 
             CloneBase(ret);
 
