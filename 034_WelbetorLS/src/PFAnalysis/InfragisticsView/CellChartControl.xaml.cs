@@ -23,7 +23,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
     {
         /// <summary>
         /// Maps a chart type number to an action that swaps the item template of itemControl. Only
-        /// the keys added in the constructor that ran exist, so an unlisted type throws in
+        /// the keys added in the parameterless constructor exist, so an unlisted type throws in
         /// ChangeItemTemplate.
         /// </summary>
         private Dictionary<int, Action> changeItemTemplateDic;
@@ -34,8 +34,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             InitializeComponent();
 
-            // Types 1, 21 and 22 all share the Scatter template. This constructor also registers
-            // 24 (Bar).
+            // Types 1, 21 and 22 all share the Scatter template. 24 is Bar.
             this.changeItemTemplateDic = new Dictionary<int, Action>
                 {
                     { 1, () => 
@@ -75,63 +74,21 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     }
                 };
 
-            // Starts on the Scatter template until a view model with a chart type is attached.
+            // Starts on the Scatter template until the chartType constructor or an attached view
+            // model picks another.
             this.changeItemTemplateDic[1].Invoke();
 
         }
-        public CellChartControl(int chartType)
+        public CellChartControl(int chartType) : this()
         {
-            InitializeComponent();
-
-            // This table registers the same chart types as the parameterless constructor,
-            // including 24 (Bar).
-            this.changeItemTemplateDic = new Dictionary<int, Action>
-                {
-                    { 1, () =>
-                        {
-                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["Scatter"];
-                        }
-                    },
-                    { 2, () =>
-                        {
-                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["Histogram"];
-                        }
-                    },
-                    { 3, () =>
-                        {
-                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["Pie"];
-                        }
-                    },
-                    { 22, () =>
-                        {
-                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["Scatter"];
-                        }
-                    },
-                    { 21, () =>
-                        {
-                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["Scatter"];
-                        }
-                    },
-                    { 23, () =>
-                        {
-                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["HeatMap"];
-                        }
-                    },
-                    { 24, () =>
-                        {
-                            this.itemControl.ItemTemplate = (DataTemplate)this.Resources["Bar"];
-                        }
-                    },
-                };
-
             this.ChangeItemTemplate(chartType);
 
         }
 
         public void ChangeItemTemplate(int chartType)
         {
-            // Throws KeyNotFoundException for any chart type not registered by the constructor
-            // that ran.
+            // Throws KeyNotFoundException for any chart type not registered by the parameterless
+            // constructor.
             this.changeItemTemplateDic[chartType].Invoke();
         }
 
