@@ -389,29 +389,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     mItem.FontFamily = new FontFamily(font.FontFamily.GetName(0));
                     mItem.FontSize = font.Size;
 
-                    // FontStyle's ToString lists combined flags, such as "Bold, Italic". Regular
-                    // resets both settings, and then Bold and Italic are applied independently.
-                    if (font.Style.ToString().Contains("Regular"))
-                    {
-                        mItem.FontWeight = FontWeights.Normal;
-                        mItem.FontStyle = FontStyles.Normal;
-                    }
-                    if (font.Style.ToString().Contains("Bold"))
-                    {
-                        mItem.FontWeight = FontWeights.Bold;
-                    }
-                    else
-                    {
-                        mItem.FontWeight = FontWeights.Normal;
-                    }
-                    if (font.Style.ToString().Contains("Italic"))
-                    {
-                        mItem.FontStyle = FontStyles.Italic;
-                    }
-                    else
-                    {
-                        mItem.FontStyle = FontStyles.Normal;
-                    }
+                    // FontStyle's ToString lists combined flags, such as "Bold, Italic". Bold and
+                    // Italic each set their own setting, and Regular has neither.
+                    mItem.FontWeight = font.Style.ToString().Contains("Bold") ? FontWeights.Bold : FontWeights.Normal;
+                    mItem.FontStyle = font.Style.ToString().Contains("Italic") ? FontStyles.Italic : FontStyles.Normal;
 
                     var ff = new System.Drawing.Font(mItem.FontFamily.ToString(), (float)mItem.FontSize);
                 }
@@ -483,27 +464,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     mItem.FontFamily = new FontFamily(font.FontFamily.GetName(0));
                     mItem.FontSize = font.Size;
 
-                    if (font.Style.ToString().Contains("Regular"))
-                    {
-                        mItem.FontWeight = FontWeights.Normal;
-                        mItem.FontStyle = FontStyles.Normal;
-                    }
-                    if (font.Style.ToString().Contains("Bold"))
-                    {
-                        mItem.FontWeight = FontWeights.Bold;
-                    }
-                    else
-                    {
-                        mItem.FontWeight = FontWeights.Normal;
-                    }
-                    if (font.Style.ToString().Contains("Italic"))
-                    {
-                        mItem.FontStyle = FontStyles.Italic;
-                    }
-                    else
-                    {
-                        mItem.FontStyle = FontStyles.Normal;
-                    }
+                    mItem.FontWeight = font.Style.ToString().Contains("Bold") ? FontWeights.Bold : FontWeights.Normal;
+                    mItem.FontStyle = font.Style.ToString().Contains("Italic") ? FontStyles.Italic : FontStyles.Normal;
 
                     var ff = new System.Drawing.Font(mItem.FontFamily.ToString(), (float)mItem.FontSize);
                 }
