@@ -497,13 +497,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
             finally
             {
-                if (ChartMode == EChartMode.Object || ChartMode == EChartMode.Tracking)
-                {
-                    featureDBChartManager.UnsetSelectdObjectID();
-                    featureDBChartManager.UnsetSelectdTrackingID();
-                    featureDBChartManager.UnSetFiledFilter();
-                    featureDBChartManager.UnSetZFilter();
-                }
+                UnsetFilters();
             }
 
             //何事もなく処理が終われば、nullを返す
@@ -606,13 +600,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         public object PostProcess()
         {
             // Filters set in PreProcess stay on featureDBChartManager until they are cleared here.
-            if (ChartMode == EChartMode.Object || ChartMode == EChartMode.Tracking)
-            {
-                featureDBChartManager.UnsetSelectdObjectID();
-                featureDBChartManager.UnsetSelectdTrackingID();
-                featureDBChartManager.UnSetFiledFilter();
-                featureDBChartManager.UnSetZFilter();
-            }
+            UnsetFilters();
 
             // PostProcess runs after the axes are set, so the Y range it computes for histograms
             // and bars overrides the one from GetMinMax.
@@ -626,6 +614,20 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Clears the filters that PreProcess sets on featureDBChartManager.
+        /// </summary>
+        private void UnsetFilters()
+        {
+            if (ChartMode == EChartMode.Object || ChartMode == EChartMode.Tracking)
+            {
+                featureDBChartManager.UnsetSelectdObjectID();
+                featureDBChartManager.UnsetSelectdTrackingID();
+                featureDBChartManager.UnSetFiledFilter();
+                featureDBChartManager.UnSetZFilter();
+            }
         }
 
         /// <summary>
