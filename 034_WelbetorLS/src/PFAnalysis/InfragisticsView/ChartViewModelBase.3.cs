@@ -429,9 +429,10 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
                         // cnt counts every average series, not only the fitted ones, so fit
                         // results are looked up by the series' position in indexList.
-                        if (indexList.Contains(mLoop) && curveFitParamList[indexList.IndexOf(mLoop)] != null)
+                        int fitIndex = indexList.IndexOf(mLoop);
+                        if (fitIndex >= 0 && curveFitParamList[fitIndex] != null)
                         {
-                            curveFitParam = curveFitParamList[indexList.IndexOf(mLoop)];
+                            curveFitParam = curveFitParamList[fitIndex];
 
                             // The fit line is sampled at 500 points across the chart's X range,
                             // with the log-scale flags applied.
