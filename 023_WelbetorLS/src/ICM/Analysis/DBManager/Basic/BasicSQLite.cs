@@ -313,6 +313,17 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
         }
 
         /// <summary>
+        /// Opens a connection from GetSQLConnection with the LIKE setting that Initialize gives
+        /// sqlConnection.
+        /// </summary>
+        private static void OpenWithCaseSensitiveLike(SQLiteConnection connection)
+        {
+            connection.Open();
+            using (SQLiteCommand pragma = new SQLiteCommand("PRAGMA case_sensitive_like = 1", connection))
+                pragma.ExecuteNonQuery();
+        }
+
+        /// <summary>
         /// 検索【DataReader】
         /// 使い終わったらコネクションは閉じられる。
         /// </summary>
@@ -325,9 +336,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
 
             SQLiteCommand command = new SQLiteCommand(sql, connection);
 
-            connection.Open();
-            using (SQLiteCommand pragma = new SQLiteCommand("PRAGMA case_sensitive_like = 1", connection))
-                pragma.ExecuteNonQuery();
+            OpenWithCaseSensitiveLike(connection);
             // CloseConnection closes this reader's own connection when the reader is disposed, so
             // callers must dispose it. The reader is never part of Transaction.
             return command.ExecuteReader(CommandBehavior.CloseConnection);
@@ -397,11 +406,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager.Basic
                     try
                     {
                         if (useAutoConnection == true && connection.State != ConnectionState.Open)
-                        {
-                            connection.Open();
-                            using (SQLiteCommand pragma = new SQLiteCommand("PRAGMA case_sensitive_like = 1", connection))
-                                pragma.ExecuteNonQuery();
-                        }
+                            OpenWithCaseSensitiveLike(connection);
 
                         retVal = adapter.Fill(table);
                         break;
