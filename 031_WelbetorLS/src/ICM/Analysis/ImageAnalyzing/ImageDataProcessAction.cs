@@ -43,22 +43,16 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			object ret = function.DynamicInvoke(inputParameter);
 			foreach (ImageProcessorAction.VariNameAndIndexParameter item2 in outputKeyList)
 			{
+				// An index equal to the argument count means the return value; any other index
+				// reads back an argument slot, such as an out or ref parameter.
+				object output = (item2.Index == inputParameter.Length) ? ret : inputParameter[item2.Index];
 				// Any image already held under an output name is released before being
 				// overwritten by a different object, so outputs must not name an input that is still needed.
-				if (objectDic.ContainsKey(item2.VariName) && objectDic[item2.VariName] is IImageData && !object.ReferenceEquals(objectDic[item2.VariName], (item2.Index == inputParameter.Length) ? ret : inputParameter[item2.Index]))
+				if (objectDic.ContainsKey(item2.VariName) && objectDic[item2.VariName] is IImageData && !object.ReferenceEquals(objectDic[item2.VariName], output))
 				{
 					imgProcessorReleaseImg((IImageData)objectDic[item2.VariName]);
 				}
-				// An index equal to the argument count means the return value; any other index
-				// reads back an argument slot, such as an out or ref parameter.
-				if (item2.Index == inputParameter.Length)
-				{
-					objectDic[item2.VariName] = ret;
-				}
-				else
-				{
-					objectDic[item2.VariName] = inputParameter[item2.Index];
-				}
+				objectDic[item2.VariName] = output;
 			}
 		}
 	}
