@@ -400,10 +400,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         /// </summary>
         private static IEnumerable<IgnoreField> MergeAnalysisFieldsBase(AnalysisFields main, AnalysisFields sub)
         {
-            foreach (var item in main.Where(field => !sub.Contains(field)).ToList())
-            {
-                main.Remove(item);
-            }
+            main.RemoveAll(field => !sub.Contains(field));
             main.Sort();
             return main;
         }
