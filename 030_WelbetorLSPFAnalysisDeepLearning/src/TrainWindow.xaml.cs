@@ -110,7 +110,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
 
             fs.Close();
             //エンコードに合わせて行をパースする
-            StreamReader sr = new StreamReader(new FileStream(textFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), encode);
+            StreamReader sr = new StreamReader(new MemoryStream(bytes), encode);
 
             string path;
             while ((path = sr.ReadLine()) != null)
