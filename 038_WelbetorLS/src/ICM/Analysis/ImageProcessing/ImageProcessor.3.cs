@@ -98,8 +98,6 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             ReleaseIImageData(src1);
 
             IplImage intensity = TIEFilter(dIdz, highPassParameter, imageWidth, imageHeight, true);
-            Cv.ReleaseImage(intensity);
-            intensity = TIEFilter(dIdz, highPassParameter, imageWidth, imageHeight, true);
             Cv.ReleaseImage(dIdz);
             Cv.Div(intensity, centerImage, intensity);
             Cv.ReleaseImage(centerImage);
