@@ -676,8 +676,6 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
       if (k < 1) { throw new ArgumentException("Invalid Parameter", "k"); }
       if (dst == null || dst.Type != ImageType.F32) { throw new ArgumentException("Invalid Parameter", "dst"); }
 
-      OcvImageData iImg = src as OcvImageData;
-
       ParallelFor(0, 1, numThread, delegate() { return isStoping; }, delegate(int i)
       {
         var src_tmp = Gaussian(src, maskSize);
