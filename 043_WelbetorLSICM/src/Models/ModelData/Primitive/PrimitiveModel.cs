@@ -63,21 +63,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
             var clone = new EnumeratableSettingItemBase<T>();
             clone = (EnumeratableSettingItemBase<T>)MemberwiseClone();
             clone.Attribute = Attribute != null ? (ItemAttr)Attribute.Clone() : null;
-            clone.MultiSelectValues = MultiSelectValues != null ? new List<T>() : null;
             // A null list, the initial value, stays null in the clone; each list is rebuilt so
             // the clone's list changes never reach the source.
-            foreach (var val in MultiSelectValues ?? new List<T>())
-            {
-                clone.MultiSelectValues.Add(val);
-            }
-
-            clone.SelectableValues = SelectableValues != null ? new List<EnumeratValue<T>>() : null;
-            foreach (var val in SelectableValues ?? new List<EnumeratValue<T>>())
-            {
-                // Each selectable entry is cloned too, so its Attribute is not shared with the
-                // source item.
-                clone.SelectableValues.Add((EnumeratValue<T>)val.Clone());
-            }
+            clone.MultiSelectValues = MultiSelectValues != null ? new List<T>(MultiSelectValues) : null;
+            // Each selectable entry is cloned too, so its Attribute is not shared with the source
+            // item.
+            clone.SelectableValues = SelectableValues != null ? SelectableValues.ConvertAll(val => (EnumeratValue<T>)val.Clone()) : null;
             return clone;
         }
     }
