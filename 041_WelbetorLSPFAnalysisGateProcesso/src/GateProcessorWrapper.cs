@@ -436,19 +436,14 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor {
                 // from double must equal centerX exactly.
                 if ((decimal)list_x[i] == centerX && (decimal)list_y[i] == centerY)
                 {
-                    long size = result.Length + 1;
-                    long[] ResultWithCenter = new long[size];
+                    long[] ResultWithCenter = new long[result.Length + 1];
                     int pos = 0;
                     for (int k = 0; k < n; k++) {
                         if (pos < result.Length && result[pos] == list_id[index[k]]) pos++;
                     }
+                    Array.Copy(result, ResultWithCenter, pos);
                     ResultWithCenter[pos] = list_id[i];
-                    // z is an int while size is a long; result.Length + 1 is always within int
-                    // range, so this holds.
-                    for (int z = 0; z < size; z++) {
-                        if (z < pos) ResultWithCenter[z] = result[z];
-                        else if (z > pos) ResultWithCenter[z] = result[z - 1];
-                    }
+                    Array.Copy(result, pos, ResultWithCenter, pos + 1, result.Length - pos);
                     return ResultWithCenter;
                 }
             }

@@ -293,17 +293,14 @@ namespace Welbetor.LS.PFAnalysis.GateProcessor {
             for (int n = 0; n < index.Length; n++) {
                 int i = index[n];
                 if ((decimal)list_x[i] == centerX && (decimal)list_y[i] == centerY) {
-                    int size = result.Length + 1;
-                    int[] ResultWithCenter = new int[size];
+                    int[] ResultWithCenter = new int[result.Length + 1];
                     int pos = 0;
                     for (int k = 0; k < n; k++) {
                         if (pos < result.Length && result[pos] == list_id[index[k]]) pos++;
                     }
+                    Array.Copy(result, ResultWithCenter, pos);
                     ResultWithCenter[pos] = list_id[i];
-                    for (int z = 0; z < size; z++) {
-                        if (z < pos) ResultWithCenter[z] = result[z];
-                        else if (z > pos) ResultWithCenter[z] = result[z - 1];
-                    }
+                    Array.Copy(result, pos, ResultWithCenter, pos + 1, result.Length - pos);
                     return ResultWithCenter;
                 }
             }
