@@ -98,7 +98,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             var gamma = args.Item2;
 
             // 正規化用パラメータを作成します。
-            this.ReleaseParam(this.normalParamA, this.normalParamB);
+            this.ReleaseParam();
             // Scaling parameters are rebuilt from each training set, and Predict applies the same
             // ones, so samples are scaled exactly as the training data was.
             this.SetNormalParam(data, out normalParamA, out normalParamB);
@@ -199,7 +199,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 this.oSVM = null;
             }
 
-            this.ReleaseParam(this.normalParamA, this.normalParamB);
+            this.ReleaseParam();
         }
 
         #endregion IDisposable メンバ
@@ -386,18 +386,12 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             normalParamB = new CvMat(1, height, MatrixType.F32C1, (CvScalar)0d);
         }
 
-        private void ReleaseParam(CvMat paramA, CvMat paramB)
+        private void ReleaseParam()
         {
-            this.ReleaseCvMat(paramA);
-            this.ReleaseCvMat(paramB);
-            if (ReferenceEquals(paramA, this.normalParamA))
-            {
-                this.normalParamA = null;
-            }
-            if (ReferenceEquals(paramB, this.normalParamB))
-            {
-                this.normalParamB = null;
-            }
+            this.ReleaseCvMat(this.normalParamA);
+            this.ReleaseCvMat(this.normalParamB);
+            this.normalParamA = null;
+            this.normalParamB = null;
         }
         private void ReleaseCvMat(CvMat mat)
         {
