@@ -203,8 +203,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
         {
             lock (this.lockobj)
             {
+                //　終わったコントローラを削除
                 // A controller taken out by Stop is released there; its completion is ignored.
-                if (!this.activeControllers.Contains(sender))
+                if (!this.activeControllers.Remove(sender))
                 {
                     return;
                 }
@@ -212,8 +213,6 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 // jobIndex is advanced before the result is checked, so it already names the next
                 // dataset when Start runs below.
                 this.jobIndex++;
-                //　終わったコントローラを削除
-                this.activeControllers.Remove(sender);
 
                 // Events are detached before disposal so a disposed controller cannot call back
                 // into this one.
