@@ -459,14 +459,10 @@ namespace Welbetor.LS.ICM.Model.Models
             ImageAcquisition imageAcquisition, string measurementFolder, ImagingResult imagingResult)
         {
             //測定ログがopenされていたら、ここで強制的にcloseする
-            foreach (CV8kMetadataManager cV8kMetadataManager in measurement.CV8kMetaDataManagerList)
-            {
-                cV8kMetadataManager.CloseMeasurementLogCreator(imageAcquisition);
-            }
-            measurement.CV8kMetaDataManagerList.Clear();
+            ReleaseCV8kMetadataManager(measurement, imageAcquisition);
 
             // New metadata managers are created only in Rec mode. In any other mode the list stays
-            // empty after the close loop above.
+            // empty after the release above.
             if (mode == ERecordingMode.Rec)
             {
                 List<CV8kMetadataCreateParameter> metadataCreateParams = CV8kMetadataCreateParameter.CreateCV8kMetadataCreateParameter(measurement.Protocol.MeasurementProtocol,
