@@ -162,7 +162,8 @@ namespace Welbetor.LS.ICM.Model.Models
                     List<string> cameraLinkIniFilePathList = cameraPortInfo.CameraParameter.Grabber.CameraLink.IniFileList;
                     // This Clear acts on the customized copy's port, so the live config's
                     // relative path list in memory stays as it is.
-                    customizedEquipmentConfig.CameraPortInfos.Where(cameraPort => cameraPort.SimpleCameraParameterKey == keys.Key).SingleOrDefault().CameraParameter.Grabber.CameraLink.IniFileRelativePathList.Clear();
+                    CameraPortInformation customized = customizedEquipmentConfig.CameraPortInfos.Where(cameraPort => cameraPort.SimpleCameraParameterKey == keys.Key).SingleOrDefault();
+                    customized.CameraParameter.Grabber.CameraLink.IniFileRelativePathList.Clear();
 
                     foreach (string cameraLinkIniFilePath in cameraLinkIniFilePathList)
                     {
@@ -174,7 +175,6 @@ namespace Welbetor.LS.ICM.Model.Models
                             File.Copy(cameraLinkIniFilePath, dest_file_FullName, true);
 
                             // EquipmentConfiguration.xml にコピー先のファイル名を記載する
-                            CameraPortInformation customized = customizedEquipmentConfig.CameraPortInfos.Where(cameraPort => cameraPort.SimpleCameraParameterKey == keys.Key).SingleOrDefault();
                             // Each ini file that exists adds its bare file name to the saved copy.
                             // A missing ini file is skipped silently and is not listed.
                             customized.CameraParameter.Grabber.CameraLink.IniFileRelativePathList.Add(dest_fileName);
