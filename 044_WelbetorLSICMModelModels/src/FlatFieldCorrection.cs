@@ -708,18 +708,14 @@ namespace Welbetor.LS.ICM.Model.Models
 
         private YCVImage LoadFromTiffFileScaled(FileInfo fInfo, Channel ch)
         {
-            // In the one-scale overload the retry loads the file once more, and a file that still
-            // fails then raises an error.
-            Func<FileInfo, Channel, double, YCVImage> autofocus = (fileInfo, channel, scale) =>
-            {
-                return LoadFromTiffFileScaled(fileInfo, channel, scale, ThrowReloadFailed);
-            };
             int binningNumber = ch.CameraSetting.Binning;
-            return LoadFromTiffFileScaled(fInfo, ch, 1d / binningNumber, autofocus);
+            return LoadFromTiffFileScaled(fInfo, ch, 1d / binningNumber);
         }
 
         private YCVImage LoadFromTiffFileScaled(FileInfo fInfo, Channel ch, double scale)
         {
+            // The retry loads the file once more, and a file that still fails then raises an
+            // error.
             return LoadFromTiffFileScaled(fInfo, ch, scale, (f, c, s) => LoadFromTiffFileScaled(f, c, s, ThrowReloadFailed));
         }
 
