@@ -19,26 +19,23 @@ namespace Welbetor.LS.ICM.Model.Models.ECParam {
             }
 
             //PIDControllerコレクションの中身の同値比較
-            int cntDiffPIDController = x.PIDControllers.Except(y.PIDControllers, new ComparerOfPIDController()).ToList().Count
-                + y.PIDControllers.Except(x.PIDControllers, new ComparerOfPIDController()).ToList().Count;
-            if (cntDiffPIDController > 0) {
+            if (CountDiff(x.PIDControllers, y.PIDControllers, new ComparerOfPIDController()) > 0) {
                 return false;
             }
 
             //TemperatureSensorコレクションの中身の同値比較
-            int cntDiffTemperatureSensor = x.TemperatureSensors.Except(y.TemperatureSensors, new TemperatureSensorComparer()).ToList().Count
-                + y.TemperatureSensors.Except(x.TemperatureSensors, new TemperatureSensorComparer()).ToList().Count;
-            if (cntDiffTemperatureSensor > 0) {
+            if (CountDiff(x.TemperatureSensors, y.TemperatureSensors, new TemperatureSensorComparer()) > 0) {
                 return false;
             }
 
             //LensHeaterSwitchのコレクションの中身の同値比較
-            int cntDiffLensHeaterSwitch = x.LensHeaterSwitches.Except(y.LensHeaterSwitches, new LensHeaterSwitchComparer()).ToList().Count
-                + y.LensHeaterSwitches.Except(x.LensHeaterSwitches, new LensHeaterSwitchComparer()).ToList().Count;
-            if (cntDiffLensHeaterSwitch > 0) {
+            if (CountDiff(x.LensHeaterSwitches, y.LensHeaterSwitches, new LensHeaterSwitchComparer()) > 0) {
                 return false;
             }
             return true;
+        }
+        private static int CountDiff<T>(IEnumerable<T> x, IEnumerable<T> y, IEqualityComparer<T> comparer) {
+            return x.Except(y, comparer).Count() + y.Except(x, comparer).Count();
         }
         public int GetHashCode(TemperatureControlBoard obj) {
             // This returns the comparer's own hash code, ignoring obj; every board therefore
