@@ -86,21 +86,12 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
             // original.
             EnumeratableSettingItemBase<T> cloned = (EnumeratableSettingItemBase<T>)this.MemberwiseClone();
             cloned.Attribute = this.Attribute != null ? (ItemAttr)this.Attribute.Clone() : null;
-            cloned.MultiSelectValues = this.MultiSelectValues != null ? new List<T>() : null;
-            // A null list, the initial value, stays null in the clone.
-            foreach(T obj in this.MultiSelectValues ?? new List<T>())
-            {
-                // Items are copied by reference; for reference types the elements themselves are
-                // shared.
-                cloned.MultiSelectValues.Add(obj);
-            }
+            // A null list, the initial value, stays null in the clone. Items are copied by
+            // reference; for reference types the elements themselves are shared.
+            cloned.MultiSelectValues = this.MultiSelectValues != null ? new List<T>(this.MultiSelectValues) : null;
 
-            cloned.SelectableValues = this.SelectableValues != null ? new List<EnumeratValue<T>>() : null;
-            foreach (EnumeratValue<T> obj in this.SelectableValues ?? new List<EnumeratValue<T>>())
-            {
-                // Each selectable value is cloned so its attribute is not shared.
-                cloned.SelectableValues.Add((EnumeratValue<T>)obj.Clone());
-            }
+            // Each selectable value is cloned so its attribute is not shared.
+            cloned.SelectableValues = this.SelectableValues?.ConvertAll(obj => (EnumeratValue<T>)obj.Clone());
             return cloned;
         }
     }
