@@ -102,22 +102,14 @@ namespace Welbetor.LS.PFAnalysis.Model
             newInstance = (EnumeratableSettingItemBase<T>)this.MemberwiseClone();
             newInstance.Attribute = (this.Attribute != null) ? (ItemAttr)this.Attribute.Clone() : (null);
 
-            newInstance.MultiSelectValues = (this.MultiSelectValues != null) ? new List<T>() : null;
             // A null MultiSelectValues, which is its initial value, stays null in the clone.
-            foreach (T value in this.MultiSelectValues ?? new List<T>())
-            {
-                // Elements are copied by reference; for reference types of T the clone shares the
-                // items themselves.
-                newInstance.MultiSelectValues.Add(value);
-            }
+            // Elements are copied by reference; for reference types of T the clone shares the
+            // items themselves.
+            newInstance.MultiSelectValues = (this.MultiSelectValues != null) ? new List<T>(this.MultiSelectValues) : null;
 
-            newInstance.SelectableValues = (this.SelectableValues != null) ? new List<EnumeratValue<T>>() : null;
             // A null SelectableValues stays null in the clone; each choice is cloned so its attribute is
             // not shared.
-            foreach (var attr in this.SelectableValues ?? new List<EnumeratValue<T>>())
-            {
-                newInstance.SelectableValues.Add((EnumeratValue<T>)attr.Clone());
-            }
+            newInstance.SelectableValues = this.SelectableValues?.ConvertAll(attr => (EnumeratValue<T>)attr.Clone());
             return newInstance;
         }
         #endregion
