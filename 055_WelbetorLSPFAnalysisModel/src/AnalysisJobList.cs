@@ -85,7 +85,6 @@ namespace Welbetor.LS.PFAnalysis.Model
         public object Clone()
         {
             var clone = new AnalysisJobList();
-            clone.Clear();
 
             foreach (var item in this)
             {
