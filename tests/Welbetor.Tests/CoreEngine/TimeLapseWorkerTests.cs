@@ -20,20 +20,26 @@ namespace Welbetor.Tests
             return job;
         }
 
+        internal static void Run(TimeLapseWorker worker, params Job[] jobs)
+        {
+            worker.Interval = jobs.Length > 1 ? TimeSpan.Zero : TimeSpan.FromHours(1);
+            Assert.True(RunUntil(worker, ended => worker.Completed += ended, jobs), "Completed was not raised");
+        }
+
         /// <summary>
         /// As on the program's window thread, the worker's timer ticks and its job completions
         /// run on the thread that started it, which runs a dispatcher loop until the worker
-        /// completes (Mono's DispatcherSynchronizationContext cannot be made).
+        /// raises the event that until subscribes (Mono's DispatcherSynchronizationContext cannot
+        /// be made). Says whether the event was raised within 20 s.
         /// </summary>
-        internal static void Run(TimeLapseWorker worker, params Job[] jobs)
+        static bool RunUntil(TimeLapseWorker worker, Action<EventHandler> until, params Job[] jobs)
         {
             var dispatcher = Dispatcher.CurrentDispatcher;
             var frame = new DispatcherFrame();
             Action end = () => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false));
             bool done = false;
-            worker.Completed += (s, e) => { done = true; end(); };
+            until((s, e) => { done = true; end(); });
             worker.TimelapsJobs = new List<Job>(jobs);
-            worker.Interval = jobs.Length > 1 ? TimeSpan.Zero : TimeSpan.FromHours(1);
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new DispatcherContext(dispatcher));
             try
@@ -48,7 +54,7 @@ namespace Welbetor.Tests
             {
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
-            Assert.True(done, "Completed was not raised");
+            return done;
         }
 
         class DispatcherContext : SynchronizationContext
@@ -100,25 +106,9 @@ namespace Welbetor.Tests
             var trace = new List<string>();
             var worker = new TimeLapseWorker();
             var dispatcher = Dispatcher.CurrentDispatcher;
-            var frame = new DispatcherFrame();
-            bool stopped = false;
-            worker.StopCompleted += (s, e) => { stopped = true; frame.Continue = false; };
-            worker.TimelapsJobs = new List<Job> { MakeJob(() => { dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(worker.StopMeasurementImmediately)); SpinWait.SpinUntil(worker.IsStopActionCompositeFunc, 5000); return true; }, trace), MakeJob(() => false, trace, "T0002") };
             worker.Interval = TimeSpan.FromHours(1);
-            var previous = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new DispatcherContext(dispatcher));
-            try
-            {
-                using (new Timer(_ => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false)), null, 20000, Timeout.Infinite))
-                {
-                    worker.StartMeasurement();
-                    Dispatcher.PushFrame(frame);
-                }
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(previous);
-            }
+            bool stopped = RunUntil(worker, ended => worker.StopCompleted += ended,
+                MakeJob(() => { dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(worker.StopMeasurementImmediately)); SpinWait.SpinUntil(worker.IsStopActionCompositeFunc, 5000); return true; }, trace), MakeJob(() => false, trace, "T0002"));
 
             Assert.True(stopped, "StopCompleted was not raised");
             Assert.Equal(EProcessingStatus.Idle, worker.ProcessingStatus);
