@@ -1,4 +1,4 @@
-// ChartViewModelBase.MakeAveragetFeatureData, which the averaging of ChartViewModelBase.3.cs (SetAverageDataBase) calls
+// ChartViewModelBase.MakeAveragetFeatureData, which the averaging of ChartViewModelBase.AverageAndCurveFit.cs (SetAverageDataBase) calls
 // and no part holds; built with ChartViewModelBase (out for now, see the csproj).
 using System;
 using System.Collections.Generic;
