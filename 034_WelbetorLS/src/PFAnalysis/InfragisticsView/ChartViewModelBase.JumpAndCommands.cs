@@ -192,18 +192,18 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             double d1 = 0;
             d1 = d2 * 1.05;
-            double num1 = Math.Log10(d1);
-            double num2 = Math.Pow(10, Math.Round(num1, 0));
-            double num3 = Math.Round(d1 / num2, 0);
-            double num4;
-            if (num3 < 2)
-            { num4 = num2 * 0.2; }
-            else if (num3 < 5)
-            { num4 = num2 * 0.5; }
+            double exponent = Math.Log10(d1);
+            double decade = Math.Pow(10, Math.Round(exponent, 0));
+            double leadingDigit = Math.Round(d1 / decade, 0);
+            double step;
+            if (leadingDigit < 2)
+            { step = decade * 0.2; }
+            else if (leadingDigit < 5)
+            { step = decade * 0.5; }
             else
-            { num4 = num2; }
-            double num5 = Math.Round(d1 / num4, 0) + 1;
-            return num4 * num5;
+            { step = decade; }
+            double stepCount = Math.Round(d1 / step, 0) + 1;
+            return step * stepCount;
         }
 
         /// <summary>
@@ -214,18 +214,18 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         {
             double d1 = 0;
             d1 = d2 * 1.05;
-            double num1 = Math.Log10(d1);
-            double num2 = Math.Pow(10, Math.Round(num1, 0));
-            double num3 = Math.Round(d1 / num2, 0);
-            double num4;
-            if (num3 < 2)
-            { num4 = num2 * 0.2; }
-            else if (num3 < 5)
-            { num4 = num2 * 0.5; }
+            double exponent = Math.Log10(d1);
+            double decade = Math.Pow(10, Math.Round(exponent, 0));
+            double leadingDigit = Math.Round(d1 / decade, 0);
+            double step;
+            if (leadingDigit < 2)
+            { step = decade * 0.2; }
+            else if (leadingDigit < 5)
+            { step = decade * 0.5; }
             else
-            { num4 = num2; }
-            double num5 = Math.Round(d1 / num4, 0) - 1;
-            return num4 * num5;
+            { step = decade; }
+            double stepCount = Math.Round(d1 / step, 0) - 1;
+            return step * stepCount;
         }
         #endregion
 
