@@ -49,7 +49,7 @@ namespace Welbetor.LS.PFAnalysis.Image
         I32,
         F32,
         // Only its name is used: the type string of an RGB map handed to the deep-learning engine
-        // (030 DeepLearningPreviewManager). YImage has no pixel size for it.
+        // (DeepLearningPreviewManager). YImage has no pixel size for it.
         RGB
     }
 }

@@ -9,9 +9,9 @@ using Point = System.Windows.Media.Media3D.Point3D;
 
 namespace Welbetor.LS.PFAnalysis.ImageProcessing
 {
-    // Members the image analyzer (031) calls that this ImageProcessor lacked; the feature getters,
+    // Members the image analyzer calls; the feature getters,
     // ErodeRegion(src, size), GetCircularity(imgLabel), GetDiameter, GetSurfacearea and Pruning3D
-    // follow the ICM ImageProcessor (038 ICM), which holds the same members.
+    // follow the ICM ImageProcessor, which holds the same members.
     public partial class ImageProcessor
     {
         /// <summary>

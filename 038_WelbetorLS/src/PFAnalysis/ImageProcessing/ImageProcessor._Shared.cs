@@ -10,7 +10,7 @@ using Point = System.Windows.Media.Media3D.Point3D;
 namespace Welbetor.LS.PFAnalysis.ImageProcessing
 {
     /// <summary>
-    /// Members that the other pieces of ImageProcessor call but that none of them holds. They are
+    /// Members that the other files of ImageProcessor call. They are
     /// taken over from the instrument-side copy of ImageProcessor (ICM), with its types changed to
     /// the ones this side uses.
     /// </summary>

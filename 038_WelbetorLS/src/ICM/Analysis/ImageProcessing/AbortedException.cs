@@ -4,7 +4,6 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {
     /// <summary>
     /// Thrown when a run is stopped part way; the message names the step that was stopped.
-    /// (Written for this build: the callers throw and catch it, no part holds it.)
     /// </summary>
     public class AbortedException : Exception
     {

@@ -8,8 +8,7 @@ using Welbetor.LS.ICM.Models.ModelData.Primitive;
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {
     /// <summary>
-    /// Members the other ImageProcessor pieces call but no piece holds. Written for this build
-    /// from their callers, out of the pieces' own routines.
+    /// Members that the other ImageProcessor files call, made out of the class's own routines.
     /// </summary>
     public partial class ImageProcessor
     {

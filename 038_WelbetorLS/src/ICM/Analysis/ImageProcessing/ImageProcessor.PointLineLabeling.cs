@@ -7,8 +7,8 @@ using Welbetor.LS.ICM.Models.ModelData.Primitive;
 
 namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 {
-    // The point and line labelings the image analyzer (031 ICM) calls; they follow the PF
-    // ImageProcessor (038 PF), which holds the same members.
+    // The point and line labelings the image analyzer calls; they follow the PF
+    // ImageProcessor, which holds the same members.
     public partial class ImageProcessor
     {
         /// <summary>
