@@ -716,15 +716,15 @@ namespace Welbetor.LS.PFAnalysis.Region
                 Row = (int)(long)values[columnToIndexDic[CRow.Name]],
                 FieldIndex = (int)(long)values[columnToIndexDic[CFieldIndex.Name]]
             };
-            var obj = values[columnToIndexDic[CTimePoint.Name]];
-            if (!(obj is DBNull) && obj != null)
+            var timePointValue = values[columnToIndexDic[CTimePoint.Name]];
+            if (!(timePointValue is DBNull) && timePointValue != null)
             {
-                d.TimePoint = (int)(long)obj;
+                d.TimePoint = (int)(long)timePointValue;
             }
-            var obj2 = values[columnToIndexDic[CZIndex.Name]];
-            if (!(obj2 is DBNull) && obj2 != null)
+            var zIndexValue = values[columnToIndexDic[CZIndex.Name]];
+            if (!(zIndexValue is DBNull) && zIndexValue != null)
             {
-                d.ZIndex = (int)(long)obj2;
+                d.ZIndex = (int)(long)zIndexValue;
             }
             return d;
         }

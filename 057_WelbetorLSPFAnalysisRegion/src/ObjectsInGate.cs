@@ -38,7 +38,7 @@ namespace Welbetor.LS.PFAnalysis.Region
         internal static ObjectsInGate GetInstanceFromBinary(Stream stream, Encoding encoding)
         {
             // Get Instance
-            ObjectsInGate obj2 = new ObjectsInGate();
+            ObjectsInGate instance = new ObjectsInGate();
 
             // Reader
             BinaryReader brRead = new BinaryReader(stream, encoding, leaveOpen: true);
@@ -47,20 +47,20 @@ namespace Welbetor.LS.PFAnalysis.Region
             // encoding. The same encoding must be used for reading and writing, or the counts and
             // the text will not match.
             int lenGateName = brRead.ReadInt32();
-            obj2.GateName = lenGateName == 0 ? null : encoding.GetString(brRead.ReadBytes(lenGateName));
+            instance.GateName = lenGateName == 0 ? null : encoding.GetString(brRead.ReadBytes(lenGateName));
             int lenGateCaption = brRead.ReadInt32();
-            obj2.GateCaption = lenGateCaption == 0 ? null : encoding.GetString(brRead.ReadBytes(lenGateCaption));
+            instance.GateCaption = lenGateCaption == 0 ? null : encoding.GetString(brRead.ReadBytes(lenGateCaption));
             int lenParent = brRead.ReadInt32();
-            obj2.Parent = lenParent == 0 ? null : encoding.GetString(brRead.ReadBytes(lenParent));
+            instance.Parent = lenParent == 0 ? null : encoding.GetString(brRead.ReadBytes(lenParent));
             int lenGroupName = brRead.ReadInt32();
-            obj2.GroupName = lenGroupName == 0 ? null : encoding.GetString(brRead.ReadBytes(lenGroupName));
+            instance.GroupName = lenGroupName == 0 ? null : encoding.GetString(brRead.ReadBytes(lenGroupName));
             // The index block must come after the four strings, because the reader continues from
             // the current stream position.
-            obj2.FromStreamOfIndices(stream, encoding);
+            instance.FromStreamOfIndices(stream, encoding);
 
             /* dispose */
             brRead.Dispose();
-            return obj2;
+            return instance;
         }
 
         /// <summary>
