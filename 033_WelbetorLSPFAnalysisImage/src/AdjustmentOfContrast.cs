@@ -176,8 +176,7 @@ namespace Welbetor.LS.PFAnalysis.Image
                 returnMax = tmp;
             }
 
-            var ret = new int[2] { returnMin, returnMax };
-            return ret;
+            return new int[2] { returnMin, returnMax };
         }
 
         private static unsafe int GetMinContrastU16(double minPerPix, uint* hist, int countPix)
@@ -354,8 +353,7 @@ namespace Welbetor.LS.PFAnalysis.Image
             maxValue = list.Last();
             var start = list[startEndPix];
             var end = list[endEndPix];
-            var ret = new float[2] { start, end };
-            return ret;
+            return new float[2] { start, end };
         }
         #endregion
 

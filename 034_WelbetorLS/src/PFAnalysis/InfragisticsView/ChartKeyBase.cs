@@ -202,8 +202,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 d2 = EChartTableElement.Unknown;
 
             var tuple = new Tuple<EChartTableElement, EChartTableElement>(d1, d2);
-            var results = GetRegendDic[tuple](chartkey);
-            return results;
+            return GetRegendDic[tuple](chartkey);
         }
         static private List<string> MakeColorDataLegend_Time(CellChartKey chartkey)
         {

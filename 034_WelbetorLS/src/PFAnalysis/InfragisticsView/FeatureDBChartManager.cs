@@ -908,8 +908,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                     var firstHourEl = firstMinEl / 60;
                     var hourEl = firstHourEl % 24;
                     var dayEl = firstHourEl / 24;
-                    var timespan = new TimeSpan((int)dayEl, (int)hourEl, (int)minEl, (int)secondEl, (int)mlSEcondEl);
-                    return timespan;
+                    return new TimeSpan((int)dayEl, (int)hourEl, (int)minEl, (int)secondEl, (int)mlSEcondEl);
                 }
                 return null;
             }

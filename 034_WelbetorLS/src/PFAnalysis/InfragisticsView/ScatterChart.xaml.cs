@@ -786,8 +786,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 			// "1.2e4", which splits into mantissa "1.2" and exponent "4".
 			string valueString = ((double)Convert.ChangeType(value, typeof(double))).ToString("0.0e0");
 			int pos = valueString.IndexOf('e');
-			string returnValue = valueString.Remove(pos);
-			return returnValue;
+			return valueString.Remove(pos);
 		}
 
 		private string GetSisuuValue(object value)
@@ -796,8 +795,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 			int pos = valueString.IndexOf('e');
 			// Everything after 'e' is kept, including a minus sign. Example: 0.005 gives "5.0e-3",
 			// so the exponent is "-3".
-			string returnValue = valueString.Remove(0, pos + 1);
-			return returnValue;
+			return valueString.Remove(0, pos + 1);
 		}
 
 		private void Canvas_MouseWheel(object sender, MouseWheelEventArgs e)

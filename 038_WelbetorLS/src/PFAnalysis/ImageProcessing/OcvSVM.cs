@@ -143,8 +143,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
                 normalParamBPtr++;
             }
 
-            var result = this.oSVM.Predict(matSample, false);
-            return result;
+            return this.oSVM.Predict(matSample, false);
         }
 
         public unsafe void Predict(object samples, object results)

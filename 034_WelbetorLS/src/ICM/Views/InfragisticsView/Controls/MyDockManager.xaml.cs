@@ -93,8 +93,7 @@ namespace Welbetor.LS.ICM.Views.InfragisticsView.Controls
             // SingleOrDefault throws if two panes share a header, so headers must stay unique.
             var item = xamDockManager1.GetPanes(Infragistics.Windows.DockManager.PaneNavigationOrder.ActivationOrder).ToList()
                        .Where(i => (string)i.Header == type).SingleOrDefault();
-            var isVisible = item != null && item.Visibility == System.Windows.Visibility.Visible;
-            return isVisible;
+            return item != null && item.Visibility == System.Windows.Visibility.Visible;
         }
 
         /// <summary>
