@@ -1,5 +1,5 @@
 // ChartViewModelBase.MakeAveragetFeatureData, which the averaging of ChartViewModelBase.AverageAndCurveFit.cs (SetAverageDataBase) calls
-// and no part holds; built with ChartViewModelBase (out for now, see the csproj).
+// and no part holds; built with ChartViewModelBase.
 using System;
 using System.Collections.Generic;
 using System.Linq;
