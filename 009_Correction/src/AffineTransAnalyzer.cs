@@ -53,45 +53,45 @@ namespace Correction
         affineParameterReport.Exception = ex;
         return affineParameterReport;
       }
-      ImageData imageData1 = new ImageData(param.MainImageDarkPath);
-      ImageData imageData2 = new ImageData(param.MainImageShadingPath);
+      ImageData mainDark = new ImageData(param.MainImageDarkPath);
+      ImageData mainShading = new ImageData(param.MainImageShadingPath);
       // When the target uses the same dark or shading file as the reference, the loaded data is
       // shared instead of being read a second time.
-      ImageData imageData3 = !(param.MainImageDarkPath == param.SubImageDarkPath) ? new ImageData(param.SubImageDarkPath) : imageData1;
-      ImageData imageData4 = !(param.MainImageShadingPath == param.SubImageShadingPath) ? new ImageData(param.SubImageShadingPath) : imageData2;
+      ImageData subDark = !(param.MainImageDarkPath == param.SubImageDarkPath) ? new ImageData(param.SubImageDarkPath) : mainDark;
+      ImageData subShading = !(param.MainImageShadingPath == param.SubImageShadingPath) ? new ImageData(param.SubImageShadingPath) : mainShading;
       // All four dark and shading images must share one size, because every target image is
       // corrected pixel by pixel against them. Their width and height become the report's image
       // size.
-      if (imageData1.Width != imageData2.Width || imageData1.Width != imageData3.Width || (imageData1.Width != imageData4.Width || imageData1.Height != imageData2.Height) || (imageData1.Height != imageData3.Height || imageData1.Height != imageData4.Height))
+      if (mainDark.Width != mainShading.Width || mainDark.Width != subDark.Width || (mainDark.Width != subShading.Width || mainDark.Height != mainShading.Height) || (mainDark.Height != subDark.Height || mainDark.Height != subShading.Height))
       {
         affineParameterReport.Exception = (Exception) new AffineTransAnalyzer.AffineTransAnalyzerException("Correct image data size mismatch.");
         return affineParameterReport;
       }
-      affineParameterReport.ImageWidth = imageData1.Width;
-      affineParameterReport.ImageHeight = imageData1.Height;
+      affineParameterReport.ImageWidth = mainDark.Width;
+      affineParameterReport.ImageHeight = mainDark.Height;
       try
       {
         CalculationImageBuffer buf = new CalculationImageBuffer();
         // Only as many image pairs are processed as the shorter of the two path lists holds. Extra
         // entries in the longer list are ignored.
-        int num1 = param.MainImagePathList.Count <= param.SubImagePathList.Count ? param.MainImagePathList.Count : param.SubImagePathList.Count;
-        for (int index1 = 0; index1 < num1; ++index1)
+        int pairCount = param.MainImagePathList.Count <= param.SubImagePathList.Count ? param.MainImagePathList.Count : param.SubImagePathList.Count;
+        for (int index = 0; index < pairCount; ++index)
         {
           // A null entry in either list skips that index. FileAndFolderCheck lets null paths
           // through for the same reason.
-          if (param.MainImagePathList[index1] != null && param.SubImagePathList[index1] != null)
+          if (param.MainImagePathList[index] != null && param.SubImagePathList[index] != null)
           {
             LabelImageSet labelImageSet = new LabelImageSet();
             // One buffer is reused for both images. The reference result must be extracted before
             // the target image is read over it.
-            buf.Read(param.MainImagePathList[index1]);
-            if (!buf.CorrectDarkAndShading(imageData1.Pixels, imageData2.Pixels, param.ShadingDivValue))
+            buf.Read(param.MainImagePathList[index]);
+            if (!buf.CorrectDarkAndShading(mainDark.Pixels, mainShading.Pixels, param.ShadingDivValue))
               throw new AffineTransAnalyzer.AffineTransAnalyzerException("Image and correct image data size mismatch.");
-            labelImageSet.MainImageInfo = this.GetLabelImageCenterPoint(param.MainImagePathList[index1], buf, param.MorphologyPixel, param.MaxIntensity, param.ThresholdMode);
-            buf.Read(param.SubImagePathList[index1]);
-            if (!buf.CorrectDarkAndShading(imageData3.Pixels, imageData4.Pixels, param.ShadingDivValue))
+            labelImageSet.MainImageInfo = this.GetLabelImageCenterPoint(param.MainImagePathList[index], buf, param.MorphologyPixel, param.MaxIntensity, param.ThresholdMode);
+            buf.Read(param.SubImagePathList[index]);
+            if (!buf.CorrectDarkAndShading(subDark.Pixels, subShading.Pixels, param.ShadingDivValue))
               throw new AffineTransAnalyzer.AffineTransAnalyzerException("Image and correct image data size mismatch.");
-            labelImageSet.SubImageInfo = this.GetLabelImageCenterPoint(param.SubImagePathList[index1], buf, param.MorphologyPixel, param.MaxIntensity, param.ThresholdMode);
+            labelImageSet.SubImageInfo = this.GetLabelImageCenterPoint(param.SubImagePathList[index], buf, param.MorphologyPixel, param.MaxIntensity, param.ThresholdMode);
             affineParameterReport.LabelImageSetList.Add(labelImageSet);
             // Each image set holds full-size buffers, so memory is reclaimed before the next set
             // is loaded.
@@ -143,18 +143,18 @@ namespace Correction
       catch
       {
       }
-      bool flag = true;
+      bool sourceFilesFound = true;
       try
       {
         this.FileAndFolderCheck(parameter.MainImagePathList, parameter.MainImageDarkPath, parameter.MainImageShadingPath, parameter.SubImagePathList, parameter.SubImageDarkPath, parameter.SubImageShadingPath);
       }
       catch
       {
-        flag = false;
+        sourceFilesFound = false;
       }
       // Corrected images are only rebuilt when all source files are still present. The text report
       // and the maps do not depend on this check.
-      if (flag)
+      if (sourceFilesFound)
       {
         try
         {
@@ -252,20 +252,20 @@ namespace Correction
     /// </summary>
     private void RemoveOutOfRangeAreaItem(ref AffineParameterReport output, int areaThresholdMaxLoop, double areaThresholdEndRatio, decimal selectAreaSigma)
     {
-      double sd1;
-      double num1 = MathExtended.AverageAndSD(output.GetMainImageAreaCenter().Select<AreaCenter, int>(ac => ac.Area).ToArray<int>(), out sd1, areaThresholdMaxLoop, areaThresholdEndRatio);
-      output.MainImageAreaAverage = num1;
-      output.MainImageAreaSD = sd1;
-      double sd2;
-      double num2 = MathExtended.AverageAndSD(output.GetSubImageAreaCenter().Select<AreaCenter, int>(ac => ac.Area).ToArray<int>(), out sd2, areaThresholdMaxLoop, areaThresholdEndRatio);
-      output.SubImageAreaAverage = num2;
-      output.SubImageAreaSD = sd2;
+      double mainAreaSD;
+      double mainAreaAverage = MathExtended.AverageAndSD(output.GetMainImageAreaCenter().Select<AreaCenter, int>(ac => ac.Area).ToArray<int>(), out mainAreaSD, areaThresholdMaxLoop, areaThresholdEndRatio);
+      output.MainImageAreaAverage = mainAreaAverage;
+      output.MainImageAreaSD = mainAreaSD;
+      double subAreaSD;
+      double subAreaAverage = MathExtended.AverageAndSD(output.GetSubImageAreaCenter().Select<AreaCenter, int>(ac => ac.Area).ToArray<int>(), out subAreaSD, areaThresholdMaxLoop, areaThresholdEndRatio);
+      output.SubImageAreaAverage = subAreaAverage;
+      output.SubImageAreaSD = subAreaSD;
       foreach (LabelImageSet labelImageSet in output.LabelImageSetList)
       {
-        List<int> areaLabel1 = this.GetOutOfRangeAreaLabel(labelImageSet.MainImageInfo.AreaCenterList, output.MainImageAreaAverage, output.MainImageAreaSD, selectAreaSigma);
-        labelImageSet.MainImageInfo.RemoveAreaCenter(areaLabel1);
-        List<int> areaLabel2 = this.GetOutOfRangeAreaLabel(labelImageSet.SubImageInfo.AreaCenterList, output.SubImageAreaAverage, output.SubImageAreaSD, selectAreaSigma);
-        labelImageSet.SubImageInfo.RemoveAreaCenter(areaLabel2);
+        List<int> mainOutOfRangeLabels = this.GetOutOfRangeAreaLabel(labelImageSet.MainImageInfo.AreaCenterList, output.MainImageAreaAverage, output.MainImageAreaSD, selectAreaSigma);
+        labelImageSet.MainImageInfo.RemoveAreaCenter(mainOutOfRangeLabels);
+        List<int> subOutOfRangeLabels = this.GetOutOfRangeAreaLabel(labelImageSet.SubImageInfo.AreaCenterList, output.SubImageAreaAverage, output.SubImageAreaSD, selectAreaSigma);
+        labelImageSet.SubImageInfo.RemoveAreaCenter(subOutOfRangeLabels);
       }
     }
 
@@ -275,16 +275,16 @@ namespace Correction
     /// </summary>
     private List<int> GetOutOfRangeAreaLabel(List<AreaCenter> areaCenters, double average, double sd, decimal selectAreaSigma)
     {
-      HashSet<int> intSet = new HashSet<int>();
-      double num1 = average - (double) selectAreaSigma * sd;
-      double num2 = average + (double) selectAreaSigma * sd;
+      HashSet<int> labels = new HashSet<int>();
+      double minArea = average - (double) selectAreaSigma * sd;
+      double maxArea = average + (double) selectAreaSigma * sd;
       for (int index = 0; index < areaCenters.Count; ++index)
       {
         AreaCenter areaCenter = areaCenters[index];
-        if (areaCenter.Area < num1 || areaCenters[index].Area > num2)
-          intSet.Add(index + 1);
+        if (areaCenter.Area < minArea || areaCenters[index].Area > maxArea)
+          labels.Add(index + 1);
       }
-      return intSet.ToList<int>();
+      return labels.ToList<int>();
     }
 
     private void CreatePairV1(ref AffineParameterReport output, double pairDistancePixel)
@@ -363,12 +363,12 @@ namespace Correction
 
     private void CalculateReportInfo(ref AffineParameterReport output)
     {
-      List<PointToPointInfo> pointToPointInfoList1 = new List<PointToPointInfo>();
-      List<PointToPointInfo> pointToPointInfoList2 = new List<PointToPointInfo>();
+      List<PointToPointInfo> allSubAndMain = new List<PointToPointInfo>();
+      List<PointToPointInfo> allMoveAndMain = new List<PointToPointInfo>();
       foreach (LabelImageSet labelImageSet in output.LabelImageSetList)
       {
-        List<PointToPointInfo> pointToPointInfoList3 = new List<PointToPointInfo>();
-        List<PointToPointInfo> pointToPointInfoList4 = new List<PointToPointInfo>();
+        List<PointToPointInfo> subAndMain = new List<PointToPointInfo>();
+        List<PointToPointInfo> moveAndMain = new List<PointToPointInfo>();
         foreach (PairInfo pairInfo in labelImageSet.PairInfoList)
         {
           double moveX;
@@ -381,17 +381,17 @@ namespace Correction
           pairInfo.MoveCenterY = moveY;
           pairInfo.PointSubAndMain = new PointToPointInfo(pairInfo.SubAreaCenter.X, pairInfo.SubAreaCenter.Y, pairInfo.MainAreaCenter.X, pairInfo.MainAreaCenter.Y);
           pairInfo.PointMoveAndMain = new PointToPointInfo(pairInfo.MoveCenterX, pairInfo.MoveCenterY, pairInfo.MainAreaCenter.X, pairInfo.MainAreaCenter.Y);
-          pointToPointInfoList3.Add(pairInfo.PointSubAndMain);
-          pointToPointInfoList4.Add(pairInfo.PointMoveAndMain);
+          subAndMain.Add(pairInfo.PointSubAndMain);
+          moveAndMain.Add(pairInfo.PointMoveAndMain);
         }
         // Statistics are kept per image set and also pooled over all sets.
-        labelImageSet.SubAndMainSTA = new PointToPointStatistics(pointToPointInfoList3);
-        labelImageSet.MoveAndMainSTA = new PointToPointStatistics(pointToPointInfoList4);
-        pointToPointInfoList1.AddRange((IEnumerable<PointToPointInfo>) pointToPointInfoList3);
-        pointToPointInfoList2.AddRange((IEnumerable<PointToPointInfo>) pointToPointInfoList4);
+        labelImageSet.SubAndMainSTA = new PointToPointStatistics(subAndMain);
+        labelImageSet.MoveAndMainSTA = new PointToPointStatistics(moveAndMain);
+        allSubAndMain.AddRange((IEnumerable<PointToPointInfo>) subAndMain);
+        allMoveAndMain.AddRange((IEnumerable<PointToPointInfo>) moveAndMain);
       }
-      output.SubAndMainSTA = new PointToPointStatistics(pointToPointInfoList1);
-      output.MoveAndMainSTA = new PointToPointStatistics(pointToPointInfoList2);
+      output.SubAndMainSTA = new PointToPointStatistics(allSubAndMain);
+      output.MoveAndMainSTA = new PointToPointStatistics(allMoveAndMain);
       // The block averages reuse the PointSubAndMain and PointMoveAndMain values set just above,
       // so this call must come last.
       this.CalcBlockAverage(ref output);
@@ -415,34 +415,34 @@ namespace Correction
       Point[,] correctCenterSub;
       int[,] count;
       this.CalcBlockCenter(report, report.ImageWidth, report.ImageHeight, blockCountX, blockCountY, out blockCenter, out centerSub, out correctCenterSub, out maxLength, out count);
-      double num1 = 0.0;
-      double num2 = 0.0;
-      int val = 0;
-      for (int index1 = 0; index1 < blockCountY; ++index1)
+      double difSourceSum = 0.0;
+      double difCorrectSum = 0.0;
+      int filledBlockCount = 0;
+      for (int blockY = 0; blockY < blockCountY; ++blockY)
       {
-        for (int index2 = 0; index2 < blockCountX; ++index2)
+        for (int blockX = 0; blockX < blockCountX; ++blockX)
         {
-          if (count[index1, index2] > 0)
+          if (count[blockY, blockX] > 0)
           {
-            num1 += Math.Sqrt(centerSub[index1, index2].X * centerSub[index1, index2].X + centerSub[index1, index2].Y * centerSub[index1, index2].Y);
-            num2 += Math.Sqrt(correctCenterSub[index1, index2].X * correctCenterSub[index1, index2].X + correctCenterSub[index1, index2].Y * correctCenterSub[index1, index2].Y);
-            ++val;
+            difSourceSum += Math.Sqrt(centerSub[blockY, blockX].X * centerSub[blockY, blockX].X + centerSub[blockY, blockX].Y * centerSub[blockY, blockX].Y);
+            difCorrectSum += Math.Sqrt(correctCenterSub[blockY, blockX].X * correctCenterSub[blockY, blockX].X + correctCenterSub[blockY, blockX].Y * correctCenterSub[blockY, blockX].Y);
+            ++filledBlockCount;
           }
         }
       }
       // With no filled block, the block statistics keep their previous values.
-      if (val <= 0)
+      if (filledBlockCount <= 0)
         return;
-      report.BlockStatistics.AverageDifSource = num1 / (double) val;
-      report.BlockStatistics.AverageDifCorrect = num2 / (double) val;
+      report.BlockStatistics.AverageDifSource = difSourceSum / (double) filledBlockCount;
+      report.BlockStatistics.AverageDifCorrect = difCorrectSum / (double) filledBlockCount;
       // This is the share of blocks that hold at least one pair. Example: 60 filled of 13 x 10
       // blocks gives about 0.46.
-      report.BlockStatistics.FillRate = (double) val / (double) (blockCountX * blockCountY);
+      report.BlockStatistics.FillRate = (double) filledBlockCount / (double) (blockCountX * blockCountY);
     }
 
     private List<PairInfo> GetCalcPoints(List<LabelImageSet> labelImageSetList, double? removeCenterRatio)
     {
-      List<PairInfo> pairInfoList1 = new List<PairInfo>();
+      List<PairInfo> calcPoints = new List<PairInfo>();
       foreach (LabelImageSet labelImageSet in labelImageSetList)
       {
         if (removeCenterRatio.HasValue)
@@ -456,13 +456,13 @@ namespace Correction
           {
             if (removeMinX > pairInfo.MainAreaCenter.X && removeMaxX < pairInfo.MainAreaCenter.X && removeMinY > pairInfo.MainAreaCenter.Y && removeMaxY < pairInfo.MainAreaCenter.Y)
               continue;
-            pairInfoList1.Add(pairInfo);
+            calcPoints.Add(pairInfo);
           }
         }
         else
-          pairInfoList1.AddRange((IEnumerable<PairInfo>) labelImageSet.PairInfoList);
+          calcPoints.AddRange((IEnumerable<PairInfo>) labelImageSet.PairInfoList);
       }
-      return pairInfoList1;
+      return calcPoints;
     }
 
     /// <summary>
@@ -501,41 +501,41 @@ namespace Correction
       double[,] matrix1 = this.CalcAffineParameterCenter(points);
       // Each pair fills five rows: the centre, then corners (minX,minY), (maxX,minY), (minX,maxY)
       // and (maxX,maxY).
-      double[,] array = new double[points.Count * 5, 4];
+      double[,] pointRows = new double[points.Count * 5, 4];
       for (int index = 0; index < points.Count; ++index)
       {
-        int num = index * 5;
+        int row = index * 5;
         double x;
         double y;
         this.affineConvertor.Convert(points[index].SubAreaCenter.X, points[index].SubAreaCenter.Y, matrix1, out x, out y);
-        array[num, 0] = x;
-        array[num, 1] = y;
-        array[num, 2] = points[index].MainAreaCenter.X;
-        array[num, 3] = points[index].MainAreaCenter.Y;
+        pointRows[row, 0] = x;
+        pointRows[row, 1] = y;
+        pointRows[row, 2] = points[index].MainAreaCenter.X;
+        pointRows[row, 3] = points[index].MainAreaCenter.Y;
         double minX;
         double minY;
         double maxX;
         double maxY;
         this.CalcMinRectAfterAffine(points[index].SubContour, matrix1, out minX, out minY, out maxX, out maxY);
-        array[num + 1, 0] = minX;
-        array[num + 1, 1] = minY;
-        array[num + 1, 2] = points[index].MainMinRect.X;
-        array[num + 1, 3] = points[index].MainMinRect.Y;
-        array[num + 2, 0] = maxX;
-        array[num + 2, 1] = minY;
+        pointRows[row + 1, 0] = minX;
+        pointRows[row + 1, 1] = minY;
+        pointRows[row + 1, 2] = points[index].MainMinRect.X;
+        pointRows[row + 1, 3] = points[index].MainMinRect.Y;
+        pointRows[row + 2, 0] = maxX;
+        pointRows[row + 2, 1] = minY;
         // The reference box is inclusive, so its right edge is X + Width - 1.
-        array[num + 2, 2] = points[index].MainMinRect.X + points[index].MainMinRect.Width - 1.0;
-        array[num + 2, 3] = points[index].MainMinRect.Y;
-        array[num + 3, 0] = minX;
-        array[num + 3, 1] = maxY;
-        array[num + 3, 2] = points[index].MainMinRect.X;
-        array[num + 3, 3] = points[index].MainMinRect.Y + points[index].MainMinRect.Height - 1.0;
-        array[num + 4, 0] = maxX;
-        array[num + 4, 1] = maxY;
-        array[num + 4, 2] = points[index].MainMinRect.X + points[index].MainMinRect.Width - 1.0;
-        array[num + 4, 3] = points[index].MainMinRect.Y + points[index].MainMinRect.Height - 1.0;
+        pointRows[row + 2, 2] = points[index].MainMinRect.X + points[index].MainMinRect.Width - 1.0;
+        pointRows[row + 2, 3] = points[index].MainMinRect.Y;
+        pointRows[row + 3, 0] = minX;
+        pointRows[row + 3, 1] = maxY;
+        pointRows[row + 3, 2] = points[index].MainMinRect.X;
+        pointRows[row + 3, 3] = points[index].MainMinRect.Y + points[index].MainMinRect.Height - 1.0;
+        pointRows[row + 4, 0] = maxX;
+        pointRows[row + 4, 1] = maxY;
+        pointRows[row + 4, 2] = points[index].MainMinRect.X + points[index].MainMinRect.Width - 1.0;
+        pointRows[row + 4, 3] = points[index].MainMinRect.Y + points[index].MainMinRect.Height - 1.0;
       }
-      double[,] matrix2 = this.affineConvertor.CalcAffineParamter(array);
+      double[,] matrix2 = this.affineConvertor.CalcAffineParamter(pointRows);
       return this.affineConvertor.MultMatrix(matrix1, matrix2);
     }
 
@@ -572,18 +572,18 @@ namespace Correction
     /// </summary>
     public double[,] GetCorrectArray(double[,] value1, double[,] value2, double[,] value3, int shadingDivValue)
     {
-      int length1 = value1.GetLength(1);
-      int length2 = value1.GetLength(0);
-      double[,] numArray = new double[length2, length1];
-      for (int index1 = 0; index1 < length2; ++index1)
+      int width = value1.GetLength(1);
+      int height = value1.GetLength(0);
+      double[,] correctArray = new double[height, width];
+      for (int y = 0; y < height; ++y)
       {
-        for (int index2 = 0; index2 < length1; ++index2)
+        for (int x = 0; x < width; ++x)
         {
-          double num = value1[index1, index2] - value2[index1, index2];
-          numArray[index1, index2] = num == 0.0 ? 0.0 : num / ((double) value3[index1, index2] / (double) shadingDivValue);
+          double difference = value1[y, x] - value2[y, x];
+          correctArray[y, x] = difference == 0.0 ? 0.0 : difference / ((double) value3[y, x] / (double) shadingDivValue);
         }
       }
-      return numArray;
+      return correctArray;
     }
 
     public bool[,] GetBinary(ImageData image, int openPixel, double threshold)
@@ -595,25 +595,25 @@ namespace Correction
 
     public int[,] GetLabelImage(ImageData image, int openPixel, double threshold)
     {
-      bool[,] flag = this.GetBinary(image, openPixel, threshold);
+      bool[,] binary = this.GetBinary(image, openPixel, threshold);
       int[,] buf;
-      Labelling.Exec(flag, out buf);
+      Labelling.Exec(binary, out buf);
       return buf;
     }
 
     public int[,] GetLabelImageAndFilter(ImageData image, int openPixel, double threshold, decimal filterRatio, int maxLoop, double endRatio)
     {
-      bool[,] flag = this.GetBinary(image, openPixel, threshold);
+      bool[,] binary = this.GetBinary(image, openPixel, threshold);
       int[,] buf;
-      Labelling.Exec(flag, out buf);
+      Labelling.Exec(binary, out buf);
       return this.FilterLabelImageFromAreaAndLocation(buf, filterRatio, maxLoop, endRatio);
     }
 
     public int[,] GetLabelImageAndFilter(ImageData image, int openPixel, double threshold, double minArea, double maxArea)
     {
-      bool[,] flag = this.GetBinary(image, openPixel, threshold);
+      bool[,] binary = this.GetBinary(image, openPixel, threshold);
       int[,] buf;
-      Labelling.Exec(flag, out buf);
+      Labelling.Exec(binary, out buf);
       return this.FilterLabelImageFromAreaAndLocation(buf, minArea, maxArea);
     }
 
@@ -625,46 +625,46 @@ namespace Correction
     {
       List<int> outsideLabel = Labelling.GetOutsideLabel(labelImage);
       List<AreaCenter> areaCenter = FeatureCalculator.GetAreaCenter(labelImage);
-      List<int> intList1 = new List<int>();
+      List<int> insideAreas = new List<int>();
       for (int index = 0; index < areaCenter.Count; ++index)
       {
         if (!outsideLabel.Contains(index + 1))
-          intList1.Add(areaCenter[index].Area);
+          insideAreas.Add(areaCenter[index].Area);
       }
       double sd;
-      double num1 = MathExtended.AverageAndSD(intList1.ToArray(), out sd, maxLoop, endRatio);
-      HashSet<int> intSet = new HashSet<int>((IEnumerable<int>) outsideLabel);
-      double num2 = num1 - (double) filterRatio * sd;
-      double num3 = num1 + (double) filterRatio * sd;
+      double average = MathExtended.AverageAndSD(insideAreas.ToArray(), out sd, maxLoop, endRatio);
+      HashSet<int> removeLabels = new HashSet<int>((IEnumerable<int>) outsideLabel);
+      double minArea = average - (double) filterRatio * sd;
+      double maxArea = average + (double) filterRatio * sd;
       for (int index = 0; index < areaCenter.Count; ++index)
       {
         AreaCenter areaCenter1 = areaCenter[index];
-        if (areaCenter1.Area < num2 || areaCenter[index].Area > num3)
-          intSet.Add(index + 1);
+        if (areaCenter1.Area < minArea || areaCenter[index].Area > maxArea)
+          removeLabels.Add(index + 1);
       }
-      List<int> intList2 = intSet.ToList<int>();
-      return Labelling.RemoveLabel(labelImage, intList2);
+      List<int> removeLabelList = removeLabels.ToList<int>();
+      return Labelling.RemoveLabel(labelImage, removeLabelList);
     }
 
     private int[,] FilterLabelImageFromAreaAndLocation(int[,] labelImage, double minArea, double maxArea)
     {
       List<int> outsideLabel = Labelling.GetOutsideLabel(labelImage);
       List<AreaCenter> areaCenter = FeatureCalculator.GetAreaCenter(labelImage);
-      HashSet<int> intSet = new HashSet<int>((IEnumerable<int>) outsideLabel);
+      HashSet<int> removeLabels = new HashSet<int>((IEnumerable<int>) outsideLabel);
       for (int index = 0; index < areaCenter.Count; ++index)
       {
         AreaCenter areaCenter1 = areaCenter[index];
         if (areaCenter1.Area < minArea || areaCenter[index].Area > maxArea)
-          intSet.Add(index + 1);
+          removeLabels.Add(index + 1);
       }
-      List<int> intList = intSet.ToList<int>();
-      return Labelling.RemoveLabel(labelImage, intList);
+      List<int> removeLabelList = removeLabels.ToList<int>();
+      return Labelling.RemoveLabel(labelImage, removeLabelList);
     }
 
     public AreaCenter GetCenterPoint(ImageData image, int openPixel, int offsetX, int offsetY, double threshold)
     {
-      bool[,] image1 = this.GetBinary(image, openPixel, threshold);
-      AreaCenter areaCenter = FeatureCalculator.GetAreaCenter(image1);
+      bool[,] binary = this.GetBinary(image, openPixel, threshold);
+      AreaCenter areaCenter = FeatureCalculator.GetAreaCenter(binary);
       // The centre is found in the image's own coordinates and shifted by the offset into the
       // caller's frame.
       areaCenter.X = areaCenter.X + (double) offsetX;
@@ -681,8 +681,8 @@ namespace Correction
     private AreaCenter GetCenterPoint(ImageData image, int startX, int startY, int width, int height, int openPixel, int maxIntensity)
     {
       double[,] pixels = image.Clip(startX, startY, width, height);
-      bool[,] image1 = Binarizer.Closing(Binarizer.Opening(Binarizer.Binarize(pixels, Binarizer.GetThreshold(pixels, (double) maxIntensity, AffineTransAnalyzer.pixelMinValue)), openPixel, Binarizer.MorphologyModeEnum.n_4), openPixel, Binarizer.MorphologyModeEnum.n_4);
-      AreaCenter areaCenter = FeatureCalculator.GetAreaCenter(image1);
+      bool[,] binary = Binarizer.Closing(Binarizer.Opening(Binarizer.Binarize(pixels, Binarizer.GetThreshold(pixels, (double) maxIntensity, AffineTransAnalyzer.pixelMinValue)), openPixel, Binarizer.MorphologyModeEnum.n_4), openPixel, Binarizer.MorphologyModeEnum.n_4);
+      AreaCenter areaCenter = FeatureCalculator.GetAreaCenter(binary);
       // The clip is thresholded on its own pixels. The centre is then moved back to full-image
       // coordinates by the clip origin.
       areaCenter.X = areaCenter.X + (double) startX;
@@ -697,18 +697,18 @@ namespace Correction
     /// </summary>
     private ImageData GetOriginalImage(List<string> imagePathList, string imageDarkPath, string imageShadingPath, int shadingValue)
     {
-      ImageData imageData1 = new ImageData(imageDarkPath);
-      ImageData imageData2 = new ImageData(imageShadingPath);
-      ImageData imageData3 = new ImageData();
-      CalculationImageBuffer buffer = new CalculationImageBuffer(imageData1.Width, imageData1.Height, AffineTransAnalyzer.pixelMinValue);
+      ImageData dark = new ImageData(imageDarkPath);
+      ImageData shading = new ImageData(imageShadingPath);
+      ImageData image = new ImageData();
+      CalculationImageBuffer buffer = new CalculationImageBuffer(dark.Width, dark.Height, AffineTransAnalyzer.pixelMinValue);
       foreach (string imagePath in imagePathList)
       {
         if (imagePath == null)
           continue;
-        imageData3.Read(imagePath);
-        buffer.Maximum(imageData3.Pixels);
+        image.Read(imagePath);
+        buffer.Maximum(image.Pixels);
       }
-      buffer.CorrectDarkAndShading(imageData1.Pixels, imageData2.Pixels, shadingValue);
+      buffer.CorrectDarkAndShading(dark.Pixels, shading.Pixels, shadingValue);
       return (ImageData) buffer;
     }
 
@@ -720,12 +720,12 @@ namespace Correction
       int blockCountY;
       int maxValue;
       this.CalcBlockSize(width, height, out blockCountX, out blockCountY, out maxValue);
-      double num = 1.0;
+      double imageRatio = 1.0;
       // Maps of large images are scaled down. A longer side of 4000 gives a ratio of 0.25, while
       // 1999 gives 1 and 800 leaves it at 1.
-      double num1 = (double) (maxValue / 1000);
-      if (num1 > 0.0)
-        num /= num1;
+      double sizeDivisor = (double) (maxValue / 1000);
+      if (sizeDivisor > 0.0)
+        imageRatio /= sizeDivisor;
       double maxLength;
       Point[,] blockCenter;
       Point[,] centerSub;
@@ -734,8 +734,8 @@ namespace Correction
       this.CalcBlockCenter(report, width, height, blockCountX, blockCountY, out blockCenter, out centerSub, out correctCenterSub, out maxLength, out count);
       // Both maps share block centres and scale. Red shows raw target offsets and lime shows
       // offsets after correction, so the two can be compared directly.
-      this.WriteMapImage(width, height, num, blockCountX, blockCountY, valueScale, blockCenter, centerSub, (Brush) Brushes.Red, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.originalMAPSuffix));
-      this.WriteMapImage(width, height, num, blockCountX, blockCountY, valueScale, blockCenter, correctCenterSub, (Brush) Brushes.Lime, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.resultMAPSuffix));
+      this.WriteMapImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, centerSub, (Brush) Brushes.Red, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.originalMAPSuffix));
+      this.WriteMapImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, correctCenterSub, (Brush) Brushes.Lime, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.resultMAPSuffix));
     }
 
     private void WriteMapImage(int width, int height, double imageRatio, int blockCountX, int blockCountY, double valueScale, Point[,] blockCenter, Point[,] points, Brush color, string path)
@@ -761,28 +761,28 @@ namespace Correction
 
     private BitmapSource CreateMAPImage(int width, int height, double imageRatio, int blockCountX, int blockCountY, double valueScale, Point[,] blockCenter, Point[,] points, Brush color)
     {
-      double num1 = (double) width / (double) blockCountX;
-      double num2 = (double) height / (double) blockCountY;
+      double blockWidth = (double) width / (double) blockCountX;
+      double blockHeight = (double) height / (double) blockCountY;
       VectorBlockImageCreator blockImageCreator = new VectorBlockImageCreator(width, height, (Brush) Brushes.Black, imageRatio);
       // Grid line width is gridRatio times the shorter side, with a minimum of 1. Example: 1500 ×
       // 0.0015 = 2.25 rounds to 2.
-      int num3 = height > width ? (int) Math.Round(this.gridRatio * (double) width, MidpointRounding.AwayFromZero) : (int) Math.Round(this.gridRatio * (double) height, MidpointRounding.AwayFromZero);
-      if (num3 < 1)
-        num3 = 1;
-      blockImageCreator.AddGrid(blockCountX, blockCountY, (Brush) Brushes.Wheat, num3);
+      int gridLineWidth = height > width ? (int) Math.Round(this.gridRatio * (double) width, MidpointRounding.AwayFromZero) : (int) Math.Round(this.gridRatio * (double) height, MidpointRounding.AwayFromZero);
+      if (gridLineWidth < 1)
+        gridLineWidth = 1;
+      blockImageCreator.AddGrid(blockCountX, blockCountY, (Brush) Brushes.Wheat, gridLineWidth);
       // The arrow base is TrianglebottomLength times the smaller block dimension, scaled by
       // imageRatio, with a minimum of 3.
-      int vectorHeight = (double) num2 > (double) num1 ? (int) Math.Round(this.TrianglebottomLength * (double) num1 * imageRatio, MidpointRounding.AwayFromZero) : (int) Math.Round(this.TrianglebottomLength * (double) num2 * imageRatio, MidpointRounding.AwayFromZero);
+      int vectorHeight = (double) blockHeight > (double) blockWidth ? (int) Math.Round(this.TrianglebottomLength * (double) blockWidth * imageRatio, MidpointRounding.AwayFromZero) : (int) Math.Round(this.TrianglebottomLength * (double) blockHeight * imageRatio, MidpointRounding.AwayFromZero);
       if (vectorHeight < 3)
         vectorHeight = 3;
       blockImageCreator.AddVectorBlock(vectorHeight, blockCenter, points, (Brush) color, valueScale);
       int diameter = height > width ? (int) Math.Round(this.circleRatio * (double) height, MidpointRounding.AwayFromZero) : (int) Math.Round(this.circleRatio * (double) width, MidpointRounding.AwayFromZero);
       // The marker size is forced odd so the dot can sit on a centre pixel. Example: 4000 × 0.0015
       // = 6 becomes 5, and the minimum is 3.
-      int num4 = diameter / 2 * 2 - 1;
-      if (num4 < 3)
-        num4 = 3;
-      blockImageCreator.ViewPoint(blockCenter, num4, num4, (Brush) Brushes.White);
+      int markerSize = diameter / 2 * 2 - 1;
+      if (markerSize < 3)
+        markerSize = 3;
+      blockImageCreator.ViewPoint(blockCenter, markerSize, markerSize, (Brush) Brushes.White);
       blockImageCreator.AddTextGrid(blockCountX, blockCountY);
       blockImageCreator.AddPointText(points, Dock.Top, (Brush) color);
       blockImageCreator.AddScaleText(valueScale, Dock.Bottom, (Brush) Brushes.Wheat);
@@ -802,22 +802,22 @@ namespace Correction
       blockCountY = this.defaultBlockCount;
       if (height > width)
       {
-        double num = (double) height / (double) width;
-        blockCountY = (int) Math.Round((double) blockCountY * num, MidpointRounding.AwayFromZero);
+        double aspectRatio = (double) height / (double) width;
+        blockCountY = (int) Math.Round((double) blockCountY * aspectRatio, MidpointRounding.AwayFromZero);
         maxValue = height;
       }
       else
       {
-        double num = (double) width / (double) height;
-        blockCountX = (int) Math.Round((double) blockCountX * num, MidpointRounding.AwayFromZero);
+        double aspectRatio = (double) width / (double) height;
+        blockCountX = (int) Math.Round((double) blockCountX * aspectRatio, MidpointRounding.AwayFromZero);
         maxValue = width;
       }
     }
 
     private void CalcBlockCenter(AffineParameterReport report, int width, int height, int blockCountX, int blockCountY, out Point[,] blockCenter, out Point[,] centerSub, out Point[,] correctCenterSub, out double maxLength, out int[,] count)
     {
-      double num1 = (double) width / (double) blockCountX;
-      double num2 = (double) height / (double) blockCountY;
+      double blockWidth = (double) width / (double) blockCountX;
+      double blockHeight = (double) height / (double) blockCountY;
       blockCenter = new Point[blockCountY, blockCountX];
       centerSub = new Point[blockCountY, blockCountX];
       correctCenterSub = new Point[blockCountY, blockCountX];
@@ -831,48 +831,48 @@ namespace Correction
             AreaCenter mainAreaCenter = pairInfo.MainAreaCenter;
             // The block is chosen from the reference centre. Offsets are summed per block, then
             // averaged below.
-            int index1 = (int) (mainAreaCenter.X / num1);
-            int index2 = (int) (pairInfo.MainAreaCenter.Y / num2);
-            centerSub[index2, index1].X += pairInfo.PointSubAndMain.X_Dif;
-            centerSub[index2, index1].Y += pairInfo.PointSubAndMain.Y_Dif;
-            correctCenterSub[index2, index1].X += pairInfo.PointMoveAndMain.X_Dif;
-            correctCenterSub[index2, index1].Y += pairInfo.PointMoveAndMain.Y_Dif;
-            ++count[index2, index1];
+            int blockX = (int) (mainAreaCenter.X / blockWidth);
+            int blockY = (int) (pairInfo.MainAreaCenter.Y / blockHeight);
+            centerSub[blockY, blockX].X += pairInfo.PointSubAndMain.X_Dif;
+            centerSub[blockY, blockX].Y += pairInfo.PointSubAndMain.Y_Dif;
+            correctCenterSub[blockY, blockX].X += pairInfo.PointMoveAndMain.X_Dif;
+            correctCenterSub[blockY, blockX].Y += pairInfo.PointMoveAndMain.Y_Dif;
+            ++count[blockY, blockX];
           }
         }
       }
-      double num4 = 0.0;
-      for (int index1 = 0; index1 < blockCountY; ++index1)
+      double maxSquaredLength = 0.0;
+      for (int blockY = 0; blockY < blockCountY; ++blockY)
       {
-        for (int index2 = 0; index2 < blockCountX; ++index2)
+        for (int blockX = 0; blockX < blockCountX; ++blockX)
         {
-          if (count[index1, index2] > 0)
+          if (count[blockY, blockX] > 0)
           {
-            centerSub[index1, index2].X = centerSub[index1, index2].X / (double) count[index1, index2];
-            centerSub[index1, index2].Y = centerSub[index1, index2].Y / (double) count[index1, index2];
-            correctCenterSub[index1, index2].X = correctCenterSub[index1, index2].X / (double) count[index1, index2];
-            correctCenterSub[index1, index2].Y = correctCenterSub[index1, index2].Y / (double) count[index1, index2];
+            centerSub[blockY, blockX].X = centerSub[blockY, blockX].X / (double) count[blockY, blockX];
+            centerSub[blockY, blockX].Y = centerSub[blockY, blockX].Y / (double) count[blockY, blockX];
+            correctCenterSub[blockY, blockX].X = correctCenterSub[blockY, blockX].X / (double) count[blockY, blockX];
+            correctCenterSub[blockY, blockX].Y = correctCenterSub[blockY, blockX].Y / (double) count[blockY, blockX];
           }
           else
           {
-            centerSub[index1, index2].X = 0.0;
-            centerSub[index1, index2].Y = 0.0;
-            correctCenterSub[index1, index2].X = 0.0;
-            correctCenterSub[index1, index2].Y = 0.0;
+            centerSub[blockY, blockX].X = 0.0;
+            centerSub[blockY, blockX].Y = 0.0;
+            correctCenterSub[blockY, blockX].X = 0.0;
+            correctCenterSub[blockY, blockX].Y = 0.0;
           }
           // The block centre is half a block in from its start, minus 1. Example: with 400-pixel
           // blocks the first centre is 199 and the second 599.
-          blockCenter[index1, index2].X = num1 / 2.0 + (double) index2 * num1 - 1.0;
-          blockCenter[index1, index2].Y = num2 / 2.0 + (double) index1 * num2 - 1.0;
-          double num5 = centerSub[index1, index2].X * centerSub[index1, index2].X + centerSub[index1, index2].Y * centerSub[index1, index2].Y;
-          double num6 = correctCenterSub[index1, index2].X * correctCenterSub[index1, index2].X + correctCenterSub[index1, index2].Y * correctCenterSub[index1, index2].Y;
+          blockCenter[blockY, blockX].X = blockWidth / 2.0 + (double) blockX * blockWidth - 1.0;
+          blockCenter[blockY, blockX].Y = blockHeight / 2.0 + (double) blockY * blockHeight - 1.0;
+          double sourceSquaredLength = centerSub[blockY, blockX].X * centerSub[blockY, blockX].X + centerSub[blockY, blockX].Y * centerSub[blockY, blockX].Y;
+          double correctSquaredLength = correctCenterSub[blockY, blockX].X * correctCenterSub[blockY, blockX].X + correctCenterSub[blockY, blockX].Y * correctCenterSub[blockY, blockX].Y;
           // maxLength is the largest vector length, raw or corrected, over all blocks.
-          double num7 = num5 <= num6 ? num6 : num5;
-          if (num7 > num4)
-            num4 = num7;
+          double squaredLength = sourceSquaredLength <= correctSquaredLength ? correctSquaredLength : sourceSquaredLength;
+          if (squaredLength > maxSquaredLength)
+            maxSquaredLength = squaredLength;
         }
       }
-      maxLength = Math.Sqrt(num4);
+      maxLength = Math.Sqrt(maxSquaredLength);
     }
 
     private class AffineTransAnalyzerException : Exception
