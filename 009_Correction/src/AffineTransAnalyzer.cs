@@ -64,7 +64,7 @@ namespace Correction
       // size.
       if (mainDark.Width != mainShading.Width || mainDark.Width != subDark.Width || (mainDark.Width != subShading.Width || mainDark.Height != mainShading.Height) || (mainDark.Height != subDark.Height || mainDark.Height != subShading.Height))
       {
-        affineParameterReport.Exception = (Exception) new AffineTransAnalyzer.AffineTransAnalyzerException("Correct image data size mismatch.");
+        affineParameterReport.Exception = new AffineTransAnalyzer.AffineTransAnalyzerException("Correct image data size mismatch.");
         return affineParameterReport;
       }
       affineParameterReport.ImageWidth = mainDark.Width;
@@ -343,7 +343,7 @@ namespace Correction
       List<PairInfo> calcPoints = this.GetCalcPoints(output.LabelImageSetList, new double?());
       if (calcPoints.Count < 3)
       {
-        output.Exception = (Exception) new AffineTransAnalyzer.AffineTransAnalyzerException("There are few reference points. Select to over three point.");
+        output.Exception = new AffineTransAnalyzer.AffineTransAnalyzerException("There are few reference points. Select to over three point.");
       }
       else
       {
@@ -387,8 +387,8 @@ namespace Correction
         // Statistics are kept per image set and also pooled over all sets.
         labelImageSet.SubAndMainSTA = new PointToPointStatistics(subAndMain);
         labelImageSet.MoveAndMainSTA = new PointToPointStatistics(moveAndMain);
-        allSubAndMain.AddRange((IEnumerable<PointToPointInfo>) subAndMain);
-        allMoveAndMain.AddRange((IEnumerable<PointToPointInfo>) moveAndMain);
+        allSubAndMain.AddRange(subAndMain);
+        allMoveAndMain.AddRange(moveAndMain);
       }
       output.SubAndMainSTA = new PointToPointStatistics(allSubAndMain);
       output.MoveAndMainSTA = new PointToPointStatistics(allMoveAndMain);
@@ -460,7 +460,7 @@ namespace Correction
           }
         }
         else
-          calcPoints.AddRange((IEnumerable<PairInfo>) labelImageSet.PairInfoList);
+          calcPoints.AddRange(labelImageSet.PairInfoList);
       }
       return calcPoints;
     }
@@ -580,7 +580,7 @@ namespace Correction
         for (int x = 0; x < width; ++x)
         {
           double difference = value1[y, x] - value2[y, x];
-          correctArray[y, x] = difference == 0.0 ? 0.0 : difference / ((double) value3[y, x] / (double) shadingDivValue);
+          correctArray[y, x] = difference == 0.0 ? 0.0 : difference / (value3[y, x] / (double) shadingDivValue);
         }
       }
       return correctArray;
@@ -633,7 +633,7 @@ namespace Correction
       }
       double sd;
       double average = MathExtended.AverageAndSD(insideAreas.ToArray(), out sd, maxLoop, endRatio);
-      HashSet<int> removeLabels = new HashSet<int>((IEnumerable<int>) outsideLabel);
+      HashSet<int> removeLabels = new HashSet<int>(outsideLabel);
       double minArea = average - (double) filterRatio * sd;
       double maxArea = average + (double) filterRatio * sd;
       for (int index = 0; index < areaCenter.Count; ++index)
@@ -650,7 +650,7 @@ namespace Correction
     {
       List<int> outsideLabel = Labelling.GetOutsideLabel(labelImage);
       List<AreaCenter> areaCenter = FeatureCalculator.GetAreaCenter(labelImage);
-      HashSet<int> removeLabels = new HashSet<int>((IEnumerable<int>) outsideLabel);
+      HashSet<int> removeLabels = new HashSet<int>(outsideLabel);
       for (int index = 0; index < areaCenter.Count; ++index)
       {
         AreaCenter areaCenter1 = areaCenter[index];
@@ -709,7 +709,7 @@ namespace Correction
         buffer.Maximum(image.Pixels);
       }
       buffer.CorrectDarkAndShading(dark.Pixels, shading.Pixels, shadingValue);
-      return (ImageData) buffer;
+      return buffer;
     }
 
     private void WriteMapImages(AffineParameterReport report, int width, int height, double valueScale)
@@ -734,19 +734,19 @@ namespace Correction
       this.CalcBlockCenter(report, width, height, blockCountX, blockCountY, out blockCenter, out centerSub, out correctCenterSub, out maxLength, out count);
       // Both maps share block centres and scale. Red shows raw target offsets and lime shows
       // offsets after correction, so the two can be compared directly.
-      this.WriteMapImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, centerSub, (Brush) Brushes.Red, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.originalMAPSuffix));
-      this.WriteMapImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, correctCenterSub, (Brush) Brushes.Lime, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.resultMAPSuffix));
+      this.WriteMapImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, centerSub, Brushes.Red, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.originalMAPSuffix));
+      this.WriteMapImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, correctCenterSub, Brushes.Lime, Path.Combine(workFolder, filePrefix + AffineTransAnalyzer.resultMAPSuffix));
     }
 
     private void WriteMapImage(int width, int height, double imageRatio, int blockCountX, int blockCountY, double valueScale, Point[,] blockCenter, Point[,] points, Brush color, string path)
     {
-      FileStream fileStream = (FileStream) null;
+      FileStream fileStream = null;
       try
       {
-        BitmapSource source = this.CreateMAPImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, points, (Brush) color);
+        BitmapSource source = this.CreateMAPImage(width, height, imageRatio, blockCountX, blockCountY, valueScale, blockCenter, points, color);
         BitmapFrame frame = BitmapFrame.Create(source);
         fileStream = new FileStream(path, FileMode.Create);
-        new PngBitmapEncoder() { Frames = { frame } }.Save((Stream) fileStream);
+        new PngBitmapEncoder() { Frames = { frame } }.Save(fileStream);
       }
       catch
       {
@@ -763,29 +763,29 @@ namespace Correction
     {
       double blockWidth = (double) width / (double) blockCountX;
       double blockHeight = (double) height / (double) blockCountY;
-      VectorBlockImageCreator blockImageCreator = new VectorBlockImageCreator(width, height, (Brush) Brushes.Black, imageRatio);
+      VectorBlockImageCreator blockImageCreator = new VectorBlockImageCreator(width, height, Brushes.Black, imageRatio);
       // Grid line width is gridRatio times the shorter side, with a minimum of 1. Example: 1500 ×
       // 0.0015 = 2.25 rounds to 2.
       int gridLineWidth = height > width ? (int) Math.Round(this.gridRatio * (double) width, MidpointRounding.AwayFromZero) : (int) Math.Round(this.gridRatio * (double) height, MidpointRounding.AwayFromZero);
       if (gridLineWidth < 1)
         gridLineWidth = 1;
-      blockImageCreator.AddGrid(blockCountX, blockCountY, (Brush) Brushes.Wheat, gridLineWidth);
+      blockImageCreator.AddGrid(blockCountX, blockCountY, Brushes.Wheat, gridLineWidth);
       // The arrow base is TrianglebottomLength times the smaller block dimension, scaled by
       // imageRatio, with a minimum of 3.
-      int vectorHeight = (double) blockHeight > (double) blockWidth ? (int) Math.Round(this.TrianglebottomLength * (double) blockWidth * imageRatio, MidpointRounding.AwayFromZero) : (int) Math.Round(this.TrianglebottomLength * (double) blockHeight * imageRatio, MidpointRounding.AwayFromZero);
+      int vectorHeight = blockHeight > blockWidth ? (int) Math.Round(this.TrianglebottomLength * blockWidth * imageRatio, MidpointRounding.AwayFromZero) : (int) Math.Round(this.TrianglebottomLength * blockHeight * imageRatio, MidpointRounding.AwayFromZero);
       if (vectorHeight < 3)
         vectorHeight = 3;
-      blockImageCreator.AddVectorBlock(vectorHeight, blockCenter, points, (Brush) color, valueScale);
+      blockImageCreator.AddVectorBlock(vectorHeight, blockCenter, points, color, valueScale);
       int diameter = height > width ? (int) Math.Round(this.circleRatio * (double) height, MidpointRounding.AwayFromZero) : (int) Math.Round(this.circleRatio * (double) width, MidpointRounding.AwayFromZero);
       // The marker size is forced odd so the dot can sit on a centre pixel. Example: 4000 × 0.0015
       // = 6 becomes 5, and the minimum is 3.
       int markerSize = diameter / 2 * 2 - 1;
       if (markerSize < 3)
         markerSize = 3;
-      blockImageCreator.ViewPoint(blockCenter, markerSize, markerSize, (Brush) Brushes.White);
+      blockImageCreator.ViewPoint(blockCenter, markerSize, markerSize, Brushes.White);
       blockImageCreator.AddTextGrid(blockCountX, blockCountY);
-      blockImageCreator.AddPointText(points, Dock.Top, (Brush) color);
-      blockImageCreator.AddScaleText(valueScale, Dock.Bottom, (Brush) Brushes.Wheat);
+      blockImageCreator.AddPointText(points, Dock.Top, color);
+      blockImageCreator.AddScaleText(valueScale, Dock.Bottom, Brushes.Wheat);
       BitmapSource bitmap = blockImageCreator.GetBitmap();
       // The bitmap is taken before Dispose, so it stays usable after the creator is released.
       blockImageCreator.Dispose();
