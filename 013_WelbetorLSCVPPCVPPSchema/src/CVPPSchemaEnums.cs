@@ -1,7 +1,7 @@
 namespace Welbetor.LS.CVPP.CVPPSchema
 {
-    // Written for the build: the enumerations of the CVPP schema that no part holds, with the
-    // members its users name. They are written to XML by member name.
+    // The enumerations of the CVPP schema, with the members its users name. They are
+    // written to XML by member name.
 
     /// <summary>
     /// アクションの状態

@@ -3,7 +3,7 @@ using System.Xml.Linq;
 namespace Welbetor.LS.CVPP.CVPPSchema
 {
     /// <summary>
-    /// Written for the build: the move action of a post-process, either MoveAction or
+    /// The move action of a post-process, either MoveAction or
     /// CorrectMoveAction, with the members PostProcessActionList calls.
     /// </summary>
     public interface IMoveAction

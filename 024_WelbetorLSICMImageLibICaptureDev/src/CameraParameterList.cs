@@ -449,7 +449,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         {
             Percent = 0,
             Index,
-            // Appended (006 gives it for the Zyla's specification); appending keeps the numeric
+            // Appended for the Zyla's specification (AndorSDK3); appending keeps the numeric
             // values of the others.
             Select,
             Low,

@@ -73,7 +73,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
             ANDOR10,
             ZMotorControlFeatureComputeCamera,
             ZMotorControlOrcaVirtual,
-            // The engineering tool's dummy camera (019 App: its parameters are read from "iSightReadDummy.xml").
+            // The engineering tool's dummy camera (its parameters are read from "iSightReadDummy.xml").
             iSightReadDummy,
         }
 

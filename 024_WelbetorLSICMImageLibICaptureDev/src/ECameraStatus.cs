@@ -29,7 +29,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         /// フレームスキップ状態です。
         /// </summary>
         FRAMESKIP,
-        // States the model side (044) names.
+        // States the model side names.
         Busy,
         FrameCleaning,
         IncorrectSetting,

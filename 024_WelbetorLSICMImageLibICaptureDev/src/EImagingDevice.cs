@@ -18,7 +18,7 @@ namespace Welbetor.LS.ICM.ImageLib.ICaptureDevice
         FITStar,
         PIVCamera,
         Unknown,
-        // The colour camera's device (019 App finds it in the camera's information text).
+        // The colour camera's device (the engineering tool finds it in the camera's information text).
         TIS,
     }
     

@@ -27,7 +27,7 @@ namespace Welbetor.LS.PFData.MetaData {
     BrightField,
     /// <summary>暗視野</summary>
     DarkField,
-    // Methods the analyzer's views name (021): differential interference contrast, polarized
+    // Methods the analyzer's views name: differential interference contrast, polarized
     // light, RHO, and the AF568/AF647 real-time epi-fluorescence channels.
     DIC,
     PL,

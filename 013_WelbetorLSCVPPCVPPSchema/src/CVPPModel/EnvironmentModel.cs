@@ -4,7 +4,7 @@ using System.IO;
 namespace Welbetor.LS.CVPP.CVPPModel
 {
     /// <summary>
-    /// Written for the build: the folders of the software's environment.
+    /// The folders of the software's environment.
     /// </summary>
     public class EnvironmentModel
     {

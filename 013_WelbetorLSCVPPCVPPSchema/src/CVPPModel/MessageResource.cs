@@ -1,7 +1,7 @@
 namespace Welbetor.LS.CVPP.CVPPModel
 {
     /// <summary>
-    /// Written for the build: the messages the schema settings' Validate methods throw.
+    /// The messages the schema settings' Validate methods throw.
     /// </summary>
     public class MessageResource
     {

@@ -4,7 +4,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 namespace Welbetor.LS.CVPP.CVPPUtil
 {
     /// <summary>
-    /// Written for the build: deep copy of a [Serializable] object through binary serialization.
+    /// Deep copy of a [Serializable] object through binary serialization.
     /// </summary>
     public static class Clone
     {

@@ -1,7 +1,7 @@
 namespace Welbetor.LS.CVPP.CVPPUtil
 {
     /// <summary>
-    /// Written for the build: the software log's levels, which PostProcessLog maps its log
+    /// The software log's levels, which PostProcessLog maps its log
     /// levels to and from.
     /// </summary>
     public class Logger

@@ -7,7 +7,7 @@ using System.Xml.Schema;
 namespace Welbetor.LS.CVPP.CVPPUtil
 {
     /// <summary>
-    /// Written for the build: the XML helpers the CVPP schema classes call.
+    /// The XML helpers the CVPP schema classes call.
     /// </summary>
     public class XMLUtil
     {

@@ -1,8 +1,8 @@
 namespace OME {
     using System.Xml.Serialization;
 
-    // OME 2013-06 elements that the instrument model (044: OMEHelper, OMEMeasurementResultMaker)
-    // builds but no part holds: Image, Instrument and its parts, Plate/Well/WellSample, Screen,
+    // OME 2013-06 elements that the instrument model (OMEHelper, OMEMeasurementResultMaker)
+    // builds: Image, Instrument and its parts, Plate/Well/WellSample, Screen,
     // Experiment, Experimenter and the XML annotations. Only the members the callers use, in the
     // schema's element and attribute names.
 
