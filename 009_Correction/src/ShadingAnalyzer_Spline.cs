@@ -1413,7 +1413,7 @@ namespace Correction
 
 			int count = 0;
 			double total = 0.0;
-			int num = 0;
+			int intensityCount = 0;
 			double[] srcBuf = new double[maskX * maskY];
 
 			// The window spans -mask/2 up to round(mask/2)-1. An odd mask of 5 gives -2..2, and an
@@ -1443,8 +1443,8 @@ namespace Correction
 							// 輝度が 下限値よりも小さいなら、解析対象外とする
 							if (targetValue > lower) 
 							{
-								srcBuf[num] = targetValue;
-								++num;
+								srcBuf[intensityCount] = targetValue;
+								++intensityCount;
 							}
 							++total;
 						}
@@ -1456,7 +1456,7 @@ namespace Correction
 			}
 
 			// ビーズが写ってない場所とはギリギリ幾つ写っていれば良いか
-			if (IsBeadEnoughSpreaded(count, objectArea_pix, enoughCount, fillingRate) == false || num == 0)// 輝度下限値を超えるピクセルが一つもないと、平均も算出できない。
+			if (IsBeadEnoughSpreaded(count, objectArea_pix, enoughCount, fillingRate) == false || intensityCount == 0)// 輝度下限値を超えるピクセルが一つもないと、平均も算出できない。
 			{
 				// 余白が取れているなら、マスクを拡張して再チャレンジをする
 				double tempWidth = witdh / 2.0;
@@ -1474,8 +1474,8 @@ namespace Correction
 			}
 			else
 			{
-				intensities = new double[num];
-				Array.Copy(srcBuf, intensities, num);
+				intensities = new double[intensityCount];
+				Array.Copy(srcBuf, intensities, intensityCount);
 				return true;
 			}
 
@@ -1504,24 +1504,24 @@ namespace Correction
 				double[] x = new double[height];
 				double[] y = new double[height];
 
-				int num = 0;
+				int knotCount = 0;
 				for (int i = 0; i < height; ++i)
 				{
 					// Only positive samples act as spline knots. Zero means "not sampled" here, so
 					// a real sample of 0 or less would be dropped.
 					if (ansImg[i, j] > 0.0)
 					{
-						x[num] = i;
-						y[num] = ansImg[i, j];
-						++num;
+						x[knotCount] = i;
+						y[knotCount] = ansImg[i, j];
+						++knotCount;
 					}
 				}
 				// At least three knots are needed. Columns with fewer stay all zero in the output.
-				if (num > 2)
+				if (knotCount > 2)
 				{
-					double[] newX = new double[num];
-					double[] newY = new double[num];
-					for (int i = 0; i < num; ++i)
+					double[] newX = new double[knotCount];
+					double[] newY = new double[knotCount];
+					for (int i = 0; i < knotCount; ++i)
 					{
 						newX[i] = x[i];
 						// Knot values are scaled down by splineDivideValue before fitting and
@@ -1582,24 +1582,24 @@ namespace Correction
 				double[] x = new double[width];
 				double[] y = new double[width];
 
-				int num = 0;
+				int knotCount = 0;
 				for (int i = 0; i < width; ++i)
 				{
 					// Positive pixels are the knots, as in CalcYSpline. Rows with fewer than three
 					// stay zero, which leaves the Y pass fewer knots.
 					if (image[j, i] > 0.0)
 					{
-						x[num] = i;
-						y[num] = image[j, i];
-						++num;
+						x[knotCount] = i;
+						y[knotCount] = image[j, i];
+						++knotCount;
 					}
 				}
 
-				if (num > 2)
+				if (knotCount > 2)
 				{
-					double[] newX = new double[num];
-					double[] newY = new double[num];
-					for (int i = 0; i < num; ++i)
+					double[] newX = new double[knotCount];
+					double[] newY = new double[knotCount];
+					for (int i = 0; i < knotCount; ++i)
 					{
 						newX[i] = x[i];
 						newY[i] = y[i] / splineDivideValue;
