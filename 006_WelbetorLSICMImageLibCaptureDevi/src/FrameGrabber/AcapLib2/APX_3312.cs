@@ -242,8 +242,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AcapLib2
 
             // The function pointer is valid only while callBack is reachable, which is why
             // callBack is kept as a field.
-            IntPtr func2 = Marshal.GetFunctionPointerForDelegate(callBack);
-            if (AcapLib2.AcapRegistCallback(hDevice, (Int32)Channel, dwEvent, func2) == 0)
+            IntPtr callbackPointer = Marshal.GetFunctionPointerForDelegate(callBack);
+            if (AcapLib2.AcapRegistCallback(hDevice, (Int32)Channel, dwEvent, callbackPointer) == 0)
             {
                 ErrorHandling(Properties.Resources.EXEC_APX3312_InitializeGrabber);
             }

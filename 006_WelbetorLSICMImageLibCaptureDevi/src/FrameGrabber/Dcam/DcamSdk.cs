@@ -512,14 +512,14 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
         public static bool DcamGetStatus(IntPtr handle, ref UInt32 status)
         {
             DCAMERR result = DCAMERR.NONE;
-            DCAMCAP_STATUS result2 = DCAMCAP_STATUS.ERROR;
+            DCAMCAP_STATUS captureStatus = DCAMCAP_STATUS.ERROR;
             Executor.Invoke(() =>
             {
                 dcamAPIDic.TryGetValue(handle, out var api);
-                return result = api.DcamCap_Status(handle, ref result2);
+                return result = api.DcamCap_Status(handle, ref captureStatus);
             });
-            // status stays ERROR when the call fails, since result2 is only written on success.
-            status = (UInt32)result2;
+            // status stays ERROR when the call fails, since captureStatus is only written on success.
+            status = (UInt32)captureStatus;
             return (Results[handle] = result).Success();
         }
 

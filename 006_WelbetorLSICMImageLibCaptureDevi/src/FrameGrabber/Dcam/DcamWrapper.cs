@@ -22,14 +22,14 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
         {
             // The SDK writes the number of connected devices into nDevice; on failure the error is
             // logged with a zero handle because no camera is open yet.
-            bool flag = DcamSdk.DcamInit(ref nDevice, isIPC, maxImageByte);
-            if (!flag)
+            bool initialized = DcamSdk.DcamInit(ref nDevice, isIPC, maxImageByte);
+            if (!initialized)
             {
                 // 失敗しているのでログ記録
                 WriteDcamErrToTraceLog(IntPtr.Zero, "dcamapi_init()", null);
             }
 
-            return flag;
+            return initialized;
         }
 
         /// <summary>
@@ -190,8 +190,8 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
             deviceObj.ExitGrabberThread();
 
             // If the SDK close fails, the device stays registered and its handle is kept.
-            bool flag = DcamSdk.DcamClose(deviceObj.pHandle);
-            if (!flag)
+            bool closed = DcamSdk.DcamClose(deviceObj.pHandle);
+            if (!closed)
             {
                 return 0;
             }
