@@ -609,7 +609,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
         /// <returns>発光数</returns>
         /// <remarks>BP535/50や、BP602/kat.50-85 をマッチさせる</remarks>
         private int? GetEmisssionNumber(string str, RegexOptions hitOption) {
-            int? num = null;
+            int? number = null;
             // Only names of the form BP<digits>/<digits...> yield numbers; every other name gives
             // null. With BP535/50 the left-to-right search finds 535 and the right-to-left search
             // finds 50. With BP602/kat.50-85 the results are 602 and 85.
@@ -619,12 +619,12 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
                     // The pattern also matches empty strings between digits, so zero-length
                     // matches are skipped.
                     if (m.Value.Length > 0 && int.TryParse(m.Value, out value)) {
-                        num = value;
+                        number = value;
                         break;
                     }
                 }
             }
-            return num;
+            return number;
         }
 
         #endregion
