@@ -56,9 +56,9 @@ namespace Correction
             double minus1 = count - 1;
             // This maps the intensity span onto 0..255. When min equals max it is 0, and every
             // pixel then takes one of the two clamp branches.
-            double tmp1 = (minus1 != 0) ? (255.0 / minus1) : 0;  //255.0/0
+            double levelPerIntensity = (minus1 != 0) ? (255.0 / minus1) : 0;  //255.0/0
             // Each quarter of the 0..255 range ramps one channel by 255 / 64 ≈ 3.98 per level.
-            double tmp2 = 255.0 / 64.0;
+            double channelStep = 255.0 / 64.0;
 
             for (int y = 0; y < height; y++)
             {
@@ -87,11 +87,11 @@ namespace Correction
                         // rounded away from zero. With min 0, max 100 and ratio 25, a value of
                         // 37.5 snaps to 50, giving level 127.5.
                         double porm = System.Math.Round(((source[y, x] - minIntensity) / levelRatio), System.MidpointRounding.AwayFromZero) * levelRatio;
-                        double level = porm * tmp1;
+                        double level = porm * levelPerIntensity;
                         // For level 127.5: r is 0, g is 255, and b is round(0.5 * 3.98) = 2.
-                        int r = (level <= 63) ? 255 : (level <= 127) ? (int)System.Math.Round(255 - (level - 63) * tmp2, System.MidpointRounding.AwayFromZero) : 0;
-                        int g = (level <= 63) ? (int)System.Math.Round(level * tmp2, System.MidpointRounding.AwayFromZero) : (level <= 191) ? 255 : (int)System.Math.Round(255 - (level - 191) * tmp2, System.MidpointRounding.AwayFromZero);
-                        int b = (level <= 127) ? 0 : (level <= 191) ? (int)System.Math.Round((level - 127) * tmp2, System.MidpointRounding.AwayFromZero) : 255;
+                        int r = (level <= 63) ? 255 : (level <= 127) ? (int)System.Math.Round(255 - (level - 63) * channelStep, System.MidpointRounding.AwayFromZero) : 0;
+                        int g = (level <= 63) ? (int)System.Math.Round(level * channelStep, System.MidpointRounding.AwayFromZero) : (level <= 191) ? 255 : (int)System.Math.Round(255 - (level - 191) * channelStep, System.MidpointRounding.AwayFromZero);
+                        int b = (level <= 127) ? 0 : (level <= 191) ? (int)System.Math.Round((level - 127) * channelStep, System.MidpointRounding.AwayFromZero) : 255;
 
                         //画素値が255を超えた場合は255とする
                         result[pos2] = (byte)((b > 255) ? 255 : b);
