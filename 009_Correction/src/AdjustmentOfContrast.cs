@@ -170,8 +170,7 @@ namespace Correction
                 if( maxIndex < maxValue ) maxIndex++ ;
             }
             #endregion
-            MinMaxValue mm = new MinMaxValue { MinValue = minValue, MaxValue = maxIndex } ;
-            return mm ;
+            return new MinMaxValue { MinValue = minValue, MaxValue = maxIndex } ;
         }
 
         /// <summary>

@@ -98,8 +98,7 @@ namespace Correction
             // Looks up by the three IDs; if none matches, the overload adds a new entry rather
             // than failing.
             AffineParameter target = GetAffineParameter_Main(methodID, objectiveID, filterID);
-            bool ret = UpdateAffineParameter(methodID, method, objectiveID, objective, magnification, filterID, acquisition, use, target, parameter);
-            return ret;
+            return UpdateAffineParameter(methodID, method, objectiveID, objective, magnification, filterID, acquisition, use, target, parameter);
         }
 
         /// <summary>
@@ -111,8 +110,7 @@ namespace Correction
             // Removing an entry that is not there counts as success.
             if (target == null) 
                 return true;
-            bool ret = affineParameterList.Remove(target);
-            return ret;
+            return affineParameterList.Remove(target);
         }
 
         private AffineParameter GetAffineParameter_Main(int methodID, int objectiveID, int filterID)
@@ -151,8 +149,7 @@ namespace Correction
             // the stored IDs nowhere; a matched entry keeps its old MethodID, ObjectiveID and
             // FilterID.
             AffineParameter target = GetAffineParameter_Main(methodID, objective, acquisition);
-            bool ret = UpdateAffineParameter(methodID, method, objectiveID, objective, magnification, filterID, acquisition, use, target, parameter);
-            return ret;
+            return UpdateAffineParameter(methodID, method, objectiveID, objective, magnification, filterID, acquisition, use, target, parameter);
         }
 
         /// <summary>
@@ -163,8 +160,7 @@ namespace Correction
             AffineParameter target = GetAffineParameter_Main(methodID, objectiveName, filterName);
             if (target == null) 
                 return true;
-            bool ret = affineParameterList.Remove(target);
-            return ret;
+            return affineParameterList.Remove(target);
         }
 
         private AffineParameter GetAffineParameter_Main(int methodID, string objectiveName, string filterName)

@@ -34,8 +34,7 @@ namespace Correction
                 return outRangeValue;
             }
 
-            double result = image[yCoordinate, xCoordinate];
-            return result;
+            return image[yCoordinate, xCoordinate];
         }
 
         /// <summary>
@@ -177,8 +176,7 @@ namespace Correction
             double distanceY = yCoordinate2 - y;
             double y2 = distanceX * y1[0] + (1.0 - distanceX) * y1[1];
             double y3 = distanceX * y1[2] + (1.0 - distanceX) * y1[3];
-            double result = y2 * distanceY + y3 * (1.0 - distanceY);
-            return result;
+            return y2 * distanceY + y3 * (1.0 - distanceY);
         }
 
         /// <summary>
@@ -203,8 +201,7 @@ namespace Correction
                 return outRangeValue;
             }
 
-            int result = image[yCoordinate, xCoordinate];
-            return result;
+            return image[yCoordinate, xCoordinate];
         }
 
         /// <summary>
@@ -365,8 +362,7 @@ namespace Correction
             // Row-major offset: for width 640, the pixel (x 10, y 2) is element 640 * 2 + 10 =
             // 1290.
             int pixelPointer = width * yCoordinate + xCoordinate;
-            int result = pointer[pixelPointer];
-            return result;
+            return pointer[pixelPointer];
         }
 
         /// <summary>

@@ -1274,8 +1274,7 @@ namespace Correction
 						histgram[roundData]++;
 				}
 			}
-			int temp = Otsu(histgram);
-			return temp;
+			return Otsu(histgram);
 		}
 
 		private int Otsu(Int32[] data)
@@ -1344,8 +1343,7 @@ namespace Correction
 			// cutoff 4: 0.3*(2048/8-1)+0.8 = 77.3.
 			sigma = 0.3f * (size / (2f * cutOfFreqToLowpassFilter) - 1.0) + 0.8f;
 
-			double[,] ansImg = GaussianBlurFilter.Exec(image, sigma);			
-			return ansImg;
+			return GaussianBlurFilter.Exec(image, sigma);
 		}
 
 		private double CalcAverage(double[,] src, bool[,] beadsMask, int pointX, int pointY, int maskX, int maskY, double lower, double mskMagniVal, decimal objectArea_pix, double fillingRate)
@@ -1365,8 +1363,7 @@ namespace Correction
 				return CalcAverage(src, beadsMask, pointX, pointY, tempMaskX, tempMaskY, lower, mskMagniVal, objectArea_pix, fillingRate);
 			}
 
-			double ans = intensities.Average();
-			return ans;
+			return intensities.Average();
 
 		}
 		private double CalcMedian(double[,] src, bool[,] beadsMask, int pointX, int pointY, int maskX, int maskY, double lower, double mskMagniVal, decimal objectArea_pix, double fillingRate)
@@ -1381,8 +1378,7 @@ namespace Correction
 				return CalcMedian(src, beadsMask, pointX, pointY, tempMaskX, tempMaskY, lower, mskMagniVal, objectArea_pix, fillingRate);
 			}
 
-			double ans = LINQExtension.Median(intensities);
-			return ans;			
+			return LINQExtension.Median(intensities);
 		}
 
 		private double CalcNearlyTop(double[,] src, bool[,] beadsMask, int pointX, int pointY, int maskX, int maskY, double lower, double mskMagniVal, double nearyTop_rate, decimal objectArea_pix, double fillingRate)
@@ -1398,8 +1394,7 @@ namespace Correction
 			
 			}
 
-			double ans = LINQExtension.Rate(intensities, nearyTop_rate);
-			return ans;
+			return LINQExtension.Rate(intensities, nearyTop_rate);
 		}
 
 		private bool GetBeadsIntensity(out double[] intensities,

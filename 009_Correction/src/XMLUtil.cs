@@ -97,8 +97,7 @@ namespace Correction
             // Supplying this namespace set replaces the serializer's default xsi and xsd
             // declarations with this single prefix.
             namespaces.Add(defaultprefix, defaultNameSpace);
-            XMLSerializeItem item = new XMLSerializeItem() { Serializer = serializer, Settings = settings, Namespaces = namespaces };
-            return item;
+            return new XMLSerializeItem() { Serializer = serializer, Settings = settings, Namespaces = namespaces };
         }
 
         #region XML構造体
