@@ -62,8 +62,7 @@ namespace Welbetor.LS.CVPP.CVPPSchema
         public static DataRegistrationActionSetting GetDefaultValue()
         {
             // Always null; there is no default instance.
-            DataRegistrationActionSetting value = null;
-            return value;
+            return null;
         }
 
         /// <summary>

@@ -370,8 +370,7 @@ namespace Welbetor.LS.PFData.MetaData
             // Gives MeasurementMeta_<Version>_yyyyMMdd_HHmmss.mmd in the clock time of the offset
             // stored in time. Resolution is one second, so two files with the same version in the
             // same second get the same name.
-            var name = MetaDataPrefix + "_" + conv.Version + "_" + time.ToString("yyyyMMdd_HHmmss") + MetaDataExtension;
-            return name;
+            return MetaDataPrefix + "_" + conv.Version + "_" + time.ToString("yyyyMMdd_HHmmss") + MetaDataExtension;
         }
         //--------------------------------------------------
         /// <summary>
@@ -382,8 +381,7 @@ namespace Welbetor.LS.PFData.MetaData
         public static string CreateExMetaDataFileName(string ver, DateTimeOffset time)
         {
             // Same pattern as the measurement metadata name, with ExMeta and .emd.
-            var name = ExMetaDataPrefix + "_" + ver + "_" + time.ToString("yyyyMMdd_HHmmss") + ExMetadataExtension;
-            return name;
+            return ExMetaDataPrefix + "_" + ver + "_" + time.ToString("yyyyMMdd_HHmmss") + ExMetadataExtension;
         }
     }
 }

@@ -1121,8 +1121,7 @@ namespace Welbetor.LS.PFData.MetaData.CV7_8k
                         MeasurementBlockConvertKey key = new MeasurementBlockConvertKey(refTimelineIndex, actionCh.ActionIndex, actionCh.Ch_MES.Ch);
                         Func<MeasurementRecord, WellNameConvertor.ConvertMode, MeasurementLog> func = new Func<MeasurementRecord, WellNameConvertor.ConvertMode, MeasurementLog>(
                             (MeasurementRecord record, WellNameConvertor.ConvertMode mode) => {
-                                var log = block.CreateMeasurementLog(mode, record, ch);
-                                return log;
+                                return block.CreateMeasurementLog(mode, record, ch);
                             });
 
                         if (!recordFuncDic.ContainsKey(key)) {

@@ -103,8 +103,7 @@ namespace Welbetor.LS.PFData.MetaData.Ex {
     internal static TileImageSize GetInstance(DataRow row) {
       if (row == null) return null;
       // Pixel values stored as Int64 are narrowed to Int32, the same as the ID.
-      var size = new TileImageSize() { ID = (Int32)(Int64)row[CID.Name], PixelWidth = (Int32)(Int64)row[CPixelWidth.Name], PixelHeight = (Int32)(Int64)row[CPixelHeight.Name] };
-      return size;
+      return new TileImageSize() { ID = (Int32)(Int64)row[CID.Name], PixelWidth = (Int32)(Int64)row[CPixelWidth.Name], PixelHeight = (Int32)(Int64)row[CPixelHeight.Name] };
     }
 
     /// <summary>

@@ -86,8 +86,7 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.AcapLib2
 
         public override string ToString()
         {
-            string s = "AvalDataGrabber";
-            return s;
+            return "AvalDataGrabber";
         }
 
 

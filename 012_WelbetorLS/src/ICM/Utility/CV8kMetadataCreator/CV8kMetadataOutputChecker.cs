@@ -113,8 +113,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 			// individual slices, because there would be no per-slice images to describe.
 			bool check2 = protocol.ImagingProtocol.ZSetting.Slices > 1;
 			bool check3 = !protocol.ImagingProtocol.ImageFileInfo.ExistsSlice;
-			bool ret = check1 && check2 && check3;
-			return ret;
+			return check1 && check2 && check3;
 		}
 		
 		/// <summary>

@@ -288,8 +288,7 @@ namespace Welbetor.LS.ICM.Utility.CV8kMetadataCreator
 
             bool hasOverlappingPixels = GetOverlappingPixels(protocol, result, out overlapPixel, out int _);
 
-            bool isUsingPartialTile = (isMultiFields && hasImageSize && hasOverlappingPixels);
-            return isUsingPartialTile;
+            return (isMultiFields && hasImageSize && hasOverlappingPixels);
         }
 
         /// <summary>

@@ -158,8 +158,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         [SuppressMessage("Design", "CA1021:引数をジェネリック型にする", Justification = "<保留中>")]
         public static ulong CreateUnsignedRational(uint numerator, uint denominator)
         {
-            ulong val = (((ulong)denominator) << 32) + numerator;
-            return val;
+            return (((ulong)denominator) << 32) + numerator;
         }
 
         /// <summary>
@@ -182,8 +181,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         {
             ulong numerator = val & 0xffffffff;
             ulong denominator = (val & 0xffffffff00000000) >> 32;
-            decimal number = (decimal)numerator / (decimal)denominator;
-            return number;
+            return (decimal)numerator / (decimal)denominator;
         }
 
         /// <summary>

@@ -25,8 +25,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
 		//---------------------------------------------------------------
 		public static ImageBuffer Create()
 		{
-			ImageBuffer buffer = new ImageBuffer();
-			return buffer;
+			return new ImageBuffer();
 		}
 		//---------------------------------------------------------------
 		//  Public fields

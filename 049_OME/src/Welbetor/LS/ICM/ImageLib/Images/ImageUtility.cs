@@ -17,8 +17,7 @@ public static class ImageUtility
 		// Z 0 with a projection suffix becomes e.g. "SUM"; otherwise 3 digits. W1 F2 T3 Z4 C5
 		// gives "W0001F0002T0003Z004C5.tif".
 		string zstr = z == 0 && projectionStr != null ? projectionStr : z.ToString("000");
-		string fileName = "W" + w.ToString("0000") + "F" + f.ToString("0000") + "T" + t.ToString("0000") + "Z" + zstr + "C" + c.ToString("0") + ".tif";
-		return fileName;
+		return "W" + w.ToString("0000") + "F" + f.ToString("0000") + "T" + t.ToString("0000") + "Z" + zstr + "C" + c.ToString("0") + ".tif";
 	}
 
 	public static string CreateCVFileName(int w, int f, int t, int z, int c, bool isMip, bool isSum)

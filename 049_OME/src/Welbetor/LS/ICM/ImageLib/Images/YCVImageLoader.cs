@@ -98,8 +98,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
         public static BitmapSource LoadFromMapTiffFile(string fileName, out ImageDescription description) {
             BitmapSource loadBitmap = LoadTiffFileIntoBitmapSource(fileName);
             description = GetImageDescription(loadBitmap.Metadata as BitmapMetadata);
-            var trimmedBitmap = Stitcher.Crop(loadBitmap, description);
-            return trimmedBitmap;
+            return Stitcher.Crop(loadBitmap, description);
         }
 
         /// <summary>
