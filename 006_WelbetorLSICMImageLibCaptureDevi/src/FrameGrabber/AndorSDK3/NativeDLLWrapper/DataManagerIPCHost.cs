@@ -113,7 +113,7 @@ internal class DataManagerIPCHost
 
         bool isOK = false;
         // A return of 0 means success; any other code marks this buffer as failed.
-        if (AtCore.AT_QueueBuffer(handle, alignedData, imageSizeBytes) == 0)
+        if (AtCore.AT_QueueBuffer(handle, alignedData, imageSizeBytes) == AtCore.AT_SUCCESS)
         {
             isOK = true;
         }
