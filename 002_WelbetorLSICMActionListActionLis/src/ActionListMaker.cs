@@ -1805,19 +1805,19 @@ namespace Welbetor.LS.ICM.ActionList.ActionListMaker
             };
 
             var onPowerComposite = new ActionComposite();
-            var act1 = this.makeActionItemExciterPower();
-            act1.IsOpen = true;
-            act1.IsUseShutter = this.ImagingProtocol.ChannelList.DoShutterManagement;
-            onPowerComposite.Add(act1);
+            var onPowerAction = this.makeActionItemExciterPower();
+            onPowerAction.IsOpen = true;
+            onPowerAction.IsUseShutter = this.ImagingProtocol.ChannelList.DoShutterManagement;
+            onPowerComposite.Add(onPowerAction);
             // These callbacks are set on the shared acquisition object, so each new transfer
             // action replaces those set by earlier ones.
             actImageTransfer.ImageAquisition.OnLightSourcePower = () => onPowerComposite.Exec();
 
             var offPowerComposite = new ActionComposite();
-            var act2 = this.makeActionItemExciterPower();
-            act2.IsOpen = false;
-            act2.IsUseShutter = this.ImagingProtocol.ChannelList.DoShutterManagement;
-            offPowerComposite.Add(act2);
+            var offPowerAction = this.makeActionItemExciterPower();
+            offPowerAction.IsOpen = false;
+            offPowerAction.IsUseShutter = this.ImagingProtocol.ChannelList.DoShutterManagement;
+            offPowerComposite.Add(offPowerAction);
             actImageTransfer.ImageAquisition.OffLightSourcePower = () => offPowerComposite.Exec();
 
             return actImageTransfer;
