@@ -142,7 +142,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 // Sequence entries are 1-based, while i is 0-based.
                 int cameraCounter = i + 1;
 
-                var flag = expressedSequence.Contains(cameraCounter);
+                var isInSequence = expressedSequence.Contains(cameraCounter);
 
                 foreach (var item in actionList)
                 {
@@ -151,7 +151,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                         ret = ActionComposite.ExecAction(i, item);
 
                     }
-                    else if (flag)
+                    else if (isInSequence)
                     {
                         ret = ActionComposite.ExecAction(i, item);
                     }

@@ -127,7 +127,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
         /// </summary>
         private void GetInstalledObjLensOffset()
         {
-            int num = 0;
+            int revolverPosition = 0;
             foreach (var itm in EquipmentConfiguration.ObjectiveLenses)
             {
                 // Lenses without a revolver position are skipped; their offsets are left as they
@@ -137,16 +137,16 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     continue;
                 }
 
-                num = itm.RevolverPosition.Value;
+                revolverPosition = itm.RevolverPosition.Value;
                 Provider.Current.WriteLog(new TraceLog
                 {
-                    Information = $"Get ObjLensOffset Pos:{num}",
+                    Information = $"Get ObjLensOffset Pos:{revolverPosition}",
                 });
 
                 try
                 {
                     // Z
-                    int offset_pulse = this.DeviceUtility.GetObjLensObsPlus(num);
+                    int offset_pulse = this.DeviceUtility.GetObjLensObsPlus(revolverPosition);
                     if (offset_pulse >= 0)
                     {
                         // NST564 Z軸パルス下限値修正
@@ -154,11 +154,11 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                     }
 
                     // X
-                    offset_pulse = this.DeviceUtility.GetObjLensOffsetX(num);
+                    offset_pulse = this.DeviceUtility.GetObjLensOffsetX(revolverPosition);
                     itm.OffsetX_um = (decimal)offset_pulse * ICM.Model.Models.FieldStageWrap.MicronParPulse;
 
                     // Y
-                    offset_pulse = this.DeviceUtility.GetObjLensOffsetY(num);
+                    offset_pulse = this.DeviceUtility.GetObjLensOffsetY(revolverPosition);
                     itm.OffsetY_um = (decimal)offset_pulse * ICM.Model.Models.FieldStageWrap.MicronParPulse;
                 }
                 catch (RemoteDeviceBaseCommandException ee)
@@ -167,7 +167,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 }
                 catch (System.Exception ex)
                 {
-                    Provider.Current.WriteLog(new OperationLog { Information = "Lens " + num.ToString() + " EEPROM Read Error :" + ex.Message });
+                    Provider.Current.WriteLog(new OperationLog { Information = "Lens " + revolverPosition.ToString() + " EEPROM Read Error :" + ex.Message });
                 }
             }
         }
