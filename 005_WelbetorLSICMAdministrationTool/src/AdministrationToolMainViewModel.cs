@@ -234,8 +234,8 @@ namespace Welbetor.LS.ICM.AdministrationTool
         {
             get
             {
-                string text = this.isMaintenanceMode ? " (Maintenance)" : "";
-                return this.source.SoftwareName + text;
+                string maintenanceSuffix = this.isMaintenanceMode ? " (Maintenance)" : "";
+                return this.source.SoftwareName + maintenanceSuffix;
             }
         }
 
@@ -363,8 +363,8 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
             // This path is also passed to the calibration protocol update, so the configuration
             // must be saved before that update runs.
-            string text = Path.Combine(FolderUtil.GetSystemSettingFolder(true), "EquipmentConfiguration.xml");
-            this.source.CurrentEquipmentInfo.Config.Save(text);
+            string equipmentConfigurationPath = Path.Combine(FolderUtil.GetSystemSettingFolder(true), "EquipmentConfiguration.xml");
+            this.source.CurrentEquipmentInfo.Config.Save(equipmentConfigurationPath);
             this.source.CurrentEquipmentInfo.SaveSelectableLightSourceList();
             this.source.CurrentEquipmentInfo.SaveSelectableFilterList();
             this.source.CurrentEquipmentInfo.SaveSelectableObjectiveLensList();
@@ -376,7 +376,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
             SaveDefaultChannelPreset();
             CopyTemplateAnalysisProtocol();
             CopySystemApplication();
-            CopyCalibrationProtocol(text);
+            CopyCalibrationProtocol(equipmentConfigurationPath);
             CopyPostProcessSetting();
             SetFTDILatencyTimer();
             SetExternalControlSetting();
@@ -423,31 +423,31 @@ namespace Welbetor.LS.ICM.AdministrationTool
         /// </summary>
         private void SaveAFParameter()
         {
-            string text = Path.Combine(FolderUtil.GetSystemCondition(), "AutoFocusParameterList.xml");
-            Func<Schema.AutoFocusParameterList> func;
+            string filePath = Path.Combine(FolderUtil.GetSystemCondition(), "AutoFocusParameterList.xml");
+            Func<Schema.AutoFocusParameterList> genDefault;
             if (Schema.EnumExtendMethod.IsICM(this.source.CurrentMachineType))
             {
-                func = new Func<Schema.AutoFocusParameterList>(Schema.AutoFocusParameterList.GenDefault_ICM);
+                genDefault = new Func<Schema.AutoFocusParameterList>(Schema.AutoFocusParameterList.GenDefault_ICM);
             }
             else if (Schema.EnumExtendMethod.IsCQV(this.source.CurrentMachineType))
             {
-                func = new Func<Schema.AutoFocusParameterList>(Schema.AutoFocusParameterList.GenDefault_CQ);
+                genDefault = new Func<Schema.AutoFocusParameterList>(Schema.AutoFocusParameterList.GenDefault_CQ);
             }
             else
             {
-                func = new Func<Schema.AutoFocusParameterList>(Schema.AutoFocusParameterList.GenDefault_CV1000);
+                genDefault = new Func<Schema.AutoFocusParameterList>(Schema.AutoFocusParameterList.GenDefault_CV1000);
             }
-            if (!File.Exists(text))
+            if (!File.Exists(filePath))
             {
-                func().Save(text);
+                genDefault().Save(filePath);
                 return;
             }
-            Schema.AutoFocusParameterList autoFocusParameterList = Schema.AutoFocusParameterList.Load(text);
+            Schema.AutoFocusParameterList autoFocusParameterList = Schema.AutoFocusParameterList.Load(filePath);
             if (autoFocusParameterList.FileInformation.Version != "6.0")
             {
-                Schema.AutoFocusParameterList autoFocusParameterList2 = func();
-                Schema.AutoFocusParameterList.UpdateParameterList(autoFocusParameterList2, autoFocusParameterList);
-                autoFocusParameterList2.Save(text);
+                Schema.AutoFocusParameterList defaultList = genDefault();
+                Schema.AutoFocusParameterList.UpdateParameterList(defaultList, autoFocusParameterList);
+                defaultList.Save(filePath);
             }
         }
 
@@ -512,34 +512,34 @@ namespace Welbetor.LS.ICM.AdministrationTool
         /// </summary>
         private void SaveCalibrationParameter()
         {
-            string text = Path.Combine(FolderUtil.GetCalibrationSettingFolder(), "FlatFieldCalibrationParameter.xml");
+            string filePath = Path.Combine(FolderUtil.GetCalibrationSettingFolder(), "FlatFieldCalibrationParameter.xml");
             Schema.FlatFieldCalibrationParameter flatFieldCalibrationParameter;
-            bool flag = false;
-            if (!File.Exists(text))
+            bool isRegenerated = false;
+            if (!File.Exists(filePath))
             {
                 flatFieldCalibrationParameter = Schema.FlatFieldCalibrationParameter.GenDefault();
-                flag = true;
+                isRegenerated = true;
             }
             else
             {
                 try
                 {
-                    flatFieldCalibrationParameter = Schema.FlatFieldCalibrationParameter.Load(text);
+                    flatFieldCalibrationParameter = Schema.FlatFieldCalibrationParameter.Load(filePath);
                 }
                 catch
                 {
                     flatFieldCalibrationParameter = Schema.FlatFieldCalibrationParameter.GenDefault();
-                    flag = true;
+                    isRegenerated = true;
                 }
             }
-            List<Schema.EmissionFilter> list = (from item in this.source.CurrentEquipmentInfo.Config.EmissionFilters.GetEmissionFilter()
+            List<Schema.EmissionFilter> emissionFilters = (from item in this.source.CurrentEquipmentInfo.Config.EmissionFilters.GetEmissionFilter()
                                                 orderby item.WaveLength
                                                 select item).ToList<Schema.EmissionFilter>();
 
-            var result = Schema.FlatFieldCalibrationParameter.Update(flatFieldCalibrationParameter, list);
-            if (flag == true || result == true)
+            var result = Schema.FlatFieldCalibrationParameter.Update(flatFieldCalibrationParameter, emissionFilters);
+            if (isRegenerated == true || result == true)
             {
-                flatFieldCalibrationParameter.Save(text);
+                flatFieldCalibrationParameter.Save(filePath);
             }
         }
 
@@ -683,12 +683,12 @@ namespace Welbetor.LS.ICM.AdministrationTool
         /// </summary>
         internal static void UpdateChannelNumberAndName(List<Channel> channels)
         {
-            int num = 1;
+            int number = 1;
             foreach (var item in channels)
             {
-                item.Number = num;
+                item.Number = number;
                 item.Name = item.ToString();
-                ++num;
+                ++number;
             }
         }
 
