@@ -1166,12 +1166,12 @@ namespace Welbetor.LS.ICM.AdministrationTool
                     // An empty URI is allowed. Otherwise it must be absolute http, or https with a
                     // CRL serial number of the event receiver set.
                     var isValid = Uri.TryCreate(extControlURL, UriKind.Absolute, out url) && (url.Scheme == Uri.UriSchemeHttp || (url.Scheme == Uri.UriSchemeHttps && string.IsNullOrEmpty(crlSerialNumber) == false));
-                    var ret = !isValid;
-                    if (ret == true)
+                    var isInvalid = !isValid;
+                    if (isInvalid == true)
                     {
                         MessageBox.Show(Application.Current.MainWindow, "Inputted value is invalid.\nPlease check External Control Setting.", "External Control Setting Validation Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                     }
-                    return !ret;
+                    return !isInvalid;
                 }
                 return true;
             }
