@@ -144,11 +144,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 // ordinary command.
                 if (CameraSnapSave != null || CameraSnapSave2 != null)
                 {
-                    var a = new Action(() =>
+                    var appendSent = new Action(() =>
                     {
                         AppendSendText(command + Environment.NewLine);
                     });
-                    Dispatcher.BeginInvoke(a);
+                    Dispatcher.BeginInvoke(appendSent);
 
                     // The line must look like CAMERA_SNAP_SAVE,<camera>,<path>. After the prefix
                     // is removed, "CAMERA_SNAP_SAVE,1,C:\a.bmp" splits into ["1", "C:\a.bmp"].
@@ -175,11 +175,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     // NG covers a wrong part count, a camera number other than 1 or 2, a missing
                     // callback for that camera, and a false result from the callback.
                     rev = isOk ? "CAMERA_SNAP_SAVE,OK" : "CAMERA_SNAP_SAVE,NG";
-                    var b = new Action(() =>
+                    var appendReceived = new Action(() =>
                     {
                         AppendReceiveText(rev + Environment.NewLine);
                     });
-                    Dispatcher.BeginInvoke(b);
+                    Dispatcher.BeginInvoke(appendReceived);
 
                     return rev;
                 }
@@ -205,12 +205,12 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 // 02:05:09.120 ", with a 12-hour clock, the designator from the current culture,
                 // and a trailing space.
                 rev = DateTime.Now.ToString("yyyy/MM/dd/ tt hh:mm:ss.fff ");
-                var a = new Action(() =>
+                var appendSentAndReceived = new Action(() =>
                 {
                     AppendSendText(command + Environment.NewLine);
                     AppendReceiveText(rev + Environment.NewLine);
                 });
-                Dispatcher.BeginInvoke(a);
+                Dispatcher.BeginInvoke(appendSentAndReceived);
                 return rev;
             }
             else
@@ -218,11 +218,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 // for sequencer class
                 if (IsTool)
                 {
-                    var a = new Action(() =>
+                    var appendSent = new Action(() =>
                     {
                         AppendSendText(command + Environment.NewLine);
                     });
-                    Dispatcher.BeginInvoke(a);
+                    Dispatcher.BeginInvoke(appendSent);
                 }
 
                 // A PEER: line goes to the second link with the prefix stripped, and the reply
@@ -242,11 +242,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 if (IsTool)
                 {
-                    var a = new Action(() =>
+                    var appendReceived = new Action(() =>
                     {
                         AppendReceiveText(rev + Environment.NewLine);
                     });
-                    Dispatcher.BeginInvoke(a);
+                    Dispatcher.BeginInvoke(appendReceived);
                 }
 
                 return rev;
