@@ -169,10 +169,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                     double top = u * w_k - u_k;
                     double under = w_k * (1 - w_k);
                     double val = top * top;
-                    double val2 = val / under;
-                    if (sigmaB_2 < val2)
+                    double betweenClassVariance = val / under;
+                    if (sigmaB_2 < betweenClassVariance)
                     {
-                        sigmaB_2 = val2;
+                        sigmaB_2 = betweenClassVariance;
                         max = k + 1;
                     }
                 }

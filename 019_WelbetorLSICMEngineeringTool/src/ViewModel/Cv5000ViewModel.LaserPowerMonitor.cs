@@ -493,15 +493,15 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 return null;
             }
 
-            var item2 = this.EquipmentConfiguration.LightSourceList
+            var lightSource = this.EquipmentConfiguration.LightSourceList
                             .Where(l => l.LightSourceIndex == query.Single().Index)
                             .SingleOrDefault();
 
-            if (item2 == null || item2.GetType() != typeof(Laser))
+            if (lightSource == null || lightSource.GetType() != typeof(Laser))
             {
                 return null;
             }
-            return item2 as Laser;
+            return lightSource as Laser;
         }
 
 
