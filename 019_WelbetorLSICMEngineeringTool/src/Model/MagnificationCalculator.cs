@@ -105,8 +105,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                 }
             }
 
-            double val1 = margList.Average();//目盛の「補正」を行った倍率間隔の平均値
-            return val1;
+            return margList.Average();//目盛の「補正」を行った倍率間隔の平均値
         }
         /// <summary>
         /// 補正値の計算
@@ -324,8 +323,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.Model
                 MoriR[i] = val / a2;
             }
 
-            double val1 = (MoriL.Average() + MoriR.Average()) / 2;
-            return val1;
+            return (MoriL.Average() + MoriR.Average()) / 2;
 
 
         }
