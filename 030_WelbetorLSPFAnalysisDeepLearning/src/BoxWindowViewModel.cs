@@ -158,26 +158,26 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             if (endY > height) { endY = height; }
             for (int y = startY, yMax = ((startY + thickness) > endY) ? endY : (startY + thickness); y < yMax; y++)
             {
-                var tmp = stride * y;
+                var rowOffset = stride * y;
                 for (int x = startX; x < endX; x++)
                 {
-                    ptr[tmp + x * 4] = c.B;
-                    ptr[tmp + x * 4 + 1] = c.G;
-                    ptr[tmp + x * 4 + 2] = c.R;
-                    ptr[tmp + x * 4 + 3] = c.A;
+                    ptr[rowOffset + x * 4] = c.B;
+                    ptr[rowOffset + x * 4 + 1] = c.G;
+                    ptr[rowOffset + x * 4 + 2] = c.R;
+                    ptr[rowOffset + x * 4 + 3] = c.A;
                 }
             }
             // The bottom band starts at endY - thickness, so on a box thinner than two thicknesses
             // it overlaps the top band and the box is simply filled.
             for (int y = ((endY - thickness) < 0) ? 0 : (endY - thickness), yMax = endY; y < yMax; y++)
             {
-                var tmp = stride * y;
+                var rowOffset = stride * y;
                 for (int x = startX; x < endX; x++)
                 {
-                    ptr[tmp + x * 4] = c.B;
-                    ptr[tmp + x * 4 + 1] = c.G;
-                    ptr[tmp + x * 4 + 2] = c.R;
-                    ptr[tmp + x * 4 + 3] = c.A;
+                    ptr[rowOffset + x * 4] = c.B;
+                    ptr[rowOffset + x * 4 + 1] = c.G;
+                    ptr[rowOffset + x * 4 + 2] = c.R;
+                    ptr[rowOffset + x * 4 + 3] = c.A;
                 }
             }
 
@@ -188,20 +188,20 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             // written twice when the box is taller than 2 * thickness.
             for (int y = startY + thickness, yMax = endY - thickness; y < yMax; y++)
             {
-                var tmp = stride * y;
+                var rowOffset = stride * y;
                 for (int x = startX; x < xMax; x++)
                 {
-                    ptr[tmp + x * 4] = c.B;
-                    ptr[tmp + x * 4 + 1] = c.G;
-                    ptr[tmp + x * 4 + 2] = c.R;
-                    ptr[tmp + x * 4 + 3] = c.A;
+                    ptr[rowOffset + x * 4] = c.B;
+                    ptr[rowOffset + x * 4 + 1] = c.G;
+                    ptr[rowOffset + x * 4 + 2] = c.R;
+                    ptr[rowOffset + x * 4 + 3] = c.A;
                 }
                 for (int x = xMin; x < endX; x++)
                 {
-                    ptr[tmp + x * 4] = c.B;
-                    ptr[tmp + x * 4 + 1] = c.G;
-                    ptr[tmp + x * 4 + 2] = c.R;
-                    ptr[tmp + x * 4 + 3] = c.A;
+                    ptr[rowOffset + x * 4] = c.B;
+                    ptr[rowOffset + x * 4 + 1] = c.G;
+                    ptr[rowOffset + x * 4 + 2] = c.R;
+                    ptr[rowOffset + x * 4 + 3] = c.A;
                 }
             }
         }
