@@ -568,20 +568,20 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // that motor throws KeyNotFoundException.
             motorDevices = new Dictionary<SS2kMotorType, SS2kMotorDevice>()
             {
-                { SS2kMotorType.DispenserX,             new SS2kMotorDevice(){ LimitPulse = 10000,      Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).DispenserX} },
-                { SS2kMotorType.DispenserY,             new SS2kMotorDevice(){ LimitPulse = 855500,     Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).DispenserY} },
-                { SS2kMotorType.DispenserZ,             new SS2kMotorDevice(){ LimitPulse = 550000,     Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).DispenserZ} },
-                { SS2kMotorType.Syringe,                new SS2kMotorDevice(){ LimitPulse = 151200,     Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).Syringe} },
-                { SS2kMotorType.TipRack,                new SS2kMotorDevice(){ LimitPulse = 26520,      Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).TipRackUnit} },
-                { SS2kMotorType.SampleRack,             new SS2kMotorDevice(){ LimitPulse = 30480,      Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).SampleRackUnit} },
-                { SS2kMotorType.SampleRackTopHeater,    new SS2kMotorDevice(){ LimitPulse = 15060,      Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).SampleRackTopHeater} },
-                { SS2kMotorType.TSHShutter,             new SS2kMotorDevice(){ LimitPulse = 570,        Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).TSHShuter} },
-                { SS2kMotorType.StageIncubatorX,        new SS2kMotorDevice(){ LimitPulse = 1910500,    Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).StageIncubator} },
-                { SS2kMotorType.StageIncubatorY,        new SS2kMotorDevice(){ LimitPulse = 857000,     Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).StageIncubator} },
-                { SS2kMotorType.ObjectiveLens,          new SS2kMotorDevice(){ LimitPulse = 237000,     Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).ObjectiveLens} },
-                { SS2kMotorType.LensChanger,            new SS2kMotorDevice(){ LimitPulse = 15000,      Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).LensChanger} },
-                { SS2kMotorType.FilterWheel,            new SS2kMotorDevice(){ LimitPulse = 10000,      Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).FilterWheel} },
-                { SS2kMotorType.TopStageHeater,         new SS2kMotorDevice(){ LimitPulse = 19712,      Device = ((IHandlingDeviceFunctions)HandlingDeviceManager).TopStageHeater} },
+                { SS2kMotorType.DispenserX,             new SS2kMotorDevice(){ LimitPulse = 10000,      Device = HandlingDeviceManager.DispenserX} },
+                { SS2kMotorType.DispenserY,             new SS2kMotorDevice(){ LimitPulse = 855500,     Device = HandlingDeviceManager.DispenserY} },
+                { SS2kMotorType.DispenserZ,             new SS2kMotorDevice(){ LimitPulse = 550000,     Device = HandlingDeviceManager.DispenserZ} },
+                { SS2kMotorType.Syringe,                new SS2kMotorDevice(){ LimitPulse = 151200,     Device = HandlingDeviceManager.Syringe} },
+                { SS2kMotorType.TipRack,                new SS2kMotorDevice(){ LimitPulse = 26520,      Device = HandlingDeviceManager.TipRackUnit} },
+                { SS2kMotorType.SampleRack,             new SS2kMotorDevice(){ LimitPulse = 30480,      Device = HandlingDeviceManager.SampleRackUnit} },
+                { SS2kMotorType.SampleRackTopHeater,    new SS2kMotorDevice(){ LimitPulse = 15060,      Device = HandlingDeviceManager.SampleRackTopHeater} },
+                { SS2kMotorType.TSHShutter,             new SS2kMotorDevice(){ LimitPulse = 570,        Device = HandlingDeviceManager.TSHShuter} },
+                { SS2kMotorType.StageIncubatorX,        new SS2kMotorDevice(){ LimitPulse = 1910500,    Device = HandlingDeviceManager.StageIncubator} },
+                { SS2kMotorType.StageIncubatorY,        new SS2kMotorDevice(){ LimitPulse = 857000,     Device = HandlingDeviceManager.StageIncubator} },
+                { SS2kMotorType.ObjectiveLens,          new SS2kMotorDevice(){ LimitPulse = 237000,     Device = HandlingDeviceManager.ObjectiveLens} },
+                { SS2kMotorType.LensChanger,            new SS2kMotorDevice(){ LimitPulse = 15000,      Device = HandlingDeviceManager.LensChanger} },
+                { SS2kMotorType.FilterWheel,            new SS2kMotorDevice(){ LimitPulse = 10000,      Device = HandlingDeviceManager.FilterWheel} },
+                { SS2kMotorType.TopStageHeater,         new SS2kMotorDevice(){ LimitPulse = 19712,      Device = HandlingDeviceManager.TopStageHeater} },
             };
 
             // 初期化

@@ -137,7 +137,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 // The cast fails at run time if the injected manager does not also implement
                 // IHandlingDeviceFunctions; the catch below then shows that error.
-                var att = ((IHandlingDeviceFunctions)HandlingDeviceManager).Attchment;
+                var att = HandlingDeviceManager.Attchment;
 
                 // Each field shows the value read for one rack type, formatted with two decimals
                 // (for example 12.5 becomes "12.50"). Keep this mapping in step with the labels it

@@ -19,8 +19,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         /// </summary>
         private Tuple<List<SensorRangeCheckResult>, List<SensorRangeCheckResult>> TestTipSearchRangeXY(int loopCountX, int loopCountY, int offsetX, int offsetY, int waitTime)
         {
-            var dispenserX = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX;
-            var dispenserY = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY;
+            var dispenserX = this.HandlingDeviceManager.DispenserX;
+            var dispenserY = this.HandlingDeviceManager.DispenserY;
             int startX = dispenserX.GetMove();
             int startY = dispenserY.GetMove();
 

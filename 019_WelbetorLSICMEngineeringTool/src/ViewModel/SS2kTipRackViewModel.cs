@@ -41,7 +41,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             this.SensorImage = new BitmapImage(new Uri(this.PathSensor, UriKind.Absolute));
 
             // Set ImagingControl and WindowsFormsHost
-            this.ImagingControl = ((IHandlingDeviceFunctions)HandlingDeviceManager).TipRackCamera.GetDevice() as ICImagingControl;
+            this.ImagingControl = HandlingDeviceManager.TipRackCamera.GetDevice() as ICImagingControl;
             this.FormsHost = new WindowsFormsHost() { Child = this.ImagingControl }; ;
 
             // Add events.
@@ -279,7 +279,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 return this.setDeviceCommand ?? (this.setDeviceCommand = new RelayCommand(
                     () => { //execute
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.SelectDevice();
+                        this.HandlingDeviceManager.TipRackCamera.SelectDevice();
                     },
                     () => { //can Execute
                         return true;
@@ -296,14 +296,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     () => { //execute
                         //Update Camera Overlay
                         var param = DetectionParameters.LoadOrDefault();
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.UpdateOverlay(param);
+                        this.HandlingDeviceManager.TipRackCamera.UpdateOverlay(param);
 
                         //Turn on Front Light
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLED(OnOff.ON);
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLEDIntensity(5);
+                        this.HandlingDeviceManager.Utility.SetLED(OnOff.ON);
+                        this.HandlingDeviceManager.Utility.SetLEDIntensity(5);
 
                         //Camera start live
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.StartLive();
+                        this.HandlingDeviceManager.TipRackCamera.StartLive();
                     },
                     () => { //can Execute
                         // Only enabled when a camera device is valid and not already running live,
@@ -319,9 +319,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             {
                 return this.getImageCommand ?? (this.getImageCommand = new RelayCommand(
                     () => { //execute
-                        this.CameraImage = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.GetImage(true);
+                        this.CameraImage = this.HandlingDeviceManager.TipRackCamera.GetImage(true);
                         //Turn Off Front Light
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetLED(OnOff.OFF);
+                        this.HandlingDeviceManager.Utility.SetLED(OnOff.OFF);
                     },
                     () => { //can Execute
                         return this.ImagingControl.DeviceValid && this.ImagingControl.LiveVideoRunning; }
@@ -345,8 +345,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         // Needs live video to be stopped and an earlier frame to exist. This means
                         // a still image has been taken before, and GetImage is called again inside
                         // this command.
-                        return ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.DeviceValid
-                                && !((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.IsLiveRunning
+                        return this.HandlingDeviceManager.TipRackCamera.DeviceValid
+                                && !this.HandlingDeviceManager.TipRackCamera.IsLiveRunning
                                 && this.CameraImage != null;
                     }
                     ));
@@ -363,8 +363,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         TryDetectBuffer();
                     },
                     () => { //can Execute
-                        return ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.DeviceValid
-                                && !((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.IsLiveRunning
+                        return this.HandlingDeviceManager.TipRackCamera.DeviceValid
+                                && !this.HandlingDeviceManager.TipRackCamera.IsLiveRunning
                                 && this.CameraImage != null;
                     }
                     ));
@@ -381,7 +381,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         MoveRelatively(false);
                     },
                     () => { //can Execute
-                        return ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.DeviceValid;
+                        return this.HandlingDeviceManager.TipRackCamera.DeviceValid;
                     }
                     ));
             }
@@ -396,7 +396,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         MoveRelatively(true);
                     },
                     () => { //can Execute
-                        return ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.DeviceValid;
+                        return this.HandlingDeviceManager.TipRackCamera.DeviceValid;
                     }
                     ));
             }
@@ -415,11 +415,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         string caption = "Caution";
                         if (System.Windows.MessageBox.Show(messeage, caption, MessageBoxButton.OKCancel, MessageBoxImage.Information) == MessageBoxResult.OK)
                         {
-                            ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackUnit.SetTeachPos(param);
+                            this.HandlingDeviceManager.TipRackUnit.SetTeachPos(param);
                         }
                     },
                     (int param) => { //can Execute
-                        return ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.DeviceValid;
+                        return this.HandlingDeviceManager.TipRackCamera.DeviceValid;
                     }
                     ));
             }
@@ -644,7 +644,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
         private void ImagingControl_LivePrepared(object sender, EventArgs e)
         {
-            ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.LivePrepare();
+            this.HandlingDeviceManager.TipRackCamera.LivePrepare();
         }
 
         private void ImagingControl_SizeChanged(object sender, EventArgs e)
@@ -652,7 +652,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // The camera is only told to resize when the display is not using its default size.
             if (!this.ImagingControl.LiveDisplayDefault)
             {
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackCamera.SizeChange();
+                this.HandlingDeviceManager.TipRackCamera.SizeChange();
             }
         }
 
@@ -662,7 +662,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // +100 or -100 pulses.
             int offset = isPositive ? this.TipRackRelativePulse : -this.TipRackRelativePulse;
 
-            ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TipRackUnit.SetMovePlus(offset);
+            this.HandlingDeviceManager.TipRackUnit.SetMovePlus(offset);
         }
 
         private void TryDetectTip()
@@ -715,13 +715,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
             try
             {
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).BrightField.SetPower(OnOff.OFF);
+                this.HandlingDeviceManager.BrightField.SetPower(OnOff.OFF);
 
                 //Mount tip at A1
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).MountTip(DispenserYPosition.TipRowA, TipRackPosition.TipSetup);
+                this.HandlingDeviceManager.MountTip(DispenserYPosition.TipRowA, TipRackPosition.TipSetup);
 
                 //Initialize laser sensor
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.InitializeSensor();
+                this.HandlingDeviceManager.LaserSensor.InitializeSensor();
 
                 // This is set last, so PrepSensorCommand is only disabled after the tip has been
                 // mounted and the sensor has initialized without throwing.
@@ -740,7 +740,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                var result = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.ReadAmpError();
+                var result = this.HandlingDeviceManager.LaserSensor.ReadAmpError();
                 System.Windows.MessageBox.Show(result,
                 "Result", MessageBoxButton.OK, MessageBoxImage.Information);
             }
@@ -760,11 +760,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 //Move Dispenser Z up
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
+                this.HandlingDeviceManager.DispenserZ.SetPosition(DispenserZPosition.Safety);
 
                 //Turn on sensor power.
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.ON);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.OFF);
+                this.HandlingDeviceManager.Utility.SetSensorPower(SensorID.LaserPower, OnOff.ON);
+                this.HandlingDeviceManager.LaserSensor.LaserStop(OnOff.OFF);
 
                 //Load from data module.
                 var param = new LaserSensorParameter(isLoadSetting: true);
@@ -774,10 +774,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
 
                 // move sensor spot location to tip.
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.SetMove(param.PosY);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetMove(param.PosX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMove(param.PosZ);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
+                this.HandlingDeviceManager.DispenserY.SetMove(param.PosY);
+                this.HandlingDeviceManager.DispenserX.SetMove(param.PosX);
+                this.HandlingDeviceManager.DispenserZ.SetMove(param.PosZ);
                 // This short pause lets the axes settle before the first sensor reading.
                 System.Threading.Thread.Sleep(200);
 
@@ -795,19 +795,19 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 }
                 //Sensor got origin for X of the tip.
-                this.DetectionZPulseX = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.GetMove();
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(1000);
+                this.DetectionZPulseX = this.HandlingDeviceManager.DispenserZ.GetMove();
+                this.HandlingDeviceManager.DispenserZ.SetMovePlus(1000);
 
                 {// get sensor value
-                    var sensorValue = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.GetValue();
+                    var sensorValue = this.HandlingDeviceManager.LaserSensor.GetValue();
                     this.DetectionXValue = sensorValue;
 
                 }
 
                 // calculate offset to search into wall around Y
                 int offset = 20000 > sensorPos ? -sensorPos : -20000;
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(offset);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
+                this.HandlingDeviceManager.DispenserZ.SetMovePlus(offset);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
                 System.Threading.Thread.Sleep(200);
 
                 // descending sencor for Y
@@ -824,11 +824,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                     throw new Exception("Not find the tip with Laser Sensor At Y-Position");
                 }
 
-                this.DetectionZPulseY = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.GetMove();
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(1000);
+                this.DetectionZPulseY = this.HandlingDeviceManager.DispenserZ.GetMove();
+                this.HandlingDeviceManager.DispenserZ.SetMovePlus(1000);
 
                 {//get sensor value
-                    var sensorValue = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.GetValue();
+                    var sensorValue = this.HandlingDeviceManager.LaserSensor.GetValue();
                     this.DetectionYValue = sensorValue;
                 }
 
@@ -854,10 +854,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
             finally
             {
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.ON);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);
+                this.HandlingDeviceManager.DispenserZ.SetPosition(DispenserZPosition.Safety);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
+                this.HandlingDeviceManager.LaserSensor.LaserStop(OnOff.ON);
+                this.HandlingDeviceManager.Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);
             }
         }
 
@@ -872,11 +872,11 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         private void SearchTipWithLaserSensorBase(int laserRange, out int findLengthPulse, out bool find)
         {
             // getting first sensor value
-            var sensorValue = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.GetValue();
+            var sensorValue = this.HandlingDeviceManager.LaserSensor.GetValue();
             // When CheckValue is already true at the start, the coarse 8000-pulse stage is skipped
             // and the search begins at the -4000 back-off stage, because the sensor is already
             // past the edge.
-            bool baseValue = !((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.CheckValue();
+            bool baseValue = !this.HandlingDeviceManager.LaserSensor.CheckValue();
 
             findLengthPulse = 0;
             find = false;
@@ -895,13 +895,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 find = false;
                 for (int i = 0; i < loopCounts[loop]; i++)
                 {
-                    sensorValue = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.GetValue();
-                    if (((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.CheckValue() == states[loop])
+                    sensorValue = this.HandlingDeviceManager.LaserSensor.GetValue();
+                    if (this.HandlingDeviceManager.LaserSensor.CheckValue() == states[loop])
                     {
                         find = true;
                         break;
                     }
-                    ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(pulses[loop]);
+                    this.HandlingDeviceManager.DispenserZ.SetMovePlus(pulses[loop]);
                     // This only counts moves that were actually made. The step that detects the
                     // state is not added, because the loop breaks before it moves.
                     findLengthPulse += pulses[loop];
@@ -919,10 +919,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 //Release Tip at A1
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).ReleaseTipAtRack(DispenserYPosition.TipRowA, TipRackPosition.TipSetup);
+                this.HandlingDeviceManager.ReleaseTipAtRack(DispenserYPosition.TipRowA, TipRackPosition.TipSetup);
 
                 //TSH Shutter Up
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TSHShuter.SetPosition(TSHShutterPosition.Up);
+                this.HandlingDeviceManager.TSHShuter.SetPosition(TSHShutterPosition.Up);
             }
             catch (Exception ex)
             {
@@ -957,8 +957,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 this.DeviceManager.DeviceStage.SetPos(0, IStage_Pos.ObjectivePlace);
 
                 //TSH and TSHShutter down
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TopStageHeater.SetPosition(TSHPosition.TspUnder);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).TSHShuter.SetPosition(TSHShutterPosition.Dwon);
+                this.HandlingDeviceManager.TopStageHeater.SetPosition(TSHPosition.TspUnder);
+                this.HandlingDeviceManager.TSHShuter.SetPosition(TSHShutterPosition.Dwon);
 
                 // calcurate Z pulse of teaching position.
                 var offset = this.DeviceManager.DeviceUtility.GetObjLensObsPlus(pos10xLens);
@@ -970,10 +970,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 this.DeviceManager.DeviceZMotor.SetMove(offset);
 
                 //Pool TIP
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.SetPosition(DispenserYPosition.PosOpenDoor);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionTip);
+                this.HandlingDeviceManager.DispenserZ.SetPosition(DispenserZPosition.Safety);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
+                this.HandlingDeviceManager.DispenserY.SetPosition(DispenserYPosition.PosOpenDoor);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionTip);
 
                 System.Windows.MessageBox.Show("Then, follow the manual.", "The preparation is done.",
                 MessageBoxButton.OK, MessageBoxImage.Information);
@@ -1069,9 +1069,9 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         private void SaveReferencePosition()
         {
             string message = "Would you like to write / teach below value to file / memory ?" + Environment.NewLine;
-            message += "Dispenser Z : " + ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.GetMove().ToString() + " → LaserCalibration.xml" + Environment.NewLine;
-            message += "Dispenser X : " + ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.GetMove().ToString() + " → Dispenser X （Pos # " + ((int)DispenserXPosition.PositionTip).ToString() + "）" + Environment.NewLine;
-            message += "Dispenser Y : " + ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.GetMove().ToString() + " → Dispenser Y （Pos # " + ((int)DispenserYPosition.PosOpenDoor).ToString() + "）" + Environment.NewLine;
+            message += "Dispenser Z : " + this.HandlingDeviceManager.DispenserZ.GetMove().ToString() + " → LaserCalibration.xml" + Environment.NewLine;
+            message += "Dispenser X : " + this.HandlingDeviceManager.DispenserX.GetMove().ToString() + " → Dispenser X （Pos # " + ((int)DispenserXPosition.PositionTip).ToString() + "）" + Environment.NewLine;
+            message += "Dispenser Y : " + this.HandlingDeviceManager.DispenserY.GetMove().ToString() + " → Dispenser Y （Pos # " + ((int)DispenserYPosition.PosOpenDoor).ToString() + "）" + Environment.NewLine;
             message += "（If you click 'OK', also execute 'SYS_SAVEMEM,1' command.）";
 
             if (System.Windows.MessageBox.Show(message,
@@ -1087,13 +1087,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                 // Only Z is written to the XML file. X and Y are taught into device memory at
                 // their current positions, and then SaveMemory keeps them.
-                int val = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.GetMove();
+                int val = this.HandlingDeviceManager.DispenserZ.GetMove();
                 laserSensor.ReferenceZPulse = val;
                 laserSensor.SaveParamToXml();
 
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetTeachPos(DispenserXPosition.PositionTip);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.SetTeachPos(DispenserYPosition.PosOpenDoor);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SaveMemory(MemoryCh.MaterAndSlave);
+                this.HandlingDeviceManager.DispenserX.SetTeachPos(DispenserXPosition.PositionTip);
+                this.HandlingDeviceManager.DispenserY.SetTeachPos(DispenserYPosition.PosOpenDoor);
+                this.HandlingDeviceManager.Utility.SaveMemory(MemoryCh.MaterAndSlave);
 
             }
             catch (Exception ex)
@@ -1127,7 +1127,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                var device = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility;
+                var device = this.HandlingDeviceManager.Utility;
                 // This sensor reads Off when the box is there, so the polarity is reversed
                 // compared with the full sensor on the next line.
                 this.DustBoxExist = device.GetDigitalSensorStatus(DigitalSensorID.DustBoxExist) == OnOff.OFF ? "Exists" : "Not Found";
@@ -1148,7 +1148,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             var sb = new System.Text.StringBuilder();
             try
             {
-                var readed = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).ReadQRCode();
+                var readed = this.HandlingDeviceManager.ReadQRCode();
                 // An empty read is treated as a failure, so it is logged as a message instead of
                 // being decrypted.
                 if (string.IsNullOrEmpty(readed))
@@ -1268,8 +1268,8 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             try
             {
                 //Turn on sensor power.
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.ON);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.OFF);
+                this.HandlingDeviceManager.Utility.SetSensorPower(SensorID.LaserPower, OnOff.ON);
+                this.HandlingDeviceManager.LaserSensor.LaserStop(OnOff.OFF);
 
                 //Load from data module.
                 var tipParam = new TipDetectionParameters();
@@ -1282,10 +1282,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 var param = new LaserSensorParameter(isLoadSetting: true);
 
                 // move sensor spot location to tip.
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.SetMove(param.PosY);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetMove(param.PosX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMove(param.PosZ);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
+                this.HandlingDeviceManager.DispenserY.SetMove(param.PosY);
+                this.HandlingDeviceManager.DispenserX.SetMove(param.PosX);
+                this.HandlingDeviceManager.DispenserZ.SetMove(param.PosZ);
                 System.Threading.Thread.Sleep(200);
 
 
@@ -1295,10 +1295,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 for (int i = 0; i < searchRange; i++)
                 {
                     // check blue sensor
-                    ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.GetValue();
-                    if (((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.CheckValue() == false)
+                    this.HandlingDeviceManager.LaserSensor.GetValue();
+                    if (this.HandlingDeviceManager.LaserSensor.CheckValue() == false)
                     {
-                        ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(5000);
+                        this.HandlingDeviceManager.DispenserZ.SetMovePlus(5000);
                         firstResult = this.TestTipSearchRangeXY(20, 20, 10, 30, 50);
 
                         // save data for first point.
@@ -1308,10 +1308,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         break;
                     }
 
-                    ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(offset);
+                    this.HandlingDeviceManager.DispenserZ.SetMovePlus(offset);
                 }
 
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
                 System.Threading.Thread.Sleep(200);
 
                 Tuple<List<SensorRangeCheckResult>, List<SensorRangeCheckResult>> sencondResult = null;
@@ -1322,13 +1322,13 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 for (int i = 0; i < searchRange; i++)
                 {
                     // check blue sensor
-                    ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.GetValue();
-                    if (((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.CheckValue() == false)
+                    this.HandlingDeviceManager.LaserSensor.GetValue();
+                    if (this.HandlingDeviceManager.LaserSensor.CheckValue() == false)
                     {
                         // move stage longely if white line was found when this process executed.
                         if (isFirstWhiteLine == true)
                         {
-                            ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(5000);
+                            this.HandlingDeviceManager.DispenserZ.SetMovePlus(5000);
                         }
 
                         sencondResult = this.TestTipSearchRangeXY(20, 20, 10, 30, 50);
@@ -1339,7 +1339,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         break;
                     }
 
-                    ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetMovePlus(offset);
+                    this.HandlingDeviceManager.DispenserZ.SetMovePlus(offset);
                     isFirstWhiteLine = true;
                 }
 
@@ -1355,10 +1355,10 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             }
             finally
             {
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.SetPosition(DispenserZPosition.Safety);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.LaserStop(OnOff.ON);
-                ((IHandlingDeviceFunctions)this.HandlingDeviceManager).Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);
+                this.HandlingDeviceManager.DispenserZ.SetPosition(DispenserZPosition.Safety);
+                this.HandlingDeviceManager.DispenserX.SetPosition(DispenserXPosition.PositionSensorX);
+                this.HandlingDeviceManager.LaserSensor.LaserStop(OnOff.ON);
+                this.HandlingDeviceManager.Utility.SetSensorPower(SensorID.LaserPower, OnOff.OFF);
             }
         }
 
@@ -1412,14 +1412,14 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
 
                     SensorRangeCheckResult item = new SensorRangeCheckResult()
                     {
-                        X = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserX.GetMove(),
-                        Y = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserY.GetMove(),
-                        Z = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).DispenserZ.GetMove(),
-                        SensorVal = ((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.GetValue(),
+                        X = this.HandlingDeviceManager.DispenserX.GetMove(),
+                        Y = this.HandlingDeviceManager.DispenserY.GetMove(),
+                        Z = this.HandlingDeviceManager.DispenserZ.GetMove(),
+                        SensorVal = this.HandlingDeviceManager.LaserSensor.GetValue(),
                     };
                     result.Add(item);
 
-                    if (((IHandlingDeviceFunctions)this.HandlingDeviceManager).LaserSensor.CheckValue() == true)
+                    if (this.HandlingDeviceManager.LaserSensor.CheckValue() == true)
                     {
                         break;
                     }
