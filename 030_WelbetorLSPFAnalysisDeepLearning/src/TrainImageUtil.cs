@@ -204,7 +204,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             var height = src.PixelHeight;
 
             byte* ptr_in = (byte*)src.BackBuffer.ToPointer();
-            byte* ptr_out = (byte*)((IntPtr)dst.ImageData).ToPointer();
+            byte* ptr_out = (byte*)dst.ImageData.ToPointer();
 
             var stride_in = src.BackBufferStride;
             var stride_out = dst.Stride;

@@ -128,7 +128,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             "ImageScale",
             typeof(double),
             typeof(ImageViewControl),
-            new PropertyMetadata((double)0.5d, OnImageScaleChanged)
+            new PropertyMetadata(0.5d, OnImageScaleChanged)
         );
         static void OnImageScaleChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -185,7 +185,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             "ImageScaleMin",
             typeof(double),
             typeof(ImageViewControl),
-            new PropertyMetadata((double)0.1d, OnImageScaleMinChanged)
+            new PropertyMetadata(0.1d, OnImageScaleMinChanged)
         );
         static void OnImageScaleMinChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -211,7 +211,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             "ImageScaleMax",
             typeof(double),
             typeof(ImageViewControl),
-            new PropertyMetadata((double)10d, OnImageScaleMaxChanged)
+            new PropertyMetadata(10d, OnImageScaleMaxChanged)
         );
         static void OnImageScaleMaxChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -237,7 +237,7 @@ namespace Welbetor.LS.PF.ControlLibrary
             "ImageScaleStep",
             typeof(double),
             typeof(ImageViewControl),
-            new PropertyMetadata((double)0.05d, OnImageScaleStepChanged)
+            new PropertyMetadata(0.05d, OnImageScaleStepChanged)
         );
         static void OnImageScaleStepChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {

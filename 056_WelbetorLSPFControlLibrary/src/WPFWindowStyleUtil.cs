@@ -205,7 +205,7 @@ namespace Welbetor.LS.PF.ControlLibrary
 
             // この時点では、メニュー項目が有効・無効になっただけなので
             // WM_NCPAINTメッセージを誘発させて再描画させる
-            SetWindowPos(hwndSource.Handle, IntPtr.Zero, 0, 0, 0, 0, (uint)(SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER | SWP_FRAMECHANGED));
+            SetWindowPos(hwndSource.Handle, IntPtr.Zero, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER | SWP_FRAMECHANGED);
         }
 
         /// <summary>
@@ -221,10 +221,10 @@ namespace Welbetor.LS.PF.ControlLibrary
             }
 
             uint wndClassStyle = GetClassLong(hwndSource.Handle, GCL_STYLE);
-            SetClassLong(hwndSource.Handle, GCL_STYLE, (int)wndClassStyle | (int)WS_MINIMIZEBOX);
+            SetClassLong(hwndSource.Handle, GCL_STYLE, (int)wndClassStyle | WS_MINIMIZEBOX);
             // NOSIZE, NOMOVE and NOZORDER make the zero arguments ignored. FRAMECHANGED makes
             // Windows recalculate and repaint the frame so the new style shows.
-            SetWindowPos(hwndSource.Handle, IntPtr.Zero, 0, 0, 0, 0, (uint)(SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER | SWP_FRAMECHANGED));
+            SetWindowPos(hwndSource.Handle, IntPtr.Zero, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER | SWP_FRAMECHANGED);
         }
     }
 }

@@ -36,12 +36,12 @@ namespace Welbetor.LS.PF.ControlLibrary
         public static readonly DependencyProperty MessageProperty = DependencyProperty.Register("Message",
             typeof(string),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((string)"Please wait...", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMessageChanged));
+            new FrameworkPropertyMetadata("Please wait...", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMessageChanged));
 
         public static readonly DependencyProperty SubMessageProperty = DependencyProperty.Register("SubMessage",
             typeof(string),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((string)"", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubMessageChanged));
+            new FrameworkPropertyMetadata("", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubMessageChanged));
 
         /// <summary>
         /// Defaults to true, so Window_Closing refuses every close request except one made through
@@ -50,7 +50,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         public static readonly DependencyProperty SuspendCloseWindowProperty = DependencyProperty.Register("SuspendCloseWindow",
             typeof(bool),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((bool)true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSuspendCloseWindowChanged));
+            new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSuspendCloseWindowChanged));
 
         /// <summary>
         /// Bound to a ProgressBar with range 0 to 100. The bar coerces values outside that range,
@@ -59,27 +59,27 @@ namespace Welbetor.LS.PF.ControlLibrary
         public static readonly DependencyProperty PercentageProperty = DependencyProperty.Register("Percentage",
             typeof(int),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((int)0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPercentageChanged));
+            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPercentageChanged));
 
         public static readonly DependencyProperty SubPercentageProperty = DependencyProperty.Register("SubPercentage",
             typeof(int),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((int)0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubPercentageChanged));
+            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubPercentageChanged));
 
         public static readonly DependencyProperty MessageVisivilityProperty = DependencyProperty.Register("MessageVisivility",
             typeof(Visibility),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((Visibility)Visibility.Visible, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMessageVisivilityChanged));
+            new FrameworkPropertyMetadata(Visibility.Visible, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMessageVisivilityChanged));
 
         public static readonly DependencyProperty SubMessageVisivilityProperty = DependencyProperty.Register("SubMessageVisivility",
             typeof(Visibility),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((Visibility)Visibility.Visible, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubMessageVisivilityChanged));
+            new FrameworkPropertyMetadata(Visibility.Visible, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubMessageVisivilityChanged));
 
         public static readonly DependencyProperty ViewBoxModeProperty = DependencyProperty.Register("ViewBoxMode",
             typeof(bool),
             typeof(WaitProgressWindow),
-            new FrameworkPropertyMetadata((bool)false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnViewBoxModeChanged));
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnViewBoxModeChanged));
 
         #endregion
 

@@ -26,12 +26,12 @@ namespace Welbetor.LS.PF.ControlLibrary
         public static readonly DependencyProperty MessageProperty = DependencyProperty.Register("Message",
             typeof(string),
             typeof(WaitTimeWindow),
-            new FrameworkPropertyMetadata((string)"Please wait...", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMessageChanged));
+            new FrameworkPropertyMetadata("Please wait...", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnMessageChanged));
 
         public static readonly DependencyProperty SubMessageProperty = DependencyProperty.Register("SubMessage",
             typeof(string),
             typeof(WaitTimeWindow),
-            new FrameworkPropertyMetadata((string)"", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubMessageChanged));
+            new FrameworkPropertyMetadata("", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSubMessageChanged));
 
         /// <summary>
         /// Defaults to true, so Window_Closing refuses every close except one made through Close
@@ -40,7 +40,7 @@ namespace Welbetor.LS.PF.ControlLibrary
         public static readonly DependencyProperty SuspendCloseWindowProperty = DependencyProperty.Register("SuspendCloseWindow",
             typeof(bool),
             typeof(WaitTimeWindow),
-            new FrameworkPropertyMetadata((bool)true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSuspendCloseWindowChanged));
+            new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSuspendCloseWindowChanged));
 
         #endregion
 

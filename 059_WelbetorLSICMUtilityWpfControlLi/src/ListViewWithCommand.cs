@@ -47,7 +47,7 @@ namespace Welbetor.LS.ICM.Utility.WpfControlLibrary
 		/// </summary>
 		public object CommandParameter
 		{
-			get { return (object) GetValue(CommandParameterProperty); }
+			get { return GetValue(CommandParameterProperty); }
 			set { SetValue(CommandParameterProperty, value); }
 		}
 

@@ -1185,7 +1185,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // ms and is converted to µs here, so the default of 50 ms becomes 50000 µs.
             Camera.IProperty.CaptureIdleEvent.WaitOne();
 
-            Camera.IFunction.SetParameter((uint)(exposure * 1000), (int)Gain, SelectedBinning, default(ECameraAcquireMode), null, null);
+            Camera.IFunction.SetParameter((uint)(exposure * 1000), Gain, SelectedBinning, default(ECameraAcquireMode), null, null);
             Camera.IFunction.CaptureStart(1);
             Camera.IProperty.ExposureFinishEvent.WaitOne();
 
@@ -1876,7 +1876,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                             this.IsLiveStop = false;
                             LiveParameter liveParameter = new LiveParameter()
                             {
-                                Exposure_us = (uint)this.Exposure_us,
+                                Exposure_us = this.Exposure_us,
                                 Gain = this.Gain,
                                 Binning = this.SelectedBinning,
                                 RotateFlipType = this.RotateFlipType

@@ -1151,7 +1151,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
             // throws ArgumentOutOfRangeException.
             for (lensIndex = 0; lensIndex < this.ObjectiveLenses.Count; lensIndex++)
             {
-                if (this.ObjectiveLenses[lensIndex].BitValue == (int)objType)
+                if (this.ObjectiveLenses[lensIndex].BitValue == objType)
                 {
                     break;
                 }

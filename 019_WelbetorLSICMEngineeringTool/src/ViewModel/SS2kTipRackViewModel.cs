@@ -949,7 +949,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 if (DeviceManager.DeviceMSRevolver.GetPos() != pos10xLens)
                 {
                     this.DeviceManager.DeviceZMotor.SetPos(IZMotor_Pos.Up);
-                    this.DeviceManager.DeviceMSRevolver.SetPos((int)pos10xLens);
+                    this.DeviceManager.DeviceMSRevolver.SetPos(pos10xLens);
                 }
 
                 //Move Z to near the bottm of 10 x angle.
