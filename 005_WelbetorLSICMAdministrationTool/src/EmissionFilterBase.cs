@@ -104,8 +104,7 @@ namespace Welbetor.LS.ICM.AdministrationTool
         {
             // All fields are int or string, so the shallow copy can be edited without changing the
             // original.
-            EmissionFilterBase clone = this.MemberwiseClone() as EmissionFilterBase;
-            return clone;
+            return this.MemberwiseClone() as EmissionFilterBase;
         }
 
         #endregion static method

@@ -144,8 +144,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 {
                     throw new Exception("DeepAreaFinder occured error from python");
                 }
-                var ret = SetWritableBitmapFromMap_Byte_ForSegmentation(mapfileInfo.Item1, srcImg.Width, srcImg.Height, colorDic);
-                return ret;
+                return SetWritableBitmapFromMap_Byte_ForSegmentation(mapfileInfo.Item1, srcImg.Width, srcImg.Height, colorDic);
             }
             finally
             {
@@ -233,8 +232,7 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
                 {
                     throw new Exception("DeepAreaFinder occured error from python");
                 }
-                var ret = SetWritableBitmapFromMap_Byte_ForDetection(mapfileInfo.Item1, srcImg.Width, srcImg.Height, colorDic);
-                return ret;
+                return SetWritableBitmapFromMap_Byte_ForDetection(mapfileInfo.Item1, srcImg.Width, srcImg.Height, colorDic);
             }
             finally
             {
