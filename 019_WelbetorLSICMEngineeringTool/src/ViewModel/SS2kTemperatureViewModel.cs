@@ -2075,31 +2075,31 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                ITemperatureControl temp = DeviceManagerSS2k.TempController;
+                ITemperatureControl tempController = DeviceManagerSS2k.TempController;
 
-                this.CurrentTargetTemp = temp.GetTargetTemp(this.SelectedSSRHeater);
+                this.CurrentTargetTemp = tempController.GetTargetTemp(this.SelectedSSRHeater);
 
-                this.CurrentMaxTargetTemp = temp.GetMaxTargetTemp(this.SelectedSSRHeater);
+                this.CurrentMaxTargetTemp = tempController.GetMaxTargetTemp(this.SelectedSSRHeater);
 
-                this.CurrentPValue = temp.GetParameterP(this.SelectedSSRHeater);
+                this.CurrentPValue = tempController.GetParameterP(this.SelectedSSRHeater);
 
-                this.CurrentIValue = temp.GetParameterI(this.SelectedSSRHeater);
+                this.CurrentIValue = tempController.GetParameterI(this.SelectedSSRHeater);
 
-                this.CurrentDValue = temp.GetParameterD(this.SelectedSSRHeater);
+                this.CurrentDValue = tempController.GetParameterD(this.SelectedSSRHeater);
 
-                this.CurrentBit = (int)temp.GetSSRBit(this.SelectedSSRHeater);
+                this.CurrentBit = (int)tempController.GetSSRBit(this.SelectedSSRHeater);
 
-                this.CurrentAutoCtrl = temp.GetAutoControl(this.SelectedSSRHeater) == OnOff.ON;
+                this.CurrentAutoCtrl = tempController.GetAutoControl(this.SelectedSSRHeater) == OnOff.ON;
 
-                this.CurrentManualCtrl = temp.GetManualControl(this.SelectedSSRHeater) == OnOff.ON;
+                this.CurrentManualCtrl = tempController.GetManualControl(this.SelectedSSRHeater) == OnOff.ON;
 
-                this.CurrentCoefA = temp.GetCoefA(this.SelectedSSRHeater);
+                this.CurrentCoefA = tempController.GetCoefA(this.SelectedSSRHeater);
 
-                this.CurrentCoefB = temp.GetCoefB(this.SelectedSSRHeater);
+                this.CurrentCoefB = tempController.GetCoefB(this.SelectedSSRHeater);
 
-                this.CurrentActualTargetTemp = temp.GetActualTargetTemp(this.SelectedSSRHeater);
+                this.CurrentActualTargetTemp = tempController.GetActualTargetTemp(this.SelectedSSRHeater);
 
-                this.CurrentCtrlRate = temp.GetControlRate(this.SelectedSSRHeater);
+                this.CurrentCtrlRate = tempController.GetControlRate(this.SelectedSSRHeater);
 
                 // The flag is set only after every read succeeds, and it enables the heater set
                 // and toggle commands. A failed read leaves it at its previous value.
@@ -2118,21 +2118,21 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                ITemperatureControl temp = DeviceManagerSS2k.TempController;
+                ITemperatureControl tempController = DeviceManagerSS2k.TempController;
 
-                temp.SetTargetTemp(this.SelectedSSRHeater, this.CurrentTargetTemp);
+                tempController.SetTargetTemp(this.SelectedSSRHeater, this.CurrentTargetTemp);
 
-                temp.SetMaxTargetTemp(this.SelectedSSRHeater, this.CurrentMaxTargetTemp);
+                tempController.SetMaxTargetTemp(this.SelectedSSRHeater, this.CurrentMaxTargetTemp);
 
-                temp.SetParameterP(this.SelectedSSRHeater, this.CurrentPValue);
+                tempController.SetParameterP(this.SelectedSSRHeater, this.CurrentPValue);
 
-                temp.SetParameterI(this.SelectedSSRHeater, this.CurrentIValue);
+                tempController.SetParameterI(this.SelectedSSRHeater, this.CurrentIValue);
 
-                temp.SetParameterD(this.SelectedSSRHeater, this.CurrentDValue);
+                tempController.SetParameterD(this.SelectedSSRHeater, this.CurrentDValue);
 
-                temp.SetCoefA(this.SelectedSSRHeater, this.CurrentCoefA);
+                tempController.SetCoefA(this.SelectedSSRHeater, this.CurrentCoefA);
 
-                temp.SetCoefB(this.SelectedSSRHeater, this.CurrentCoefB);
+                tempController.SetCoefB(this.SelectedSSRHeater, this.CurrentCoefB);
             }
             catch (Exception e)
             {
@@ -2144,18 +2144,18 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                ITemperatureControl temp = DeviceManagerSS2k.TempController;
+                ITemperatureControl tempController = DeviceManagerSS2k.TempController;
                 // A bit of 1 is treated as on, so the bit is inverted. The displayed value is then
                 // taken from the board rather than assumed.
                 if (this.CurrentBit == 1)
                 {
-                    temp.SetSSRBit(this.SelectedSSRHeater, OnOff.OFF);
+                    tempController.SetSSRBit(this.SelectedSSRHeater, OnOff.OFF);
                 }
                 else
                 {
-                    temp.SetSSRBit(this.SelectedSSRHeater, OnOff.ON);
+                    tempController.SetSSRBit(this.SelectedSSRHeater, OnOff.ON);
                 }
-                this.CurrentBit = (int)temp.GetSSRBit(this.SelectedSSRHeater);
+                this.CurrentBit = (int)tempController.GetSSRBit(this.SelectedSSRHeater);
             }
             catch (Exception e)
             {
@@ -2167,21 +2167,21 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                ITemperatureControl temp = DeviceManagerSS2k.TempController;
+                ITemperatureControl tempController = DeviceManagerSS2k.TempController;
 
                 // The bound value already holds the desired state when this runs, so it is sent as
                 // is. Both flags are then read back, because changing one mode can change the
                 // other.
                 if (!this.CurrentAutoCtrl)
                 {
-                    temp.SetAutoControl(this.SelectedSSRHeater, OnOff.OFF);
+                    tempController.SetAutoControl(this.SelectedSSRHeater, OnOff.OFF);
                 }
                 else
                 {
-                    temp.SetAutoControl(this.SelectedSSRHeater, OnOff.ON);
+                    tempController.SetAutoControl(this.SelectedSSRHeater, OnOff.ON);
                 }
-                this.CurrentAutoCtrl = temp.GetAutoControl(this.SelectedSSRHeater) == OnOff.ON;
-                this.CurrentManualCtrl = temp.GetManualControl(this.SelectedSSRHeater) == OnOff.ON;
+                this.CurrentAutoCtrl = tempController.GetAutoControl(this.SelectedSSRHeater) == OnOff.ON;
+                this.CurrentManualCtrl = tempController.GetManualControl(this.SelectedSSRHeater) == OnOff.ON;
             }
             catch (Exception e)
             {
@@ -2193,21 +2193,21 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                ITemperatureControl temp = DeviceManagerSS2k.TempController;
+                ITemperatureControl tempController = DeviceManagerSS2k.TempController;
 
                 // The bound value already holds the desired state when this runs, so it is sent as
                 // is. Both flags are then read back, because changing one mode can change the
                 // other.
                 if (!this.CurrentManualCtrl)
                 {
-                    temp.SetManualControl(this.SelectedSSRHeater, OnOff.OFF);
+                    tempController.SetManualControl(this.SelectedSSRHeater, OnOff.OFF);
                 }
                 else
                 {
-                    temp.SetManualControl(this.SelectedSSRHeater, OnOff.ON);
+                    tempController.SetManualControl(this.SelectedSSRHeater, OnOff.ON);
                 }
-                this.CurrentAutoCtrl = temp.GetAutoControl(this.SelectedSSRHeater) == OnOff.ON;
-                this.CurrentManualCtrl = temp.GetManualControl(this.SelectedSSRHeater) == OnOff.ON;
+                this.CurrentAutoCtrl = tempController.GetAutoControl(this.SelectedSSRHeater) == OnOff.ON;
+                this.CurrentManualCtrl = tempController.GetManualControl(this.SelectedSSRHeater) == OnOff.ON;
             }
             catch (Exception e)
             {
@@ -2260,19 +2260,19 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                ITemperatureControl tmp = DeviceManagerSS2k.TempController;
-                this.CurrentOffsetTemp = tmp.GetTempOffset(this.SelectedThermoBoardID);
+                ITemperatureControl tempController = DeviceManagerSS2k.TempController;
+                this.CurrentOffsetTemp = tempController.GetTempOffset(this.SelectedThermoBoardID);
 
-                this.CurrentOuterTempCh = (int)tmp.GetOuterTempCh(this.SelectedThermoBoardID);
+                this.CurrentOuterTempCh = (int)tempController.GetOuterTempCh(this.SelectedThermoBoardID);
 
-                this.IntResistance = tmp.GetInternalStdResistance(this.SelectedThermoBoardID);
+                this.IntResistance = tempController.GetInternalStdResistance(this.SelectedThermoBoardID);
 
-                var revision = tmp.GetBoardRev(this.SelectedThermoBoardID);
+                var revision = tempController.GetBoardRev(this.SelectedThermoBoardID);
                 // Item1 of the revision pair is the slave revision, and Item2 is the board
                 // revision.
                 this.SlaveRev = revision.Item1;
                 this.BoardRev = revision.Item2;
-                this.FirmVer = tmp.GetVersion(this.selectedThermoBoardID);
+                this.FirmVer = tempController.GetVersion(this.selectedThermoBoardID);
 
                 // The entry field is cleared after each read. SetCommonParameter sends this field
                 // as the external reference resistance that calibrates the internal standard
@@ -2295,18 +2295,18 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                ITemperatureControl tmp = DeviceManagerSS2k.TempController;
+                ITemperatureControl tempController = DeviceManagerSS2k.TempController;
 
-                tmp.SetTempOffset(this.SelectedThermoBoardID, this.CurrentOffsetTemp);
+                tempController.SetTempOffset(this.SelectedThermoBoardID, this.CurrentOffsetTemp);
 
-                tmp.SetOuterTempCh(this.SelectedThermoBoardID, (OuterTempCh)this.CurrentOuterTempCh);
+                tempController.SetOuterTempCh(this.SelectedThermoBoardID, (OuterTempCh)this.CurrentOuterTempCh);
 
                 if (this.ExtResistance != 0)
                 {
-                    tmp.SetInternalStdResistance(this.SelectedThermoBoardID, this.ExtResistance);
+                    tempController.SetInternalStdResistance(this.SelectedThermoBoardID, this.ExtResistance);
                 }
 
-                this.IntResistance = tmp.GetInternalStdResistance(this.SelectedThermoBoardID);
+                this.IntResistance = tempController.GetInternalStdResistance(this.SelectedThermoBoardID);
             }
             catch (Exception e)
             {
@@ -2823,7 +2823,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             // IsAbortable enables AbortCommand for the duration of the run.
             this.IsAbortable = true;
-            var temp = DeviceManagerSS2k.TempController;
+            var tempController = DeviceManagerSS2k.TempController;
             var board = DeviceManagerSS2k.CheckerBoard;
             var chkDummyDevice = JigParameters.GetCurrentInstance().IncDummyDevice;
             var sampleDummyDevice = JigParameters.GetCurrentInstance().SampleDummyDevice;
@@ -2845,7 +2845,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         var series = this.TempCh1Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp1, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp1, ref status),
                             Minute = i
                         });
                         // Each series is replaced with a new list after the append, so the
@@ -2856,7 +2856,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh2Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp2, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp2, ref status),
                             Minute = i
                         });
                         this.TempCh2Series = new List<TempChartValue>(series);
@@ -2864,7 +2864,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh3Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp3, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp3, ref status),
                             Minute = i
                         });
                         this.TempCh3Series = new List<TempChartValue>(series);
@@ -2872,7 +2872,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh4Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp4, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp4, ref status),
                             Minute = i
                         });
                         this.TempCh4Series = new List<TempChartValue>(series);
@@ -2880,7 +2880,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh5Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp5, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp5, ref status),
                             Minute = i
                         });
                         this.TempCh5Series = new List<TempChartValue>(series);
@@ -2888,7 +2888,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh6Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp6, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp6, ref status),
                             Minute = i
                         });
                         this.TempCh6Series = new List<TempChartValue>(series);
@@ -2896,7 +2896,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh7Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp7, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp7, ref status),
                             Minute = i
                         });
                         this.TempCh7Series = new List<TempChartValue>(series);
@@ -2904,7 +2904,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh8Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp8, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp8, ref status),
                             Minute = i
                         });
                         this.TempCh8Series = new List<TempChartValue>(series);
@@ -2912,7 +2912,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh9Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp9, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp9, ref status),
                             Minute = i
                         });
                         this.TempCh9Series = new List<TempChartValue>(series);
@@ -2920,7 +2920,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh10Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp10, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp10, ref status),
                             Minute = i
                         });
                         this.TempCh10Series = new List<TempChartValue>(series);
@@ -2928,7 +2928,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh11Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp11, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp11, ref status),
                             Minute = i
                         });
                         this.TempCh11Series = new List<TempChartValue>(series);
@@ -2936,7 +2936,7 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                         series = this.TempCh12Series;
                         series.Add(new TempChartValue
                         {
-                            Temperature = temp.GetCurrentTemp(ThermoSensorID.Temp12, ref status),
+                            Temperature = tempController.GetCurrentTemp(ThermoSensorID.Temp12, ref status),
                             Minute = i
                         });
                         this.TempCh12Series = new List<TempChartValue>(series);
