@@ -1,4 +1,4 @@
-// Written for this assembly: FeatureDataBase (FeatureDataBase.3.cs) reads and writes the
+// Written for this assembly: FeatureDataBase (FeatureDataBase.PlateAndObjectQueries.cs) reads and writes the
 // ContainerInfo table (Table_ID 5) but no PFAnalysis copy of the class was in the repo; this is
 // the ICM twin (Welbetor.LS.ICM.Analysis.DBManager.ContainerInfo) on the PFUtility SQLite helpers.
 using System;

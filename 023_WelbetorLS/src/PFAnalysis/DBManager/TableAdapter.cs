@@ -1,4 +1,4 @@
-// Written for this assembly: FeatureDataBase.4.cs imports Welbetor.LS.PFAnalysis.DBManager.TableAdapter
+// Written for this assembly: FeatureDataBase.ObjectData.cs imports Welbetor.LS.PFAnalysis.DBManager.TableAdapter
 // and builds its select conditions from a column name with these two extensions; no folder of
 // the repo held them.
 using System;
