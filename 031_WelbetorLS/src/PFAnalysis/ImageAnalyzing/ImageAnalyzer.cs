@@ -236,7 +236,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
             // load image
             var tList = new List<int> { t };
             var imageParam = imageLoader(col, row, f, tList, usedChannelSetting, zRange, z);
-            var failedImage = imageParam.Item1;
+            var imageLoaded = imageParam.Item1;
             var imageObject = imageParam.Item2;
             var param = imageParam.Item3;
             // calc ElapsedTime
@@ -244,33 +244,33 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
             if (fieldCount == 1 && analyzerZRange.Item1 == z) {
                 // 経過時刻の設定
                 var dt = param.DateTimeOffset;
-                DateTimeOffset dt1; // 測定開始時刻を入れる
+                DateTimeOffset startTime; // 測定開始時刻を入れる
                 // Elapsed time is tracked per well, and only the first field of the well on the
                 // first slice of the Z range writes it. Later fields and slices reuse the value
                 // stored under (wellID, TimePoint). If that first pass has not run for a well yet,
                 // the lookups further down throw KeyNotFoundException, so the first field of each
                 // well must go through here before the others.
-                var is1 = this.dateTimeWithWellID.TryGetValue(wellID, out dt1); // 測定開始時刻がWellIDに対応付けられている
+                var hasStartTime = this.dateTimeWithWellID.TryGetValue(wellID, out startTime); // 測定開始時刻がWellIDに対応付けられている
                 // ウェルごとの経過時刻
-                var cs1 = true; // もしこの測定開始時刻と同一のものが入っている場合はtrue
+                var startTimeKnown = true; // もしこの測定開始時刻と同一のものが入っている場合はtrue
                 // This branch handles the first sighting of the well, or a stored start time still
                 // equal to InitialDateTimeOffset. The current image time becomes the well's start
                 // time, and the timepoint index is stored as the elapsed value in place of
                 // milliseconds.
-                if (!is1 || dt1 == InitialDateTimeOffset) {
+                if (!hasStartTime || startTime == InitialDateTimeOffset) {
                     // 無い場合
                     this.dateTimeWithWellID[wellID] = dt;
-                    dt1 = dt;
+                    startTime = dt;
                     this.elapsedTimeWithWellID[tupleWellIDTime] = tIndex;
-                    cs1 = false;
+                    startTimeKnown = false;
                 }
-                if (cs1) {
+                if (startTimeKnown) {
                     // In this code Item1 of the loader result is true when the image loaded. A
                     // loaded image that is not earlier than the start gives elapsed milliseconds.
                     // For example, a start of 10:00:00.000 and a current time of 10:00:02.500
                     // store 2500.
-                    if (failedImage && (dt >= dt1)) {
-                        var ts = dt.Subtract(dt1);
+                    if (imageLoaded && (dt >= startTime)) {
+                        var ts = dt.Subtract(startTime);
                         this.elapsedTimeWithWellID[tupleWellIDTime] = (int)ts.TotalMilliseconds;
                     } else {
                         // Without a usable timestamp, the value is carried forward from the
@@ -279,9 +279,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                         // never returns to a real value. This path reads timepointList[tIndex -
                         // 1], so it needs tIndex >= 1 whenever the well already has a start time.
                         var tuple = new Tuple<int, int>(wellID, this.timepointList[tIndex - 1]);
-                        int ss;
-                        if (this.elapsedTimeWithWellID.TryGetValue((Tuple<int, int>)tuple, out ss) && ss != -1) {
-                            this.elapsedTimeWithWellID[tupleWellIDTime] = ss + 1;
+                        int previousElapsed;
+                        if (this.elapsedTimeWithWellID.TryGetValue((Tuple<int, int>)tuple, out previousElapsed) && previousElapsed != -1) {
+                            this.elapsedTimeWithWellID[tupleWellIDTime] = previousElapsed + 1;
                         } else {
                             this.elapsedTimeWithWellID[tupleWellIDTime] = -1;
                         }
@@ -308,7 +308,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
             InformationMessageEvent(this, methodName, "Set Analysis Parameter");
             descriptionMessage = "_W" + param.WellNumber + ", R" + param.RowIndex + ", C" + param.ColumnIndex + ", T" + param.TimePoint + ", F" + param.FieldIndex;
             SetInitialObjectDicItem(ref objectDic, imageObject, param);
-            if (!failedImage) {
+            if (!imageLoaded) {
                 if (isAborting) {
                     throw new ImageProcessing.AbortedException("Finished " + methodName + ".");
                 }
@@ -980,11 +980,11 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
             //  Part2：物体検出  一応ここで使うObjectNameだけ残しておけばよい
             var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
             var imageParam = imageLoader(col, row, f, this.timepointList, usedChannelSetting, zRange, z);
-            var failedImage = imageParam.Item1;
+            var imageLoaded = imageParam.Item1;
             var imageObject = imageParam.Item2;
             var param = imageParam.Item3;
             SetInitialObjectDicItem(ref objDic, imageObject, param);
-            if (!failedImage) {
+            if (!imageLoaded) {
                 if (isAborting) {
                     throw new ImageProcessing.AbortedException("Finished " + methodName + ".");
                 }
@@ -1024,14 +1024,14 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                     descriptionMessage = "_R" + row + ", C" + col + ", T" + t + ", F" + f;
                     InformationMessageEvent(this, methodName, "Start Analysis" + descriptionMessage);
                     var imageParam = imageLoader(col, row, f, timepointList, usedChannelSetting, zRange, z);
-                    var failedImage = imageParam.Item1;
+                    var imageLoaded = imageParam.Item1;
                     var imageObject = imageParam.Item2;
                     var param = imageParam.Item3;
                     SetInitialObjectDicItem(ref objectDic, imageObject, param);
                     // In light mode a missing image aborts the whole field with an exception, and
                     // no preview event is raised. This differs from full analysis, which skips the
                     // image and goes on.
-                    if (!failedImage) {
+                    if (!imageLoaded) {
                         InformationMessageEvent(this, methodName, "Skip analysis");
                         throw new Exception("Image load missing.");
                     }
