@@ -707,9 +707,9 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
                     {
                         // Example: parent size 200 with a divided-size tolerance of 20 accepts
                         // sizes 80 to 120 as half.
-                        double val0 = (double)trackParam.InternalModelDictonaly.LatestTrackInfoDic[preCellIndex].Size / 2;
-                        double val1 = trackParam.TimePointAnalysisItemDic.Size[TargetGeneration];
-                        if (val1 >= val0 * (100 - matchingRatioOfDividedSize) / 100.0 && val1 <= val0 * (100 + matchingRatioOfDividedSize) / 100.0)
+                        double halfParentSize = (double)trackParam.InternalModelDictonaly.LatestTrackInfoDic[preCellIndex].Size / 2;
+                        double candidateSize = trackParam.TimePointAnalysisItemDic.Size[TargetGeneration];
+                        if (candidateSize >= halfParentSize * (100 - matchingRatioOfDividedSize) / 100.0 && candidateSize <= halfParentSize * (100 + matchingRatioOfDividedSize) / 100.0)
                         {
                             DividedJudge = true;
                         }
@@ -1372,17 +1372,17 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
         /// <returns>判別結果の入った汎用配列</returns>
         private int[] DivisionCondition(Dictionary<string, object> objectDic, int parentIndex, int dividedAreaPermissibleRatio, Dictionary<int, List<int>> preMatch)
         {
-            int num = preMatch[parentIndex].Count;
+            int candidateCount = preMatch[parentIndex].Count;
             // judgeArray[0] is how many candidates fall within the band; judgeArray[i] is 1 when
             // candidate i does.
-            int[] judgeArray = new int[num];
+            int[] judgeArray = new int[candidateCount];
             var timePointAnalysisItemModel = (TrackingParameter)objectDic["TrackingParameter" + sourceName];
             // The parent's size halved is the expected size of each child.
-            double Neib = (double)timePointAnalysisItemModel.InternalModelDictonaly.LatestTrackInfoDic[parentIndex].Size / 2;
-            for (int i = 1; i < num; i++)
+            double halfParentSize = (double)timePointAnalysisItemModel.InternalModelDictonaly.LatestTrackInfoDic[parentIndex].Size / 2;
+            for (int i = 1; i < candidateCount; i++)
             {
-                double val1 = timePointAnalysisItemModel.TimePointAnalysisItemDic.Size[preMatch[parentIndex][i]];
-                if (val1 >= Neib * (100 - dividedAreaPermissibleRatio) / 100.0 && val1 <= Neib * (100 + dividedAreaPermissibleRatio) / 100.0)
+                double candidateSize = timePointAnalysisItemModel.TimePointAnalysisItemDic.Size[preMatch[parentIndex][i]];
+                if (candidateSize >= halfParentSize * (100 - dividedAreaPermissibleRatio) / 100.0 && candidateSize <= halfParentSize * (100 + dividedAreaPermissibleRatio) / 100.0)
                 {
                     judgeArray[0]++;
                     judgeArray[i]++;
