@@ -127,10 +127,10 @@ namespace Welbetor.LS.PFAnalysis.Controller
                         // Mean assumes both planes share z1's size; z2 is read with z1's width and
                         // height.
                         double Mean = S / (tWidth * tHeight);
-                        double tmp1 = tWidth * tHeight - 1 == 0 ? 0 : 1 / (tWidth * tHeight - 1.0);
+                        double sampleVarianceScale = tWidth * tHeight - 1 == 0 ? 0 : 1 / (tWidth * tHeight - 1.0);
                         // The score is the sample variance of the differences; a one-pixel plane
                         // scores zero.
-                        double IS = ((SS / (tWidth * tHeight)) - (Mean * Mean)) * (tWidth * tHeight) * tmp1;
+                        double IS = ((SS / (tWidth * tHeight)) - (Mean * Mean)) * (tWidth * tHeight) * sampleVarianceScale;
                         // A tiny score can come out slightly negative; clamping keeps it from
                         // beating the initial maximum of 0.
                         if (IS < 0) IS = 0; //結果的に小さすぎる値というだけで、演算ミスとかそういうのではない。-0と出たら補正必要
