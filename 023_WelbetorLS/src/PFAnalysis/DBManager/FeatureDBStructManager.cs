@@ -131,20 +131,20 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
             foreach (var item in vartableList)
             {
-                foreach (var item2 in item.TableNameKeyTablesAddInfo)
+                foreach (var tableNode in item.TableNameKeyTablesAddInfo)
                 {
-                    var tableInfo = ObjectData.GetTableInfo(ObjectData.GetTableStructure(item2.Key, item2.Value.FeatureList).TableName, item2.Value.Caption, item2.Key);
+                    var tableInfo = ObjectData.GetTableInfo(ObjectData.GetTableStructure(tableNode.Key, tableNode.Value.FeatureList).TableName, tableNode.Value.Caption, tableNode.Key);
                     var value = new List<IFeatureInfo>();
 
-                    foreach (var item3 in item2.Value.FeatureList)
+                    foreach (var featureColumn in tableNode.Value.FeatureList)
                     {
                         // Each feature info is cloned before TargetObjectName is set, so the
                         // shared settings objects are not changed by building tables. This relies
                         // on Clone returning an IFeatureInfo; otherwise "as" gives null and the
                         // next line throws.
-                        var info = item3.Info.Clone() as IFeatureInfo;
+                        var info = featureColumn.Info.Clone() as IFeatureInfo;
 
-                        info.TargetObjectName = item3.SourceObject;
+                        info.TargetObjectName = featureColumn.SourceObject;
 
                         value.Add(info);
                     }
@@ -169,17 +169,17 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
             foreach (var item in vartableList)
             {
-                foreach (var item2 in item.TableNameKeyTablesAddInfo)
+                foreach (var tableNode in item.TableNameKeyTablesAddInfo)
                 {
-                    var tableInfo = ObjectData.GetTableInfo(ObjectData.GetTableStructure(item2.Key, item2.Value.FeatureList).TableName, item2.Value.Caption, item2.Key);
+                    var tableInfo = ObjectData.GetTableInfo(ObjectData.GetTableStructure(tableNode.Key, tableNode.Value.FeatureList).TableName, tableNode.Value.Caption, tableNode.Key);
                     var value = new List<Tuple<IFeatureInfo, ColumnInfo>>();
 
-                    foreach (var item3 in item2.Value.FeatureList)
+                    foreach (var featureColumn in tableNode.Value.FeatureList)
                     {
-                        var info = item3.Info.Clone() as IFeatureInfo;
+                        var info = featureColumn.Info.Clone() as IFeatureInfo;
 
-                        info.TargetObjectName = item3.SourceObject;
-                        var column = ObjectData.GetColumnInfo(0, item3);
+                        info.TargetObjectName = featureColumn.SourceObject;
+                        var column = ObjectData.GetColumnInfo(0, featureColumn);
 
                         value.Add(new Tuple<IFeatureInfo, ColumnInfo>(info, column));
                     }
@@ -372,13 +372,13 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 {
                     result.Add(linkset.Name, new Tuple<string, RelationshipType>(linkset.Name, RelationshipType.OneToMany));
 
-                    foreach (var item4 in linkset.GetNodeList())
+                    foreach (var node in linkset.GetNodeList())
                     {
-                        if (item4.Relationship == RelationshipType.OneToOne)
+                        if (node.Relationship == RelationshipType.OneToOne)
                         {
-                            if (!result.ContainsKey(item4.TrgetNode))
+                            if (!result.ContainsKey(node.TrgetNode))
                             {
-                                result.Add(item4.TrgetNode, new Tuple<string, RelationshipType>(linkset.Name, RelationshipType.OneToOne));
+                                result.Add(node.TrgetNode, new Tuple<string, RelationshipType>(linkset.Name, RelationshipType.OneToOne));
                             }
                         }
                     }
