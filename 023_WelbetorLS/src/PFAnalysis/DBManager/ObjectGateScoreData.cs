@@ -471,10 +471,10 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 {
                     if (row.Table.Columns.Contains(gateColumnInfo.Name))
                     {
-                        var rowData2 = row[gateColumnInfo.Name];
+                        var gateValue = row[gateColumnInfo.Name];
                         // Throws ArgumentException if the item already holds a value under this
                         // gate column name.
-                        objectDataRow.Add(gateColumnInfo.Name, convertDic[gateColumnInfo](rowData2));
+                        objectDataRow.Add(gateColumnInfo.Name, convertDic[gateColumnInfo](gateValue));
                     }
                 }
             }
@@ -505,15 +505,15 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             }
 
             //ループ外で変換関数を取得し、取得した変換関数でループするようにする
-            var values1 = new object[indexToColumnDic.Count];
+            var firstValues = new object[indexToColumnDic.Count];
             // GetValues fills the array from ordinal 0 up to its length, so every mapped ordinal
             // must be below Count, that is, the mapped columns must lead the result set.
-            reader.GetValues(values1);
-            var convertDic = MakeConvertDic(indexToColumnDic, values1);
-            var convertData1 = GetInstance(values1, indexToColumnDic, convertDic);
-            if (convertData1 != null)
+            reader.GetValues(firstValues);
+            var convertDic = MakeConvertDic(indexToColumnDic, firstValues);
+            var firstData = GetInstance(firstValues, indexToColumnDic, convertDic);
+            if (firstData != null)
             {
-                retList.Add(convertData1.Value);
+                retList.Add(firstData.Value);
             }
 
             while (reader.Read())
@@ -557,10 +557,10 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             }
 
             //ループ外で変換関数を取得し、取得した変換関数でループするようにする
-            var values1 = new object[gateScoreindexToColumnDic.Count];
-            reader.GetValues(values1);
-            var convertDic = MakeConvertDic(gateScoreindexToColumnDic, values1);
-            MergeObjectGateScoreDataWithObjectData(values1, idIndexToColumn, gateIndexToColumnDic, convertDic, objectDataDic);
+            var firstValues = new object[gateScoreindexToColumnDic.Count];
+            reader.GetValues(firstValues);
+            var convertDic = MakeConvertDic(gateScoreindexToColumnDic, firstValues);
+            MergeObjectGateScoreDataWithObjectData(firstValues, idIndexToColumn, gateIndexToColumnDic, convertDic, objectDataDic);
 
             while (reader.Read())
             {
@@ -597,11 +597,11 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             foreach (var indexKvp in gateScoreindexToColumnDic)
             {
                 var columnInfo = indexKvp.Value;
-                var rowData2 = values[indexKvp.Key];
+                var gateValue = values[indexKvp.Key];
                 // Dictionary.Add throws ArgumentException on an existing key, so the item must not
                 // already hold this gate column; merging the same result twice fails on the first
                 // repeated name.
-                objectDataRow.Add(columnInfo.Name, convertDic[columnInfo](rowData2));
+                objectDataRow.Add(columnInfo.Name, convertDic[columnInfo](gateValue));
             }
         }
 
