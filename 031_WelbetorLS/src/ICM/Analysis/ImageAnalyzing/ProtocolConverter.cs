@@ -807,7 +807,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 		{
 			var dic = APP.ImageAnalyzingInformation.MethodInfoDic;
 			string key1 = DetectionMethodName.ConvertIImageDataToFilteredImageFloat.ToString();
-			var ano1 = ISCASProto.AnalysisMethodType.ImageProcessing;
+			var methodType = ISCASProto.AnalysisMethodType.ImageProcessing;
 			ParameterInfo[] paraMetaInfo1 = typeof(IMG_PROC.ImageProcessor).GetMethod(key1).GetParameters();
 
 			// The first object-type parameter of the last method is treated as its input. A before
@@ -819,7 +819,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				throw new ArgumentException("Invalid Parameter", "imagingAlgorithm");
 			}
 			var iVal = imagingAlgorithm.Last().ParameterList.Find(x => x.Name == lastInput.ParametaName);
-			var bebef = CreateImagingMethod(key1, ano1, BEFOREIMAGE,
+			var beforeImageMethod = CreateImagingMethod(key1, methodType, BEFOREIMAGE,
 				new List<IValueData>
 				{
 					new ValueData<string>{Name = paraMetaInfo1[0].Name, Value = (string)iVal.ValueObj}
@@ -829,13 +829,13 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			{
 				throw new ArgumentException("Invalid Parameter", "imagingAlgorithm");
 			}
-			var bebef2 = CreateImagingMethod(key1, ano1, AFTERIMAGE,
+			var afterImageMethod = CreateImagingMethod(key1, methodType, AFTERIMAGE,
 				new List<IValueData>
 				{
 					new ValueData<string>{Name = paraMetaInfo1[0].Name, Value = imagingAlgorithm.Last().OutputObjectName}
 				});
-			imagingAlgorithm.Add(bebef);
-			imagingAlgorithm.Add(bebef2);
+			imagingAlgorithm.Add(beforeImageMethod);
+			imagingAlgorithm.Add(afterImageMethod);
 		}
 
 		private static void AddIImageDataToFilteredImage_Binary(ref ISCASProto.ImagingAlgorithm imagingAlgorithm)
@@ -845,7 +845,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			ParameterInfo[] paraMetaInfo1 = typeof(IMG_PROC.ImageProcessor).GetMethod(key1).GetParameters();
 			string key2 = DetectionMethodName.ConvertIImageDataToFilteredImageByte.ToString();
 			ParameterInfo[] paraMetaInfo2 = typeof(IMG_PROC.ImageProcessor).GetMethod(key2).GetParameters();
-			var ano1 = ISCASProto.AnalysisMethodType.ImageProcessing;
+			var methodType = ISCASProto.AnalysisMethodType.ImageProcessing;
 
 			var lastInput = dic[imagingAlgorithm.Last().MethodName].ParamValueAndInfos.FirstOrDefault(x => x.ValueInfo is AnalysisObjectValueInfo);
 			if (lastInput == null)
@@ -866,12 +866,12 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			{
 				var convertedMats = new ISCASProto.ImagingMethod[2];
 				var iVal = imagingAlgorithm.Last().ParameterList.Find(x => x.Name == lastInput.ParametaName);
-				convertedMats[0] = CreateImagingMethod(key1, ano1, FLOATIMAGE,
+				convertedMats[0] = CreateImagingMethod(key1, methodType, FLOATIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo1[0].Name, Value = (string)iVal.ValueObj}
 					});
-				convertedMats[1] = CreateImagingMethod(key2, ano1, AFTERIMAGE,
+				convertedMats[1] = CreateImagingMethod(key2, methodType, AFTERIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo2[0].Name, Value = imagingAlgorithm.Last().OutputObjectName}
@@ -887,12 +887,12 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				// are added only after this call. The insert comes after the appends, so
 				// foundMethodID still indexes the original list.
 				var inputMatString = (string)imagingAlgorithm.Last().ParameterList.Find(x => x.Name == lastInput.ParametaName).ValueObj;
-				convertedMats[0] = CreateImagingMethod(key2, ano1, BEFOREIMAGE,
+				convertedMats[0] = CreateImagingMethod(key2, methodType, BEFOREIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo2[0].Name, Value = inputMatString}
 					});
-				convertedMats[1] = CreateImagingMethod(key2, ano1, AFTERIMAGE,
+				convertedMats[1] = CreateImagingMethod(key2, methodType, AFTERIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo2[0].Name, Value = imagingAlgorithm.Last().OutputObjectName}
@@ -901,7 +901,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				string foundOutputName;
 				int foundMethodID;
 				FindNameAndMethodID(imagingAlgorithm, imagingAlgorithm.Count - 2, inputMatString, EAnalysisObjectType.Image, out foundOutputName, out foundMethodID);
-				convertedMats[2] = CreateImagingMethod(key1, ano1, FLOATIMAGE,
+				convertedMats[2] = CreateImagingMethod(key1, methodType, FLOATIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo1[0].Name, Value = foundOutputName}
@@ -926,7 +926,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			ParameterInfo[] paraMetaInfo2 = typeof(IMG_PROC.ImageProcessor).GetMethod(key2).GetParameters();
 			string key3 = DetectionMethodName.ConvertIImageDataToFilteredImageYRegions.ToString();
 			ParameterInfo[] paraMetaInfo3 = typeof(IMG_PROC.ImageProcessor).GetMethod(key3).GetParameters();
-			var ano1 = ISCASProto.AnalysisMethodType.ImageProcessing;
+			var methodType = ISCASProto.AnalysisMethodType.ImageProcessing;
 
 			var lastInput = dic[imagingAlgorithm.Last().MethodName].ParamValueAndInfos.FirstOrDefault(x => x.ValueInfo is AnalysisObjectValueInfo);
 			if (lastInput == null)
@@ -945,12 +945,12 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 			{
 				var convertedMats = new ISCASProto.ImagingMethod[3];
 				var inputMatString = (string)imagingAlgorithm.Last().ParameterList.Find(x => x.Name == lastInput.ParametaName).ValueObj;
-				convertedMats[0] = CreateImagingMethod(key2, ano1, BINARYIMAGE,
+				convertedMats[0] = CreateImagingMethod(key2, methodType, BINARYIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo2[0].Name, Value = inputMatString}
 					});
-				convertedMats[1] = CreateImagingMethod(key3, ano1, AFTERIMAGE,
+				convertedMats[1] = CreateImagingMethod(key3, methodType, AFTERIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo3[0].Name, Value = imagingAlgorithm.Last().OutputObjectName}, //入力画像
@@ -962,7 +962,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				string foundOutputName;
 				int foundMethodID;
 				FindNameAndMethodID(imagingAlgorithm, imagingAlgorithm.Count - 2, inputMatString, EAnalysisObjectType.Image, out foundOutputName, out foundMethodID);
-				convertedMats[2] = CreateImagingMethod(key1, ano1, FLOATIMAGE,
+				convertedMats[2] = CreateImagingMethod(key1, methodType, FLOATIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo1[0].Name, Value = foundOutputName}
@@ -979,7 +979,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				convertedMats[0] = new ISCASProto.ImagingMethod
 				{
 					MethodName = key3,
-					MethodType = ano1,
+					MethodType = methodType,
 					OutputObjectName = BEFOREIMAGE,
 					ParameterList = new List<IValueData>
 					{
@@ -992,7 +992,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				convertedMats[1] = new ISCASProto.ImagingMethod
 				{
 					MethodName = key3,
-					MethodType = ano1,
+					MethodType = methodType,
 					OutputObjectName = AFTERIMAGE,
 					ParameterList = new List<IValueData>
 					{
@@ -1006,7 +1006,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				string foundOutputName;
 				int foundMethodID;
 				FindNameAndMethodID(imagingAlgorithm, imagingAlgorithm.Count - 2, inputMatString, EAnalysisObjectType.Binary, out foundOutputName, out foundMethodID);
-				convertedMats[2] = CreateImagingMethod(key2, ano1, BINARYIMAGE,
+				convertedMats[2] = CreateImagingMethod(key2, methodType, BINARYIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo2[0].Name, Value = foundOutputName}
@@ -1028,7 +1028,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageAnalyzing
 				string foundOutputName2;
 				int foundMethodID2;
 				FindNameAndMethodID(imagingAlgorithm, foundMethodID - 1, inputMatString, EAnalysisObjectType.Image, out foundOutputName2, out foundMethodID2);
-				convertedMats[3] = CreateImagingMethod(key1, ano1, FLOATIMAGE,
+				convertedMats[3] = CreateImagingMethod(key1, methodType, FLOATIMAGE,
 					new List<IValueData>
 					{
 						new ValueData<string>{Name = paraMetaInfo1[0].Name, Value = foundOutputName2}
