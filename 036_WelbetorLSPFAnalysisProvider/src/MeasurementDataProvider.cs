@@ -504,9 +504,9 @@ namespace Welbetor.LS.PFAnalysis.Provider
                     // Assigning Source disposes the previous metadata and raises ChangeSource.
                     Source = source;
                     result = true;
-                    var log2 = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_MEASUREMENT);
-                    log2.Information += ":" + path;
-                    this.Logger.Write(this, log2);
+                    var openLog = (OperationLog)AlarmInfoDictionary.GetLogObject(LogDefineEnum.OPEN_MEASUREMENT);
+                    openLog.Information += ":" + path;
+                    this.Logger.Write(this, openLog);
 
 
                     var exMetaDataFileName = MeasurementDataAccesor.GetExMetaDataName(path);
