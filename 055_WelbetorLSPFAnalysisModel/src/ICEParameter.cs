@@ -54,8 +54,7 @@ namespace Welbetor.LS.PFAnalysis.Model
 
         public object Clone()
         {
-            ICEParameter obj = this.MemberwiseClone() as ICEParameter;
-            return obj;
+            return this.MemberwiseClone() as ICEParameter;
         }
 
         #endregion
@@ -112,8 +111,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         {
             // The only field is a string, which cannot be modified in place, so sharing it through
             // MemberwiseClone gives an independent copy.
-            OutputExcludeInfo obj = this.MemberwiseClone() as OutputExcludeInfo;
-            return obj;
+            return this.MemberwiseClone() as OutputExcludeInfo;
         }
 
         #endregion

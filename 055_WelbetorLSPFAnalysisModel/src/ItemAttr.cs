@@ -86,8 +86,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         {
             // The shallow copy shares ControlVisibilityList, FinderDescriptionInfoDic and
             // ExpanderInfo with the source.
-            ItemAttr ret = (ItemAttr)this.MemberwiseClone();              
-            return ret;
+            return (ItemAttr)this.MemberwiseClone();
         }
 
         #region インスタンス生成及びXElement生成

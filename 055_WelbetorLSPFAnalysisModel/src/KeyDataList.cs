@@ -52,8 +52,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         {
             // Throws when Param is null or when two entries share the name; returns null when none
             // matches.
-            IValueData ret = Param.SingleOrDefault(item => item.Name == name);
-            return ret;
+            return Param.SingleOrDefault(item => item.Name == name);
         }
 
 

@@ -174,8 +174,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         public object Clone()
         {
             // All fields are strings, so the shallow copy is a full copy.
-            var obj = (MemberwiseClone() as RootLinkSetting);
-            return obj;
+            return MemberwiseClone() as RootLinkSetting;
         }
     }
 

@@ -389,8 +389,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         public object Clone()
         {
             // A shallow copy, so the clone shares the same GraphParameter object as the source.
-            LogicGateParameter result = this.MemberwiseClone() as LogicGateParameter;
-            return result;
+            return this.MemberwiseClone() as LogicGateParameter;
         }
         #endregion
 

@@ -67,8 +67,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         public object Clone()
         {
             // A shallow copy is enough: the fields are a string and two floats.
-            var res = this.MemberwiseClone() as YImageInfo;
-            return res;
+            return this.MemberwiseClone() as YImageInfo;
         }
     }
 }
