@@ -49,8 +49,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
     {
       // Returns null for an unknown name and throws if two definitions share a name. Callers that
       // chain ToImagingMethod need the name to exist.
-      var methodInfo = ImagingMethodInfoGenerator.Generate().SingleOrDefault(met => met.MethodName == methodName);
-      return methodInfo;
+      return ImagingMethodInfoGenerator.Generate().SingleOrDefault(met => met.MethodName == methodName);
     }
 
     public static ImagingAlgorithm GetDefaultClassifierAlgorithm(string objName, int ch, ClassifierType name, AlgorithmType type, string referenceRegion1, string referenceRegion2, ZTargetEnum zTarget)

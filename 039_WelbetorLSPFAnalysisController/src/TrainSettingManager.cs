@@ -476,8 +476,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 var decoder = new PngBitmapDecoder(fs, BitmapCreateOptions.None, BitmapCacheOption.Default);
                 var frame = decoder.Frames[0]; // Bitmapの取得
                 var baseWB = new WriteableBitmap(decoder.Frames[0]); // WriteableBitmapの作成
-                var result = ChangeBitmapPalette(baseWB, pallete);
-                return result;
+                return ChangeBitmapPalette(baseWB, pallete);
             }
         }
 

@@ -501,8 +501,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             // For example, object "Nucleus" with method index 0 gives "Nucleus_0".
             // InterpretDeepParameterKey derives the same identifier, so both resolve to one engine
             // entry.
-            var identifier = objectName + "_" + methodIndex.ToString();
-            return identifier;
+            return objectName + "_" + methodIndex.ToString();
         }
 
         /// <summary>

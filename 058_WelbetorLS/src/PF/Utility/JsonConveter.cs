@@ -36,8 +36,7 @@ namespace Welbetor.LS.PF.Utility
                 serializer.WriteObject(ms, graph);
 
                 var message = System.Text.Encoding.UTF8.GetString(ms.ToArray());
-                var content = new System.Net.Http.StringContent(message, Encoding.UTF8, @"application/json");
-                return content;
+                return new System.Net.Http.StringContent(message, Encoding.UTF8, @"application/json");
             }
         }
 

@@ -13,8 +13,7 @@ namespace Welbetor.LS.PF.Utility
             var index = str.IndexOf('.');
             if (index == -1) return 0;
 
-            var prec = str.Substring(index + 1).Length;
-            return prec;
+            return str.Substring(index + 1).Length;
         }
     }
 }

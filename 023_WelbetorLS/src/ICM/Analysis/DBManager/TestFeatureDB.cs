@@ -139,8 +139,7 @@ namespace Welbetor.LS.ICM.Analysis.DBManager
         {
             // Filters by the key's Column, Row, Z and TimePoint. Field is not passed, so keys that
             // differ only in Field return the same data.
-            var qry = Feature.SelectFeatureDataNFKBObject( wellKey.Column, wellKey.Row, null, null,wellKey.Z , wellKey.TimePoint);
-            return qry;
+            return Feature.SelectFeatureDataNFKBObject( wellKey.Column, wellKey.Row, null, null,wellKey.Z , wellKey.TimePoint);
         }
     }
 }
