@@ -48,7 +48,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         public virtual List<Tuple<ItemAttr, object, Func<object, string>>> GetParameterList(IValueData data)
         {
             // One entry: this choice's attribute with the value from the supplied data.
-            Tuple<ItemAttr, object, Func<object, string>> attrList_single = new Tuple<ItemAttr, object, Func<object, string>>(this.attribute, (object)data.ValueObj, this.ToString);
+            Tuple<ItemAttr, object, Func<object, string>> attrList_single = new Tuple<ItemAttr, object, Func<object, string>>(this.attribute, data.ValueObj, this.ToString);
             List<Tuple<ItemAttr, object, Func<object, string>>> retList = new List<Tuple<ItemAttr, object, Func<object, string>>>() { attrList_single };
             return retList;
         }

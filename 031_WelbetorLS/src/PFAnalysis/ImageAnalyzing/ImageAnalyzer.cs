@@ -280,7 +280,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing {
                         // 1], so it needs tIndex >= 1 whenever the well already has a start time.
                         var tuple = new Tuple<int, int>(wellID, this.timepointList[tIndex - 1]);
                         int previousElapsed;
-                        if (this.elapsedTimeWithWellID.TryGetValue((Tuple<int, int>)tuple, out previousElapsed) && previousElapsed != -1) {
+                        if (this.elapsedTimeWithWellID.TryGetValue(tuple, out previousElapsed) && previousElapsed != -1) {
                             this.elapsedTimeWithWellID[tupleWellIDTime] = previousElapsed + 1;
                         } else {
                             this.elapsedTimeWithWellID[tupleWellIDTime] = -1;
