@@ -52,8 +52,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             // Returns a single entry: this item's attribute, the value taken from the supplied
             // data (not from Value), and ToString as its formatter. A null data throws here.
             Tuple<ItemAttr, object, Func<object, string>> attrList_single = new Tuple<ItemAttr, object, Func<object, string>>( this.attribute, data.ValueObj, this.ToString);
-            List<Tuple<ItemAttr, object, Func<object,string>>> retList = new List<Tuple<ItemAttr, object, Func<object,string>>>(){attrList_single}; 
-            return retList;
+            return new List<Tuple<ItemAttr, object, Func<object,string>>>(){attrList_single};
         }
         #endregion
 

@@ -49,8 +49,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         {
             // One entry: this choice's attribute with the value from the supplied data.
             Tuple<ItemAttr, object, Func<object, string>> attrList_single = new Tuple<ItemAttr, object, Func<object, string>>(this.attribute, data.ValueObj, this.ToString);
-            List<Tuple<ItemAttr, object, Func<object, string>>> retList = new List<Tuple<ItemAttr, object, Func<object, string>>>() { attrList_single };
-            return retList;
+            return new List<Tuple<ItemAttr, object, Func<object, string>>>() { attrList_single };
         }
         #endregion
 

@@ -71,8 +71,7 @@ namespace Welbetor.LS.PFAnalysis.Model
             // Same contract as the other setting items: one entry built from the data's value,
             // formatted by ToString.
             Tuple<ItemAttr, object, Func<object, string>> attrList_single = new Tuple<ItemAttr, object, Func<object, string>>(this.attribute, data.ValueObj, this.ToString);
-            List<Tuple<ItemAttr, object, Func<object, string>>> retList = new List<Tuple<ItemAttr, object, Func<object, string>>>() { attrList_single };
-            return retList;
+            return new List<Tuple<ItemAttr, object, Func<object, string>>>() { attrList_single };
         }
         #endregion
 

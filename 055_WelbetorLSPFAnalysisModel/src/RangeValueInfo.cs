@@ -43,8 +43,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         public override List<Tuple<ItemAttr, object, Func<object, string>>> GetParameterList(IValueData data)
         {
             Tuple<ItemAttr, object, Func<object, string>> attrList_single = new Tuple<ItemAttr, object, Func<object, string>>(this.Attribute, data.ValueObj, this.ToString);
-            List<Tuple<ItemAttr, object, Func<object, string>>> retList = new List<Tuple<ItemAttr, object, Func<object, string>>>() { attrList_single };
-            return retList;
+            return new List<Tuple<ItemAttr, object, Func<object, string>>>() { attrList_single };
         }
         #endregion
 
