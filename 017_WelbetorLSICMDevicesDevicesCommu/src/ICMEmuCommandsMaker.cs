@@ -35,7 +35,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 			string emulatorMachine = emurateParams.MachineName;
 			// Shared out target for every UpdatePulse2Position call in the handlers below; each
 			// caller reads it immediately after the call.
-			int num;
+			int position;
 			List<CmdResAct> list = new List<CmdResAct>
 			{
 				new CmdResAct
@@ -133,8 +133,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 						// recomputed from the new pulse count so ZM_POS queries stay consistent
 						// with ZM_MOVE.
 						emurateParams.ZMMove(prms[2]);
-						UpdatePulse2Position(emulatorMachine, 3, emurateParams.ZPosition_pulse, out num);
-						emurateParams.ZPosition = num;
+						UpdatePulse2Position(emulatorMachine, 3, emurateParams.ZPosition_pulse, out position);
+						emurateParams.ZPosition = position;
 						return !it.ReturnsError;
 					},
 					ActQuery = delegate(string[] prms, ICmdResAct it)
@@ -152,8 +152,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 						// Relative move: the pulse count is adjusted by prms[2] and the logical
 						// position is then derived the same way as for an absolute move.
 						emurateParams.ZMMoveRel(prms[2]);
-						UpdatePulse2Position(emulatorMachine, 3, emurateParams.ZPosition_pulse, out num);
-						emurateParams.ZPosition = num;
+						UpdatePulse2Position(emulatorMachine, 3, emurateParams.ZPosition_pulse, out position);
+						emurateParams.ZPosition = position;
 						return !it.ReturnsError;
 					},
 					ActQuery = delegate(string[] prms, ICmdResAct it)
@@ -198,10 +198,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 						// int.Parse after the strings have already been overwritten.
 						emurateParams.StagePositionStrX = prms[2];
 						emurateParams.StagePositionStrY = prms[3];
-						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out num);
-						emurateParams.StagePositionXPos = num;
-						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out num);
-						emurateParams.StagePositionYPos = num;
+						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out position);
+						emurateParams.StagePositionXPos = position;
+						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out position);
+						emurateParams.StagePositionYPos = position;
 						return !it.ReturnsError;
 					},
 					ActQuery = delegate(string[] prms, ICmdResAct it)
@@ -219,16 +219,16 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 						// Relative XY move adds the offsets to the stored pulse strings, e.g. X at
 						// 630000 with prms[2] = -1000 becomes 629000, before both logical
 						// positions are recomputed.
-						int num2 = int.Parse(emurateParams.StagePositionStrX);
-						int num3 = int.Parse(emurateParams.StagePositionStrY);
-						int num4 = int.Parse(prms[2]);
-						int num5 = int.Parse(prms[3]);
-						emurateParams.StagePositionStrX = (num2 + num4).ToString();
-						emurateParams.StagePositionStrY = (num3 + num5).ToString();
-						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out num);
-						emurateParams.StagePositionXPos = num;
-						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out num);
-						emurateParams.StagePositionYPos = num;
+						int pulseX = int.Parse(emurateParams.StagePositionStrX);
+						int pulseY = int.Parse(emurateParams.StagePositionStrY);
+						int offsetX = int.Parse(prms[2]);
+						int offsetY = int.Parse(prms[3]);
+						emurateParams.StagePositionStrX = (pulseX + offsetX).ToString();
+						emurateParams.StagePositionStrY = (pulseY + offsetY).ToString();
+						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out position);
+						emurateParams.StagePositionXPos = position;
+						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out position);
+						emurateParams.StagePositionYPos = position;
 						return !it.ReturnsError;
 					}
 				},
@@ -259,8 +259,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 					ActWrite = delegate(string[] prms, ICmdResAct it)
 					{
 						emurateParams.StagePositionStrX = prms[2];
-						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out num);
-						emurateParams.StagePositionXPos = num;
+						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out position);
+						emurateParams.StagePositionXPos = position;
 						return !it.ReturnsError;
 					},
 					ActQuery = delegate(string[] prms, ICmdResAct it)
@@ -275,10 +275,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 					ActWrite = delegate(string[] prms, ICmdResAct it)
 					{
 						// Single-axis relative move on X; Y is left untouched.
-						int num2 = int.Parse(emurateParams.StagePositionStrX) + int.Parse(prms[2]);
-						emurateParams.StagePositionStrX = num2.ToString();
-						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out num);
-						emurateParams.StagePositionXPos = num;
+						int pulseX = int.Parse(emurateParams.StagePositionStrX) + int.Parse(prms[2]);
+						emurateParams.StagePositionStrX = pulseX.ToString();
+						UpdatePulse2Position(emulatorMachine, 1, int.Parse(emurateParams.StagePositionStrX), out position);
+						emurateParams.StagePositionXPos = position;
 						return !it.ReturnsError;
 					}
 				},
@@ -322,8 +322,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 					ActWrite = delegate(string[] prms, ICmdResAct it)
 					{
 						emurateParams.StagePositionStrY = prms[2];
-						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out num);
-						emurateParams.StagePositionYPos = num;
+						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out position);
+						emurateParams.StagePositionYPos = position;
 						return !it.ReturnsError;
 					},
 					ActQuery = delegate(string[] prms, ICmdResAct it)
@@ -338,10 +338,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 					ActWrite = delegate(string[] prms, ICmdResAct it)
 					{
 						// Single-axis relative move on Y; X is left untouched.
-						int num2 = int.Parse(emurateParams.StagePositionStrY) + int.Parse(prms[2]);
-						emurateParams.StagePositionStrY = num2.ToString();
-						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out num);
-						emurateParams.StagePositionYPos = num;
+						int pulseY = int.Parse(emurateParams.StagePositionStrY) + int.Parse(prms[2]);
+						emurateParams.StagePositionStrY = pulseY.ToString();
+						UpdatePulse2Position(emulatorMachine, 2, int.Parse(emurateParams.StagePositionStrY), out position);
+						emurateParams.StagePositionYPos = position;
 						return !it.ReturnsError;
 					}
 				},
@@ -545,9 +545,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 					// A non-numeric objective argument leaves obj at 0 rather than failing, and
 					// the value returned is also recorded through AddAFPos.
 					int.TryParse(prms[2], out var obj);
-					int num2 = emurateParams.GetAFPeakPosition(obj);
-					emurateParams.AddAFPos(obj, num2);
-					it.ResStr = num2.ToString();
+					int peakPosition = emurateParams.GetAFPeakPosition(obj);
+					emurateParams.AddAFPos(obj, peakPosition);
+					it.ResStr = peakPosition.ToString();
 					return !it.ReturnsError;
 				}
 			});
@@ -558,9 +558,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 				ActQuery = delegate(string[] prms, ICmdResAct it)
 				{
 					int.TryParse(prms[2], out var obj);
-					int num2 = emurateParams.GetAFPeakIntensity(obj);
-					emurateParams.AddAFInt(obj, num2);
-					it.ResStr = num2.ToString();
+					int peakIntensity = emurateParams.GetAFPeakIntensity(obj);
+					emurateParams.AddAFInt(obj, peakIntensity);
+					it.ResStr = peakIntensity.ToString();
 					return !it.ReturnsError;
 				}
 			});
@@ -573,10 +573,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 					// The peak reply is "position,intensity", and the same pair is recorded so
 					// later reads can be checked against what was reported.
 					int.TryParse(prms[2], out var obj);
-					int num2 = emurateParams.GetAFPeakPosition(obj);
-					int num3 = emurateParams.GetAFPeakIntensity(obj);
-					emurateParams.AddAFPeak(obj, num2, num3);
-					it.ResStr = num2 + "," + num3;
+					int peakPosition = emurateParams.GetAFPeakPosition(obj);
+					int peakIntensity = emurateParams.GetAFPeakIntensity(obj);
+					emurateParams.AddAFPeak(obj, peakPosition, peakIntensity);
+					it.ResStr = peakPosition + "," + peakIntensity;
 					return !it.ReturnsError;
 				}
 			});
@@ -738,8 +738,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 {
                     // Buffer samples are synthesized as the index modulo 1000, e.g. index 2345
                     // yields "345"; an unparsable index yields "0".
-                    int.TryParse(prms[2], out var num2);
-                    string resStr = (num2 % 1000).ToString();
+                    int.TryParse(prms[2], out var index);
+                    string resStr = (index % 1000).ToString();
                     it.ResStr = resStr;
                     return !it.ReturnsError;
                 }
@@ -990,7 +990,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 			int chnNum = 4;
 			// Single() requires exactly one LaserState per channel number; a missing or duplicated
 			// channel throws when the command is handled.
-			Func<string, LaserState> getLaserState = (string num) => emurateParams.LaserState.Where((LaserState s) => s.ChannelNumber == Convert.ToInt32(num)).Single();
+			Func<string, LaserState> getLaserState = (string channelNumber) => emurateParams.LaserState.Where((LaserState s) => s.ChannelNumber == Convert.ToInt32(channelNumber)).Single();
 			// Channels 1 to 4 each get intensity and both thresholds, plus the LS commands for
 			// that channel; prms[1] then selects the channel at call time.
 			for (int i = 1; i <= chnNum; i++)
