@@ -107,7 +107,7 @@ namespace Welbetor.LS.ICM.Util
     /// <inheritdoc />
     public double CalcY(double x)
     {
-      return (a * (double) x) + b;
+      return (a * x) + b;
     }
 
     /// <inheritdoc />
@@ -117,7 +117,7 @@ namespace Welbetor.LS.ICM.Util
 
       if (a > 0.0)
       {
-        val = ((double) y - b) / a;
+        val = (y - b) / a;
       }
 
       return val;

@@ -76,16 +76,13 @@ namespace Welbetor.LS.ICM.Util
 
     private void UpdateSlopeIntercept()
     {
-      var num = (double) ymax;
-      var num2 = xmax;
-
-      a =Math.Pow(num - (double)q + 1.0, 1.0 / (num2 - (double) p));
+      a =Math.Pow(ymax - q + 1.0, 1.0 / (xmax - p));
     }
 
     /// <inheritdoc />
     public double CalcY(double x)
     {
-      return Math.Pow(a, x - (double) p) + (double) q - 1.0;
+      return Math.Pow(a, x - p) + q - 1.0;
     }
 
     /// <inheritdoc />
@@ -95,7 +92,7 @@ namespace Welbetor.LS.ICM.Util
 
       if (a > 0.0)
       {
-        val = (Math.Log((double) y - (double) q + 1.0, a) + (double) p);
+        val = (Math.Log(y - q + 1.0, a) + p);
       }
 
       return val;

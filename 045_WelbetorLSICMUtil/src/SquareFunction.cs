@@ -71,16 +71,13 @@ namespace Welbetor.LS.ICM.Util
 
     private void UpdateSlopeIntercept()
     {
-      double num = (double) ymax;
-      double num2 = xmax;
-
-      a = (num - (double) q) / ((num2 - (double) p) * (num2 - (double) p));
+      a = (ymax - q) / ((xmax - p) * (xmax - p));
     }
 
     /// <inheritdoc />
     public double CalcY(double x)
     {
-      return a * (double) Sqr(x - (double) p) + (double) q;
+      return a * Sqr(x - p) + q;
     }
 
     /// <inheritdoc />
@@ -90,7 +87,7 @@ namespace Welbetor.LS.ICM.Util
 
       if (a > 0.0)
       {
-        val = (Math.Sqrt(((double) y - (double) q) / a) + (double) p);
+        val = (Math.Sqrt((y - q) / a) + p);
       }
 
       return val;
