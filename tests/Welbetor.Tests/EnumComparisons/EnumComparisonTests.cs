@@ -18,9 +18,9 @@ using NodeType = Welbetor.LS.PFAnalysis.Model.NodeType;
 namespace Welbetor.Tests
 {
     /// <summary>
-    /// Comparisons pointed at the enum member their setters set (issue 20).
+    /// Comparisons with the enum member that the setters set.
     /// </summary>
-    public class EnumMendTests
+    public class EnumComparisonTests
     {
         [Fact]
         public void AnAnalysisOfAllFieldsRunsEveryFieldOfTheWell()
