@@ -173,10 +173,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 						// xyzPosition2PulseDic, the pulse counter keeps its old value and the two
 						// drift apart.
 						emurateParams.ZPosition = int.Parse(prms[2]);
-						int val;
-						if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emulatorMachine, 3, emurateParams.ZPosition), out val))
+						int pulse;
+						if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emulatorMachine, 3, emurateParams.ZPosition), out pulse))
 						{
-							emurateParams.ZMMove(val.ToString());
+							emurateParams.ZMMove(pulse.ToString());
 						}
 						return true;
 					},
@@ -292,10 +292,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 						// but StagePositionStrX changes only when the position maps to a known
 						// pulse value.
 						emurateParams.StagePositionXPos = int.Parse(prms[2]);
-						int val;
-						if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emulatorMachine, 1, emurateParams.StagePositionXPos), out val))
+						int pulse;
+						if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emulatorMachine, 1, emurateParams.StagePositionXPos), out pulse))
 						{
-							emurateParams.StagePositionStrX = val.ToString();
+							emurateParams.StagePositionStrX = pulse.ToString();
 						}
 						return true;
 					},
@@ -354,10 +354,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 						// Axis 2 counterpart of ST_POS,1; StagePositionStrY stays unchanged for
 						// unmapped positions.
 						emurateParams.StagePositionYPos = int.Parse(prms[2]);
-						int val;
-						if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emulatorMachine, 2, emurateParams.StagePositionYPos), out val))
+						int pulse;
+						if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emulatorMachine, 2, emurateParams.StagePositionYPos), out pulse))
 						{
-							emurateParams.StagePositionStrY = val.ToString();
+							emurateParams.StagePositionStrY = pulse.ToString();
 						}
 						return true;
 					},
@@ -910,16 +910,16 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 		{
 			emurateParams.StagePositionXPos = xPos;
 			emurateParams.StagePositionYPos = yPos;
-			int val;
+			int pulse;
 			// The key is (machine name, axis, position), with axis 1 for X, 2 for Y and 3 for Z
 			// throughout this file.
-			if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emurateParams.MachineName, 1, emurateParams.StagePositionXPos), out val))
+			if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emurateParams.MachineName, 1, emurateParams.StagePositionXPos), out pulse))
 			{
-				emurateParams.StagePositionStrX = val.ToString();
+				emurateParams.StagePositionStrX = pulse.ToString();
 			}
-			if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emurateParams.MachineName, 2, emurateParams.StagePositionYPos), out val))
+			if (xyzPosition2PulseDic.TryGetValue(Tuple.Create(emurateParams.MachineName, 2, emurateParams.StagePositionYPos), out pulse))
 			{
-				emurateParams.StagePositionStrY = val.ToString();
+				emurateParams.StagePositionStrY = pulse.ToString();
 			}
 		}
 
@@ -931,27 +931,27 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 				MatchStr = "AT_TYPE,1",
 				ActQuery = delegate(string[] prms, ICmdResAct it)
 				{
-					string text = string.Empty;
+					string reply = string.Empty;
 					bool result;
 					// When the entry is flagged to return an error, the reply carries the error
 					// code and the handler reports failure; otherwise an unloaded attachment reads
 					// as type "1".
 					if (it.ReturnsError)
 					{
-						text = "32101";
+						reply = "32101";
 						result = false;
 					}
 					else if (emurateParams.IsAttachmentUnloaded)
 					{
-						text = "1";
+						reply = "1";
 						result = true;
 					}
 					else
 					{
-						text = emurateParams.AttachmentTypeNum.ToString();
+						reply = emurateParams.AttachmentTypeNum.ToString();
 						result = true;
 					}
-					it.ResStr = text;
+					it.ResStr = reply;
 					return result;
 				}
 			});
@@ -960,26 +960,26 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
 				MatchStr = "AT_TYPE,2",
 				ActQuery = delegate(string[] prms, ICmdResAct it)
 				{
-					string text = string.Empty;
+					string reply = string.Empty;
 					bool result;
 					if (it.ReturnsError)
 					{
-						text = "32101";
+						reply = "32101";
 						result = false;
 					}
 					else if (emurateParams.IsAdditionalAttachmentUnloaded)
 					{
 						// An unloaded additional attachment reports six zeros rather than a
 						// numeric type.
-						text = "000000";
+						reply = "000000";
 						result = true;
 					}
 					else
 					{
-						text = emurateParams.AdditionalAttachmentTypeNum.ToString();
+						reply = emurateParams.AdditionalAttachmentTypeNum.ToString();
 						result = true;
 					}
-					it.ResStr = text;
+					it.ResStr = reply;
 					return result;
 				}
 			});

@@ -136,8 +136,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             // int.Parse throws FormatException on a non-numeric parameter and OverflowException
             // outside the Int32 range, so a malformed command string aborts the move and leaves
             // the Z position unchanged.
-            int num = int.Parse(prm);
-            this.ZPosition_pulse = num;
+            int pulse = int.Parse(prm);
+            this.ZPosition_pulse = pulse;
         }
 
         /// <summary>
@@ -146,11 +146,11 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         /// <param name="prm">param</param>
         public void ZMMoveRel(string prm)
         {
-            int num = int.Parse(prm);
+            int offset = int.Parse(prm);
             // Relative move adds the parsed offset to the current pulse; for example 1000 followed
             // by "-250" gives 750. The sum is unchecked, so it wraps if it exceeds the Int32
             // range.
-            this.ZPosition_pulse += num;
+            this.ZPosition_pulse += offset;
         }
 
         /// <summary>
@@ -557,9 +557,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             List<LaserState> laserStates = new List<LaserState>();
             // Channels are numbered 1 to 4, and each channel number selects its own thresholds and
             // calibration file in GenDefLaserState.
-            for (int num = 1; num <= 4; num++)
+            for (int channelNumber = 1; channelNumber <= 4; channelNumber++)
             {
-                laserStates.Add(GenDefLaserState(num));
+                laserStates.Add(GenDefLaserState(channelNumber));
             }
 
             return laserStates;

@@ -154,10 +154,10 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
             get
             {
-                int num = Source.AttachmentTypeNum;
+                int typeNum = Source.AttachmentTypeNum;
                 // SingleOrDefault returns null when no type has this number and throws if two
                 // types share it.
-                SiType si = AttachmentTypes.SingleOrDefault(t => t.Num == num);
+                SiType si = AttachmentTypes.SingleOrDefault(t => t.Num == typeNum);
                 return si;
             }
             set
@@ -192,8 +192,8 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
             get
             {
-                int num = Source.AdditionalAttachmentTypeNum;
-                SiType si = AdditionalAttachmentTypes.SingleOrDefault(t => t.Num == num);
+                int typeNum = Source.AdditionalAttachmentTypeNum;
+                SiType si = AdditionalAttachmentTypes.SingleOrDefault(t => t.Num == typeNum);
                 return si;
             }
             set
