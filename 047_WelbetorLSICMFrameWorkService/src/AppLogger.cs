@@ -303,7 +303,7 @@ namespace Welbetor.LS.ICM.FrameWorkService
 
         private bool WriteNThread(string text, ref Exception writeError, int maxRetry = 5, int retryWait = 100)
         {
-            int num = 0;
+            int retries = 0;
             bool result;
 
             do
@@ -333,10 +333,10 @@ namespace Welbetor.LS.ICM.FrameWorkService
                 {
                     CloseLogStream();
                     Thread.Sleep(retryWait);
-                    num++;
+                    retries++;
                     writeError = ex;
                 }
-            } while (num < maxRetry);
+            } while (retries < maxRetry);
 
             result = false;
             return result;
