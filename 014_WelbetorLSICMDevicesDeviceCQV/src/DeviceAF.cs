@@ -146,8 +146,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // The result is in pulses. Per the summary, one pulse is 7.7 us, so 100 pulses is 770
             // us.
             var command = this.CombineGetCommandStr("GETRESULT", 1);
-            var result = this.GetParameter(command);
-            return result;
+            return this.GetParameter(command);
         }
 
         /// <summary>
@@ -158,8 +157,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public int GetAFResult_pulse(int peakNumber)
         {
             var command = this.CombineGetCommandStr("GETRESULT", 1, peakNumber);
-            var result = this.GetParameter(command);
-            return result;
+            return this.GetParameter(command);
         }
 
         /// <summary>
@@ -171,8 +169,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             // Same result as GetAFResult_pulse but on a finer scale: per the summary, one pulse is
             // 1.254 us, so 100 pulses is 125.4 us.
             var command = this.CombineGetCommandStr("GETRESULTI", 1);
-            var result = this.GetParameter(command);
-            return result;
+            return this.GetParameter(command);
         }
 
         /// <summary>
@@ -183,8 +180,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public int GetAFResultI(int peakNumber)
         {
             var command = this.CombineGetCommandStr("GETRESULTI", 1, peakNumber);
-            var result = this.GetParameter(command);
-            return result;
+            return this.GetParameter(command);
         }
 
         /// <summary>
@@ -194,8 +190,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         {
             // Returns a list rather than a single value, parsed from the reply by the base class.
             var command = this.CombineGetCommandStr("GETPEAK", 1, peakNumber);
-            var result = this.GetParameterIntList(command);
-            return result;
+            return this.GetParameterIntList(command);
         }
 
         /// <summary>
@@ -206,8 +201,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("GAIN", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -224,8 +218,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("RECLEN", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -242,8 +235,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("RECTHRESH", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -260,8 +252,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("AVRGNUM1", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -278,8 +269,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("AVRGNUM2", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -296,8 +286,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("CGRANGE", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -314,8 +303,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("OBSOFFSET", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -332,8 +320,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("RECINTERVAL", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -350,8 +337,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("PEAKNUM", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -368,8 +354,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("CGTHICK", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {
@@ -386,8 +371,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("GETBUFLEN", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
         }
 
@@ -399,8 +383,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("GETBUFSTART", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
         }
 
@@ -410,8 +393,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
         public int GETBUF(int index)
         {
             var command = this.CombineGetCommandStr("GETBUF", 1, index);
-            var result = this.GetParameter(command);
-            return result;
+            return this.GetParameter(command);
         }
 
         /// <summary>
@@ -422,8 +404,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("REV", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
         }
 
@@ -436,8 +417,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceCQV
             get
             {
                 var command = this.CombineGetCommandStr("SH", 1);
-                var result = this.GetParameter(command);
-                return result;
+                return this.GetParameter(command);
             }
             set
             {

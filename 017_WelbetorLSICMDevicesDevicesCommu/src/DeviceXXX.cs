@@ -71,8 +71,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
             // Layout is PrimaryChar+command,ch. For example, primary "A", command "X" and ch 1
             // give "AX,1".
-            string makedCommand = PrimaryChar + secondaryCommand + DELIMITERS[0] + ch;
-            return makedCommand;
+            return PrimaryChar + secondaryCommand + DELIMITERS[0] + ch;
         }
 
         // コマンドの作成 //

@@ -157,8 +157,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
                 int typeNum = Source.AttachmentTypeNum;
                 // SingleOrDefault returns null when no type has this number and throws if two
                 // types share it.
-                SiType si = AttachmentTypes.SingleOrDefault(t => t.Num == typeNum);
-                return si;
+                return AttachmentTypes.SingleOrDefault(t => t.Num == typeNum);
             }
             set
             {
@@ -193,8 +192,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             get
             {
                 int typeNum = Source.AdditionalAttachmentTypeNum;
-                SiType si = AdditionalAttachmentTypes.SingleOrDefault(t => t.Num == typeNum);
-                return si;
+                return AdditionalAttachmentTypes.SingleOrDefault(t => t.Num == typeNum);
             }
             set
             {

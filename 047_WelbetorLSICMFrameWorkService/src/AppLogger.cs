@@ -304,7 +304,6 @@ namespace Welbetor.LS.ICM.FrameWorkService
         private bool WriteNThread(string text, ref Exception writeError, int maxRetry = 5, int retryWait = 100)
         {
             int retries = 0;
-            bool result;
 
             do
             {
@@ -326,8 +325,7 @@ namespace Welbetor.LS.ICM.FrameWorkService
                     stream.WriteLine(text);
                     stream.Flush();
 
-                    result = true;
-                    return result;
+                    return true;
                 }
                 catch (Exception ex)
                 {
@@ -338,8 +336,7 @@ namespace Welbetor.LS.ICM.FrameWorkService
                 }
             } while (retries < maxRetry);
 
-            result = false;
-            return result;
+            return false;
         }
 
         /// <summary>
