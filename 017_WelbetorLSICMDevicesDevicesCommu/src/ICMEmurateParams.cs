@@ -666,11 +666,11 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         {
             get
             {
-                string s1 = "/";
+                string separator = "/";
                 // The first comma-separated part of the assembly full name is the simple name,
                 // which gives a pack-style path of the form "/Name;component/Resources/".
-                string s2 = Assembly.GetExecutingAssembly().FullName.Split(',').First();
-                return s1 + s2 + ";component" + s1 + "Resources" + s1;
+                string assemblyName = Assembly.GetExecutingAssembly().FullName.Split(',').First();
+                return separator + assemblyName + ";component" + separator + "Resources" + separator;
             }
         }
 
