@@ -755,7 +755,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             var temp = new List<CmdResAct>();
             foreach (var cr in emurateParams.Commands)
             {
-                temp.Add((CmdResAct)cr.Clone() as CmdResAct);
+                temp.Add((CmdResAct)cr.Clone());
             }
 
             //内部で定義したコマンドで上書き
