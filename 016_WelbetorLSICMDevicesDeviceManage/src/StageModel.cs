@@ -448,7 +448,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             // The Euclidean distance is truncated to whole pulses. The maximum tolerance applies
             // only when that distance exceeds the minimum neighbour distance; at or below it, the
             // minimum tolerance is used.
-            return ((int)Math.Sqrt((Math.Pow((int)(afData.StageX_Pulse - FieldX), 2) + Math.Pow(afData.StageY_Pulse - FieldY, 2)))) > MinNearDistance_Pulse ? MaxNearAFDiff_Pulse : MinNearAFDiff_Pulse;
+            return ((int)Math.Sqrt((Math.Pow(afData.StageX_Pulse - FieldX, 2) + Math.Pow(afData.StageY_Pulse - FieldY, 2)))) > MinNearDistance_Pulse ? MaxNearAFDiff_Pulse : MinNearAFDiff_Pulse;
         }
 
         public int MaxNearDistance_Pulse
@@ -457,14 +457,14 @@ namespace Welbetor.LS.ICM.Devices.DeviceManager
             {
                 // MaxNeighborDistance is multiplied by 1000 before dividing by µm per pulse, so it
                 // is taken in mm. For example, 1.5 with 0.5 µm/pulse gives 3000 pulses.
-                return (int)(((decimal)AutoFocusRetry.MaxNeighborDistance * 1000) / Model.Models.FieldStageWrap.MicronParPulse);
+                return (int)((AutoFocusRetry.MaxNeighborDistance * 1000) / Model.Models.FieldStageWrap.MicronParPulse);
             }
         }
         public int MinNearDistance_Pulse
         {
             get
             {
-                return (int)(((decimal)AutoFocusRetry.MinNeighborDistance * 1000) / Model.Models.FieldStageWrap.MicronParPulse);
+                return (int)((AutoFocusRetry.MinNeighborDistance * 1000) / Model.Models.FieldStageWrap.MicronParPulse);
             }
         }
         public int? SkipNearDistance_Pulse

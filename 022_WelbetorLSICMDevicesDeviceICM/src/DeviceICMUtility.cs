@@ -18,7 +18,7 @@ namespace Welbetor.LS.ICM.Devices.DeviceICM
         /// and changes only through the property setter, because SetStageIncubatorTempTableType has
         /// an empty body.
         /// </summary>
-        private int stageIncubatorTemperatureTableType = (int)STAGE_INCUBATOR_TEMP_TBL_TYPE;
+        private int stageIncubatorTemperatureTableType = STAGE_INCUBATOR_TEMP_TBL_TYPE;
         #endregion
 
         #region プロパティ

@@ -44,7 +44,7 @@ namespace Welbetor.LS.ICM.Util
       double[] xx = new double[n];
       for (int i = 0; i < n; ++i)
       {
-        xy[i] = xa[i] * (double)ya[i];
+        xy[i] = xa[i] * ya[i];
         xx[i] = xa[i] * xa[i];
       }
       return (double)(n * xy.Sum() - xa.Sum() * (double)ya.Sum()) / 
