@@ -568,15 +568,15 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         /// <summary>
         /// Gens the def laser state.
         /// </summary>
-        /// <param name="num">laser number.</param>
+        /// <param name="channelNumber">laser number.</param>
         /// <returns>default value of LaserState</returns>
-        private static LaserState GenDefLaserState(int num)
+        private static LaserState GenDefLaserState(int channelNumber)
         {
             // These thresholds are only the fallback for a channel number with no case below;
             // channels 1 to 4 overwrite them.
             LaserState laserState = new LaserState
             {
-                ChannelNumber = num,
+                ChannelNumber = channelNumber,
                 Intensity_percent = 0,
                 ThreshHi = 0xFFF,
                 ThreshLo = 0,
@@ -609,7 +609,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             // Starts empty so a channel number outside 1 to 4 gets no sampling data rather than
             // failing.
             double[] tsdas = new double[] { };
-            switch (num)
+            switch (channelNumber)
             {
                 case 1:
                     ////37[mW@100%]
