@@ -193,19 +193,19 @@ namespace Welbetor.LS.ICM.CellPathfinderView
             var lens = protocol.ImagingProtocol.ObjectiveList;
             for (int loop = 0; loop < lens.Count; loop++)
             {
-                var l1 = lens[loop];
+                var objective = lens[loop];
                 var model = new ObjectiveLens
                 {
                     ID = dic.Count + 1,
-                    Name = l1.ProductInformation.Name,
-                    Manufacturer = l1.ProductInformation.Manufacturer,
-                    Magnification = l1.Magnification,
+                    Name = objective.ProductInformation.Name,
+                    Manufacturer = objective.ProductInformation.Manufacturer,
+                    Magnification = objective.Magnification,
                     MagnificationRatio = magnificationRatio,
-                    Immersion = (ImmersionType)Enum.Parse(typeof(ImmersionType), l1.Immersion.ToString()),
-                    ImmersionRefractiveIndex = RefractiveIndexes.GetImmersionRefractiveIndex(l1.Immersion),
-                    NA = l1.NA,
-                    WorkingDistance = l1.WorkingDistance,
-                    FN = l1.FN
+                    Immersion = (ImmersionType)Enum.Parse(typeof(ImmersionType), objective.Immersion.ToString()),
+                    ImmersionRefractiveIndex = RefractiveIndexes.GetImmersionRefractiveIndex(objective.Immersion),
+                    NA = objective.NA,
+                    WorkingDistance = objective.WorkingDistance,
+                    FN = objective.FN
                 };
                 dic.Add(dic.Count, model);
             }
