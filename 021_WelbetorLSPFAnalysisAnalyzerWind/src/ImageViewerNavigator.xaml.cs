@@ -1,473 +1,1427 @@
-using GalaSoft.MvvmLight.Messaging;
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using Welbetor.LS.PFAnalysis.Model;
-using Welbetor.LS.PFAnalysis.Provider;
-using Welbetor.LS.PFData.MetaData;
-using Welbetor.LS.PFAnalysis.AnalyzerWindows;
-using Welbetor.LS.PF.ControlLibrary;
-using Welbetor.LS.PF.Utility;
-using Channel = Welbetor.LS.PFData.MetaData.Channel;
-
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Threading;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using Welbetor.LS.PF.Utility;
+    using Welbetor.LS.PFAnalysis.Analyzer;
+    using Welbetor.LS.PFAnalysis.Model;
+    using Welbetor.LS.PFAnalysis.Model.Setting;
+    using Welbetor.LS.PFAnalysis.Region;
+    using Welbetor.LS.PFData.MetaData;
+    using Welbetor.LS.PFModelCommon;
+    using Welbetor.LS.PFModelCommon.InterFace;
+
     /// <summary>
     /// ImageViewerNavigator.xaml の相互作用ロジック
     /// </summary>
-    public class ImageViewerNavigatorViewModel : ViewModelBase, IDisposable
+    public partial class ImageViewerNavigator : UserControl, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
-        /// Also used as the main format when there is no block or no elapsed time, so the display
-        /// then shows only hh:mm:ss.
+        /// Initialized with an empty handler so it can be raised without a null check.
         /// </summary>
-        private const string DefaultTimeSpanFormat = "hh':'mm':'ss";
+        public event Action<MeasurementWell, int, int, int, ImageLocationControl.OperationType> Change_Location = (well, timepoint, field, z, type) => { };
 
-        public WindowItemProvider WindowItemProvider { get { return AppProvider.Current.WindowItem; } }
+        public event Action<AnalysisRangeSetting> Change_RangeSetting = (rangeSetting) => { };
 
-        public AccountProvider AccountProvider { get { return AppProvider.Current.AccountProvider; } }
+        private bool isChangingWell = false;
 
-        // Softwareの状態を取得するためのProviderです
-        public SoftwareStatusProvider StatusProvider { get { return AppProvider.Current.StatusProvider; } }
+        private bool isChangingFieldIndex = false;
+
+        private bool isChangingTimepoint = false;
+
+        private bool isChangingZIndex = false;
 
         /// <summary>
-        /// 表示用のメタデータのブロック
+        /// True while a handler is running. Each handler saves and restores it, so nesting is
+        /// allowed.
         /// </summary>
-        public MeasurementBlock Block { get { return imageLocationParameterViewModel.Block; } }
+        private bool suspendChangeLocationEvent = false;
 
-        public Tuple<SampleContainer, List<MeasurementWell>> ContainerInfo { get { return imageLocationParameterViewModel.ContainerInfo; } }
+        private string selectWellName = null;
 
-        #region コントロールです
+        #region ContainerInfo
 
-        public ImageLocationParameterViewModel ImageLocationParameterViewModel
+        public static readonly DependencyProperty ContainerInfoProperty =
+           DependencyProperty.Register("ContainerInfo", typeof(Tuple<SampleContainer, List<MeasurementWell>>),
+             typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(null, OnContainerInfoChanged));
+
+        public Tuple<SampleContainer, List<MeasurementWell>> ContainerInfo
         {
-            get { return imageLocationParameterViewModel; }
-            set { imageLocationParameterViewModel = value; RaisePropertyChanged("ImageLocationParameterViewModel"); }
+            get { return (Tuple<SampleContainer, List<MeasurementWell>>)GetValue(ContainerInfoProperty); }
+            set { SetValue(ContainerInfoProperty, value); }
         }
-        private ImageLocationParameterViewModel imageLocationParameterViewModel = new ImageLocationParameterViewModel();
 
-        public FieldMapViewModel FieldMapViewModel
+        private static void OnContainerInfoChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            get { return fieldMapViewModel; }
-            set { fieldMapViewModel = value; RaisePropertyChanged("FieldMapViewModel"); }
+            ((ImageViewerNavigator)obj).OnContainerInfoChanged(args);
         }
-        private FieldMapViewModel fieldMapViewModel = new FieldMapViewModel();
 
-        public ZIndexSelecterViewModel ZIndexSelecterViewModel
+        private void OnContainerInfoChanged(DependencyPropertyChangedEventArgs args)
         {
-            get { return zIndexSelecterViewModel; }
-            set { zIndexSelecterViewModel = value; RaisePropertyChanged("ZIndexSelecterViewModel"); }
+            // ChangeLocationイベントを抑制する
+            bool suspendChangeLocationEventBack = this.suspendChangeLocationEvent;
+            this.suspendChangeLocationEvent = true;
+
+            try
+            {
+                // Same order as in OnRangeSettingChanged: fieldIndexItemDic is filled before wells
+                // are filtered against it. Timepoint and Z ranges do not depend on the container,
+                // so they are not rebuilt here.
+                this.UpdateAnalysisField(this.RangeSetting?.AnalysisFields);
+                this.UpdateAnalysisWells(this.RangeSetting?.AnalysisWells);
+                this.UpdateSelectWellName();
+                this.OnPropertyChanged("ContainerInfo");
+            }
+            finally
+            {
+                // ChangeLocationイベントを許可する
+                this.suspendChangeLocationEvent = suspendChangeLocationEventBack;
+                this.OnChageLocation(ImageLocationControl.OperationType.Init);
+            }
         }
-        private ZIndexSelecterViewModel zIndexSelecterViewModel = new ZIndexSelecterViewModel();
 
-        public ImageLocationControl.FieldModeType FieldMode
-        {
-            get { return fieldMode; }
-            set { fieldMode = value; RaisePropertyChanged("FieldMode"); }
-        }
-        private ImageLocationControl.FieldModeType fieldMode;
+        #endregion ContainerInfo
 
-        public int F_Min
-        {
-            get { return f_Min; }
-            set { f_Min = value; RaisePropertyChanged("F_Min"); }
-        }
-        private int f_Min = 1;
+        #region SelectWell
 
-
-        public int F_Max
-        {
-            get { return f_Max; }
-            set { f_Max = value; RaisePropertyChanged("F_Max"); }
-        }
-        private int f_Max = 1;
-        #endregion
-
-        #region Information
+        public static readonly DependencyProperty SelectWellProperty =
+          DependencyProperty.Register("SelectWell", typeof(MeasurementWell),
+            typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(null
+            , FrameworkPropertyMetadataOptions.BindsTwoWayByDefault
+            , OnSelectWellChanged));
 
         public MeasurementWell SelectWell
         {
-            get { return selectWell; }
-            // A null well keeps the previous W, so W can name a well that is no longer selected.
-            set { selectWell = value; if (value != null) { W = value.ID; } RaisePropertyChanged("SelectWell"); }
-        }
-        private MeasurementWell selectWell;
-
-        public int W
-        {
-            get { return w; }
-            set { w = value; RaisePropertyChanged("W"); }
-        }
-        private int w = 1;
-        
-        public int T
-        {
-            get { return t; }
-            // Setting T recomputes TimepointInfo, so TimelapsList and TimelapsFormat must already
-            // be set before T is assigned.
-            set { t = value; RaisePropertyChanged("T"); UpdateRealTime(); }
-        }
-        private int t = 1;
-
-        public int F
-        {
-            get { return f; }
-            set { f = value; RaisePropertyChanged("F"); }
-        }
-        private int f = 1;
-
-        public int Z
-        {
-            get { return z; }
-            // Setting Z recomputes ZInfo and CorrectedZInfo from the current Channel and
-            // refractive indices.
-            set { z = value; RaisePropertyChanged("Z"); UpdateRealZ(); }
-        }
-        private int z = 1;
-
-        public string TimepointInfo
-        {
-            get { return timepointInfo; }
-            set { timepointInfo = value; RaisePropertyChanged("TimepointInfo"); }
-        }
-        private string timepointInfo;
-
-        public string ZInfo
-        {
-            get { return zInfo; }
-            set { zInfo = value; RaisePropertyChanged("ZInfo"); }
-        }
-        private string zInfo;
-
-        public string CorrectedZInfo
-        {
-            get { return correctedZInfo; }
-            set { correctedZInfo = value; RaisePropertyChanged("CorrectedZInfo"); }
-        }
-        private string correctedZInfo;
-
-        public Channel Channel
-        {
-            get { return channel; }
-            set { channel = value; RaisePropertyChanged("Channel"); }
-        }
-        private Channel channel;
-
-        public List<Timelaps> TimelapsList
-        {
-            get { return timelapsList; }
-            set { timelapsList = value; RaisePropertyChanged("TimelapsList"); }
-        }
-        private List<Timelaps> timelapsList;
-        #endregion
-
-
-        #region Info
-
-        /// <summary>
-        /// タイムポイントの最小値
-        /// </summary>
-        public int T_Min
-        {
-            get { return Block == null ? 1 : Block.TMin; }
+            get { return (MeasurementWell)GetValue(SelectWellProperty); }
+            set { SetValue(SelectWellProperty, value); }
         }
 
-        /// <summary>
-        /// タイムポイントの最大値
-        /// </summary>
-        public int T_Max
+        private static void OnSelectWellChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            get { return Block == null ? 1 : Block.TMax; }
+            ((ImageViewerNavigator)obj).OnSelectWellChanged(args);
         }
 
-        
-
-        /// <summary>
-        /// Item1 formats the leading part (seconds, hours or days), Item2 is a TimeSpan format
-        /// string for the remainder, and Item3 is the unit suffix; any item may be null.
-        /// </summary>
-        public Tuple<Func<TimeSpan, string>, string, string> TimelapsFormat { get { return timelapsFormat; } set { timelapsFormat = value; RaisePropertyChanged("TimelapsFormat"); } }
-        private Tuple<Func<TimeSpan, string>, string, string> timelapsFormat;
-
-
-        public double LensImmersionRefractiveIndex { get { return lensImmersionRefractiveIndex; } set { lensImmersionRefractiveIndex = value; RaisePropertyChanged("LensImmersionRefractiveIndex"); } }
-        /// <summary>
-        /// Defaults of 1 for both indices give equal lens and medium indices until Initialize reads
-        /// the real values.
-        /// </summary>
-        private double lensImmersionRefractiveIndex = 1;
-
-        public double MediumRefractiveIndex { get { return mediumRefractiveIndex; } set { mediumRefractiveIndex = value; RaisePropertyChanged("MediumRefractiveIndex"); } }
-        private double mediumRefractiveIndex = 1;
-
-        #endregion
-
-        #region View
-
-        public bool IsContainerExpand { get { return isContainerExpand; } set { isContainerExpand = value; RaisePropertyChanged("IsContainerExpand"); } }
-        private bool isContainerExpand = true;
-
-        public bool IsFieldExpand { get { return isFieldExpand; } set { isFieldExpand = value; RaisePropertyChanged("IsFieldExpand"); } }
-        private bool isFieldExpand = true;
-
-        public bool IsTimepointExpand { get { return isTimepointExpand; } set { isTimepointExpand = value; RaisePropertyChanged("IsTimepointExpand"); } }
-        private bool isTimepointExpand = true;
-
-        public bool IsZExpand { get { return isZExpand; } set { isZExpand = value; RaisePropertyChanged("IsZExpand"); } }
-        private bool isZExpand = true;
-
-        #endregion
-
-
-        /// <summary>
-        /// Order matters: the parameter view model is initialized before Block is read, Channel and
-        /// timelapse data are set before T is assigned, and the refractive indices are set before
-        /// UpdateRealZ runs.
-        /// </summary>
-        public void Initialize(bool isReset = true)
+        private void OnSelectWellChanged(DependencyPropertyChangedEventArgs args)
         {
-            var provider = this.WindowItemProvider.ViewMeasurement;
+            // ChangeLocationイベントを抑制する
+            bool suspendChangeLocationEventBack = this.suspendChangeLocationEvent;
+            this.suspendChangeLocationEvent = true;
 
-            // Falls back to Top when there is no measurement source or protocol source to read the
-            // Z target from.
-            var defaultZTarget = (provider.Source == null || provider.Protocol == null || provider.Protocol.Source == null) ? ZTargetEnum.Top : provider.Protocol.Source.ChannelSetting.ZTarget;
-
-            ImageLocationParameterViewModel.Initialize();
-
-            this.RaisePropertyChanged("Block");
-            this.RaisePropertyChanged("ContainerInfo");
-
-            Channel = (Block == null) ? null : Block.ChannelList.FirstOrDefault();
-            TimelapsList = (Block != null) ? Block.TimelapsList : new List<Timelaps>();
-            // The format depends on the time at T_Max, so it must be computed after TimelapsList
-            // is assigned.
-            TimelapsFormat = GetTimelapseFormat();
-
-            bool isDefaultZTarget = defaultZTarget == ZTargetEnum.TwoD;
-
-            if (isReset)
-            { 
-                SelectWell = ((Block == null) || (Block.WellList.Count <= 0)) ? null : Block.WellList.First();
-                T = this.T_Min;
-                F = ImageLocationParameterViewModel.F_Min;
-                Z = ImageLocationParameterViewModel.Z_Min;
-            }
-            else
+            try
             {
-                // On a partial refresh only a 2D target resets Z, to 1; otherwise the current
-                // well, time point, field and Z are kept.
-                if (isDefaultZTarget)
+                if (!this.isChangingWell)
                 {
-                    Z = 1;
+                    this.isChangingWell = true;
+
+                    // isUpper is true only when both old and new wells exist and the new WellID is
+                    // larger. Clearing or first selecting a well snaps downward.
+                    bool isUpper = (args.OldValue is MeasurementWell) && (args.NewValue is MeasurementWell)
+                        && ((MeasurementWell)args.OldValue).WellID < ((MeasurementWell)args.NewValue).WellID;
+                    this.UpdateSelectWell(isUpper);
+
+                    try
+                    {
+                        // WellIndex is 1-based. After UpdateSelectWell, a non-null SelectWell is a
+                        // member of the selectable list, so IndexOf finds it.
+                        if (this.SelectWell != null && this.ContainerInfo != null
+                                && this.ContainerInfo.Item2 != null && this.ContainerInfo.Item2.Count > 0)
+                        {
+                            // isChangingWell is still set, so the WellIndex setter stores the
+                            // index without writing SelectWell back.
+                            this.WellIndex = this.CanSelecteMeasurementWell.IndexOf(this.SelectWell) + 1;
+                        }
+                        else
+                        {
+                            this.WellIndex = 1;
+                        }
+                    }
+                    finally
+                    {
+                        this.isChangingWell = false;
+                    }
                 }
+
+                this.OnPropertyChanged("SelectWell");
+                this.UpdateSelectWellName();
+                // Plate-map highlight, well name and field range follow the new well. The field
+                // index is then re-corrected against the range it now has.
+                this.UpdateSelectedContainerWell();
+                this.UpdateFieldRangeItem();
+                this.UpdateFieldIndex();
             }
-            
-            this.RaisePropertyChanged("T_Min");
-            this.RaisePropertyChanged("T_Max");
-            
-            MediumRefractiveIndex = (provider.Source != null && provider.Source.SampleContainer != null) ? provider.Source.SampleContainer.MediumRefractiveIndex : 1.0;
-            LensImmersionRefractiveIndex = Channel != null ? Channel.ObjectiveLens.ImmersionRefractiveIndex : 1.0;
-            // Called explicitly because the indices may have changed after Z was assigned and Z
-            // may not have been set at all on a partial refresh.
-            UpdateRealZ();
-
-            var ignoreFieldList = ImageLocationParameterViewModel.GetIgnoreFieldList(SelectWell);
-            FieldMapViewModel.Initialize(WindowItemProvider.ViewMeasurement, SelectWell, ignoreFieldList, F, FieldMapViewModel.EMode.Single, ChangeField);
-
-            // Without a range setting all Z indices are visible.
-            var visibleZList = ImageLocationParameterViewModel.UsingRangeSetting ? ImageLocationParameterViewModel.ZIndexListOFAnalysisRange : null;
-            ZIndexSelecterViewModel.Initialize(WindowItemProvider.ViewMeasurement, defaultZTarget, visibleZList, Z, ZIndexSelecterViewModel.EMode.Single, ChangeZ);
-        }
-
-        private Tuple<Func<TimeSpan, string>, string, string> GetTimelapseFormat()
-        {
-            if (this.Block == null)
+            finally
             {
-                return new Tuple<Func<TimeSpan, string>, string, string>(null, DefaultTimeSpanFormat, null);
+                // ChangeLocationイベントを許可する
+                this.suspendChangeLocationEvent = suspendChangeLocationEventBack;
+                this.OnChageLocation(ImageLocationControl.OperationType.Well);
             }
-
-            // The longest elapsed time chooses the display: e.g. 950 s shows "950 [s]", 5000 s
-            // shows "1:23:20", 400 h shows "16D 16:00:00".
-            var maxTime = GetTimeSpan(timelapsList, T_Max);
-            if (!maxTime.HasValue)
-            {
-                return new Tuple<Func<TimeSpan, string>, string, string>(null, DefaultTimeSpanFormat, null);
-            }
-
-            string mainFormat = null;
-            Func<TimeSpan, string> additionalFormat;
-            string unit = null;
-
-            // Under 1000 s only whole seconds are shown, with no TimeSpan format.
-            if (maxTime.Value.TotalSeconds < 1000)
-            {
-                additionalFormat = (item) => ((int)item.TotalSeconds).ToString();
-                unit = " [s]";
-            }
-            else if (maxTime.Value.TotalHours < 100)
-            {
-                // The hours come from additionalFormat, which can exceed 24, so the format string
-                // holds only minutes and seconds.
-                mainFormat = @"':'mm':'ss";
-                additionalFormat = (item) => ((int)item.TotalHours).ToString();
-                unit = null;
-            }
-            else 
-            {
-                mainFormat = DefaultTimeSpanFormat;
-                additionalFormat = (item) => ((int)item.TotalDays).ToString() + "D ";
-                unit = null;
-            }
-
-            if (Block.IsHighSpeedLive)
-            {
-                // With no main format (the seconds case) this yields only the fractional part,
-                // appended after the whole seconds.
-                mainFormat += @"'.'fff";
-            }
-
-            return new Tuple<Func<TimeSpan, string>, string, string>(additionalFormat, mainFormat, unit);
         }
 
         /// <summary>
-        /// ウェル、タイムポイント、フィールド、Ｚの変更を行います
+        /// Snaps SelectWell onto a selectable well, walking the list in ascending WellID order.
+        /// Example with selectable IDs 3, 5, 8 and a current ID of 6: moving down gives 5, moving
+        /// up gives 8. At ID 10 the last smaller one, 8, wins. At ID 1 the loop breaks at once and
+        /// the first well, 3, is kept whatever the direction. An empty list clears the selection.
         /// </summary>
-        /// <param name="well">ウェル</param>
-        /// <param name="timepoint">タイムポイント</param>
-        /// <param name="field">フィールド</param>
-        /// <param name="z">Ｚインデックス</param>
-        /// <param name="type">コントロールによる変更イベントなのか</param>
-        public void ChangeLocation(MeasurementWell well, int timepoint, int field, int z, ImageLocationControl.OperationType type)
+        private void UpdateSelectWell(bool isUpper = false)
         {
-            // Each value is assigned only if it changed, to avoid redundant change notifications
-            // and recalculation.
-            if (SelectWell != well) { SelectWell = well; }
-            if (T != timepoint) { T = timepoint; }
-            if (F != field) { F = field; }
-            if (Z != z) { Z = z; }
-
-            // A well change or button-state change refreshes the field map with that well's
-            // ignored fields.
-            if (type == ImageLocationControl.OperationType.ChangeButtonState || type == ImageLocationControl.OperationType.Well)
+            if (this.canSelecteMeasurementWell.Count == 0)
             {
-                var ignoreFieldList = ImageLocationParameterViewModel != null ? ImageLocationParameterViewModel.GetIgnoreFieldList(well) : null;
-                this.FieldMapViewModel.UpdateSelectWell(well, ignoreFieldList, F);
-            }
-
-            if (type == ImageLocationControl.OperationType.ChangeButtonState)
-            {
-                var visibleZList = ImageLocationParameterViewModel != null && ImageLocationParameterViewModel.UsingRangeSetting ? ImageLocationParameterViewModel.ZIndexListOFAnalysisRange : null;
-                this.ZIndexSelecterViewModel.UpdateVisibleZ(visibleZList, Z);
-            }
-            
-            // For field or Z operations the matching selector is moved to the new value so it
-            // follows the change.
-            if (type == ImageLocationControl.OperationType.Field) { FieldMapViewModel.SelectField(F, true); }
-            if (type == ImageLocationControl.OperationType.Z) { this.ZIndexSelecterViewModel.SelectZ(Z, true); }
-        }
-
-        /// <summary>
-        /// フィールドが変更されたときの処理です
-        /// </summary>
-        /// <param name="fieldIndex">フィールドのインデックス</param>
-        private void ChangeField(int fieldIndex, bool changeVal) { if (changeVal) { this.F = fieldIndex; } }
-
-        /// <summary>
-        /// Ｚが変更されたときの処理です
-        /// </summary>
-        /// <param name="zIndex">Ｚインデックス</param>
-        private void ChangeZ(int zIndex, bool changeVal) { if (changeVal) { this.Z = zIndex; } }
-
-        /// <summary>
-        /// Ｚインデックスの変更を行います
-        /// </summary>
-        private void UpdateRealZ()
-        {
-            // With a single Z position there is no depth to show, so both texts are cleared.
-            if (Channel == null || ImageLocationParameterViewModel == null || ImageLocationParameterViewModel.Z_Min == ImageLocationParameterViewModel.Z_Max)
-            {
-                ZInfo = null;
-                CorrectedZInfo = null;
+                this.SelectWell = null;
                 return;
             }
 
-            var bottomOffset = channel.ZBottomOffset.HasValue ? channel.ZBottomOffset.Value : 0.0;
-            // Depth of index Z is the bottom offset plus (Z - 1) steps; e.g. offset 10, step 2.5,
-            // Z = 3 gives 15.0 um.
-            var originalZ = bottomOffset + ((Z - 1) * channel.ZStep);
-            var originalZStr = originalZ.ToString("#0.0") + " [um]";
-            // Corrects the nominal depth for the mismatch between immersion and medium refractive
-            // indices.
-            var correctZ = UnitConverter.GetCorrectZ(originalZ, lensImmersionRefractiveIndex, mediumRefractiveIndex);
-            var correctZStr = correctZ.ToString("#0.0") + " [um]";
+            // The first well is the fallback when the current ID is below every candidate.
+            MeasurementWell selectWell = this.canSelecteMeasurementWell[0];
+            if (this.SelectWell != null)
+            {
+                int selectWellId = this.SelectWell.WellID;
 
-            ZInfo = originalZStr;
-            CorrectedZInfo = correctZStr;
+                foreach (MeasurementWell well in this.canSelecteMeasurementWell)
+                {
+                    if (well.WellID < selectWellId)
+                    {
+                        // WellIDが小さい場合、そのウェルを候補とする
+                        selectWell = well;
+                    }
+                    else if (well.WellID == selectWellId)
+                    {
+                        // 現在同じウェルは現在選択されているのと同じ
+                        selectWell = well;
+                        break;
+                    }
+                    else
+                    {
+                        // Stepping down past a gap keeps the last smaller candidate already held
+                        // in selectWell.
+                        if (!isUpper)
+                        {
+                            // WellIDが上の場合、下のウェルに選択されたなら、前のウェルのままを使用する
+                            break;
+                        }
+
+                        // WellIDが上の場合、上のウェルに選択されたなら、そのウェルを使用する
+                        selectWell = well;
+                        break;
+                    }
+                }
+            }
+
+            // Setting SelectWell re-enters OnSelectWellChanged. The caller has isChangingWell set,
+            // so the nested call skips snapping and the WellIndex sync but still updates the name,
+            // plate map and field range.
+            this.SelectWell = selectWell;
         }
 
         /// <summary>
-        /// タイムポイントから取得できる実際の時刻を取得します
+        /// Falls back to the full range 1..FieldCount, or 1..1 with no well, when there is no range
+        /// setting or no per-well entry.
         /// </summary>
-        private void UpdateRealTime()
+        private void UpdateFieldRangeItem()
         {
-            var value = GetTimeSpan(timelapsList, T);
-            if (value.HasValue && timelapsFormat != null)
+            if (this.RangeSetting == null || this.SelectWell == null || !this.fieldIndexItemDic.ContainsKey(this.SelectWell))
             {
-                // Item1 yields the leading part (e.g. hours) and Item2 the formatted remainder;
-                // the local names are swapped relative to GetTimelapseFormat.
-                var mainFormat = (timelapsFormat.Item1 != null) ? timelapsFormat.Item1(value.Value) : "";
-                var additionalFormat = (timelapsFormat.Item2 != null) ? value.Value.ToString(timelapsFormat.Item2) : "";
-                var unit = (timelapsFormat.Item3 != null) ? timelapsFormat.Item3 : "";
+                ImageLocationControl.LocationRangeItem rangeItem = new ImageLocationControl.LocationRangeItem();
+                rangeItem.InitFullRange(1, this.SelectWell == null ? 1 : this.SelectWell.FieldCount);
+                this.AutoFieldIndexItem = rangeItem;
+                return;
+            }
 
-                TimepointInfo = mainFormat + additionalFormat + unit;
+            this.AutoFieldIndexItem = this.fieldIndexItemDic[this.SelectWell].RangeItem;
+        }
+
+        #endregion SelectWell
+
+        #region Timepoint
+
+        public static readonly DependencyProperty TimepointProperty =
+        DependencyProperty.Register("Timepoint", typeof(int),
+            typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1
+            , FrameworkPropertyMetadataOptions.BindsTwoWayByDefault
+            , OnTimepointChanged));
+
+        public int Timepoint
+        {
+            get { return (int)GetValue(TimepointProperty); }
+            set { SetValue(TimepointProperty, value); }
+        }
+
+        private static void OnTimepointChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnTimepointChanged(args);
+        }
+
+        private void OnTimepointChanged(DependencyPropertyChangedEventArgs args)
+        {
+            // ChangeLocationイベントを抑制する
+            bool suspendChangeLocationEventBack = this.suspendChangeLocationEvent;
+            this.suspendChangeLocationEvent = true;
+
+            try
+            {
+                if (!this.isChangingTimepoint)
+                {
+                    this.isChangingTimepoint = true;
+                    // Corrected before the slider is synced, so TimepointIndex maps the corrected
+                    // value, not the raw one.
+                    this.UpdateTimepoint((int)args.OldValue < (int)args.NewValue);
+
+                    try
+                    {
+                        this.TimepointIndex = this.timepointItem.GetValueToIndex(this.Timepoint);
+                    }
+                    finally
+                    {
+                        this.isChangingTimepoint = false;
+                    }
+                }
+
+                this.OnPropertyChanged("Timepoint");
+            }
+            finally
+            {
+                // ChangeLocationイベントを許可する
+                this.suspendChangeLocationEvent = suspendChangeLocationEventBack;
+                this.OnChageLocation(ImageLocationControl.OperationType.Timepoint);
+            }
+        }
+
+        private void UpdateTimepoint(bool isUpper = false)
+        {
+            int? correctTimepoint = this.timepointItem.GetCorrectValue(this.Timepoint, isUpper);
+            if (correctTimepoint != null)
+            {
+                this.Timepoint = correctTimepoint.Value;
+            }
+        }
+
+        #endregion Timepoint
+
+        #region TimepointMin
+
+        public static readonly DependencyProperty TimepointMinProperty =
+           DependencyProperty.Register("TimepointMin", typeof(int),
+             typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1, OnTimepointMinChanged));
+
+        public int TimepointMin
+        {
+            get { return (int)GetValue(TimepointMinProperty); }
+            set { SetValue(TimepointMinProperty, value); }
+        }
+
+        private static void OnTimepointMinChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnTimepointMinChanged(args);
+        }
+
+        private void OnTimepointMinChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("TimepointMin");
+
+            // Without a range setting, the bounds go straight onto timepointItem. MaxIndex is the
+            // slider position count, Max - Min + 1; for the defaults 1 and 65535 that is 65535
+            // positions.
+            if (this.RangeSetting == null)
+            {
+                this.timepointItem.MinValue = this.TimepointMin;
+                this.timepointItem.MaxIndex = this.TimepointMax - this.TimepointMin + 1;
+                return;
+            }
+
+            // With a range setting, the whole item is rebuilt so the configured range is clipped
+            // to the new bounds.
+            this.UpdateAnalysisTimePoints(this.RangeSetting.AnalysisTimePoints);
+        }
+
+        #endregion TimepointMin
+
+        #region TimepointMax
+
+        public static readonly DependencyProperty TimepointMaxProperty =
+          DependencyProperty.Register("TimepointMax", typeof(int),
+            typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(65535, OnTimepointMaxChanged));
+
+        public int TimepointMax
+        {
+            get { return (int)GetValue(TimepointMaxProperty); }
+            set { SetValue(TimepointMaxProperty, value); }
+        }
+
+        private static void OnTimepointMaxChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnTimepointMaxChanged(args);
+        }
+
+        private void OnTimepointMaxChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("TimepointMax");
+
+            if (this.RangeSetting == null)
+            {
+                this.timepointItem.MaxValue = this.TimepointMax;
+                this.timepointItem.MaxIndex = this.TimepointMax - this.TimepointMin + 1;
+                return;
+            }
+
+            this.UpdateAnalysisTimePoints(this.RangeSetting.AnalysisTimePoints);
+        }
+
+        #endregion TimepointMax
+
+        #region IsEnableTimepoint
+
+        public static readonly DependencyProperty IsEnableTimepointProperty =
+          DependencyProperty.Register("IsEnableTimepoint", typeof(bool),
+            typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(true, OnIsEnableTimepointChanged));
+
+        public bool IsEnableTimepoint
+        {
+            get { return (bool)GetValue(IsEnableTimepointProperty); }
+            set { SetValue(IsEnableTimepointProperty, value); }
+        }
+
+        private static void OnIsEnableTimepointChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnIsEnableTimepointChanged(args);
+        }
+
+        private void OnIsEnableTimepointChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("IsEnableTimepoint");
+        }
+
+        #endregion IsEnableTimepoint
+
+        #region FieldMode
+
+        public static readonly DependencyProperty FieldModeProperty =
+            DependencyProperty.Register("FieldMode", typeof(ImageLocationControl.FieldModeType),
+                typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(ImageLocationControl.FieldModeType.Auto, OnFieldModeChanged));
+
+        public ImageLocationControl.FieldModeType FieldMode
+        {
+            get { return (ImageLocationControl.FieldModeType)GetValue(FieldModeProperty); }
+            set { SetValue(FieldModeProperty, value); }
+        }
+
+        private static void OnFieldModeChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnFieldModeChanged(args);
+        }
+
+        private void OnFieldModeChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("FieldMode");
+            this.OnPropertyChanged("FieldIndexItem");
+        }
+
+        #endregion FieldMode
+
+        #region FieldIndex
+
+        public static readonly DependencyProperty FieldIndexProperty =
+            DependencyProperty.Register("FieldIndex", typeof(int),
+                typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1
+                , FrameworkPropertyMetadataOptions.BindsTwoWayByDefault
+                , OnFieldIndexChanged));
+
+        public int FieldIndex
+        {
+            get { return (int)GetValue(FieldIndexProperty); }
+            set { SetValue(FieldIndexProperty, value); }
+        }
+
+        private static void OnFieldIndexChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnFieldIndexChanged(args);
+        }
+
+        private void OnFieldIndexChanged(DependencyPropertyChangedEventArgs args)
+        {
+            // ChangeLocationイベントを抑制する
+            bool suspendChangeLocationEventBack = this.suspendChangeLocationEvent;
+            this.suspendChangeLocationEvent = true;
+
+            try
+            {
+                // The guard breaks the FieldIndex to FieldIndexSlider to FieldIndex cycle.
+                // PropertyChanged and the location event still fire below in either case.
+                if (!this.isChangingFieldIndex)
+                {
+                    this.isChangingFieldIndex = true;
+                    // The correction moves in the direction the user stepped, so stepping across a
+                    // gap lands on the next allowed value that way.
+                    this.UpdateFieldIndex((int)args.OldValue < (int)args.NewValue);
+
+                    try
+                    {
+                        this.FieldIndexSlider = this.FieldIndexItem.GetValueToIndex(this.FieldIndex);
+                    }
+                    finally
+                    {
+                        this.isChangingFieldIndex = false;
+                    }
+                }
+
+                this.OnPropertyChanged("FieldIndex");
+            }
+            finally
+            {
+                // ChangeLocationイベントを許可する
+                this.suspendChangeLocationEvent = suspendChangeLocationEventBack;
+                this.OnChageLocation(ImageLocationControl.OperationType.Field);
+            }
+        }
+
+        /// <summary>
+        /// A null result from GetCorrectValue leaves the value as is. A non-null result is written
+        /// back, which re-enters OnFieldIndexChanged; when the caller holds no flag, that also
+        /// realigns the slider.
+        /// </summary>
+        private void UpdateFieldIndex(bool isUpper = false)
+        {
+            int? correctFieldIndex = this.FieldIndexItem.GetCorrectValue(this.FieldIndex, isUpper);
+            if (correctFieldIndex != null)
+            {
+                this.FieldIndex = correctFieldIndex.Value;
+            }
+        }
+
+        #endregion FieldIndex
+
+        #region FieldIndexMin
+
+        public static readonly DependencyProperty FieldIndexMinProperty =
+            DependencyProperty.Register("FieldIndexMin", typeof(int),
+                typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1, OnFieldIndexMinChanged));
+
+        public int FieldIndexMin
+        {
+            get { return (int)GetValue(FieldIndexMinProperty); }
+            set { SetValue(FieldIndexMinProperty, value); }
+        }
+
+        private static void OnFieldIndexMinChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnFieldIndexMinChanged(args);
+        }
+
+        private void OnFieldIndexMinChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("FieldIndexMin");
+            // The maximum is raised to the minimum so the range is never inverted. Example: with
+            // Max 1 and Min set to 3, the range is 3..3 until Max is raised.
+            int max = this.FieldIndexMax > this.FieldIndexMin ? this.FieldIndexMax : this.FieldIndexMin;
+            this.ManualFieldIndexItem.InitFullRange(this.FieldIndexMin, max);
+            this.UpdateFieldIndex();
+        }
+
+        #endregion FieldIndexMin
+
+        #region FieldIndexMax
+
+        public static readonly DependencyProperty FieldIndexMaxProperty =
+            DependencyProperty.Register("FieldIndexMax", typeof(int),
+                typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1, OnFieldIndexMaxChanged));
+
+        public int FieldIndexMax
+        {
+            get { return (int)GetValue(FieldIndexMaxProperty); }
+            set { SetValue(FieldIndexMaxProperty, value); }
+        }
+
+        private static void OnFieldIndexMaxChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnFieldIndexMaxChanged(args);
+        }
+
+        private void OnFieldIndexMaxChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("FieldIndexMax");
+            // Mirror of OnFieldIndexMinChanged: the minimum is lowered to the maximum. Example:
+            // with Min 4 and Max set to 2, the range is 2..2.
+            int min = this.FieldIndexMin < this.FieldIndexMax ? this.FieldIndexMin : this.FieldIndexMax;
+            this.ManualFieldIndexItem.InitFullRange(min, this.FieldIndexMax);
+            this.UpdateFieldIndex();
+        }
+
+        #endregion FieldIndexMax
+
+        #region IsEnableField
+
+        public static readonly DependencyProperty IsEnableFieldProperty =
+          DependencyProperty.Register("IsEnableField", typeof(bool),
+            typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(true, OnIsEnableFieldChanged));
+
+        public bool IsEnableField
+        {
+            get { return (bool)GetValue(IsEnableFieldProperty); }
+            set { SetValue(IsEnableFieldProperty, value); }
+        }
+
+        private static void OnIsEnableFieldChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnIsEnableFieldChanged(args);
+        }
+
+        private void OnIsEnableFieldChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("IsEnableField");
+        }
+
+        #endregion IsEnableField
+
+        #region ZIndex
+
+        public static readonly DependencyProperty ZIndexProperty =
+           DependencyProperty.Register("ZIndex", typeof(int),
+             typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1
+             , FrameworkPropertyMetadataOptions.BindsTwoWayByDefault
+             , OnZIndexChanged));
+
+        public int ZIndex
+        {
+            get { return (int)GetValue(ZIndexProperty); }
+            set { SetValue(ZIndexProperty, value); }
+        }
+
+        private static void OnZIndexChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnZIndexChanged(args);
+        }
+
+        private void OnZIndexChanged(DependencyPropertyChangedEventArgs args)
+        {
+            if (args.OldValue == args.NewValue)
+            {
+                return;
+            }
+
+            // ChangeLocationイベントを抑制する
+            bool suspendChangeLocationEventBack = this.suspendChangeLocationEvent;
+            this.suspendChangeLocationEvent = true;
+
+            try
+            {
+                if (!this.isChangingZIndex)
+                {
+                    this.isChangingZIndex = true;
+                    // Same pattern as the field index: correct in the stepping direction, then map
+                    // the value to a slider position under the guard.
+                    this.UpdateZIndex((int)args.OldValue < (int)args.NewValue);
+
+                    try
+                    {
+                        this.ZIndexSlider = this.zIndexItem.GetValueToIndex(this.ZIndex);
+                    }
+                    finally
+                    {
+                        this.isChangingZIndex = false;
+                    }
+                }
+
+                this.OnPropertyChanged("ZIndex");
+            }
+            finally
+            {
+                // ChangeLocationイベントを許可する
+                this.suspendChangeLocationEvent = suspendChangeLocationEventBack;
+                this.OnChageLocation(ImageLocationControl.OperationType.Z);
+            }
+        }
+
+        private void UpdateZIndex(bool isUpper = false)
+        {
+            int? correctZIndexIndex = this.zIndexItem.GetCorrectValue(this.ZIndex, isUpper);
+            if (correctZIndexIndex != null)
+            {
+                this.ZIndex = correctZIndexIndex.Value;
+            }
+        }
+
+        #endregion ZIndex
+
+        #region ZIndexMin
+
+        public static readonly DependencyProperty ZIndexMinProperty =
+            DependencyProperty.Register("ZIndexMin", typeof(int),
+                typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1, OnZIndexMinChanged));
+
+        public int ZIndexMin
+        {
+            get { return (int)GetValue(ZIndexMinProperty); }
+            set { SetValue(ZIndexMinProperty, value); }
+        }
+
+        private static void OnZIndexMinChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnZIndexMinChanged(args);
+        }
+
+        private void OnZIndexMinChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("ZIndexMin");
+
+            // Same rule as the timepoint bounds: MaxIndex = ZIndexMax - ZIndexMin + 1, so the
+            // defaults 1 and 1 give one slider position.
+            if (this.RangeSetting == null)
+            {
+                this.zIndexItem.MinValue = this.ZIndexMin;
+                this.zIndexItem.MaxIndex = this.ZIndexMax - this.ZIndexMin + 1;
+                return;
+            }
+
+            this.UpdateAnalysisZStack(this.RangeSetting.AnalysisZStack);
+        }
+
+        #endregion ZIndexMin
+
+        #region ZIndexMax
+
+        public static readonly DependencyProperty ZIndexMaxProperty =
+             DependencyProperty.Register("ZIndexMax", typeof(int),
+                 typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(1, OnZIndexMaxChanged));
+
+        public int ZIndexMax
+        {
+            get { return (int)GetValue(ZIndexMaxProperty); }
+            set { SetValue(ZIndexMaxProperty, value); }
+        }
+
+        private static void OnZIndexMaxChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnZIndexMaxChanged(args);
+        }
+
+        private void OnZIndexMaxChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("ZIndexMax");
+
+            if (this.RangeSetting == null)
+            {
+                this.zIndexItem.MaxValue = this.ZIndexMax;
+                this.zIndexItem.MaxIndex = this.ZIndexMax - this.ZIndexMin + 1;
+                return;
+            }
+
+            this.UpdateAnalysisZStack(this.RangeSetting.AnalysisZStack);
+        }
+
+        #endregion ZIndexMax
+
+        #region IsEnableZ
+
+        public static readonly DependencyProperty IsEnableZProperty =
+          DependencyProperty.Register("IsEnableZ", typeof(bool),
+            typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(true, OnIsEnableZChanged));
+
+        public bool IsEnableZ
+        {
+            get { return (bool)GetValue(IsEnableZProperty); }
+            set { SetValue(IsEnableZProperty, value); }
+        }
+
+        private static void OnIsEnableZChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnIsEnableZChanged(args);
+        }
+
+        private void OnIsEnableZChanged(DependencyPropertyChangedEventArgs args)
+        {
+            this.OnPropertyChanged("IsEnableZ");
+        }
+
+        #endregion IsEnableZ
+
+        #region RangeSetting
+
+        public static readonly DependencyProperty RangeSettingProperty =
+            DependencyProperty.Register("RangeSetting", typeof(AnalysisRangeSetting),
+                typeof(ImageViewerNavigator), new FrameworkPropertyMetadata(null, OnRangeSettingChanged));
+
+        public AnalysisRangeSetting RangeSetting
+        {
+            get { return (AnalysisRangeSetting)GetValue(RangeSettingProperty); }
+            set { SetValue(RangeSettingProperty, value); }
+        }
+
+        private static void OnRangeSettingChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            ((ImageViewerNavigator)obj).OnRangeSettingChanged(args);
+        }
+
+        private void OnRangeSettingChanged(DependencyPropertyChangedEventArgs args)
+        {
+            // ChangeLocationイベントを抑制する
+            bool suspendChangeLocationEventBack = this.suspendChangeLocationEvent;
+            this.suspendChangeLocationEvent = true;
+
+            AnalysisRangeSetting rangeSetting = this.RangeSetting;
+            try
+            {
+                if (rangeSetting == null)
+                {
+                    this.UpdateAnalysisField(null);
+                    this.UpdateAnalysisWells(null);
+                    this.UpdateAnalysisTimePoints(null);
+                    this.UpdateAnalysisZStack(null);
+                }
+                else
+                {
+                    // Fields must be rebuilt before wells. UpdateAnalysisWells passes
+                    // fieldIndexItemDic to UpdateCanSelectWell, and its UpdateSelectWell can
+                    // change SelectWell, which makes UpdateFieldRangeItem look the new well up in
+                    // that same dictionary.
+                    this.UpdateAnalysisField(rangeSetting.AnalysisFields);
+                    this.UpdateAnalysisWells(rangeSetting.AnalysisWells);
+                    this.UpdateAnalysisTimePoints(rangeSetting.AnalysisTimePoints);
+                    this.UpdateAnalysisZStack(rangeSetting.AnalysisZStack);
+                }
+
+                this.OnPropertyChanged("RangeSetting");
+            }
+            finally
+            {
+                // ChangeLocationイベントを許可する
+                this.suspendChangeLocationEvent = suspendChangeLocationEventBack;
+                this.OnChageLocation(ImageLocationControl.OperationType.Init);
+                // Change_RangeSetting is raised synchronously on the UI thread. The Init location
+                // event queued just before cannot reach the dispatcher until this returns, so
+                // range subscribers always hear first.
+                this.Change_RangeSetting(rangeSetting);
+            }
+        }
+
+        #endregion RangeSetting
+
+        private MeasurementContainerViewModel containerViewModel = new MeasurementContainerViewModel();
+
+        public MeasurementContainerViewModel ContainerViewModel
+        {
+            get
+            {
+                return this.containerViewModel;
+            }
+
+            set
+            {
+                this.containerViewModel = value;
+                this.OnPropertyChanged("ContainerViewModel");
+            }
+        }
+
+        private List<MeasurementWell> canSelecteMeasurementWell = new List<MeasurementWell>();
+
+        public List<MeasurementWell> CanSelecteMeasurementWell
+        {
+            get
+            {
+                return this.canSelecteMeasurementWell;
+            }
+
+            set
+            {
+                this.canSelecteMeasurementWell = value;
+                this.OnPropertyChanged("CanSelecteMeasurementWell");
+            }
+        }
+
+        private int wellIndex = 1;
+
+        public int WellIndex
+        {
+            get
+            {
+                return this.wellIndex;
+            }
+
+            // Must stay within 1..Count when the list is not empty, because it is used as
+            // Count-based index minus one. Setting it selects that well unless the change came
+            // from OnSelectWellChanged.
+            set
+            {
+                this.wellIndex = value;
+                this.OnPropertyChanged("WellIndex");
+
+                if (!this.isChangingWell)
+                {
+                    this.isChangingWell = true;
+                    try
+                    {
+                        this.SelectWell = this.CanSelecteMeasurementWell.Count > 0 ? this.CanSelecteMeasurementWell[this.WellIndex - 1] : null;
+                    }
+                    finally
+                    {
+                        this.isChangingWell = false;
+                    }
+                }
+            }
+        }
+
+        private int wellIndexMin = 1;
+
+        public int WellIndexMin
+        {
+            get
+            {
+                return this.wellIndexMin;
+            }
+
+            set
+            {
+                this.wellIndexMin = value;
+                this.OnPropertyChanged("WellIndexMin");
+            }
+        }
+
+        private int wellIndexMax = 1;
+
+        public int WellIndexMax
+        {
+            get
+            {
+                return this.wellIndexMax;
+            }
+
+            set
+            {
+                this.wellIndexMax = value;
+                this.OnPropertyChanged("WellIndexMax");
+            }
+        }
+
+        public string SelectWellName
+        {
+            get
+            {
+                return this.selectWellName;
+            }
+
+            set
+            {
+                this.selectWellName = value;
+                this.OnPropertyChanged("SelectWellName");
+            }
+        }
+
+        private int wellViewWidth = 60;
+
+        public int WellViewWidth
+        {
+            get
+            {
+                return this.wellViewWidth;
+            }
+
+            set
+            {
+                if (this.wellViewWidth != value)
+                {
+                    this.wellViewWidth = value;
+                    this.OnPropertyChanged("WellViewWidth");
+                }
+            }
+        }
+
+        private int fieldIndexSlider = 1;
+
+        public int FieldIndexSlider
+        {
+            get
+            {
+                return this.fieldIndexSlider;
+            }
+
+            // Slider position is 1-based and converted through the current FieldIndexItem. Setting
+            // FieldIndex here is done under isChangingFieldIndex, so OnFieldIndexChanged neither
+            // re-corrects it nor writes the slider back, which would otherwise loop.
+            set
+            {
+                this.fieldIndexSlider = value;
+                if (!this.isChangingFieldIndex)
+                {
+                    this.isChangingFieldIndex = true;
+                    try
+                    {
+                        this.FieldIndex = this.FieldIndexItem.GetIndexToValue(this.fieldIndexSlider);
+                    }
+                    finally
+                    {
+                        this.isChangingFieldIndex = false;
+                    }
+                }
+                this.OnPropertyChanged("FieldIndexSlider");
+            }
+        }
+
+        /// <summary>
+        /// Auto mode uses the per-well range; any other mode uses the range built from
+        /// FieldIndexMin and FieldIndexMax. Both setters and OnFieldModeChanged raise
+        /// FieldIndexItem, so the bindings re-read whichever is active.
+        /// </summary>
+        public ImageLocationControl.LocationRangeItem FieldIndexItem
+        {
+            get
+            {
+                switch (this.FieldMode)
+                {
+                    case ImageLocationControl.FieldModeType.Auto:
+                        return this.autoFieldIndexItem;
+                    default:
+                        return this.manualFieldIndexItem;
+                }
+            }
+        }
+
+        private Dictionary<MeasurementWell, ImageLocationControl.FieldLocationRangeItem> fieldIndexItemDic
+            = new Dictionary<MeasurementWell, ImageLocationControl.FieldLocationRangeItem>();
+
+        public Dictionary<MeasurementWell, ImageLocationControl.FieldLocationRangeItem> FieldIndexItemDic
+        {
+            get
+            {
+                return this.fieldIndexItemDic;
+            }
+
+            set
+            {
+                this.fieldIndexItemDic = value;
+                this.OnPropertyChanged("FieldIndexItemDic");
+            }
+        }
+
+        private ImageLocationControl.LocationRangeItem autoFieldIndexItem = new ImageLocationControl.LocationRangeItem();
+
+        public ImageLocationControl.LocationRangeItem AutoFieldIndexItem
+        {
+            get
+            {
+                return this.autoFieldIndexItem;
+            }
+
+            set
+            {
+                this.autoFieldIndexItem = value;
+                this.OnPropertyChanged("AutoFieldIndexItem");
+                this.OnPropertyChanged("FieldIndexItem");
+            }
+        }
+
+        private ImageLocationControl.LocationRangeItem manualFieldIndexItem = new ImageLocationControl.LocationRangeItem();
+
+        public ImageLocationControl.LocationRangeItem ManualFieldIndexItem
+        {
+            get
+            {
+                return this.manualFieldIndexItem;
+            }
+
+            set
+            {
+                this.manualFieldIndexItem = value;
+                this.OnPropertyChanged("ManualFieldIndexItem");
+                this.OnPropertyChanged("FieldIndexItem");
+            }
+        }
+
+        private int timepointIndex = 1;
+
+        public int TimepointIndex
+        {
+            get
+            {
+                return this.timepointIndex;
+            }
+
+            // The slider index goes through timepointItem and is written to Timepoint under
+            // isChangingTimepoint, so OnTimepointChanged does not write the slider back.
+            set
+            {
+                this.timepointIndex = value;
+                if (!this.isChangingTimepoint)
+                {
+                    this.isChangingTimepoint = true;
+                    try
+                    {
+                        this.Timepoint = this.timepointItem.GetIndexToValue(this.timepointIndex);
+                    }
+                    finally
+                    {
+                        this.isChangingTimepoint = false;
+                    }
+                }
+                this.OnPropertyChanged("TimepointIndex");
+            }
+        }
+
+        private ImageLocationControl.LocationRangeItem timepointItem = new ImageLocationControl.LocationRangeItem();
+
+        public ImageLocationControl.LocationRangeItem TimepointItem
+        {
+            get { return this.timepointItem; }
+            set
+            {
+                this.timepointItem = value;
+                this.OnPropertyChanged("TimepointItem");
+            }
+        }
+
+        private int zIndexSlider = 1;
+
+        public int ZIndexSlider
+        {
+            get
+            {
+                return this.zIndexSlider;
+            }
+
+            // The slider writes ZIndex under isChangingZIndex to stop ZIndex and ZIndexSlider from
+            // updating each other endlessly.
+            set
+            {
+                this.zIndexSlider = value;
+                if (!this.isChangingZIndex)
+                {
+                    this.isChangingZIndex = true;
+                    try
+                    {
+                        this.ZIndex = this.zIndexItem.GetIndexToValue(this.zIndexSlider);
+                    }
+                    finally
+                    {
+                        this.isChangingZIndex = false;
+                    }
+                }
+                this.OnPropertyChanged("ZIndexSlider");
+            }
+        }
+
+        private ImageLocationControl.LocationRangeItem zIndexItem = new ImageLocationControl.LocationRangeItem();
+
+        public ImageLocationControl.LocationRangeItem ZIndexItem
+        {
+            get
+            {
+                return this.zIndexItem;
+            }
+
+            set
+            {
+                this.zIndexItem = value;
+                this.OnPropertyChanged("ZIndexItem");
+            }
+        }
+
+        private ImageLocationControl.LocationRangeItem autoZIndexItem = new ImageLocationControl.LocationRangeItem();
+
+        public ImageLocationControl.LocationRangeItem AutoZIndexItem
+        {
+            get
+            {
+                return this.autoZIndexItem;
+            }
+
+            set
+            {
+                this.autoZIndexItem = value;
+                this.OnPropertyChanged("AutoZIndexItem");
+                this.OnPropertyChanged("ZIndexItem");
+            }
+        }
+
+        private ImageLocationControl.LocationRangeItem manualZIndexItem = new ImageLocationControl.LocationRangeItem();
+
+        public ImageLocationControl.LocationRangeItem ManualZIndexItem
+        {
+            get
+            {
+                return this.manualZIndexItem;
+            }
+
+            set
+            {
+                this.manualZIndexItem = value;
+                this.OnPropertyChanged("ManualZIndexItem");
+                this.OnPropertyChanged("ZIndexItem");
+            }
+        }
+
+        [field: NonSerialized]
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged = (sender, arg) => { };
+
+        /// <summary>
+        /// DataContext is set on the inner panel, not on the UserControl, so a DataContext the host
+        /// gives the control stays in effect for bindings set on it. The plate map starts with an
+        /// empty model until ContainerInfo arrives.
+        /// </summary>
+        public ImageViewerNavigator()
+        {
+            this.InitializeComponent();
+            this.containerViewModel.Initialize(null, null);
+            this.imageViewerNaviPanel.DataContext = this;
+        }
+
+        /// <summary>
+        /// Marks only the plate-map highlight, the first container well when nothing is selected,
+        /// and does not set SelectWell. It also runs when SetMeasurementWell fails, so the name is
+        /// refreshed either way.
+        /// </summary>
+        private void InitializedWell(MeasurementContainerControl sender, MeasurementContainerControl.WellData[,] welldata)
+        {
+            if (this.ContainerInfo != null && this.ContainerViewModel != null && this.ContainerViewModel.SetMeasurementWell(welldata))
+            {
+                List<PointInt> selectdDataList = new List<PointInt>();
+                if (this.ContainerInfo.Item2 != null && this.ContainerInfo.Item2.Count > 0 && this.SelectWell == null)
+                {
+                    MeasurementWell firstWell = this.ContainerInfo.Item2.First();
+                    selectdDataList.Add(new PointInt() { X = firstWell.Well.Column, Y = firstWell.Well.Row });
+                }
+                else if (this.SelectWell != null)
+                {
+                    selectdDataList.Add(new PointInt() { X = this.SelectWell.Well.Column, Y = this.SelectWell.Well.Row });
+                }
+
+                this.ContainerViewModel.SelectedWellList = selectdDataList;
+            }
+
+            this.UpdateSelectWellName();
+        }
+
+        private void MeasurementContainerControl_SelectionChanged(MeasurementContainerControl control, MeasurementContainerControl.WellData selectWell)
+        {
+            // Deselect notifications are ignored, so clicking off a well never clears SelectWell.
+            if (selectWell != null && selectWell.Selected == true)
+            {
+                this.ContainerViewModel.SelectedWellList = new List<PointInt>()
+                {
+                    new PointInt() { X = selectWell.Column, Y = selectWell.Row }
+                };
+                // Single throws unless exactly one well in MeasurementWellList sits at that column
+                // and row.
+                this.SelectWell = this.ContainerViewModel.MeasurementWellList.Single(item => item.Well.Column == selectWell.Column
+                                  && item.Well.Row == selectWell.Row);
+            }
+        }
+
+        /// <summary>
+        /// Raises Change_Location at most once per user action. Nested handlers each set
+        /// suspendChangeLocationEvent and restore the value they saved, so only the outermost
+        /// handler's finally sees false and gets through. Nothing is raised while SelectWellName is
+        /// still null, which holds until UpdateSelectWellName first runs.
+        /// </summary>
+        private void OnChageLocation(ImageLocationControl.OperationType type)
+        {
+            if (!this.suspendChangeLocationEvent && this.SelectWellName != null)
+            {
+                // For user-driven changes, pending UI work is pumped first so the control repaints
+                // before listeners react. Init skips it.
+                if (type != ImageLocationControl.OperationType.Init)
+                {
+                    //マウスイベント発生時はChangeLocationイベントを呼び出す前に、画面情報を更新するため
+                    //イベントを空とばす
+                    Welbetor.LS.PF.Utility.UIThreadUtil.DoEvents();
+                }
+
+                // The event is queued to a pool thread and then invoked back on the dispatcher. It
+                // therefore runs only after the current UI call stack unwinds, and it reads
+                // SelectWell, Timepoint, FieldIndex and ZIndex at that later moment, not when it
+                // was queued. With no Application.Current it is dropped.
+                ThreadPool.QueueUserWorkItem(context =>
+                {
+                    Action action = () =>
+                    {
+                        // Argument order is well, timepoint, field, Z, not the F, T, Z order shown
+                        // on screen.
+                        Change_Location(this.SelectWell, this.Timepoint, this.FieldIndex, this.ZIndex, type);
+                    };
+
+                    if (Application.Current != null)
+                    {
+                        Application.Current.Dispatcher.Invoke(action);
+                    }
+                });
+            }
+        }
+
+        private void UpdateSelectedContainerWell()
+        {
+            if (this.ContainerInfo != null && this.ContainerViewModel != null && this.SelectWell != null)
+            {
+                List<PointInt> selectdDataList = new List<PointInt>()
+                {
+                    new PointInt() { X = this.SelectWell.Well.Column, Y = this.SelectWell.Well.Row }
+                };
+                this.ContainerViewModel.SelectedWellList = selectdDataList;
+            }
+        }
+
+        private void UpdateSelectWellName()
+        {
+            if (this.SelectWell != null && this.ContainerViewModel != null)
+            {
+                this.SelectWellName = WellNameConvertor.ColRowToWellName(this.SelectWell.Well.Column, this.SelectWell.Well.Row, this.ContainerViewModel.WellCaptionMode, ".");
             }
             else
             {
-                TimepointInfo = null;
+                this.SelectWellName = WellNameConvertor.ColRowToWellName(1, 1, this.ContainerViewModel.WellCaptionMode, ".");
+            }
+
+            // The WellNumber40 caption mode gets a 60-pixel name box; every other mode gets 75.
+            this.WellViewWidth = this.ContainerViewModel.WellCaptionMode == WellNameConvertor.ConvertMode.BlockNumber ?
+                60 : 75;
+        }
+
+        private void UpdateAnalysisWells(AnalysisWells setting)
+        {
+            // Cleared in place rather than through CanSelecteMeasurementWell, so no
+            // PropertyChanged is raised for the list itself.
+            this.canSelecteMeasurementWell.Clear();
+
+            // With no container, indexes are reset to 1 and the plate map is emptied. SelectWell
+            // is left untouched here.
+            if (this.ContainerInfo == null)
+            {
+                WellIndex = 1;
+                WellIndexMin = 1;
+                WellIndexMax = 1;
+                this.ContainerViewModel.Initialize(null, null);
+                return;
+            }
+
+            // Ascending WellID order is what UpdateSelectWell's walk relies on.
+            var allWells = this.ContainerInfo.Item2.OrderBy(
+                                item => item.WellID);
+            if (setting == null)
+            {
+                this.canSelecteMeasurementWell.AddRange(allWells);
+            }
+            else
+            {
+                // The list is passed by ref, so UpdateCanSelectWell may replace the instance.
+                // Anything holding the old list would no longer see changes.
+                ImageLocationControl.UpdateCanSelectWell(setting, this.ContainerInfo, this.fieldIndexItemDic, ref this.canSelecteMeasurementWell);
+            }
+
+            this.WellIndexMin = 1;
+            // Never below 1, so the NumericUpDown keeps a valid range even with no selectable
+            // wells.
+            this.WellIndexMax = this.canSelecteMeasurementWell.Count == 0 ? 1 : this.canSelecteMeasurementWell.Count;
+            if (this.ContainerInfo != null)
+            {
+                this.ContainerViewModel.Initialize(ContainerInfo.Item1, this.canSelecteMeasurementWell);
+            }
+            else
+            {
+                this.ContainerViewModel.Initialize(null, null);
+            }
+            // Runs without isChangingWell, so a snapped well goes through the full
+            // OnSelectWellChanged path, including the WellIndex sync.
+            this.UpdateSelectWell();
+        }
+
+        private void UpdateAnalysisField(AnalysisFields setting)
+        {
+            this.fieldIndexItemDic.Clear();
+
+            // No container means no per-well field ranges. The auto range keeps its previous
+            // value.
+            if (this.ContainerInfo == null)
+            {
+                return;
+            }
+
+            // With no setting or FieldTarget All, the auto range is 1..FieldCount of the well
+            // selected now. This runs before UpdateAnalysisWells, so that can still be the
+            // previous well; UpdateFieldRangeItem recomputes the range once SelectWell changes.
+            if (setting == null || setting.FieldTarget == FieldTargetType.All)
+            {
+                ImageLocationControl.LocationRangeItem rangeItem = new ImageLocationControl.LocationRangeItem();
+                rangeItem.InitFullRange(1, this.SelectWell == null ? 1 : this.SelectWell.FieldCount);
+                this.AutoFieldIndexItem = rangeItem;
+                return;
+            }
+
+            ImageLocationControl.UpdateCanSelectFieldEachWell_SelectMode(setting, this.ContainerInfo, ref this.fieldIndexItemDic);
+
+            if( this.SelectWell == null)
+            {
+                ImageLocationControl.LocationRangeItem rangeItem = new ImageLocationControl.LocationRangeItem();
+                rangeItem.InitFullRange(1, 1);
+                this.AutoFieldIndexItem = rangeItem;
+            }
+            else
+            {
+                // Falls back to the full range if SelectWell has no entry in the dictionary just built.
+                this.UpdateFieldRangeItem();
+            }
+
+            this.UpdateFieldIndex();
+        }
+
+        /// <summary>
+        /// All means every timepoint from TimepointMin to TimepointMax. Specified means a Min..Max
+        /// range with a step. Any other target uses an explicit selection list. The last two
+        /// re-correct Timepoint afterwards.
+        /// </summary>
+        private void UpdateAnalysisTimePoints(AnalysisTimePoints setting)
+        {
+            if (setting == null || setting.TimePointTarget == TimePointTargetType.All)
+            {
+                this.timepointItem.InitFullRange(this.TimepointMin, this.TimepointMax);
+            }
+            else if (setting.TimePointTarget == TimePointTargetType.Selection)
+            {
+                this.timepointItem.InitRange(this.TimepointMin, this.TimepointMax,
+                                          setting.TimePointRange.Min, setting.TimePointRange.Max, setting.Step);
+                this.UpdateTimepoint();
+            }
+            else
+            {
+                this.timepointItem.InitSelection(this.TimepointMin, this.TimepointMax,
+                                    setting.SelectionTimePoint);
+                this.UpdateTimepoint();
             }
         }
 
         /// <summary>
-        /// 指定したタイムポイントの時刻を取得する
+        /// Z has only two cases: All, or a Min..Max range with a step.
         /// </summary>
-        /// <param name="timelapsList">Timelapsのリスト</param>
-        /// <param name="timepoint">タイムポイント</param>
-        /// <returns>タイムガバ</returns>
-        private static TimeSpan? GetTimeSpan(List<Timelaps> timelapsList, int timepoint)
+        private void UpdateAnalysisZStack(AnalysisZStack setting)
         {
-            TimeSpan? value = null;
-
-            // One entry means a constant interval: time = interval × (timepoint - 1), e.g. 30 s at
-            // T = 5 gives 2 min.
-            if (timelapsList == null || timelapsList.Count == 0) { return value; }
-            else if (timelapsList.Count == 1) { value = new TimeSpan(timelapsList[0].Interval.Ticks * (timepoint - 1)); }
-            else if (timelapsList.Count > 1)
+            if (setting == null || setting.ZStackTarget == ZStackTargetType.All)
             {
-                // Several entries define interval changes starting at their Timepoint; intervals
-                // are summed step by step, each step using the entry in effect for that index.
-                value = new TimeSpan(0);
-                int startIndex = 0;
-                // Time point 1 is always zero elapsed time.
-                for (int index = 1; index < timepoint; index++)
-                {
-                    // startIndex only moves forward, so the entries must be sorted by Timepoint.
-                    for (int i = startIndex; i < timelapsList.Count - 1; i++)
-                    {
-                        if (timelapsList[i + 1].Timepoint > index) { break; }
-                        else { startIndex++; }
-                    }
-                    value = value.Value.Add(timelapsList[startIndex].Interval);
-                }
+                this.zIndexItem.InitFullRange(this.ZIndexMin, this.ZIndexMax);
             }
-            return value;
+            else
+            {
+                this.zIndexItem.InitRange(this.ZIndexMin, this.ZIndexMax,
+                                      setting.ZStackRange.Min, setting.ZStackRange.Max, setting.Step);
+                this.UpdateZIndex();
+            }
         }
-        
-        public void Dispose()
+
+        /// <summary>
+        /// ウィンドウからViewModelを更新
+        /// </summary>
+        /// <param name="name">プロパティ名</param>
+        public void OnPropertyChanged(string name)
         {
-            this.ImageLocationParameterViewModel.Dispose();
+            // Calls from background threads are posted asynchronously to the dispatcher; the check
+            // is IsBackground, not dispatcher access. Otherwise the event is raised inline.
+            if (Application.Current != null && Thread.CurrentThread.IsBackground)
+            {
+                Action action = () => this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+                Application.Current.Dispatcher.BeginInvoke(action);
+            }
+            else
+            {
+                this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+            }
         }
     }
 }
