@@ -319,13 +319,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 		public string ConvertMeasurement(string path, IMetaDataConvertor convertor)
 		{
-			string text = ConvertMeasurement_Main(path, convertor, null);
-			if (text != null)
+			string metaDataName = ConvertMeasurement_Main(path, convertor, null);
+			if (metaDataName != null)
 			{
 				// The folder list is refreshed only after a successful conversion.
-				FolderModeViewModel.CheckAndUpdateViewModel(path, text);
+				FolderModeViewModel.CheckAndUpdateViewModel(path, metaDataName);
 			}
-			return text;
+			return metaDataName;
 		}
 
 		private string ConvertMeasurement_Main(string path, IMetaDataConvertor convertor, object[] convParam)
@@ -379,10 +379,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				convertor.ProgressChanged -= onPorgressChanged;
 			}
 			waitProgressWindow.CanceldClick -= canceldClick;
-			string text = null;
+			string metaDataName = null;
 			if (resultObj.Result)
 			{
-				text = MeasurementDataProvider.GetMetaDataName(path);
+				metaDataName = MeasurementDataProvider.GetMetaDataName(path);
 			}
 			else
 			{
@@ -400,7 +400,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				}
 				MessageBox.Show(GetTargetWindow(this), stringBuilder.ToString(), AppProvider.Current.SoftwareName, MessageBoxButton.OK, icon);
 			}
-			return text;
+			return metaDataName;
 		}
 
 		public void OpenMeasurement(string measurementPath, string protocolPath, bool initRangeSettting)
@@ -434,23 +434,23 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 		private bool OpenMeasurement_Main(string measurementPath, int? defaultBlockIndex, string subDataPath, OpenMode mode)
 		{
 			bool result = false;
-			string text = null;
+			string metaDataName = null;
 			if (measurementPath != null)
 			{
-				text = MeasurementDataProvider.GetMetaDataName(measurementPath);
-				if (text == null)
+				metaDataName = MeasurementDataProvider.GetMetaDataName(measurementPath);
+				if (metaDataName == null)
 				{
 					// The status reads ConvertMetaData only while converting. It is put back
 					// before the nested open, which returns early unless the status is idle.
 					SoftwareStatus status = StatusProvider.Status;
 					StatusProvider.Status = SoftwareStatus.Convert;
-					text = ConvertMeasurement(measurementPath);
+					metaDataName = ConvertMeasurement(measurementPath);
 					StatusProvider.Status = status;
 				}
 			}
-			if (text != null)
+			if (metaDataName != null)
 			{
-				result = OpenMeasurement_Main(measurementPath, text, defaultBlockIndex, subDataPath, mode);
+				result = OpenMeasurement_Main(measurementPath, metaDataName, defaultBlockIndex, subDataPath, mode);
 			}
 			return result;
 		}
@@ -473,9 +473,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			WindowItemProvider.EditProtocol.SetProtocol(null);
 			// Only an analysis result goes to the viewer's open call. A protocol path is loaded
 			// afterwards by Opened_MeasurementData_Protocol.
-			string text = ((mode == OpenMode.AnalysisData) ? subDataPath : null);
-			Tuple<bool, bool?> tuple = WindowItemProvider.ViewMeasurement.OpenMeasurement(measurementPath, metaDataName, text);
-			bool item = tuple.Item1;
+			string analysisPath = ((mode == OpenMode.AnalysisData) ? subDataPath : null);
+			Tuple<bool, bool?> tuple = WindowItemProvider.ViewMeasurement.OpenMeasurement(measurementPath, metaDataName, analysisPath);
+			bool opened = tuple.Item1;
 			if (tuple.Item1)
 			{
 				try
@@ -496,17 +496,17 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				}
 				catch (Exception ex)
 				{
-					item = false;
+					opened = false;
 					Logger.Write(this, new TraceLog("Open measurement error:" + ex.ToString()));
 				}
 			}
-			if (!item)
+			if (!opened)
 			{
 				WindowItemProvider.ViewMeasurement.CloseMeasurement();
 				MessageBox.Show(GetTargetWindow(this), "Open measurement error", AppProvider.Current.SoftwareName, MessageBoxButton.OK, MessageBoxImage.Hand);
 				StatusProvider.Status = SoftwareStatus.Idle;
 			}
-			return item;
+			return opened;
 		}
 
 		private void Opened_MeasurementData_AnalysisData(Tuple<bool, bool?> result, string analysisDataPath, int? defaultBlockIndex)
@@ -516,23 +516,23 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			bool showError = result.Item2.HasValue && !result.Item2.Value;
 			// With no analysis result, or one that failed, the user picks the block; otherwise the
 			// viewer keeps its block.
-			bool flag = showError || analysisDataPath == null;
-			Opened_MeasurementData(flag, defaultBlockIndex, showError, "Analysis Error" + Environment.NewLine + "It has opened the measurement only.");
+			bool doSelectMeasurementBlock = showError || analysisDataPath == null;
+			Opened_MeasurementData(doSelectMeasurementBlock, defaultBlockIndex, showError, "Analysis Error" + Environment.NewLine + "It has opened the measurement only.");
 		}
 
 		private void Opened_MeasurementData_Protocol(string protocolPath, bool initRangeSettting, int? defaultBlockIndex)
 		{
 			Tuple<AnalysisProtocol, Exception, string> tuple = ProtocolProvider.Load(protocolPath, WindowItemProvider.ViewMeasurement.Source, WindowItemProvider.ViewMeasurement.ExSource, AccountProvider.Account.UserName, initRangeSettting);
-			bool flag = tuple.Item1 == null;
-			if (!flag)
+			bool loadFailed = tuple.Item1 == null;
+			if (!loadFailed)
 			{
 				WindowItemProvider.ViewMeasurement.SetMeasurementBlock(tuple.Item1.AnalysisRangeSetting.MeasurementBlockIndex, false);
 				WindowItemProvider.ViewMeasurement.Protocol.SetProtocol(tuple.Item1, false);
 			}
 			// A loaded protocol has already set its own block above, so block selection runs only
 			// when there is no protocol or it failed to load.
-			bool doSelectMeasurementBlock = flag || protocolPath == null;
-			Opened_MeasurementData(doSelectMeasurementBlock, defaultBlockIndex, flag, "Protocol Load Error" + Environment.NewLine + "It has opened the measurement only.");
+			bool doSelectMeasurementBlock = loadFailed || protocolPath == null;
+			Opened_MeasurementData(doSelectMeasurementBlock, defaultBlockIndex, loadFailed, "Protocol Load Error" + Environment.NewLine + "It has opened the measurement only.");
 		}
 
 		private void Opened_MeasurementData(bool doSelectMeasurementBlock, int? defaultBlockIndex, bool showError, string errorMessage)
@@ -617,12 +617,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 		public void ShowBatchConvertWindow()
 		{
-			bool? flag = true;
-			if (!flag.HasValue || !flag.Value)
+			bool? dialogResult = true;
+			if (!dialogResult.HasValue || !dialogResult.Value)
 			{
 				return;
 			}
-			bool flag2 = false;
+			bool doCloseMeasurement = false;
 			List<ConvertDataParameter> list = new List<ConvertDataParameter>();
 			foreach (MeasurementDataListItemViewModel datum in FolderModeViewModel.FolderModeDataList.DataList)
 			{
@@ -635,10 +635,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 					});
 					// If any selected item is the open measurement, it is closed before the job
 					// starts.
-					flag2 = flag2 || datum.IsOpend;
+					doCloseMeasurement = doCloseMeasurement || datum.IsOpend;
 				}
 			}
-			BatchConvert_Main(list, flag2);
+			BatchConvert_Main(list, doCloseMeasurement);
 		}
 
 		private void BatchConvert_Main(List<ConvertDataParameter> paramList, bool doCloseMeasurement)
@@ -706,12 +706,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 		public void ShowCalculateTileWindow()
 		{
-			bool? flag = true;
-			if (!flag.HasValue || !flag.Value)
+			bool? dialogResult = true;
+			if (!dialogResult.HasValue || !dialogResult.Value)
 			{
 				return;
 			}
-			bool flag2 = false;
+			bool doCloseMeasurement = false;
 			List<CalculateTileParameter> list = new List<CalculateTileParameter>();
 			foreach (MeasurementDataListItemViewModel datum in FolderModeViewModel.FolderModeDataList.DataList)
 			{
@@ -726,10 +726,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 						},
 						Convertor = datum.Convertor
 					});
-					flag2 = flag2 || datum.IsOpend;
+					doCloseMeasurement = doCloseMeasurement || datum.IsOpend;
 				}
 			}
-			CalculateTile_Main(list, flag2);
+			CalculateTile_Main(list, doCloseMeasurement);
 		}
 
 		private void CalculateTile_Main(List<CalculateTileParameter> paramList, bool doCloseMeasurement)
@@ -799,7 +799,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 		/// </summary>
 		private StringBuilder CreateErrorMessage(Dictionary<string, List<Exception>> errorList, int maxCount = 10)
 		{
-			int num = 0;
+			int listedCount = 0;
 			StringBuilder stringBuilder = new StringBuilder();
 			foreach (KeyValuePair<string, List<Exception>> errorJob in errorList)
 			{
@@ -807,13 +807,13 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				{
 					continue;
 				}
-				if (num < maxCount)
+				if (listedCount < maxCount)
 				{
 					MeasurementDataListItemViewModel measurementDataListItemViewModel = FolderModeViewModel.FolderModeDataList.DataList.SingleOrDefault((MeasurementDataListItemViewModel item) => item.Path == errorJob.Key);
 					// Uses the list's display name when the path is in the list, otherwise the raw
 					// path.
-					string text = ((measurementDataListItemViewModel != null) ? measurementDataListItemViewModel.ViewDirectoryName : errorJob.Key);
-					stringBuilder.AppendLine(" - " + text);
+					string displayName = ((measurementDataListItemViewModel != null) ? measurementDataListItemViewModel.ViewDirectoryName : errorJob.Key);
+					stringBuilder.AppendLine(" - " + displayName);
 					foreach (Exception item in errorJob.Value)
 					{
 						stringBuilder.AppendLine("   " + item.Message);
@@ -824,7 +824,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 					stringBuilder.AppendLine("   ...");
 					break;
 				}
-				num++;
+				listedCount++;
 			}
 			return stringBuilder;
 		}
@@ -835,7 +835,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// idle status stay disabled. It is restored before the rescan.
 			SoftwareStatus status = StatusProvider.Status;
 			StatusProvider.Status = SoftwareStatus.Batch;
-			bool? flag = new ManualConvertWindow
+			bool? dialogResult = new ManualConvertWindow
 			{
 				Owner = Application.Current.MainWindow,
 				ViewModel = 
@@ -845,7 +845,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			}.ShowDialog();
 			StatusProvider.Status = status;
 			// The folder is rescanned only when the window reports success.
-			if (flag.HasValue && flag.Value)
+			if (dialogResult.HasValue && dialogResult.Value)
 			{
 				FolderModeViewModel.SearchData(delegate
 				{
