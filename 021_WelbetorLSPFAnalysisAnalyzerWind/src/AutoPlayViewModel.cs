@@ -707,15 +707,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       int min;
       int max;
       this.GetMinMaxFieldIndex(out min, out max);
-      int num;
+      int nextField;
       if (this.ImageLocationParameterViewModel.UsingRangeSetting)
       {
         List<int> indexListOfAnalysisRange = this.ImageLocationParameterViewModel.AutoPlayFieldIndexListOFAnalysisRange;
         int index = indexListOfAnalysisRange.IndexOf(this.F);
-        num = indexListOfAnalysisRange.Count - 1 > index ? indexListOfAnalysisRange[index + 1] : indexListOfAnalysisRange[0];
+        nextField = indexListOfAnalysisRange.Count - 1 > index ? indexListOfAnalysisRange[index + 1] : indexListOfAnalysisRange[0];
       }
       else
-        num = this.F + 1;
+        nextField = this.F + 1;
       // Uses >= so a value already past the maximum also wraps or stops instead of climbing
       // further.
       if (this.F >= max)
@@ -726,7 +726,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
           this.StopAutoPlay();
       }
       else
-        this.F = num;
+        this.F = nextField;
     }
 
     private void NextTimepointIndex()
@@ -734,15 +734,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       int min;
       int max;
       this.GetMinMaxTimepoint(out min, out max);
-      int num;
+      int nextTimepoint;
       if (this.ImageLocationParameterViewModel.UsingRangeSetting)
       {
         List<int> intList = this.ImageLocationParameterViewModel.TimepointListOFAnalysisRange;
         int index = intList.IndexOf(this.T);
-        num = intList.Count - 1 > index ? intList[index + 1] : intList[0];
+        nextTimepoint = intList.Count - 1 > index ? intList[index + 1] : intList[0];
       }
       else
-        num = this.T + 1;
+        nextTimepoint = this.T + 1;
       if (this.T >= max)
       {
         if (this.IsAutoPlayRepeate)
@@ -751,7 +751,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
           this.StopAutoPlay();
       }
       else
-        this.T = num;
+        this.T = nextTimepoint;
     }
 
     private void NextZIndex()
@@ -759,15 +759,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       int min;
       int max;
       this.GetMinMaxZIndex(out min, out max);
-      int num;
+      int nextZ;
       if (this.ImageLocationParameterViewModel.UsingRangeSetting)
       {
         List<int> indexListOfAnalysisRange = this.ImageLocationParameterViewModel.ZIndexListOFAnalysisRange;
         int index = indexListOfAnalysisRange.IndexOf(this.Z);
-        num = indexListOfAnalysisRange.Count - 1 > index ? indexListOfAnalysisRange[index + 1] : indexListOfAnalysisRange[0];
+        nextZ = indexListOfAnalysisRange.Count - 1 > index ? indexListOfAnalysisRange[index + 1] : indexListOfAnalysisRange[0];
       }
       else
-        num = this.Z + 1;
+        nextZ = this.Z + 1;
       if (this.Z >= max)
       {
         if (this.IsAutoPlayRepeate)
@@ -776,7 +776,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
           this.StopAutoPlay();
       }
       else
-        this.Z = num;
+        this.Z = nextZ;
     }
 
     public void Change_Location(MeasurementWell well, int timepoint, int field, int z, ImageLocationControl.OperationType type)
