@@ -439,8 +439,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     {
       if (this.StatusProvider.Status != SoftwareStatus.AutoPlaying)
         this.StopAutoPlay();
-      bool flag = this.AccountProvider.IsLogin && (this.StatusProvider.IsIdle || this.StatusProvider.Status == SoftwareStatus.AutoPlaying) && this.WindowItemProvider.ViewMeasurement.Source != null;
-      this.IsControlEnable = flag;
+      this.IsControlEnable = this.AccountProvider.IsLogin && (this.StatusProvider.IsIdle || this.StatusProvider.Status == SoftwareStatus.AutoPlaying) && this.WindowItemProvider.ViewMeasurement.Source != null;
     }
 
     public void Initialize()

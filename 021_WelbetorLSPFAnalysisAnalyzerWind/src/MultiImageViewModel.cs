@@ -197,8 +197,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         public void CheckControlEnable()
         {
-            bool flag = AccountProvider.IsLogin && StatusProvider.IsIdle && WindowItemProvider.ViewMeasurement.Source != null;
-            IsControlEnable = flag;
+            IsControlEnable = AccountProvider.IsLogin && StatusProvider.IsIdle && WindowItemProvider.ViewMeasurement.Source != null;
         }
 
         /// <summary>
