@@ -84,8 +84,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             gaussian.SetRadiusFactors(0.5, 0.5, 0.5);
             gaussian.SetInputData(imData);
             gaussian.Update();
-            var outData = gaussian.GetOutput();
-            return outData;
+            return gaussian.GetOutput();
         }
     }
 }

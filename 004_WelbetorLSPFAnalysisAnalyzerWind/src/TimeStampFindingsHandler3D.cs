@@ -502,8 +502,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         //FontFileName that contains both Bold and Italic style
         private static string GetKeyForBoldAndItalicFont(List<string> logicalFontFileNames)
         {
-            var key = logicalFontFileNames.FirstOrDefault(f => f.Contains(FontStyleStrings.Bold) && f.Contains(FontStyleStrings.Italic));
-            return key;
+            return logicalFontFileNames.FirstOrDefault(f => f.Contains(FontStyleStrings.Bold) && f.Contains(FontStyleStrings.Italic));
         }
 
         private static string GetKeyForEitherBoldOrItalicStyle(List<string> logicalFontFileNames, System.Drawing.Font selectedFont, string key)

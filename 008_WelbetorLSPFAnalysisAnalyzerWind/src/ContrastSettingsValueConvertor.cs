@@ -18,8 +18,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             percentage = 1 - percentage;
             percentage *= 100;
             double truncatedPercentage = Math.Truncate(percentage * 100) / 100;
-            string perString = string.Format(culture, "{0:0.00}%", truncatedPercentage);
-            return perString;
+            return string.Format(culture, "{0:0.00}%", truncatedPercentage);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -47,8 +46,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             double truncatedPercentage = Math.Truncate((double)value * 100 * 100) / 100;
-            string perString = string.Format(culture, "{0:0.00}%", truncatedPercentage);
-            return perString;
+            return string.Format(culture, "{0:0.00}%", truncatedPercentage);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

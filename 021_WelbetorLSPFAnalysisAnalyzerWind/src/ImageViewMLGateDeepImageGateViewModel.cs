@@ -89,11 +89,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 ParentIDs = idLong
             };
 
-            var gatePreviewSetting = new GatePreviewSetting()
+            return new GatePreviewSetting()
             {
                 DeepImageGatePreviewSetting = deepImageGatePreviewSetting,
             };
-            return gatePreviewSetting;
         }
 
 

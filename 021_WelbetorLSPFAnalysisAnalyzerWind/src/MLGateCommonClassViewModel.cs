@@ -31,8 +31,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 var binary = ms.ToArray();
                 ms.Dispose();
 
-                var base64string = Convert.ToBase64String(binary);
-                return base64string;
+                return Convert.ToBase64String(binary);
             }
             public static BitmapSource FromBinaryString(string s)
             {

@@ -164,9 +164,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             // This returns null when the channel has no source image, and it throws if two source
             // images share the channel number.
-            var result = GetGlovalWorkingImages.Invoke()
+            return GetGlovalWorkingImages.Invoke()
                 .SingleOrDefault(w => w.WorkType == EWorkType.ChannelSource && w.SourceChannelNo == ch);
-            return result;
         }
 
 

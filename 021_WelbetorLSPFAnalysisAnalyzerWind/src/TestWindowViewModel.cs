@@ -539,8 +539,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // position with paramList.
                 return ScreenImageManager.MergeImage(ViewImageSourceDic.Where(image => image.Value != null).OrderBy(image => image.Key).Select(image => (IImage)image.Value.Data).ToList(), paramList);
             };
-            var image = Application.Current.Dispatcher.Invoke(func);
-            return image;
+            return Application.Current.Dispatcher.Invoke(func);
         }
         private void UpdateProjectionAllChannel(string projectionStr)
         {

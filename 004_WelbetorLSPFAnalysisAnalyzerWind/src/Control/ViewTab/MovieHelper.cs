@@ -29,8 +29,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
             // overwrite each other's snapshot.
             string _movieFrameName = GetMovieFrameName(moviePath);
             CreateAndSaveSnapshot(renderWindow, _movieFrameName);
-            BitmapFrame frame = CreateBitmapFrame(_movieFrameName, moviePath);
-            return frame;
+            return CreateBitmapFrame(_movieFrameName, moviePath);
         }
 
         /// <summary>
