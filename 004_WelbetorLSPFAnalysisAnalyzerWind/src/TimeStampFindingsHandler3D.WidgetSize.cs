@@ -3,7 +3,7 @@ using Kitware.VTK;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Written for the build (no part holds this piece of the partial class): AdjustWidgetSize, which
+    /// AdjustWidgetSize, which
     /// OnFontMenuItemClicked calls after a font change.
     /// </summary>
     public partial class TimeStampFindingsHandler3D

@@ -3,7 +3,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// <summary>
     /// The one on/off state of the volume view modes and tools, shared by the 3D toolbar (which
     /// sets it) and the volume views (which pick their volume creator by it).
-    /// Written for the build (no part holds it): Instance and IVolumeViewConfig's members.
+    /// Instance and IVolumeViewConfig's members.
     /// </summary>
     public class VolumeViewConfig : IVolumeViewConfig
     {

@@ -5,7 +5,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// <summary>
     /// The volumes one 3D view renders: the channel volume first, then the labelled (region)
     /// volume; either may be null.
-    /// Written for the build (no part holds it): what the volume creators read.
+    /// What the volume creators read.
     /// </summary>
     public class VolumesData : List<VTKVolumeData>
     {

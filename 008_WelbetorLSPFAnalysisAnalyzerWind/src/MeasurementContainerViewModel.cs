@@ -22,7 +22,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         /// <summary>
         /// The minimum contrast range of the wells' auto contrast (minRange of AdjustmentOfContrast.GetContrastValueU16;
-        /// 1, as the image views pass). Written for the build: RangeFieldsEachWellViewModel reads it.
+        /// 1, as the image views pass). RangeFieldsEachWellViewModel reads it.
         /// </summary>
         public const int AutoContrastAdjustParameter = 1;
 

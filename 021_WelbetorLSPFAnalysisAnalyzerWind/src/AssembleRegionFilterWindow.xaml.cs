@@ -3,7 +3,7 @@ using System.Windows;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Written for the build (no part holds it): the window ImageViewRegionFilter looks up as its parent
+    /// The window ImageViewRegionFilter looks up as its parent
     /// (ViewModelBase.SearchParentItem) to reach the AssembleRegionFilterViewModel in its DataContext.
     /// </summary>
     public partial class AssembleRegionFilterWindow : Window

@@ -3,7 +3,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     public partial class ChannelImagePresentationParamViewModel
     {
         /// <summary>
-        /// Written for the build (the piece holding MakeUIHistogram is in no part): a single image is
+        /// A single image is
         /// histogrammed as a stack of one, through the ImageStack builder this class holds.
         /// </summary>
         private partial class IImageMakeUIHistogram

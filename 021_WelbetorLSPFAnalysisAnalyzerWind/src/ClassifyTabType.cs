@@ -3,7 +3,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// <summary>
     /// The layout tabs of the machine-learning region windows: one, two or four image views
     /// (AssembleMLCommonRegionWindow maps SelectedIndex 0, 1, 2 to them).
-    /// Written for the build (no part holds it): what AssembleMLCommonRegionViewModel compares SelectedIndex with.
+    /// What AssembleMLCommonRegionViewModel compares SelectedIndex with.
     /// </summary>
     public enum ClassifyTabType
     {

@@ -4,7 +4,7 @@ using System.Windows;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Written for the build (no part holds it): the dialog TrainSettingObjectSizeViewModel opens to edit the
+    /// The dialog TrainSettingObjectSizeViewModel opens to edit the
     /// object size between its minimum and maximum; on OK the size is kept with the given decimal places and
     /// read back from numericUpDown.Value.
     /// </summary>

@@ -57,7 +57,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
-        /// Written for the build (the base made it abstract): this gate shows its preview in PreviewGate, which
+        /// Abstract in the base: this gate shows its preview in PreviewGate, which
         /// computes the labels itself; no single-preview analysis reports to it, so there is nothing to show here.
         /// </summary>
         public override void ShowSinglePreviewResult(object sender, EventArgs e)

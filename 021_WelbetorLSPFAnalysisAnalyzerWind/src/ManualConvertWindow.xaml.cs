@@ -4,7 +4,7 @@ using GalaSoft.MvvmLight;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Written for the build (no part holds it): the window DataTabViewModel.ShowManualConvertWindow opens with
+    /// The window DataTabViewModel.ShowManualConvertWindow opens with
     /// the data tab's folder as its start folder; OK closes it with true, which makes the caller rescan the folder.
     /// </summary>
     public partial class ManualConvertWindow : Window

@@ -1,7 +1,7 @@
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Written for the build (no part holds it): the tab indexes MultiImage3DViewControl compares its
+    /// The tab indexes MultiImage3DViewControl compares its
     /// tab control's selection with; the intensity image view is the first tab (Grid11).
     /// </summary>
     public static class MultiImageViewerModel

@@ -4,7 +4,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
     /// 文字列のユーティリティ
-    /// Written for the build (no part holds it): what the analyzer's analysis/batch windows call to fit a
+    /// What the analyzer's analysis/batch windows call to fit a
     /// folder-name suffix into its limit (MaxSuffixByteCount, counted in UTF-8 bytes). In this namespace,
     /// beside its callers: in PFUtility's it would clash with Welbetor.LS.ICM.Util.StringUtil where both are imported.
     /// </summary>

@@ -3,7 +3,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
     /// <summary>
     /// Indexes of the main window's ribbon tabs (RibbonControl.xaml: File, Data, Analysis, View, Batch, Server);
     /// Protocol is the Analysis tab, where the protocol is edited.
-    /// Written for the build (no part holds it): what MainWindowViewModel compares SelectedRibbonIndex with.
+    /// What MainWindowViewModel compares SelectedRibbonIndex with.
     /// </summary>
     public enum TabHomeViewEnum
     {

@@ -4,7 +4,7 @@ using Welbetor.LS.PFAnalysis.Provider;
 namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 {
     /// <summary>
-    /// Written for the build (no part holds it): the palette of the indexed label images the report snapshots and
+    /// The palette of the indexed label images the report snapshots and
     /// movies write, i.e. the 256 VOC label colours (label n in colour n) that TrainImageProvider gives.
     /// </summary>
     public static class VOCColorUtil

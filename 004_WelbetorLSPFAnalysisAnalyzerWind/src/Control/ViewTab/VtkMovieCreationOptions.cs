@@ -4,7 +4,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
 {
     /// <summary>
     /// What a 3D movie is recorded with: name, folder, file format, frame rate and frame size.
-    /// Written for the build (no part holds it): the members the movie makers and MovieHelper read.
+    /// The members the movie makers and MovieHelper read.
     /// </summary>
     public class VtkMovieCreationOptions
     {
@@ -24,7 +24,6 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows.Control.ViewTab
     /// <summary>
     /// Options of a movie that rotates the camera by itself; Speed is a key of the rotation's
     /// speed-to-interval table (VtkMovieWithAutoRotation).
-    /// Written for the build (no part holds it).
     /// </summary>
     public class AutoRotationMovieOption : VtkMovieCreationOptions
     {
