@@ -173,9 +173,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         // playback whenever the status is not AutoPlaying.
         this.StatusProvider.Status = value ? SoftwareStatus.AutoPlaying : SoftwareStatus.Idle;
         this.RaisePropertyChanged("IsAutoPlaying");
-        this.AutoPlayCommand.CanExecute((object) "Begin");
-        this.AutoPlayCommand.CanExecute((object) "End");
-        this.AutoPlayCommand.CanExecute((object) "Start");
+        this.AutoPlayCommand.CanExecute("Begin");
+        this.AutoPlayCommand.CanExecute("End");
+        this.AutoPlayCommand.CanExecute("Start");
       }
     }
 
@@ -403,7 +403,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
               return this.AutoPlayCommandCanExecute(para.ToString());
             return false;
           }));
-        return (ICommand) this.autoPlayCommand;
+        return this.autoPlayCommand;
       }
     }
 
@@ -416,14 +416,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       this.autoPlayCommandExecuteDic.Add("Begin", new Action(this.AutoPlayCommandExecute_Begin));
       this.autoPlayCommandExecuteDic.Add("End", new Action(this.AutoPlayCommandExecute_End));
       this.autoPlayCommandExecuteDic.Add("Speed", new Action(this.AutoPlayCommandExecute_Speed));
-      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.W, (Action) (() => this.SelectWell = this.GetMinWell()));
-      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.T, (Action) (() => this.T = this.GetMinValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxTimepoint))));
-      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.F, (Action) (() => this.F = this.GetMinValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxFieldIndex))));
-      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.Z, (Action) (() => this.Z = this.GetMinValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxZIndex))));
-      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.W, (Action) (() => this.SelectWell = this.GetMaxWell()));
-      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.T, (Action) (() => this.T = this.GetMaxValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxTimepoint))));
-      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.F, (Action) (() => this.F = this.GetMaxValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxFieldIndex))));
-      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.Z, (Action) (() => this.Z = this.GetMaxValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxZIndex))));
+      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.W, () => this.SelectWell = this.GetMinWell());
+      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.T, () => this.T = this.GetMinValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxTimepoint)));
+      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.F, () => this.F = this.GetMinValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxFieldIndex)));
+      this.begineActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.Z, () => this.Z = this.GetMinValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxZIndex)));
+      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.W, () => this.SelectWell = this.GetMaxWell());
+      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.T, () => this.T = this.GetMaxValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxTimepoint)));
+      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.F, () => this.F = this.GetMaxValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxFieldIndex)));
+      this.endActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.Z, () => this.Z = this.GetMaxValue(new AutoPlayViewModel.GetMinMaxDelegate(this.GetMinMaxZIndex)));
       this.autoPlaySetNextActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.W, new Action(this.NextWell));
       this.autoPlaySetNextActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.T, new Action(this.NextTimepointIndex));
       this.autoPlaySetNextActionDic.Add(AutoPlayViewModel.EAutoPlayIndex.F, new Action(this.NextFieldIndex));
@@ -447,7 +447,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       this.CheckControlEnable();
       this.RaisePropertyChanged("Block");
       this.RaisePropertyChanged("ContainerInfo");
-      this.SelectWell = this.Block != null && this.Block.WellList.Count > 0 ? this.Block.WellList.First<MeasurementWell>() : (MeasurementWell) null;
+      this.SelectWell = this.Block != null && this.Block.WellList.Count > 0 ? this.Block.WellList.First<MeasurementWell>() : null;
       // Events stay suppressed while all four positions are pushed to the cursor, and are restored
       // before the range properties are raised.
       this.canEvent = false;
@@ -464,12 +464,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       this.RaisePropertyChanged("W_Max");
       this.RaisePropertyChanged("T_Max");
       this.ImageLocationParameterViewModel.RaiseRangeSettingPropertyChanged();
-      HashSet<int> ignoreFieldList = this.ImageLocationParameterViewModel == null ? (HashSet<int>) null : this.ImageLocationParameterViewModel.GetIgnoreFieldList(this.SelectWell);
-      this.FieldMapViewModel.Initialize(this.WindowItemProvider.ViewMeasurement, this.SelectWell, (IEnumerable<int>) ignoreFieldList, new int?(this.F), FieldMapViewModel.EMode.Single, new Action<int, bool>(this.ChangeField));
+      HashSet<int> ignoreFieldList = this.ImageLocationParameterViewModel == null ? null : this.ImageLocationParameterViewModel.GetIgnoreFieldList(this.SelectWell);
+      this.FieldMapViewModel.Initialize(this.WindowItemProvider.ViewMeasurement, this.SelectWell, ignoreFieldList, new int?(this.F), FieldMapViewModel.EMode.Single, new Action<int, bool>(this.ChangeField));
       MeasurementDataProvider viewMeasurement = this.WindowItemProvider.ViewMeasurement;
-      ZTargetEnum zTarget = viewMeasurement.Source == null || viewMeasurement.Protocol == null || viewMeasurement.Protocol.Source == null ? ZTargetEnum.Height : (ZTargetEnum) viewMeasurement.Protocol.Source.ChannelSetting.ZTarget;
-      List<int> intList = this.ImageLocationParameterViewModel.UsingRangeSetting ? this.ImageLocationParameterViewModel.ZIndexListOFAnalysisRange : (List<int>) null;
-      this.ZIndexSelecterViewModel.Initialize(this.WindowItemProvider.ViewMeasurement, zTarget, (IEnumerable<int>) intList, new int?(this.Z), ZIndexSelecterViewModel.EMode.Single, new Action<int, bool>(this.ChangeZ));
+      ZTargetEnum zTarget = viewMeasurement.Source == null || viewMeasurement.Protocol == null || viewMeasurement.Protocol.Source == null ? ZTargetEnum.Height : viewMeasurement.Protocol.Source.ChannelSetting.ZTarget;
+      List<int> intList = this.ImageLocationParameterViewModel.UsingRangeSetting ? this.ImageLocationParameterViewModel.ZIndexListOFAnalysisRange : null;
+      this.ZIndexSelecterViewModel.Initialize(this.WindowItemProvider.ViewMeasurement, zTarget, intList, new int?(this.Z), ZIndexSelecterViewModel.EMode.Single, new Action<int, bool>(this.ChangeZ));
     }
 
     private bool AutoPlayCommandCanExecute(string parameter)
@@ -576,8 +576,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
           max = wellOfAnalysisRange[wellOfAnalysisRange.Count - 1];
           return;
         }
-        min = (MeasurementWell) null;
-        max = (MeasurementWell) null;
+        min = null;
+        max = null;
       }
       else
       {
@@ -785,11 +785,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
       if (type == ImageLocationControl.OperationType.All)
       {
         HashSet<int> ignoreFieldList = this.ImageLocationParameterViewModel.GetIgnoreFieldList(well);
-        this.FieldMapViewModel.UpdateSelectWell(well, (IEnumerable<int>) ignoreFieldList, new int?(this.F));
+        this.FieldMapViewModel.UpdateSelectWell(well, ignoreFieldList, new int?(this.F));
         if (type == ImageLocationControl.OperationType.All || type == ImageLocationControl.OperationType.Z)
         {
-          List<int> intList = this.ImageLocationParameterViewModel != null && this.ImageLocationParameterViewModel.UsingRangeSetting ? this.ImageLocationParameterViewModel.ZIndexListOFAnalysisRange : (List<int>) null;
-          this.ZIndexSelecterViewModel.UpdateVisibleZ((IEnumerable<int>) intList, this.Z);
+          List<int> intList = this.ImageLocationParameterViewModel != null && this.ImageLocationParameterViewModel.UsingRangeSetting ? this.ImageLocationParameterViewModel.ZIndexListOFAnalysisRange : null;
+          this.ZIndexSelecterViewModel.UpdateVisibleZ(intList, this.Z);
         }
         return;
       }
@@ -833,7 +833,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         else if (type == ImageLocationControl.OperationType.Well)
         {
           HashSet<int> ignoreFieldList = this.ImageLocationParameterViewModel.GetIgnoreFieldList(well);
-          this.FieldMapViewModel.UpdateSelectWell(well, (IEnumerable<int>) ignoreFieldList, new int?(this.F));
+          this.FieldMapViewModel.UpdateSelectWell(well, ignoreFieldList, new int?(this.F));
           if (well != null)
             this.ChangeW(well.WellID);
         }

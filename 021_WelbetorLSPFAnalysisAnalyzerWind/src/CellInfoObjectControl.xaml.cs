@@ -107,7 +107,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             FrameworkElementFactory factory =
                 new FrameworkElementFactory(typeof(TextBlock));
-            factory.SetValue(TextBlock.TextAlignmentProperty, (TextAlignment)TextAlignment.Right);
+            factory.SetValue(TextBlock.TextAlignmentProperty, TextAlignment.Right);
             factory.SetBinding(TextBlock.TextProperty, binding);
             cellTemplate.VisualTree = factory;
             return cellTemplate;

@@ -159,7 +159,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         }
 
                         // ダイアログのDialogResultに結果を代入する 
-                        window.DialogResult = ((bool)true);
+                        window.DialogResult = (true);
                         window.Close();
                     },
                     (window) =>
@@ -185,7 +185,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                    {
                        // Result is left as it was; callers should read it only after a true
                        // DialogResult.
-                       window.DialogResult = ((bool)false);
+                       window.DialogResult = (false);
                        window.Close();
                    },
                    (window) =>

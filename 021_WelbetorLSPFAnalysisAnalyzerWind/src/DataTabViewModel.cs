@@ -371,7 +371,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				convertor.ProgressChanged += onPorgressChanged;
 			}
 			waitProgressWindow.CanceldClick += canceldClick;
-			ResultObj resultObj = (ResultObj)(object)waitProgressWindow.ShowDialog(doProcess);
+			ResultObj resultObj = (ResultObj)waitProgressWindow.ShowDialog(doProcess);
 			// Both handlers are detached once the dialog returns, so a convertor passed in again
 			// later does not push updates to this closed window.
 			if (convertor != null)

@@ -363,7 +363,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             (val as ValueData<decimal>).Value = _value;
 
-            return (bool)Constraint(_value);
+            return Constraint(_value);
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             (val as ValueData<int>).Value = tmp;
 
             // The constraint receives the decimal that was passed in, not the int that was stored.
-            return (bool)Constraint(_value);
+            return Constraint(_value);
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             (val as ValueData<double>).Value = (double)_value;
 
-            return (bool)Constraint(_value);
+            return Constraint(_value);
         }
 
         /// <summary>

@@ -291,7 +291,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows {
             string temp;
             // The trimmed caption is checked, so "A " and "A" collide with the same used name.
             // This requires a non-null Caption, i.e. a source with a caption.
-            var isSuccess = ProtocolProvider.CheckCaption(this.Caption.Trim(), this.usedNameList, out temp, (int)AnalyzerWindowCommons.CaptionMaxLength);
+            var isSuccess = ProtocolProvider.CheckCaption(this.Caption.Trim(), this.usedNameList, out temp, AnalyzerWindowCommons.CaptionMaxLength);
             this.IsCaptionError = !isSuccess;
             this.CaptionErrorMessage = temp;
         }

@@ -601,8 +601,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     {
                         regionShape.Points.Add(new System.Windows.Point()
                         {
-                            X = (double)((Coord<decimal>)c).X,
-                            Y = (double)((Coord<decimal>)c).Y
+                            X = (double)c.X,
+                            Y = (double)c.Y
                         });
                     });
                 }

@@ -353,7 +353,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             bitmap.Lock();
             // The source holds one float per pixel; each row starts at a multiple of the source
             // stride, not at the width.
-            var srcStart = (byte*)((IntPtr)src.ImageData).ToPointer();
+            var srcStart = (byte*)src.ImageData.ToPointer();
             var destStart = (byte*)bitmap.BackBuffer.ToPointer();
             var srcStride = src.Stride;
             var destStride = bitmap.BackBufferStride;

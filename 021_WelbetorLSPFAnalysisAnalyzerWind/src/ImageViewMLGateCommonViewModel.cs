@@ -313,7 +313,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             foreach (IFeatureData itemData in this.parentFeatureDataList)
             {
                 // Each object's ID column must hold a value convertible to a 64-bit integer.
-                long id = Convert.ToInt64(((Dictionary<string, Object>)itemData.DataDic)[ObjectData.GetIDColumnName()]);
+                long id = Convert.ToInt64(itemData.DataDic[ObjectData.GetIDColumnName()]);
                 // IDs are added without clearing, so the set keeps IDs from earlier previews.
                 this.parentFeatureDataIDs.Add(id);
             }
@@ -327,7 +327,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             HashSet<long> featureDataIdList = new HashSet<long>();
             foreach (IFeatureData itemData in this.parentFeatureDataList)
             {
-                long id = Convert.ToInt64(((Dictionary<string, Object>)itemData.DataDic)[ObjectData.GetIDColumnName()]);
+                long id = Convert.ToInt64(itemData.DataDic[ObjectData.GetIDColumnName()]);
                 featureDataIdList.Add(id);
             }
 

@@ -330,22 +330,22 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private void MenuItem_Click1(object sender, RoutedEventArgs e)
         {
             MultiThumbnailImageViewModel.ThumbnailViewModel vm = ((System.Windows.Controls.MenuItem)sender).DataContext as MultiThumbnailImageViewModel.ThumbnailViewModel;
-            JumpToImage((int)1, vm);
+            JumpToImage(1, vm);
         }
         private void MenuItem_Click2(object sender, RoutedEventArgs e)
         {
             MultiThumbnailImageViewModel.ThumbnailViewModel vm = ((System.Windows.Controls.MenuItem)sender).DataContext as MultiThumbnailImageViewModel.ThumbnailViewModel;
-            JumpToImage((int)2, vm);
+            JumpToImage(2, vm);
         }
         private void MenuItem_Click3(object sender, RoutedEventArgs e)
         {
             MultiThumbnailImageViewModel.ThumbnailViewModel vm = ((System.Windows.Controls.MenuItem)sender).DataContext as MultiThumbnailImageViewModel.ThumbnailViewModel;
-            JumpToImage((int)3, vm);
+            JumpToImage(3, vm);
         }
         private void MenuItem_Click4(object sender, RoutedEventArgs e)
         {
             MultiThumbnailImageViewModel.ThumbnailViewModel vm = ((System.Windows.Controls.MenuItem)sender).DataContext as MultiThumbnailImageViewModel.ThumbnailViewModel;
-            JumpToImage((int)4, vm);
+            JumpToImage(4, vm);
         }
 
         private void JumpToImage(int? label, MultiThumbnailImageViewModel.ThumbnailViewModel vm)

@@ -126,7 +126,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
         public int SelectedWellID
         {
-            get { return SelectWell_ImageView != null ? this.SelectWell_ImageView.WellID : (int)0; }
+            get { return SelectWell_ImageView != null ? this.SelectWell_ImageView.WellID : 0; }
             set
             {
                 if (containerInfo != null)
@@ -390,7 +390,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             if (selectWell_ImageView != null) F_Max = SelectWell_ImageView.FieldCount;
             // The initial range end is capped at 20 fields. Example: a block with 36 fields gives
             // EndField 20; one with 9 gives 9.
-            EndField = F_Max_Block < (int)20 ? F_Max_Block : (int)20;
+            EndField = F_Max_Block < 20 ? F_Max_Block : 20;
         }
 
         private void InitializeIgnoreField()

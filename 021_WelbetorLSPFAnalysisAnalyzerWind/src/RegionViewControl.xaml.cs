@@ -50,7 +50,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 "BinningSize",
                 typeof(int),
                 typeof(RegionViewControl),
-                new FrameworkPropertyMetadata((int)1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnBinningSizeChanged))
+                new FrameworkPropertyMetadata(1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnBinningSizeChanged))
             );
         public static readonly DependencyProperty ShowViewTextProperty = DependencyProperty.Register
             (
@@ -71,7 +71,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 "MaxViewTextCount",
                 typeof(int),
                 typeof(RegionViewControl),
-                new FrameworkPropertyMetadata((int)300, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnMaxViewTextCountChanged))
+                new FrameworkPropertyMetadata(300, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnMaxViewTextCountChanged))
             );
         public static readonly DependencyProperty BackgroundColorProperty = DependencyProperty.Register
             (

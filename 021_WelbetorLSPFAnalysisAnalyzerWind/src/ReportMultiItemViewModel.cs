@@ -1101,7 +1101,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             viewTimeStamp.TimeStampControlViewModel.Scale = (this.timeStampFontSize * this.Scale) > 8 ? this.Scale : 8d / this.TimeStampFontSize;
             // The display key is one-based, while the list index is zero-based.
             viewTimeStamp.TimeStampControlViewModel.DispDicKey = this.SelectTimestampFormatIndex + 1;
-            viewTimeStamp.TimeStampControlViewModel.FontSize = (int)(this.TimeStampFontSize);
+            viewTimeStamp.TimeStampControlViewModel.FontSize = this.TimeStampFontSize;
             viewTimeStamp.Margin = new Thickness(maxSize * (0.01) * Scale);
             viewTimeStamp.TimeStampControlViewModel.ViewMode = TimeStampControlView.EMode.Static;
             
@@ -1131,7 +1131,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
             viewTextBox.ViewerTextBoxViewModel.CreateText(z, correctedZ, motorZ);
             viewTextBox.ViewerTextBoxViewModel.Scale = (this.zIndexFontSize * this.Scale) > 8 ? this.Scale : 8d / this.ZIndexFontSize;
-            viewTextBox.ViewerTextBoxViewModel.TextFontSize = (int)this.ZIndexFontSize;
+            viewTextBox.ViewerTextBoxViewModel.TextFontSize = this.ZIndexFontSize;
             viewTextBox.Margin = new Thickness(maxSize * (0.01) * Scale);
 
             return viewTextBox;
