@@ -445,7 +445,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 return false;
             }
 
-            bool flag = true;
+            bool allClassesHaveData = true;
             foreach (MLFilterSVMSegClassViewModel classViewModel in this.ClassesVM)
             {
                 bool hasData = false;
@@ -457,11 +457,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
                 if (!hasData)
                 {
-                    flag = false;
+                    allClassesHaveData = false;
                     break;
                 }
             }
-            return flag;
+            return allClassesHaveData;
         }
 
         /// <summary>

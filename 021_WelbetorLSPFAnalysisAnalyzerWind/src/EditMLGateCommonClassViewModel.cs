@@ -285,26 +285,26 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // A class already flagged by the protocol check keeps its error and message.
                 if (!mvm.IsCaptionError)
                 {
-                    bool flag = false;
+                    bool isCaptionError = false;
                     string errorMessage = null;
 
                     // An exact match after trimming sets the error with no message; a
                     // case-insensitive match sets the error with the same-name message.
-                    if (this.GateList.Where(item1 => item1.Name != mvm.Name).Select(item => item.Caption.Trim()).ToList().Contains(mvm.Caption.Trim()))
+                    if (this.GateList.Where(gate => gate.Name != mvm.Name).Select(item => item.Caption.Trim()).ToList().Contains(mvm.Caption.Trim()))
                     {
-                        flag = true;
+                        isCaptionError = true;
                     }
                     else
                     {
-                        foreach (var item1 in this.GateList)
+                        foreach (var gate in this.GateList)
                         {
                             // Gates are compared by name, so a class is never matched against
                             // itself.
-                            if (mvm.Name != item1.Name)
+                            if (mvm.Name != gate.Name)
                             {
-                                if (mvm.Caption.Trim().Equals(item1.Caption.Trim(),StringComparison.CurrentCultureIgnoreCase))
+                                if (mvm.Caption.Trim().Equals(gate.Caption.Trim(),StringComparison.CurrentCultureIgnoreCase))
                                 {
-                                    flag = true;
+                                    isCaptionError = true;
                                     errorMessage = ProtocolProvider.Error_SameName_Message;
                                     break;
                                 }
@@ -312,16 +312,16 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         }
                     }
 
-                    mvm.IsCaptionError = flag;
+                    mvm.IsCaptionError = isCaptionError;
                     mvm.CaptionErrorMessage = errorMessage;
                 }
             }
-            var flag1 = true;
+            var canCommit = true;
             foreach (var item in ClassesVM)
             {
                 if ((item as MLGateCommonClassViewModel).IsCaptionError)
                 {
-                    flag1 = false;
+                    canCommit = false;
                     break;
                 }
             }
@@ -329,10 +329,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // An empty class list also blocks commit.
             if (ClassesVM.Count == 0)
             {
-                flag1 = false;
+                canCommit = false;
             }
 
-            CanCommit = flag1;
+            CanCommit = canCommit;
         }
         #endregion
 

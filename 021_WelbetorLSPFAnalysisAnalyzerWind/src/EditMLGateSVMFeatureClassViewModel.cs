@@ -455,7 +455,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
 
-            bool flag = true;
+            bool allClassesHaveData = true;
             foreach (var classVM in ClassesVM)
             {
                 bool isContain = false;
@@ -470,11 +470,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
                 if (!isContain)
                 {
-                    flag = false;
+                    allClassesHaveData = false;
                     break;
                 }
             }
-            return flag;
+            return allClassesHaveData;
         }
 
         public override bool CanExcuteOKCommad()
