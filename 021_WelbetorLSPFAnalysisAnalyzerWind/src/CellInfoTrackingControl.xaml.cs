@@ -126,8 +126,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // InvalidCastException.
             foreach (var item in ListView1.SelectedItems)
             {
-                var item1 = (CellInfoTrackingViewModel.CellInfoTrackingItem)item;
-                var itemdata = item1.Featuredata;
+                var trackingItem = (CellInfoTrackingViewModel.CellInfoTrackingItem)item;
+                var itemdata = trackingItem.Featuredata;
                 removedItems.Add(itemdata);
             }
             // Rows are removed from the view model first, and only then are listeners told, using
@@ -143,8 +143,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var selectedItems = new List<IFeatureData>();
             foreach (var item in ListView1.SelectedItems)
             {
-                var item1 = item as CellInfoTrackingViewModel.CellInfoTrackingItem;
-                var itemdata = item1.Featuredata;
+                var trackingItem = item as CellInfoTrackingViewModel.CellInfoTrackingItem;
+                var itemdata = trackingItem.Featuredata;
                 selectedItems.Add(itemdata);
             }
             SelectedChanged(selectedItems);

@@ -511,15 +511,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
 
                 var diInf = new DirectoryInfo(mFolder.MeasurementFolder);
-                var result = this.lookupDir(diInf, "MeasurementFolder", excludes, isImage);
+                var measurementContents = this.lookupDir(diInf, "MeasurementFolder", excludes, isImage);
 
                 int cmpCnt = 0;
-                foreach (var item in result)
+                foreach (var item in measurementContents)
                 {
                     contents.Add(item);
 
                     // 60 - 70
-                    this.UpdateProgress(progressWindow, 60 + ((cmpCnt * 10) / result.Count()));
+                    this.UpdateProgress(progressWindow, 60 + ((cmpCnt * 10) / measurementContents.Count()));
                     cmpCnt++;
                     if (progressWindow.GetBackgroundWorkerCancellationPending())
                     {
@@ -532,15 +532,15 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     var diAnaInf = new DirectoryInfo(mFolder.AnalysisFolder);
                     // isImage defaults to true here, so TIFFs in the analysis folder are included
                     // whatever the user chose.
-                    var result2 = this.lookupDir(diAnaInf, @"MeasurementFolder\AnalysisFolder", "Reports");
+                    var analysisContents = this.lookupDir(diAnaInf, @"MeasurementFolder\AnalysisFolder", "Reports");
 
                     int cmpCntA = 0;
-                    foreach (var item in result2)
+                    foreach (var item in analysisContents)
                     {
                         contents.Add(item);
 
                         // 70 - 80
-                        this.UpdateProgress(progressWindow, 70 + ((cmpCntA * 10) / result2.Count()));
+                        this.UpdateProgress(progressWindow, 70 + ((cmpCntA * 10) / analysisContents.Count()));
                         cmpCntA++;
                         if (progressWindow.GetBackgroundWorkerCancellationPending())
                         {

@@ -707,9 +707,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     // One failure does not stop the loop. Each failed protocol is listed by name
                     // and logged with its path.
                     errorMessage.AppendLine("  - " + protocol.ProtocolName);
-                    var ex2 = AlarmInfoDictionary.GetLogObject(LogDefineEnum.FAILED_DELETE_PROTOCOL, ex) as HandledException;
-                    ex2.Information += ": " + protocol.ProtocolFilePath;
-                    Logger.Write(this, ex2);
+                    var handledException = AlarmInfoDictionary.GetLogObject(LogDefineEnum.FAILED_DELETE_PROTOCOL, ex) as HandledException;
+                    handledException.Information += ": " + protocol.ProtocolFilePath;
+                    Logger.Write(this, handledException);
                 }
             }
             if (errorMessage.Length > 0)
