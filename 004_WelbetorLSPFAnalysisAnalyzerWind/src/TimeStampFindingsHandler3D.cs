@@ -282,12 +282,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             var textRenderer = vtkTextRenderer.GetInstance();
             // Holds four ints for the text's bounding box; pinning stops the GC from moving the
             // array while native code writes into it.
-            var obj = new int[4];
-            GCHandle handle = GCHandle.Alloc(obj, GCHandleType.Pinned);
+            var bbox = new int[4];
+            GCHandle handle = GCHandle.Alloc(bbox, GCHandleType.Pinned);
             IntPtr bboxPointer = handle.AddrOfPinnedObject();
             textRenderer.GetBoundingBox(actor.GetTextProperty(), actor.GetInput(), bboxPointer, _renderer.GetRenderWindow().GetDPI(), 0);
             handle.Free();
-            return obj;
+            return bbox;
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             get { return selectWell_ImageView; }
             set
             {
-                var flag = selectWell_ImageView != value;
+                var wellChanged = selectWell_ImageView != value;
 
                 selectWell_ImageView = value;
                 RaisePropertyChanged("SelectWell_ImageView");
@@ -118,7 +118,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     F_Max = selectWell_ImageView.FieldCount;
                 }
 
-                if (flag) ChangeWell(selectWell_ImageView);
+                if (wellChanged) ChangeWell(selectWell_ImageView);
             }
         }
 
@@ -331,7 +331,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         /// </summary>
         public void Initialize(MeasurementDataProvider measurementData, AnalysisFields setting, AnalysisWells wells, ChannelSetting chSetting, HashSet<int> ignoreFieldList)
         {
-            var flag = IsUpdateImage;
+            var wasUpdateImage = IsUpdateImage;
             IsUpdateImage = false;
             try
             {
@@ -353,7 +353,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             finally
             {
-                IsUpdateImage = flag;
+                IsUpdateImage = wasUpdateImage;
                 if (this.Source.FieldTarget == FieldTargetType.Selection)
                 {
                     UpdateImage();
