@@ -405,8 +405,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // New groups start from the current prediction range, not from an existing group.
             var analysisRangeSetting = predictResponseGroupViewModel.AnalysisRangeSetting.Clone() as AnalysisRangeSetting;
             var caption = "new";
-            var num = ResponseGroupViewModels.Count + 1;
-            ResponseGroupViewModels.Add(new ResponseGroupViewModel(analysisRangeSetting, isTimePointVisibility, isFieldVisibility, isZStackVisibility, caption, num, new Action(ValidateCaption)));
+            var number = ResponseGroupViewModels.Count + 1;
+            ResponseGroupViewModels.Add(new ResponseGroupViewModel(analysisRangeSetting, isTimePointVisibility, isFieldVisibility, isZStackVisibility, caption, number, new Action(ValidateCaption)));
             // Colour follows the position in the list, so with 10 brushes the 11th group would
             // reuse the first colour.
             ResponseGroupViewModels.Last().Color = GetColor(ResponseGroupViewModels.Count - 1);
@@ -421,8 +421,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         private Color GetColor(int count)
         {
             // Modulo cycles through the brush list, e.g. index 12 with 10 brushes gives brush 2.
-            var num = count % AssembleGateInfoViewModelBase.BrushList.Count;
-            return AssembleGateInfoViewModelBase.BrushList[num].Color;
+            var brushIndex = count % AssembleGateInfoViewModelBase.BrushList.Count;
+            return AssembleGateInfoViewModelBase.BrushList[brushIndex].Color;
         }
 
         /// <summary>
