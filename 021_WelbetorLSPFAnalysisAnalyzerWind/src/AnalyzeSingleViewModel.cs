@@ -170,20 +170,20 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 
 
         /// <summary>
-        /// arg1 is the completed count and arg2 the total. A null leaves the current value as it
+        /// maxCount is the total. A null count leaves the current value as it
         /// is, but the message is always replaced, even with null.
         /// </summary>
-        private void Analyzer_ProgressChange(Provider.AnalysisJobProvider sender, int? arg1, int? arg2, string arg3)
+        private void Analyzer_ProgressChange(Provider.AnalysisJobProvider sender, int? completedCount, int? maxCount, string message)
         {
-            if (arg1.HasValue)
+            if (completedCount.HasValue)
             {
-                CompletedCount = arg1.Value;
+                CompletedCount = completedCount.Value;
             }
-            if (arg2.HasValue)
+            if (maxCount.HasValue)
             {
-                MaxCount = arg2.Value;
+                MaxCount = maxCount.Value;
             }
-            Message = arg3;
+            Message = message;
         }
 
         private void Analyzer_Complete(Provider.AnalysisJobProvider sender, bool result, Provider.AnalysisJobProvider.Mode mode, string message)
