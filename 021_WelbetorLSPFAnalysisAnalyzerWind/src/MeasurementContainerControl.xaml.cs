@@ -740,28 +740,28 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 			// Every well holds this same ViewParameter instance. The colour handlers depend on
 			// that to recolour the whole plate through PlateViewParameter.
 			var viewParameter = GetViewParameter(Rows);
-			var array = new WellData[Rows, Columns];
+			var wellArray = new WellData[Rows, Columns];
 			var wellList = new List<WellData>();
 
 			for (var rowIndex = 0; rowIndex < Rows; rowIndex++) {
 				for (var colIndex = 0; colIndex < Columns; colIndex++) {
 					// Row and Column are 1-based, while the array and its consumers index from 0.
-					// Well (Row 1, Column 1) sits at array[0, 0].
-					array[rowIndex, colIndex] = new WellData {
+					// Well (Row 1, Column 1) sits at wellArray[0, 0].
+					wellArray[rowIndex, colIndex] = new WellData {
 						Row = rowIndex + 1,
 						Column = colIndex + 1,
 						Name = WellNameConvertor.ColRowToWellName(colIndex + 1, rowIndex + 1, WellCaptionMode, "."),
 						Shape = Shape,
 						ViewParameter = viewParameter
 					};
-					wellList.Add(array[rowIndex, colIndex]);
+					wellList.Add(wellArray[rowIndex, colIndex]);
 				}
 			}
 
 			WellDataList = wellList;
-			WellDataArray = array;
+			WellDataArray = wellArray;
 			PlateViewParameter = viewParameter;
-			InitializedWell(this, array);
+			InitializedWell(this, wellArray);
 		}
 
 		private void InitializeCaption()
