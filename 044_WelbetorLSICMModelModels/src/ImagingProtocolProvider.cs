@@ -285,13 +285,13 @@ namespace Welbetor.LS.ICM.Model.Models
 
 		public static double GetCameraSizeRatio(CameraAccessor camera)
 		{
-			int num = 2560;
-			int num2 = 2160;
+			int referenceHorizontalPixels = 2560;
+			int referenceVerticalPixels = 2160;
 			int deviceEffectiveHorizontalPixels_pixel = camera.DeviceEffectiveHorizontalPixels_pixel;
 			int deviceEffectiveVerticalPixels_pixel = camera.DeviceEffectiveVerticalPixels_pixel;
 			// Returns the sensor area relative to a 2560 x 2160 reference. A 2048 x 2048 sensor
 			// gives 4194304 / 5529600, which is about 0.759.
-			return (double)(deviceEffectiveHorizontalPixels_pixel * deviceEffectiveVerticalPixels_pixel) / (double)(num * num2);
+			return (double)(deviceEffectiveHorizontalPixels_pixel * deviceEffectiveVerticalPixels_pixel) / (double)(referenceHorizontalPixels * referenceVerticalPixels);
 		}
 
 		public static List<Channel> GetFirstAcquisitionChannelEachFilterWheel(List<Channel> channelList, AcquisitionSetting acqSetting)
@@ -308,13 +308,13 @@ namespace Welbetor.LS.ICM.Model.Models
 					if (channel != null && channel.IsEnabled)
 					{
 						// Channels with no filter wheel index are grouped under wheel 1.
-						int num = channel.Emission.FilterWheelIndex.HasValue ? channel.Emission.FilterWheelIndex.Value : 1;
+						int filterWheelIndex = channel.Emission.FilterWheelIndex.HasValue ? channel.Emission.FilterWheelIndex.Value : 1;
 						// The first enabled channel in acquisition order wins its wheel. Later
 						// channels on the same wheel are dropped, and the result is sorted by
 						// wheel index.
-						if (!dictionary.ContainsKey(num))
+						if (!dictionary.ContainsKey(filterWheelIndex))
 						{
-							dictionary.Add(num, channel);
+							dictionary.Add(filterWheelIndex, channel);
 						}
 					}
 				}
@@ -480,14 +480,14 @@ namespace Welbetor.LS.ICM.Model.Models
 			{
 				Microplate microplate = sampleContainer as Microplate;
 				GetPlateLeftTopPoint(attachmentProvider, microplate, out var plateLeft, out var plateBottom);
-				int num = 1;
+				int wellNumber = 1;
 				for (int i = 1; i <= microplate.RowCount; i++)
 				{
 					for (int j = 1; j <= microplate.ColumnCount; j++)
 					{
 						Well well = new Well
 						{
-							Number = num,
+							Number = wellNumber,
 							Column = j,
 							Row = i,
 							Areas = new List<Area>()
@@ -503,7 +503,7 @@ namespace Welbetor.LS.ICM.Model.Models
 							Y = y
 						};
 						Protocol.Wells.Add(well);
-						num++;
+						wellNumber++;
 					}
 				}
 			}
@@ -511,31 +511,31 @@ namespace Welbetor.LS.ICM.Model.Models
 			{
 				CoverGlassChamber coverGlassChamber = sampleContainer as CoverGlassChamber;
 				HolderInfo holderInfo = attachmentProvider.HolderInfoList.First();
-				int num2 = 1;
+				int wellNumber = 1;
 				// The cover glass chamber is placed from the first container site's origin instead
 				// of the attachment point. The left edge is that origin minus the chamber width.
 				decimal left = holderInfo.ContainerSites[0].Origine.X - coverGlassChamber.Width_mm;
-				decimal num3 = holderInfo.ContainerSites[0].Origine.Y;
+				decimal top = holderInfo.ContainerSites[0].Origine.Y;
 				for (int k = 1; k <= coverGlassChamber.RowCount; k++)
 				{
 					for (int l = 1; l <= coverGlassChamber.ColumnCount; l++)
 					{
 						Well well2 = new Well
 						{
-							Number = num2,
+							Number = wellNumber,
 							Column = l,
 							Row = k,
 							Areas = new List<Area>()
 						};
 						decimal x2 = left + (coverGlassChamber.LeftMargin_mm + coverGlassChamber.LeftMarginOffset_mm) + (decimal)(l - 1) * coverGlassChamber.ColumnPitch_mm;
-						decimal y2 = num3 - (coverGlassChamber.TopMargin_mm + coverGlassChamber.TopMarginOffset_mm) - (decimal)(k - 1) * coverGlassChamber.RowPitch_mm;
+						decimal y2 = top - (coverGlassChamber.TopMargin_mm + coverGlassChamber.TopMarginOffset_mm) - (decimal)(k - 1) * coverGlassChamber.RowPitch_mm;
 						well2.CenterCoord = new Coord
 						{
 							X = x2,
 							Y = y2
 						};
 						Protocol.Wells.Add(well2);
-						num2++;
+						wellNumber++;
 					}
 				}
 			}
@@ -558,7 +558,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList.Contains(HolderItemType.PreparedSlide) && attachmentProvider.AdditionalAttachment.HolderInfoList[0].ContainerSites.Count != 0)
 			{
-				int num4 = 1;
+				int wellNumber = 1;
 				PreparedSlide presideSlide = sampleContainer as PreparedSlide;
 				decimal width_mm = (sampleContainer as PreparedSlide).Width_mm;
 				for (int n = 1; n <= presideSlide.RowCount; n++)
@@ -566,20 +566,20 @@ namespace Welbetor.LS.ICM.Model.Models
 					// Each slide row is laid out over four slide sites. Columns run from 1 to
 					// ColumnCount * 4, so with ColumnCount = 3, column 5 goes to site (5 - 1) / 3
 					// = 1 and takes local column (5 - 1) % 3 + 1 = 2.
-					for (int num5 = 1; num5 <= presideSlide.ColumnCount * 4; num5++)
+					for (int slideColumn = 1; slideColumn <= presideSlide.ColumnCount * 4; slideColumn++)
 					{
 						Well well4 = new Well
 						{
-							Number = num4,
-							Column = num5,
+							Number = wellNumber,
+							Column = slideColumn,
 							Row = n,
 							Areas = new List<Area>()
 						};
-						int num6 = (num5 - 1) / presideSlide.ColumnCount;
-						int column = (num5 - 1) % presideSlide.ColumnCount + 1;
+						int siteIndex = (slideColumn - 1) / presideSlide.ColumnCount;
+						int column = (slideColumn - 1) % presideSlide.ColumnCount + 1;
 						// There must be at least four container sites here, or this index goes out
 						// of range when the column count reaches the fourth slide.
-						ContainerSite containerSite = attachmentProvider.AdditionalAttachment.HolderInfoList[0].ContainerSites[num6];
+						ContainerSite containerSite = attachmentProvider.AdditionalAttachment.HolderInfoList[0].ContainerSites[siteIndex];
 						decimal left2 = containerSite.Origine.X - width_mm;
 						decimal top = containerSite.Origine.Y;
 						decimal x3 = left2 + (presideSlide.LeftMargin_mm + presideSlide.LeftMarginOffset_mm) + (decimal)(column - 1) * presideSlide.ColumnPitch_mm;
@@ -590,22 +590,22 @@ namespace Welbetor.LS.ICM.Model.Models
 							Y = y3
 						};
 						Protocol.Wells.Add(well4);
-						num4++;
+						wellNumber++;
 					}
 				}
 			}
 			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList.Contains(HolderItemType.PreparedSlide))
 			{
-				for (int num7 = 0; num7 < wellCount; num7++)
+				for (int holderIndex = 0; holderIndex < wellCount; holderIndex++)
 				{
 					Well well5 = new Well
 					{
-						Number = num7 + 1,
-						Column = num7 + 1,
+						Number = holderIndex + 1,
+						Column = holderIndex + 1,
 						Row = 1,
 						Areas = new List<Area>()
 					};
-					well5.CenterCoord = attachmentProvider.HolderInfoList[num7].Center;
+					well5.CenterCoord = attachmentProvider.HolderInfoList[holderIndex].Center;
 					Protocol.Wells.Add(well5);
 				}
 			}
@@ -629,69 +629,69 @@ namespace Welbetor.LS.ICM.Model.Models
 			{
 				IWellHandling wellHandling = sampleContainer as IWellHandling;
 				HolderInfo holderInfo = attachment.HolderInfoList.First();
-				int num = 1;
+				int wellNumber = 1;
 				for (int i = 1; i <= wellHandling.RowCount; i++)
 				{
 					for (int j = 1; j <= wellHandling.ColumnCount; j++)
 					{
 						Well well = new Well
 						{
-							Number = num,
+							Number = wellNumber,
 							Column = j,
 							Row = i,
 							Areas = new List<Area>()
 						};
-						decimal num2 = default(decimal);
-						decimal num3 = default(decimal);
-						bool flag = false;
-						bool flag2 = false;
+						decimal originX = default(decimal);
+						decimal originY = default(decimal);
+						bool addLeftMargin = false;
+						bool addTopMargin = false;
 						if (attachment.AttachmentType == EAttachmentType.WellPlate_MoveLens || attachment.AttachmentType == EAttachmentType.WellArea_MoveLens)
 						{
 							// In move-lens layouts X is the negated left guide wall plus half the
 							// lens window. Only the cover glass chamber changes Y, centring it on
 							// the middle row line.
-							num2 = (0m - (holderInfo.GuideWallAll.Left + holderInfo.LensAccessWindowSize.X / 2m));
-							num3 = holderInfo.GuideWallAll.Top + holderInfo.LensAccessWindowSize.Y / 2m;
-							flag = true;
-							flag2 = true;
+							originX = (0m - (holderInfo.GuideWallAll.Left + holderInfo.LensAccessWindowSize.X / 2m));
+							originY = holderInfo.GuideWallAll.Top + holderInfo.LensAccessWindowSize.Y / 2m;
+							addLeftMargin = true;
+							addTopMargin = true;
 						}
 						else if (attachment.AttachmentType == EAttachmentType.CoverGlassChamber)
 						{
 							CoverGlassChamber coverGlassChamber = sampleContainer as CoverGlassChamber;
-							num2 = (0m - (holderInfo.GuideWallAll.Left + holderInfo.LensAccessWindowSize.X / 2m));
-							num3 = GetCenterLineWellCoord(coverGlassChamber.RowPitch_mm, coverGlassChamber.RowCount);
-							flag = true;
-							flag2 = false;
+							originX = (0m - (holderInfo.GuideWallAll.Left + holderInfo.LensAccessWindowSize.X / 2m));
+							originY = GetCenterLineWellCoord(coverGlassChamber.RowPitch_mm, coverGlassChamber.RowCount);
+							addLeftMargin = true;
+							addTopMargin = false;
 						}
-						decimal num4;
-						if (flag)
+						decimal x;
+						if (addLeftMargin)
 						{
-							num4 = num2 + (wellHandling.LeftMargin_mm + wellHandling.LeftMarginOffset_mm) + (decimal)(j - 1) * wellHandling.ColumnPitch_mm;
+							x = originX + (wellHandling.LeftMargin_mm + wellHandling.LeftMarginOffset_mm) + (decimal)(j - 1) * wellHandling.ColumnPitch_mm;
 						}
 						else
 						{
-							// Without the flag the left margin is left out, and only its offset
+							// Without addLeftMargin the left margin is left out, and only its offset
 							// shifts the column.
-							num4 = num2 + wellHandling.LeftMarginOffset_mm + (decimal)(j - 1) * wellHandling.ColumnPitch_mm;
+							x = originX + wellHandling.LeftMarginOffset_mm + (decimal)(j - 1) * wellHandling.ColumnPitch_mm;
 						}
-						decimal num5;
-						if (flag2)
+						decimal y;
+						if (addTopMargin)
 						{
-							num5 = num3 - (wellHandling.TopMargin_mm + wellHandling.TopMarginOffset_mm) - (decimal)(i - 1) * wellHandling.RowPitch_mm;
+							y = originY - (wellHandling.TopMargin_mm + wellHandling.TopMarginOffset_mm) - (decimal)(i - 1) * wellHandling.RowPitch_mm;
 						}
 						else
 						{
 							// The cover glass chamber's Y is already centred, so only the top
 							// margin offset is applied, not the margin itself.
-							num5 = num3 - wellHandling.TopMarginOffset_mm - (decimal)(i - 1) * wellHandling.RowPitch_mm;
+							y = originY - wellHandling.TopMarginOffset_mm - (decimal)(i - 1) * wellHandling.RowPitch_mm;
 						}
 						well.CenterCoord = new Coord
 						{
-							X = num4,
-							Y = num5
+							X = x,
+							Y = y
 						};
 						Protocol.Wells.Add(well);
-						num++;
+						wellNumber++;
 					}
 				}
 				if (Protocol.Wells.SameSetting == null || Protocol.Wells.SameSetting.CenterCoord == null)
