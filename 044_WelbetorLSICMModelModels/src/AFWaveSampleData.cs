@@ -11,12 +11,10 @@ namespace Welbetor.LS.ICM.Model.Models
 		/// </summary>
 		public static IEnumerable<AFWavePeakPattern> GenAFWavePeakTable_ForTest()
 		{
-			// Every block below adds exactly one pattern to this list. list2 is only another
-			// reference to it.
+			// Every block below adds exactly one pattern to this list.
 			List<AFWavePeakPattern> list = new List<AFWavePeakPattern>();
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -60,11 +58,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(250243, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -91,11 +88,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.SecondPeakLost,
 					AF_GETRESULT_0 = new PeakInfo(250000, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -130,11 +126,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(250243, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -168,11 +163,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(250243, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -215,11 +209,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(250243, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -323,11 +316,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Divide,
 					AF_GETRESULT_0 = new PeakInfo(250243, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -359,11 +351,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.MediumNone,
 					AF_GETRESULT_0 = new PeakInfo(247912, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -458,11 +449,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(250339, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -503,11 +493,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.ImmersionNone,
 					AF_GETRESULT_0 = new PeakInfo(249605, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -548,11 +537,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(250302, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -575,11 +563,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.MediumNone,
 					AF_GETRESULT_0 = new PeakInfo(248362, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -621,11 +608,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Divide,
 					AF_GETRESULT_0 = new PeakInfo(250330, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -658,11 +644,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(242012, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -694,11 +679,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.ImmersionNone,
 					AF_GETRESULT_0 = new PeakInfo(248549, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -730,11 +714,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.MediumNone,
 					AF_GETRESULT_0 = new PeakInfo(249570, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -766,11 +749,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(249090, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -802,11 +784,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(248803, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -838,11 +819,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.SecondPeakLost,
 					AF_GETRESULT_0 = new PeakInfo(252000, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -874,11 +854,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.MediumNone,
 					AF_GETRESULT_0 = new PeakInfo(246000, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -911,11 +890,10 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.Fine,
 					AF_GETRESULT_0 = new PeakInfo(247200, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			{
-				List<AFWavePeakPattern> list2 = list;
 				PeakInfo[] array = new PeakInfo[]
 				{
 					new PeakInfo
@@ -938,7 +916,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					Pattern = EPattern.SecondPeakLost,
 					AF_GETRESULT_0 = new PeakInfo(246000, 0)
 				};
-				list2.Add(item);
+				list.Add(item);
 			}
 
 			// The caller receives the List typed as IEnumerable.
