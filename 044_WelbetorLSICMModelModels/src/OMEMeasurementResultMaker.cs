@@ -608,7 +608,7 @@ namespace Welbetor.LS.ICM.Model.Models {
             var tCount = mesRes.DimensionsInfo.T.Range + 1;
             var camera = ch1st.CameraSetting.Camera;
             float slicePitch_um =
-                zr.Slices > 1 && zr.Range > 0 ? (float)(float)zr.Range / zr.Slices : opticalSliceTick;
+                zr.Slices > 1 && zr.Range > 0 ? (float)zr.Range / zr.Slices : opticalSliceTick;
             var isAllMip = mesRes.mip || mesRes.sum;
 
             Func<LightSourceParameter, int> getLightSourceIndex = (lightSource) => { // Light source index saves as 0 base

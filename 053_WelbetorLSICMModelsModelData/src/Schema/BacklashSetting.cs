@@ -144,11 +144,11 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         {
             // All five attributes are required on read: the explicit casts to bool and int throw
             // when an attribute is missing or its text cannot be parsed.
-            this.DoZBacklash = (bool)(XAttribute)element.Attribute(ns + "DoZBacklash");
-            this.ZBackDistance = (int)(XAttribute)element.Attribute(ns + "ZBackDistance");
-            this.DoXYBacklash = (bool)(XAttribute)element.Attribute(ns + "DoXYBacklash");
-            this.DoEveryTimeXYBacklash = (bool)(XAttribute)element.Attribute(ns + "DoEveryTimeXYBacklash");
-            this.XYBackDistance = (int)(XAttribute)element.Attribute(ns + "XYBackDistance");
+            this.DoZBacklash = (bool)element.Attribute(ns + "DoZBacklash");
+            this.ZBackDistance = (int)element.Attribute(ns + "ZBackDistance");
+            this.DoXYBacklash = (bool)element.Attribute(ns + "DoXYBacklash");
+            this.DoEveryTimeXYBacklash = (bool)element.Attribute(ns + "DoEveryTimeXYBacklash");
+            this.XYBackDistance = (int)element.Attribute(ns + "XYBackDistance");
         }
 
         /// <summary>

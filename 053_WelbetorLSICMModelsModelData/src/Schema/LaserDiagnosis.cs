@@ -213,14 +213,14 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             this.Number = (int)element.Attribute(ns + "Number");
             this.Name = (string)element.Attribute(ns + "Name");
             this.Caption = (string)element.Attribute(ns + "Caption");
-            // The doubled cast is redundant but harmless. The (double) conversion throws on a
-            // missing attribute or non-numeric text, as do the int casts below.
-            this.EnhancedPower = (double)(double)element.Attribute(ns + "EnhancedPower");
-            this.Power = (double)(double)element.Attribute(ns + "Power");
+            // The (double) conversion throws on a missing attribute or non-numeric text, as do
+            // the int casts below.
+            this.EnhancedPower = (double)element.Attribute(ns + "EnhancedPower");
+            this.Power = (double)element.Attribute(ns + "Power");
             this.ThresholdLow = (int)element.Attribute(ns + "ThresholdLow");
             this.ThresholdHigh = (int)element.Attribute(ns + "ThresholdHigh");
 
-            this.CalibratedPower = (double)(double)element.Attribute(ns + "CalibratedPower");
+            this.CalibratedPower = (double)element.Attribute(ns + "CalibratedPower");
             this.CalibratedThresholdLow = (int)element.Attribute(ns + "CalibratedThresholdLow");
             this.CalibratedThresholdHigh = (int)element.Attribute(ns + "CalibratedThresholdHigh");
 

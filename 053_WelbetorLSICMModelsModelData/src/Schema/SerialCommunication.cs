@@ -142,8 +142,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             }
             // A missing SerialPort gives null, but a missing BaudRate throws, because the explicit
             // cast to int does not accept a null attribute.
-            this.SerialPort = (string)(XAttribute)element.Attribute(ns + "SerialPort");
-            this.BaudRate = (int)(XAttribute)element.Attribute(ns + "BaudRate");
+            this.SerialPort = (string)element.Attribute(ns + "SerialPort");
+            this.BaudRate = (int)element.Attribute(ns + "BaudRate");
             XAttribute dummyDevice = element.Attribute(ns + "DummyDevice");
             if (dummyDevice != null)
             {
