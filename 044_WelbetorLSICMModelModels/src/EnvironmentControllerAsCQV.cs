@@ -93,8 +93,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // 温調ボード：温暖器
             decimal T_c = Parameter.SelectedTemperatureTable.TemperatureControllerBoard.TemperatureSensors.Where(s => s.Ch == estimator.Estimator.Ch).Single().CurrentTemperature_degree;
 
-            decimal answer = (decimal)estimator.Estimator.ExpressionFunc((double)decimal.ToDouble(T_c), TemperatureOffset);
-            return answer;
+            return (decimal)estimator.Estimator.ExpressionFunc(decimal.ToDouble(T_c), TemperatureOffset);
         }
         /// <summary>
         /// Every read queries all sensors first, so it can throw a sensor alarm.

@@ -112,8 +112,7 @@ namespace Welbetor.LS.ICM.Model.Models
             var dpi = YCVImage.Dpi;
 
             var gray8Data = ContrastEnhancer.Gray16ToGray8(img.data, lut); //converting using look up table
-            BitmapSource ret = BitmapSource.Create(img.Width, img.Height, dpi, dpi, BitsPerPixel, null, gray8Data, stride);
-            return ret;
+            return BitmapSource.Create(img.Width, img.Height, dpi, dpi, BitsPerPixel, null, gray8Data, stride);
         }
     }
 }
