@@ -184,15 +184,15 @@ namespace Welbetor.LS.ICM.Model.Models
                 // 移動元フォルダと保存先フォルダが異なることをチェックするように変更
                 var experimentFolderFix = experimentFolder.TrimEnd(new char[] { '\\', ' ' });
                 var destinationFix = cvppParameter.DestinationPath.TrimEnd(new char[] { '\\', ' ' });
-                var flag = destinationFix != experimentFolderFix;
-                result.Result = flag;
-                result.Message = flag ? "" : error_measurement_data_can_not_be_moved_to_the_saving_folder;
+                var isOtherFolder = destinationFix != experimentFolderFix;
+                result.Result = isOtherFolder;
+                result.Message = isOtherFolder ? "" : error_measurement_data_can_not_be_moved_to_the_saving_folder;
             }
             if (result.Result)
             {
-                var flag = FolderUtil.CheckIsPathRooted(cvppParameter.DestinationPath);
-                result.Result = flag;
-                result.Message = flag ? "" : error_destination_is_not_absolute_path;
+                var isRooted = FolderUtil.CheckIsPathRooted(cvppParameter.DestinationPath);
+                result.Result = isRooted;
+                result.Message = isRooted ? "" : error_destination_is_not_absolute_path;
             }
 
             return new Tuple<bool, string>(result.Result, result.Message);

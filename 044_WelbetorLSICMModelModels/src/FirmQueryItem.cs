@@ -24,10 +24,10 @@ namespace Welbetor.LS.ICM.Model.Models
             this.CmdHeader = header;
             // A count of 0 is treated as 1, so the array is never empty; channels are then
             // numbered from 1, not 0.
-            int num = ch == 0 ? 1 : ch;
-            this.ChVals = new ChVal[num];
+            int slotCount = ch == 0 ? 1 : ch;
+            this.ChVals = new ChVal[slotCount];
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < slotCount; i++)
             {
                 this.ChVals[i] = new ChVal() { Ch = i + 1 };
             }

@@ -323,14 +323,14 @@ namespace Welbetor.LS.ICM.Model.Models
             // characters long; its fifth character is parsed. Any other length returns 0.
             if (tmp.Length >= 1)
             {
-                string str1 = tmp[0];
-                string str2 = "";
-                if (str1.Length == 5)
+                string firstField = tmp[0];
+                string portDigit = "";
+                if (firstField.Length == 5)
                 {
-                    str2 = str1.Substring(4, 1);
+                    portDigit = firstField.Substring(4, 1);
                 }
                 int ret;
-                int.TryParse(str2, out ret);
+                int.TryParse(portDigit, out ret);
                 return ret;
             }
             return 0;

@@ -278,13 +278,13 @@ namespace Welbetor.LS.ICM.Model.Models
 
 					// 最小輝度の値を抽出する（最大出力の１０％とする）
 					var outputMin_mw = (MaxTargetPower_mw * minRate);
-					var value1 = getDACValue(outputMin_mw);
-					var value2 = getDACValue(MaxTargetPower_mw);
+					var dacAtMinPower = getDACValue(outputMin_mw);
+					var dacAtMaxPower = getDACValue(MaxTargetPower_mw);
 
 					// This solves x*Hi + (1-x)*Lo = y for x = 0.1 and 1.0, so 10% intensity gives
-					// 10% of the target power and 100% gives the target. For example, value1 500
-					// and value2 3000 give Hi 3000 and Lo (500 - 300) / 0.9 ≈ 222.
-					var thresh = SolveThresh(minRate, maxRate, value1, value2);
+					// 10% of the target power and 100% gives the target. For example, dacAtMinPower 500
+					// and dacAtMaxPower 3000 give Hi 3000 and Lo (500 - 300) / 0.9 ≈ 222.
+					var thresh = SolveThresh(minRate, maxRate, dacAtMinPower, dacAtMaxPower);
 						this.ThreshHi = Convert.ToInt32(thresh[0]);
 						this.ThreshLo = Convert.ToInt32(thresh[1]);
 					this.SendCommandOfSettingThresh();

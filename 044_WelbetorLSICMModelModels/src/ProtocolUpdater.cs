@@ -60,14 +60,14 @@ namespace Welbetor.LS.ICM.Model.Models
                         if (imaging_method.MethodName != "DetectObject_By_DoG"
                             && imaging_method.MethodName != "DetectObject_By_Sobel")
                             continue;
-                        var flag = false;
+                        var hasModeParameter = false;
                         foreach (var parameter in imaging_method.ParameterList)
                         {
                             if (parameter.Name == "mode")
-                                flag = true;
+                                hasModeParameter = true;
                         }
 
-                        if (flag)
+                        if (hasModeParameter)
                             continue;
                         imaging_method.ParameterList.Add(new ValueData<bool> { Name = "mode", Value = false });
                     }
@@ -102,14 +102,14 @@ namespace Welbetor.LS.ICM.Model.Models
                         if (imaging_method.MethodName != "SplitTouchedObject_By_DistanceTransform"
                             && imaging_method.MethodName != "SplitTouchedObject_By_DistanceTransformWatershed")
                             continue;
-                        var flag = false;
+                        var hasRatioParameter = false;
                         foreach (var parameter in imaging_method.ParameterList)
                         {
                             if (parameter.Name == "ratio")
-                                flag = true;
+                                hasRatioParameter = true;
                         }
 
-                        if (flag)
+                        if (hasRatioParameter)
                             continue;
                         imaging_method.ParameterList.Add(new ValueData<double> { Name = "ratio", Value = 3 });
                     }
