@@ -296,7 +296,7 @@ namespace Welbetor.LS.ICM.Model.Models
 
 		public static List<Channel> GetFirstAcquisitionChannelEachFilterWheel(List<Channel> channelList, AcquisitionSetting acqSetting)
 		{
-			Dictionary<int, Channel> dictionary = new Dictionary<int, Channel>();
+			Dictionary<int, Channel> channelByWheel = new Dictionary<int, Channel>();
 			foreach (AcquisitionItem acquisition in acqSetting.AcquisitionList)
 			{
 				foreach (int chNo in acquisition.ChannelNumberList)
@@ -312,14 +312,14 @@ namespace Welbetor.LS.ICM.Model.Models
 						// The first enabled channel in acquisition order wins its wheel. Later
 						// channels on the same wheel are dropped, and the result is sorted by
 						// wheel index.
-						if (!dictionary.ContainsKey(filterWheelIndex))
+						if (!channelByWheel.ContainsKey(filterWheelIndex))
 						{
-							dictionary.Add(filterWheelIndex, channel);
+							channelByWheel.Add(filterWheelIndex, channel);
 						}
 					}
 				}
 			}
-			return dictionary.OrderBy((KeyValuePair<int, Channel> x) => x.Key).Select((KeyValuePair<int, Channel> x) => x.Value).ToList();
+			return channelByWheel.OrderBy((KeyValuePair<int, Channel> x) => x.Key).Select((KeyValuePair<int, Channel> x) => x.Value).ToList();
 		}
 
 		public static List<Channel> GetFirstAcquisitionChannelEachFilterWheel(List<Channel> list)
@@ -349,7 +349,7 @@ namespace Welbetor.LS.ICM.Model.Models
 		public void SetProtocol(MeasurementProtocol source, EquipmentConfiguration equip, ImagingResult result)
 		{
 			InitializeImagingProtocol(source, equip);
-			Dictionary<string, CameraBaseParameter> dictionary = new Dictionary<string, CameraBaseParameter>();
+			Dictionary<string, CameraBaseParameter> cameraParameterByIniFile = new Dictionary<string, CameraBaseParameter>();
 			foreach (Channel ch in Protocol.ChannelList)
 			{
 				// Single throws unless there is exactly one aperture result and one port info for
@@ -359,14 +359,14 @@ namespace Welbetor.LS.ICM.Model.Models
 				CameraBaseParameter cameraBaseParameter = null;
 				// Camera ini files are loaded once per path and shared by every channel that uses
 				// the same file.
-				if (dictionary.ContainsKey(cpInfo.CameraParameter.Camera.CamIniFile))
+				if (cameraParameterByIniFile.ContainsKey(cpInfo.CameraParameter.Camera.CamIniFile))
 				{
-					cameraBaseParameter = dictionary[cpInfo.CameraParameter.Camera.CamIniFile];
+					cameraBaseParameter = cameraParameterByIniFile[cpInfo.CameraParameter.Camera.CamIniFile];
 				}
 				else if (File.Exists(cpInfo.CameraParameter.Camera.CamIniFile))
 				{
 					cameraBaseParameter = CameraBaseParameter.Load(cpInfo.CameraParameter.Camera.CamIniFile);
-					dictionary.Add(cpInfo.CameraParameter.Camera.CamIniFile, cameraBaseParameter);
+					cameraParameterByIniFile.Add(cpInfo.CameraParameter.Camera.CamIniFile, cameraBaseParameter);
 				}
 				if (cameraBaseParameter != null)
 				{
@@ -389,7 +389,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					VerticalCellSize_um = channelInfo.VerticalPixelSize / (decimal)ch.CameraSetting.Binning * magnification
 				};
 			}
-			dictionary.Clear();
+			cameraParameterByIniFile.Clear();
 			if (!Protocol.Wells.UsesSameSettingParWell)
 			{
 				// With per-well settings, the first enabled well is selected. This throws if no
@@ -520,21 +520,21 @@ namespace Welbetor.LS.ICM.Model.Models
 				{
 					for (int l = 1; l <= coverGlassChamber.ColumnCount; l++)
 					{
-						Well well2 = new Well
+						Well well = new Well
 						{
 							Number = wellNumber,
 							Column = l,
 							Row = k,
 							Areas = new List<Area>()
 						};
-						decimal x2 = left + (coverGlassChamber.LeftMargin_mm + coverGlassChamber.LeftMarginOffset_mm) + (decimal)(l - 1) * coverGlassChamber.ColumnPitch_mm;
-						decimal y2 = top - (coverGlassChamber.TopMargin_mm + coverGlassChamber.TopMarginOffset_mm) - (decimal)(k - 1) * coverGlassChamber.RowPitch_mm;
-						well2.CenterCoord = new Coord
+						decimal x = left + (coverGlassChamber.LeftMargin_mm + coverGlassChamber.LeftMarginOffset_mm) + (decimal)(l - 1) * coverGlassChamber.ColumnPitch_mm;
+						decimal y = top - (coverGlassChamber.TopMargin_mm + coverGlassChamber.TopMarginOffset_mm) - (decimal)(k - 1) * coverGlassChamber.RowPitch_mm;
+						well.CenterCoord = new Coord
 						{
-							X = x2,
-							Y = y2
+							X = x,
+							Y = y
 						};
-						Protocol.Wells.Add(well2);
+						Protocol.Wells.Add(well);
 						wellNumber++;
 					}
 				}
@@ -545,15 +545,15 @@ namespace Welbetor.LS.ICM.Model.Models
 				// HolderInfoList needs at least wellCount entries.
 				for (int m = 0; m < wellCount; m++)
 				{
-					Well well3 = new Well()
+					Well well = new Well()
 					{
 						Number = m + 1,
 						Column = m + 1,
 						Row = 1,
 						Areas = new List<Area>()
 					};
-					well3.CenterCoord = attachmentProvider.HolderInfoList[m].Center;
-					Protocol.Wells.Add(well3);
+					well.CenterCoord = attachmentProvider.HolderInfoList[m].Center;
+					Protocol.Wells.Add(well);
 				}
 			}
 			else if (attachmentProvider.AdditionalAttachment.UsableContainerTypeList.Contains(HolderItemType.PreparedSlide) && attachmentProvider.AdditionalAttachment.HolderInfoList[0].ContainerSites.Count != 0)
@@ -568,7 +568,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					// = 1 and takes local column (5 - 1) % 3 + 1 = 2.
 					for (int slideColumn = 1; slideColumn <= presideSlide.ColumnCount * 4; slideColumn++)
 					{
-						Well well4 = new Well
+						Well well = new Well
 						{
 							Number = wellNumber,
 							Column = slideColumn,
@@ -580,16 +580,16 @@ namespace Welbetor.LS.ICM.Model.Models
 						// There must be at least four container sites here, or this index goes out
 						// of range when the column count reaches the fourth slide.
 						ContainerSite containerSite = attachmentProvider.AdditionalAttachment.HolderInfoList[0].ContainerSites[siteIndex];
-						decimal left2 = containerSite.Origine.X - width_mm;
+						decimal left = containerSite.Origine.X - width_mm;
 						decimal top = containerSite.Origine.Y;
-						decimal x3 = left2 + (presideSlide.LeftMargin_mm + presideSlide.LeftMarginOffset_mm) + (decimal)(column - 1) * presideSlide.ColumnPitch_mm;
-						decimal y3 = top - (presideSlide.TopMargin_mm + presideSlide.TopMarginOffset_mm) - (decimal)(n - 1) * presideSlide.RowPitch_mm;
-						well4.CenterCoord = new Coord
+						decimal x = left + (presideSlide.LeftMargin_mm + presideSlide.LeftMarginOffset_mm) + (decimal)(column - 1) * presideSlide.ColumnPitch_mm;
+						decimal y = top - (presideSlide.TopMargin_mm + presideSlide.TopMarginOffset_mm) - (decimal)(n - 1) * presideSlide.RowPitch_mm;
+						well.CenterCoord = new Coord
 						{
-							X = x3,
-							Y = y3
+							X = x,
+							Y = y
 						};
-						Protocol.Wells.Add(well4);
+						Protocol.Wells.Add(well);
 						wellNumber++;
 					}
 				}
@@ -598,15 +598,15 @@ namespace Welbetor.LS.ICM.Model.Models
 			{
 				for (int holderIndex = 0; holderIndex < wellCount; holderIndex++)
 				{
-					Well well5 = new Well
+					Well well = new Well
 					{
 						Number = holderIndex + 1,
 						Column = holderIndex + 1,
 						Row = 1,
 						Areas = new List<Area>()
 					};
-					well5.CenterCoord = attachmentProvider.HolderInfoList[holderIndex].Center;
-					Protocol.Wells.Add(well5);
+					well.CenterCoord = attachmentProvider.HolderInfoList[holderIndex].Center;
+					Protocol.Wells.Add(well);
 				}
 			}
 			if (Protocol.Wells.SameSetting == null || Protocol.Wells.SameSetting.CenterCoord == null)
@@ -701,11 +701,11 @@ namespace Welbetor.LS.ICM.Model.Models
 						Areas = new List<Area>()
 					};
 					Protocol.Wells.SameSetting = sameSetting;
-					foreach (Well well2 in Protocol.Wells)
+					foreach (Well well in Protocol.Wells)
 					{
-						if (!well2.IsIgnore)
+						if (!well.IsIgnore)
 						{
-							well2.CopyCommonItem(Protocol.Wells.SameSetting);
+							well.CopyCommonItem(Protocol.Wells.SameSetting);
 							break;
 						}
 					}
@@ -714,23 +714,23 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 			for (int k = 0; k < wellCount; k++)
 			{
-				Well well3 = new Well
+				Well well = new Well
 				{
 					Number = k + 1,
 					Column = k + 1,
 					Row = 1,
 					Areas = new List<Area>()
 				};
-				well3.CenterCoord = attachment.HolderInfoList[k].Center;
-				Protocol.Wells.Add(well3);
+				well.CenterCoord = attachment.HolderInfoList[k].Center;
+				Protocol.Wells.Add(well);
 			}
 			if (Protocol.Wells.SameSetting == null || Protocol.Wells.SameSetting.CenterCoord == null)
 			{
-				Well sameSetting2 = new Well
+				Well sameSetting = new Well
 				{
 					Areas = new List<Area>()
 				};
-				Protocol.Wells.SameSetting = sameSetting2;
+				Protocol.Wells.SameSetting = sameSetting;
 				// Holder-site layouts copy from the first well even if it is ignored. This throws
 				// when wellCount is zero.
 				Protocol.Wells.First().CopyCommonItem(Protocol.Wells.SameSetting);
