@@ -15,7 +15,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			List<AFWavePeakPattern> list = new List<AFWavePeakPattern>();
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -50,7 +50,7 @@ namespace Welbetor.LS.ICM.Model.Models
 				};
 				// The expected position 250243 is not the P of any peak in this set. It lies 243
 				// above the GlassLower peak.
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_20xWater_下面検出で水浸レンズ型のピーク",
 					LensName = "UPLSApo20x",
@@ -62,7 +62,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -80,7 +80,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						I = 200
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_20x_下面検出で上面消失",
 					LensName = "UPLSApo20x",
@@ -92,7 +92,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -118,7 +118,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						Surface = ESurface.Medium_Air
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_20x_下面検出でディッシュ型のピーク",
 					LensName = "UPLSApo20x",
@@ -130,7 +130,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -155,7 +155,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						Surface = ESurface.Medium_Air
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_20x_下面検出でスライド",
 					LensName = "UPLSApo20x",
@@ -167,7 +167,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -201,7 +201,7 @@ namespace Welbetor.LS.ICM.Model.Models
 					}
 				};
 				// The expected result 250243 lies 243 above the first peak at 250000.
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_20x_1面検出でディッシュ型のピーク",
 					LensName = "UPLSApo20x",
@@ -213,7 +213,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -308,7 +308,7 @@ namespace Welbetor.LS.ICM.Model.Models
 				};
 				// The expected result 250243 does not equal any P in this set. Its nearest peak is
 				// N = 3 at 250245.
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_10x_割_2013-05-31T14-14-33",
 					LensName = "UPLSApo10x2",
@@ -320,7 +320,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -343,7 +343,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 1220
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_10x_水無_2013-05-29T10-56-29",
 					LensName = "UPLSApo10x2",
@@ -355,7 +355,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -441,7 +441,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 2140
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_10xDry_Dish_2013-06-10T17-36-15",
 					LensName = "UPLSApo10x2",
@@ -453,7 +453,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -485,7 +485,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 130
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_100x_Oil無_2013-05-29T15-49-15",
 					LensName = "UPLSApo100xO",
@@ -497,7 +497,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -529,7 +529,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 110
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_100x_正常_2013-05-29T15-51-50",
 					LensName = "UPLSApo100xO",
@@ -541,7 +541,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -555,7 +555,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 0
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_100x_水無_2013-05-29T15-15-49",
 					LensName = "UPLSApo100xO",
@@ -567,7 +567,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -600,7 +600,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 120
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_100x_割_2013-05-29T15-56-24",
 					LensName = "UPLSApo100xO",
@@ -612,7 +612,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -636,7 +636,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 110
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_100x_低SN異常_2013-05-29T15-41-20",
 					LensName = "UPLSApo100xO",
@@ -648,7 +648,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -671,7 +671,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 1134
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_2013-04-17T10-13-54_Dish_Silicone_30x_失敗",
 					LensName = "UPLSAPO30XS",
@@ -683,7 +683,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -706,7 +706,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 2091
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_2013-04-19T11-26-08_Dish_Silicone_30x_成功上面サチ",
 					LensName = "UPLSAPO30XS",
@@ -718,7 +718,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -741,7 +741,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 1632
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_2013-04-23T09-28-03_Dish_Silicone_30x_成功",
 					LensName = "UPLSAPO30XS",
@@ -753,7 +753,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -776,7 +776,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						PosRel = 1627
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "AF_2013-04-23T09-32-39_Dish_Silicone_60x_成功",
 					LensName = "UPLSAPO60XS",
@@ -788,7 +788,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -811,7 +811,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						Surface = ESurface.Medium_Air
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "自作 水浸 上面喪失 培地少 空気界面",
 					LensName = "UPLSApo60xW",
@@ -823,7 +823,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -846,7 +846,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						Surface = ESurface.GlassUpper
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "自作 水浸 培地無",
 					LensName = "UPLSApo60xW",
@@ -858,7 +858,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -882,7 +882,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						Surface = ESurface.GlassUpper
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "自作 水浸",
 					LensName = "UPLSApo60xW",
@@ -894,7 +894,7 @@ namespace Welbetor.LS.ICM.Model.Models
 			}
 
 			{
-				PeakInfo[] array = new PeakInfo[]
+				PeakInfo[] peaks = new PeakInfo[]
 				{
 					new PeakInfo
 					{
@@ -908,7 +908,7 @@ namespace Welbetor.LS.ICM.Model.Models
 						Surface = ESurface.GlassLower
 					}
 				};
-				AFWavePeakPattern item = new AFWavePeakPattern(array)
+				AFWavePeakPattern item = new AFWavePeakPattern(peaks)
 				{
 					WaveCSV = "自作 水浸 上面喪失",
 					LensName = "UPLSApo60xW",
