@@ -288,16 +288,16 @@ namespace Welbetor.LS.ICM.Model.Models
             SampleContainer container = null;
             if (File.Exists(path))
             {
-                var obj = SampleContainer.Load(path);
-                obj.TargetFolder = targetFolder;
+                var loaded = SampleContainer.Load(path);
+                loaded.TargetFolder = targetFolder;
                 // With neither a version nor a hash recorded in the protocol, any file at the path
                 // is accepted. Otherwise its current hash or one of its legacy hashes must equal
                 // the stored hash, or null is returned.
                 if ((pathData.DataVersion == null && pathData.DataHash == null) ||
-                    (obj.XMLDataHash.ToString() == pathData.DataHash ||
-                     (obj.LegacyHashList != null && obj.LegacyHashList.Contains(pathData.DataHash)))) // for Legacy Container Info!!
+                    (loaded.XMLDataHash.ToString() == pathData.DataHash ||
+                     (loaded.LegacyHashList != null && loaded.LegacyHashList.Contains(pathData.DataHash)))) // for Legacy Container Info!!
                 {
-                    container = obj;
+                    container = loaded;
                 }
             }
             return container;
