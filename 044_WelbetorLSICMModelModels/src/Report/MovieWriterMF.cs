@@ -147,7 +147,7 @@ namespace Welbetor.LS.ICM.Model.Models.Report
                     // 32 bits per pixel per frame, e.g. 2 fps at 1920x1088 is 133,693,440 bps;
                     // values above 245,760,000 are capped on the next line.
                     this.manager.VIDEO_BIT_RATE = 32 * this.manager.VIDEO_FPS * this.manager.VIDEO_WIDTH * this.manager.VIDEO_HEIGHT;
-                    this.manager.VIDEO_BIT_RATE = this.manager.VIDEO_BIT_RATE > 245760000 ? 245760000 : this.manager.VIDEO_BIT_RATE;
+                    this.manager.VIDEO_BIT_RATE = this.manager.VIDEO_BIT_RATE > MAX_BITRATE_BPS ? MAX_BITRATE_BPS : this.manager.VIDEO_BIT_RATE;
                     this.manager.AddVideoStream(bitmapData.Scan0);
                     src.UnlockBits(bitmapData);
                 };

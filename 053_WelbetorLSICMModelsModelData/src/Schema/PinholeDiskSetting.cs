@@ -38,7 +38,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
         /// The field default 5000 matches the CV1000 speed; a loaded Speed attribute always
         /// replaces it and must be present.
         /// </summary>
-        int speed = 5000;
+        int speed = DefaultSpeed_CV1000;
         PinholeDisk pinholeDisk;
 
         #endregion

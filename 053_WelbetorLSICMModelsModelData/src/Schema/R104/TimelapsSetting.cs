@@ -11,7 +11,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema.R104
         public const string Element_Name = "TimelapsSetting";
         public const string TimelapsEventList_Element_Name = "TimelapsEventList";
 
-        private TimeSpan totalPeriod = TimeSpan.FromSeconds(60);
+        private TimeSpan totalPeriod = TimeSpan.FromSeconds(defaltTotalPeriod);
         public decimal FPSPrecise = 0.1m;
         private decimal fps = defaultFPS;
 
@@ -212,8 +212,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema.R104
                 Interval = TimeSpan.FromSeconds(60),
                 Iteration = 1,
                 TimelapsEventList = new List<TimelapsEvent>(),
-                TotalPeriod = TimeSpan.FromSeconds(60),
-                FPS = 5,
+                TotalPeriod = TimeSpan.FromSeconds(defaltTotalPeriod),
+                FPS = defaultFPS,
                 TimelapseSelectType = ETimelapseSelectType.Normal,
             };
         }
