@@ -50,7 +50,7 @@ namespace Welbetor.LS.ICM.Model.Models
         {
             // Unlike the folder loader, this call is not wrapped in a try block, so a load
             // exception reaches the caller. A null result is silently ignored.
-            var container = SampleContainer.Load(path) as SampleContainer;
+            var container = SampleContainer.Load(path);
             if (container != null)
             {
                 container.TargetFolder = targetFolder;

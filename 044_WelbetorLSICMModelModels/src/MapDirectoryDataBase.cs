@@ -64,7 +64,7 @@ namespace Welbetor.LS.ICM.Model.Models
             // entry.
             if (!this.MapDirectory.Contains(record))
             {
-                ((MapDirectory)this.MapDirectory).Add(record);
+                this.MapDirectory.Add(record);
             }
 
             // Throws if no SendMapIndex handler is set; the record has already been added by then.
@@ -75,7 +75,7 @@ namespace Welbetor.LS.ICM.Model.Models
         /// </summary>
         private void Add(MapRecord record)
         {
-            ((MapDirectory)this.MapDirectory).Add(record);
+            this.MapDirectory.Add(record);
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Welbetor.LS.ICM.Model.Models
             }
             foreach (var record in saveMapDirectory)
             {
-                ((MapDirectory)this.MapDirectory).Remove(record);
+                this.MapDirectory.Remove(record);
             }
         }
     }

@@ -58,7 +58,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
             SilaDeviceProvider.ResetSlaveDevice(issimulate);
             var manager = SilaDeviceProvider.GetDevice();
             manager.SlaveDevice.ReturnValueMaker = manager.ReturnValueMaker;
-            (manager as SilaDeviceManager).StartUp(InternalServiceUri, ServiceUri);
+            manager.StartUp(InternalServiceUri, ServiceUri);
         }
 
         public static void ResetSlaveDevice(bool issimulate)

@@ -371,7 +371,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(isPassInterlock);
                 });
 
-                if (chkRes.Code == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
+                if (chkRes.Code == IRobotService.ReturnCodes.Success)
                 {
                     retVal = device.SlaveDevice.CheckMethodName(methodName);
                     if (retVal.returnCode == (int)IRobotService.ReturnCodes.Success)
@@ -456,7 +456,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(false);
                 });
 
-                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
+                if (chkRes.Code != IRobotService.ReturnCodes.Success)
                 {
                     return device.ReturnValueMaker.MakeReturnValue(
                         chkRes.Code,
@@ -501,7 +501,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(false);
                 });
 
-                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
+                if (chkRes.Code != IRobotService.ReturnCodes.Success)
                 {
                     return device.ReturnValueMaker.MakeReturnValue(
                         chkRes.Code,
@@ -546,7 +546,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     return dev.CheckAnyCommand(false);
                 });
 
-                if (chkRes.Code != (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
+                if (chkRes.Code != IRobotService.ReturnCodes.Success)
                 {
                     return device.ReturnValueMaker.MakeReturnValue(
                         chkRes.Code,
@@ -612,7 +612,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     ? IRobotService.ReturnCodes.Success
                     : IRobotService.ReturnCodes.INVALID_REQUEST_ID;
 
-                if (ret == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
+                if (ret == IRobotService.ReturnCodes.Success)
                 {
                     deviceDescription = mgr.GetDeviceIdentification(requestID);
                 }
@@ -653,7 +653,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                     ? IRobotService.ReturnCodes.Success
                     : IRobotService.ReturnCodes.INVALID_REQUEST_ID;
 
-                if (ret == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
+                if (ret == IRobotService.ReturnCodes.Success)
                 {
                     deviceId = mgr.DeviceID;
                     locked = mgr.IsLocked;
@@ -726,7 +726,7 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 device.CurrentEventSender = sender;
 
                 chkRes = device.Check(requestID, lockID, isMandatory, islockIDNullOK, checkact);
-                if (chkRes.Code == (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success)
+                if (chkRes.Code == IRobotService.ReturnCodes.Success)
                 {
                     if (chkRes.isimmedeateryReturn == false)
                     {
@@ -869,12 +869,12 @@ namespace Welbetor.LS.ICM.Model.Models.Robot
                 if (mgr.CheckURI(uri) == false)
                 {
                     return mgr.ReturnValueMaker.MakeReturnValue(
-                        (IRobotService.ReturnCodes)IRobotService.ReturnCodes.INVALID_COMMAND,
+                        IRobotService.ReturnCodes.INVALID_COMMAND,
                         "uri[" + uri + "] is not valie uri.",
                         TimeSpan.Zero);
                 }
                 return mgr.ReturnValueMaker.MakeReturnValue(
-                        (IRobotService.ReturnCodes)IRobotService.ReturnCodes.Success,
+                        IRobotService.ReturnCodes.Success,
                         "uri[" + uri + "] is check ok.",
                         TimeSpan.Zero);
             });

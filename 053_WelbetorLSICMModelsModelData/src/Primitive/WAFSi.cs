@@ -172,7 +172,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
                 {
                     // Every entry must have a non-null Area; the area's own bottom value wins over
                     // the protocol value.
-                    wafsi.Area.ZBottomOffset = wafsi.Area.BottomAbs_um.HasValue ? new ZPosition() { Value_um = (decimal)wafsi.Area.BottomAbs_um.Value} : areaOffsetBottomSubstitution;
+                    wafsi.Area.ZBottomOffset = wafsi.Area.BottomAbs_um.HasValue ? new ZPosition() { Value_um = wafsi.Area.BottomAbs_um.Value} : areaOffsetBottomSubstitution;
                 }
             }
         }

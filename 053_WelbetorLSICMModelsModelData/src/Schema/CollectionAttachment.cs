@@ -390,7 +390,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
             {
                 StructVersion = Struct_Version,
                 AttachmentType = attachmentType,
-                ID = ((CollectionAttachmentType)attachmentType).ToString("d"), // 全型式で一意とする
+                ID = attachmentType.ToString("d"), // 全型式で一意とする
                 FileInformation = new FileInformation()
                 {
                     Name = File_Name_Prefix + "_" + manufacturer + "_" + modelType,

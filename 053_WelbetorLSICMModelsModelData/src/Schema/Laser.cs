@@ -160,7 +160,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 				Caption = this.Name,
 				Type = LightSourceType.Laser,
 				
-				Power = (decimal)(this.Power.Default ?? this.power.Value),
+				Power = this.Power.Default ?? this.power.Value,
 				Exposure = 200,
 				Target = this
 			};
