@@ -628,18 +628,18 @@ namespace Welbetor.LS.ICM.Model.Models
             string dst = CurrentMeasurement.RecordingItems.MapFolder;
             if (!Directory.Exists(src))
                 return;
-            string r1 = Path.GetPathRoot(src);
-            string r2 = Path.GetPathRoot(dst);
+            string srcRoot = Path.GetPathRoot(src);
+            string dstRoot = Path.GetPathRoot(dst);
             // Hard links work only within one volume, so files are linked only when source and
             // target share a root; otherwise nothing is copied.
-            if (r1 == r2)
+            if (srcRoot == dstRoot)
             {
-                foreach (string p1 in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
+                foreach (string srcFile in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
                 {
                     // Replace rewrites every occurrence of src in the path, which maps each file
                     // to the same relative place under dst.
-                    var p2 = p1.Replace(src, dst);
-                    WinAPI.HardLink(p1, p2);
+                    var dstFile = srcFile.Replace(src, dst);
+                    WinAPI.HardLink(srcFile, dstFile);
                 }
                 MapDirectoryDataBase.Save(CurrentMeasurement.RecordingItems.MapFolder);
                 // After saving the map index at the recording's map folder, the measurement points
