@@ -316,12 +316,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     mvm.CaptionErrorMessage = errorMessage;
                 }
             }
-            var canCommit = true;
+            var commitAllowed = true;
             foreach (var item in ClassesVM)
             {
                 if ((item as MLGateCommonClassViewModel).IsCaptionError)
                 {
-                    canCommit = false;
+                    commitAllowed = false;
                     break;
                 }
             }
@@ -329,10 +329,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // An empty class list also blocks commit.
             if (ClassesVM.Count == 0)
             {
-                canCommit = false;
+                commitAllowed = false;
             }
 
-            CanCommit = canCommit;
+            CanCommit = commitAllowed;
         }
         #endregion
 
