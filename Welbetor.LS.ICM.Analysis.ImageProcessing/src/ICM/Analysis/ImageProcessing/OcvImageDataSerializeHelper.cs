@@ -264,18 +264,22 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             return stringBase64;
         }
 
-        public static List<LabelInfo> GetLabelListBase64(string base64Str)
+        /// <summary>
+        /// Decodes base64Str and hands the bytes to read with a budget of the decoded length
+        /// minus one, so reading stops once at most one byte remains after a whole record. The
+        /// empty string, which GetBase64 writes for an empty collection, gives an empty one.
+        /// </summary>
+        private static T FromBase64<T>(string base64Str, Func<Stream, long, T> read) where T : new()
         {
             using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
             {
-                // The budget is one byte less than the decoded length. Reading stops once at most
-                // one byte remains after a whole record.
-                if (mse.Length == 0)
-                {
-                    return new List<LabelInfo>();
-                }
-                return GetLabelListFromBinary(mse, mse.Length - 1);
+                return mse.Length == 0 ? new T() : read(mse, mse.Length - 1);
             }
+        }
+
+        public static List<LabelInfo> GetLabelListBase64(string base64Str)
+        {
+            return FromBase64(base64Str, GetLabelListFromBinary);
         }
 
         #endregion
@@ -359,15 +363,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// <returns></returns>
         public static SortedList<LabelInfo, LabelInfo> GetLabelAndLabelFromBase64(string base64Str)
         {
-            using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
-            {
-                // Same budget rule as the label list: the decoded length minus one.
-                if (mse.Length == 0)
-                {
-                    return new SortedList<LabelInfo, LabelInfo>();
-                }
-                return GetLabelAndLabelFromBinary(mse, mse.Length - 1);
-            }
+            return FromBase64(base64Str, GetLabelAndLabelFromBinary);
         }
         #endregion
 
@@ -470,19 +466,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// <returns></returns>
         public static SortedList<LabelInfo, List<LabelInfo>> GetLabelAndLabelsFromBase64(string base64Str)
         {
-            using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
-            {
-                // This reader is not used for parsing. The inner method opens its own reader with
-                // leaveOpen.
-                using (var br = new BinaryReader(mse))
-                {
-                    if (mse.Length == 0)
-                    {
-                        return new SortedList<LabelInfo, List<LabelInfo>>();
-                    }
-                    return GetLabelAndLabelsFromBinary(mse, mse.Length - 1);
-                }
-            }
+            return FromBase64(base64Str, GetLabelAndLabelsFromBinary);
         }
         #endregion
 
@@ -570,14 +554,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// <returns></returns>
         public static Dictionary<LabelInfo, uint> GetLabelAndUIntFromBase64(string base64Str)
         {
-            using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
-            {
-                if (mse.Length == 0)
-                {
-                    return new Dictionary<LabelInfo, uint>();
-                }
-                return GetLabelAndUIntFromBinary(mse, mse.Length - 1);
-            }
+            return FromBase64(base64Str, GetLabelAndUIntFromBinary);
         }
         #endregion
 
@@ -664,14 +641,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// <returns></returns>
         public static Dictionary<LabelInfo, double> GetLabelAndDoubleFromBase64(string base64Str)
         {
-            using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
-            {
-                if (mse.Length == 0)
-                {
-                    return new Dictionary<LabelInfo, double>();
-                }
-                return GetLabelAndDoubleFromBinary(mse, mse.Length - 1);
-            }
+            return FromBase64(base64Str, GetLabelAndDoubleFromBinary);
         }
 
         #endregion
@@ -775,14 +745,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// <returns></returns>
         public static Dictionary<LabelInfo, List<Point3D>> GetLabelAndPoint3DListFromBase64(string base64Str)
         {
-            using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
-            {
-                if (mse.Length == 0)
-                {
-                    return new Dictionary<LabelInfo, List<Point3D>>();
-                }
-                return GetLabelAndPoint3DListFromBinary(mse, mse.Length - 1);
-            }
+            return FromBase64(base64Str, GetLabelAndPoint3DListFromBinary);
         }
         #endregion
 
@@ -897,14 +860,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
         /// <returns></returns>
         public static Dictionary<LabelInfo, List<List<Point3D>>> GetLabelAndPoint3DListInListFromBase64(string base64Str)
         {
-            using (var mse = new MemoryStream(Convert.FromBase64String(base64Str)))
-            {
-                if (mse.Length == 0)
-                {
-                    return new Dictionary<LabelInfo, List<List<Point3D>>>();
-                }
-                return GetLabelAndPoint3DListInListFromBinary(mse, mse.Length - 1);
-            }
+            return FromBase64(base64Str, GetLabelAndPoint3DListInListFromBinary);
         }
         #endregion
 
