@@ -25,7 +25,6 @@ namespace Welbetor.LS.ICM.StartUpView
         private bool ceBrightFieldMode;
         private bool specifyImagingRangeSearch;
         private bool imagingRangeSearchMode;
-        private bool specifyExteralControl;
         private string processID;
         private string pipeAddress;
         private bool specifyWait;
@@ -274,16 +273,12 @@ namespace Welbetor.LS.ICM.StartUpView
         /// </summary>
         public bool SpecifyExteralControl
         {
+            // Only ProcessID and PipeAddress decide this flag: it needs an ID that parses as an
+            // int ("1234", not "abc" or an empty string) and a non-empty pipe address, in either
+            // order of assignment.
             get
             {
-                return this.specifyExteralControl;
-            }
-
-            // Only ProcessID and PipeAddress decide this flag, so callers cannot mark external
-            // control as given without supplying its values.
-            private set
-            {
-                this.specifyExteralControl = value;
+                return int.TryParse(this.processID, out _) && !string.IsNullOrEmpty(this.pipeAddress);
             }
         }
 
@@ -300,10 +295,6 @@ namespace Welbetor.LS.ICM.StartUpView
             set
             {
                 this.processID = value;
-                int processID;
-                // The ID counts only if it parses as an int and a pipe address is present: "1234"
-                // can set the flag, while "abc" or an empty string clears it.
-                this.SpecifyExteralControl = !string.IsNullOrEmpty(this.processID) && int.TryParse(this.processID, out processID) && !string.IsNullOrEmpty(this.pipeAddress);
             }
         }
 
@@ -321,10 +312,6 @@ namespace Welbetor.LS.ICM.StartUpView
             set
             {
                 this.pipeAddress = value;
-                // SpecifyExteralControl needs both a valid ID and a non-empty address, whichever of
-                // the two is assigned last; with a valid ID and an empty address the flag ends false.
-                int parsedID;
-                this.SpecifyExteralControl = !string.IsNullOrEmpty(this.pipeAddress) && int.TryParse(this.processID, out parsedID);
             }
         }
 
