@@ -487,8 +487,7 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
                 if (exitCode != 0)
                 {
                     var scriptEx = new InvalidOperationException($"Prediction script exited with code {exitCode}.");
-                    var execResultAbortSequence = new ExecResult() { Result = EResult.AbortSequence, OccurredException = scriptEx };
-                    throw new SequenceAbortException(scriptEx.Message, execResultAbortSequence.OccurredException);
+                    throw new SequenceAbortException(scriptEx.Message, scriptEx);
                 }
                 return;
             }
