@@ -135,8 +135,6 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         {
             try
             {
-                // The cast fails at run time if the injected manager does not also implement
-                // IHandlingDeviceFunctions; the catch below then shows that error.
                 var att = HandlingDeviceManager.Attchment;
 
                 // Each field shows the value read for one rack type, formatted with two decimals
