@@ -599,9 +599,6 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         /// </summary>
         public object PostProcess()
         {
-            // Filters set in PreProcess stay on featureDBChartManager until they are cleared here.
-            UnsetFilters();
-
             // PostProcess runs after the axes are set, so the Y range it computes for histograms
             // and bars overrides the one from GetMinMax.
             if (ChartType == 2)//Histogram
@@ -617,7 +614,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
         }
 
         /// <summary>
-        /// Clears the filters that PreProcess sets on featureDBChartManager.
+        /// Clears the filters that PreProcess sets on featureDBChartManager. FeatureDBAccess calls
+        /// it from its finally block, so the filters are cleared on every way out.
         /// </summary>
         private void UnsetFilters()
         {
