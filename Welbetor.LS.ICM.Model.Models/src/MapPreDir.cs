@@ -126,17 +126,8 @@ namespace Welbetor.LS.ICM.Model.Models
         /// <returns>ファイルストリーム</returns>
         private StreamWriter OpenLogStream(string fileName)
         {
-            // ファイルがあれば上書き
-            if (File.Exists(fileName))
-            {
-                FileInfo fi = new FileInfo(fileName);
-                return new StreamWriter(fi.FullName, false, Encoding.UTF8);
-            }
-            else
-            {
-                // The second argument true also means append; new files are UTF-8.
-                return new StreamWriter(fileName, true, Encoding.UTF8);
-            }
+            // ファイルがあれば上書き; a missing file is created. Both are written as UTF-8.
+            return new StreamWriter(fileName, false, Encoding.UTF8);
         }
 
         /// <summary>
