@@ -325,10 +325,10 @@ namespace Welbetor.LS.ICM.Model.Models
 		public static List<Channel> GetFirstAcquisitionChannelEachFilterWheel(List<Channel> list)
 		{
 			List<Channel> result = new List<Channel>();
-			foreach (IGrouping<int?, Channel> item in from c in list
+			foreach (IGrouping<int, Channel> item in from c in list
 				where c.IsEnabled
-				group c by (int?)(c.Emission.FilterWheelIndex ?? 1) into c
-				orderby c.Key.Value
+				group c by c.Emission.FilterWheelIndex ?? 1 into c
+				orderby c.Key
 				select c)
 			{
 				Channel channel = item.FirstOrDefault();
