@@ -184,15 +184,15 @@ namespace Welbetor.LS.ICM.Model.Models
             var tblTypes = released.Select(r => r.Parameter.EnvironmentControlTableType);
 
             //検索結果：　リリースされている最大のテーブルタイプ
-            var result = released.Where(r => r.Parameter.EnvironmentControlTableType == tblTypes.Max());
-            if (result == null || result.Count() != 1)
+            var result = released.Where(r => r.Parameter.EnvironmentControlTableType == tblTypes.Max()).ToList();
+            if (result.Count != 1)
             {
                 return this.GetUnknownAttachmentParameter(arg);
             }
             else
             {
                 // Exactly one released entry has the highest table type here.
-                var ret = result.ToList().Single();
+                var ret = result[0];
                 ret.Message = "Recent temperature-table type '" + ret.Parameter.EnvironmentControlTableType.ToString() + "' has been selected.";
                 return ret;
             }
