@@ -128,7 +128,9 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                 {
                     double sum = 0.0;
                     double s = 0.0;
-                    double m = this.Mean;
+                    // Mean is read for its cache alone: it brings the cached mean and the size
+                    // both caches were taken at up to date. Its rounded value is not used here.
+                    _ = this.Mean;
                     for (int i = 0; i < data.Length; i++)
                     {
                         double x = data[i];
@@ -136,7 +138,7 @@ namespace Welbetor.LS.ICM.ImageLib.Images
                         sum += x * x;
                     }
 
-                    m = s / data.Length;
+                    double m = s / data.Length;
                     // This is the population form, sqrt(E[x²] - m²), with m the exact mean.
                     this.rms = Math.Sqrt(Math.Max(0.0, sum / data.Length - m * m));
                 }

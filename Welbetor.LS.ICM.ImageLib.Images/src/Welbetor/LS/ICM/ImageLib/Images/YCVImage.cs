@@ -195,14 +195,16 @@ namespace Welbetor.LS.ICM.ImageLib.Images {
                 if (rms < 0.0 || loadDarkWidth != Width || loadDarkHeight != Height) {
                     var sum = 0.0;
                     var sumOfSquares = 0.0;
-                    var average = Mean;  //　局所化する
+                    // Mean is read for its cache alone: it brings the cached mean and the size
+                    // both caches were taken at up to date. Its rounded value is not used here.
+                    _ = Mean;
                     foreach (var item in data) {
                         var val = (double)item;
                         sum += val;
                         sumOfSquares += val * val;
                     }
 
-                    average = sum / data.Length;
+                    var average = sum / data.Length;
                     // Uses E[x²] − mean² with the exact, unrounded mean; float error below zero on
                     // flat images is taken as zero.
                     rms = Math.Sqrt(Math.Max(0.0, sumOfSquares / data.Length - average * average));
