@@ -123,7 +123,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
             // The stored feature vectors are taken over as they are, not recalculated, so their
             // Label and SampleIndex must already match the classes and samples loaded above.
-            this.FeatureVectors = FeatureVectorList.GetInstance(paramter.FeatureVectorList.GetElement());
+            this.FeatureVectors = (FeatureVectorList)paramter.FeatureVectorList.Clone();
 
             // A new parameter set with no classes starts with two empty classes, because preview
             // and OK need at least two classes.
