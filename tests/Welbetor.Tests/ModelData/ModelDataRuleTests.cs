@@ -29,6 +29,25 @@ namespace Welbetor.Tests
             return path;
         }
 
+        /// <summary>
+        /// Writes dir/name with save, then takes out the element that elementPath names (element
+        /// names from the root down), so that it reads as a file written before that element came.
+        /// </summary>
+        private string SavedWithout(string name, Action<string> save, params string[] elementPath)
+        {
+            var path = Path.Combine(dir, name);
+            save(path);
+            var root = XElement.Load(path);
+            var element = root;
+            foreach (var elementName in elementPath)
+            {
+                element = element.Element(ICMSchemaUtil.NS + elementName);
+            }
+            element.Remove();
+            root.Save(path);
+            return path;
+        }
+
         [Fact]
         public void OlderProtocolWithoutIsValid_LoadsAsValid_AndIsSavedInTheCurrentStructure()
         {
@@ -105,11 +124,7 @@ namespace Welbetor.Tests
         [Fact]
         public void SystemSettingFromAFileWithoutExternalControl_IsSavedAgain()
         {
-            var path = Path.Combine(dir, "SystemSetting.xml");
-            SystemSetting.GenDefault().Save(path);
-            var root = XElement.Load(path);
-            root.Element(ICMSchemaUtil.NS + "ExternalControlSetting").Remove();
-            root.Save(path);
+            var path = SavedWithout("SystemSetting.xml", SystemSetting.GenDefault().Save, "ExternalControlSetting");
 
             var loaded = SystemSetting.Load(path);
             Assert.Null(loaded.ExternalControlSetting);
@@ -121,11 +136,7 @@ namespace Welbetor.Tests
         [Fact]
         public void OlderContainerWithoutMediumRefractiveIndex_LoadsWithTheDefaultIndex()
         {
-            var path = Path.Combine(dir, "Container.xml");
-            Microplate.GenDefault_BD353224().Save(path);
-            var root = XElement.Load(path);
-            root.Element(ICMSchemaUtil.NS + "MediumRefractiveIndex").Remove();
-            root.Save(path);
+            var path = SavedWithout("Container.xml", Microplate.GenDefault_BD353224().Save, "MediumRefractiveIndex");
 
             var loaded = SampleContainer.Load(path);
 
@@ -136,11 +147,7 @@ namespace Welbetor.Tests
         [Fact]
         public void UserSettingWithoutAFolderHistory_LoadsWithAnEmptyHistory()
         {
-            var path = Path.Combine(dir, "UserSetting.xml");
-            UserSetting.GenDefault().Save(path);
-            var root = XElement.Load(path);
-            root.Element(ICMSchemaUtil.NS + "UserFolderInfo").Element(ICMSchemaUtil.NS + UserFolderInfo.RootPathHistory_Element_Name).Remove();
-            root.Save(path);
+            var path = SavedWithout("UserSetting.xml", UserSetting.GenDefault().Save, "UserFolderInfo", UserFolderInfo.RootPathHistory_Element_Name);
 
             Assert.Empty(UserSetting.Load(path).UserFolderInfo.RootPathHistory);
         }
@@ -148,11 +155,7 @@ namespace Welbetor.Tests
         [Fact]
         public void UserSettingWithoutTheTargetSearchAutoSave_IsSavedAgainWithItsDefault()
         {
-            var path = Path.Combine(dir, "UserSetting.xml");
-            UserSetting.GenDefault().Save(path);
-            var root = XElement.Load(path);
-            root.Element(ICMSchemaUtil.NS + TargetSearchParameter.Element_Name).Element(ICMSchemaUtil.NS + TargetSearchAutoSaveSetting.Element_Name).Remove();
-            root.Save(path);
+            var path = SavedWithout("UserSetting.xml", UserSetting.GenDefault().Save, TargetSearchParameter.Element_Name, TargetSearchAutoSaveSetting.Element_Name);
 
             UserSetting.Load(path).Save(path);
 
