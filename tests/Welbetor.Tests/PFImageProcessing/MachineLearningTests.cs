@@ -51,12 +51,12 @@ namespace Welbetor.Tests
             Assert.Empty(dst[2]);
         }
 
-        static YImage Plane(int width, int height, Func<int, float> valueAtX)
+        static YImage Plane(int width, int height, Func<int, int, float> valueAtXY)
         {
             var img = new YImage(Welbetor.LS.PFAnalysis.Image.ImageType.F32, width, height);
-            var row = Enumerable.Range(0, width).Select(valueAtX).ToArray();
             for (int y = 0; y < height; y++)
             {
+                var row = Enumerable.Range(0, width).Select(x => valueAtXY(x, y)).ToArray();
                 Marshal.Copy(row, 0, img.ImageData + y * img.Stride, width);
             }
             return img;
@@ -83,12 +83,12 @@ namespace Welbetor.Tests
             param.featureVectors = new List<Tuple<int, float[]>>();
             foreach (var (label, value) in new[] { (1, 200f), (1, 180f), (2, 20f), (2, 40f) })
             {
-                param.featureVectors.Add(Tuple.Create(label, builder.CalcFeature(Plane(7, 7, x => value)).Single().ToArray()));
+                param.featureVectors.Add(Tuple.Create(label, builder.CalcFeature(Plane(7, 7, (x, y) => value)).Single().ToArray()));
             }
 
             var finder = new AreaFinder(param);
             // Bright on the left, dark on the right.
-            IplImage src = ImageConverter.ConvertFromIImageToIplImage(Plane(12, 6, x => x < 6 ? 190f : 30f));
+            IplImage src = ImageConverter.ConvertFromIImageToIplImage(Plane(12, 6, (x, y) => x < 6 ? 190f : 30f));
             var dst = new IplImage(12, 6, BitDepth.F32, 1);
             finder.Classify(new List<IplImage> { src }, new List<IplImage> { dst });
 
@@ -103,11 +103,7 @@ namespace Welbetor.Tests
             var builder = new AreaFinderProtocolBuilder();
             builder.Initialize(param, 0, 0);
             // Dark above and below, bright across the middle rows 7..13 of a 7 x 21 image.
-            var img = Plane(7, 21, x => 0f);
-            for (int y = 7; y <= 13; y++)
-            {
-                Marshal.Copy(Enumerable.Repeat(200f, 7).ToArray(), 0, img.ImageData + y * img.Stride, 7);
-            }
+            var img = Plane(7, 21, (x, y) => y >= 7 && y <= 13 ? 200f : 0f);
 
             Assert.Equal(200.0, builder.CalcFeature(img).Single()[0], 3);
         }
