@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -37,32 +36,20 @@ namespace Welbetor.Tests
             return oldPath;
         }
 
-        private static readonly BlockingCollection<Action> toolWork = new BlockingCollection<Action>();
-
-        private static readonly Thread toolThread = StartToolThread();
-
-        private static Thread StartToolThread()
-        {
-            var thread = new Thread(() => { foreach (var action in toolWork.GetConsumingEnumerable()) action(); }) { IsBackground = true };
-            thread.Start();
-            return thread;
-        }
-
         /// <summary>
-        /// Runs a start of a Python program on one thread that lives as long as the tests. Returns
+        /// Runs a start of a Python program on a thread of its own, apart from the test's. Returns
         /// false when the action did not end within the time given.
         /// </summary>
         public static bool OnToolThread(Action action, int timeoutMs = 10000)
         {
-            var done = new ManualResetEvent(false);
             Exception error = null;
-            toolWork.Add(() =>
+            var thread = new Thread(() =>
             {
                 try { action(); }
                 catch (Exception e) { error = e; }
-                finally { done.Set(); }
-            });
-            var ended = done.WaitOne(timeoutMs);
+            }) { IsBackground = true };
+            thread.Start();
+            var ended = thread.Join(timeoutMs);
             if (error != null)
             {
                 throw new Exception("Failed on the tool thread", error);
