@@ -176,10 +176,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             tbID.Arrange(new Rect(0, 0, tbID.ActualHeight, tbID.ActualWidth));
             trackRenderTaretBitmap.Render(tbID);
 
-            // The rotated caption is as wide as its bitmap's Height, so that value is used here.
-            // For example, images 800 wide, ID captions 30 and the rotated caption 16 give an
-            // export 846 pixels wide.
-            imageExportSetting.ImageWidth = (int)imageRenderTaretBitmap.Width + (int)idRenderTaretBitmap.Width + (int)trackRenderTaretBitmap.Height;
+            // The caption bitmap was built with the rotated sides, so its Width is the caption's
+            // on-screen width. For example, images 800 wide, ID captions 30 and the rotated
+            // caption 16 give an export 846 pixels wide.
+            imageExportSetting.ImageWidth = (int)imageRenderTaretBitmap.Width + (int)idRenderTaretBitmap.Width + (int)trackRenderTaretBitmap.Width;
             imageExportSetting.ImageHeight = (int)imageRenderTaretBitmap.Height + (int)tRenderTaretBitmap.Height + (int)timeRenderTaretBitmap.Height;
             var grid = new Grid { Background = Brushes.White };
             grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength((int)timeRenderTaretBitmap.Height) });
@@ -189,8 +189,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // summed from those parts.
             grid.RowDefinitions.Add(new RowDefinition());
             // The first column holds the rotated Track ID caption, so it is sized from the caption
-            // bitmap's Height and not its Width.
-            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength((int)trackRenderTaretBitmap.Height) });
+            // bitmap's Width, which is already the rotated width.
+            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength((int)trackRenderTaretBitmap.Width) });
             grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength((int)idRenderTaretBitmap.Width) });
             grid.ColumnDefinitions.Add(new ColumnDefinition());
             var imageControl = new Image { Source = imageRenderTaretBitmap };
