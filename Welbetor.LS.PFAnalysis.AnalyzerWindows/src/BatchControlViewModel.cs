@@ -335,15 +335,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                             {
                                 BatchJobProvider.RemoveSelectedProcessedAnalysisJob(vm.ProtocolPath);
                             }
-                        }
-                        // The re-sync and mode check run even when the user answers No.
-                        BatchJobProvider.ChangeListSettingOut();
+                            BatchJobProvider.ChangeListSettingOut();
 
-                        if (BatchJobProvider.AnalysisMode == AnalysisMode.Auto)
-                        {
-                            if (BatchJobProvider.BatchAnalysisSetting.ProcessedJobList.FindAll(x => x.EntryMode == AnalysisMode.Auto).Count == 0)
+                            if (BatchJobProvider.AnalysisMode == AnalysisMode.Auto)
                             {
-                                BatchJobProvider.ChangeModeTransition();
+                                if (BatchJobProvider.BatchAnalysisSetting.ProcessedJobList.FindAll(x => x.EntryMode == AnalysisMode.Auto).Count == 0)
+                                {
+                                    BatchJobProvider.ChangeModeTransition();
+                                }
                             }
                         }
                     }, () =>
