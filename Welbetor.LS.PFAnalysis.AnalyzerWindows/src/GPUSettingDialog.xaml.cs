@@ -383,7 +383,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             List<NetworkNode> CommunicationList_Source = CommunicationList;
-            HashSet<int> ComHash = new HashSet<int>();
+            HashSet<int> ComHash = new HashSet<int>(PortHash);
             // Each number is added again for every combination, but a HashSet ignores repeats, so
             // the result is the union of all the ports.
             foreach (NetworkNode comitem in CommunicationList_Source)
@@ -408,9 +408,9 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         {
             ObservableCollection<NetworkNodeViewModel> PortList_Source = PortList;
             List<NetworkNode> CommunicationList_Source = CommunicationList;
-            HashSet<int> ComHash = new HashSet<int>();
-            // When CommunicationList is empty, no loop runs, ComHash stays empty, and the count 0
-            // fails to match whenever ports exist, so the message is shown.
+            HashSet<int> ComHash = new HashSet<int>(PortList_Source.SelectMany(p => new[] { p.Port1, p.Port2 }));
+            // The set starts with the port list's numbers, so they are checked even when
+            // CommunicationList is empty and no loop runs.
             foreach (NetworkNode comitem in CommunicationList_Source)
             {
                 foreach (NetworkNodeViewModel portitem in PortList_Source)
