@@ -837,14 +837,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
           if (well != null)
             this.ChangeW(well.WellID);
         }
+        // Pumps the dispatcher so rendering and new requests are processed between steps; this
+        // re-entrancy is why incoming calls are parked while IsBusy is set.
+        UIThreadUtil.DoEvents();
         lock (this.cusor_lock_object)
         {
           locationParameter = this.autoPlayLocationParameter;
           this.autoPlayLocationParameter = null;
         }
-        // Pumps the dispatcher so rendering and new requests are processed between steps; this
-        // re-entrancy is why incoming calls are parked while IsBusy is set.
-        UIThreadUtil.DoEvents();
       }
       // Cleared only after the pending slot is found empty, so no queued request is left behind.
       this.IsBusy = false;
