@@ -2553,6 +2553,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             this.ImageLocationParameterViewModel = null;
             this.ViewImageSourceDic = null;
 
+            this.StopRenderingScene();
             this.DisposeD3D();
             if (this.D3DImageContainer != null)
             {
