@@ -345,13 +345,14 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             // スケールライン更新
             if (AnalysisViewModel.Protocol != null && MetaDataViewModel.BlockViewModelList != null)
             {
-                // This index comes from the protocol and is not checked against the block list
-                // count. The wells are shown on that block only, after clearing them on all
-                // blocks.
+                // This index comes from the protocol. A block beyond the loaded ones is not
+                // selected and shows no wells, as GetMetaDataChannelList gives it no channels. The
+                // wells are shown on that block only, after clearing them on all blocks.
                 int i = AnalysisViewModel.Protocol.AnalysisRangeSetting.MeasurementBlockIndex;
-                MetaDataViewModel.ChangeSelectedBlock(i, true);
+                bool isLoadedBlock = i < MetaDataViewModel.BlockViewModelList.Count;
+                if (isLoadedBlock) MetaDataViewModel.ChangeSelectedBlock(i, true);
                 MetaDataViewModel.BlockViewModelList.ForEach(item => item.AnalysisWellList = null);
-                MetaDataViewModel.BlockViewModelList[i].AnalysisWellList = AnalysisViewModel.AnalysisWellList;
+                if (isLoadedBlock) MetaDataViewModel.BlockViewModelList[i].AnalysisWellList = AnalysisViewModel.AnalysisWellList;
             }
         }
 
