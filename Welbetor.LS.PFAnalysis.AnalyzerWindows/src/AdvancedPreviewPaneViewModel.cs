@@ -84,6 +84,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         z: imageViewer.Z_Current,
                         zTarget: ztargetSetting);
                 }
+                // Removed first so that a repeated call leaves one subscription, which Dispose removes.
+                adv.ImageScale_Changed -= ImageScale_Changed;
                 adv.ImageScale_Changed += ImageScale_Changed;
 
                 adv.InitializeFieldMapViewModel(imageViewer.WindowItemProvider.ViewMeasurement);
