@@ -167,8 +167,8 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
     public EquipmentConfiguration EquipmentConfiguration { get { return this.equipmentConfiguration; } set { this.equipmentConfiguration = value; } }
 
     /// <summary>
-    /// Advances WAFSiManage by one field on every call, even when the move fails, so a retry
-    /// measures the following field rather than the same one.
+    /// Advances WAFSiManage by one field once the move is done, so a retry after a failed move
+    /// measures the same field again.
     /// </summary>
     public override ExecResult Exec(int index)
     {
@@ -178,9 +178,6 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
       //現在の位置を取得した後にindex++
       WAFSi currentFieldWafsi = this.WAFSiManage.GetCurrentFieldWAFSi();
-      // The current field is read before the index is incremented; swapping these two lines would
-      // skip a field.
-      this.WAFSiManage.IncrementIndex();
 
       Field currentField = currentFieldWafsi.Field;
       //次に移動する位置の絶対値①
@@ -266,6 +263,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
         // throw ex resets the stack trace of the original exception.
         throw ex;
       }
+
+      // The index is incremented only after the move, so a servo interlock retry comes back to
+      // this field.
+      this.WAFSiManage.IncrementIndex();
 
       ///現在の位置を変更する
       this.StageModel.CurrentField = currentField;
