@@ -51,10 +51,10 @@ namespace Welbetor.LS.ICM.ActionList.ActionComponents
 
         public static void ExecWaterLensControl(IExtendedDeviceManageable decive, CQV.WIL lens, CQV.WILActionMode action, MeasurementContextViewModel context = null)
         {
-            // Every action except Drain needs a context, because it records the fill time. Drain
-            // may run without one.
+            // Every action except Drain and NONE needs a context, because it records the fill
+            // time. Drain, and NONE that clears the lens control, may run without one.
             if (decive == null ||
-                (context == null && action != WILActionMode.Drain))
+                (context == null && action != WILActionMode.Drain && action != WILActionMode.NONE))
             {
                 return;
             }

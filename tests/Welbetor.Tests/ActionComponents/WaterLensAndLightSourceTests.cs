@@ -3,6 +3,7 @@ using Welbetor.LS.ICM.ActionList.ActionComponents;
 using Welbetor.LS.ICM.Devices.DeviceManager;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Model.ViewModels;
+using Welbetor.LS.ICM.Models.ModelData.Primitive;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
 using Xunit;
 using Cv1k = Welbetor.LS.ICM.Devices.DeviceCV1k;
@@ -40,6 +41,41 @@ namespace Welbetor.Tests
 
             ActionItemWILControl.ExecWaterLensControl(mgr, lens, WIL.WILActionMode.Dry, context);
             Assert.Equal(DateTime.MaxValue, context.WaterLensFillTime);
+        }
+
+        /// <summary>
+        /// A well change with a water-immersion lens lowers Z by the lens's evacuation from its
+        /// observation pulse, clears the lens control and moves the stage to the new well.
+        /// </summary>
+        [Fact]
+        public void WellChange_WithAWaterLens_ClearsTheLensControl()
+        {
+            KeepStageStatics();
+            FieldStageWrap.MicronParPulse = 0.1m;
+            var mgr = new DeviceCQVManager { Equipment = Saved(EquipmentConfiguration.GenDefaultCQV()) };
+            var remote = OpenLink();
+            mgr.CreateDeviceObjects(remote, true);
+            var port = Emulator(remote);
+            Reply(port, "SYS_OBJOBSPULSE,2", "30000");
+            var lens = new ObjectiveLens { Immersion = ImmersionType.Water, RevolverPosition = 2, WaterImmersionLensIndex = 1, ZPulseEvacuation = 5000 };
+            var well = new Well { CenterCoord = new Coord { X = 1, Y = 1 } };
+            var item = new ActionItemWell
+            {
+                ZPosDownWhenWellMoving = (uncertain, from, to) => true,
+                GetCurrentWAFSi = () => new WAFSi { Well = well },
+                StageModel = new StageModel(),
+                DeviceManager = mgr,
+                ExtendedDeviceManager = mgr,
+                DeviceZMotor = mgr.DeviceZMotor,
+                DeviceXYStage = mgr.DeviceStage,
+                ObjectiveLens = lens,
+            };
+
+            item.Exec(0);
+
+            Assert.Equal(25000, mgr.DeviceZMotor.GetMove());
+            Assert.Equal(((int)WIL.WILActionMode.NONE).ToString(), port.EmurateParams.CommandDictionary["WIL_CTRLMODE,1"].ResStr);
+            Assert.Equal(well.CenterCoord, FieldStageWrap.WellCenterOffset_mm);
         }
 
         /// <summary>
