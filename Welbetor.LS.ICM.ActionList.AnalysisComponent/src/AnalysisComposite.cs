@@ -107,16 +107,19 @@ namespace Welbetor.LS.ICM.ActionList.AnalysisComponent
                 foreach (var act in actionList)
                 {
                     // Cancellation is checked before each action and reported as OK, not
-                    // AbortSequence.
+                    // AbortSequence, unless an earlier action already failed.
                     if (isCancelledPending())
                     {
-                        resultInfo.Result = EAnalysisResult.OK;
+                        if (resultInfo.Result == EAnalysisResult.Unadministered)
+                            resultInfo.Result = EAnalysisResult.OK;
                         return resultInfo;
                     }
                     
-                    // Each result overwrites the previous one, so only the last action's result is
-                    // returned. Error results do not stop the loop.
-                    resultInfo = ExecAction(f, act);
+                    // Each result replaces the previous one until an action fails; the first
+                    // failure is kept and returned. Error results do not stop the loop.
+                    var result = ExecAction(f, act);
+                    if (resultInfo.Result == EAnalysisResult.OK || resultInfo.Result == EAnalysisResult.Unadministered)
+                        resultInfo = result;
                 }
             }
             return resultInfo;

@@ -47,10 +47,11 @@ namespace Welbetor.Tests
         {
             public string Name;
             public List<string> Log;
+            public EAnalysisResult Result = EAnalysisResult.OK;
             public override ExecAnalysisResult Exec(int index)
             {
                 Log.Add(Name + index);
-                return ExecAnalysisResult.OK;
+                return new ExecAnalysisResult { Result = Result };
             }
         }
 
@@ -74,6 +75,26 @@ namespace Welbetor.Tests
             sequence.IsCancelledPending = () => log.Count == 3;
             Assert.Equal(EAnalysisResult.OK, sequence.Exec().Result);
             Assert.Equal(new[] { "a0", "b0", "a1" }, log);
+        }
+
+        /// <summary>
+        /// An action that fails is reported although the actions after it succeed, or the
+        /// sequence is cancelled after it.
+        /// </summary>
+        [Fact]
+        public void SequenceReportsAnEarlierErrorAfterLaterActionsSucceed()
+        {
+            var log = new List<string>();
+            var sequence = new AnalysisComposite();
+            sequence.Add(new Step { Name = "a", Log = log, Result = EAnalysisResult.Eroor }).Add(new Step { Name = "b", Log = log });
+
+            Assert.Equal(EAnalysisResult.Eroor, sequence.Exec().Result);
+            Assert.Equal(new[] { "a0", "b0" }, log);
+
+            log.Clear();
+            sequence.IsCancelledPending = () => log.Count == 1;
+            Assert.Equal(EAnalysisResult.Eroor, sequence.Exec().Result);
+            Assert.Equal(new[] { "a0" }, log);
         }
     }
 }
