@@ -577,15 +577,15 @@ namespace Welbetor.LS.ICM.AdministrationTool
 
 		/// <summary>
 		/// ToDictionary throws if two cameras share a name, and a null list throws too. These calls
-		/// go straight to the ICM generators rather than the per-model
-		/// GenDefaultLaserCalibrationList and GenAdjustmentParameter delegates.
+		/// go through the per-model GenDefaultLaserCalibrationList and GenAdjustmentParameter
+		/// delegates, which InitializeFunctions binds first.
 		/// </summary>
 		protected virtual void UpdateUsableCameraList(List<CameraPortInformation> cameras)
 		{
 			UsableCameraList = cameras;
 
-			LaserCalibrationDic = UsableCameraList.ToDictionary(x => x.CameraParameter.Camera.Name, x => LaserCalibrationList.GenDefault_ICM(LaserCalibrationList.GetLaserCalibrationRatio(x.CameraParameter.Camera.Name)));
-			AdjustmentParameterDic = UsableCameraList.ToDictionary(x => x.CameraParameter.Camera.Name, x => AdjustmentParameter.GenDefault_ICM(x.CameraParameter.Camera.Name));
+			LaserCalibrationDic = UsableCameraList.ToDictionary(x => x.CameraParameter.Camera.Name, x => GenDefaultLaserCalibrationList(LaserCalibrationList.GetLaserCalibrationRatio(x.CameraParameter.Camera.Name)));
+			AdjustmentParameterDic = UsableCameraList.ToDictionary(x => x.CameraParameter.Camera.Name, x => GenAdjustmentParameter(x.CameraParameter.Camera.Name));
 		}
 
 		public string CreateAdministrationsFilesPath(string fileSuffix)
