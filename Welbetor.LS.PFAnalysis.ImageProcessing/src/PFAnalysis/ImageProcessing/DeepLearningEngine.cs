@@ -169,8 +169,8 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
 
         /// <summary>
         /// Starts the listener before the Python process so the process's Ready message cannot
-        /// arrive before anyone is listening. The method returns true only after the process
-        /// replies "Ready,1".
+        /// arrive before anyone is listening. The listener takes connections from this machine only,
+        /// where the process runs. The method returns true only after the process replies "Ready,1".
         /// </summary>
         public bool Run(out Exception ex)
         {
@@ -189,7 +189,7 @@ namespace Welbetor.LS.PFAnalysis.ImageProcessing
             try
             {
                 isStopping = false;
-                recieveServer = TcpListener.Create(ServerPort);
+                recieveServer = new TcpListener(System.Net.IPAddress.Loopback, ServerPort);
                 recieveServer.Start();
                 ThreadPool.QueueUserWorkItem(state => ListenMessage());
 
