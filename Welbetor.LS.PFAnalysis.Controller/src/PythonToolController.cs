@@ -86,8 +86,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
                 SendPort = GetAssignPort(portList, SendPort);
 
 
-                // The listener starts before the script so the script's ready message can connect.
-                this.server = TcpListener.Create(serverPort);
+                // The listener starts before the script so the script's ready message can connect;
+                // it takes connections from this machine only, where the script runs.
+                this.server = new TcpListener(System.Net.IPAddress.Loopback, serverPort);
 
                 /* start recive from tcp */
                 server.Start();

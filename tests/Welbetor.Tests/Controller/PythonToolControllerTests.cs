@@ -62,6 +62,7 @@ namespace Welbetor.Tests
 
                 Assert.True(started.Item1, started.Item2);
                 Assert.True(controller.IsRunning);
+                Assert.True(IPAddress.IsLoopback(((IPEndPoint)controller.Server.LocalEndpoint).Address));
             }
         }
     }
