@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
@@ -20,20 +22,36 @@ namespace Welbetor.Tests
         /// <summary>
         /// The controllers start the interpreter as "\"" + PythonExe + "\"". Windows drops those
         /// quotes and Mono does not, so the shell is offered under the quoted name "python" (a
-        /// link) in a folder put in front of PATH; PythonExe is then "python". Returns the PATH
-        /// to restore.
+        /// link) in a folder put in front of PATH; PythonExe is then "python". The deep-learning
+        /// engine starts it through the shell, where Mono quotes the quoted name once more, so the
+        /// shell is offered under that name too. Returns the PATH to restore.
         /// </summary>
         public static string PutInterpreterOnPath(string folder, string shell)
         {
             var bin = Path.Combine(folder, "bin");
             Directory.CreateDirectory(bin);
-            using (var ln = Process.Start("ln", "-s " + shell + " '" + Path.Combine(bin, "\"python\"") + "'"))
+            foreach (var name in new[] { "\"python\"", "\"\"python\"\"" })
             {
-                ln.WaitForExit();
+                using (var ln = Process.Start("ln", "-s " + shell + " '" + Path.Combine(bin, name) + "'"))
+                {
+                    ln.WaitForExit();
+                }
             }
             var oldPath = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + oldPath);
             return oldPath;
+        }
+
+        /// <summary>
+        /// A port of this machine that nothing listens on, for a tool's send and reply ports.
+        /// </summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PFAnalysis.Controller;
 using Welbetor.LS.PFAnalysis.Model;
@@ -31,21 +30,12 @@ namespace Welbetor.Tests
             Directory.Delete(root, true);
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static Tuple<bool, string> Start(PythonToolController controller, string toolFile)
         {
             var curveFit = new CurveFitSetting
             {
                 CurveFitPythonFile = new ValueData<string> { Value = toolFile },
-                PortList = new List<NetworkNode> { new NetworkNode { IP = "127.0.0.1", Port = FreePort(), LocalIP = "127.0.0.1", LocalPort = FreePort() } },
+                PortList = new List<NetworkNode> { new NetworkNode { IP = "127.0.0.1", Port = PythonStubs.FreePort(), LocalIP = "127.0.0.1", LocalPort = PythonStubs.FreePort() } },
             };
             Tuple<bool, string> started = null;
             controller.Started += (ok, message) => started = Tuple.Create(ok, message);

@@ -28,12 +28,6 @@ namespace Welbetor.Tests
                 Environment.SetEnvironmentVariable("Path", Environment.GetEnvironmentVariable("PATH"));
             }
             oldPath = PythonStubs.PutInterpreterOnPath(root, "/bin/bash");
-            // The engine starts the interpreter through the shell, where Mono quotes the quoted
-            // name once more, so the shell is offered under that name too.
-            using (var ln = System.Diagnostics.Process.Start("ln", "-s /bin/bash '" + Path.Combine(root, "bin", "\"\"python\"\"") + "'"))
-            {
-                ln.WaitForExit();
-            }
         }
 
         public void Dispose()
@@ -42,19 +36,10 @@ namespace Welbetor.Tests
             Directory.Delete(root, true);
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void RunProcess_TakesTheWorkersReadyReplyOnAPortOfThisMachineOnly()
         {
-            var ports = new List<Tuple<int, int>> { Tuple.Create(FreePort(), FreePort()) };
+            var ports = new List<Tuple<int, int>> { Tuple.Create(PythonStubs.FreePort(), PythonStubs.FreePort()) };
             using (var engine = new DeepLearningEngine("python", PythonStubs.Script("curvefit_stub.sh"), new Dictionary<int, int>(), ports, 1, null, p => { }))
             {
                 List<Exception> errors = null;
