@@ -484,17 +484,17 @@ namespace Welbetor.LS.PFAnalysis.DeepLearningTool
             structureMenuList = new List<StructureMenu>();
             if (isSegmentation)
             {
-                // SaveTrigger is set before StopTrigger; with an initial StopTrigger of 0 the save
-                // value is first clamped to 0, and only the following stop value survives
-                // unclamped. When several modes are enabled, the last block's values win.
-                SaveTrigger = 500;
+                // StopTrigger is set before SaveTrigger, so the save value is not clamped to the
+                // stop value the parameter came with. When several modes are enabled, the last
+                // block's values win.
                 StopTrigger = 20000;
+                SaveTrigger = 500;
                 structureMenuList.Add(new StructureMenu() { Caption = structureDic[DeepLearningStructureType.Segmentation], StructureType = DeepLearningStructureType.Segmentation });
             }
             if (isDetection)
             {
-                SaveTrigger = 500;
                 StopTrigger = 30000;
+                SaveTrigger = 500;
                 // Min is set before Max, so with a lower existing MaxCropRatio the 0.8 is clamped
                 // down to it first.
                 MinRatio = 0.8M;
