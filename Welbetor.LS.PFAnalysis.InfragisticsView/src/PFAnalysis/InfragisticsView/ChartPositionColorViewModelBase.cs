@@ -85,7 +85,7 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
 
         /// <summary>
         /// AxesWidth is the space kept for the Y axis labels. It is copied into the Y label Extent,
-        /// and it moves the chart area, so ChartAreaPositionY is notified as well.
+        /// and it moves the chart area, so ChartAreaPositionX is notified as well.
         /// </summary>
         public double AxesWidth
         {
@@ -97,10 +97,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 // binding that reads AxisLabelSettingsY picks up the new Extent.
                 axisLabelSettingsY.Extent = value;
                 RaisePropertyChanged(() => AxisLabelSettingsY);
-                // ChartAreaHeight does not use AxesWidth, while ChartAreaWidth and
-                // ChartAreaPositionX do, yet neither of those is notified here.
-                RaisePropertyChanged(() => ChartAreaHeight);
-                RaisePropertyChanged(() => ChartAreaPositionY);
+                RaisePropertyChanged(() => ChartAreaWidth);
+                RaisePropertyChanged(() => ChartAreaPositionX);
             }
         }
 
@@ -118,10 +116,8 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
                 axisLabelSettingsS.Extent = value;
                 RaisePropertyChanged(() => AxisLabelSettingsX);
                 RaisePropertyChanged(() => AxisLabelSettingsS);
-                // ChartAreaWidth does not use AxesHeight, while ChartAreaHeight does, yet it is
-                // not notified here.
-                RaisePropertyChanged(() => ChartAreaWidth);
-                RaisePropertyChanged(() => ChartAreaPositionX);
+                RaisePropertyChanged(() => ChartAreaHeight);
+                RaisePropertyChanged(() => ChartAreaPositionY);
             }
         }
 
