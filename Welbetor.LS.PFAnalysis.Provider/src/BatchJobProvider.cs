@@ -652,13 +652,15 @@ namespace Welbetor.LS.PFAnalysis.Provider
 
         /// <summary>
         /// The handlers are detached so that the finished worker holds no reference to this
-        /// provider. A new worker is made for each job.
+        /// provider. A new worker is made for each job, and a job that fails at its start makes
+        /// the next one before its own worker completes, so only the sender is released.
         /// </summary>
         private void Woker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.worker.DoWork -= this.Woker_DoWork;
-            this.worker.RunWorkerCompleted -= this.Woker_RunWorkerCompleted;
-            this.worker = null;
+            BackgroundWorker done = (BackgroundWorker)sender;
+            done.DoWork -= this.Woker_DoWork;
+            done.RunWorkerCompleted -= this.Woker_RunWorkerCompleted;
+            System.Threading.Interlocked.CompareExchange(ref this.worker, null, done);
         }
 
         /// <summary>

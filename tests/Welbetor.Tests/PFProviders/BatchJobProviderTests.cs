@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Welbetor.LS.PF.ModelCommon;
 using Welbetor.LS.PFAnalysis.Model;
 using Welbetor.LS.PFAnalysis.Provider;
@@ -62,6 +64,47 @@ namespace Welbetor.Tests
                 loaded.BatchAnalysisSetting.WaitingJobList.Remove(job);
             }
             loaded.Save(AppProvider.Current.AccountProvider.Account.UserName);
+        }
+
+        // A job that fails at its start makes the next job's worker inside its own worker's run.
+        // The first worker's completion is held on this thread, run once the second worker has
+        // had time to complete, and must then leave the second worker alone.
+        [Fact]
+        public void JobsFailingAtStart_EachWorkerCompletesOnItsOwn()
+        {
+            var batch = NewBatch(dir, out string protocolPath);
+            foreach (var plate in new[] { "Plate1", "Plate2" })
+            {
+                Directory.CreateDirectory(Path.Combine(dir, plate));
+                batch.AddAnalysisJob(protocolPath, null, Path.Combine(dir, plate), null, false, AnalysisMode.Manual);
+            }
+            var jobs = batch.BatchAnalysisSetting.WaitingJobList.Skip(batch.BatchAnalysisSetting.WaitingJobList.Count - 2).ToList();
+            var ended = new ManualResetEvent(false);
+            batch.Complete += (job, result, message) => { if (job == jobs[1]) ended.Set(); };
+            var held = new HeldContext();
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(held);
+            try
+            {
+                batch.Start();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+            Assert.True(ended.WaitOne(10000));
+            Thread.Sleep(200);
+            held.Run();
+
+            batch.BatchAnalysisSetting.ProcessedJobList.RemoveAll(jobs.Contains);
+            batch.Save(AppProvider.Current.AccountProvider.Account.UserName);
+        }
+
+        class HeldContext : SynchronizationContext
+        {
+            readonly List<Action> posted = new List<Action>();
+            public override void Post(SendOrPostCallback d, object state) { lock (posted) posted.Add(() => d(state)); }
+            public void Run() { lock (posted) posted.ForEach(p => p()); }
         }
 
         // The batch list view (BatchControlViewModel.Initialize) shows a clone of the batch setting,
