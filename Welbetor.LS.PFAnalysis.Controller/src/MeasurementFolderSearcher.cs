@@ -156,11 +156,11 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Released before IsRunning is cleared, so a waiting SearchData resumes as soon as
-            // this run ends.
+            // IsRunning is cleared before the release, so a waiting SearchData that resumes
+            // marks its own run as running and this run does not clear it.
+            this.IsRunning = false;
             this.autoResetEvent.Set();
 
-            this.IsRunning = false;
             var action = e.Result as Action;
             action();
         }
