@@ -733,7 +733,8 @@ namespace Welbetor.LS.PFAnalysis.Controller
             // 正面投影情報がなかった場合はImageProcessorを利用して作成
             if (metaCh.HasOriginalData && image == null)
             {
-                var parameter = virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) ? virtualCh.ProjectionParameterDic[ParameterTarget.Z] : null;
+                // Without a parameter a channel takes a new DPC channel's defaults; only DPC reads it.
+                var parameter = (virtualCh.ProjectionParameterDic.ContainsKey(ParameterTarget.Z) ? virtualCh.ProjectionParameterDic[ParameterTarget.Z] : null) ?? new DPCParameter();
 
                 var infoImagesList = 
                         this.LoadImageZRange(
