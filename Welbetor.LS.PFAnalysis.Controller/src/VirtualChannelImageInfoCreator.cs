@@ -339,7 +339,7 @@ namespace Welbetor.LS.PFAnalysis.Controller
             }
 
             // DPC の場合は最大 2 画像
-            if (type == ProjectionType.DPC && (parameter as DPCParameter).DPCMode == DPCModeType.Simple
+            if (type == ProjectionType.DPC && ((parameter as DPCParameter)?.DPCMode ?? DPCModeType.Simple) == DPCModeType.Simple
                     && list.Count > 1)
             {
                 // Both ends start from real elements, so the scan below can compare against them.

@@ -1,16 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Welbetor.LS.PFAnalysis.Controller;
 using Welbetor.LS.PFAnalysis.Image;
 using Welbetor.LS.PFAnalysis.Model;
+using Welbetor.LS.PFData.MetaData;
+using ImageType = Welbetor.LS.PFAnalysis.Image.ImageType;
 using Xunit;
 
 namespace Welbetor.Tests
 {
     /// <summary>
-    /// DPC projection of a Z stack, and the DPC Z search: of the plane pairs range apart, the one
-    /// whose difference varies most is chosen.
+    /// DPC projection of a Z stack, the slices a DPC channel reads, and the DPC Z search: of the
+    /// plane pairs range apart, the one whose difference varies most is chosen.
     /// </summary>
     public class DPCImageProjectorTests
     {
@@ -53,6 +57,24 @@ namespace Welbetor.Tests
                 }
             }
             Assert.InRange(Assert.Single(values), 2047, 2048);
+        }
+
+        private class StackBlock : MeasurementBlock
+        {
+            public override List<ImageInfo> GetImageFileList(int col, int row, int? area, int? field, int? time, int? z, int? ch, string projection)
+                => new List<ImageInfo> { new ImageInfo { ZIndex = 2 }, new ImageInfo { ZIndex = 1 }, new ImageInfo { ZIndex = 3 } };
+        }
+
+        [Fact]
+        public void ChannelWithoutParameterReadsTheOuterSlices()
+        {
+            // A DPC channel without a Z parameter reads as Simple mode: the lowest and highest slice.
+            var method = typeof(VirtualChannelImageInfoCreator).GetMethod("LoadImageZRange", BindingFlags.Instance | BindingFlags.NonPublic);
+            var args = new object[] { new StackBlock(), 1, 1, 1, 1, 1, ProjectionType.DPC, null, null, false, 0d, 0d, new List<Exception>() };
+
+            var slices = (List<ImageInfo>)method.Invoke(new VirtualChannelImageInfoCreator(), args);
+
+            Assert.Equal(new[] { 1, 3 }, slices.Select(info => info.ZIndex));
         }
 
         [Fact]
