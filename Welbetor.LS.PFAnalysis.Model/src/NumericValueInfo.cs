@@ -14,7 +14,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// 項目の最小値を取得・設定.
         /// </summary>
-        public decimal Minimum { get { return minimum; } set { minimum = value; } }
+        public decimal Minimum { get { return base.Minimum ?? minimum; } set { base.Minimum = value; } }
         /// <summary>
         /// Defaults give a 0 to 1000 range with a one-unit step.
         /// </summary>
@@ -23,7 +23,7 @@ namespace Welbetor.LS.PFAnalysis.Model
         /// <summary>
         /// 項目の最大値を取得・設定.
         /// </summary>
-        public decimal Maximum { get { return maximum; } set { maximum = value; } }
+        public decimal Maximum { get { return base.Maximum ?? maximum; } set { base.Maximum = value; } }
         private decimal maximum = 1000;
 
         /// <summary>
