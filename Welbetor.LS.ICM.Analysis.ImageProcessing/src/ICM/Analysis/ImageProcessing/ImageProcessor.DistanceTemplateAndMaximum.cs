@@ -240,7 +240,14 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
 
             try
             {
-                dst =  this.TemplateMath(src1, src2List);
+                // The best scores, 0 to 1, are written into the caller's dst as 0 to 255.
+                var o_score = this.TemplateMath(src1, src2List) as OcvImageData;
+                var o_dst = dst as OcvImageData;
+                for (int i = 0; i < o_score.OImage.Count; i++)
+                {
+                    Cv.ConvertScale(o_score.OImage[i], o_dst.OImage[i], 255);
+                }
+                ReleaseIImageData(o_score);
             }
             catch (AbortedException ex)
             {
