@@ -163,6 +163,18 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void HolderInfo_KeepsACornerGuideWall()
+        {
+            var holder = Attachment.GenDefault_MicroplateR1().HolderInfoList[0];
+            holder.GuideWall = new GuideWallCorner { Width = 1.5m, Height = 2.5m };
+
+            var wall = Assert.IsType<GuideWallCorner>(HolderInfo.GetInstance(holder.GetElement()).GuideWall);
+
+            Assert.Equal(1.5m, wall.Width);
+            Assert.Equal(2.5m, wall.Height);
+        }
+
+        [Fact]
         public void ImagingProtocol_CloneHasItsOwnImageOutputSetting()
         {
             var protocol = new ImagingProtocol { ChannelList = new ChannelList() };

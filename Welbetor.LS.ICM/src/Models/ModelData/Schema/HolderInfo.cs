@@ -243,11 +243,16 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
       this.Center = Coord.GetInstance(element.Element(ns + "Center"));
       this.LensAccessWindowSize = Coord.GetInstance(element.Element(ns + "LensAccessWindowSize"));
 
-      // Only a GuideWallAll element is read back; with no such element, GuideWall stays null.
+      // A GuideWallAll or GuideWallCorner element is read back; with neither, GuideWall stays null.
       var xeGW = element.Element(ns + "GuideWallAll");
       if (xeGW != null)
       {
         this.GuideWall = GuideWallAll.GetInstance(xeGW);
+      }
+      var xeGWC = element.Element(ns + GuideWallCorner.Element_Name);
+      if (xeGWC != null)
+      {
+        this.GuideWall = GuideWallCorner.GetInstance(xeGWC);
       }
 
       // The ContainerSites element must exist; GetInstanceContainerSites enumerates its children
