@@ -98,9 +98,9 @@ namespace Welbetor.LS.ICM.Model.Models
 
                 LightSourceParameter srcParam = ch.LightSource;
                 ch.LightSource = ch.LightSource.Target.ToLightSourceParameter();
-                // Both multipliers start at 0.1. A calibration ratio replaces only one of them:
+                // Both multipliers start at 1. A calibration ratio replaces only one of them:
                 // ratios above 1 scale exposure and ratios at or below 1 scale power.
-                decimal bigMultiplier = 0.1M, smallMutiplyer = 0.1M;
+                decimal bigMultiplier = 1M, smallMutiplyer = 1M;
                 if (srcParam.Name != ch.LightSource.Name &&
                     laserCalibrationList.ContainsKey(srcParam.Name) &&
                     laserCalibrationList.ContainsKey(ch.LightSource.Name))
@@ -108,7 +108,7 @@ namespace Welbetor.LS.ICM.Model.Models
                     PowerCalibrationSetting srcSetting = laserCalibrationList[srcParam.Name];
                     PowerCalibrationSetting targetSetting = laserCalibrationList[ch.LightSource.Name];
                     // Ratio of the old source's calibration target to the new source's target. For
-                    // example, 20/10 gives 2, so exposure doubles and power is scaled by 0.1.
+                    // example, 20/10 gives 2, so exposure doubles and power is kept.
                     var m = srcSetting.TargetValue / targetSetting.TargetValue;
                     if (m > 1M)
                         smallMutiplyer = m;
@@ -121,7 +121,7 @@ namespace Welbetor.LS.ICM.Model.Models
                 // to minPower if it is not above it.
                 var newPower = Math.Round(srcParam.Power * bigMultiplier / 5.0M, 0, MidpointRounding.AwayFromZero) * 5;
                 ch.LightSource.Power = newPower > minPower ? newPower : minPower;
-                // The cast truncates toward zero, so 15 * 0.1 = 1.5 becomes an exposure of 1.
+                // The cast truncates toward zero, so 3 * 1.5 = 4.5 becomes an exposure of 4.
                 ch.LightSource.Exposure = (int)(srcParam.Exposure * smallMutiplyer);
             }
         }

@@ -103,6 +103,19 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void LaserParameter_WithNoCalibrationRatio_KeepsPowerAndExposure()
+        {
+            var config = EquipmentConfiguration.GenDefaultICM();
+            var laser = config.LightSourceList.OfType<Laser>().First();
+            var channels = new ChannelList { new Channel { LightSource = new LightSourceParameter { Name = laser.Name, Power = 40, Exposure = 100, Target = laser } } };
+
+            new ChannelUtil(config).UpdateLaserParameter(channels, new LaserCalibrationList());
+
+            Assert.Equal(40m, channels[0].LightSource.Power);
+            Assert.Equal(100, channels[0].LightSource.Exposure);
+        }
+
+        [Fact]
         public void FocusPeak_IsTheVertexOfTheParabolaThroughThreeSamples()
         {
             // y = 4 - (x - 1)^2 sampled at 0, 1.5 and 3.
