@@ -398,10 +398,9 @@ namespace Welbetor.LS.ICM.AdministrationTool
                 {
                     if (cameraList.Count > 0)
                     {
-                        // All ports with no config entry share the same cameraList[0] instance.
-                        // Setting the position changes that shared object, so the last port built
-                        // wins.
-                        cameraInfo = cameraList[0];
+                        // Each port with no config entry gets its own copy of cameraList[0], so
+                        // setting its position leaves the other ports and the list unchanged.
+                        cameraInfo = CameraPortInformation.GetInstance(cameraList[0].GetElement());
                         cameraInfo.CameraParameter.CameraPosition.Position = i + 1;
                     }
                     else

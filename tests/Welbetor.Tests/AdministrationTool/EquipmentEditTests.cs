@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Welbetor.LS.ICM.AdministrationTool;
 using Welbetor.LS.ICM.Model.Models;
 using Welbetor.LS.ICM.Models.ModelData.Schema;
@@ -94,6 +95,19 @@ namespace Welbetor.Tests
             second.ProductName = first.ProductName;
 
             Assert.False(editor.IsValid);
+        }
+
+        [Fact]
+        public void PortsWithNoCameraInTheConfigurationEachKeepTheirOwnPosition()
+        {
+            // As SetSource builds the ports (it also opens the camera-check dialog, WPF).
+            var vm = new EquipmentConfigurationViewModel { EmissionFilterListViewModel = filters };
+            config.CameraPortInfos.Clear();
+            typeof(EquipmentConfigurationViewModel).GetMethod("SetCameraPortInformation", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(vm, new object[] { config, 2, EquipmentProvider.GetCameraListICM() });
+
+            var source = typeof(CameraPortInformationViewModel).GetField("_source", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(new[] { 1, 2 }, vm.CameraPortInfos.Select(port => ((CameraPortInformation)source.GetValue(port)).CameraParameter.CameraPosition.Position));
         }
     }
 }
