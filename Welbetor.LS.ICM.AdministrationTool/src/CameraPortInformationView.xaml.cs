@@ -548,10 +548,10 @@ namespace Welbetor.LS.ICM.AdministrationTool
         public void UpdateCameraSetting(CameraSelectorItemViewModel selectModel)
         {
             // Choosing Manual keeps the current field values; choosing a preset copies the
-            // preset's settings into them.
+            // preset's settings into them, on a copy of the preset so ports never share it.
             if (!selectModel.IsManual)
             {
-                SetSourceFromCamera(selectModel.Camera);
+                SetSourceFromCamera(CameraPortInformation.GetInstance(selectModel.Camera.GetElement()));
             }
         }
 

@@ -98,7 +98,7 @@ namespace Welbetor.Tests
         }
 
         [Fact]
-        public void PortsWithNoCameraInTheConfigurationEachKeepTheirOwnPosition()
+        public void EachCameraPortKeepsItsOwnEntry()
         {
             // As SetSource builds the ports (it also opens the camera-check dialog, WPF).
             var vm = new EquipmentConfigurationViewModel { EmissionFilterListViewModel = filters };
@@ -108,6 +108,12 @@ namespace Welbetor.Tests
 
             var source = typeof(CameraPortInformationViewModel).GetField("_source", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.Equal(new[] { 1, 2 }, vm.CameraPortInfos.Select(port => ((CameraPortInformation)source.GetValue(port)).CameraParameter.CameraPosition.Position));
+
+            // The same listed camera chosen for both ports.
+            var camera = new CameraSelectorItemViewModel { Camera = EquipmentProvider.GetCameraListICM()[0] };
+            vm.CameraPortInfos[0].UpdateCameraSetting(camera);
+            vm.CameraPortInfos[1].UpdateCameraSetting(camera);
+            Assert.NotSame(source.GetValue(vm.CameraPortInfos[0]), source.GetValue(vm.CameraPortInfos[1]));
         }
     }
 }
