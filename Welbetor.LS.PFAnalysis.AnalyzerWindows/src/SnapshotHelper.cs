@@ -58,10 +58,18 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         });
 
                     // The returned BitmapSource keeps its own pixels, so disposing the bitmap and
-                    // graphics afterwards leaves it valid.
-                    return Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(),
-                        System.IntPtr.Zero,
-                        Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    // graphics and deleting the GDI handle afterwards leaves it valid.
+                    var hBitmap = bitmap.GetHbitmap();
+                    try
+                    {
+                        return Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                            System.IntPtr.Zero,
+                            Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
             }
         }
@@ -72,5 +80,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     (int)screenRectangle.Height,
                     DrawingBitMapFormat.PixelFormat.Format32bppArgb);
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(System.IntPtr hObject);
     }
 }
