@@ -763,10 +763,21 @@ namespace Welbetor.LS.PF.ControlLibrary
                 using (var bmpGraphics = System.Drawing.Graphics.FromImage(screenBmp))
                 {
                     bmpGraphics.CopyFromScreen(0, 0, 0, 0, screenBmp.Size);
-                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(screenBmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    var hBitmap = screenBmp.GetHbitmap();
+                    try
+                    {
+                        return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
             }
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public void Dispose()
         {
