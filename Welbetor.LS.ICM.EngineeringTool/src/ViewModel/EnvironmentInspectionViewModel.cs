@@ -807,45 +807,49 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
         private async Task InspectionStartTask()
         {
             // Locks the menu for the whole run so no other screen can use the device at the same
-            // time. It is released at the end of the method, but an exception in InitSetting or in
-            // StartInspection would leave the menu locked.
+            // time. It is released however the run ends, also on an exception in InitSetting or in
+            // StartInspection.
             EngineeringToolViewModel.Current.LockMenuItem();
             IsEnabledCQ1Operation = false;
-
-            StateOfInspection = "Measuring...";
-
-            //初期設定
-            InitSetting();
-            //検査
-            EnvironmentInspectionResult result = await Task.Run<EnvironmentInspectionResult>(
-            () =>
+            try
             {
-                // The inspection runs on a worker thread so the UI keeps responding. Stop reaches
-                // it through the model.
-                return EnvironmentInspectionModel.StartInspection();
+                StateOfInspection = "Measuring...";
+
+                //初期設定
+                InitSetting();
+                //検査
+                EnvironmentInspectionResult result = await Task.Run<EnvironmentInspectionResult>(
+                () =>
+                {
+                    // The inspection runs on a worker thread so the UI keeps responding. Stop
+                    // reaches it through the model.
+                    return EnvironmentInspectionModel.StartInspection();
+                }
+                );
+
+                //結果出力
+                UpdateResult();
+
+                if (result == EnvironmentInspectionResult.OK)
+                    StateOfInspection = "OK";
+                else if (result == EnvironmentInspectionResult.UserStop)
+                    StateOfInspection = "USER STOP";
+                else if (result == EnvironmentInspectionResult.NG)
+                    StateOfInspection = "NG";
+                else if (result == EnvironmentInspectionResult.Exception)
+                    StateOfInspection = "NG Firmware Error";
+                else if (result == EnvironmentInspectionResult.Error)
+                    StateOfInspection = "NG Temperature Error";
+                else if (result == EnvironmentInspectionResult.NoTarget)
+                    StateOfInspection = "No Target";
             }
-            );
-
-            //結果出力
-            UpdateResult();
-            IsEnabledInspectStart = true;
-            IsEnabledInspectStop = false;
-
-            if (result == EnvironmentInspectionResult.OK)
-                StateOfInspection = "OK";
-            else if (result == EnvironmentInspectionResult.UserStop)
-                StateOfInspection = "USER STOP";
-            else if (result == EnvironmentInspectionResult.NG)
-                StateOfInspection = "NG";
-            else if (result == EnvironmentInspectionResult.Exception)
-                StateOfInspection = "NG Firmware Error";
-            else if (result == EnvironmentInspectionResult.Error)
-                StateOfInspection = "NG Temperature Error";
-            else if (result == EnvironmentInspectionResult.NoTarget)
-                StateOfInspection = "No Target";
-
-            EngineeringToolViewModel.Current.ReleaseMenuItem();
-            IsEnabledCQ1Operation = true;
+            finally
+            {
+                IsEnabledInspectStart = true;
+                IsEnabledInspectStop = false;
+                EngineeringToolViewModel.Current.ReleaseMenuItem();
+                IsEnabledCQ1Operation = true;
+            }
         }
 
         #region Temperature Command Function
