@@ -59,52 +59,57 @@ namespace Welbetor.LS.ICM.EngineeringTool.ViewModel
                 {
                     runTemperatureInspection = new RelayCommand(async () =>
                     {
-                        // Menus stay locked until the run finishes. If InitChart or
-                        // StartInspection throws, the release below is skipped and the menus
-                        // remain locked.
+                        // Menus stay locked until the run finishes, and are released however it
+                        // ends, also when InitChart or StartInspection throws.
                         EngineeringToolViewModel.Current.LockMenuItem();
-                        this.Decision = "RUN";
+                        try
+                        {
+                            this.Decision = "RUN";
 
-                        this.InitChart();
+                            this.InitChart();
 
-                        // The inspection runs on a worker thread so the UI stays responsive; the
-                        // continuation resumes on the UI thread, so Decision and the menu release
-                        // are set there.
-                        var result = await Task.Run<TemperatureInspectionResult>(() => TemperatureInspectionModel.StartInspection());
+                            // The inspection runs on a worker thread so the UI stays responsive;
+                            // the continuation resumes on the UI thread, so Decision and the menu
+                            // release are set there.
+                            var result = await Task.Run<TemperatureInspectionResult>(() => TemperatureInspectionModel.StartInspection());
 
-                        if (result == TemperatureInspectionResult.OK)
-                        {
-                            this.Decision = "OK";
+                            if (result == TemperatureInspectionResult.OK)
+                            {
+                                this.Decision = "OK";
+                            }
+                            else if (result == TemperatureInspectionResult.UserStop)
+                            {
+                                this.Decision = "USER STOP";
+                            }
+                            else if (result == TemperatureInspectionResult.NG_FIRST)
+                            {
+                                this.Decision = "NG FIRST STAGE";
+                            }
+                            else if (result == TemperatureInspectionResult.NG_SECOND)
+                            {
+                                this.Decision = "NG SECOND STAGE";
+                            }
+                            else if (result == TemperatureInspectionResult.Exception)
+                            {
+                                this.Decision = "NG Firmware Error";
+                            }
+                            else if (result == TemperatureInspectionResult.Error)
+                            {
+                                this.Decision = "NG Temperature Error";
+                            }
+                            else
+                            {
+                                // Catches any result not listed above, so Decision is never left
+                                // showing "RUN" after a run.
+                                this.Decision = "NG ";
+                            }
                         }
-                        else if (result == TemperatureInspectionResult.UserStop)
+                        finally
                         {
-                            this.Decision = "USER STOP";
+                            // This runs for every result, including user stop and errors, so the
+                            // menus unlock however the run ended.
+                            EngineeringToolViewModel.Current.ReleaseMenuItem();
                         }
-                        else if (result == TemperatureInspectionResult.NG_FIRST)
-                        {
-                            this.Decision = "NG FIRST STAGE";
-                        }
-                        else if (result == TemperatureInspectionResult.NG_SECOND)
-                        {
-                            this.Decision = "NG SECOND STAGE";
-                        }
-                        else if (result == TemperatureInspectionResult.Exception)
-                        {
-                            this.Decision = "NG Firmware Error";
-                        }
-                        else if (result == TemperatureInspectionResult.Error)
-                        {
-                            this.Decision = "NG Temperature Error";
-                        }
-                        else
-                        {
-                            // Catches any result not listed above, so Decision is never left
-                            // showing "RUN" after a run.
-                            this.Decision = "NG ";
-                        }
-                        // This runs for every result, including user stop and errors, so the menus
-                        // unlock however the run ended.
-                        EngineeringToolViewModel.Current.ReleaseMenuItem();
                     }, () => true);
                 }
                 return runTemperatureInspection;
