@@ -161,10 +161,10 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             set
             {
                 _cacheSelectedWellList = value;
-                RaisePropertyChanged(() => this.SelectedWellList);
                 // Applies the list at once if a grid exists; otherwise it stays cached until
                 // SetMeasurementWell runs.
                 SetSelectedWell();
+                RaisePropertyChanged(() => this.SelectedWellList);
             }
         }
 
