@@ -96,8 +96,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 // The value is kept until a grid exists; SetSelectedWell applies it and then
                 // clears the cache, so later reads come from the grid.
                 cacheSelectedWellList = value;
-                RaisePropertyChanged("SelectedWellList");
                 SetSelectedWell();
+                RaisePropertyChanged("SelectedWellList");
             }
         }
 
