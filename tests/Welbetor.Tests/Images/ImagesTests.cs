@@ -107,6 +107,12 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void ExifFocalPlaneResolutionIsPixelsPerCentimetre()
+        {
+            Assert.Equal(1538.46m, Math.Round(Exif.ParseUnsignedRational((ulong)Exif.CreateUnsignedRationalCentiFromMicron(6.5m)), 2));
+        }
+
+        [Fact]
         public void OmePixelsDescriptionReadsBackTheSameMetadata()
         {
             var pixels = new OME.Pixels

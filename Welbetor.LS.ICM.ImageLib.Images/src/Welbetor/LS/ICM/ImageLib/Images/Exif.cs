@@ -197,15 +197,17 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         }
 
         /// <summary>
-        /// The value in micrometres is multiplied by 10 and put over 1000000, so 6.5 µm becomes
-        /// 65/1000000 = 0.000065. The cast drops any fraction left after scaling, so 6.55 gives 65.
-        /// The decimal-to-uint conversion throws OverflowException for inputs of -0.1 or less and
-        /// above about 429,496,729 µm. The packed ulong is returned boxed as object.
+        /// A pixel size in micrometres becomes the pixels per centimetre that the focal plane
+        /// resolution tags hold: 10000000 over the size in nanometres, so 6.5 µm becomes
+        /// 10000000/6500 = 1538.46. The cast drops any fraction of a nanometre, and a size below
+        /// 0.001 µm gives a zero denominator. The decimal-to-uint conversion throws
+        /// OverflowException for inputs of -0.001 or less and above about 4,294,967 µm. The
+        /// packed ulong is returned boxed as object.
         /// </summary>
         public static object CreateUnsignedRationalCentiFromMicron(decimal val_um)
         {
-            uint numerator = (uint)(val_um * 10);
-            uint denominator = 1000000;
+            uint numerator = 10000000;
+            uint denominator = (uint)(val_um * 1000);
             return Exif.CreateUnsignedRational(numerator, denominator);
         }
 
