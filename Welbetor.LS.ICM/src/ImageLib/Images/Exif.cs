@@ -46,11 +46,11 @@ namespace Welbetor.LS.ICM.ImageLib.Images
         /// </summary>
         public static Object CreateUnsignedRationalCentiFromMicron(decimal val_um)
         {
-            // Multiplies by 10 over a fixed denominator of 1,000,000, so 12.5 gives 125/1000000,
-            // or 0.000125. Any fraction left after multiplying is truncated, and a product outside
-            // the UInt32 range throws OverflowException.
-            UInt32 num = (UInt32)((val_um) * 10);
-            UInt32 denom = 1000000;
+            // Gives the pixels per centimetre of a pixel size in micrometres: 10,000,000 over the
+            // size in nanometres, so 12.5 gives 10000000/12500, or 800. Any fraction of a
+            // nanometre is truncated, and a size outside the UInt32 range throws OverflowException.
+            UInt32 num = 10000000;
+            UInt32 denom = (UInt32)((val_um) * 1000);
             return CreateUnsignedRational(num, denom);
         }
 
