@@ -21,5 +21,11 @@ namespace Welbetor.Tests
         {
             Assert.Equal(1.5m, Exif.ParseUnsignedRational(Exif.CreateUnsignedRationalFromMilliSeconds(1500)));
         }
+
+        [Fact]
+        public void ExifFocalPlaneResolutionIsPixelsPerCentimetre()
+        {
+            Assert.Equal(800m, Exif.ParseUnsignedRational((ulong)Exif.CreateUnsignedRationalCentiFromMicron(12.5m)));
+        }
     }
 }

@@ -60,16 +60,17 @@ namespace Welbetor.LS.PF.Utility
         }
 
         /// <summary>
-        /// um 単位の値を符号なし Long タイプの CentiMicrometer に変換
+        /// um 単位の画素サイズを符号なし Long タイプの 1 cm あたりの画素数に変換
         /// </summary>
         public static object CreateUnsignedRationalCentiFromMicron(decimal val_um)
         {
-            // The numerator is the value in tenths of a micrometre, and anything smaller is
-            // truncated. For example, 12.34 um becomes 123/1000000. A negative value, or one whose
-            // tenths exceed uint.MaxValue, makes the decimal-to-uint cast throw OverflowException.
-            // The packed ulong is returned boxed as object.
-            uint numerator = (uint)(val_um * 10);
-            uint denominator = 1000000;
+            // The focal plane resolution tags hold pixels per centimetre, so the value is
+            // 10000000 over the size in nanometres, and any fraction of a nanometre is truncated.
+            // For example, 12.34 um becomes 10000000/12340. A negative value, or one whose
+            // nanometres exceed uint.MaxValue, makes the decimal-to-uint cast throw
+            // OverflowException. The packed ulong is returned boxed as object.
+            uint numerator = 10000000;
+            uint denominator = (uint)(val_um * 1000);
             return CreateUnsignedRational(numerator, denominator);
         }
         //----------------------------------------------------------
