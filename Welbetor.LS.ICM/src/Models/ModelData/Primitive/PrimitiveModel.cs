@@ -311,8 +311,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
         private decimal minimum;
         public decimal Minimum
         {
-            get { return minimum; }
-            set { minimum = value; }
+            get { return base.Minimum ?? minimum; }
+            set { base.Minimum = value; }
         }
         /// <summary>
         /// Starts at 1000 with Minimum at 0, so an unconfigured item accepts 0 to 1000.
@@ -320,8 +320,8 @@ namespace Welbetor.LS.ICM.Models.ModelData.Primitive
         private decimal maximum = 1000;
         public decimal Maximum
         {
-            get { return maximum; }
-            set { maximum = value; }
+            get { return base.Maximum ?? maximum; }
+            set { base.Maximum = value; }
         }
 
         public int DecimalPlaces { get; set; }
