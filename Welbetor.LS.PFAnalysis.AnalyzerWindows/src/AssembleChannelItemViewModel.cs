@@ -95,11 +95,11 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 UpdateProjectionListFromCh(selectedCh);
 
                 // 直前の射影が非表示の場合は、表示中の先頭の射影を選択する
-                if (ProjectionList != null && bkupProjection.IsVisible != Visibility.Visible)
+                if (ProjectionList != null && (bkupProjection == null || bkupProjection.IsVisible != Visibility.Visible))
                 {
-                    // When the previous projection is hidden for the new reference channel, the
-                    // first visible one is picked; it may be null if none is visible, which leaves
-                    // the source projection unchanged.
+                    // When no projection was selected, or the previous one is hidden for the new
+                    // reference channel, the first visible one is picked; it may be null if none
+                    // is visible, which leaves the source projection unchanged.
                     SelectedProjection = ProjectionList.FirstOrDefault(item => item.IsVisible == Visibility.Visible);
                 }
                 else
