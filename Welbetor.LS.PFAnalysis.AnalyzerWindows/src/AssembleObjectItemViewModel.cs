@@ -203,8 +203,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 selectedChannel = value;
                 RaisePropertyChanged(nameof(SelectedChannel));
                 // Choosing a channel also writes its virtual channel number into the setting. A
-                // null channel throws here.
-                RefCh = selectedChannel.VirtualCh.Number;
+                // null channel leaves the setting's reference channel as it was.
+                RefCh = selectedChannel?.VirtualCh.Number;
             }
         }
 
@@ -364,7 +364,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             SelectableChannelList = selectableChannelList;
             // This runs while Source still holds the previous setting, so the RefCh write from the
             // SelectedChannel setter goes to the old source, or is dropped if there is none. If no
-            // channel matches, SelectedChannel is null and that setter throws.
+            // channel matches, SelectedChannel is null and the reference channel is kept.
             SelectedChannel = selectableChannelList.SingleOrDefault(item => item.VirtualCh.Number == detect.ReferenceChannel);
             ClassifierTypeList = classifierTypeList;
             UpdateCaptionAction = validateCaption;
