@@ -409,7 +409,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             }
 
             // This has to run after channelViewSettingList is filled. SetChannelViewSetting does
-            // nothing with the list while it is null.
+            // nothing with the list while it is null, or while no setting is selected.
             this.SetChannelViewSetting();
 
             this.channelViewSettingListAnalysis = ViewSettingProvider.UpdateChannelViewSettingList(
@@ -581,7 +581,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     OnIsAutoContrastEnabledChanged = this.OnContrastChanged,
                 }
             );
-            if (this.ChannelViewSettingList != null)
+            if (this.ChannelViewSettingList != null && this.AdvancedPreviewPaneViewModel.SelectedObjectDetectSettingViewModel != null)
             {
                 // Find returns null when no view setting matches the selected setting's channel.
                 // That null is then passed on as the view setting.
