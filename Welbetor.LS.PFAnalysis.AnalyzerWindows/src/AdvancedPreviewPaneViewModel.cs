@@ -403,12 +403,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
 
         /// <summary>
-        /// When preview is enabled, ovm must not be null and SetChannelViewSetting must be set.
+        /// When preview is enabled, SetChannelViewSetting must be set; a null ovm shows nothing.
         /// Viewers that are not visible on the page are cleared.
         /// </summary>
         private void ShowOriginalImage(ObjectDetectSettingViewModel ovm)
         {
-            if (!IsPreviewEnabled) return;
+            if (!IsPreviewEnabled || ovm == null) return;
             SetChannelViewSetting();
             switch (PreviewPage)
             {
