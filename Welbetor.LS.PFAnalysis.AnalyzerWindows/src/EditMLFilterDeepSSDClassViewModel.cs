@@ -48,19 +48,35 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
         }
         /// <summary>
         /// After removal, labels are renumbered 1..n and names reset, so a class's Label can
-        /// change; with three classes, deleting the second turns label 3 into 2. Stored samples are
-        /// not relabeled here.
+        /// change; with three classes, deleting the second turns label 3 into 2. Once mapped, the
+        /// deleted class's samples leave the sample folder and the map, and the stored samples are
+        /// relabeled the same way.
         /// </summary>
         public override void DeleteClass()
         {
+            var reLabelDic = new Dictionary<int, int>();
+            if (this.TrainVM.IsAlreadyMapped)
+            {
+                foreach (var s in this.SelectedClassVM.SampleViews)
+                {
+                    TrainVM.InformationVM.DeleteSampleAtSampleFolder(s.ObjectID);
+                }
+                TrainVM.InformationVM.RemoveObjectsAtLabel(this.SelectedClassVM.Label);
+            }
             this.ClassesVM.Remove(this.SelectedClassVM);
             for (int i = 0; i < this.ClassesVM.Count; i++)
             {
+                // Old 1-based label to new 0-based stored label; deleting 2 of 1, 2, 3 maps 3 to 1.
+                reLabelDic.Add(this.ClassesVM[i].Label, i);
                 this.ClassesVM[i].Label = i + 1;
                 this.ClassesVM[i].Name = "MLObject" + (i + 1).ToString();
                 this.ClassesVM[i].Caption = "MLObject" + (i + 1).ToString();
                 // Colors cycle when there are more classes than default colors.
                 this.ClassesVM[i].Color = DefalutColors[i % DefalutColors.Count];
+            }
+            if (this.TrainVM.IsAlreadyMapped)
+            {
+                TrainVM.InformationVM.ReLabelAndSave(reLabelDic);
             }
             CheckCaption();
         }
