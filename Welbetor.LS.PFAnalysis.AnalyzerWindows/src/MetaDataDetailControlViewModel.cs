@@ -239,16 +239,20 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     convertDataCommand = new RelayCommand(
                         () =>
                         {
-                            // The previous status is restored afterwards. If ConvertMeasurement
-                            // throws, the status stays at MetadataConvert because there is no
-                            // finally block.
+                            // The previous status is restored afterwards, also when
+                            // ConvertMeasurement throws.
                             var oldStatus = StatusProvider.Status;
                             StatusProvider.Status = SoftwareStatus.Convert;
 
-                            // メタデータ化
-                            ConvertMeasurement(Path, Convertor);
-
-                            StatusProvider.Status = oldStatus;
+                            try
+                            {
+                                // メタデータ化
+                                ConvertMeasurement(Path, Convertor);
+                            }
+                            finally
+                            {
+                                StatusProvider.Status = oldStatus;
+                            }
                         },
                         () =>
                         {
