@@ -441,11 +441,18 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
 				if (metaDataName == null)
 				{
 					// The status reads ConvertMetaData only while converting. It is put back
-					// before the nested open, which returns early unless the status is idle.
+					// before the nested open, which returns early unless the status is idle, and
+					// also when the conversion throws.
 					SoftwareStatus status = StatusProvider.Status;
 					StatusProvider.Status = SoftwareStatus.Convert;
-					metaDataName = ConvertMeasurement(measurementPath);
-					StatusProvider.Status = status;
+					try
+					{
+						metaDataName = ConvertMeasurement(measurementPath);
+					}
+					finally
+					{
+						StatusProvider.Status = status;
+					}
 				}
 			}
 			if (metaDataName != null)
