@@ -144,16 +144,17 @@ namespace Welbetor.LS.PFAnalysis.Image
         }
 
         /// <summary>
-        /// Creates fresh events each time because RunWorkerCompleted disposes the old ones. Does
-        /// nothing while a worker still exists.
+        /// Creates fresh events each time because RunWorkerCompleted disposes the old ones. While a
+        /// worker still exists, it only clears a stop that EndThread asked for: that worker then
+        /// keeps running, or its RunWorkerCompleted starts a new one.
         /// </summary>
         public void StartThread()
         {
-            if (readThread != null) { return; }
             lock (threadLockObj)
             {
                 // Reset before RunWorkerAsync so the restarted loop does not exit at once.
                 isStop = false;
+                if (readThread != null) { return; }
                 ioThreadStartEvent = new System.Threading.AutoResetEvent(false);
                 ioThreadEndEvent = new System.Threading.AutoResetEvent(false);
                 readThread = new BackgroundWorker();
@@ -170,7 +171,7 @@ namespace Welbetor.LS.PFAnalysis.Image
 
         /// <summary>
         /// Runs after the worker loop has exited. Clearing readThread lets StartThread build a new
-        /// worker.
+        /// worker; a StartThread that came while the worker was stopping has it built here.
         /// </summary>
         private void ReadThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -180,6 +181,7 @@ namespace Welbetor.LS.PFAnalysis.Image
             readThread.RunWorkerCompleted -= ReadThread_RunWorkerCompleted;
             readThread.Dispose();
             readThread = null;
+            if (!isStop) { StartThread(); }
         }
 
         /// <summary>
