@@ -77,8 +77,7 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             {
                 var gateInfo = new GateInfo();
                 gateInfo.Caption = child.Caption;
-                // Name is also filled from Caption, so both fields hold the same text.
-                gateInfo.Name = child.Caption;
+                gateInfo.Name = child.Name;
                 gateInfos.Add(gateInfo);
             }
             return gateInfos;
