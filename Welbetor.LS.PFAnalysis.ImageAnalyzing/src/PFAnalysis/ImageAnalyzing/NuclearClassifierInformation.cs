@@ -398,7 +398,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
 
             string baseItemName = outputList[outputList.Count - 1].OutputObjectName;
 
-            outputList.Add(ClassifierInformation.GetDeepAreaFinderImage(parameter.ExpandDeepParameter, parameter.CellDiameter, objName, parameter.Src, parameter.Src2, parameter.Src3, number, outputList.Count()));
+            outputList.Add(ClassifierInformation.GetDeepAreaFinderImage(parameter.ExpandDeepParameter, parameter.CellDiameter, objName, parameter.SoureName, parameter.Src2, parameter.Src3, number, outputList.Count()));
             outputList.Add(ClassifierInformation.GetPickupRegion(parameter.PickupNumber, objName, ImageAnalyzingInformation.PREVIOUSOUTPUT, number, outputList.Count()));
             noiseName = outputList[outputList.Count - 1].OutputObjectName;
 
