@@ -332,7 +332,7 @@ namespace Welbetor.LS.PFAnalysis.ImageAnalyzing
             // ExpandDeepParameter, gives the expanded image. Both use the same pickup numbers.
             var nearSizeImage = outputList[outputList.Count - 1].OutputObjectName;
 
-            outputList.Add(GetDeepAreaFinderImage(parameter.ExpandDeepParameter, parameter.CellDiameter, objName, parameter.Src, parameter.Src2, parameter.Src3, number, outputList.Count()));
+            outputList.Add(GetDeepAreaFinderImage(parameter.ExpandDeepParameter, parameter.CellDiameter, objName, parameter.SoureName, parameter.Src2, parameter.Src3, number, outputList.Count()));
             outputList.Add(GetDualPickupRegion(parameter.PickupNumber, parameter.PickupNumber2, objName, ImageAnalyzingInformation.PREVIOUSOUTPUT, number, outputList.Count()));
             nearSizeImageName = outputList[outputList.Count - 1].OutputObjectName;
 
