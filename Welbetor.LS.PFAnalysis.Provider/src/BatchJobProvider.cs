@@ -684,10 +684,12 @@ namespace Welbetor.LS.PFAnalysis.Provider
             if (initResult)
             {
                 // Missing measurement data is not an error here. The analyzer is never started,
-                // and the job keeps the WaitForMeasureData status.
+                // and the job keeps the WaitForMeasureData status; its completion hands the job
+                // to the measurement data watcher.
                 if (job.Status == StatusMember.Data_Waiting)
                 {
                     this.ChangeListSetting(this.batchAnalysisSetting, null);
+                    this.Analyzer_Complete(this.runningProvider, false, AnalysisJobProvider.Mode.Normal, null);
                     return job.Status;
                 }
                 this.ChangeJobStatus(job, StatusMember.WaitForStart);

@@ -100,6 +100,27 @@ namespace Welbetor.Tests
             batch.Save(AppProvider.Current.AccountProvider.Account.UserName);
         }
 
+        // A job whose measurement folder is not there yet ends the run and is handed to the
+        // measurement data watcher, which waits for the folder.
+        [Fact]
+        public void AJobWaitingForItsData_EndsTheRunAndIsWatched()
+        {
+            var batch = AppProvider.Current.BatchJobProvider = NewBatch(dir, out string protocolPath);
+            var auto = AppProvider.Current.AutoAnalysisProvider = new AutoAnalysisProvider();
+            batch.AddAnalysisJob(protocolPath, null, Path.Combine(dir, "NotYetMeasured"), null, false, AnalysisMode.Manual);
+            var job = batch.BatchAnalysisSetting.WaitingJobList.Last();
+
+            batch.Start();
+            for (int i = 0; i < 100 && (batch.IsRunning || !auto.OnWaitingMeasurementDataFlag); i++) Thread.Sleep(100);
+
+            Assert.False(batch.IsRunning);
+            Assert.True(auto.OnWaitingMeasurementDataFlag);
+            Assert.Equal(StatusMember.Data_Waiting, job.Status);
+            auto.OnWaitingMeasurementDataFlag = false;
+            batch.BatchAnalysisSetting.WaitingJobList.Remove(job);
+            batch.Save(AppProvider.Current.AccountProvider.Account.UserName);
+        }
+
         class HeldContext : SynchronizationContext
         {
             readonly List<Action> posted = new List<Action>();
