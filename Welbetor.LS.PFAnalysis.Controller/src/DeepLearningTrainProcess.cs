@@ -214,7 +214,9 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private void ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
-            // Only the process id is reported; the error text itself is dropped.
+            // Only the process id is reported; the error text itself is dropped. The null that
+            // marks the end of the stream is no error.
+            if (e.Data == null) return;
             ErrorOccured(Process.Id);
         }
 

@@ -89,6 +89,29 @@ namespace Welbetor.Tests
             Assert.Equal("1 iter, 1 epoch / 200 iterations", lines[0]);
         }
 
+        // The train program writes nothing on its error stream, so the stream's end is no error.
+        [Fact]
+        public void ARunWithNothingOnTheErrorStream_ReportsNoError()
+        {
+            var model = Path.Combine(root, "pretrain.model");
+            File.WriteAllText(model, "weights");
+            oldPath = PythonStubs.PutInterpreterOnPath(root, "/bin/sh");
+            var process = new DeepLearningTrainProcess();
+            process.Initialize(MakeParameter(root, model));
+            int errors = 0;
+            process.ErrorOccured += id => Interlocked.Increment(ref errors);
+
+            Exception ex = null;
+            var started = false;
+            Assert.True(PythonStubs.OnToolThread(() => started = process.Run(out ex)));
+            Assert.True(started, ex?.ToString());
+            Assert.True(process.Stop(true));
+            // Waiting without a timeout also waits for the redirected streams to end.
+            process.Process.WaitForExit();
+
+            Assert.Equal(0, errors);
+        }
+
         [Fact]
         public void Run_RefusesToStartWithoutThePreTrainModel()
         {
