@@ -132,8 +132,14 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.IsRunning = false;
-            this.autoResetEvent.Set();
+            // Cleared and released together, so an Export that finds this run ended finds its
+            // release done too, and clears it with its own Reset.
+            lock (this.isRunningLockObj)
+            {
+                this.isRunning = false;
+                this.autoResetEvent.Set();
+            }
+
             object[] param = e.Result as object[];
             var exitCallBack = param[0] as Action<bool, List<Tuple<string, Exception>>>;
             var errorMessageList = param[1] as List<Tuple<string, Exception>>;
