@@ -331,8 +331,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
       ret.AnalysisSequenceSetting = this.AnalysisSequenceSetting == null ? null : this.AnalysisSequenceSetting.Clone() as AnalysisSequenceSetting;
       ret.ObjectLinkSetting = this.ObjectLinkSetting == null ? null : this.ObjectLinkSetting.Clone() as ObjectLinkSetting;
       ret.FeatureSetting = this.FeatureSetting == null ? null : this.FeatureSetting.Clone() as FeatureSetting;
-      // ViewSetting is not replaced, so the clone shares the same AnalysisViewSetting with the
-      // original.
+      ret.ViewSetting = this.ViewSetting == null ? null : AnalysisViewSetting.GetInstance(this.ViewSetting.GetElement(this.ViewSetting.FileInformation != null));
       if (this.ObjectDetectSettingList != null)
       {
         ret.ObjectDetectSettingList = new List<ObjectDetectSetting>();
