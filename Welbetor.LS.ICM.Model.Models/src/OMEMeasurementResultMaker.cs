@@ -700,8 +700,8 @@ namespace Welbetor.LS.ICM.Model.Models {
         // returned Unit is um
         public static float CalcOpticalSliceThickness_um(PinholeDisk pinholeDisk, ObjectiveLens lens, Channel ch) {
             // Emission wavelength is divided by 1000, so it is taken as nm and turned into um.
-            // Non-fluorescent channels use the fixed value 600d.
-            double w = ch.Method == MethodType.Fluorescence ? ch.Emission.WaveLength / 1000d : 600d;
+            // Non-fluorescent channels use a fixed 600 nm.
+            double w = ch.Method == MethodType.Fluorescence ? ch.Emission.WaveLength / 1000d : 600d / 1000d;
             // Uses a 50 pinhole size when there is no disk or it has no size.
             var pinholeSize = pinholeDisk == null ? 50d : (pinholeDisk.PinholeSize ?? 50d);
             var thickness =

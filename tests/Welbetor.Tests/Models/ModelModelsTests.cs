@@ -116,6 +116,17 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void OpticalSliceThickness_OfANonFluorescentChannel_TakesItsFixed600nmInMicrometres()
+        {
+            var lens = EquipmentConfiguration.GenDefaultICM().ObjectiveLenses.First();
+            var phase = new Channel { Method = MethodType.PhaseContrast, Emission = new EmissionFilterSetting() };
+            var fluorescence600 = new Channel { Method = MethodType.Fluorescence, Emission = new EmissionFilterSetting { Target = new EmissionFilter { WaveLength = 600 } } };
+
+            Assert.Equal(OMEMeasurementResultMaker.CalcOpticalSliceThickness_um(null, lens, fluorescence600),
+                OMEMeasurementResultMaker.CalcOpticalSliceThickness_um(null, lens, phase));
+        }
+
+        [Fact]
         public void FocusPeak_IsTheVertexOfTheParabolaThroughThreeSamples()
         {
             // y = 4 - (x - 1)^2 sampled at 0, 1.5 and 3.
