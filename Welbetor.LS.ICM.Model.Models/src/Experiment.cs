@@ -689,13 +689,13 @@ namespace Welbetor.LS.ICM.Model.Models
 
         }
         /// <summary>
-        /// Returns the given folder if it exists on a valid drive or can be created; otherwise it
-        /// falls back to the default experiment folder.
+        /// Returns the given folder if it exists on a valid drive, or is missing and can be created;
+        /// otherwise it falls back to the default experiment folder.
         /// </summary>
         public static string DependExperimentFolder(string experimentFolderPath)
         {
-            if (Directory.Exists(experimentFolderPath) && DriveUtil.IsOnTheValidDrive(experimentFolderPath))
-                return experimentFolderPath;
+            if (Directory.Exists(experimentFolderPath))
+                return DriveUtil.IsOnTheValidDrive(experimentFolderPath) ? experimentFolderPath : ErrorHandling(ref experimentFolderPath);
 
             try
             {

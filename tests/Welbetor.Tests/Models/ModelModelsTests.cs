@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
@@ -124,6 +125,29 @@ namespace Welbetor.Tests
 
             Assert.Equal(OMEMeasurementResultMaker.CalcOpticalSliceThickness_um(null, lens, fluorescence600),
                 OMEMeasurementResultMaker.CalcOpticalSliceThickness_um(null, lens, phase));
+        }
+
+        [Fact]
+        public void ExperimentFolder_ThatExistsOnNoListedDrive_FallsBackToTheSystemDrivesDefault()
+        {
+            // A relative path has no drive root, so it lies on no valid drive.
+            var system = Path.Combine(Path.GetTempPath(), "expfolder-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(system, "Stored"));
+            var oldDirectory = Environment.CurrentDirectory;
+            var oldDrive = Environment.GetEnvironmentVariable("SystemDrive");
+            try
+            {
+                Environment.CurrentDirectory = system;
+                Environment.SetEnvironmentVariable("SystemDrive", system);
+
+                Assert.Equal(UserFolderInfo.GetDefaultExperimentFolder(FolderUtil.GetSystemRootFolder()), Experiment.DependExperimentFolder("Stored"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = oldDirectory;
+                Environment.SetEnvironmentVariable("SystemDrive", oldDrive);
+                Directory.Delete(system, true);
+            }
         }
 
         [Fact]
