@@ -13,8 +13,8 @@ namespace Welbetor.LS.ICM.Devices.DeviceICM
         public int GetSH(int ch) { return GetParameter("SH", ch); }
         public void SetSH(int ch, int param) { }
 
-        public float GetSHDelay(int ch) { return GetParameterFloat("SH", ch); }
-        public void SetSHDelay(int ch, float param) { SetParameter("SH", ch, param); }
+        public float GetSHDelay(int ch) { return GetParameterFloat("SHDELAY", ch); }
+        public void SetSHDelay(int ch, float param) { SetParameter("SHDELAY", ch, param); }
 
         /// <summary>
         /// The combiner has one main power switch, so the channel argument is ignored and channel 1

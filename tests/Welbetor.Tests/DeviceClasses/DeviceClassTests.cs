@@ -89,6 +89,21 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void ShutterDelayIsSetAndReadWithoutTouchingTheShutter()
+        {
+            WithDevice((remote, port) =>
+            {
+                var beam = new Icm.DeviceICMBeamCombiner(remote) { ReturnParam1 = 3 };
+
+                beam.SetIntensity(2, 0f);
+                beam.SetSHDelay(2, 25f);
+
+                Assert.Equal(25f, beam.GetSHDelay(2));
+                Assert.Equal(0, beam.GetSH(2));
+            });
+        }
+
+        [Fact]
         public void TemperatureAlarmIsSetAndTheSensorReadingParsed()
         {
             WithDevice((remote, port) =>
