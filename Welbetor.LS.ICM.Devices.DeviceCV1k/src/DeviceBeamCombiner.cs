@@ -29,21 +29,21 @@ namespace Welbetor.LS.ICM.Devices.DeviceCV1k
         }
 
         /// <summary>
-        /// Reads the same "SH" parameter as GetSH but parses the reply as a float.
+        /// Reads the shutter delay ("SHDELAY") and parses the reply as a float.
         /// </summary>
         public float GetSHDelay(int ch)
         {
             PrimaryChar = "BC_";
-            return GetParameterFloat("SH", ch);
+            return GetParameterFloat("SHDELAY", ch);
         }
 
         /// <summary>
-        /// Writes the same "SH" parameter as SetSH, sending a float instead of an int.
+        /// Writes the shutter delay ("SHDELAY"), sending a float.
         /// </summary>
         public void SetSHDelay(int ch, float param)
         {
             PrimaryChar = "BC_";
-            SetParameter("SH", ch, param);
+            SetParameter("SHDELAY", ch, param);
         }
 
         public int GetPower(int ch)

@@ -104,6 +104,21 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void Cv1kShutterDelayIsSetAndReadWithoutTouchingTheShutter()
+        {
+            WithDevice((remote, port) =>
+            {
+                var beam = new Cv1k.DeviceBeamCombiner(remote) { ReturnParam1 = 3 };
+
+                beam.SetSH(3, 0);
+                beam.SetSHDelay(3, 15f);
+
+                Assert.Equal(15f, beam.GetSHDelay(3));
+                Assert.Equal(0, beam.GetSH(3));
+            });
+        }
+
+        [Fact]
         public void TemperatureAlarmIsSetAndTheSensorReadingParsed()
         {
             WithDevice((remote, port) =>
