@@ -450,8 +450,9 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
         private void MasterResponseResult()
         {
             var results = new List<string>();
-            // Unstarted or null slots are never collected here, so their keys stay reserved.
-            var finishedKeys = ExecutingCommands.Where(x => x.Value?.Status == TaskStatus.RanToCompletion).Select(x => x.Key).ToArray();
+            // Unstarted or null slots are never collected here, so their keys stay reserved. A
+            // command whose execution threw is collected too and answered with an error.
+            var finishedKeys = ExecutingCommands.Where(x => x.Value?.IsCompleted == true).Select(x => x.Key).ToArray();
             if (finishedKeys.Length == 0)
             {
                 return;
@@ -460,7 +461,7 @@ namespace Welbetor.LS.ICM.Devices.DevicesCommunication
             foreach (var k in finishedKeys)
             {
                 ExecutingCommands.TryRemove(k, out var task);
-                results.Add(task.Result);
+                results.Add(task.Status == TaskStatus.RanToCompletion ? task.Result : k + ",ERROR," + ((int)EmuError.COMMAND_PARAMETER_INVALID).ToString("d"));
             }
             // Replies are queued only after every finished key is removed, so a new command with
             // the same key can be accepted at once.

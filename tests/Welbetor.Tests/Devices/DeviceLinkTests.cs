@@ -111,6 +111,27 @@ namespace Welbetor.Tests
         }
 
         [Fact]
+        public void CommandTheEmulatorCannotExecuteIsAnsweredWithAnErrorEachTime()
+        {
+            var remote = OpenDevice(out _);
+            try
+            {
+                // A one-field command has no channel field for this emulator's reply format.
+                for (var i = 0; i < 2; i++)
+                {
+                    var ex = Record.Exception(() => remote.SendBaseCommand(out _, "SYS_RESET", 3000));
+
+                    var refused = Assert.IsType<RemoteDeviceBaseCommandException>(ex);
+                    Assert.Equal("SYS_RESET,ERROR,30004", refused.Result.ReceivedData);
+                }
+            }
+            finally
+            {
+                remote.Close();
+            }
+        }
+
+        [Fact]
         public void AsyncCommandIsAcceptedAndItsCompletionCollectedByKey()
         {
             var remote = OpenDevice(out _);
