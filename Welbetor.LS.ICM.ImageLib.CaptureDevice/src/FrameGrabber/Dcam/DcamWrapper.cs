@@ -255,12 +255,10 @@ namespace Welbetor.LS.ICM.ImageLib.CaptureDevice.FrameGrabber.Dcam
         /// <returns>1:正常 0?:失敗</returns>
         public static int LockData(Guid deviceID, ref DCAMBUF_FRAME frame)
         {
-            // Returns 1 whatever the SDK call reports. Many wrappers below follow the same rule,
-            // so their return value does not show whether the SDK succeeded.
+            // Passes the SDK result through as 1 or 0. Many wrappers below return 1 whatever the
+            // SDK call reports, so their return value does not show whether the SDK succeeded.
             GetDcamDevice(deviceID, out DcamDevice deviceObj);
-            DcamSdk.DcamLockFrame(deviceObj.pHandle, ref frame);
-
-            return 1;
+            return DcamSdk.DcamLockFrame(deviceObj.pHandle, ref frame) ? 1 : 0;
         }
 
         /// <summary>
