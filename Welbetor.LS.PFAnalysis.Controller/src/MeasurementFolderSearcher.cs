@@ -156,10 +156,14 @@ namespace Welbetor.LS.PFAnalysis.Controller
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // IsRunning is cleared before the release, so a waiting SearchData that resumes
-            // marks its own run as running and this run does not clear it.
-            this.IsRunning = false;
-            this.autoResetEvent.Set();
+            // Cleared and released together under the flag's lock, so a waiting SearchData that
+            // resumes marks its own run as running, and one that finds this run ended finds its
+            // release done too, and clears it with its own Reset.
+            lock (this.isRunningLockObj)
+            {
+                this.isRunning = false;
+                this.autoResetEvent.Set();
+            }
 
             var action = e.Result as Action;
             action();
