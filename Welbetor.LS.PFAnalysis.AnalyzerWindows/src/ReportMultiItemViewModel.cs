@@ -679,8 +679,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 ObservableCollection<LinkInfoViewModel> infoList = new ObservableCollection<LinkInfoViewModel>();
                 
                 // The root link always comes first with label 1. Sub-links take labels 2, 3 and so
-                // on by position. Each sub-link is followed by its own boundary entry, labelled
-                // 254 with a dilation of 5.
+                // on by position. One boundary entry, labelled 254 with a dilation of 5, follows
+                // them.
                 infoList.Add(new LinkInfoViewModel()
                 {
                     Source = linkSetting.RootLinkSetting,
@@ -696,8 +696,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                         IsOutput = subLinkSetting.Relationship == RelationshipType.OneToMany, // For a one-to-many relationship.
                         LabelVal = (byte)(i+2),
                     });
-                    infoList.Add(LinkInfoViewModel.CreateBoundaryInfo());
                 }
+                infoList.Add(LinkInfoViewModel.CreateBoundaryInfo());
 
                 OutputLinkInfoList.Add(new Tuple<ObjectLinkSetting, ObservableCollection<LinkInfoViewModel>>(linkSetting, infoList));
             }
