@@ -1752,8 +1752,8 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                     int buffSize = imgLenth * slice;
                     // The buffer is allocated only once, on the first Z that returns images, and
                     // it is sized from that image. Later slices are assumed to have the same width
-                    // and height. The caller frees the buffer with FreeHGlobal. On stop, this
-                    // method frees it itself before throwing.
+                    // and height. The caller frees the buffer with FreeHGlobal. On stop, or when
+                    // a later slice fails to load, this method frees it itself before throwing.
                     volumeData = Marshal.AllocHGlobal(buffSize);
                     YImage.memset(volumeData, 0, buffSize);
 
@@ -1789,11 +1789,19 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
                 }
 
                 int z = checkZIndexList[i];
-                // 一時的に直接呼ぶ
-                var imageDic = WindowItemProvider.ViewMeasurement.GetImageDic(well.Well.Column, well.Well.Row, field, time, z, resizeVal, false);
-                int index = (int)Math.Ceiling((double)(this.ViewMax_ZIndex - z) / step);
-                SetColorImageInPtr(imageDic, new IntPtr(volumeData.ToInt64() + imgLenth * index), ref contrastParam);
-                MeasurementDataProvider.DisposeImageDic(imageDic);
+                try
+                {
+                    // 一時的に直接呼ぶ
+                    var imageDic = WindowItemProvider.ViewMeasurement.GetImageDic(well.Well.Column, well.Well.Row, field, time, z, resizeVal, false);
+                    int index = (int)Math.Ceiling((double)(this.ViewMax_ZIndex - z) / step);
+                    SetColorImageInPtr(imageDic, new IntPtr(volumeData.ToInt64() + imgLenth * index), ref contrastParam);
+                    MeasurementDataProvider.DisposeImageDic(imageDic);
+                }
+                catch
+                {
+                    Marshal.FreeHGlobal(volumeData);
+                    throw;
+                }
                 this.LoadVolumeCount = LoadVolumeCount + 1;
                 i++;
             }
