@@ -77,10 +77,12 @@ namespace Welbetor.LS.PFAnalysis.AnalyzerWindows
             get { return selectedCh; }
             set
             {
-                selectedCh = value;
+                // A null selection keeps the previous channel, so the source's reference channel
+                // index, projection and Z range stay as they were.
+                selectedCh = value ?? selectedCh;
                 RaisePropertyChanged(() => SelectedCh);
 
-                // A null selection leaves the source's reference channel index as it was.
+                // Until a channel is first selected, the reference channel index is left as it was.
                 if (selectedCh != null)
                 {
                     // 参照チャンネルも更新する
