@@ -166,14 +166,14 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             }
         }
 
-        public IImageData FindTemplateMaching(IImageData src1, int size)
+        public IImageData FindTemplateMaching(IImageData src1, int size, string templateFolder)
         {
             // If processing is cancelled, the output allocated here is released before rethrowing.
             var dst = CreateIImageData(ImageType.U8, src1.Width, src1.Height, src1.NumImages);
 
             try
             {
-                this.FindTemplateMaching(src1, size, dst);
+                this.FindTemplateMaching(src1, size, templateFolder, dst);
             }
             catch (AbortedException ex)
             {
@@ -184,7 +184,7 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             return dst;
         }
 
-        public void FindTemplateMaching(IImageData src1, int size, IImageData dst)
+        public void FindTemplateMaching(IImageData src1, int size, string templateFolder, IImageData dst)
         {
             if (src1 == null || src1.Type != ImageType.F32)
             {
@@ -201,9 +201,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
             }
 
             var src2List = new List<IImageData>();
-            // Every file in this folder is read as a TIFF template, so the folder must hold only
-            // loadable images.
-            var di = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "test"));
+            // Every file in the caller's template folder is read as a TIFF template, so the folder
+            // must hold only loadable images.
+            var di = new DirectoryInfo(templateFolder);
 
             foreach (var fi in di.GetFiles())
             {
