@@ -486,12 +486,15 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                     // the inverse transform peaks at the shift between the images.
                     Cv.Merge(picresultreal, picresultimag, null, null, dft_mul);
                 }
+                // The inverse has the padded size; its top-left part, the size of src1, fills the slice.
                 im_Inverse = idft(dft_mul);
-                oc_buf.OImage[i] = im_Inverse;
+                Cv.GetSubRect(im_Inverse, out im_subr, new CvRect(0, 0, width1, height1));
+                Cv.Copy(im_subr, oc_buf.OImage[i]);
 
                 dft1.Dispose();
                 dft2.Dispose();
                 dft_mul.Dispose();
+                im_Inverse.Dispose();
             }
 
             return buf;
