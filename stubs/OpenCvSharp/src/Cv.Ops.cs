@@ -69,10 +69,10 @@ namespace OpenCvSharp
             Map(dst, (y, x, c) => src1.Get(y, x, c) * alpha + src2.Get(y, x, c) * beta + gamma, src1, src2);
         }
 
-        /// <summary>scale * src1 / src2, and 0 where src2 is 0.</summary>
+        /// <summary>scale * src1 / src2 (scale / src2 with no src1), and 0 where src2 is 0.</summary>
         public static void Div(CvArr src1, CvArr src2, CvArr dst, double scale = 1)
         {
-            Map(dst, (y, x, c) => { var d = src2.Get(y, x, c); return d == 0 ? 0 : scale * src1.Get(y, x, c) / d; }, src1, src2);
+            Map(dst, (y, x, c) => { var d = src2.Get(y, x, c); return d == 0 ? 0 : scale * (src1 == null ? 1 : src1.Get(y, x, c)) / d; }, src1, src2);
         }
 
         /// <summary>Bitwise operations work on the stored bits, floats included.</summary>

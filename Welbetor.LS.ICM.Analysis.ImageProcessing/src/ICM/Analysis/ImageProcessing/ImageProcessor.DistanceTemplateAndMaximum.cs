@@ -378,6 +378,9 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                 Cv.DFT(im_f_real, im_f_real, DFTFlag.Scale, height1);
                 Cv.MulSpectrums(im_f_real, im_f_real, mul, MulSpectrumsFlag.ConjB);
                 Cv.Pow(mul, mul, 0.5);
+                // Multiplying by the reciprocal magnitude (0 where it is 0) keeps only the phase.
+                Cv.Div(null, mul, mul);
+                Cv.MulSpectrums(im_f_real, mul, im_f_real, MulSpectrumsFlag.None);
 
                 Cv.GetSubRect(im_f_imag, out im_subr, new CvRect(0, 0, width2, height2));
                 Cv.Copy(oc_src2.OImage[i], im_subr);
@@ -386,6 +389,8 @@ namespace Welbetor.LS.ICM.Analysis.ImageProcessing
                 Cv.DFT(im_f_imag, im_f_imag, DFTFlag.Scale, height2);
                 Cv.MulSpectrums(im_f_imag, im_f_imag, spe, MulSpectrumsFlag.ConjB);
                 Cv.Pow(spe, spe, 0.5);
+                Cv.Div(null, spe, spe);
+                Cv.MulSpectrums(im_f_imag, spe, im_f_imag, MulSpectrumsFlag.None);
 
                 Cv.MulSpectrums(im_f_real, im_f_imag, im_f_real, MulSpectrumsFlag.ConjB);
                 Cv.DFT(im_f_real, im_f_real, DFTFlag.InverseScale, buf.Height);
