@@ -309,6 +309,7 @@ namespace Welbetor.LS.ICM.Model.Models {
                         A_zoix = a_zoix++,
                         OMEImageID = omeImageID++,
                         WellSampleID = wellSampleID++,
+                        IsStitchingArea = mesRes.StitchingArea == null || a == mesRes.StitchingArea,
                         FTTable = Enumerable.Range(timeBegin_zoix, timeCount)
                                             .SelectMany(t => f_fw_Table, (t, fw) => new { t, fw })
                                             .Where(b => object.ReferenceEquals(b.fw.A, a))
