@@ -72,6 +72,7 @@ namespace Welbetor.LS.ICM.Models.ModelData.Schema
 	{
 		CV1000,
 		ICM,
+		CQ,
 	}
 	public enum EMeasurementResult
 	{
