@@ -74,6 +74,10 @@ namespace Welbetor.Tests
                 (Func<string, List<ColumnInfo>, Welbetor.LS.Utility.SQLite.TableStructure>)STAData.GetTableStructure,
                 (Func<string, string, TableInfo>)STAData.GetTableInfo,
                 (Func<int, List<ColumnInfo>, List<ColumnInfo>>)STAData.GetColumnsInfo);
+            Step("CreateAndAddCommonSTATable", protocol, tables, functions,
+                (Func<string, List<ColumnInfo>, Welbetor.LS.Utility.SQLite.TableStructure>)GroupSTAData.GetTableStructure,
+                (Func<string, string, TableInfo>)GroupSTAData.GetTableInfo,
+                (Func<int, List<ColumnInfo>, List<ColumnInfo>>)GroupSTAData.GetColumnsInfo);
             fdb.Commit();
         }
 
@@ -140,6 +144,17 @@ namespace Welbetor.Tests
             Assert.Equal(Math.Sqrt(13.0), Convert.ToDouble(sta.DataDic["Cell_TotalDistance_SD"]), 6);
             // A well that was not measured gets no statistics.
             Assert.Equal("Non measurement well.", db.CalcSTAData("Cell", 1, 9, 9).Exception.Message);
+        }
+
+        [Fact]
+        public void AWellSeriesWithNoStatisticsYetHasNoGroupStatistics()
+        {
+            var db = Keep(FeatureDB.Create(Path.Combine(folder, "Feature.fdb")));
+            InitializeWithoutGates(db, TrackingProtocol(), new List<GroupFunctionType> { GroupFunctionType.Average });
+            Assert.True(db.InsertWellInfo(1, 1, 1, "A01", 1, "").Result);
+            Assert.True(db.SetReagent(new[] { new ReagentInfo { WellID = db.GetWellID(1, 1, 1), WellGroupID = 1, WellSeries = 1 } }).Result);
+
+            Assert.Null(db.SelectGroupSTAData("Cell", 1, 1));
         }
 
         [Fact]

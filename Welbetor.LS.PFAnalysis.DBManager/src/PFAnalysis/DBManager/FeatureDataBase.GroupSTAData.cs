@@ -85,13 +85,13 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 base.CreateSelectWhere(conditions, ColumnConnectionEnum.AND),
                 dic);
 
-            // Only a result of exactly one row is returned as the group's data. A null list
-            // returns null.
+            // Only a result of exactly one row is returned as the group's data. A null or empty
+            // list returns null.
             if (list != null && list.Count == 1)
             {
                 return list.First();
             }
-            else if (list == null)
+            else if (list == null || list.Count == 0)
             {
                 return null;
             }
