@@ -142,6 +142,8 @@ namespace Welbetor.Tests
             Assert.Equal(5.0, Convert.ToDouble(sta.DataDic["Cell_TotalDistance_AVG"]), 6);
             Assert.Equal(9.0, Convert.ToDouble(sta.DataDic["Cell_TotalDistance_MAX"]), 6);
             Assert.Equal(Math.Sqrt(13.0), Convert.ToDouble(sta.DataDic["Cell_TotalDistance_SD"]), 6);
+            // A measured well whose statistics are not worked out yet has none.
+            Assert.Null(db.SelectSTAData("Cell", 1, 2, 1));
             // A well that was not measured gets no statistics.
             Assert.Equal("Non measurement well.", db.CalcSTAData("Cell", 1, 9, 9).Exception.Message);
         }

@@ -33,7 +33,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
         /// <summary>
         /// Returns the result for a single well, or null when the well is not part of the
-        /// measurement.
+        /// measurement or has no stored result yet.
         /// </summary>
         public STAData? SelectSTAData(string targetNodeName, int measurementID, int column, int row)
         {
@@ -52,14 +52,12 @@ namespace Welbetor.LS.PFAnalysis.DBManager
 
             List<STAData> returnList = GetSTADataList(targetNodeName, columnList, CreateSelectWhere(Selects, ColumnConnectionEnum.AND),
                 new Dictionary<int, WellInfo>() { { wellInfo.ID, wellInfo } });
-            // One row is expected per well. Zero rows also falls into the final branch and throws
-            // the duplicate message, so a well with no stored result raises an error instead of
-            // returning null.
+            // One row is expected per well. A well with no stored result yet returns null.
             if (returnList != null && returnList.Count == 1)
             {
                 return returnList.First();
             }
-            else if (returnList == null)
+            else if (returnList == null || returnList.Count == 0)
             {
                 return null;
             }
