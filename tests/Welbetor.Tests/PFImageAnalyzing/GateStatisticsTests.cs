@@ -101,6 +101,8 @@ namespace Welbetor.Tests
                 Assert.Equal(new[] { 30.0, 25.0 }, big.Select(s => Convert.ToDouble(s.DataDic["Cell_AreaCH1_AVG"])));
                 // The re-run keeps each well's elapsed time from the earlier result.
                 Assert.All(all.Concat(big), s => Assert.Equal(60, s.ElapsdTime));
+                // The elapsed times a time chart's axis spans, in milliseconds.
+                Assert.Equal("60 60", string.Join(" ", db.GetDataTimeOffsetRangeFromTimeSTADataTable("Cell")));
             }
         }
     }

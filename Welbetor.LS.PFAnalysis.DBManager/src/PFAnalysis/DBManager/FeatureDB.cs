@@ -848,13 +848,13 @@ namespace Welbetor.LS.PFAnalysis.DBManager {
 		}
 
 		/// <summary>
-		/// FeatureDB2の特定テーブルから存在するElapsedTime(DataTimeOffset)データの最小値/最大値を算出する
+		/// FeatureDB2の特定テーブルから存在するElapsedTime(ms)データの最小値/最大値を算出する
 		/// </summary>
 		/// <param name="targetNodeName"></param>
 		/// <returns></returns>
-		public List<DateTimeOffset> GetDataTimeOffsetRangeFromTimeSTADataTable( string targetNodeName ) {
+		public List<long> GetDataTimeOffsetRangeFromTimeSTADataTable( string targetNodeName ) {
 			if( this.featureDataBase == null )
-				return new List<DateTimeOffset>();
+				return new List<long>();
 
 			lock( this.lockObjeFDB ) {
 				return this.featureDataBase.GetDataTimeOffsetRangeFromTimeSTADataTable( targetNodeName );

@@ -327,9 +327,9 @@ namespace Welbetor.LS.PFAnalysis.DBManager
             return timeRangeList;
         }
 
-        public List<DateTimeOffset> GetDataTimeOffsetRangeFromTimeSTADataTable(string targetNodeName)
+        public List<long> GetDataTimeOffsetRangeFromTimeSTADataTable(string targetNodeName)
         {
-            List<DateTimeOffset> dataTimeOffsets = new List<DateTimeOffset>();
+            List<long> dataTimeOffsets = new List<long>();
             string clum = TimeSTAData.CElapsdTime.Name;
             List<string> cols = new List<string> { clum };
 
@@ -344,9 +344,8 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                         if (row.Table.Columns.Contains(clum))
                         {
                             object ans = row[clum];
-                            // The cast expects the provider to return DateTimeOffset for this
-                            // column; any other stored type throws InvalidCastException.
-                            dataTimeOffsets.Add((DateTimeOffset)ans);
+                            // The elapsed time is stored in milliseconds, as a 64-bit integer.
+                            dataTimeOffsets.Add((long)ans);
                         }
                     }
                     dt.Dispose();
@@ -363,7 +362,7 @@ namespace Welbetor.LS.PFAnalysis.DBManager
                 while (dr.Read())
                 {
                     object ans = dr.GetValue(0);
-                    dataTimeOffsets.Add((DateTimeOffset)ans);
+                    dataTimeOffsets.Add((long)ans);
                 }
                 dr.Close();
                 dr.Dispose();

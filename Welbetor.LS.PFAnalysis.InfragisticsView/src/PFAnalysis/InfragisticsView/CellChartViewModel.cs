@@ -712,10 +712,9 @@ namespace Welbetor.LS.PFAnalysis.InfragisticsView
             }
             else if (selectedColumnInfo.Name == DBManager.TimeSTAData.GetElapsdTimeColmunName())
             {
-                var dics = FeatureDataBase.GetDataTimeOffsetRangeFromTimeSTADataTable(this.SelectedTableInfo.Name);
-                // Only the millisecond component of the first and last offsets is used.
-                minValue = dics.First().Millisecond;
-                maxValue = dics.Last().Millisecond;
+                var dics = FeatureDataBase.GetDataTimeOffsetRangeFromTimeSTADataTable(this.SelectedTableInfo.SourceName);
+                minValue = dics.Min();
+                maxValue = dics.Max();
             }
             var result = AdjustMinMax(minValue, maxValue);
             // The padded range is cut to whole numbers, because time points and offsets are
