@@ -890,7 +890,7 @@ namespace Welbetor.LS.PFAnalysis.Provider
         private void ChangeAnalysisModeToManual()
         {
             this.AnalysisMode = AnalysisMode.Manual;
-            this.AutoAnalysisProvider.No2008AutoAnalysisModeCancelNoticeExe(runningProvider.Tag as AnalysisJob, StatusMember.Completed);
+            this.AutoAnalysisProvider.No2008AutoAnalysisModeCancelNoticeExe(runningProvider != null ? runningProvider.Tag as AnalysisJob : null, StatusMember.Completed);
             this.ChangeMsgIdle();
         }
 

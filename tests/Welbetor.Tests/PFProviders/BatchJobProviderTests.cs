@@ -121,6 +121,22 @@ namespace Welbetor.Tests
             batch.Save(AppProvider.Current.AccountProvider.Account.UserName);
         }
 
+        // Auto mode is switched on before any job ran and no automatic job waits: Start ends the
+        // run at once and goes back to Manual.
+        [Fact]
+        public void StartInAutoModeWithNoAutoJob_EndsBackInManual()
+        {
+            var batch = AppProvider.Current.BatchJobProvider = NewBatch(dir, out string protocolPath);
+            var auto = AppProvider.Current.AutoAnalysisProvider = new AutoAnalysisProvider();
+            auto.AutoAnalysisController = new Welbetor.LS.PFAnalysis.Controller.AutoAnalysisController((s, l) => { });
+            batch.AnalysisMode = AnalysisMode.Auto;
+
+            batch.Start();
+
+            Assert.Equal(AnalysisMode.Manual, batch.AnalysisMode);
+            Assert.False(batch.IsRunning);
+        }
+
         class HeldContext : SynchronizationContext
         {
             readonly List<Action> posted = new List<Action>();
